@@ -1,0 +1,17 @@
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.ServiceModel;
+
+namespace NCheck.Core.Model
+{
+    [DataContract(Name = "EventLogDataModel", Namespace = "NCheck.Core.Model")]
+    public class EventLogDataModel
+    {
+        [DataMember]
+        public long EventLogDataId { get; set; }
+        [DataMember]
+        public long? EventLogId { get; set; }
+        [DataMember]
+        public byte[] Image { get; set; }
+    }
+}

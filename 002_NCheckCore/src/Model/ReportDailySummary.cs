@@ -1,0 +1,89 @@
+using System;
+
+namespace NCheck.Core.Model
+{
+    /// <summary>
+    /// One row of the daily report, with the same members as the monthly row. Setters store values
+    /// unchecked, so null strings and default DateTime values pass through unchanged.
+    /// </summary>
+    public class ReportDailySummary
+    {
+        private String _name;
+        private long _userId;
+        private String _employeeCode;
+        private DateTime _startDate;
+        private DateTime _endDate;
+        private TimeSpan _hours;
+        private double _hoursdecimal;
+        private bool _isWorkDetails;
+        private int _date;
+        private string _diaplayDate;
+
+        public String Name
+        {
+            get { return _name; }
+            set { _name = value; }
+        }
+
+        public long UserId
+        {
+            get { return _userId; }
+            set { _userId = value; }
+        }
+
+        public String EmployeeCode
+        {
+            get { return _employeeCode; }
+            set { _employeeCode = value; }
+        }
+
+        public DateTime StartDate
+        {
+            get { return _startDate; }
+            set { _startDate = value; }
+        }
+
+        public DateTime EndDate
+        {
+            get { return _endDate; }
+            set { _endDate = value; }
+        }
+
+        public TimeSpan Hours
+        {
+            get { return _hours; }
+            set { _hours = value; }
+        }
+
+        /// <summary>
+        /// Holds whatever the caller stores; it is never derived from Hours here.
+        /// </summary>
+        public double HoursDecimal
+        {
+            get { return _hoursdecimal; }
+            set { _hoursdecimal = value; }
+        }
+
+        public bool IsWorkDetails
+        {
+            get { return _isWorkDetails; }
+            set { _isWorkDetails = value; }
+        }
+
+        public int Date
+        {
+            get { return _date; }
+            set { _date = value; }
+        }
+
+        /// <summary>
+        /// The misspelled name is part of the public surface; renaming breaks callers that use it.
+        /// </summary>
+        public String DispalyDate
+        {
+            get { return _diaplayDate; }
+            set { _diaplayDate = value; }
+        }
+
+    }
+}

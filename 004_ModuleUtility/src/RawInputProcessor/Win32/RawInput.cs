@@ -1,0 +1,12 @@
+namespace RawInputProcessor.Win32
+{
+    /// <summary>
+    /// Data follows Header directly; the header's device type picks which view of Data holds valid
+    /// input.
+    /// </summary>
+    internal struct RawInput
+    {
+        public CY8ofVj5laJDIp64pg.PmJEmGQqEEAlLwDLOv Header;
+        public RawInputProcessor.Win32.RawData Data;
+    }
+}

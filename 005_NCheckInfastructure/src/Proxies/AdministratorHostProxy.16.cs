@@ -1,0 +1,674 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Web;
+using System.Text;
+using NCheck.Core;
+using NCheck.Core.Constants;
+using NCheck.Core.Events;
+using NCheck.Core.Model;
+using NCheck.Core.Model.Custom;
+using NCheck.Core.Repository;
+using NCheck.Core.Services;
+using NCheck.Infastructure;
+using NCheck.Core.Utility;
+using Module.Utility.IO;
+using Neurotec.Biometrics;
+using Neurotec.Biometrics.Client;
+using System.Net.NetworkInformation;
+using log4net;
+using NCheck.Infastructure.RestService.Services;
+using NCheck.Infastructure.RestService.Serializers;
+using NCheck.Infastructure.RestService.Helpers;
+using NCheck.Infrastructure.SyncService;
+using NCheck.Infastructure.Adapters.FaceReader;
+using NCheck.Infastructure.Adapters;
+
+
+namespace NCheck.Infastructure.Proxies
+{
+    public partial class AdministratorHostProxy : ProxyBase, IAdministratorService
+    {
+        /// <summary>
+        /// Forwards an event description update with the same lock, scope and header sequence as
+        /// every method here. NoInlining keeps the JIT from inlining this method into its callers.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValueBool PutEventDescription(string eventId, string description)
+        {
+            // This default is returned whenever the call fails, so callers must read success from
+            // the returned object and not from the absence of an exception.
+            NCheck.Core.Model.NCheckServiceReturnValueBool retVal = new NCheck.Core.Model.NCheckServiceReturnValueBool();
+
+            try
+            {
+                // WebOperationContext.Current only refers to this call's outgoing request while
+                // this scope is open. A header set outside the scope would not travel with the
+                // call. Disposing the scope afterwards keeps the header from carrying over to a
+                // later call on the same channel.
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    // This is a reader lock, so many proxy calls can share the channel at once,
+                    // and a writer lock taken elsewhere waits for them. If the timeout passes,
+                    // AcquireReaderLock throws ApplicationException. The outer catch takes it, and
+                    // the caller gets the default result without a request being sent.
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+                    try
+                    {
+                        // setCredentials runs before the header is built, so the header below
+                        // reads the credential fields as they stand after this call.
+                        this.setCredentials();
+                        // The header value is the formatted credential string, encoded as UTF-8
+                        // bytes and then Base64. For example, the two bytes of "ab" become "YWI=".
+                        // Non-ASCII characters take more than one byte each before encoding.
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        // This call is the only thing that replaces retVal. If it throws, retVal
+                        // keeps the freshly constructed default.
+                        retVal = this.AAU5mfaLka.PutEventDescription(eventId, description);
+                    }
+                    finally
+                    {
+                        // The check keeps ReleaseReaderLock from throwing when the lock is not
+                        // held by this thread. The lock is taken before this try, so a failed
+                        // acquire never reaches this finally.
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            // Every exception above is discarded, including lock timeouts, channel faults and
+            // serialization errors. A failed call and a call that returned the default look the
+            // same, apart from what the default object's own fields hold.
+            return retVal;
+        }
+
+        /// <summary>
+        /// Forwards a role-based admin login. The caller's timeStamp, knownUserData and idData are
+        /// passed through unchanged, with no null checks here.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData> WebAdminLogin(string customerId, string deviceCode, UserGroupRole role, DateTime timeStamp, User knownUserData, IList<IdentificationTypeValuePair> idData)
+        {
+            // Returned empty when the login call fails, so an empty result can mean a transport
+            // failure as well as a rejected login.
+            NCheck.Core.Model.NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData>();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        // The auth header sent with this login is built from the proxy's stored
+                        // credentials, not from knownUserData or idData.
+                        retVal = this.AAU5mfaLka.WebAdminLogin(customerId, deviceCode, role, timeStamp, knownUserData, idData);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// Fetches one user with extra info. loadRestrictedLocations is forwarded as given.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<ActiveUserView> GetUserWithInfo(string userName, string deviceCode, bool loadRestrictedLocations)
+        {
+            // The default stays in place on any failure, including a lock timeout.
+            NCheck.Core.Model.NCheckServiceReturnValue<ActiveUserView> retVal
+                = new NCheck.Core.Model.NCheckServiceReturnValue<ActiveUserView>();
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetUserWithInfo(userName, deviceCode, loadRestrictedLocations);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// Attaches users to a group by name. userNames is a single string passed through as is, so
+        /// any splitting of the names happens past this proxy.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue AttachUsersToUserGroupByName(string userGroupName, string userNames)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValue retVal = new NCheck.Core.Model.NCheckServiceReturnValue();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.AttachUsersToUserGroupByName(userGroupName, userNames);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            return retVal;
+        }
+
+        #region Scheduled Report
+        /// <summary>
+        /// Sends a report schedule for scheduleId. entity is forwarded as given and may differ from
+        /// what the service returns.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<ReportSheduleView> PutReportSchedule(string scheduleId, ReportSheduleView entity)
+        {
+            // On failure the caller receives this empty wrapper, not the entity it sent.
+            NCheck.Core.Model.NCheckServiceReturnValue<ReportSheduleView> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<ReportSheduleView>();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.PutReportSchedule(scheduleId, entity);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            return retVal;
+        }
+
+
+
+        /// <summary>
+        /// Deletes a report schedule. A failed delete returns the same default object as any other
+        /// failure.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue DeleteReportSchedule(string scheduleId)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValue retVal = new NCheck.Core.Model.NCheckServiceReturnValue();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.DeleteReportSchedule(scheduleId);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// Pages through report schedules. startIndex and count pass through without range checks,
+        /// so zero or negative values reach the service unchanged.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<IList<NCheck.Core.Model.ReportSheduleView>> GetReportSchedules(string customerId, int startIndex, int count)
+        {
+            // On failure the result is this new wrapper, whose list may be unset. Callers should
+            // not enumerate it without checking.
+            NCheck.Core.Model.NCheckServiceReturnValue<IList<NCheck.Core.Model.ReportSheduleView>> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<IList<NCheck.Core.Model.ReportSheduleView>>();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetReportSchedules(customerId, startIndex, count);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            return retVal;
+        }
+        #endregion 
+
+        #region Peripheral Methods
+        /// <summary>
+        /// Stores a profile image size index. sizeIndex is forwarded without bounds checking.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue SaveProfileImageSize(string customerId, int sizeIndex)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValue retVal = new NCheck.Core.Model.NCheckServiceReturnValue();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.SaveProfileImageSize(customerId, sizeIndex);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            return retVal;
+        }
+
+        /// <summary>
+        /// Reads the profile image size index back. A failed read returns the default int wrapper,
+        /// which callers cannot tell apart from a stored default.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValueInt GetProfileImageSize(string customerId)
+        {
+            var retVal = new NCheck.Core.Model.NCheckServiceReturnValueInt();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetProfileImageSize(customerId);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            return retVal;
+        }
+        #endregion
+
+        #region Reporting + Absentee / Late In / Late Out
+
+        /// <summary>
+        /// Paged absentee report. The same filters without paging go to GetAbsenteeReportRowCount,
+        /// so the two calls should get identical filter arguments for the page count to match.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportAbsenteeView>> GetAbsenteeReport(string customerId, string userId, string userGroupId, string taskId, DateTime start, DateTime end, int startIndex, int count)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportAbsenteeView>> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportAbsenteeView>>();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        // start and end are forwarded with their DateTime Kind intact. Their
+                        // meaning as local or UTC time is settled beyond this proxy.
+                        retVal = this.AAU5mfaLka.GetAbsenteeReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return retVal;
+        }
+
+
+        /// <summary>
+        /// Row count for the absentee report, used alongside the paged call. For example, 95 rows
+        /// with count 20 gives 5 pages.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValueInt GetAbsenteeReportRowCount(string customerId, string userId, string userGroupId, string taskId, DateTime start, DateTime end)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValueInt retVal = new NCheck.Core.Model.NCheckServiceReturnValueInt();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetAbsenteeReportRowCount(customerId, userId, userGroupId, taskId, start, end);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// Paged late checkout report. The filters match GetLateCheckoutReportRowCount.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportLateCheckoutView>> GetLateCheckoutReport(string customerId, string userId, string userGroupId, string taskId, DateTime start, DateTime end, int startIndex, int count)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportLateCheckoutView>> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportLateCheckoutView>>();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetLateCheckoutReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return retVal;
+        }
+
+
+        /// <summary>
+        /// Row count for the late checkout report. On failure it returns the default int wrapper,
+        /// not an error.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValueInt GetLateCheckoutReportRowCount(string customerId, string userId, string userGroupId, string taskId, DateTime start, DateTime end)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValueInt retVal = new NCheck.Core.Model.NCheckServiceReturnValueInt();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetLateCheckoutReportRowCount(customerId, userId, userGroupId, taskId, start, end);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return retVal;
+        }
+
+
+        /// <summary>
+        /// Paged late check-in report. The filters match GetLateCheckinReportRowCount.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportLateCheckinView>> GetLateCheckinReport(string customerId, string userId, string userGroupId, string taskId, DateTime start, DateTime end, int startIndex, int count)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportLateCheckinView>> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<IList<ReportLateCheckinView>>();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetLateCheckinReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// Row count for the late check-in report. On failure it returns the default int wrapper.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValueInt GetLateCheckinReportRowCount(string customerId, string userId, string userGroupId, string taskId, DateTime start, DateTime end)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValueInt retVal = new NCheck.Core.Model.NCheckServiceReturnValueInt();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetLateCheckinReportRowCount(customerId, userId, userGroupId, taskId, start, end);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return retVal;
+        }
+
+        #endregion 
+
+        #region Event Logs Images
+
+        /// <summary>
+        /// Paged event log images filtered by user, shift and time range. from and to are forwarded
+        /// unchanged, and an inverted range is not rejected here.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<IList<EventLogImage>> GetEventLogImages(string customerId, string userId, string shiftId, DateTime from, DateTime to, int startIndex, int count)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValue<IList<EventLogImage>> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<IList<EventLogImage>>();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetEventLogImages(customerId, userId, shiftId, from, to, startIndex, count);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+
+            return retVal;
+        }
+
+        #endregion 
+
+
+        /// <summary>
+        /// Looks up a peripheral by device id and serial port name. comPort is forwarded as given,
+        /// with no normalisation of case or format.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public NCheck.Core.Model.NCheckServiceReturnValue<NCheck.Core.Model.Peripheral> GetDeviceBySerialPort(string deviceId, string comPort)
+        {
+            NCheck.Core.Model.NCheckServiceReturnValue<NCheck.Core.Model.Peripheral> retVal
+                = new NCheck.Core.Model.NCheckServiceReturnValue<Peripheral>();
+
+            try
+            {
+                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                {
+                    this._channelLock.AcquireReaderLock(this._channelLockTimeout);
+
+                    try
+                    {
+                        this.setCredentials();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        retVal = this.AAU5mfaLka.GetDeviceBySerialPort(deviceId, comPort);
+                    }
+                    finally
+                    {
+                        if (this._channelLock.IsReaderLockHeld)
+                            this._channelLock.ReleaseReaderLock();
+                    }
+
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+            // A lookup that throws and a lookup that finds nothing both return this default
+            // wrapper.
+            return retVal;
+        }
+    }
+}

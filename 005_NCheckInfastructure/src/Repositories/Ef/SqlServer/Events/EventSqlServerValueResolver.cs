@@ -1,0 +1,24 @@
+using AutoMapper;
+
+using NCheck.Core.Model;
+
+using Neurotec.Biometrics.Client;
+
+
+namespace NCheck.Infastructure.Repositories.Ef.SqlServer.Events {
+  /// <summary> 
+  /// 事件可编辑标志解析器类.
+  /// </summary>
+  internal class EventSqlServerValueResolver : global::AutoMapper.IValueResolver<NCheck.Core.Model.Event, NCheck.Infastructure.Repositories.Ef.SqlServer.EventSqlServer, long> {
+    /// <summary>
+    /// 获取是否可编辑.
+    /// </summary>
+    /// <returns>
+    /// The resolved destination member value.
+    /// </returns>
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    public long Resolve(NCheck.Core.Model.Event source, NCheck.Infastructure.Repositories.Ef.SqlServer.EventSqlServer destination, long destMember, global::AutoMapper.ResolutionContext context) {
+      return source.Editable ? 1 : 0;
+    }
+  }
+}

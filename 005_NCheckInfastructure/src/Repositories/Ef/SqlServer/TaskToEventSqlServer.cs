@@ -1,0 +1,20 @@
+using AutoMapper;
+using NCheck.Core.Model;
+using NCheck.Core.Repositories;
+
+namespace NCheck.Infastructure.Repositories.Ef.SqlServer
+{
+    /// <summary>
+    /// Join row linking one task to one event, so a task may have many events and an event many
+    /// tasks.
+    /// </summary>
+    public class TaskToEventSqlServer
+    {
+        public long TaskId { get; set; }
+        public long EventId { get; set; }
+        public long TaskToEventId { get; set; }
+
+        public virtual EventSqlServer EventSqlServer { get; set; }
+        public virtual TaskSqlServer TaskSqlServer { get; set; }
+    }
+}

@@ -1,0 +1,492 @@
+namespace NCheck.Infastructure.Service
+{
+    #region using...
+
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
+    using System.Globalization;
+    using System.IO;
+    using System.Linq;
+    using System.ServiceModel;
+    using System.ServiceModel.Activation;
+    using System.ServiceModel.Web;
+    using System.Text;
+    using System.Web;
+    using System.Xml;
+
+    using Module.Utility.Resources;
+    using Module.Utility.Util;
+
+    using Neurotec.Biometrics;
+    using Neurotec.Images;
+    using Neurotec.IO;
+
+    using NCheck.Core.Model;
+    using NCheck.Core.Model.Custom;
+    using NCheck.Core.Security.Util;
+    using NCheck.Core.Services;
+    using NCheck.Core.Util;
+
+    using NCheck.Infastructure.Interfaces.Repositories;
+    using NCheck.Infastructure.Proxies;
+
+    #endregion
+
+    /// <summary>
+    /// Class which contains the methods used in the implementation of IWebHostingService
+    /// </summary>
+#pragma warning disable SA1201 // Elements must appear in the correct order
+    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
+    public partial class LocalWebHostingService : IWebHostingService
+#pragma warning restore SA1201 // Elements must appear in the correct order
+    {
+        #region Constants and Fields
+
+        /// <summary>
+        /// EventLoggingRepository
+        /// </summary>
+        private readonly IEventLoggingRepository eventLoggingRepository;
+
+        /// <summary>
+        /// TaskRepository
+        /// </summary>
+        private readonly ITaskRepository taskRepository;
+
+        /// <summary>
+        /// UserGroupRepository
+        /// </summary>
+        private readonly IUserGroupRepository userGroupRepository;
+
+        /// <summary>
+        /// UserRepository
+        /// </summary>
+        private readonly IUserRepository userRepository;
+
+        /// <summary>
+        /// CustomerRepository
+        /// </summary>
+        private readonly ICustomerRepository customerRepository;
+
+        #endregion
+
+        #region Web Private Functions
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private Stream fetchModalities(XmlDocument a, XmlElement b, string e)
+        {
+            StringBuilder c = new StringBuilder();
+
+            XmlElement error = a.CreateElement("Result");
+            b.AppendChild(error);
+
+            StringBuilder sw = new StringBuilder();
+            try
+            {
+                IList<IdentificationRecord> c1 = this.userRepository.GetIdentificationRecords(Convert.ToInt64(e), IdentificationType.Enrolled, true);
+
+                XmlElement totalRecords = a.CreateElement("TotalRecords");
+                totalRecords.InnerText = c1.Count.ToString(CultureInfo.CurrentCulture);
+                b.AppendChild(totalRecords);
+
+                XmlElement modalCollection = a.CreateElement("ModalityCollection");
+                b.AppendChild(modalCollection);
+
+                XmlElement modalMetaData = a.CreateElement("ModalityMetaData");
+                XmlAttribute returnCodeAttribute = a.CreateAttribute("name");
+                returnCodeAttribute.InnerText = Resources.Id;
+                modalMetaData.Attributes.Append(returnCodeAttribute);
+                modalCollection.AppendChild(modalMetaData);
+
+                XmlElement modalMetaData1 = a.CreateElement("ModalityMetaData");
+                XmlAttribute returnCodeAttribute1 = a.CreateAttribute("name");
+                returnCodeAttribute1.InnerText = Resources.Image;
+                modalMetaData1.Attributes.Append(returnCodeAttribute1);
+                modalCollection.AppendChild(modalMetaData1);
+
+                XmlElement modals = a.CreateElement("Modalities");
+                b.AppendChild(modals);
+                foreach (IdentificationRecord item in c1)
+                {
+                    XmlElement modal = a.CreateElement("Modality");
+                    modals.AppendChild(modal);
+                    XmlElement modalId = a.CreateElement("ModalityMetaData");
+                    modal.AppendChild(modalId);
+                    modalId.InnerText = item.Id.ToString();
+
+                    XmlElement modalImage = a.CreateElement("ModalityMetaData");
+                    modal.AppendChild(modalImage);
+                    modalImage.InnerText = string.Format("GetImage.aspx?ID={0}", item.Id);
+                }
+            }
+            catch (Exception ex1)
+            {
+                error.InnerText = Resources.ErrorOccurred;
+                NLogger.GetLogger(ModuleName.Web).LogError("Error fetching user enrolled modalities.");
+                NLogger.GetLogger(ModuleName.Web).LogException(ex1);
+            }
+
+            using (var stringWriter = new StringWriter())
+            {
+                var settings = new XmlWriterSettings { Indent = true };
+                using (XmlWriter writer = XmlWriter.Create(stringWriter, settings)) { a.WriteTo(writer); }
+
+                sw.Append(stringWriter);
+            }
+
+            if (WebOperationContext.Current != null)
+            {
+                WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
+            }
+
+            c = c.Append(sw);
+
+            return this.GenerateStreamFromString(c.ToString());
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Stream EditUser(Stream input)
+        {
+            StringBuilder c = new StringBuilder();
+
+            XmlDocument doc = new XmlDocument();
+
+            XmlElement data = doc.CreateElement("Data");
+            doc.AppendChild(data);
+
+            try
+            {
+                StreamReader sr = new StreamReader(input);
+                string sContent = sr.ReadToEnd();
+                sr.Close();
+
+                NameValueCollection valueCollection = HttpUtility.ParseQueryString(sContent);
+                string firstName = valueCollection["FIRSTNAME"];
+                string lastName = valueCollection["LASTNAME"];
+                string loginname = valueCollection["LOGINNAME"];
+                string email = valueCollection["EMAILADDRESS"];
+                string empCode = valueCollection["EMPCODE"];
+                string id = valueCollection["ID"];
+                string template = valueCollection["TEMPLATE"];
+                string images = valueCollection["IMAGES"];
+                string passwordEnabled = valueCollection["PASSWORDENABLED"];
+                string mycookie = valueCollection["mycookie"];
+
+                try
+                {
+                    if (this.CheckCookie("Login" + mycookie, mycookie))
+                    {
+                        long gId = Convert.ToInt64(id);
+                        bool duplicateLogin = false;
+                        bool duplicateEmpCode = false;
+                        bool res = true;
+                        bool.TryParse(passwordEnabled, out res);
+                        User u = new User();
+
+                        u.CustomerId = 1;
+                        u.UserId = gId;
+                        u.FirstName = firstName;
+                        u.LastName = lastName;
+                        u.EmailAddress = email;
+                        u.StringField1 = empCode;
+                        u.LoginName = loginname;
+                        u.Status = UserStatus.Active;
+                        u.ModifiedDate = DateTime.Now;
+                        u.DisablePassword = !res;
+
+                        if (gId != -1)
+                        {
+                            if (this.userRepository.UpdateUser(u, out duplicateLogin, false))
+                            {
+                                if (res && !string.IsNullOrEmpty(template.Trim()))
+                                {
+                                    List<IdentificationRecord> modalities = new List<IdentificationRecord>();
+                                    modalities.Add(new IdentificationRecord() { Id = -1, UserId = u.UserId, IdType = IdentificationType.Template, IdentificationValue = Encoding.UTF8.GetBytes(GetScapedString(template.Trim())) });
+                                    this.userRepository.AddIdentificationRecords(modalities);
+                                }
+                                else if (!res)
+                                {
+                                    this.RemoveModality(gId);
+                                }
+
+                                XmlElement result = doc.CreateElement("Result");
+                                XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                                returnCodeAttribute.InnerText = "0";
+                                result.Attributes.Append(returnCodeAttribute);
+                                data.AppendChild(result);
+                                result.InnerText = "NCHECKOKAY";
+                            }
+                            else
+                            {
+                                XmlElement result = doc.CreateElement("Result");
+                                XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                                returnCodeAttribute.InnerText = "0";
+                                result.Attributes.Append(returnCodeAttribute);
+                                data.AppendChild(result);
+                                result.InnerText = Resources.ErrorOccurred;
+                            }
+                        }
+                        else
+                        {
+                            u.CreatedDate = DateTime.Now;
+                            int totalNotAttachedImages = 0;
+                            if (this.userRepository.AddUser(u, out gId, out duplicateLogin, out duplicateEmpCode))
+                            {
+                                TaskWithGroups dashboardTask = this.customerRepository.GetAttachedTasks(u.CustomerId).First();
+                                UserGroup nonAdminUserGroup = this.taskRepository.GetAllAttachedNonAdminUserGroups(dashboardTask.TaskId).First();
+                                UserGroupWithTasks guardUserGroup = this.userGroupRepository.GetUserGroupByRole(UserGroupRole.Guard);
+                                if (this.userGroupRepository.AttachUsers(nonAdminUserGroup.UserGroupId, new long[] { gId }, false)
+                                    && this.userGroupRepository.AttachUsers(guardUserGroup.UserGroupId, new long[] { gId }, false))
+                                {
+                                    if (res && !string.IsNullOrEmpty(template.Trim()))
+                                    {
+                                        List<IdentificationRecord> modalities = new List<IdentificationRecord>();
+                                        modalities.Add(new IdentificationRecord() { Id = -1, UserId = gId, IdType = IdentificationType.Template, IdentificationValue = Encoding.UTF8.GetBytes(GetScapedString(template.Trim())) });
+                                        this.userRepository.AddIdentificationRecords(modalities);
+                                    }
+                                    else if (!res)
+                                    {
+                                        this.RemoveModality(gId);
+                                    }
+
+                                    if (!string.IsNullOrEmpty(images))
+                                    {
+                                        this.AttachUnidentifiedImageAsModality(gId, images, ref totalNotAttachedImages);
+                                    }
+
+                                    XmlElement result = doc.CreateElement("Result");
+                                    XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                                    returnCodeAttribute.InnerText = "0";
+                                    result.Attributes.Append(returnCodeAttribute);
+                                    data.AppendChild(result);
+                                    result.InnerText = "NCHECKOKAY";
+                                }
+                                else
+                                {
+                                    XmlElement result = doc.CreateElement("Result");
+                                    XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                                    returnCodeAttribute.InnerText = "0";
+                                    result.Attributes.Append(returnCodeAttribute);
+                                    data.AppendChild(result);
+                                    result.InnerText = Resources.ErrorOccurred;
+                                }
+                            }
+                            else if (duplicateLogin)
+                            {
+                                XmlElement result = doc.CreateElement("Result");
+                                XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                                returnCodeAttribute.InnerText = "0";
+                                result.Attributes.Append(returnCodeAttribute);
+                                data.AppendChild(result);
+                                result.InnerText = Resources.DuplicateLoginName;
+                            }
+                            else if (duplicateEmpCode)
+                            {
+                                XmlElement result = doc.CreateElement("Result");
+                                XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                                returnCodeAttribute.InnerText = "0";
+                                result.Attributes.Append(returnCodeAttribute);
+                                data.AppendChild(result);
+                                result.InnerText = Resources.DuplicateEmpCode;
+                            }
+                            else
+                            {
+                                XmlElement result = doc.CreateElement("Result");
+                                XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                                returnCodeAttribute.InnerText = "0";
+                                result.Attributes.Append(returnCodeAttribute);
+                                data.AppendChild(result);
+                                result.InnerText = Resources.ErrorOccurred;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        XmlElement result = doc.CreateElement("Result");
+                        XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                        returnCodeAttribute.InnerText = "1";
+                        result.Attributes.Append(returnCodeAttribute);
+                        data.AppendChild(result);
+                        result.InnerText = Resources.SessionExpired;
+
+                        XmlElement Rtime1 = doc.CreateElement("RequestTime");
+                        Rtime1.InnerText = this.GetRequestTime("Login");
+                        data.AppendChild(Rtime1);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    XmlElement result = doc.CreateElement("Result");
+                    XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                    returnCodeAttribute.InnerText = "0";
+                    result.Attributes.Append(returnCodeAttribute);
+                    data.AppendChild(result);
+                    result.InnerText = Resources.ErrorOccurred;
+                    NLogger.GetLogger(ModuleName.Web).LogError("Error in EditUser", ex);
+                }
+            }
+            catch (Exception ex1)
+            {
+                XmlElement result = doc.CreateElement("Result");
+                XmlAttribute returnCodeAttribute = doc.CreateAttribute("code");
+                returnCodeAttribute.InnerText = "0";
+                result.Attributes.Append(returnCodeAttribute);
+                data.AppendChild(result);
+                result.InnerText = Resources.ErrorOccurred;
+                NLogger.GetLogger(ModuleName.Web).LogError("Error in saving Edit User data", ex1);
+            }
+
+            using (var stringWriter = new StringWriter())
+            {
+                var settings = new XmlWriterSettings { Indent = true };
+                using (XmlWriter writer = XmlWriter.Create(stringWriter, settings)) { doc.WriteTo(writer); }
+
+                c.Append(stringWriter);
+            }
+
+            if (WebOperationContext.Current != null)
+            {
+                WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
+            }
+
+            return this.GenerateStreamFromString(c.ToString());
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void RemoveModality(long userId)
+        {
+            IList<IdentificationRecord> templateRecord = this.userRepository.GetIdentificationRecords(userId, IdentificationType.Template, false);
+            if (templateRecord != null && templateRecord.Count > 0)
+            {
+                List<long> records = templateRecord.Select(x => x.Id).ToList();
+                this.userRepository.RemoveIdentificationRecords(records);
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool AttachUnidentifiedImageAsModality(long userId, string errorModalId, ref int totalNotAttachedImages)
+        {
+            try
+            {
+                string[] errorModalIds = errorModalId.Split(new char[] { ',' });
+
+                List<IdentificationRecord> imageRecords = new List<IdentificationRecord>();
+
+                List<IdentificationRecord> notAttachedImageRecords = new List<IdentificationRecord>();
+
+                foreach (var item in errorModalIds)
+                {
+                    ErrorModality errModal = this.eventLoggingRepository.GetErrorModalitiesLog(Convert.ToInt64(item));
+                    if (errModal != null)
+                    {
+                        IdentificationRecord record = new IdentificationRecord()
+                        {
+                            IdType = errModal.Type,
+                            IdentificationValue = errModal.Data,
+                            Image = errModal.ImageData,
+                            UnidentifiedId = errModal.ErrorModalityId,
+                            UserId = userId,
+                            Id = -1
+                        };
+                        imageRecords.Add(record);
+                    }
+                }
+
+                foreach (var item in imageRecords)
+                {
+                    if (item.IdType == IdentificationType.Enrolled || item.IdType == IdentificationType.Fingerprint)
+                    {
+                        List<IdentificationTypeValuePair> bioData = new List<IdentificationTypeValuePair>();
+                        IdentificationTypeValuePair pair = new IdentificationTypeValuePair()
+                        {
+                            IdType = item.IdType,
+                            IdentificationValue = item.IdentificationValue,
+                            ImageValue = item.Image
+                        };
+
+                        bioData.Add(pair);
+                        AdministratorHostProxy proxy = this.GetAdminProxy();
+                        long id = 1;
+                        NCheckServiceReturnValueBool match = proxy.IsDuplicateModality(id.ToString(CultureInfo.InvariantCulture), AllConstants.UNATTACHED_USER_ID, userId.ToString(), bioData, false);
+
+                        if (match == null || match.ReturnValue == true)
+                        {
+                            notAttachedImageRecords.Add(item);
+                        }
+                    }
+                }
+
+                NCheckServiceReturnValue value = this.GetAdminProxy().AttachIdentificationRecordsToUser(userId.ToString(), imageRecords.Except(notAttachedImageRecords).ToList());
+                bool isAttached = value.Code == ReturnCode.Ok || value.Code == ReturnCode.AttachModalityNoUserFound;
+
+                if (notAttachedImageRecords.Count > 0)
+                {
+                    totalNotAttachedImages = notAttachedImageRecords.Count;
+                }
+
+                return isAttached;
+            }
+            catch (Exception)
+            {
+            }
+
+            return false;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private bool UpdatePhotoAsUser(long userId, string identifiedImageId)
+        {
+            try
+            {
+                ErrorModality errModal = this.eventLoggingRepository.GetErrorModalitiesLog(Convert.ToInt64(identifiedImageId));
+                if (errModal != null)
+                {
+                    User user = this.userRepository.GetUser(userId, false);
+                    user.Photo = errModal.ImageData;
+                    user.ModifiedDate = DateTime.Now;
+                    this.GetAdminProxy().PutUser(userId.ToString(CultureInfo.InvariantCulture), user);
+                }
+
+                return true;
+            }
+            catch (Exception)
+            {
+            }
+
+            return false;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private byte[] ResizeImage(byte[] imageData)
+        {
+            if (imageData == null)
+            {
+                return null;
+            }
+
+            using (NImage image = NImage.FromMemory(imageData))
+            {
+                if (image != null)
+                {
+                    using (NImage resizedImage = CoreHelper.ResizeImage(image, ImageSize.Medium, true))
+                    {
+                        NBuffer buffer = resizedImage.Save(NImageFormat.Jpeg);
+                        if (buffer != null)
+                        {
+                            byte[] data = new byte[buffer.LongSize];
+                            MemoryStream stream = new MemoryStream(data);
+                            buffer.WriteTo(stream);
+
+                            return data;
+                        }
+                    }
+                }
+            }
+
+            return null;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,250 @@
+namespace NCheck.Infastructure.Service
+{
+    #region Using Derictives
+    using AutoMapper;
+    using Module.Utility.Util;
+    using Neurotec.Biometrics;
+    using Neurotec.Biometrics.Client;
+    using NCheck.Core.Model;
+    using NCheck.Core.Model.Custom;
+    using NCheck.Core.Services;
+    using NCheck.Infastructure.Interfaces.Repositories;
+    using ServiceUtil;
+    using StructureMap;
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Net.Mail;
+    using System.ServiceModel;
+    using System.Threading.Tasks;
+    using DbSetting = NCheck.Core.Model.DbSetting;
+    using Task = System.Threading.Tasks.Task;
+    #endregion
+
+    public partial class ServerStatusService : IServerStatusService
+    {
+        /// <summary>
+        /// Timer callback that runs the payroll sync, routine jobs, auto-complete schedules and
+        /// report mail; each stage has its own try/catch, so a failure in one stage never stops the
+        /// later stages.
+        /// </summary>
+        private async void CheckServerStatus(object state)
+        {
+            try
+            {
+                DateTime now = DateTime.Now;
+                // Skips the tick while a run is still in progress, and skips a second tick in the
+                // same hour and minute, so each stage runs at most once per clock minute.
+                if (yLpuE7qov7 || JVluPB1uis == now.Hour && PDSuvRowMG == now.Minute)
+                    return;
+                yLpuE7qov7 = true;
+                JVluPB1uis = now.Hour;
+                PDSuvRowMG = now.Minute;
+
+                // Each integration keeps its own last sync time, and an exception in one
+                // integration is logged without blocking the others.
+                foreach (INCheckPayrollIntegrationAPI api in ApiServices)
+                {
+                    if (api == null)
+                        continue;
+                    try
+                    {
+                        DateTime lastSyncTime = Swluu2omg9.GetApiLastSyncTime(api.Name);
+                        IList<EventLogView> eventLogs = sQYuJToPcM.GetEventLogsByLogType(lastSyncTime, EventLogType.USER);
+                        if (eventLogs != null && eventLogs.Count > 0)
+                        {
+                            NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Start Payroll Integration Event log synchronization.");
+                            IList<List<KeyValuePair<string, string>>> eventLogsToSync = D3rJDNOXvy(eventLogs);
+                            if (!await api.SynchronizeEventData(eventLogsToSync))
+                                NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Payroll Integration Event log synchronization failed.");
+                            else
+                            {
+                                // Moves the checkpoint to the newest ModifiedDate in the batch and
+                                // only forward, so a failed sync resends the same logs on the next
+                                // tick.
+                                EventLogView lastSync = eventLogs.OrderByDescending(x => x.ModifiedDate).First();
+                                if (lastSyncTime < lastSync.ModifiedDate)
+                                    Swluu2omg9.SetApiLastSyncTime(api.Name, new DateTime(lastSync.ModifiedDate.Ticks));
+                            }
+                            NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Stop Payroll Integration Event log synchronization.");
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                    }
+                }
+
+                try
+                {
+                    // Reads all customers as one range starting at 0 with the customer count as
+                    // its size.
+                    foreach (Customer customer in TVCuSGWdtx.GetRangeById(0, TVCuSGWdtx.GetCustomerCount()))
+                    {
+                        int jobCount = Swluu2omg9.GetRoutineJobCountByCustomerId(customer.CustomerId);
+                        foreach (RoutineJob job in Swluu2omg9.GetRoutineJobRangeByCustomerId(
+                            customer.CustomerId, 0, jobCount))
+                        {
+                            if (job.Occurrence == RoutineOccurrence.SYMBOL_7 && job.Work == RoutineWork.SYMBOL_0)
+                            {
+                                if (job.CustomTime.Hour == now.Hour && job.CustomTime.Minute == now.Minute)
+                                {
+                                    // BxLuYsVn33 holds the customers already handled for the
+                                    // current matching minute; an entry is removed once the minute
+                                    // no longer matches, so the job can fire again the next day.
+                                    if (BxLuYsVn33.Contains(customer.CustomerId))
+                                        continue;
+                                    BxLuYsVn33.Add(customer.CustomerId);
+                                    AsQJIg9MNx(customer.CustomerId);
+                                }
+                                else
+                                {
+                                    BxLuYsVn33.Remove(customer.CustomerId);
+                                }
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                }
+
+                try
+                {
+                    foreach (Customer customer in TVCuSGWdtx.GetRangeById(0, TVCuSGWdtx.GetCustomerCount()))
+                    {
+                        IList<DbSetting> settings = Swluu2omg9.GetSettingByKeys(customer.CustomerId, -1,
+                                string.Empty, SettingsEnum.ENABLE_AUTO_COMPLETE_SCHEDULES.ToString());
+                        bool enabled;
+
+                        if (settings == null || settings.Count <= 0 || !bool.TryParse(settings[0].SettingsValue, out enabled))
+                            continue;
+
+                        if (!enabled)
+                            continue;
+
+                        // Adding 86399 seconds gives the last second of the day that starts at
+                        // completeTime; for example, a 00:00:00 start gives 23:59:59.
+                        var completeTime = tSeJMnqQHJ(customer.CustomerId.ToString());
+                        DateTime dayEnd = completeTime.AddSeconds(86399);//Minus 1 second to fit the end time of the day.
+                        DateTime current = DateTime.Now;
+                        // The year is taken from DateTime.Now, but the month and day are taken
+                        // from the tick's captured now; near midnight on 31 December these two can
+                        // belong to different days.
+                        DateTime scheduledTime = new DateTime(current.Year, now.Month, now.Day,
+                            dayEnd.Hour, dayEnd.Minute, dayEnd.Second);
+                        // Runs only in the scheduled minute, unless the SyLurcL5oM flag forces a
+                        // run.
+                        if (!(SyLurcL5oM || scheduledTime.Hour == now.Hour && scheduledTime.Minute == now.Minute))
+                            continue;
+
+                        // In a forced run the target day becomes yesterday's end time, and now is
+                        // overwritten for every later customer and for the report stage.
+                        if (SyLurcL5oM)
+                            now = scheduledTime.AddDays(-1);
+                        NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Schedule conversion time Event. : " + settings[0].SettingsValue);
+                        NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Run Auto Shedule Work BeginWork.");
+                        imjJWeollh(customer.CustomerId, SyLurcL5oM ? now : scheduledTime);
+                        NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Run Auto Shedule Work EndWork.");
+                    }
+                }
+                catch (Exception ex)
+                {
+                    NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                }
+
+                try
+                {
+                    IList<ReportSheduleView> schedules = Swluu2omg9.GetReportSchedules(-1, -1);
+                    // The SMTP client is created lazily, only when the first report in this tick
+                    // is due, and is then shared by all reports sent in that tick.
+                    SmtpClient smtpClient = null;
+
+                    foreach (ReportSheduleView schedule in schedules)
+                    {
+                        // A schedule matches only when the year, month, day, hour and minute all
+                        // equal the tick's time, because seconds are ignored.
+                        if (schedule.SendTime.Year == DateTime.Now.Year && schedule.SendTime.Day == now.Day &&
+                            schedule.SendTime.Month == now.Month && schedule.SendTime.Hour == now.Hour &&
+                            schedule.SendTime.Minute == now.Minute)
+                        {
+                            DateTime startTime = DateTime.Now;
+                            if (smtpClient == null)
+                            {
+                                smtpClient = K62Jm1W4B0(1);
+                            }
+
+                            // A ReportType that does not parse, or is not listed in the switch,
+                            // sends nothing, but the schedule is still passed to n1UJd6lcGN.
+                            ReportType result = ReportType.REPORT;
+                            if (Enum.TryParse<ReportType>(schedule.ReportType, out result))
+                            {
+                                switch (result)
+                                {
+                                    case ReportType.REPORT:
+                                        iHTJ1hP6uF(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.MY_REPORT:
+                                        wa6JoHEGQy(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.CLOCK_SYNC:
+                                        BwEJBA129c(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.GEO_LOG:
+                                        BqeJ5djOBk(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.Idenification:
+                                        divJfnJKHQ(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.Health_Check:
+                                        ttRJQA8MiC(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.JOB_CODE:
+                                        sr2JRMmwVA(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.OVERTIME:
+                                        jjlJgRWpXo(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.DAILY_PERSONNEL_REPORT:
+                                        CHpJ0Ejs7f(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                    case ReportType.ACCESS_HISTORY_REPORT:
+                                        GX1JExr6eJ(schedule, smtpClient, schedule.ExportType);
+                                        break;
+                                }
+                            }
+                            n1UJd6lcGN(schedule);
+                            DateTime endTime = DateTime.Now;
+                            NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("End To Send Report. Elapsed Time : " + (endTime - startTime).TotalMilliseconds + "(ms)");
+                        }
+                        else
+                        {
+                            // A schedule whose send time has already passed without matching this
+                            // minute is still passed to n1UJd6lcGN, so missed sends are not
+                            // retried here.
+                            if (schedule.SendTime < DateTime.Now)
+                                n1UJd6lcGN(schedule);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                }
+            }
+            catch (Exception ex)
+            {
+                NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogError("Server status check failure");
+                NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+            }
+            finally
+            {
+                // Clearing these flags in finally lets the next tick run even after a failure; the
+                // forced-run flag is single-use.
+                yLpuE7qov7 = false;
+                SyLurcL5oM = false;
+            }
+        }
+    }
+}

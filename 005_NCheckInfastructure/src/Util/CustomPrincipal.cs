@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using System.Security.Principal;
+using System.Threading;
+
+namespace NCheck.Infastructure.Util
+{
+    class CustomPrincipal : IPrincipal
+    {
+        private IIdentity iid;
+        private string[] roles;
+
+        public CustomPrincipal( IIdentity iid)
+        {
+            this.iid = iid;
+        }
+
+        public static CustomPrincipal getCurrent()
+        {
+            return Thread.CurrentPrincipal as CustomPrincipal;
+        }
+
+        #region IPrincipal Members
+
+        public IIdentity Identity
+        {
+            get { return iid; }
+        }
+
+        public string[] Roles
+        {
+            get { UpdateRoles(); return roles; }
+         
+        }
+
+        public bool IsInRole(string role)
+        {
+            UpdateRoles(); return roles.Contains(role);
+        }
+
+        protected virtual void UpdateRoles()
+        {
+            if(iid.Name=="JoeSnow") {
+                roles = new string[] { "ActualAdmin" };
+            } else {
+                roles = new string[] { "GuestUser" };
+            }
+           
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace NCheck.Infastructure.Util
+{
+    /// <summary>
+    /// Holds no members at present.
+    /// </summary>
+    public class Settings
+    {
+    }
+}
