@@ -2,7 +2,6 @@ namespace NCheck.Core.Model
 {
     using System.Runtime.Serialization;
     using NCheck.Core.Model;
-    using Neurotec.Media;
 
     /// <summary>
     /// Settings for keeping failed biometric samples, capped by count and age.

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.ComponentModel;
-using Neurotec.Biometrics;
 
 namespace NCheck.Core.Model
 {

@@ -1,7 +1,6 @@
 namespace NCheck.Core.Model
 {
     using System.Runtime.Serialization;
-    using Neurotec.Media;
 
     [DataContract(Namespace = "NCheck.Core.Model", Name = "NCheckServiceReturnValue")]
     public class NCheckServiceReturnValue

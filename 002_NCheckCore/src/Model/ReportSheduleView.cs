@@ -1,4 +1,3 @@
-using EnumStringConverter;
 using System;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;

@@ -1,4 +1,3 @@
-using EnumStringConverter;
 using System;
 
 namespace NCheck.Core.Model

@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 using System.Runtime.Serialization;
 using System.ComponentModel;
-using NCheck.Core.DbManagers;
 
 namespace NCheck.Core.Model
 {
