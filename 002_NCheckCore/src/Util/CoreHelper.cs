@@ -97,7 +97,7 @@ namespace NCheck.Core.Util
             }
         }
 
-        public static NImage ResizeImage(NImage oriImage, ImageSize size, bool keepAspectRatio)
+        public static NImage ResizeImage(this NImage oriImage, ImageSize size, bool keepAspectRatio)
         {
             using (var oriBitmap = oriImage.ToBitmap())
             {
