@@ -14,7 +14,7 @@ using NCheck.Core.Model.Custom;
 
 namespace NCheck.Core.Util
 {
-    public class CoreHelper
+    public static class CoreHelper
     {
 
         /// <summary>
