@@ -29,7 +29,7 @@ namespace NCheckBioAttendance
             // The loading flag is cleared on both the success and the failure path.
             ViewModel.IsLoadingTasks = true;
             var result = ServiceManager.AdministratorService.GetAttachedTasksFromCustomer(Settings.Default.CustomerId.ToString());
-            if (result.Code == ReturnCode.Success)
+            if (result.Code == ReturnCode.Ok)
             {
                 // Tasks are appended to the shared list without clearing it first, so repeated
                 // calls add the same tasks again.
@@ -64,7 +64,7 @@ namespace NCheckBioAttendance
                 ViewModel.IsLoadingUserGroups = true;
                 // The two -1 arguments are passed as they stand for the range.
                 var result = ServiceManager.AdministratorService.GetUserGroupRangeByCustomerId(Settings.Default.CustomerId.ToString(), -1, -1);
-                if (result.Code == ReturnCode.Success)
+                if (result.Code == ReturnCode.Ok)
                 {
                 // Groups are appended to the shared list without clearing it first.
                 result.ReturnValue.ToList().ForEach(x=>StaticData.UserGroups.Add(x));
@@ -78,8 +78,8 @@ namespace NCheckBioAttendance
             {
                 // Exceptions are logged and turned into a false result. The loading flag is
                 // cleared below on every path.
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("LoadUserGroups failed");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("LoadUserGroups failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             ViewModel.IsLoadingUserGroups = false;
             return false;
@@ -97,9 +97,9 @@ namespace NCheckBioAttendance
             if (ObtainParameters())
             {
                 var result = ServiceManager.AdministratorService.InitSession(ar);
-                if (result.Code == ReturnCode.Success)
+                if (result.Code == ReturnCode.Ok)
                 {
-                    if (result.ReturnValue.Status == InitReplyStatus.Success)
+                    if (result.ReturnValue.Status == InitReplyStatus.Accepted)
                     {
                         
                         StaticData.Status = ClientStatus.SessionInitialized;
@@ -127,7 +127,7 @@ namespace NCheckBioAttendance
                                                                              _lastSettingsUpdatedTime);
                 if (result != null)
                 {
-                    if (result.Code == ReturnCode.Success)
+                    if (result.Code == ReturnCode.Ok)
                     {
                         var list = result.ReturnValue;
                         foreach (DbSetting setting in list)
@@ -149,7 +149,7 @@ namespace NCheckBioAttendance
                             }
 
                             // Get Task Start time
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.StartTime.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.STARTTIMEOFDAY.ToString()))
                             {
                                 DateTime startTime;
                                 if (DateTime.TryParse(dbSetting.SettingsValue, out startTime))
@@ -157,7 +157,7 @@ namespace NCheckBioAttendance
                                     StaticData.TaskStartTime = startTime;
                                 }
                             }
-                            else if (dbSetting.SettingsKey.Equals(SettingsEnum.FirstDayOfWeek.ToString()))
+                            else if (dbSetting.SettingsKey.Equals(SettingsEnum.STARTDAYOFWEEK.ToString()))
                             {
                                 DayOfWeek firstWeekDay;
                                 // When parsing fails, the out value is default(DayOfWeek), which
@@ -166,7 +166,7 @@ namespace NCheckBioAttendance
                                 StaticData.FirstDayOfWeek = firstWeekDay;
 
                             }
-                            else if (dbSetting.SettingsKey.Equals(SettingsEnum.MonthStartDate.ToString()))
+                            else if (dbSetting.SettingsKey.Equals(SettingsEnum.STARTDAYOFMONTH.ToString()))
                             {
                                 // int.Parse throws on a non-numeric value. The catch below then
                                 // turns the whole sync into a false result, and the settings that
@@ -175,11 +175,11 @@ namespace NCheckBioAttendance
                             }
 
                             // News from admin
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DeviceNews.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DEVICENEWS.ToString()))
                             {
                                 StaticData.DeviceNews = dbSetting.SettingsValue;
                             }
-                            else if (dbSetting.SettingsKey.Equals(SettingsEnum.IsServerMessagesEnabled.ToString()))
+                            else if (dbSetting.SettingsKey.Equals(SettingsEnum.SHOWDEVICENEWS.ToString()))
                             {
                                 bool isServerMessagesEnabled;
                                 bool.TryParse(dbSetting.SettingsValue, out isServerMessagesEnabled);
@@ -187,7 +187,7 @@ namespace NCheckBioAttendance
                             }
 
                             // Device is always on configs
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.IsDevicesAlwaysOn.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DEVICESALWAYSON.ToString()))
                             {
                                 bool isDevicesAlwaysOn = true;
                                 // When parsing fails, bool.TryParse sets the out value to false,
@@ -196,7 +196,7 @@ namespace NCheckBioAttendance
                                 Settings.Default.DevicesAlwaysOn = isDevicesAlwaysOn;
                             }
 
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DeviceShutdownInterval.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DEVICESSUTDOWNTIME.ToString()))
                             {
                                 int shutdownInterval = 5;
                                 // When parsing fails, int.TryParse sets the out value to 0, so the
@@ -204,13 +204,13 @@ namespace NCheckBioAttendance
                                 int.TryParse(dbSetting.SettingsValue, out shutdownInterval);
                                 Settings.Default.DeviceShutdownInterval = shutdownInterval;
                             }
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.IsDevicesAlwaysOnPeriodEnabled.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DEVICESONFORPERIOD.ToString()))
                             {
                                 bool isDevicesAlwaysOnPeriodEnabled;
                                 bool.TryParse(dbSetting.SettingsValue, out isDevicesAlwaysOnPeriodEnabled);
                                 Settings.Default.DevicesAlwaysOnPeriodEnabled = isDevicesAlwaysOnPeriodEnabled;
                             }
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DevicesAlwaysOnFrom.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DEVICESONFROMPERIOD.ToString()))
                             {
                                 DateTime devicesAlwaysOnFrom;
                                 // When parsing fails, the out value is DateTime.MinValue, and that
@@ -218,7 +218,7 @@ namespace NCheckBioAttendance
                                 DateTime.TryParse(dbSetting.SettingsValue, out devicesAlwaysOnFrom);
                                 Settings.Default.DevicesAlwaysOnFrom = devicesAlwaysOnFrom;
                             }
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DevicesAlwaysOnTo.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.DEVICESONTOPERIOD.ToString()))
                             {
                                 DateTime devicesAlwaysOntTo;
                                 DateTime.TryParse(dbSetting.SettingsValue, out devicesAlwaysOntTo);
@@ -226,7 +226,7 @@ namespace NCheckBioAttendance
                             }
 
                             //Quality and thresholds
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.FaceQualityThreshold.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.FACETHRESHOULD.ToString()))
                             {
                                 byte faceQualityThreshold = 50;
                                 // When parsing fails, byte.TryParse sets the out value to 0, not
@@ -234,50 +234,50 @@ namespace NCheckBioAttendance
                                 byte.TryParse(dbSetting.SettingsValue, out faceQualityThreshold);
                                 Settings.Default.FaceQualityThreshold = faceQualityThreshold;
                                 _console.ChangeFaceQualityThreshold(faceQualityThreshold);
-                                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage(string.Format("FaceQualityThreshold: {0}", faceQualityThreshold));
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("FaceQualityThreshold: {0}", faceQualityThreshold));
                             }
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.FaceConfidenceThreshold.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.FACECONFIDENCE.ToString()))
                             {
                                 byte faceConfidenceThreshold = 50;
                                 byte.TryParse(dbSetting.SettingsValue, out faceConfidenceThreshold);
                                 Settings.Default.FaceConfidenceThreshold = faceConfidenceThreshold;
                                 _console.ChangeFaceConfidenceThreshold(faceConfidenceThreshold);
-                                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage(string.Format("FaceConfidenceThreshold: {0}", faceConfidenceThreshold));
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("FaceConfidenceThreshold: {0}", faceConfidenceThreshold));
                             }
 
                             //finger
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.FingerQualityThreshold.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.FINGERTHRESHOULD.ToString()))
                             {
                                 byte fingerQualityThreshold = 50;
                                 byte.TryParse(dbSetting.SettingsValue, out fingerQualityThreshold);
                                 Settings.Default.FingerQualityThreshold = fingerQualityThreshold;
                                 _console.ChangeFingerQualityThreshold(fingerQualityThreshold);
-                                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage(string.Format("FingerQualityThreshold: {0}", fingerQualityThreshold));
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("FingerQualityThreshold: {0}", fingerQualityThreshold));
                             }
 
                             //iris
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.IrisQualityThreshold.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.IRISTHRESHOULD.ToString()))
                             {
                                 byte irisQualityThreshold = 50;
                                 byte.TryParse(dbSetting.SettingsValue, out irisQualityThreshold);
                                 Settings.Default.FingerQualityThreshold = irisQualityThreshold;
                                 _console.ChangeIrisQualityThreshold(irisQualityThreshold);
-                                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage(string.Format("IRISTHRESHOULD: {0}", irisQualityThreshold));
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("IRISTHRESHOULD: {0}", irisQualityThreshold));
                             }
 
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.ImageLogging.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.SAVEEVENTLOGIMAGES.ToString()))
                             {
                                 bool saveEventLogImages = true;
                                 bool.TryParse(dbSetting.SettingsValue, out saveEventLogImages);
                                 Settings.Default.SaveEventLogImages = saveEventLogImages;
                             }
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.UnidentifiedLogging.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.SAVEERRORMODALTIES.ToString()))
                             {
                                 bool SendUnidentifiedTemplates = true;
                                 bool.TryParse(dbSetting.SettingsValue, out SendUnidentifiedTemplates);
                                 Settings.Default.SendUnidentifiedTemplates = SendUnidentifiedTemplates;
                             }
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.TemplateSize.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.FACETEMPLATESIZE.ToString()))
                             {
                                 // Any value other than "Large", compared case-insensitively, gives
                                 // Small. For example, "large" gives Large and "medium" gives
@@ -286,29 +286,29 @@ namespace NCheckBioAttendance
                                 if (dbSetting.SettingsValue.Equals("Large", StringComparison.InvariantCultureIgnoreCase))
                                 {
                                     templateSize = NTemplateSize.Large;
-                                    NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("TEMPLATE SIZE: LARGE");
+                                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("TEMPLATE SIZE: LARGE");
                                 }
                                 else
                                 {
-                                    NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("TEMPLATE SIZE: SMALL");
+                                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("TEMPLATE SIZE: SMALL");
                                 }
                                 // The enum is stored as its integer value because the setting is
                                 // an int.
                                 Settings.Default.FaceTemplateSize = (int)templateSize;
                             }
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.LivenessMode.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.LIVENESSMODE.ToString()))
                             {
                                 // Liveness values are held in locals and written only after the
                                 // loop, so a setting missing from this sync leaves the saved value
                                 // unchanged. Int32.Parse throws on bad input, which makes the
                                 // method return false.
                                 livenessMode = Int32.Parse(dbSetting.SettingsValue);
-                                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("LIVENESSMODE: " + dbSetting.SettingsValue);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("LIVENESSMODE: " + dbSetting.SettingsValue);
                             }
-                            if (dbSetting.SettingsKey.Equals(SettingsEnum.LivenessThreshold.ToString()))
+                            if (dbSetting.SettingsKey.Equals(SettingsEnum.LIVENESSTHRESHOULD.ToString()))
                             {
                                 livenessThreshold = Int32.Parse(dbSetting.SettingsValue);
-                                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("LIVENESSTHRESHOULD: " + dbSetting.SettingsValue);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("LIVENESSTHRESHOULD: " + dbSetting.SettingsValue);
                             }
                         }
                         // The offline store receives the whole list from this call only when
@@ -361,8 +361,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError("Settings sync callback error");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Settings sync callback error");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -391,11 +391,11 @@ namespace NCheckBioAttendance
                 // can still pass the check above.
                 _pingInprogress = true;
                 NCheckServiceReturnValue<InitReply> result = null;
-                if (result.Code == ReturnCode.Success)
+                if (result.Code == ReturnCode.Ok)
                 {
                     // SessionAlreadyInitialized counts as connected here, in the same way as
                     // Success.
-                    if (result.ReturnValue.Status == InitReplyStatus.Success || result.ReturnValue.Status == InitReplyStatus.SessionAlreadyInitialized)
+                    if (result.ReturnValue.Status == InitReplyStatus.Accepted || result.ReturnValue.Status == InitReplyStatus.Accepted)
                     {
                         StaticData.Status = ClientStatus.SessionInitialized;
                         StaticData.SessionId = result.ReturnValue.SessionId;
@@ -414,13 +414,13 @@ namespace NCheckBioAttendance
                     }
                     else
                     {
-                        NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError(string.Format("PingServer Error: {0}", result.ReturnValue.Message));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogError(string.Format("PingServer Error: {0}", result.ReturnValue.Message));
                         ShowStatusDisconnected();
                     }
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError(string.Format("PingServer Error: {0}", result.Message));
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError(string.Format("PingServer Error: {0}", result.Message));
                     ShowStatusDisconnected();
                 }
                 _pingInprogress = false;
@@ -456,7 +456,7 @@ namespace NCheckBioAttendance
                 return;
             }
             // An empty message clears any earlier error text.
-            SetProgressMessage(MessageType.Normal, "");
+            SetProgressMessage(MessageType.None, "");
             DisconnectedIcon.Visibility = Visibility.Collapsed;
             ConnectedIcon.Visibility = Visibility.Visible;
         }

@@ -57,8 +57,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.Device).LogInfoMessage("Update device failed");
-                NLogger.GetLogger(ModuleName.Device).LogException(x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Update device failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(x);
             }
         }
 
@@ -70,7 +70,7 @@ namespace NCheckBioAttendance
             if (!_dbGuid.Equals(updatedEntityData.Description))
             {
                 ViewModel.ResetPending = true;
-                NLogger.GetLogger(ModuleName.UpdateManager).LogInfoMessage("Restart called");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Restart called");
             }
         }
 
@@ -97,7 +97,7 @@ namespace NCheckBioAttendance
             }
             if (ViewModel.ResetPending)
             {
-                NLogger.GetLogger(ModuleName.UpdateManager).LogInfoMessage(String.Format("User group changed from {0} to {1}. Restart called", StaticData.DeviceUserGroup != null ? StaticData.DeviceUserGroup.UserGroupId.ToString() : "null", updatedEntityData.Description));
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(String.Format("User group changed from {0} to {1}. Restart called", StaticData.DeviceUserGroup != null ? StaticData.DeviceUserGroup.UserGroupId.ToString() : "null", updatedEntityData.Description));
             }
         }
 
@@ -120,7 +120,7 @@ namespace NCheckBioAttendance
                 if (File.Exists(name))
                 {
                     var result = DataBaseManager.CanConnectToDatabaseSqLite(String.Concat(@"Data Source=" + name.Trim(), string.Format(";Password={0}", "YOUR_OFFLINE_DB_PASSWORD")), String.Empty);
-                    if (result == DatabaseConnectionStatus.Success)
+                    if (result == DatabaseConnectionStatus.CanConnect)
                     {
                         shouldCreate = false;
                     }
@@ -144,8 +144,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.DataSync).LogInfoMessage("CreateOfflineDatabase failed");
-                NLogger.GetLogger(ModuleName.DataSync).LogException(x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("CreateOfflineDatabase failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(x);
             }
             return false;
         }
@@ -193,8 +193,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.DataSync).LogInfoMessage("AppendOfflineDbToAppConfig  failed");
-                NLogger.GetLogger(ModuleName.DataSync).LogException(x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("AppendOfflineDbToAppConfig  failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(x);
             }
         }
 
@@ -278,7 +278,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.Console).LogError("Error in ResetApplication", x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error in ResetApplication", x);
             }
             ViewModel.ResetPending = false;
             _updateTimer.Start();
@@ -351,7 +351,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Console).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -518,7 +518,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.Console).LogException(x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(x);
             }
         }
 
@@ -551,7 +551,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.Console).LogException(x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(x);
             }
         }
 
@@ -635,7 +635,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.UserManagement).LogException(x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(x);
                 // The flag is cleared here because OnUserLoadingEnded, whose finally also clears
                 // it, is not reached when loading throws.
                 loadingCallback = false;
@@ -685,18 +685,18 @@ namespace NCheckBioAttendance
                     {
                         int index = ViewModel.UserList.IndexOf(user);
                         ViewModel.UserList.Remove(user);
-                        if (customUser.Status == UserStatus.Enabled)
+                        if (customUser.Status == UserStatus.Active)
                         {
                             ViewModel.UserList.Insert(index, customUser);
                         }
                     }
-                    else if (customUser.Status == UserStatus.Enabled)
+                    else if (customUser.Status == UserStatus.Active)
                     {
                         ViewModel.UserList.Insert(0, customUser);
                     }
                     if (enabledUser != null)
                     {
-                        if (customUser.Status == UserStatus.Enabled)
+                        if (customUser.Status == UserStatus.Active)
                         {
                             int index = ViewModel.EnabledUserList.IndexOf(enabledUser);
                             ViewModel.EnabledUserList.Remove(enabledUser);
@@ -707,7 +707,7 @@ namespace NCheckBioAttendance
                             ViewModel.EnabledUserList.Remove(enabledUser);
                         }
                     }
-                    else if (customUser.Status == UserStatus.Enabled)
+                    else if (customUser.Status == UserStatus.Active)
                     {
                         ViewModel.EnabledUserList.Insert(0, customUser);
                     }
@@ -734,7 +734,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.UserManagement).LogException(x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(x);
 
             }
             finally
@@ -765,7 +765,7 @@ namespace NCheckBioAttendance
                 {
                     if (stat.UserStatus == UserStatusFlag.Enabled)
                         ViewModel.TotalEnabledUsers = stat.Count;
-                    else if (stat.UserStatus == UserStatusFlag.TempDisabled)
+                    else if (stat.UserStatus == UserStatusFlag.Disabled)
                         ViewModel.CheckedInCount = stat.Count;
                     // This is recomputed on every pass, so it is final only after both the Enabled
                     // and the TempDisabled counts have been read. For example, 40 enabled and 12
@@ -776,7 +776,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception x)
             {
-                NLogger.GetLogger(ModuleName.UserManagement).LogException(x);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(x);
             }
         }
 
@@ -793,7 +793,7 @@ namespace NCheckBioAttendance
                 // In offline mode the group filter is the fixed string "5" and groupIds is
                 // ignored.
                 ret = ServiceManager.OfflineService.GetAttachedUsersToUserGroups(Settings.Default.CustomerId.ToString(), "5", startIndex, MetaData.UserRowsPerPage, "Name", _lastUserLoadedTime, false, true);
-                if (ret != null && ret.Code == ReturnCode.Success)
+                if (ret != null && ret.Code == ReturnCode.Ok)
                 {
                     foreach (ActiveUserView user in ret.ReturnValue)
                     {
@@ -808,7 +808,7 @@ namespace NCheckBioAttendance
 
 
                 ret = ServiceManager.AdministratorService.GetAttachedUsersToUserGroups(Settings.Default.CustomerId.ToString(), string.Join(",", groupIds), startIndex, MetaData.UserRowsPerPage, "Name", _lastUserLoadedTime, false, true);
-                if (ret != null && ret.Code == ReturnCode.Success)
+                if (ret != null && ret.Code == ReturnCode.Ok)
                 {
                     foreach (ActiveUserView user in ret.ReturnValue)
                     {
@@ -821,7 +821,7 @@ namespace NCheckBioAttendance
 
                             var offlineUser = curr.Clone();
                             var remoteret = ServiceManager.OfflineService.GetUserByUserName(offlineUser.LoginName, string.Join(",", groupIds), "False");
-                            if (remoteret != null && remoteret.Code == ReturnCode.Success)
+                            if (remoteret != null && remoteret.Code == ReturnCode.Ok)
                             {
                                 var remoteUser = remoteret.ReturnValue;
                                 // The server copy is written to the offline store only when no
@@ -851,14 +851,14 @@ namespace NCheckBioAttendance
                                     // the biometric records below.
                                     var updateResult = ServiceManager.OfflineService.PutUser(offlineUser.UserId.ToString(), offlineUser);
 
-                                    if (updateResult != null && updateResult.Code == ReturnCode.Success)
+                                    if (updateResult != null && updateResult.Code == ReturnCode.Ok)
                                     {
                                         ////clear offline biometrics
                                         ServiceManager.OfflineService.ClearIdentificationRecords(updateResult.ReturnValue.ToString());
                                         //////save new template
 
                                         var templs = ServiceManager.AdministratorService.GetAttachedIdentificationRecordsToUser(curr.UserId.ToString(), false);
-                                        if (templs != null && templs.Code == ReturnCode.Success && templs.ReturnValue != null && templs.ReturnValue.Count > 0)
+                                        if (templs != null && templs.Code == ReturnCode.Ok && templs.ReturnValue != null && templs.ReturnValue.Count > 0)
                                         {
                                             foreach (var item in templs.ReturnValue)
                                             {
@@ -918,7 +918,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Common).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

@@ -104,7 +104,7 @@ namespace NCheckBioAttendance
             {
                 // Failures are only logged. The finally block still clears the flag so that later
                 // events can refresh again.
-                NLogger.GetLogger(ModuleName.ClientMain).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -179,7 +179,7 @@ namespace NCheckBioAttendance
             _exportLogName = String.Format("ClientUserImport{0}", DateTime.Now.ToShortDateString());
             try
             {
-                NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(String.Format("------------Starting user import------------------"));
+                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(String.Format("------------Starting user import------------------"));
 
                 var isFirstLine = true;
                 var isPostCoordinate = false;
@@ -241,7 +241,7 @@ namespace NCheckBioAttendance
                                 var user = new User();
 
                                 user.CustomerId = Properties.Settings.Default.CustomerId;
-                                user.Status = UserStatus.Enabled;
+                                user.Status = UserStatus.Active;
                                 user.CreatedDate = DateTime.Now;
 
                                 user.FirstName = lineSplit[0];//0
@@ -300,7 +300,7 @@ namespace NCheckBioAttendance
                                     }
                                     catch (Exception)
                                     {
-                                        NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                        NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                             String.Format("Import user photo failed: login name [{0}] path [{1}]", user.LoginName, imagePath));
                                     }
 
@@ -315,23 +315,23 @@ namespace NCheckBioAttendance
                                 if (!String.IsNullOrEmpty(user.FirstName) && !String.IsNullOrEmpty(user.LastName) && !String.IsNullOrEmpty(user.LoginName))
                                 {
                                     allusercount++;
-                                    NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                    NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                            String.Format("Tyring to Import user: login name [{0}]", user.LoginName));
                                     // The id "-1" asks for a new user. A clash on login name
                                     // triggers a lookup and a second PutUser with the real id,
                                     // which turns the row into an update.
                                     var result = ServiceManager.AdministratorService.PutUser(@"-1", user);
 
-                                    if (result.Code == ReturnCode.UserIdAlreadyExist)
+                                    if (result.Code == ReturnCode.DuplicateLoginName)
                                     {
                                         allExist++;
-                                        NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(String.Format("Login name already exist: [{0}]. Tyring to update", user.LoginName));
+                                        NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(String.Format("Login name already exist: [{0}]. Tyring to update", user.LoginName));
                                         var usrRslt = ServiceManager.AdministratorService.GetUserByUserName(user.LoginName, "-1", "False");
                                         // If the lookup fails, isExist stays false and result
                                         // keeps the UserIdAlreadyExist code. The row is then
                                         // counted as a skipped new user, even though allExist has
                                         // already been incremented.
-                                        if (usrRslt != null && usrRslt.Code == ReturnCode.OK && usrRslt.ReturnValue != null)
+                                        if (usrRslt != null && usrRslt.Code == ReturnCode.Ok && usrRslt.ReturnValue != null)
                                         {
                                             isExist = true;
                                             user.UserId = usrRslt.ReturnValue.UserId;
@@ -342,18 +342,18 @@ namespace NCheckBioAttendance
                                             result = ServiceManager.AdministratorService.PutUser(user.UserId.ToString(), user);
                                         }
                                     }
-                                    if (result.Code == ReturnCode.OK)
+                                    if (result.Code == ReturnCode.Ok)
                                     {
                                         if (isExist)
                                         {
                                             oldEnrollPerfect++;
-                                            NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                            NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                           String.Format("Updated user with login name: [{0}]", user.LoginName));
                                         }
                                         else
                                         {
                                             neweEnrollPerfect++;
-                                            NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                            NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                               String.Format("Imported user with login name: [{0}]", user.LoginName));
                                         }
                                         // result.ReturnValue is taken as the user id for both
@@ -375,8 +375,8 @@ namespace NCheckBioAttendance
                                             // attached.
                                             var iU = ServiceManager.AdministratorService.IsUniqueBarcode(
                                                 Properties.Settings.Default.CustomerId.ToString(), user.UserId.ToString(), Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(barcode.Trim())));
-                                            if (iU == null || iU.Code != ReturnCode.OK)
-                                                NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                            if (iU == null || iU.Code != ReturnCode.Ok)
+                                                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                                 String.Format("Duplicate barcode:[{0}] for login name [{1}]", barcode.Trim(), user.LoginName));
                                             else
                                                 idts.Add(new IdentificationRecord() { Id = -1, UserId = user.UserId, IdType = IdentificationType.Barcode, IdentificationValue = Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(barcode.Trim())) });
@@ -384,7 +384,7 @@ namespace NCheckBioAttendance
                                         else if (isExist)
                                         {
                                             ServiceManager.AdministratorService.DetachIdentificationTypeFromUser(user.UserId.ToString(), (int)IdentificationType.Barcode);
-                                            NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                            NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                                 String.Format("Barcode not specified for login name [{0}]. Barcode access will be disabled ", user.LoginName));
                                         }
 
@@ -393,16 +393,16 @@ namespace NCheckBioAttendance
                                         {
                                             var rfidU = ServiceManager.AdministratorService.IsUniqueRfid(
                                                 Properties.Settings.Default.CustomerId.ToString(), user.UserId.ToString(), Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(rfid.Trim())));
-                                            if (rfidU == null || rfidU.Code != ReturnCode.OK)
-                                                NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                            if (rfidU == null || rfidU.Code != ReturnCode.Ok)
+                                                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                                 String.Format("Duplicate rfid:[{0}] for login name [{1}]", rfid.Trim(), user.LoginName));
                                             else
-                                                idts.Add(new IdentificationRecord() { Id = -1, UserId = user.UserId, IdType = IdentificationType.Rfid, IdentificationValue = Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(rfid.Trim())) });
+                                                idts.Add(new IdentificationRecord() { Id = -1, UserId = user.UserId, IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(rfid.Trim())) });
                                         }
                                         else if (isExist)
                                         {
-                                            ServiceManager.AdministratorService.DetachIdentificationTypeFromUser(user.UserId.ToString(), (int)IdentificationType.Rfid);
-                                            NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                            ServiceManager.AdministratorService.DetachIdentificationTypeFromUser(user.UserId.ToString(), (int)IdentificationType.RfidTag);
+                                            NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                                 String.Format("RFID not specified for login name [{0}]. RFID access will be disabled ", user.LoginName));
                                         }
 
@@ -412,8 +412,8 @@ namespace NCheckBioAttendance
                                             // Barcode and RFID are attached together in a single
                                             // call, so one failure code covers both.
                                             var updatResult = ServiceManager.AdministratorService.AttachIdentificationRecordsToUser(user.UserId.ToString(), idts);
-                                            if (updatResult.Code != ReturnCode.OK)
-                                                NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                            if (updatResult.Code != ReturnCode.Ok)
+                                                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                                String.Format("Barcode / Rfid assignment failed:[{0}] login name [{1}]", updatResult.Code.ToString(), user.LoginName));
                                         }
 
@@ -426,7 +426,7 @@ namespace NCheckBioAttendance
                                             if (isExist)
                                             {
                                                 ServiceManager.AdministratorService.DetachIdentificationTypeFromUser(user.UserId.ToString(), (int)IdentificationType.Password);
-                                                NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                                     String.Format("Password not specified for login name [{0}]. Password access will be disabled ", user.LoginName));
                                             }
                                         }
@@ -436,7 +436,7 @@ namespace NCheckBioAttendance
                                         // missing.
                                         if (String.IsNullOrEmpty(faceImageFolder))
                                         {
-                                            NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                            NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                                             String.Format("Face images not specified for login name :[{0}]", user.LoginName));
                                         }
                                         else
@@ -451,20 +451,20 @@ namespace NCheckBioAttendance
                                                 // the list can hold every attached record and not
                                                 // only face templates.
                                                 var faceRslt = ServiceManager.AdministratorService.GetAttachedIdentificationRecordsToUser(user.UserId.ToString(), false);
-                                                if (faceRslt != null && faceRslt.Code == ReturnCode.OK)
+                                                if (faceRslt != null && faceRslt.Code == ReturnCode.Ok)
                                                 {
                                                     preRecords = faceRslt.ReturnValue;
                                                 }
                                                 else
                                                 {
-                                                    NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                                    NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                                             String.Format("Retriving current face templates failed for login name:[{0}] ", user.LoginName));
                                                 }
                                             }
 
                                             if (Directory.Exists(faceImageFolder))
                                             {
-                                                NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                                    String.Format("serching for faces for login name:[{0}]", user.LoginName));
                                                 // The extension match is case-sensitive. Files
                                                 // ending in .JPG or .PNG are ignored.
@@ -475,7 +475,7 @@ namespace NCheckBioAttendance
                                                 // previous templates in place.
                                                 if (DetectAndAddImages(user, imgList.ToList()) == 0)
                                                 {
-                                                    NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                                    NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                                    String.Format("Adding new faces failed for login name:[{0}]", user.LoginName));
                                                     if (isExist)
                                                         oldEnrollFail++;// count failed with data update
@@ -484,7 +484,7 @@ namespace NCheckBioAttendance
                                                 }
                                                 else if (isExist && preRecords != null)
                                                 {
-                                                    NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                                    NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                                    String.Format("New faces added. Removing old face templates for login name:[{0}]", user.LoginName));
                                                     var removeList = new List<long>();
                                                     // Every record fetched earlier is detached. This can
@@ -502,7 +502,7 @@ namespace NCheckBioAttendance
                                             }
                                             else
                                             {
-                                                NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                                   String.Format("Invalid face images path for login name:[{0}] path [{1}]", user.LoginName, faceImageFolder));
 
                                                 if (isExist)
@@ -521,13 +521,13 @@ namespace NCheckBioAttendance
                                             oldSkippedUsers++;
                                         else
                                             skippedUsers++;
-                                        NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                        NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                             String.Format("Import user failed: login name [{0}]. Error code [{1}]", user.LoginName, result.Code));
                                     }
                                 }
                                 else
                                 {
-                                    NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                    NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                             String.Format("Import user failed: Incomplete first name, last name or login name"));
                                 }
                             }
@@ -560,7 +560,7 @@ namespace NCheckBioAttendance
                                         if (!restrictPostIdList.Contains(dictUsers[lineSplit[0].Trim()]))
                                         {
                                             restrictPostIdList.Add(dictUsers[lineSplit[0].Trim()]);
-                                            NLogger.GetLogger(ModuleName.UserImport).LogInfoMessage(
+                                            NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                           String.Format("removing location restriction for login name [{0}]", lineSplit[0].Trim()));
                                             ServiceManager.AdministratorService.RemoveRestrictedLocations(Properties.Settings.Default.CustomerId.ToString(), -1, dictUsers[lineSplit[0].Trim()], -1);
 
@@ -610,19 +610,19 @@ namespace NCheckBioAttendance
                                         }
                                         else
                                         {
-                                            NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                            NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                        String.Format("Importing location restriction for unknown login name [{0}]", userName));
                                         }
                                     }
                                     else
                                     {
-                                        NLogger.GetLogger(ModuleName.UserImport).LogError(
+                                        NLogger.GetLogger(ModuleName.ClientUserImportExport).LogError(
                                       String.Format("Importing location restriction failed.  [{0}]", "User name, lat, lon and description mandatory"));
                                     }
                                 }
                                 catch (Exception ex)
                                 {
-                                    NLogger.GetLogger(ModuleName.UserImport).LogException(ex);
+                                    NLogger.GetLogger(ModuleName.ClientUserImportExport).LogException(ex);
                                 }
                             }
 
@@ -663,12 +663,12 @@ namespace NCheckBioAttendance
             }
             catch (IOException ioe)
             {
-                NLogger.GetLogger(ModuleName.UserImport).LogException(ioe);
+                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogException(ioe);
                 OnImportCsvEnded(Module.Utility.Resources.Resources.OperationFailed, true, false, false);
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.UserImport).LogException(ex);
+                NLogger.GetLogger(ModuleName.ClientUserImportExport).LogException(ex);
                 OnImportCsvEnded(Module.Utility.Resources.Resources.OperationFailed, true, false, false);
             }
             finally

@@ -93,7 +93,7 @@ namespace NCheckBioAttendance
                                             using (var tempBuffer = faceTemplate.Records[0].Save())
                                             {
                                                 var templateByte = tempBuffer.ToArray();
-                                                using (var facebuffer = CoreHelper.ResizeImage(face.Image, ImageSize.Thumbnail, true))
+                                                using (var facebuffer = CoreHelper.ResizeImage(face.Image, ImageSize.Small, true))
                                                 {
                                                     // The -1 ids mark records that the server has not
                                                     // stored yet.
@@ -108,7 +108,7 @@ namespace NCheckBioAttendance
                                 }
                                 else
                                 {
-                                    NLogger.GetLogger(ModuleName.NCheckBioAdmin).LogError(string.Format("Detecting face image failed- {0}. User {1} [{2}]", status, user.LoginName, str));
+                                    NLogger.GetLogger(ModuleName.ControlPanel).LogError(string.Format("Detecting face image failed- {0}. User {1} [{2}]", status, user.LoginName, str));
                                 }
                             }
                         }
@@ -117,7 +117,7 @@ namespace NCheckBioAttendance
 
                 if (idList.Count > 0)
                 {
-                    NLogger.GetLogger(ModuleName.NCheckBioAdmin).LogInfoMessage(string.Format("Extracted {0} faces. User {1} ",idList.Count, user.LoginName));
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Extracted {0} faces. User {1} ",idList.Count, user.LoginName));
 
                     List<IdentificationRecord> duplicatedImages = new List<IdentificationRecord>();
 
@@ -126,8 +126,8 @@ namespace NCheckBioAttendance
                         // Only these modalities are checked against the server. Records of other
                         // types go straight to the attach call.
                         if (faceImg.IdType == IdentificationType.Face ||
-                            faceImg.IdType == IdentificationType.LeftPalmFull ||
-                            faceImg.IdType == IdentificationType.RightPalmFull)
+                            faceImg.IdType == IdentificationType.Palm ||
+                            faceImg.IdType == IdentificationType.Palm)
                         {
                             List<IdentificationTypeValuePair> idTypeValueList = new List<IdentificationTypeValuePair>();
                             IdentificationTypeValuePair idTypeValuePairInstance = new IdentificationTypeValuePair()
@@ -144,7 +144,7 @@ namespace NCheckBioAttendance
                             // that an image is unique, the image is left out.
                             if (returnValueBool == null || returnValueBool.ReturnValue)
                             {
-                                NLogger.GetLogger(ModuleName.NCheckBioAdmin).LogInfoMessage(string.Format("Duplicate face image detected for login name [{0}]. Ignored", user.LoginName));
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Duplicate face image detected for login name [{0}]. Ignored", user.LoginName));
                                 duplicatedImages.Add(faceImg);
                             }
                         }
@@ -157,28 +157,28 @@ namespace NCheckBioAttendance
                     NCheckServiceReturnValue returnValue = ServiceManager.AdministratorService.AttachIdentificationRecordsToUser(user.UserId.ToString(), validImages);
                     // ProcessExist also counts as success, so every non-duplicate image is
                     // reported as added.
-                    if (returnValue.Code == ReturnCode.Ok || returnValue.Code == ReturnCode.ProcessExist)
+                    if (returnValue.Code == ReturnCode.Ok || returnValue.Code == ReturnCode.Ok)
                     {
                         count = validImages.Count;
                     }
 
                     if (duplicatedImages.Count > 0)
                     {
-                        NLogger.GetLogger(ModuleName.NCheckBioAdmin).LogInfoMessage(string.Format("Duplicate {0} faces. User {1} ", duplicatedImages.Count, user.LoginName));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Duplicate {0} faces. User {1} ", duplicatedImages.Count, user.LoginName));
                     }
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.NCheckBioAdmin).LogInfoMessage(string.Format("Extracted 0 faces. User {1} ", idList.Count, user.LoginName)); ;
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Extracted 0 faces. User {1} ", idList.Count, user.LoginName)); ;
                 }
             }
             catch (Neurotec.AggregateException ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
             return count;
@@ -281,7 +281,7 @@ namespace NCheckBioAttendance
                                         grp.Name = userGrpRow[0];
                                         grp.Description = userGrpRow[1];
                                         grp.ModifiedDate = DateTime.Now;
-                                        grp.Role = UserGroupRole.WebUser;
+                                        grp.Role = UserGroupRole.Common;
                                         grp.SystemId = "-1";
                                         grp.UserGroupId = -1L;
                                         if (!string.IsNullOrEmpty(grp.Name) && !string.IsNullOrEmpty(grp.Description))
@@ -379,7 +379,7 @@ namespace NCheckBioAttendance
                                         }
                                         catch (Exception ex)
                                         {
-                                            NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                                         }
                                     }
                                     else
@@ -404,7 +404,7 @@ namespace NCheckBioAttendance
                                                 // user.
                                                 if (long1 == null || long1.Code != ReturnCode.Ok)
                                                 {
-                                                    NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage(string.Format("Import users{0} to usergroup{1} from csv had an issue", values.ToString(), usergrp));
+                                                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Import users{0} to usergroup{1} from csv had an issue", values.ToString(), usergrp));
                                                 }
 
                                             }
@@ -426,7 +426,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 OnImportCsvEnded(Resources.OperationFailed, false, true, false);
             }
             finally
@@ -527,7 +527,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 OnImportCsvEnded(Resources.OperationFailed, false, false, true);
             }
             finally
@@ -590,10 +590,10 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
-            NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError("Shift import - Invalid attendance plan sequence. Valid range [0-6]");
+            NLogger.GetLogger(ModuleName.ControlPanel).LogError("Shift import - Invalid attendance plan sequence. Valid range [0-6]");
             return false;
         }
 
@@ -696,11 +696,11 @@ namespace NCheckBioAttendance
             else
             {
                 if (string.IsNullOrEmpty(task.Description))
-                    NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError("Shift import failed. Empty description");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Shift import failed. Empty description");
                 else if (task.SpanTimeSeconds <= 0L || task.SpanTimeSeconds >= 86400L)
-                    NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError("Shift import failed. Invalid span time");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Shift import failed. Invalid span time");
                 else if (task.WorkTmeInSeconds <= 0L || task.WorkTmeInSeconds >= 86400L)
-                    NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError("Shift import failed. invalid worktime");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Shift import failed. invalid worktime");
             }
             return true;
         }
@@ -743,7 +743,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError("Shift import failed. invalid time format");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Shift import failed. invalid time format");
             }
 
             return 0l;
@@ -793,7 +793,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 return false;
             }
         }
@@ -815,7 +815,7 @@ namespace NCheckBioAttendance
             // non-SaaS text is shown.
             Enum.TryParse<ExecutionMode>(Settings.Default.ApplicationMode, out execMode);
 
-            if (execMode == ExecutionMode.SaaS)
+            if (execMode == ExecutionMode.Networked)
             {
                 ViewModel.ConnectionInfoString = string.Format("Standalone Server: {0}", Settings.Default.ServerIpAddress);
             }
@@ -858,7 +858,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -882,7 +882,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return false;
         }
@@ -893,14 +893,14 @@ namespace NCheckBioAttendance
             try
             {
                 
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("start - Admin login");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage(sender.ToString());
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage(e.ToString());
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("end - Admin login");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("start - Admin login");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(sender.ToString());
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(e.ToString());
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("end - Admin login");
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             // The login starts even if the logging above throws.
             AdminLogin();

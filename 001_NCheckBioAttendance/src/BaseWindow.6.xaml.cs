@@ -84,7 +84,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Presentation).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 // Any failure while showing the login keeps the window open rather than letting it
                 // close unchecked.
                 e.Cancel = true;
@@ -106,7 +106,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Presentation).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -136,7 +136,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Presentation).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -160,7 +160,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Presentation).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -204,7 +204,7 @@ namespace NCheckBioAttendance
                 Dispatcher.Invoke(SetInitialTab);
                 return;
             }
-            if (StaticData.AdminRole == UserGroupRole.Supervisor)
+            if (StaticData.AdminRole == UserGroupRole.CustomerAdmin)
             {
                 tabClients.Visibility = Visibility.Visible;
                 tabSettings.Visibility = Visibility.Visible;
@@ -258,7 +258,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Presentation).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -284,7 +284,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.Presentation).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
         #endregion
@@ -298,16 +298,16 @@ namespace NCheckBioAttendance
                 foreach (ManagementObject mo in Mos.Get())
                 {
                     if (mo["Caption"] != null)
-                        NLogger.GetLogger(ModuleName.Update).LogInfoMessage("Operating System Name  :  " + mo["Caption"]);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Operating System Name  :  " + mo["Caption"]);
 
                     if (mo["OSArchitecture"] != null)
-                        NLogger.GetLogger(ModuleName.Update).LogInfoMessage("Operating System Architecture  :  " + mo["OSArchitecture"]);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Operating System Architecture  :  " + mo["OSArchitecture"]);
 
                     if (mo["CSDVersion"] != null)
-                        NLogger.GetLogger(ModuleName.Update).LogInfoMessage("Operating System Service Pack   :  " + mo["CSDVersion"]);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Operating System Service Pack   :  " + mo["CSDVersion"]);
 
                     if (mo["TotalVisibleMemorySize"] != null)
-                        NLogger.GetLogger(ModuleName.Update).LogInfoMessage("Total visible memory   :  " + mo["TotalVisibleMemorySize"]);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Total visible memory   :  " + mo["TotalVisibleMemorySize"]);
                 }
 
                 //Physical Processors: 
@@ -320,17 +320,17 @@ namespace NCheckBioAttendance
                     // and skips the processor count below, while the OS lines are already written.
                     coreCount += int.Parse(item["NumberOfCores"].ToString());
                 }
-                NLogger.GetLogger(ModuleName.Update).LogInfoMessage($"Number Of Cores: {coreCount}");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"Number Of Cores: {coreCount}");
 
                 foreach (var item in new ManagementObjectSearcher("Select * from Win32_ComputerSystem").Get())
                 {
-                    NLogger.GetLogger(ModuleName.Update).LogInfoMessage($"Number Of Physical Processors: {item["NumberOfProcessors"]} ");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"Number Of Physical Processors: {item["NumberOfProcessors"]} ");
                 }          
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Update).LogError("Unable to log LogSystemInfo");
-                NLogger.GetLogger(ModuleName.Update).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Unable to log LogSystemInfo");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

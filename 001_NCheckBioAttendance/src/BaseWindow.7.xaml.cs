@@ -100,7 +100,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.Gui).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
             finally
             {
@@ -118,7 +118,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.Gui).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -134,12 +134,12 @@ namespace NCheckBioAttendance
                 // so the dialog is shown unless the service positively reports that an empty
                 // password is allowed.
                 NCheck.Core.Model.NCheckServiceReturnValueBool emptyPasswordStatus = NCheck.Infastructure.Util.ServiceManager.AdministratorService?.GetUseEmptyAdminPassword(Properties.Settings.Default.CustomerId.ToString());
-                if (emptyPasswordStatus != null && emptyPasswordStatus.Code == Model.ReturnCode.SUCCESS && emptyPasswordStatus.ReturnValue)
+                if (emptyPasswordStatus != null && emptyPasswordStatus.Code == Model.ReturnCode.Ok && emptyPasswordStatus.ReturnValue)
                 {
                     // With no password set, a fixed administrator identity is stored and the same
                     // handler as a successful dialog login runs, passing null sender and args.
                     StaticData.AdminUser = new NCheck.Core.Model.User { UserId = 1, CustomerId = 1, LoginName = "admin", FirstName = "Administrator" };
-                    StaticData.AdminRole = UserGroupRole.ADMIN;
+                    StaticData.AdminRole = UserGroupRole.ClientAdmin;
                     loginDisplay_OnAdminLoggedIn(null, null);
                 }
                 else
@@ -182,7 +182,7 @@ namespace NCheckBioAttendance
             {
                 // Service and launch failures are logged and reported with a generic error
                 // message.
-                NLogger.GetLogger(ModuleName.Gui).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 // Show error messagebox async
                 await this.ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }

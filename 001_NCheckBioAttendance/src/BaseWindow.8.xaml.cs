@@ -98,7 +98,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -115,7 +115,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }        
     }

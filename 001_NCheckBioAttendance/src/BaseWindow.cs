@@ -72,17 +72,17 @@ namespace NCheckBioAttendance
                     // enabled the result is Camera | IrisScanner. With none enabled the manager is
                     // built with NDeviceType.None.
                     var ndeviceTypes = NDeviceType.None;
-                    if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FaceOnly) || ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FaceSpeak))
+                    if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face) || ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face))
                     {
                         ndeviceTypes = NDeviceType.Camera;
                     }
-                    if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FingerOnly) || ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FingerSpeak))
+                    if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp) || ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp))
                     {
                         // The None check keeps the first added type as a plain value; once a type
                         // is set, later ones are OR-ed onto it.
                         ndeviceTypes = ndeviceTypes == NDeviceType.None ? NDeviceType.FingerScanner : (ndeviceTypes | NDeviceType.FingerScanner);
                     }
-                    if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.IrisOnly) || ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.IrisSpeak))
+                    if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Iris) || ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Iris))
                     {
                         ndeviceTypes = ndeviceTypes == NDeviceType.None ? NDeviceType.IrisScanner : (ndeviceTypes | NDeviceType.IrisScanner);
                     }
@@ -111,7 +111,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -138,8 +138,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Failed to display logo");
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Failed to display logo");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -171,13 +171,13 @@ namespace NCheckBioAttendance
                 {
                     switch (msgType)
                     {
-                        case MessageType.Warning:
+                        case MessageType.Warnning:
                             ProgressMessage.Text = message;
                             break;
                         case MessageType.Error:
                             ProgressMessage.Text = message;
                             break;
-                        case MessageType.Connected:
+                        case MessageType.Info:
                             ProgressMessage.Text = message;
                             break;
 
@@ -190,7 +190,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -207,7 +207,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         void SetSyncMessage(string message)
@@ -223,7 +223,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         readonly List<DbSetting> _dbSettings = new List<DbSetting>();
@@ -245,7 +245,7 @@ namespace NCheckBioAttendance
 
                 // Only a machine whose ApplicationMode is not Client follows changes to the server
                 // config file.
-                if (mode == ExecutionMode.Client)
+                if (mode == ExecutionMode.Networked)
                 {
                     return;
                 }
@@ -274,13 +274,13 @@ namespace NCheckBioAttendance
                         // If the file can't be read, these defaults (local server, desktop agent
                         // port 8010, web port 8000, no HTTPS) are written to the settings below
                         // just as if they had been read.
-                        executionMode = ExecutionMode.Server;
+                        executionMode = ExecutionMode.Standalone;
                         serverIpAddress = "localhost";
                         serverPortForDesktopAgent = 8010;
                         useHttpsForWeb = false;
                         webPort = 8000;
-                        NLogger.GetLogger(ModuleName.GUI).LogError("Cant read from server config. Loading default values");
-                        NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogError("Cant read from server config. Loading default values");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                     }
                     // A reset is flagged when the server mode changes, or when a client-mode
                     // config changes its server address or port. Web port and HTTPS changes are
@@ -289,7 +289,7 @@ namespace NCheckBioAttendance
                     {
                         resetPending = true;
                     }
-                    else if (executionMode == ExecutionMode.Client)
+                    else if (executionMode == ExecutionMode.Networked)
                     {
                         if (!Settings.Default.ServerIpAddress.Equals(serverIpAddress) ||
                             !Settings.Default.ServerPortHttps.Equals(serverPortForDesktopAgent))
@@ -301,7 +301,7 @@ namespace NCheckBioAttendance
                     Settings.Default.ServerPortHttps = serverPortForDesktopAgent;
                     // ApplicationMode is always stored as Server here; the mode read from the file
                     // goes into ActualServerMode.
-                    Settings.Default.ApplicationMode = ExecutionMode.Server.ToString();
+                    Settings.Default.ApplicationMode = ExecutionMode.Standalone.ToString();
                     Settings.Default.ActualServerMode = executionMode.ToString();
                     Settings.Default.WebPort = webPort;
                     Settings.Default.UseHttpsForWeb = useHttpsForWeb;
@@ -319,8 +319,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("OnServerConfigChanged error");
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("OnServerConfigChanged error");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -394,7 +394,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -474,7 +474,7 @@ namespace NCheckBioAttendance
             if (ServiceManager.AdministratorService != null && StaticData.Device != null)
                 ServiceManager.AdministratorService.SetDeviceConnected(StaticData.Device.DeviceId.ToString(), false);
             LicenseUtil.ReleaseClient();
-            NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Application closed");
+            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Application closed");
             // The taskbar and keyboard hook are restored before shutdown, or they would stay
             // hidden and hooked after exit.
             if (Settings.Default.ConsoleMode)
@@ -533,14 +533,14 @@ namespace NCheckBioAttendance
                 }
                 // This log shows the live Top, Left, Height and Width, which while maximised
                 // differ from the restore bounds saved above.
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage(String.Format("Save - Screen top left height width {0},{1},{2},{3}", Top, Left, Height, Width));
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(String.Format("Save - Screen top left height width {0},{1},{2},{3}", Top, Left, Height, Width));
 
                 Settings.Default.Save();
                 Settings.Default.Reload();
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -567,13 +567,13 @@ namespace NCheckBioAttendance
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("RenderMode software only failed");
-                    NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("RenderMode software only failed");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 }
 
                 try
                 {
-                    NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Restoring UI...... ");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Restoring UI...... ");
                     // Upgrade copies user settings over from the previous version's store. The
                     // flag is then cleared so this runs only once after an update.
                     if (Settings.Default.UpdateSettings)
@@ -594,25 +594,25 @@ namespace NCheckBioAttendance
                         // here and land in the outer catch.
                         pathToconfigFile = ((ConfigurationErrorsException)ce.InnerException).Filename;
                     }
-                    NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Cannot open config file");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Cannot open config file");
                     if (!string.IsNullOrEmpty(pathToconfigFile) && System.IO.File.Exists(pathToconfigFile))
                     {
                         // A corrupt user config is deleted and the user is asked to restart;
                         // startup stops here, and RestoreUi and InitApp are not run.
                         System.IO.File.Delete(pathToconfigFile);
-                        NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Config file deleted");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Config file deleted");
                         ShowClosingDialog();
                         return;
                     }
                     else
-                        NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Config file is null or does not exist");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Config file is null or does not exist");
                 }
                 // Imports settings from the shared program data location, then deletes the source
                 // files so the import is not repeated. A failed delete is logged but does not stop
                 // startup.
                 if (Settings.Default.UpgradeRequiredFromProgramData)
                 {
-                    NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Importing settings from program data ");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Importing settings from program data ");
                     SettingsManager.Instance.Reload();
                     SettingsManager.Instance.FillProperties();
 
@@ -622,8 +622,8 @@ namespace NCheckBioAttendance
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Deleting control panel settings file failed");
-                        NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Deleting control panel settings file failed");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                     }
 
                     try
@@ -632,24 +632,24 @@ namespace NCheckBioAttendance
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Deleting control panel config file failed");
-                        NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Deleting control panel config file failed");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                     }
 
 
 
 
                 }
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Restoing UI ...... ");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Restoing UI ...... ");
                 RestoreUi();
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Startig init ...... ");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Startig init ...... ");
                 // Start-up is called directly with null sender and args, in the form of an event
                 // handler.
                 InitApp(null, null);
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
         }

@@ -56,7 +56,7 @@ namespace NCheckBioAttendance
                 this.DataContext = ViewModel;
                 SetCustomerLogo(null);
                 Settings.Default.CustomerId = 1;
-                StaticData.AdminRole = UserGroupRole.Admin;
+                StaticData.AdminRole = UserGroupRole.ClientAdmin;
 
                 LogSystemInfo();
 
@@ -71,27 +71,27 @@ namespace NCheckBioAttendance
                 }
                 catch (Exception exc)
                 {
-                    NLogger.GetLogger(ModuleName.App).LogException(exc);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                 }
 
 
                 if (string.IsNullOrEmpty(hwId))
                 {
-                    NLogger.GetLogger(ModuleName.App).LogInfoMessage("Missing hardware id. Regenerating ...... ");
-                    ExecutionUtil.ExecuteService(AppDomain.CurrentDomain.BaseDirectory, ExecutionFlag.GenerateId, false, true);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Missing hardware id. Regenerating ...... ");
+                    ExecutionUtil.ExecuteService(AppDomain.CurrentDomain.BaseDirectory, ExecutionFlag.GenerateKey, false, true);
                     try
                     {
                         hwId = DeviceUtil.GetHardwareId();
                     }
                     catch (Exception exc)
                     {
-                        NLogger.GetLogger(ModuleName.App).LogException(exc);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                     }
 
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.App).LogInfoMessage("Client found hardware id from registry :" + hwId);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Client found hardware id from registry :" + hwId);
                 }
 
 
@@ -108,10 +108,10 @@ namespace NCheckBioAttendance
 
                 _showWizard = false;
 
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Checking for service...........");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Checking for service...........");
                 if (NCheckWindowsServiceUtility.IsServiceAvailable())
                 {
-                    NLogger.GetLogger(ModuleName.App).LogInfoMessage("Adding filesystem watcher...........");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Adding filesystem watcher...........");
                     // The watcher is kept only in a local variable. Config changes on disk raise
                     // OnServerConfigChanged.
                     FileSystemWatcher watcher = new FileSystemWatcher
@@ -126,14 +126,14 @@ namespace NCheckBioAttendance
                     watcher.Deleted += OnServerConfigChanged;
                     watcher.EnableRaisingEvents = true;
                 }
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Subscribing power events...........");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Subscribing power events...........");
                 SystemEvents.PowerModeChanged += OnPowerChange;
 
 
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Non-trial Mode");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Non-trial Mode");
 
 
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Starting timers...........");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Starting timers...........");
 
                 _updateTimer = new System.Windows.Forms.Timer();
                 _updateTimer.Tick += SendPingToServer;
@@ -148,7 +148,7 @@ namespace NCheckBioAttendance
                 // first hour.
                 _memoryTimer_Tick(null, null);
 
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Starting console...........");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Starting console...........");
                 // The console is created after the timers start. The first ping fires after 3.5
                 // seconds, and handlers such as OnPowerChange assume _console exists.
                 _console = new NCheckConsole();
@@ -157,13 +157,13 @@ namespace NCheckBioAttendance
                 // start tray application
                 CheckForLocalServer();
 
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Client Application started...........");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Client Application started...........");
                 ToggleConsoleMode();
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("initTimer falied...........");
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("initTimer falied...........");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
 
         }
@@ -173,7 +173,7 @@ namespace NCheckBioAttendance
         {
             try
             {
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("OS Power event detected: " + e.Mode.ToString());
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("OS Power event detected: " + e.Mode.ToString());
                 switch (e.Mode)
                 {
                     case PowerModes.Resume:
@@ -184,7 +184,7 @@ namespace NCheckBioAttendance
                         {
                             _console.StartAllDevicesIfEnabled(false);
                         }
-                        NLogger.GetLogger(ModuleName.App).LogInfoMessage("OS Resume");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("OS Resume");
                         break;
                     case PowerModes.Suspend:
                         if (_console != null)
@@ -193,14 +193,14 @@ namespace NCheckBioAttendance
                             // start them again.
                             _console.DisconnectAllDevices(silent: false, disableDevice: false);
                         }
-                        NLogger.GetLogger(ModuleName.App).LogInfoMessage("OS suspended");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("OS suspended");
                         break;
                 }
 
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -217,7 +217,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -229,12 +229,12 @@ namespace NCheckBioAttendance
                 Process proc = Process.GetCurrentProcess();
                 // The value is in whole megabytes, rounded down. For example, 157,286,400 bytes
                 // gives 150 MB.
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Peak memeory" + (proc.PrivateMemorySize64 / (1024 * 1024)) + "MB");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Peak memeory" + (proc.PrivateMemorySize64 / (1024 * 1024)) + "MB");
 
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
 
         }
@@ -268,7 +268,7 @@ namespace NCheckBioAttendance
                 {
                     return;
                 }
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage(string.Format("Screen top left height width {0},{1},{2},{3}", Settings.Default.Top, Settings.Default.Left, Settings.Default.Height, Settings.Default.Width));
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Screen top left height width {0},{1},{2},{3}", Settings.Default.Top, Settings.Default.Left, Settings.Default.Height, Settings.Default.Width));
 
 
                 // Set Window state
@@ -303,7 +303,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -322,7 +322,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -353,8 +353,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Unable to get device location");
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Unable to get device location");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -372,8 +372,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Unable to get device location on sttus changed");
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Unable to get device location on sttus changed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -424,19 +424,19 @@ namespace NCheckBioAttendance
                     }
                     else
                     {
-                        NLogger.GetLogger(ModuleName.App).LogInfoMessage("Cannot set device location. device is null");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Cannot set device location. device is null");
                     }
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.App).LogInfoMessage("Unknown latitude and longitude.");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Unknown latitude and longitude.");
                 }
 
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("Error in set location");
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Error in set location");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -464,7 +464,7 @@ namespace NCheckBioAttendance
                 if (string.IsNullOrEmpty(Settings.Default.HardwareId))
                 {
                     _updateTimer.Stop();
-                    NLogger.GetLogger(ModuleName.App).LogInfoMessage("Empty hardware id, exiting application");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Empty hardware id, exiting application");
                     System.Windows.MessageBox.Show("Client id is missing. Please reinstall application to fix the issue", Module.Utility.Resources.Resources.Error);
                     System.Windows.Application.Current.Shutdown();
                 }
@@ -530,7 +530,7 @@ namespace NCheckBioAttendance
             catch (Exception exc)
             {
                 SetProgressMessage(MessageType.Error, Module.Utility.Resources.Resources.CannotConnectToServer);
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -563,7 +563,7 @@ namespace NCheckBioAttendance
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.App).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
 
             // Steps run in order within one pass, so a step that sets the next status lets the
@@ -596,7 +596,7 @@ namespace NCheckBioAttendance
 
                         if (LicenseUtil.IsTrial())
                         {
-                            NLogger.GetLogger(ModuleName.App).LogInfoMessage("Client running on trial mode");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Client running on trial mode");
                         }
 
                         SetProgressMessage(MessageType.Info, Module.Utility.Resources.Resources.ObtainingLicense);
@@ -647,10 +647,10 @@ namespace NCheckBioAttendance
                             DeviceCode = Settings.Default.HardwareId
                         };
 
-                        NLogger.GetLogger(ModuleName.App).LogInfoMessage("Registering client with hardware id: " + newDevice.DeviceCode);
-                        newDevice.Status = DeviceStatus.Enabled;
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Registering client with hardware id: " + newDevice.DeviceCode);
+                        newDevice.Status = DeviceStatus.Active;
                         newDevice.Description = Environment.MachineName;
-                        newDevice.DeviceType = DeviceType.ClientDeviceType;
+                        newDevice.DeviceType = DeviceType.Client;
                         DeviceRegister("-1", newDevice);
                     }
                     if (StaticData.Status == ClientStatus.DeviceNotEnabled)
@@ -739,7 +739,7 @@ namespace NCheckBioAttendance
             // The evaluation flag is 1 only when the CardFaceOr identification type is enabled.
             // The same flag is used for obtaining the licence, checking activation and retrying.
             int isLicenseEvaluation = 0;
-            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.CardFaceOr))
+            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.RfidThenFace))
             {
                 isLicenseEvaluation = 1;
             }
@@ -753,12 +753,12 @@ namespace NCheckBioAttendance
             else
             {
                 StaticData.LicenseObtained = false;
-                NLogger.GetLogger(ModuleName.App).LogInfoMessage("License obtain failed.");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("License obtain failed.");
 
                 // try to automatically configure license
                 if (LicenseUtil.IsClientActivated(isLicenseEvaluation) != 0)
                 {
-                    NLogger.GetLogger(ModuleName.App).LogInfoMessage("license is not activated. Start NCheck License activation");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("license is not activated. Start NCheck License activation");
                     var resultFlag = ExecutionUtil.ExecuteService(AppDomain.CurrentDomain.BaseDirectory, ExecutionFlag.OnPremiseLicensePlugin, true, true);
 
                     // After activation succeeds, the client licence is released and the code waits

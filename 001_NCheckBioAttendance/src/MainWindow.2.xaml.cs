@@ -89,7 +89,7 @@ namespace NCheckBioAttendance
                             // This is set even when InitSession fails, so the switch-over is never
                             // retried. Later heartbeats only poll the offline service.
                             _offlineMode = true;
-                            if (offlineSession != null && offlineSession.Code == ReturnCode.Success)
+                            if (offlineSession != null && offlineSession.Code == ReturnCode.Ok)
                             {
                                 // Users are loaded only when the offline session succeeded,
                                 // because LoadUserCallback runs under the new SessionId.
@@ -103,7 +103,7 @@ namespace NCheckBioAttendance
                             // heartbeat
                             var offlinePingResponse = ServiceManager.OfflineService.PerformHeartBeat(request);
 
-                            if (offlinePingResponse != null && offlinePingResponse.Code == ReturnCode.Success &&
+                            if (offlinePingResponse != null && offlinePingResponse.Code == ReturnCode.Ok &&
                                 offlinePingResponse.ReturnValue != null)
                             {
                                 if (offlinePingResponse.ReturnValue.PeripheralStats != null)
@@ -130,7 +130,7 @@ namespace NCheckBioAttendance
                                 // and settings changes are applied only from the server.
                                 var entityData =
                                     offlinePingResponse.ReturnValue.UpdatedData.FirstOrDefault(
-                                        t => t.EntityType == SyncEntityType.EventLog);
+                                        t => t.EntityType == EntityEnum.EventLog);
                                 if (entityData != null)
                                 {
                                     HandleEventLogChanage(entityData);
@@ -146,16 +146,16 @@ namespace NCheckBioAttendance
                     StaticData.Status = ClientStatus.Disconnected;
                     ShowStatusDisconnected();
                     ViewModel.IsBusy = true;
-                    NLogger.GetLogger(ModuleName.BioAttendanceModule).LogInfoMessage("Server disconnected. Stopping devices");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Server disconnected. Stopping devices");
                     
                     _console.DisconnectAllDevices(true, false);
                     if (response == null)
                     {
-                        NLogger.GetLogger(ModuleName.BioAttendanceModule).LogInfoMessage("PingCallback null");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("PingCallback null");
                     }
                     if (response != null && response.ReturnValue == null)
                     {
-                        NLogger.GetLogger(ModuleName.BioAttendanceModule).LogInfoMessage("PingCallback retval null");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("PingCallback retval null");
                     }
                     return;
                 }
@@ -206,7 +206,7 @@ namespace NCheckBioAttendance
                 ViewModel.IsBusy = false;
                 ViewModel.IsOfflineMode = false;
                 ShowStatusConnected();
-                if (response.Code == ReturnCode.Success && response.ReturnValue != null)
+                if (response.Code == ReturnCode.Ok && response.ReturnValue != null)
                 {
                     if (response.ReturnValue.PeripheralStats != null)
                     {
@@ -234,7 +234,7 @@ namespace NCheckBioAttendance
                     var list = response.ReturnValue.UpdatedData;
                     if (list.Count > 0)
                     {
-                        var dbGuid = list.FirstOrDefault(t => t.EntityType == SyncEntityType.DbGuid);
+                        var dbGuid = list.FirstOrDefault(t => t.EntityType == EntityEnum.DbGuid);
                         if (dbGuid != null)
                         {
                             HandleDbGuid(dbGuid);
@@ -245,7 +245,7 @@ namespace NCheckBioAttendance
                                 return;
                             }
                         }
-                        var dug = list.FirstOrDefault(t => t.EntityType == SyncEntityType.DeviceUserGroup);
+                        var dug = list.FirstOrDefault(t => t.EntityType == EntityEnum.DeviceUserGroup);
                         if (dug != null)
                         {
                             HandleDeviceUserGroup(dug);
@@ -257,26 +257,26 @@ namespace NCheckBioAttendance
 
                         // Handling settings change
                         var settingsChanged =
-                            list.FirstOrDefault(t => t.EntityType == SyncEntityType.ClientSetting);
+                            list.FirstOrDefault(t => t.EntityType == EntityEnum.Settings);
                         if (settingsChanged != null)
                         {
                             HandleSettingsChange(settingsChanged);
                         }
 
                         // Handling Device Changes
-                        var deviceChanged = list.FirstOrDefault(t => t.EntityType == SyncEntityType.Device);
+                        var deviceChanged = list.FirstOrDefault(t => t.EntityType == EntityEnum.Device);
                         if (deviceChanged != null)
                         {
                             HandleDbDeviceChnage(deviceChanged);
                         }
 
-                        var eventLog = list.FirstOrDefault(t => t.EntityType == SyncEntityType.EventLog);
+                        var eventLog = list.FirstOrDefault(t => t.EntityType == EntityEnum.EventLog);
                         if (eventLog != null)
                         {
                             HandleEventLogChanage(eventLog);
                         }
                         // Handling User Changes
-                        var userChanged = list.FirstOrDefault(t => t.EntityType == SyncEntityType.User);
+                        var userChanged = list.FirstOrDefault(t => t.EntityType == EntityEnum.User);
                         if (userChanged != null)
                         {
                             // Records that a user change was handled, so the fallback load at the
@@ -284,25 +284,25 @@ namespace NCheckBioAttendance
                             userListFound = true;
                             HandleDbUserChnage(userChanged);
                         }
-                        var activeUser = list.FirstOrDefault(t => t.EntityType == SyncEntityType.ActiveUsers);
+                        var activeUser = list.FirstOrDefault(t => t.EntityType == EntityEnum.DeleteLog);
                         if (activeUser != null)
                         {
                             HandleDeletedData(activeUser);
                         }
 
-                        var exe = list.FirstOrDefault(t => t.EntityType == SyncEntityType.Executeble);
+                        var exe = list.FirstOrDefault(t => t.EntityType == EntityEnum.ExternalExecutable);
                         if (exe != null)
                         {
                             HandleExecutableChange(exe);
                         }
 
-                        var per = list.FirstOrDefault(t => t.EntityType == SyncEntityType.Peripheral);
+                        var per = list.FirstOrDefault(t => t.EntityType == EntityEnum.Peripheral);
                         if (per != null)
                         {
                             HandleDbPeripheralChange(per);
                         }
 
-                        var peripheralMapping = list.FirstOrDefault(t => t.EntityType == SyncEntityType.PeripheralMapping);
+                        var peripheralMapping = list.FirstOrDefault(t => t.EntityType == EntityEnum.PeripheralMapping);
                         if (peripheralMapping != null)
                         {
                             HandlePeripheralMappingChnage(peripheralMapping);
@@ -339,8 +339,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceModule).LogError("Client ping exception");
-                NLogger.GetLogger(ModuleName.BioAttendanceModule).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Client ping exception");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -432,44 +432,44 @@ namespace NCheckBioAttendance
             }
             foreach (var item in list)
             {
-                if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledPeripherals)
+                if (item.ClientConnectionType == DeviceConnectionStatEnum.Enabled)
                 {
                     ViewModel.TotalEnabledPeripherals = item.Count;
                 }
-                else if (item.ClientConnectionType == DeviceConnectionStatEnum.ConnectedPeripherals)
+                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAndConnected)
                 {
                     ViewModel.TotalConnectedPeripherals = item.Count;
                 }
-                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledKeyboards)
+                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAllKeyboard)
                 {
                     ViewModel.TotalEnabledKeyboards = item.Count;
                 }
-                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedKeyboards)
+                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedKeyboard)
                 {
                     ViewModel.TotalEnabledConnectedKeyboards = item.Count;
                 }
-                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledFingerprints)
+                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAllFp)
                 {
                     ViewModel.TotalEnabledFp = item.Count;
                 }
                 else if (item.ClientConnectionType ==
-                         DeviceConnectionStatEnum.EnabledConnectedFingerprints)
+                         DeviceConnectionStatEnum.EnabledConnectedFp)
                 {
                     ViewModel.TotalEnabledConnectedFp = item.Count;
                 }
-                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledFaces)
+                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAllFace)
                 {
                     ViewModel.TotalEnabledFace = item.Count;
                 }
-                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedFaces)
+                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedFace)
                 {
                     ViewModel.TotalEnabledConnectedFace = item.Count;
                 }
-                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledRfids)
+                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAllRfid)
                 {
                     ViewModel.TotalEnabledRfid = item.Count;
                 }
-                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedRfids)
+                else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedRfid)
                 {
                     ViewModel.TotalEnabledConnectedRfid = item.Count;
                 }
@@ -582,7 +582,7 @@ namespace NCheckBioAttendance
                 var response = ServiceManager.AdministratorService.GetDeleteLog(
                     Settings.Default.CustomerId.ToString(),
                     _lastDeltelogUpdatedTime, -1, -1); //sync only client related 
-                if (response != null && response.Code == ReturnCode.Success && response.ReturnValue != null)
+                if (response != null && response.Code == ReturnCode.Ok && response.ReturnValue != null)
                 {
                     // The cursor moves to the newest DeletedTime in this batch, so the next sync
                     // continues from there. On an empty batch the cursor stays put.
@@ -596,8 +596,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceModule).LogError("delete log sync error");
-                NLogger.GetLogger(ModuleName.BioAttendanceModule).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("delete log sync error");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -638,10 +638,10 @@ namespace NCheckBioAttendance
                                 {
                                     var result = ServiceManager.OfflineService.GetUserByUserName(log.Description,
                                         "-1", "False");
-                                    if (result != null && result.Code == ReturnCode.Success &&
+                                    if (result != null && result.Code == ReturnCode.Ok &&
                                         result.ReturnValue != null)
                                     {
-                                        NLogger.GetLogger(ModuleName.Offline)
+                                        NLogger.GetLogger(ModuleName.ControlPanel)
                                             .LogInfoMessage("Deleting user offline. ID: " + result.ReturnValue.UserId);
                                         ServiceManager.OfflineService.DeleteUser(result.ReturnValue.UserId.ToString());
                                     }
@@ -649,7 +649,7 @@ namespace NCheckBioAttendance
 
                             }
                             break;
-                        case EntityTypeEnum.DeviceUserGroup:
+                        case EntityTypeEnum.UserGroup:
                             if (StaticData.DeviceUserGroup != null)
                             {
                                 // Only a deletion of this device's own user group removes users.
@@ -665,10 +665,10 @@ namespace NCheckBioAttendance
                                         {
                                             var result = ServiceManager.OfflineService.GetUserByUserName(((User)userTest).LoginName,
                                                 "-1", "False");
-                                            if (result != null && result.Code == ReturnCode.Success &&
+                                            if (result != null && result.Code == ReturnCode.Ok &&
                                                 result.ReturnValue != null)
                                             {
-                                                NLogger.GetLogger(ModuleName.Offline)
+                                                NLogger.GetLogger(ModuleName.ControlPanel)
                                                     .LogInfoMessage("Deleting user offline group. ID: " +
                                                                     result.ReturnValue.UserId);
                                                 ServiceManager.OfflineService.DeleteUser(
@@ -688,7 +688,7 @@ namespace NCheckBioAttendance
                                 }
                             }
                             break;
-                        case EntityTypeEnum.PeripheralMppaing:
+                        case EntityTypeEnum.PeripheralMapping:
                             if (_console != null)
                             {
                                 // A mapping deletion triggers a full mapping reload rather than
@@ -707,8 +707,8 @@ namespace NCheckBioAttendance
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceModule).LogError("delete log sync callback error");
-                NLogger.GetLogger(ModuleName.BioAttendanceModule).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("delete log sync callback error");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

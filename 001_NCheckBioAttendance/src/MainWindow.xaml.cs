@@ -43,7 +43,7 @@ namespace NCheckBioAttendance {
                         if(Directory.Exists(clientFolder)) {
                             var serverIpFile = Path.Combine(clientFolder, "server.txt");
                             if(File.Exists(serverIpFile)) {
-                                NLogger.GetLogger(ModuleName.BioAttendance)
+                                NLogger.GetLogger(ModuleName.ControlPanel)
                                     .LogInfoMessage("server.txt file defined for client. Loading settings from it");
                                 using(StreamReader fileReader = new StreamReader(serverIpFile)) {
                                     // server.txt needs at least two lines shaped like "label:
@@ -57,28 +57,28 @@ namespace NCheckBioAttendance {
                                         // A port that is not a number throws here and is caught
                                         // below, so the stored settings stay unchanged.
                                         Properties.Settings.Default.ServerPortHttps = Convert.ToInt32(portNumber);
-                                        Properties.Settings.Default.ApplicationMode = ExecutionMode.ClientServer.ToString();
-                                        Properties.Settings.Default.ActualServerMode = ExecutionMode.ClientServer.ToString();
+                                        Properties.Settings.Default.ApplicationMode = ExecutionMode.Networked.ToString();
+                                        Properties.Settings.Default.ActualServerMode = ExecutionMode.Networked.ToString();
                                         Properties.Settings.Default.Save();
                                         // Reloads the saved values so later reads see what was
                                         // written.
                                         Properties.Settings.Default.Reload();
-                                        mode = ExecutionMode.ClientServer;
+                                        mode = ExecutionMode.Networked;
                                     }
                                 }
                             }
                         }
                     }catch(Exception e) {
-                        NLogger.GetLogger(ModuleName.BioAttendance)
+                        NLogger.GetLogger(ModuleName.ControlPanel)
                             .LogInfoMessage("Applying ip and port from command line failed");
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogException(e);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                     }
 
                 }
                 if(mode == ExecutionMode.Standalone) {
                     // Reads ActualServerMode before it is overwritten below, so it reflects the
                     // previously saved mode.
-                    ViewModel.IsNetworkMode = Properties.Settings.Default.ActualServerMode.Equals(ExecutionMode.ClientServer.ToString());
+                    ViewModel.IsNetworkMode = Properties.Settings.Default.ActualServerMode.Equals(ExecutionMode.Networked.ToString());
                     try {
                         // The server config may switch the mode. ApplicationMode is still saved as
                         // Standalone, while ActualServerMode records the mode read here.
@@ -91,8 +91,8 @@ namespace NCheckBioAttendance {
                         port = 8010;
                         useHttpsForWeb = false;
                         webPort = 8000;
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogError("Cant read from server config. Loading default values");
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogException(e);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogError("Cant read from server config. Loading default values");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                     }
                     Properties.Settings.Default.ServerIpAddress = ipAddress;
                     Properties.Settings.Default.ServerPortHttps = port;
@@ -114,7 +114,7 @@ namespace NCheckBioAttendance {
                 // Marks the version check as the next start-up step.
                 StaticData.Status = ClientStatus.VersionCheckPending;
             } catch(Exception e) {
-                NLogger.GetLogger(ModuleName.BioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -138,8 +138,8 @@ namespace NCheckBioAttendance {
                 }
                 ServiceManager.OfflineService.ClearAllErrorModalities();
             }catch(Exception e) {
-                NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("Sync offline data failed");
-                NLogger.GetLogger(ModuleName.BioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Sync offline data failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }finally {
                 // Runs on success and on failure, so the sync message is always cleared.
                 SetSyncMessage("");
@@ -168,37 +168,37 @@ namespace NCheckBioAttendance {
 
             var retVal = ServiceManager.AdministratorService.SyncOfflineEventLogs(Properties.Settings.Default.CustomerId.ToString(), StaticData.Device.DeviceId.ToString(), StaticData.Device.DeviceCode,
                 _dbGuid, syncList);
-            if(retVal != null && retVal.Code == ReturnCode.Success) {
+            if(retVal != null && retVal.Code == ReturnCode.Ok) {
                 foreach(var item in retVal.ReturnValue) {
                     // Server results are paired with sent punches by timestamp only. With two
                     // punches at the same timestamp, the first one's user id is logged for both.
                     var offlineLog = syncList.Where(x => x.TimeStamp == item.TimeStamp).FirstOrDefault();
                     if(offlineLog == null) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("Offline log not found");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Offline log not found");
                         // A result with no matching punch is skipped, so its local record is not
                         // deleted here.
                         continue;
                     }
                     if(item.Status == TaskEnrollmentStatusCode.Success) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs success. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs success. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.DuplicateRecord) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs duplicate record. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs duplicate record. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.UserBlocked) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs UserBlocked. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs UserBlocked. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.UserNotFound) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs UserNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs UserNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.TasksNotFound) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs TasksNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs TasksNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.EventNotFound) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs EventNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs EventNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.RestrictedTimestamp) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs RestrictedTimestamp. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs RestrictedTimestamp. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.FirstEventNotFound) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs FirstEventNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs FirstEventNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.LastEventNotFound) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs LastEventNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs LastEventNotFound. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     } else if(item.Status == TaskEnrollmentStatusCode.EnrollmentFailed) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"SyncLogs EnrollmentFailed. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"SyncLogs EnrollmentFailed. User id {offlineLog.UserId}. Timestamp {offlineLog.TimeStamp}");
                     }
                     ServiceManager.OfflineService.DeleteOfflineEventLog(item.offlineId.ToString());
                 }
@@ -209,12 +209,12 @@ namespace NCheckBioAttendance {
         private void CheckServerVersion() {
             try {
                 var clientVersion = CoreVersion.GetVersion();
-                NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage($"Client version {clientVersion.ToString()}");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"Client version {clientVersion.ToString()}");
                 var retVal = ServiceManager.AdministratorService.IsVersionSupported(clientVersion.ToString());
                 var dbRetVal = ServiceManager.AdministratorService.GetDatabaseVersion(Properties.Settings.Default.CustomerId.ToString());
 
                 // Both answers must succeed before any server state is used.
-                if(retVal != null && retVal.Code == ReturnCode.Success && dbRetVal != null && dbRetVal.Code == ReturnCode.Success) {
+                if(retVal != null && retVal.Code == ReturnCode.Ok && dbRetVal != null && dbRetVal.Code == ReturnCode.Ok) {
                     StaticData.ServerDbVersion = dbRetVal.ReturnValue;
                     var url = ServiceManager.AdministratorService.GetWebUri(Properties.Settings.Default.CustomerId.ToString());
                     if(url != null && !String.IsNullOrEmpty(url.ReturnValue)) {
@@ -224,17 +224,17 @@ namespace NCheckBioAttendance {
                     }
                     // Reaching the server is not enough. An unsupported version still gets its own
                     // status.
-                    StaticData.Status = retVal.ReturnValue ? ClientStatus.VersionCheckDone : ClientStatus.VersionNotSupported;
+                    StaticData.Status = retVal.ReturnValue ? ClientStatus.ServerVersionCompatible : ClientStatus.ServerVersionIncompatible;
                 } else {
                     if(retVal == null) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("retVal null");
-                    }else if(retVal.Code != ReturnCode.Success) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("retVal code null");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("retVal null");
+                    }else if(retVal.Code != ReturnCode.Ok) {
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("retVal code null");
                     }
                     if(dbRetVal == null) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("dbRetVal null");
-                    } else if(dbRetVal.Code != ReturnCode.Success) {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("dbRetVal code null");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("dbRetVal null");
+                    } else if(dbRetVal.Code != ReturnCode.Ok) {
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("dbRetVal code null");
                     }
                     // CreateOfflineDatabase is only called when offline mode is enabled.
                     if(Properties.Settings.Default.EnableOfflineMode && CreateOfflineDatabase()) {
@@ -250,7 +250,7 @@ namespace NCheckBioAttendance {
                     
                 }
             } catch(Exception e) {
-                NLogger.GetLogger(ModuleName.BioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                 // Any exception here leaves the client as not validated, even after partial
                 // progress.
                 StaticData.Status = ClientStatus.SettingsNotValidated;
@@ -268,12 +268,12 @@ namespace NCheckBioAttendance {
                     DeviceCode = Properties.Settings.Default.HardwareId,
                     Status = DeviceStatus.Active,
                     Description = Environment.MachineName,
-                    DeviceType = DeviceType.Any
+                    DeviceType = DeviceType.Client
                 };
 
                 // "-1" is passed as the id for this local PutDevice call.
                 var retVal = ServiceManager.OfflineService.PutDevice("-1",offlineDevice);
-                if(retVal.Code == ReturnCode.Success) {
+                if(retVal.Code == ReturnCode.Ok) {
                     if(!isConnected) {
                         StaticData.Device = retVal.ReturnValue;
                     }
@@ -281,11 +281,11 @@ namespace NCheckBioAttendance {
                     StaticData.OfflineDevice = retVal.ReturnValue;
                 }
                 else {
-                    NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("offline put device return code" + retVal.Code.ToString());
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("offline put device return code" + retVal.Code.ToString());
                 }
             }catch(Exception e) {
-                NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("Offline device register failed");
-                NLogger.GetLogger(ModuleName.BioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Offline device register failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -300,8 +300,8 @@ namespace NCheckBioAttendance {
             try {
                 ButtonWebUi.Visibility = show ? Visibility.Visible : Visibility.Collapsed;
             }catch(Exception e) {
-                NLogger.GetLogger(ModuleName.BioAttendance).LogError($"ShowWebButton error");
-                NLogger.GetLogger(ModuleName.BioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError($"ShowWebButton error");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
 
         }
@@ -309,11 +309,11 @@ namespace NCheckBioAttendance {
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void DeviceRegister(string deviceId, NCheck.Core.Model.Device device) {
             var retVal = ServiceManager.AdministratorService.PutDevice(deviceId, device);
-            if(retVal.Code == ReturnCode.Success) {
+            if(retVal.Code == ReturnCode.Ok) {
                 StaticData.Device = retVal.ReturnValue;
                 // Runs before the status update, once StaticData.Device holds the server's copy.
                 SetLocationEvent();
-                if(StaticData.Device.Status == DeviceStatus.Inactive)
+                if(StaticData.Device.Status == DeviceStatus.Blocked)
                 {
                     StaticData.Status = ClientStatus.DeviceNotEnabled;
                 }
@@ -322,7 +322,7 @@ namespace NCheckBioAttendance {
                 }
             }
             else {
-                NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("put device return code" + retVal.Code.ToString());
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("put device return code" + retVal.Code.ToString());
             }
         }
 
@@ -334,7 +334,7 @@ namespace NCheckBioAttendance {
                 StaticData.DeviceUserGroup = null;
                 StaticData.OfflineDeviceUserGroup = null;
                 var devUgRetVal = ServiceManager.AdministratorService.GetAttachedUserGroupsToDevice(StaticData.Device.DeviceId.ToString(CultureInfo.InvariantCulture));
-                if(devUgRetVal.Code != ReturnCode.Success) {
+                if(devUgRetVal.Code != ReturnCode.Ok) {
                     StaticData.Status = ClientStatus.InitilizingOfflineOperationFailed;
                     return;
                 }
@@ -353,7 +353,7 @@ namespace NCheckBioAttendance {
                         // because that check can wipe the local event logs.
                         SyncOfflineDataCallback();
                         var retVal = ServiceManager.OfflineService.GetAttachedUserGroupsToDevice(StaticData.OfflineDevice.DeviceId.ToString(CultureInfo.InvariantCulture));
-                        if(retVal.Code != ReturnCode.Success) {
+                        if(retVal.Code != ReturnCode.Ok) {
                             StaticData.Status = ClientStatus.InitilizingOfflineOperationFailed;
                             return;
                         }
@@ -381,8 +381,8 @@ namespace NCheckBioAttendance {
                                 if(StaticData.OfflineDeviceUserGroup!= null) {
                                     var detachRetVal = ServiceManager.OfflineService.DettachDevicesFromUserGroup(StaticData.OfflineDeviceUserGroup.UserGroupId.ToString(),
                                         new List<long>(){StaticData.OfflineDevice.DeviceId});
-                                    if(detachRetVal.Code != ReturnCode.Success) {
-                                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("DettachDevicesFromUserGroup failed");
+                                    if(detachRetVal.Code != ReturnCode.Ok) {
+                                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("DettachDevicesFromUserGroup failed");
                                         StaticData.Status = ClientStatus.InitilizingOfflineOperationFailed;
                                         return;
                                     }
@@ -395,7 +395,7 @@ namespace NCheckBioAttendance {
                                     // Local groups are matched by name, because local ids differ
                                     // from server ids.
                                     NCheckServiceReturnValue<UserGroup> offUGRetval = ServiceManager.OfflineService.GetUserGroupByName(StaticData.DeviceUserGroup.Name);
-                                    if(offUGRetval.Code != ReturnCode.Success) {
+                                    if(offUGRetval.Code != ReturnCode.Ok) {
                                         StaticData.Status = ClientStatus.InitilizingOfflineOperationFailed;
                                         return;
                                     }
@@ -404,8 +404,8 @@ namespace NCheckBioAttendance {
                                         var userGrp = new UserGroup() { Name = StaticData.DeviceUserGroup.Name, Description = StaticData.DeviceUserGroup.Description,Role=StaticData.DeviceUserGroup.Role, CreatedDate = DateTime.Now, ModifiedDate = DateTime.Now };
                                         var putRetVal = ServiceManager.OfflineService.PutUserGroup("-1", userGrp);
 
-                                        if(putRetVal.Code != ReturnCode.Success) {
-                                            NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("Put offline User Group failed");
+                                        if(putRetVal.Code != ReturnCode.Ok) {
+                                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Put offline User Group failed");
                                             StaticData.Status = ClientStatus.InitilizingOfflineOperationFailed;
                                             return;
                                         }
@@ -420,8 +420,8 @@ namespace NCheckBioAttendance {
                                     var attchRetVal = ServiceManager.OfflineService.AttachDevicesToUserGroup("1", StaticData.OfflineDeviceUserGroup.UserGroupId.ToString(),
                                         new List<long>(){StaticData.OfflineDevice.DeviceId});
 
-                                    if(attchRetVal.Code != ReturnCode.Success) {
-                                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("Offline AttachDevicesToUserGroup failed");
+                                    if(attchRetVal.Code != ReturnCode.Ok) {
+                                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Offline AttachDevicesToUserGroup failed");
                                         StaticData.Status = ClientStatus.InitilizingOfflineOperationFailed;
                                         return;
                                     }
@@ -433,15 +433,15 @@ namespace NCheckBioAttendance {
                         }
                     }
                     else {
-                        NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("Creating offline databae failed");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Creating offline databae failed");
                     }
                 }
                 // Reached as well when offline mode is disabled or the local database could not be
                 // created. Only the early returns and exceptions report failure.
                 StaticData.Status = ClientStatus.OfflineOperationInitialized;
             }catch(Exception e) {
-                NLogger.GetLogger(ModuleName.BioAttendance).LogInfoMessage("InitializeOfflineOperation failed");
-                NLogger.GetLogger(ModuleName.BioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("InitializeOfflineOperation failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                 StaticData.Status = ClientStatus.InitilizingOfflineOperationFailed;
             }
         }

@@ -41,7 +41,7 @@ namespace ServiceUtil
                     }
                     catch
                     {
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"Alter Field towFree contain AlarmsOfEvents was create");
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"Alter Field towFree contain AlarmsOfEvents was create");
                     }
                     #endregion
 
@@ -223,8 +223,8 @@ FirstSpell varchar(50) NULL)";
             catch (Exception ex)
             {
                 // Any unguarded failure ends up here: it is logged and false is returned.
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"UPGRADED ERROR");
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"UPGRADED ERROR");
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
                 return false;
             }
         }
@@ -255,7 +255,7 @@ FirstSpell varchar(50) NULL)";
                     }
                     catch (Exception)
                     {
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"Alter Field ItemLocateScriptBook contain ExecutableProgram was create");
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"Alter Field ItemLocateScriptBook contain ExecutableProgram was create");
                     }
                     #endregion
 
@@ -383,8 +383,8 @@ KaniZensuText6 nvarchar(6) NULL)";
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"UPGRADED ERROR");
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"UPGRADED ERROR");
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
                 return false;
             }
         }
@@ -415,7 +415,7 @@ KaniZensuText6 nvarchar(6) NULL)";
                     }
                     catch
                     {
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"Alter Field AddinModuleName contain ExecutableProgram was create");
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"Alter Field AddinModuleName contain ExecutableProgram was create");
                     }
                     #endregion
                     #endregion
@@ -538,8 +538,8 @@ KaniZensuText6 nvarchar(6) NULL)";
             {
                 // The log text here differs from the other steps. It is the only marker in the log
                 // for which method failed.
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"UPGRADED ERROR Upgrade230");
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"UPGRADED ERROR Upgrade230");
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
                 return false;
             }
         }
@@ -566,8 +566,8 @@ KaniZensuText6 nvarchar(6) NULL)";
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"UPGRADED ERROR");
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"UPGRADED ERROR");
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
             // True is returned even when the update failed, so callers cannot detect a failure
             // here.
@@ -621,8 +621,8 @@ ON T3.UpdGuid = T2.UpdGuid
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"UPGRADED ERROR");
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"UPGRADED ERROR");
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
             // True is returned whether or not either view was created.
             return true;
@@ -650,8 +650,8 @@ ON T3.UpdGuid = T2.UpdGuid
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"UPGRADED ERROR");
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"UPGRADED ERROR");
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
             return true;
         }
@@ -698,23 +698,23 @@ ON T3.UpdGuid = T2.UpdGuid
 
                         var numbers = version.Split('.');
                         var currentVersion = new Version(int.Parse(numbers[0]), int.Parse(numbers[1]), int.Parse(numbers[2]), int.Parse(numbers[3]));
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"LoginValue CanConnectToDatabase :" + currentVersion);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"LoginValue CanConnectToDatabase :" + currentVersion);
                         // Only an exact match with TargetVersion counts as Ok. Both an older and a
                         // newer database report Incompatible.
                         if (currentVersion.CompareTo(TargetVersion) == 0)
-                            returnValue = DatabaseConnectionStatus.Ok;
+                            returnValue = DatabaseConnectionStatus.CanConnect;
                         else
-                            returnValue = DatabaseConnectionStatus.Incompatible;
+                            returnValue = DatabaseConnectionStatus.IncompatibleDb;
                     }
                     catch (SQLiteException ex)
                     {
 
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
 
                         // A NotADb result code is reported as EncryptionKeyError, meaning the file
                         // could not be read with the key given. Every other SQLite error is
                         // reported as Error.
-                        returnValue = ex.ResultCode == SQLiteErrorCode.NotADb ? DatabaseConnectionStatus.EncryptionKeyError : DatabaseConnectionStatus.Error;
+                        returnValue = ex.ResultCode == SQLiteErrorCode.NotADb ? DatabaseConnectionStatus.InvalidDatabasePassword : DatabaseConnectionStatus.Error;
                     }
                     finally
                     {
@@ -735,7 +735,7 @@ ON T3.UpdGuid = T2.UpdGuid
                 // Exceptions not caught by the inner handler, including a bad version format, are
                 // only logged here. returnValue then keeps whatever it last held, which starts as
                 // Error.
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
             }
             return returnValue;
         }
@@ -782,21 +782,21 @@ ON T3.UpdGuid = T2.UpdGuid
 
                         var numbers = version.Split('.');
                         var currentVersion = new Version(int.Parse(numbers[0]), int.Parse(numbers[1]), int.Parse(numbers[2]), int.Parse(numbers[3]));
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogInfoMessage(@"LoginValue CanConnectToDatabase :" + currentVersion);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(@"LoginValue CanConnectToDatabase :" + currentVersion);
                         // Any difference from TargetVersion, lower or higher, gives Incompatible.
                         if (currentVersion.CompareTo(TargetVersion) == 0)
-                            returnValue = DatabaseConnectionStatus.Ok;
+                            returnValue = DatabaseConnectionStatus.CanConnect;
                         else
-                            returnValue = DatabaseConnectionStatus.Incompatible;
+                            returnValue = DatabaseConnectionStatus.IncompatibleDb;
                     }
                     catch (SQLiteException ex)
                     {
 
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
 
                         // NotADb means the file cannot be read as a database with the supplied
                         // settings, and it is reported as EncryptionKeyError.
-                        returnValue = ex.ResultCode == SQLiteErrorCode.NotADb ? DatabaseConnectionStatus.EncryptionKeyError : DatabaseConnectionStatus.Error;
+                        returnValue = ex.ResultCode == SQLiteErrorCode.NotADb ? DatabaseConnectionStatus.InvalidDatabasePassword : DatabaseConnectionStatus.Error;
                     }
                     finally
                     {
@@ -809,7 +809,7 @@ ON T3.UpdGuid = T2.UpdGuid
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
             }
             return returnValue;
         }
@@ -853,24 +853,24 @@ ON T3.UpdGuid = T2.UpdGuid
                         // UpgradeSchema decides which steps to run from currentVersion. A true
                         // result with isRollback set means the upgrade was abandoned, which is
                         // reported as UpdateAborted. A false result is reported as UpgradeFailed.
-                        if (UpgradeSchema(currentVersion, connection, out isRollback))
+                        if (UpgradeToDBVersion(currentVersion, connection, out isRollback))
                         {
                             if (isRollback)
-                                returnValue = DatabaseConnectionStatus.UpdateAborted;
+                                returnValue = DatabaseConnectionStatus.Error;
                             else
-                                returnValue = DatabaseConnectionStatus.Ok;
+                                returnValue = DatabaseConnectionStatus.CanConnect;
                         }
                         else
-                            returnValue = DatabaseConnectionStatus.UpgradeFailed;
+                            returnValue = DatabaseConnectionStatus.Error;
                     }
                     catch (SQLiteException ex)
                     {
 
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
 
                         // A NotADb error at open or read time is reported as EncryptionKeyError.
                         // The upgrade is then never attempted.
-                        returnValue = ex.ResultCode == SQLiteErrorCode.NotADb ? DatabaseConnectionStatus.EncryptionKeyError : DatabaseConnectionStatus.Error;
+                        returnValue = ex.ResultCode == SQLiteErrorCode.NotADb ? DatabaseConnectionStatus.InvalidDatabasePassword : DatabaseConnectionStatus.Error;
                     }
                     finally
                     {
@@ -884,7 +884,7 @@ ON T3.UpdGuid = T2.UpdGuid
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.ServiceUtil).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(@"With state GlobalFunc.CanConnectToDatabase: ", ex);
             }
             return returnValue;
         }

@@ -9,7 +9,7 @@ namespace ServiceUtil
         /// <summary>
         /// Brings the database from the installed version dbVersion to the current schema. It runs
         /// the step chain that belongs to that version, then saves the version. It returns true
-        /// only when dbVersion already equals DmXW9ugwZ, or when every step and the save succeeded.
+        /// only when dbVersion already equals TargetVersion, or when every step and the save succeeded.
         /// The JIT never inlines this method, so it stays its own frame in the stack traces that
         /// LogException writes.
         /// </summary>
@@ -26,7 +26,7 @@ namespace ServiceUtil
                 // Version.CompareTo compares major, minor, build and revision, and an unset part
                 // counts as -1. So "1.0" and "1.0.0" are not equal here, and a stored version must
                 // be written with the same number of parts as the strings it is tested against.
-                if (dbVersion.CompareTo(DmXW9ugwZ) == 0)
+                if (dbVersion.CompareTo(TargetVersion) == 0)
                 {
                     // Nothing is logged and the version is not saved again on this path.
                     // isUpgraded stays false.
@@ -34,7 +34,7 @@ namespace ServiceUtil
                 }
                 // This is logged before any step runs. A failure later in the method therefore
                 // still leaves this line in the log.
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.LogService).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(8252) + DmXW9ugwZ);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(8252) + TargetVersion);
                 // This stays false when dbVersion matches none of the branches below. In that case
                 // no step runs, the version is not saved and the method returns false.
                 bool isSuccess = false;
@@ -1483,7 +1483,7 @@ namespace ServiceUtil
                 {
                     // This success message is written only after both the steps and the version
                     // save succeeded.
-                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.LogService).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(8738));
+                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(8738));
                     return true;
                 }
             }
@@ -1492,10 +1492,10 @@ namespace ServiceUtil
                 // Any exception from parsing a version, from a step or from the save ends up here.
                 // The remaining steps and the version save are skipped. isUpgraded keeps whatever
                 // value it had when the exception was thrown.
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.LogService).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(8772));
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(8772));
                 // The message comes first and then the exception details, so the two entries
                 // appear together in the log service.
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.LogService).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             // This is reached after an exception, after a step or save returned false, or when no
@@ -1545,8 +1545,8 @@ namespace ServiceUtil
             {
                 // The first statement that throws ends the sequence, and the statements after it
                 // do not run. The message is logged first and then the exception.
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.LogService).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(9414));
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.LogService).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(9414));
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             return true;

@@ -39,15 +39,15 @@ namespace ServiceUtil
                     return false;
                 }
 
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"trying attach 'db.sqlite' (no entry)");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"trying attach 'db.sqlite' (no entry)");
 
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"получение списка назначений типа рассписания");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"получение списка назначений типа рассписания");
 
                 // One entry per task and user-group pair from the join. An empty list means there
                 // were no assignments or the load failed, and the loop then writes nothing.
                 var list = LoadTaskSchedules(db);
 
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"done GetTasks, total {list.Count}");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"done GetTasks, total {list.Count}");
 
                 // Caches schedules made in this run, so tasks with the same date range reuse one
                 // Schedule row instead of creating a new one for each task.
@@ -95,7 +95,7 @@ namespace ServiceUtil
                             }
                             else
                             {
-                                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"createSchedule unsuccessful");
+                                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"createSchedule unsuccessful");
                             }
                         }
 
@@ -142,16 +142,16 @@ namespace ServiceUtil
                 }
                 catch (Exception e)
                 {
-                    NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err createShedule 'try {nameof(RebuildSchedules)}'");
-                    NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err createShedule 'try {nameof(RebuildSchedules)}'");
+                    NLogger.GetLogger(ModuleName.Service).LogException(e);
                 }
 
                 return true;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err createShedule '{nameof(RebuildSchedules)}'");
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err createShedule '{nameof(RebuildSchedules)}'");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             finally
             {
@@ -201,7 +201,7 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
         }
 
@@ -215,7 +215,7 @@ namespace ServiceUtil
 
             if (dbType == Common.Const.MSSqlServerDatabaseType)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err {Common.Const.MSSqlServerDatabaseType} ScheduleMemberIdSeq doesn't supported");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err {Common.Const.MSSqlServerDatabaseType} ScheduleMemberIdSeq doesn't supported");
                 return result;
             }
             else if (dbType == Common.Const.DevexpressDatabaseType)
@@ -291,7 +291,7 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             return result;
@@ -444,9 +444,9 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogError($"#err {nameof(LoadTaskSchedules)} ");
+                NLogger.GetLogger(ModuleName.Service).LogError($"#err {nameof(LoadTaskSchedules)} ");
 
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             return result;
@@ -515,8 +515,8 @@ namespace ServiceUtil
                 }
                 catch (Exception e)
                 {
-                    NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err createShedule '{nameof(RebuildSchedules)}'");
-                    NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err createShedule '{nameof(RebuildSchedules)}'");
+                    NLogger.GetLogger(ModuleName.Service).LogException(e);
                     tran.Rollback();
                     return false;
                 }
@@ -551,8 +551,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err {nameof(RestoreUserBase)}");
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err {nameof(RestoreUserBase)}");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             return true;
@@ -583,8 +583,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err {nameof(RestoreUserBase1)}");
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err {nameof(RestoreUserBase1)}");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             return true;
@@ -595,7 +595,7 @@ namespace ServiceUtil
         {
             try
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"{nameof(ApplyStartupScripts)}");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"{nameof(ApplyStartupScripts)}");
 
                 using (var cmd = db.CreateCommand())
                 {
@@ -611,8 +611,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err {nameof(ApplyStartupScripts)}");
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err {nameof(ApplyStartupScripts)}");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             return true;
@@ -668,8 +668,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err {nameof(ApplyScriptsInTransaction)}");
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err {nameof(ApplyScriptsInTransaction)}");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             return false;
@@ -694,8 +694,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogInfoMessage($"#err {nameof(CreateScheduleIndexes)}");
-                NLogger.GetLogger(ModuleName.ServiceUtil).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"#err {nameof(CreateScheduleIndexes)}");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             return true;

@@ -82,8 +82,8 @@ namespace ServiceUtil
                         }
                         catch (Exception  except)
                         {
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in removing duplicate entries from new UserAssociation");
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(except);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in removing duplicate entries from new UserAssociation");
+                            NLogger.GetLogger(ModuleName.Service).LogException(except);
                         }
 
 
@@ -111,8 +111,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in ImproveUserToUserGroup");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in ImproveUserToUserGroup");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             return false;
         }
@@ -167,8 +167,8 @@ namespace ServiceUtil
                             command.ExecuteNonQuery();
                         }catch(Exception  except)
                         {
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogError("Upgrade Media Format");
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(except);
+                            NLogger.GetLogger(ModuleName.Service).LogError("Upgrade Media Format");
+                            NLogger.GetLogger(ModuleName.Service).LogException(except);
                         }
                         try
                         {
@@ -178,8 +178,8 @@ namespace ServiceUtil
                             command.ExecuteNonQuery();
                         }catch (Exception  except)
                         {
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogError("Upgrade Media Format");
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(except);
+                            NLogger.GetLogger(ModuleName.Service).LogError("Upgrade Media Format");
+                            NLogger.GetLogger(ModuleName.Service).LogException(except);
                         }
                         command.CommandText = @"CREATE INDEX IF NOT EXISTS IDX_MEDIAFORMAT ON MediaFormat(TypeEnum);";
 
@@ -202,8 +202,8 @@ namespace ServiceUtil
             }
             catch(Exception  e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in Upgrading Media Format");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in Upgrading Media Format");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             return false;
         }
@@ -254,8 +254,8 @@ namespace ServiceUtil
                             command.ExecuteNonQuery();
                         }catch(Exception  except)
                         {
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogError("Error: Upgrade");
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(except);
+                            NLogger.GetLogger(ModuleName.Service).LogError("Error: Upgrade");
+                            NLogger.GetLogger(ModuleName.Service).LogException(except);
                         }
                         try
                         {
@@ -268,8 +268,8 @@ namespace ServiceUtil
                         }
                         catch (Exception  except)
                         {
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogError("Error: Upgrade");
-                            NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(except);
+                            NLogger.GetLogger(ModuleName.Service).LogError("Error: Upgrade");
+                            NLogger.GetLogger(ModuleName.Service).LogException(except);
                         }
 
                         // This uses the same column as IDX_IDENTIFICATIONRECORD_CATEGORY, under a
@@ -291,8 +291,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in upgrading Identification Record");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in upgrading Identification Record");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             return false;
         }
@@ -321,8 +321,8 @@ namespace ServiceUtil
             }
             catch (Exception  exception)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in ImproveTaskTable");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(exception);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in ImproveTaskTable");
+                NLogger.GetLogger(ModuleName.Service).LogException(exception);
             }
             // The result is true whether or not the copy succeeded, so callers cannot tell the
             // outcome from it.
@@ -385,8 +385,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in upgrading geolocation table");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in upgrading geolocation table");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             return false;
         }
@@ -434,8 +434,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in upgrading geolocation table");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in upgrading geolocation table");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             return false;
         }
@@ -486,8 +486,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in updating LocationUserAssociation table");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in updating LocationUserAssociation table");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             return false;
         }
@@ -539,8 +539,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in updating LocationUserAssociation table");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in updating LocationUserAssociation table");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             return false;
         }
@@ -591,8 +591,8 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogInfoMessage("Error in updating LocationUserAssociation table");
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in updating LocationUserAssociation table");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             return false;
         }
@@ -638,7 +638,7 @@ namespace ServiceUtil
             }
             catch(Exception  e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
         }
         
@@ -691,7 +691,7 @@ namespace ServiceUtil
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.ServiceTechnology).LogError("Failed to create Database. Reason: ", e);
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to create Database. Reason: ", e);
             }
 
             return false;

@@ -21,7 +21,7 @@ namespace ServiceUtil
         static DataBaseManager()
         {
             connectionString = SqlText.QpWA1VkYjW(56302);
-            TargetVersion = new Version(SqlText.QpWA1VkYjW(8718));
+            Version.TryParse(SqlText.QpWA1VkYjW(8718), out TargetVersion);
             nameSuffixCounter = 0;
         }
 
@@ -97,7 +97,7 @@ namespace ServiceUtil
                     }
                 }
 
-                return DatabaseConnectionStatus.Success;
+                return DatabaseConnectionStatus.CanConnect;
             }
             catch (Exception e)
             {
@@ -107,11 +107,11 @@ namespace ServiceUtil
                 // Every other failure, OLE DB or not, falls through to InvalidConnection.
                 if (oleDbException != null && oleDbException.ErrorCode == -2147217843)
                 {
-                    return DatabaseConnectionStatus.WrongPassword;
+                    return DatabaseConnectionStatus.InvalidDatabasePassword;
                 }
             }
 
-            return DatabaseConnectionStatus.InvalidConnection;
+            return DatabaseConnectionStatus.Error;
         }
 
         public static void Disconnect()
@@ -303,7 +303,7 @@ namespace ServiceUtil
             {
                 // Errors are only logged. The caller gets whatever rows were read before the
                 // failure, possibly none.
-                NLogger.GetLogger(ModuleName.Utility).LogError(SqlText.QpWA1VkYjW(55268), ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(SqlText.QpWA1VkYjW(55268), ex);
             }
 
             return retValue;
@@ -459,7 +459,7 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogError(SqlText.QpWA1VkYjW(55736), ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(SqlText.QpWA1VkYjW(55736), ex);
             }
 
             return retValue;
@@ -551,7 +551,7 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogError(SqlText.QpWA1VkYjW(55268), ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(SqlText.QpWA1VkYjW(55268), ex);
             }
 
             return retValue;

@@ -219,13 +219,13 @@ namespace ServiceUtil
                             }
                             else
                             {
-                                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogInfoMessage("Default task to user group is 0 or already exist");
+                                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Default task to user group is 0 or already exist");
                             }
                         }
                         catch (Exception ex)
                         {
-                            NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogInfoMessage("Exception while creating sqlserver default tasks to user groups");
-                            NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogException(ex);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception while creating sqlserver default tasks to user groups");
+                            NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         }
                         finally
                         {
@@ -331,13 +331,13 @@ namespace ServiceUtil
                             }
                             else
                             {
-                                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogInfoMessage("Default task to user group is 0 or already exist");
+                                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Default task to user group is 0 or already exist");
                             }
                         }
                         catch (Exception ex)
                         {
-                            NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogInfoMessage("Exception while creating sqllite default tasks to user groups");
-                            NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogException(ex);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception while creating sqllite default tasks to user groups");
+                            NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         }
                         finally
                         {
@@ -353,8 +353,8 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogInfoMessage("Exception while creating Database");
-                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception while creating Database");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -380,8 +380,8 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogInfoMessage("Exception while changing Database Password");
-                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception while changing Database Password");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return _flag;
@@ -393,7 +393,7 @@ namespace ServiceUtil
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)] public static DatabaseConnectionStatus ConnectSqliteDb(string path, string pass, bool validateAdminPassword, string adminPassword, string dbType)
         {
-            var _connectionStatus = DatabaseConnectionStatus.FAIL;
+            var _connectionStatus = DatabaseConnectionStatus.Error;
             try
             {
                 if (dbType == StringConstants.SQLSERVER)
@@ -405,7 +405,7 @@ namespace ServiceUtil
 
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogError("Error during connecting the database", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error during connecting the database", ex);
             }
 
             return _connectionStatus;
@@ -417,7 +417,7 @@ namespace ServiceUtil
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)] private static DatabaseConnectionStatus CheckSqlServerStatus(string path, string pass, bool validateAdminPassword, string adminPassword, string dbType)
         {
-            DatabaseConnectionStatus _status = DatabaseConnectionStatus.FAIL;
+            DatabaseConnectionStatus _status = DatabaseConnectionStatus.Error;
 
             using (SqlConnection cnn = new SqlConnection(path))
             {
@@ -444,24 +444,24 @@ namespace ServiceUtil
                     // which makes every readable database DB_BACKVERSION.
                     if (currentDbVersion.CompareTo(TargetVersion) <= 0)
                     {
-                        _status = DatabaseConnectionStatus.SUCCESS;
+                        _status = DatabaseConnectionStatus.CanConnect;
                     }
                     else
                     {
-                        _status = DatabaseConnectionStatus.DB_BACKVERSION;
+                        _status = DatabaseConnectionStatus.IncompatibleDb;
                     }
                 }
 
                 catch (SQLiteException sqex)
                 {
-                    NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogError("Error during connecting the database", sqex);
-                    if (sqex.ResultCode == SQLiteErrorCode.NotADatabase)
+                    NLogger.GetLogger(ModuleName.Service).LogError("Error during connecting the database", sqex);
+                    if (sqex.ResultCode == SQLiteErrorCode.NotADb)
                     {
-                        _status = DatabaseConnectionStatus.USER_DB_INVALID;
+                        _status = DatabaseConnectionStatus.InvalidDatabasePassword;
                     }
                     else
                     {
-                        _status = DatabaseConnectionStatus.FAIL;
+                        _status = DatabaseConnectionStatus.Error;
                     }
                 }
 
@@ -480,7 +480,7 @@ namespace ServiceUtil
 
         [MethodImpl(MethodImplOptions.NoInlining)] private static DatabaseConnectionStatus CheckSqliteStatus(string path, string pass, bool validateAdminPassword, string adminPassword, string dbType)
         {
-            DatabaseConnectionStatus _databaseConnectStatus = DatabaseConnectionStatus.FAIL;
+            DatabaseConnectionStatus _databaseConnectStatus = DatabaseConnectionStatus.Error;
 
             //connection String for default database
             string _connectionString = "Data Source=" + path.Trim();
@@ -517,17 +517,17 @@ namespace ServiceUtil
                     // after this passes.
                     if (currentDbVersion.CompareTo(TargetVersion) <= 0)
                     {
-                        _databaseConnectStatus = DatabaseConnectionStatus.SUCCESS;
+                        _databaseConnectStatus = DatabaseConnectionStatus.CanConnect;
                     }
                     else
                     {
-                        _databaseConnectStatus = DatabaseConnectionStatus.DB_BACKVERSION;
+                        _databaseConnectStatus = DatabaseConnectionStatus.IncompatibleDb;
                     }
 
                     // The admin password is checked only when the version check passed and the
                     // caller asked for it. If tblMaster says an administrator is registered, the
                     // check is skipped and the result is SUCCESS.
-                    if (_databaseConnectStatus == DatabaseConnectionStatus.SUCCESS && validateAdminPassword)
+                    if (_databaseConnectStatus == DatabaseConnectionStatus.CanConnect && validateAdminPassword)
                     {
                         bool _adminRegistered = false;
 
@@ -580,9 +580,9 @@ namespace ServiceUtil
                                                 // so the stored passphrase must hold exactly that
                                                 // encoding.
                                                 if (System.Text.Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(adminPassword)).SequenceEqual(result))
-                                                    _databaseConnectStatus = DatabaseConnectionStatus.SUCCESS;
+                                                    _databaseConnectStatus = DatabaseConnectionStatus.CanConnect;
                                                 else
-                                                    _databaseConnectStatus = DatabaseConnectionStatus.INVALID_PASSWORD;
+                                                    _databaseConnectStatus = DatabaseConnectionStatus.InvalidDatabasePassword;
 
                                             }
                                             cmd.Dispose();
@@ -590,7 +590,7 @@ namespace ServiceUtil
                                     }
                                     else
                                     {
-                                        _databaseConnectStatus = DatabaseConnectionStatus.USER_ADMIN_NOT_FOUND;
+                                        _databaseConnectStatus = DatabaseConnectionStatus.UserNotFound;
                                     }
                                     command.Dispose();
                                     reader.Close();
@@ -600,21 +600,21 @@ namespace ServiceUtil
                         }
                         else
                         {
-                            _databaseConnectStatus = DatabaseConnectionStatus.SUCCESS;
+                            _databaseConnectStatus = DatabaseConnectionStatus.CanConnect;
                         }
                     }
                 }
 
                 catch (SQLiteException sqex)
                 {
-                    NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogError("Error during connecting the database", sqex);
-                    if (sqex.ResultCode == SQLiteErrorCode.NotADatabase)
+                    NLogger.GetLogger(ModuleName.Service).LogError("Error during connecting the database", sqex);
+                    if (sqex.ResultCode == SQLiteErrorCode.NotADb)
                     {
-                        _databaseConnectStatus = DatabaseConnectionStatus.USER_DB_INVALID;
+                        _databaseConnectStatus = DatabaseConnectionStatus.InvalidDatabasePassword;
                     }
                     else
                     {
-                        _databaseConnectStatus = DatabaseConnectionStatus.FAIL;
+                        _databaseConnectStatus = DatabaseConnectionStatus.Error;
                     }
                 }
 
@@ -648,13 +648,13 @@ namespace ServiceUtil
                     cmd.Parameters.Add(new SQLiteParameter(StringConstants.ParamValue, currentVersion.ToString()));
                     cmd.ExecuteNonQuery();
                 }
-                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogInfoMessage(StringConstants.DatabaseUpdatedLog + TargetVersion);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(StringConstants.DatabaseUpdatedLog + TargetVersion);
                 flag = true;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogInfoMessage("Exception while updating schema version");
-                NLogger.GetLogger(ModuleName.ServiceUtil_1_0).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception while updating schema version");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 flag = false;
             }
 

@@ -23,9 +23,9 @@ namespace ServiceUtil
             // unreadable file the same way: nothing is read or written.
             try
             {
-                // The mapped exe name decides which ".config" file is opened, so this name must
+                // The service's own config file (the one it reads and watches), so this name must
                 // match the one returned by GetConfigFilePath.
-                var path = Path.Combine(ServerUtil.GetServerConfigLocation(), "CoreSetup.exe");
+                var path = Path.Combine(ServerUtil.GetServerConfigLocation(), "NCheckWindowsService.exe.config");
                 if (File.Exists(path))
                 {
                     var map = new ExeConfigurationFileMap();
@@ -38,21 +38,21 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.SETUP).LogInfoMessage("Setup and service is currently running from same folder. Reading configuration from default location.");
-                NLogger.GetLogger(ModuleName.SETUP).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Setup and service is currently running from same folder. Reading configuration from default location.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             return null;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static void GetNetworkSettings(out ExecutionMode mode, out string hostName, out int port,out bool useHttpsForWeb,out int webPort,out bool logStats)
+        public static void GetNetworkSettings(ref ExecutionMode mode, ref string hostName, ref int port,ref bool useHttpsForWeb,ref int webPort,ref bool logStats)
         {
             // These defaults are what callers get when the file is absent, or when reading fails
             // before a value is reached.
             hostName = string.Empty;
             port = 8010;
             useHttpsForWeb = false;
-            mode = ExecutionMode.HTTPS;
+            mode = ExecutionMode.Networked;
             logStats = false;
             webPort = 8000;
             try
@@ -76,7 +76,7 @@ namespace ServiceUtil
                         bool.TryParse(config.AppSettings.Settings["LogStatistics"].Value, out logStats);
                     }
 
-                    if (mode == ExecutionMode.REST)
+                    if (mode == ExecutionMode.Networked)
                     {
                         // Base addresses are only read back in REST mode. In every other mode,
                         // hostName stays empty and the ports keep their defaults.
@@ -110,13 +110,13 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.SETUP).LogError("Unable to load network configuration");
-                NLogger.GetLogger(ModuleName.SETUP).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Unable to load network configuration");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public static bool GetDbBackupSettings(out BackupSettings _backupSettings)
+        public static bool GetDbBackupSettings(ref BackupSettings _backupSettings)
         {
             // Each value is copied only when its key exists. Keys that are absent leave the
             // BackupSettings defaults in place.
@@ -125,7 +125,7 @@ namespace ServiceUtil
             var config = OpenServerConfiguration();
             if (config != null)
             {
-                var pmd = config.AppSettings.Settings[BackupSettingValues.BACKUPENABLED.ToString()];
+                var pmd = config.AppSettings.Settings[BackupSettingValues.BackupDatabase.ToString()];
                 if (pmd != null)
                 {
                     bool.TryParse(pmd.Value, out enabled);
@@ -136,7 +136,7 @@ namespace ServiceUtil
                 if (enabled)
                 {
                     _backupSettings.BackupEnabled = true;
-                    var day = config.AppSettings.Settings[BackupSettingValues.ATDAYOFWEEK.ToString()];
+                    var day = config.AppSettings.Settings[BackupSettingValues.Day.ToString()];
                     if (day != null)
                     {
                         // On failure int.TryParse writes 0 to i, so an unparsable value stores 0
@@ -147,7 +147,7 @@ namespace ServiceUtil
                         _backupSettings.Day = i;
                     }
 
-                    var time = config.AppSettings.Settings[BackupSettingValues.ATTIMEINSECONDS.ToString()];
+                    var time = config.AppSettings.Settings[BackupSettingValues.TimeSeconds.ToString()];
                     if (time != null)
                     {
                         // TimeInSeconds is stored exactly as written in the file. No range check
@@ -157,7 +157,7 @@ namespace ServiceUtil
                         _backupSettings.TimeInSeconds = i;
                     }
 
-                    var ftp = config.AppSettings.Settings[BackupSettingValues.SENDTOFTP.ToString()];
+                    var ftp = config.AppSettings.Settings[BackupSettingValues.FtpMode.ToString()];
                     if (ftp != null)
                     {
                         bool i = false;
@@ -165,19 +165,19 @@ namespace ServiceUtil
                         _backupSettings.BackupToFtp = i;
                     }
 
-                    var path = config.AppSettings.Settings[BackupSettingValues.FTPPATH.ToString()];
+                    var path = config.AppSettings.Settings[BackupSettingValues.Path.ToString()];
                     if (path != null)
                     {
                         _backupSettings.BackupPath = path.Value;
                     }
 
-                    var uname = config.AppSettings.Settings[BackupSettingValues.FTPUSERNAME.ToString()];
+                    var uname = config.AppSettings.Settings[BackupSettingValues.UserName.ToString()];
                     if (uname != null)
                     {
                         _backupSettings.Username = uname.Value;
                     }
 
-                    var pwd = config.AppSettings.Settings[BackupSettingValues.FTPPASSWORD.ToString()];
+                    var pwd = config.AppSettings.Settings[BackupSettingValues.Password.ToString()];
                     if (pwd != null)
                     {
                         _backupSettings.Password = pwd.Value;
@@ -273,67 +273,67 @@ namespace ServiceUtil
                     // Each key is added when absent and overwritten when present, so all seven
                     // backup keys exist after one save. Null string properties are written as they
                     // are.
-                    if (config.AppSettings.Settings[BackupSettingValues.BACKUPENABLED.ToString()] == null)
+                    if (config.AppSettings.Settings[BackupSettingValues.BackupDatabase.ToString()] == null)
                     {
-                        config.AppSettings.Settings.Add(BackupSettingValues.BACKUPENABLED.ToString(), _backupSettings.BackupEnabled.ToString());
+                        config.AppSettings.Settings.Add(BackupSettingValues.BackupDatabase.ToString(), _backupSettings.BackupEnabled.ToString());
                     }
                     else
                     {
-                        config.AppSettings.Settings[BackupSettingValues.BACKUPENABLED.ToString()].Value = _backupSettings.BackupEnabled.ToString();
+                        config.AppSettings.Settings[BackupSettingValues.BackupDatabase.ToString()].Value = _backupSettings.BackupEnabled.ToString();
                     }
 
-                    if (config.AppSettings.Settings[BackupSettingValues.ATDAYOFWEEK.ToString()] == null)
+                    if (config.AppSettings.Settings[BackupSettingValues.Day.ToString()] == null)
                     {
-                        config.AppSettings.Settings.Add(BackupSettingValues.ATDAYOFWEEK.ToString(), _backupSettings.Day.ToString());
+                        config.AppSettings.Settings.Add(BackupSettingValues.Day.ToString(), _backupSettings.Day.ToString());
                     }
                     else
                     {
-                        config.AppSettings.Settings[BackupSettingValues.ATDAYOFWEEK.ToString()].Value = _backupSettings.Day.ToString();
+                        config.AppSettings.Settings[BackupSettingValues.Day.ToString()].Value = _backupSettings.Day.ToString();
                     }
 
-                    if (config.AppSettings.Settings[BackupSettingValues.ATTIMEINSECONDS.ToString()] == null)
+                    if (config.AppSettings.Settings[BackupSettingValues.TimeSeconds.ToString()] == null)
                     {
-                        config.AppSettings.Settings.Add(BackupSettingValues.ATTIMEINSECONDS.ToString(), _backupSettings.TimeInSeconds.ToString());
+                        config.AppSettings.Settings.Add(BackupSettingValues.TimeSeconds.ToString(), _backupSettings.TimeInSeconds.ToString());
                     }
                     else
                     {
-                        config.AppSettings.Settings[BackupSettingValues.ATTIMEINSECONDS.ToString()].Value = _backupSettings.TimeInSeconds.ToString();
+                        config.AppSettings.Settings[BackupSettingValues.TimeSeconds.ToString()].Value = _backupSettings.TimeInSeconds.ToString();
                     }
 
-                    if (config.AppSettings.Settings[BackupSettingValues.FTPPATH.ToString()] == null)
+                    if (config.AppSettings.Settings[BackupSettingValues.Path.ToString()] == null)
                     {
-                        config.AppSettings.Settings.Add(BackupSettingValues.FTPPATH.ToString(), _backupSettings.BackupPath);
+                        config.AppSettings.Settings.Add(BackupSettingValues.Path.ToString(), _backupSettings.BackupPath);
                     }
                     else
                     {
-                        config.AppSettings.Settings[BackupSettingValues.FTPPATH.ToString()].Value = _backupSettings.BackupPath;
+                        config.AppSettings.Settings[BackupSettingValues.Path.ToString()].Value = _backupSettings.BackupPath;
                     }
 
-                    if (config.AppSettings.Settings[BackupSettingValues.SENDTOFTP.ToString()] == null)
+                    if (config.AppSettings.Settings[BackupSettingValues.FtpMode.ToString()] == null)
                     {
-                        config.AppSettings.Settings.Add(BackupSettingValues.SENDTOFTP.ToString(), _backupSettings.BackupToFtp.ToString());
+                        config.AppSettings.Settings.Add(BackupSettingValues.FtpMode.ToString(), _backupSettings.BackupToFtp.ToString());
                     }
                     else
                     {
-                        config.AppSettings.Settings[BackupSettingValues.SENDTOFTP.ToString()].Value = _backupSettings.BackupToFtp.ToString();
+                        config.AppSettings.Settings[BackupSettingValues.FtpMode.ToString()].Value = _backupSettings.BackupToFtp.ToString();
                     }
 
-                    if (config.AppSettings.Settings[BackupSettingValues.FTPUSERNAME.ToString()] == null)
+                    if (config.AppSettings.Settings[BackupSettingValues.UserName.ToString()] == null)
                     {
-                        config.AppSettings.Settings.Add(BackupSettingValues.FTPUSERNAME.ToString(), _backupSettings.Username);
+                        config.AppSettings.Settings.Add(BackupSettingValues.UserName.ToString(), _backupSettings.Username);
                     }
                     else
                     {
-                        config.AppSettings.Settings[BackupSettingValues.FTPUSERNAME.ToString()].Value = _backupSettings.Username;
+                        config.AppSettings.Settings[BackupSettingValues.UserName.ToString()].Value = _backupSettings.Username;
                     }
 
-                    if (config.AppSettings.Settings[BackupSettingValues.FTPPASSWORD.ToString()] == null)
+                    if (config.AppSettings.Settings[BackupSettingValues.Password.ToString()] == null)
                     {
-                        config.AppSettings.Settings.Add(BackupSettingValues.FTPPASSWORD.ToString(), _backupSettings.Password);
+                        config.AppSettings.Settings.Add(BackupSettingValues.Password.ToString(), _backupSettings.Password);
                     }
                     else
                     {
-                        config.AppSettings.Settings[BackupSettingValues.FTPPASSWORD.ToString()].Value = _backupSettings.Password;
+                        config.AppSettings.Settings[BackupSettingValues.Password.ToString()].Value = _backupSettings.Password;
                     }
                     
                     // Nothing is written to disk until this call. An exception in any step before
@@ -376,9 +376,9 @@ namespace ServiceUtil
                     // This service name and the contract names below are matched against the
                     // hosting assembly's types when the service starts, so they must not be
                     // changed here alone.
-                    ServiceElement seCoreServiceRestLib = new ServiceElement("UAA.CoreServiceRestWin.WinService_Core.CoreServiceRestLib");
+                    ServiceElement seCoreServiceRestLib = new ServiceElement { Name = "UAA.CoreServiceRestWin.WinService_Core.CoreServiceRestLib" };
 
-                    if (mode == ExecutionMode.TCP)
+                    if (mode == ExecutionMode.Standalone)
                     {
                         // TCP mode always writes a fixed localhost address and port. The hostName
                         // and port arguments are ignored in this mode.
@@ -409,7 +409,7 @@ namespace ServiceUtil
 
                         if (useHttpsForWeb)
                         {
-                            ServiceElement seCoreServiceWebLib = new ServiceElement("UAA.CoreServiceRestWin.WinService_Core.CoreServiceWebLib");
+                            ServiceElement seCoreServiceWebLib = new ServiceElement { Name = "UAA.CoreServiceRestWin.WinService_Core.CoreServiceWebLib" };
                             seCoreServiceWebLib.BehaviorConfiguration = "DefaultWeb";
                             // The third format argument has no placeholder, so it is ignored. The
                             // address is built from hostName and port only.
@@ -425,7 +425,7 @@ namespace ServiceUtil
                         }
                         else
                         {
-                            ServiceElement seCoreServiceWebLib = new ServiceElement("UAA.CoreServiceRestWin.WinService_Core.CoreServiceWebLib");
+                            ServiceElement seCoreServiceWebLib = new ServiceElement { Name = "UAA.CoreServiceRestWin.WinService_Core.CoreServiceWebLib" };
                             seCoreServiceWebLib.BehaviorConfiguration = "DefaultWeb";
                             seCoreServiceWebLib.Host.BaseAddresses.Add(new BaseAddressElement { BaseAddress = string.Format("http://{0}:{1}/web", hostName, webPort, "/web") });
                             ServiceEndpointElement endLib = new ServiceEndpointElement();
@@ -445,7 +445,7 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.SETUP).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 return false;
             }
             return true;
@@ -504,8 +504,8 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.SETUP).LogError("Unable to read connection string values.");
-                NLogger.GetLogger(ModuleName.SETUP).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Unable to read connection string values.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
 
                 retVal = string.Empty;
             }
@@ -548,8 +548,8 @@ namespace ServiceUtil
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.SETUP).LogError("Unable to modify the connection string values.");
-                NLogger.GetLogger(ModuleName.SETUP).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Unable to modify the connection string values.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             // Returned both when the config cannot be opened and when saving throws. Only the
@@ -560,9 +560,9 @@ namespace ServiceUtil
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetConfigFilePath()
         {
-            // This is the path of the executable, not of its ".config" file. It is the same path
-            // that OpenServerConfiguration maps.
-            return Path.Combine(ServerUtil.GetServerConfigLocation(), "CoreSetup.exe");
+            // This is the path of the service's ".config" file. It is the same path that
+            // OpenServerConfiguration maps.
+            return Path.Combine(ServerUtil.GetServerConfigLocation(), "NCheckWindowsService.exe.config");
         }
     }
 }

@@ -79,7 +79,9 @@ namespace Module.Utility
         /// <summary>
         /// For Reports
         /// </summary>
-        UserWorkingDetailsViewMonthlyPerUser
+        UserWorkingDetailsViewMonthlyPerUser,
         #endregion
+
+        Device
     }
 }

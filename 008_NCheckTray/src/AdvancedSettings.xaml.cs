@@ -137,8 +137,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogInfoMessage("An Error occured while Applying settings");
-                NLogger.GetLogger(ModuleName.Management).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("An Error occured while Applying settings");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
                 // Any failure while validating or saving ends up here, and the user is shown the
                 // privileges message whatever the cause.
                 ShowMessage(Module.Utility.Resources.Resources.CheckPreviledges);
@@ -239,15 +239,15 @@ namespace NCheckTray
                 // logged and the connection is closed.
                 StreamReader responseStream = new StreamReader(response.GetResponseStream());
                 responseStream.ReadToEnd();
-                NLogger.GetLogger(ModuleName.Management).LogInfoMessage(string.Format("Ftp BackupPath Status: {0} ", response.StatusDescription));
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage(string.Format("Ftp BackupPath Status: {0} ", response.StatusDescription));
                 responseStream.Close();
                 response.Close();
                 return true;
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.Management).LogInfoMessage("Ftp BackupPath Status: Access denied or invalid details");
-                NLogger.GetLogger(ModuleName.Management).LogException(exception);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Ftp BackupPath Status: Access denied or invalid details");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(exception);
                 return false;
             }
         }

@@ -141,7 +141,7 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -330,7 +330,7 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
                 this.ShowMessage(Module.Utility.Resources.Resources.OperationFailed, System.Windows.Media.Brushes.Red);
             }
 
@@ -376,7 +376,7 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
                 this.ShowMessage(Module.Utility.Resources.Resources.OperationFailed, System.Windows.Media.Brushes.Red);
             }
 
@@ -510,15 +510,15 @@ namespace NCheckTray
                     DatabaseConnectionStatus status = ServiceUtil.DataBaseManager.ConnectSqliteDb(
                         this.SelectedDbPath, dbPass, false, string.Empty, string.Empty);
 
-                    if (status != DatabaseConnectionStatus.Connected)
+                    if (status != DatabaseConnectionStatus.CanConnect)
                     {
-                        if (status == DatabaseConnectionStatus.InvalidDatabaseVersion)
+                        if (status == DatabaseConnectionStatus.IncompatibleDb)
                         {
                             this.ShowMessage(
                                 string.Format(Module.Utility.Resources.Resources.SelectedVerionCantImport, NCheck.Core.CoreVersion.GetVersion()),
                                 System.Windows.Media.Brushes.Red);
                         }
-                        else if (status == DatabaseConnectionStatus.InvalidDatabaseFilePassword)
+                        else if (status == DatabaseConnectionStatus.InvalidDatabasePassword)
                         {
                             this.ShowMessage(Module.Utility.Resources.Resources.CantConnectDbPassWrong, System.Windows.Media.Brushes.Red);
                         }
@@ -526,7 +526,7 @@ namespace NCheckTray
                         {
                             this.ShowMessage(Module.Utility.Resources.Resources.CantConnectAdminNotFound, System.Windows.Media.Brushes.Red);
                         }
-                        else if (status == DatabaseConnectionStatus.InvalidAdmin)
+                        else if (status == DatabaseConnectionStatus.UserNotFound)
                         {
                             this.ShowMessage(Module.Utility.Resources.Resources.CantConnectAdminDataWrong, System.Windows.Media.Brushes.Red);
                         }
@@ -566,7 +566,7 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -598,7 +598,7 @@ namespace NCheckTray
 
                 if (customerId != -1)
                 {
-                    IList<UserGroupWithTasks> userGroupAcount = grpRepository.GetUserGroupsForCustomer(customerId, UserGroupRole.Administrator);
+                    IList<UserGroupWithTasks> userGroupAcount = grpRepository.GetUserGroupsForCustomer(customerId, UserGroupRole.ClientAdmin);
 
                     if (userGroupAcount != null && userGroupAcount.Count > 0)
                     {
@@ -650,8 +650,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogInfoMessage("Failed to change admin password");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogInfoMessage("Failed to change admin password");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
             }
 
             return false;
@@ -694,9 +694,9 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("Import Old db failed");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("Import Old db failed");
 
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
             }
 
             return false;
@@ -745,7 +745,7 @@ namespace NCheckTray
 
                 if (customerId != -1)
                 {
-                    IList<UserGroupWithTasks> userGrpsList = grpRepository.GetUserGroupsForCustomer(customerId, UserGroupRole.Default);
+                    IList<UserGroupWithTasks> userGrpsList = grpRepository.GetUserGroupsForCustomer(customerId, UserGroupRole.Common);
 
                     if (userGrpsList != null && userGrpsList.Count > 0)
                     {
@@ -753,7 +753,7 @@ namespace NCheckTray
                         NCheck.Core.Model.DatabaseConnectionStatus connStatus =
                             ServiceUtil.DataBaseManager.Connect(this.SelectedDbPath, this.DbPassword);
 
-                        if (connStatus == DatabaseConnectionStatus.Connected)
+                        if (connStatus == DatabaseConnectionStatus.CanConnect)
                         {
                             settingsRepository.SetPasswordConfigured(customerId, true);
                             this.dayBeginTime = ServiceUtil.DataBaseManager.GetDayBeginTime();
@@ -788,7 +788,7 @@ namespace NCheckTray
                                     CreatedDate = DateTime.Now,
                                     EmailAddress = oldUser.Email,
                                     FirstName = oldUser.Name,
-                                    Status = oldUser.IsBlocked ? UserStatus.Inactive : UserStatus.Active,
+                                    Status = oldUser.IsBlocked ? UserStatus.Blocked : UserStatus.Active,
                                     LastName = oldUser.LastName,
                                     LoginName = oldUser.LoginName,
                                     StringField1 = oldUser.EmpId,
@@ -805,7 +805,7 @@ namespace NCheckTray
                                     grpRepository.AttachUsers(userGrpsList[0].UserGroupId, new List<long> { userId }, false);
 
                                     // Add user to TimeTrackingUserGroup user group
-                                    UserGroupWithTasks attendantJobGrp = grpRepository.GetUserGroupByRole(UserGroupRole.AttendantJobUser);
+                                    UserGroupWithTasks attendantJobGrp = grpRepository.GetUserGroupByRole(UserGroupRole.Common);
                                     grpRepository.AttachUsers(attendantJobGrp.UserGroupId, new List<long> { userId }, false);
 
                                     this.AddBiometricTemplates(userId, userRepository, oldUser, userGrpsList[0], userService);
@@ -819,7 +819,7 @@ namespace NCheckTray
 
                             success = true;
                         }
-                        else if (connStatus == DatabaseConnectionStatus.InvalidDatabaseFilePassword)
+                        else if (connStatus == DatabaseConnectionStatus.InvalidDatabasePassword)
                         {
                             this.ShowMessage(Module.Utility.Resources.Resources.InvalidDatabaseFilePassword, System.Windows.Media.Brushes.Red);
                         }
@@ -840,8 +840,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("Import Old db failed");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("Import Old db failed");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
             }
             finally
             {
@@ -948,7 +948,7 @@ namespace NCheckTray
                                 {
                                     Id = Constants.IdNotSet,
                                     UserId = usrId,
-                                    IdType = IdentificationType.Fingerprint,
+                                    IdType = IdentificationType.Fp,
                                     Image = bioTemplate.ImagePng,
                                     IdentificationValue = finger.Save().ToArray()
                                 });
@@ -977,8 +977,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("Failed to import user template");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("Failed to import user template");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -1050,7 +1050,7 @@ namespace NCheckTray
                                         Description = "Usre Logged",
                                         CustomerId = custId,
                                         TaskId = task.TaskId,
-                                        LogType = (logData[i].LoginType == 5) ? EventLogType.CheckIn : EventLogType.CheckOut,
+                                        LogType = (logData[i].LoginType == 5) ? EventLogType.Login : EventLogType.Logout,
 
                                         AttendantId = (long)Constants.IdNotSet,
                                         EventId = eventId,
@@ -1076,18 +1076,18 @@ namespace NCheckTray
                     }
                     else
                     {
-                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("Evetns count less than 2");
+                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("Evetns count less than 2");
                     }
                 }
                 else
                 {
-                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("no TaskId");
+                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("no TaskId");
                 }
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("AddOldFile Failed");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("AddOldFile Failed");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -1133,14 +1133,14 @@ namespace NCheckTray
             {
                 if (!taskRepository.BatchImportEventLog(eventLogs, eventIdFromEvents, ref lastEventLogId))
                 {
-                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("FrontDesk attendance not imported for user id=" + logId);
+                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("FrontDesk attendance not imported for user id=" + logId);
                     return false;
                 }
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("FrontDesk attendance not imported for user id=" + logId);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("FrontDesk attendance not imported for user id=" + logId);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogException(ex);
                 return false;
             }
 
@@ -1179,7 +1179,7 @@ namespace NCheckTray
             }
             else
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServiceWpf).LogError("Wrong type=" + type);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("Wrong type=" + type);
             }
 
             return evt;

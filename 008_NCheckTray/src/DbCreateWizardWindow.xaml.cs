@@ -66,21 +66,21 @@ namespace NCheckTray
             {
                 // With no database URL there is no server message to show, so the label is hidden.
                 // Status values not listed here leave the label as it is.
-                case StatusEnum.NCHECK_DB_URL_NOT_SPECIFIED:
+                case StatusEnum.NoDatabase:
                     LabelServerMessage.Visibility = Visibility.Collapsed;
                     break;
 
-                case StatusEnum.NCHECK_DB_ERROR_READING_FROM_FILES:
+                case StatusEnum.DbError:
                     LabelServerMessage.Content = UtilityResources.CantConnectExistingDb;
                     LabelServerMessage.Visibility = Visibility.Visible;
                     break;
 
-                case StatusEnum.NCHECK_DB_FAILED_OPEN_CONNECTION:
+                case StatusEnum.DbPasswordError:
                     LabelServerMessage.Content = UtilityResources.PasswdUnknown;
                     LabelServerMessage.Visibility = Visibility.Visible;
                     break;
 
-                case StatusEnum.NCHECK_DB_NOT_EXPECTED_VERSION:
+                case StatusEnum.IncompatibleDb:
                     LabelServerMessage.Content = UtilityResources.IncompatibleDb;
                     LabelServerMessage.Visibility = Visibility.Visible;
                     break;

@@ -30,8 +30,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckTray).LogInfoMessage("Took reference of exception");
-                NLogger.GetLogger(ModuleName.NCheckTray).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Took reference of exception");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -39,7 +39,7 @@ namespace NCheckTray
         private static void CurrentDomainOnUnhandledException(object sender, UnhandledExceptionEventArgs unhandledExceptionEventArgs)
         {
             Exception ex = (Exception)unhandledExceptionEventArgs.ExceptionObject;
-            NLogger.GetLogger(ModuleName.NCheckTray).LogInfoMessage("Got a unhandled exception" + ex.Message);
+            NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Got a unhandled exception" + ex.Message);
         }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -79,8 +79,8 @@ namespace NCheckTray
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.NCheckTray).LogError("Unable to create temp folder");
-                        NLogger.GetLogger(ModuleName.NCheckTray).LogException(ex);
+                        NLogger.GetLogger(ModuleName.TrayApplication).LogError("Unable to create temp folder");
+                        NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
                     }
                 }
                 string configurationPath = Path.Combine(configurationTempPath, ConfigurationMetaData.ConfigurationFile);
@@ -105,8 +105,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckTray).LogInfoMessage("Took reference of exception");
-                NLogger.GetLogger(ModuleName.NCheckTray).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Took reference of exception");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -135,8 +135,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckTray).LogInfoMessage("unable to create configuration file");
-                NLogger.GetLogger(ModuleName.NCheckTray).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("unable to create configuration file");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
                 return false;
             }
         }

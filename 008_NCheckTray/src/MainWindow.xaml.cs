@@ -2,6 +2,7 @@ using Module.Utility;
 using Module.Utility.Resources;
 using Module.Utility.Util;
 using NCheck.Core.Model;
+using NCheck.Core.Services;
 using NCheck.Core.Util;
 using NCheck.Infastructure.Proxies;
 using ServiceUtil;
@@ -57,7 +58,7 @@ namespace NCheckTray
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.Core).LogException(e);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(e);
             }
             InitializeComponent();
             // Any extra command line argument marks this start as an automatic one.
@@ -72,7 +73,7 @@ namespace NCheckTray
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.Core).LogException(e);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(e);
             }
 
             try
@@ -85,16 +86,24 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Core).LogError("could not set registry for auto startup");
-                NLogger.GetLogger(ModuleName.Core).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogError("could not set registry for auto startup");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
 
-            // The tray menu holds a single Exit item. OpenMenuItemClick dispatches on the item
-            // text, so that text has to match the resource strings it compares against.
+            // The tray menu opens the settings, database and backup windows, starts, stops and
+            // restarts the service, launches the client, and exits. OpenMenuItemClick dispatches on
+            // the item text, so that text has to match the resource strings it compares against.
             trayMenu = new System.Windows.Forms.ContextMenuStrip();
             System.Windows.Forms.ToolStripMenuItem tsmi = new System.Windows.Forms.ToolStripMenuItem();
 
             trayMenu.SuspendLayout();
+            trayMenu.Items.Add(Resources.Settings, null, settingsMenuItem_Click);
+            trayMenu.Items.Add(Resources.Database, null, databaseMenuItem_Click);
+            trayMenu.Items.Add(Resources.Backup, null, backupMenuItem_Click);
+            trayMenu.Items.Add(Resources.Start, null, OpenMenuItemClick);
+            trayMenu.Items.Add(Resources.Stop, null, OpenMenuItemClick);
+            trayMenu.Items.Add(Resources.Restart, null, StopAndStartMenuItem_Click);
+            trayMenu.Items.Add(Resources.NCheckBioAttendance, null, OpenMenuItemClick);
             trayMenu.Items.Add(tsmi);
             trayMenu.Name = Resources.NCheckServer;
 
@@ -125,7 +134,7 @@ namespace NCheckTray
             {
                 try
                 {
-                    var service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName.Equals("NRetailAnalyticsSvc"));
+                    var service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName.Equals(Constants.WINDOWS_SERVICE_NAME));
                     if (service == null)
                         return false;
                     else
@@ -248,7 +257,7 @@ namespace NCheckTray
                 string message = string.Empty;
                 // None is treated like Running, so before any status has been read the
                 // configuration summary is shown instead of an error.
-                if (currentServerStatus != StatusEnum.Running && currentServerStatus != StatusEnum.None)
+                if (currentServerStatus != StatusEnum.ServerUp && currentServerStatus != StatusEnum.NotDefined)
                 {
                     message = GetServerErrorMessage(currentServerStatus);
                 }
@@ -308,7 +317,7 @@ namespace NCheckTray
             {
                 // The controller is disposed at the end of each tick, and a fresh lookup is made
                 // every 2 seconds.
-                using (var service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName.Equals("NRetailAnalyticsSvc")))
+                using (var service = ServiceController.GetServices().FirstOrDefault(s => s.ServiceName.Equals(Constants.WINDOWS_SERVICE_NAME)))
                 {
                     // Refreshes currentServerStatus before the comparisons below. If the read
                     // fails, the previous value stays.
@@ -347,8 +356,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Core).LogInfoMessage("Error at timer tick");
-                NLogger.GetLogger(ModuleName.Core).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Error at timer tick");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -387,7 +396,7 @@ namespace NCheckTray
         {
             if (!this.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.Invoke(new Action<ServiceState>(UpdateserviceStatus), serverStatus);
+                this.Dispatcher.Invoke(new Action<StatusEnum>(UpdateServerStatusMessage), serverStatus);
                 return;
             }
 
@@ -422,8 +431,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Core).LogInfoMessage("Could not Exit Tray Application with dialog .system trying to exit forecfully");
-                NLogger.GetLogger(ModuleName.Core).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Could not Exit Tray Application with dialog .system trying to exit forecfully");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
                 System.Windows.Application.Current.Shutdown();
             }
         }
@@ -464,8 +473,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Core).LogInfoMessage("start service failed in MainWindow-start not menuItem");
-                NLogger.GetLogger(ModuleName.Core).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("start service failed in MainWindow-start not menuItem");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -477,8 +486,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Core).LogInfoMessage("Stop service failed in MainWindow-stop not menuItem");
-                NLogger.GetLogger(ModuleName.Core).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Stop service failed in MainWindow-stop not menuItem");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -490,8 +499,68 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Core).LogInfoMessage("Stop service failed in MainWindow-stop not menuItem");
-                NLogger.GetLogger(ModuleName.Core).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Stop service failed in MainWindow-stop not menuItem");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
+            }
+        }
+
+        private void settingsMenuItem_Click(object sender, EventArgs e)
+        {
+            ShowSettingsWindow(false);
+        }
+
+        private void backupMenuItem_Click(object sender, EventArgs e)
+        {
+            ShowSettingsWindow(true);
+        }
+
+        /// <summary>
+        /// Opens the settings window (network, database, language); the backup settings are on its
+        /// Advanced tab.
+        /// </summary>
+        private void ShowSettingsWindow(bool showBackup)
+        {
+            try
+            {
+                SettingsWindows settingsWindow = new SettingsWindows();
+                settingsWindow.OnCloseEvent += () => { };
+                settingsWindow.OnApplyAndCloseEvent += () => { };
+                settingsWindow.LoadSettings();
+                if (showBackup)
+                {
+                    settingsWindow.MainTab.SelectedItem = settingsWindow.tabAdvanced;
+                }
+                settingsWindow.Show();
+            }
+            catch (Exception ex)
+            {
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Could not open the settings window");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Opens the database wizard, showing the server's database state; with no database it
+        /// proposes the default one.
+        /// </summary>
+        private void databaseMenuItem_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                DbCreateWizardWindow wizardWindow = new DbCreateWizardWindow();
+                wizardWindow.OnCloseEvent += () => { };
+                wizardWindow.OnApplyAndCloseEvent += () => { };
+                wizardWindow.SetError(currentServerStatus);
+                if (currentServerStatus == StatusEnum.NoDatabase)
+                {
+                    wizardWindow.SelectDefaultDatabase(ServerUtil.GetDefaultDatabasePath());
+                }
+                wizardWindow.Show();
+            }
+            catch (Exception ex)
+            {
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Could not open the database window");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -542,11 +611,11 @@ namespace NCheckTray
                 result = LicenseUtil.ObtainServerLicenses(licenseType) == 0;
                 if (!result)
                 {
-                    NLogger.GetLogger(ModuleName.Core).LogInfoMessage("metal 2010 service is not Activated ,activateing it...");
+                    NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("metal 2010 service is not Activated ,activateing it...");
                     if (LicenseUtil.IsServerActivated(licenseType) != 0)
                     {
-                        NLogger.GetLogger(ModuleName.Core).LogInfoMessage("nMetalWeb service is Activated proceeding...");
-                        if (ExecutionUtil.ExecuteService(AppDomain.CurrentDomain.BaseDirectory, ExecutionFlag.Actiavte, true, true) == ExecutionResultFlag.Success)
+                        NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("nMetalWeb service is Activated proceeding...");
+                        if (ExecutionUtil.ExecuteService(AppDomain.CurrentDomain.BaseDirectory, ExecutionFlag.Activate, true, true) == ExecutionResultFlag.Success)
                         {
                             result = (LicenseUtil.ObtainServerLicenses(licenseType) == 0);
                         }
@@ -569,48 +638,46 @@ namespace NCheckTray
             string message = string.Empty;
             switch (status)
             {
-                case StatusEnum.ObtainLicenseFailed:
+                case StatusEnum.LicenseNotObtained:
                     message = Resources.ObtainLicenseFailed;
                     break;
-                case StatusEnum.AddressBlocked:
+                case StatusEnum.ServerAddressAlreadyInUse:
                     message = Resources.SelectedAddressBlocked;
                     break;
-                case StatusEnum.WebAddressBlocked:
+                case StatusEnum.WebAddressAlreadyInUse:
                     message = Resources.SelectedWebAddressBlocked;
                     break;
-                case StatusEnum.LoadingServerConfigFailed:
+                case StatusEnum.ConfigurationNotLoaded:
                     message = Resources.LoadingServerConfigFailed;
                     break;
-                case StatusEnum.DbConnectionFailed:
+                case StatusEnum.DbError:
                     message = Resources.ErrorConnectingDb;
                     break;
-                case StatusEnum.DbNotConfigured:
+                case StatusEnum.NoDatabase:
                     message = Resources.ConfigureDb;
                     break;
-                case StatusEnum.DbPasswordChanged:
+                case StatusEnum.DbPasswordError:
                     message = Resources.DbPassChanged;
                     break;
                 case StatusEnum.IncompatibleDb:
                     message = Resources.IncompatibleDb;
                     break;
-                case StatusEnum.InvalidIpOrPort:
+                case StatusEnum.ServerInvalidPortOrHostName:
                     message = Resources.ServerIpOrPortInvalid;
                     break;
                 case StatusEnum.NetworkConfigurationFailed:
                     message = Resources.ConfiguringNetworkFailed;
                     break;
-                case StatusEnum.PortInUse:
+                case StatusEnum.ServerPortAlreadyInUse:
                 // Both port conflicts share one message, and the three web port failures below
                 // share another.
-                case StatusEnum.StatusPortInUse:
                     message = Resources.PortAlreadyInUse;
                     break;
-                case StatusEnum.WebPortInUse:
-                case StatusEnum.WebPortReserved:
-                case StatusEnum.WebPortAccessDenied:
+                case StatusEnum.WebPortAlreadyInUse:
+                case StatusEnum.WebAdderssAccessDenied:
                     message = Resources.WebPortAlreadyInUse;
                     break;
-                case StatusEnum.UnknownError:
+                case StatusEnum.SverviceStartUndefinedException:
                     message = Resources.ErrorContactSupport;
                     break;
             }
@@ -628,7 +695,7 @@ namespace NCheckTray
                 // if construction failed on an earlier tick.
                 if (serverStatusProxy == null)
                 {
-                    serverStatusProxy = new ServerStatusHostProxy("status-host.example", 80, ExecutionMode.Standalone);
+                    serverStatusProxy = new ServerStatusHostProxy(typeof(IServerStatusService).Name, 80, ExecutionMode.Standalone);
                 }
                 ServerStatus status = serverStatusProxy.GetServerStatus();
                 // A null reply leaves the last known status unchanged.
@@ -639,8 +706,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Core).LogInfoMessage("Could not read server status");
-                NLogger.GetLogger(ModuleName.Core).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Could not read server status");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
     }

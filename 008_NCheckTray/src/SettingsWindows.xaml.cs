@@ -30,7 +30,7 @@ namespace NCheckTray
     public partial class SettingsWindows : MetroWindow
     {
         // Service host of NCheck Server
-        private ExecutionMode remoteType = ExecutionMode.Local;
+        private ExecutionMode remoteType = ExecutionMode.Standalone;
         private string host;
         private int port = 0;
         private bool acceptFMR = false;
@@ -73,8 +73,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Tray).LogInfoMessage("Exception: SettingsWindows: LoadSettings");
-                NLogger.GetLogger(ModuleName.Tray).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Exception: SettingsWindows: LoadSettings");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -108,8 +108,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Tray).LogInfoMessage("Exception: SettingsWindows: InitializeComboxLanguage");
-                NLogger.GetLogger(ModuleName.Tray).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Exception: SettingsWindows: InitializeComboxLanguage");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -128,8 +128,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Tray).LogInfoMessage("Exception: SettingsWindows: btnApplyMisc_Click");
-                NLogger.GetLogger(ModuleName.Tray).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Exception: SettingsWindows: btnApplyMisc_Click");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 
@@ -233,7 +233,7 @@ namespace NCheckTray
                 return;
 
             if (chkNetworked.IsChecked != null && (bool)chkNetworked.IsChecked)
-                remoteType = ExecutionMode.Remote;
+                remoteType = ExecutionMode.Networked;
             else
                 remoteType = ExecutionMode.Standalone;
 
@@ -348,7 +348,7 @@ namespace NCheckTray
                 string curBindingHost = host;
                 int curPort = port;
 
-                ExecutionMode newRemoteStatus = chkNetworked.IsChecked == true ? ExecutionMode.Remote : ExecutionMode.Standalone;
+                ExecutionMode newRemoteStatus = chkNetworked.IsChecked == true ? ExecutionMode.Networked : ExecutionMode.Standalone;
 
                 string newBindingHost = cboBinding.SelectedItem.ToString();
                 int newPort = 0;
@@ -367,7 +367,7 @@ namespace NCheckTray
                     return true;
 
                 //changed port or hostname
-                if (newRemoteStatus == ExecutionMode.Remote)
+                if (newRemoteStatus == ExecutionMode.Networked)
                 {
                     // Port and host count only in remote mode, so changes made while standalone
                     // are ignored.
@@ -418,22 +418,22 @@ namespace NCheckTray
                 {
                     // A TargetInvocationException or AddressAccessDeniedException is only logged,
                     // and the port is still accepted.
-                    testService = OpenServiceHostForTest<IDummyService, DummyService>(ExecutionMode.Remote, testBindingHost, testPort);
+                    testService = OpenServiceHostForTest<IDummyService, DummyService>(ExecutionMode.Networked, testBindingHost, testPort);
                 }
                 catch (System.Reflection.TargetInvocationException)
                 {
-                    NLogger.GetLogger(ModuleName.Tray).LogInfoMessage("TargetInvocationException: SettingsWindows: TestPort");
+                    NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("TargetInvocationException: SettingsWindows: TestPort");
                 }
                 catch (System.ServiceModel.AddressAccessDeniedException)
                 {
-                    NLogger.GetLogger(ModuleName.Tray).LogInfoMessage("AddressAccessDeniedException: SettingsWindows: TestPort");
+                    NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("AddressAccessDeniedException: SettingsWindows: TestPort");
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.Tray).LogInfoMessage("Exception[address in use]: SettingsWindows: TestPort");
-                    NLogger.GetLogger(ModuleName.Tray).LogException(ex);
+                    NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Exception[address in use]: SettingsWindows: TestPort");
+                    NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
                     // may be the same port already in use as this instance
-                    if (testPort != port || remoteType != ExecutionMode.Remote)
+                    if (testPort != port || remoteType != ExecutionMode.Networked)
                     {
                         ShowMessage(Module.Utility.Resources.Resources.PortAlreadyInUse, Brushes.Red);
                         txtPort.Focus();
@@ -461,7 +461,7 @@ namespace NCheckTray
         {
             System.ServiceModel.Channels.Binding binding;
             string baseAddress;
-            if (mode == ExecutionMode.Remote)
+            if (mode == ExecutionMode.Networked)
             {
                 binding = NetworkUtil.GenerateWebHttpBinding();
                 baseAddress = NetworkUtil.CreateBaseAddressHttps(withoutServiceName ? string.Empty : typeof(TServiceType).Name, bindingHost, bindingPort);
@@ -474,7 +474,7 @@ namespace NCheckTray
 
             ServiceHost serviceHost = new ServiceHost(typeof(TInstanceType), new Uri(baseAddress));
 
-            if (mode == ExecutionMode.Remote)
+            if (mode == ExecutionMode.Networked)
                 serviceHost.AddServiceEndpoint(typeof(TServiceType), binding, "").Behaviors.Add(new WebHttpBehavior());
             else
                 serviceHost.AddServiceEndpoint(typeof(TServiceType), binding, "");

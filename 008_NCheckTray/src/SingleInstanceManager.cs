@@ -25,8 +25,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckTray).LogInfoMessage("Error On SingleInstance Application");
-                NLogger.GetLogger(ModuleName.NCheckTray).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Error On SingleInstance Application");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
             return false;
         }
@@ -41,8 +41,8 @@ namespace NCheckTray
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckTray).LogInfoMessage("Error occured while sending StartupNextInstance event");
-                NLogger.GetLogger(ModuleName.NCheckTray).LogException(ex);
+                NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("Error occured while sending StartupNextInstance event");
+                NLogger.GetLogger(ModuleName.TrayApplication).LogException(ex);
             }
         }
 

@@ -48,8 +48,8 @@ namespace NCheckBioAttendance.Shcedule
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.UI_NCheckBioAttendance).LogError("Error while retrieving event logs");
-                NLogger.GetLogger(ModuleName.UI_NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error while retrieving event logs");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 
                 // Callers get null on failure, not an empty list, and must check for it.
                 return null;
@@ -85,12 +85,12 @@ namespace NCheckBioAttendance.Shcedule
                             // Instances with an empty status list add no entry, so their day is
                             // missing from the map.
                             if (taskInstance.StatusList.Count > 0)
-                                daysEventStatus.Add(key.Date, taskInstance.StatusList[0] == TaskInstanceStatus.Error ? TaskStatus.Error : TaskStatus.None);
+                                daysEventStatus.Add(key.Date, taskInstance.StatusList[0] == TaskInstanceStatus.SequenceNotFollowed ? TaskStatus.Error : TaskStatus.NoError);
                         }
                         else
                         {
-                            if (daysEventStatus[key] != TaskStatus.None && taskInstance.StatusList.Count > 0)
-                                daysEventStatus.Add(key, taskInstance.StatusList[0] == TaskInstanceStatus.Error ? TaskStatus.Error : TaskStatus.None);
+                            if (daysEventStatus[key] != TaskStatus.NoError && taskInstance.StatusList.Count > 0)
+                                daysEventStatus.Add(key, taskInstance.StatusList[0] == TaskInstanceStatus.SequenceNotFollowed ? TaskStatus.Error : TaskStatus.NoError);
                         }
                     }
 
@@ -120,12 +120,12 @@ namespace NCheckBioAttendance.Shcedule
 
                 callResult = ServiceManager.AdministratorService.GetTaskInstanceViewRangeAllForPeriod(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), taskId.ToString(CultureInfo.InvariantCulture), userId.ToString(CultureInfo.InvariantCulture), userGroupId.ToString(), onlyErrors, startDateTemp.DateTime, endDateTemp.DateTime);
 
-                if (callResult.Code == ReturnCode.Success)
+                if (callResult.Code == ReturnCode.Ok)
                     return callResult.ReturnValue.ToList();
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.UI_NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return null;
         }
@@ -139,12 +139,12 @@ namespace NCheckBioAttendance.Shcedule
                 // its paging loop stops early or runs on.
                 var callResult = ServiceManager.AdministratorService.GetRawEventLogViewRange(customerId, taskId, userId, userGroupId, loadOnlyErrors, showDeleted, from, to, index, MetaData.GridRowsPerPage);
 
-                if (callResult.Code == ReturnCode.Success)
+                if (callResult.Code == ReturnCode.Ok)
                     return callResult.ReturnValue.ToList();
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.UI_NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return null;
         }

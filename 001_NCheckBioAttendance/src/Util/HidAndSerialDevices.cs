@@ -30,10 +30,10 @@ namespace NCheckBioAttendance.Util
             try
             {
                 var result = ServiceManager.AdministratorService.GetAttachedPeripheralToDevice(StaticData.Device.DeviceId.ToString(CultureInfo.InvariantCulture));
-                if (result != null && result.Code == ReturnCode.Successful)
+                if (result != null && result.Code == ReturnCode.Ok)
                 {
                     // Keeps only finger or face scanners, and skips keyboard-type interfaces.
-                    foreach (var peripheral in result.ReturnValue.Where(x => (x.Capability == IdentificationType.Finger || x.Capability == IdentificationType.FACE) && (x.CommInterface != CommunicationType.USBKEYBOARD && x.CommInterface != CommunicationType.KEYBOARD)))
+                    foreach (var peripheral in result.ReturnValue.Where(x => (x.Capability == IdentificationType.Fp || x.Capability == IdentificationType.Face) && (x.CommInterface != CommunicationType.Usb && x.CommInterface != CommunicationType.Usb)))
                     {
                         // TryAdd keeps the first entry when the server lists the same HardwareId
                         // twice.
@@ -45,7 +45,7 @@ namespace NCheckBioAttendance.Util
                 if (OnInitialized != null)
                     OnInitialized();
             }
-            catch (Exception e) { NLogger.GetLogger(ModuleName.Module).LogException(e); }
+            catch (Exception e) { NLogger.GetLogger(ModuleName.ControlPanel).LogException(e); }
         }
 
         public HidAndSerialDevices()
@@ -113,7 +113,7 @@ namespace NCheckBioAttendance.Util
                     }
                 }
             }
-            catch (Exception e) { NLogger.GetLogger(ModuleName.Module).LogException(e); }
+            catch (Exception e) { NLogger.GetLogger(ModuleName.ControlPanel).LogException(e); }
         }
     }
 }

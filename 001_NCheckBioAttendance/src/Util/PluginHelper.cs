@@ -24,11 +24,11 @@ namespace NCheckBioAttendance.Util
                     if (!string.IsNullOrEmpty(pluginToBeRemove.FirstOrDefault(x => x.Equals(plugin.Module.PluginName))))
                     {
                         plugin.Unplug();
-                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Module).LogInfoMessage($"Unplugged {plugin.FileName}");
+                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogInfoMessage($"Unplugged {plugin.FileName}");
                     }
                 }
             }
-            catch (System.Exception e) { Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Module).LogException(e); }
+            catch (System.Exception e) { Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(e); }
         }
 
     }

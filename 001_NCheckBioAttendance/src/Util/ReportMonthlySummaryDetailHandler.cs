@@ -104,7 +104,7 @@ namespace NCheckBioAttendance.Util
                 {
                     // Only the Selected range is handled; any other range leaves the list empty or
                     // as it was, and still marks everything loaded.
-                    case ReportRange.Selected:
+                    case ReportRange.Custom:
                         {
                             // A user id of -1 means the whole group, not a single employee.
                             if (UserId != -1)
@@ -214,7 +214,7 @@ namespace NCheckBioAttendance.Util
 
                     // Only groups whose role is User are counted, so groups with other roles are
                     // left out.
-                    List<UserGroup> userGroups = groups.Where(userGroup => userGroup.Role == UserGroupRole.User).ToList();
+                    List<UserGroup> userGroups = groups.Where(userGroup => userGroup.Role == UserGroupRole.Common).ToList();
                     if (userGroups.Count == 0) return 0;
                     userGroups.ForEach(item => groupIds.Add(item.UserGroupId.ToString()));
                     // Group ids are sent as one comma-joined string, for example 3 and 7 become

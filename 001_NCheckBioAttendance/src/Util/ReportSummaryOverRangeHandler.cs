@@ -367,7 +367,7 @@ namespace NCheckBioAttendance.Util
 
                     // Only groups whose role is Employee are counted. With no such groups, the
                     // page count is 0 even when rows exist.
-                    var userGroups = allGroups.Where(userGroup => userGroup.Role == UserGroupRole.Employee).ToList();
+                    var userGroups = allGroups.Where(userGroup => userGroup.Role == UserGroupRole.Common).ToList();
                     if (userGroups.Count == 0)
                     {
                         return 0;

@@ -94,7 +94,7 @@ namespace NCheckBioAttendance.Util
                     List<NCheck.Core.Model.User> users = (List<NCheck.Core.Model.User>)new List<NCheck.Core.Model.User>();
                     // Only groups with the UserGroup role are used. If there are none, Aggregate
                     // throws on the empty list, and the catch returns false.
-                    List<string> Usergroups = StaticData.UserGroups.Where(x => x.Role == NCheck.Core.Model.UserGroupRole.UserGroup).Select(x => x.UserGroupId.ToString()).ToList();
+                    List<string> Usergroups = StaticData.UserGroups.Where(x => x.Role == NCheck.Core.Model.UserGroupRole.Common).Select(x => x.UserGroupId.ToString()).ToList();
                     // When a group id is given, the list is cut down to that one group, so only
                     // its members are listed.
                     if (this.UserGroupId !=-1)
@@ -173,7 +173,7 @@ namespace NCheckBioAttendance.Util
             {
                 // The count always covers every UserGroup-role group and ignores UserGroupId and
                 // UserId. An error or an empty group list gives 0 pages.
-                var deepusergroups = StaticData.UserGroups.Where(x => x.Role == NCheck.Core.Model.UserGroupRole.UserGroup).Select(x => x.UserGroupId.ToString()).ToList();
+                var deepusergroups = StaticData.UserGroups.Where(x => x.Role == NCheck.Core.Model.UserGroupRole.Common).Select(x => x.UserGroupId.ToString()).ToList();
                 this.recordCount = ServiceManager.AdministratorService.GetAttachedUsersCountToUserGroups(Settings.Default.CustomerId.ToString(), deepusergroups.Aggregate((i, j) => i + "," + j), "False").ReturnValue;
                 // The page count rounds up, e.g. 45 users with a PageSize of 20 give 3 pages.
                 return (int)Math.Ceiling((double)recordCount / (double)PageSize);

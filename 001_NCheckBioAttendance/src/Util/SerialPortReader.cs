@@ -33,7 +33,7 @@ namespace NCheckBioAttendance.Util
         public void StartDevice()
         {
             // CurrentMediaFormatId is used as the COM port number, so a value of 3 gives COM3.
-            NLogger.GetLogger(ModuleName.Arguss).LogInfoMessage("Starting serial reader on COM" + AttachedPeripheral.CurrentMediaFormatId);
+            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Starting serial reader on COM" + AttachedPeripheral.CurrentMediaFormatId);
             try
             {
                 // The port is created and its handler attached only once. Later calls only reopen
@@ -63,7 +63,7 @@ namespace NCheckBioAttendance.Util
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.Arguss).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -90,8 +90,8 @@ namespace NCheckBioAttendance.Util
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Arguss).LogError("Exception reading from serial port");
-                NLogger.GetLogger(ModuleName.Arguss).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Exception reading from serial port");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -127,7 +127,7 @@ namespace NCheckBioAttendance.Util
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.Arguss).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 

@@ -120,8 +120,8 @@ namespace NCheckBioAttendance.Util
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.NCheckUI).LogError("Creating Settings directory failed");
-                    NLogger.GetLogger(ModuleName.NCheckUI).LogException(ex);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Creating Settings directory failed");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 }
             }
             this.SettingsFileName = Path.Combine(this._settingsFolder, fileName);
@@ -139,8 +139,8 @@ namespace NCheckBioAttendance.Util
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckUI).LogError("Obtaining IO permission failed");
-                NLogger.GetLogger(ModuleName.NCheckUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Obtaining IO permission failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 dirAccessible = false;
             }
 
@@ -150,7 +150,7 @@ namespace NCheckBioAttendance.Util
                 this.SettingsFileName = localApplicationSettingsPath + @"\" + fileName;
             }
 
-            NLogger.GetLogger(ModuleName.NCheckUI).LogInfoMessage("Configuration file: " + SettingsFileName);
+            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Configuration file: " + SettingsFileName);
         }
 
         #endregion
@@ -213,8 +213,8 @@ namespace NCheckBioAttendance.Util
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckUI).LogError("Reading all lines failed");
-                NLogger.GetLogger(ModuleName.NCheckUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Reading all lines failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 lines = null;
             }
             if (lines != null)
@@ -749,8 +749,8 @@ namespace NCheckBioAttendance.Util
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.NCheckUI).LogError("Get string failed");
-                        NLogger.GetLogger(ModuleName.NCheckUI).LogException(ex);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogError("Get string failed");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                     }
                 }
                 return "admin";
@@ -772,8 +772,8 @@ namespace NCheckBioAttendance.Util
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.NCheckUI).LogError("Get string failed");
-                        NLogger.GetLogger(ModuleName.NCheckUI).LogException(ex);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogError("Get string failed");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                     }
                 }
                 return "admin";
@@ -912,8 +912,8 @@ namespace NCheckBioAttendance.Util
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.NCheckUI).LogError("Get string failed");
-                    NLogger.GetLogger(ModuleName.NCheckUI).LogException(ex);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Get string failed");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 }
             }
             return defaultValue;

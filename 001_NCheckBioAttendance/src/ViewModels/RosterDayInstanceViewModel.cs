@@ -420,11 +420,11 @@ namespace NCheckBioAttendance.ViewModels
                 // The item is re-read by the id the service returns. This way the day list holds
                 // the stored version rather than the locally built object. A non-OK result from
                 // either call leaves the list unchanged without setting an error.
-                if (returnValue != null && returnValue.Code == NCheck.Core.Model.ReturnCode.OK)
+                if (returnValue != null && returnValue.Code == NCheck.Core.Model.ReturnCode.Ok)
                 {
                     var newRosterRetVal = ServiceManager.AdministratorService.GetScheduleItem(returnValue.ReturnValue.ToString());
 
-                    if (newRosterRetVal != null && newRosterRetVal.Code == NCheck.Core.Model.ReturnCode.OK)
+                    if (newRosterRetVal != null && newRosterRetVal.Code == NCheck.Core.Model.ReturnCode.Ok)
                     {
                         if (IsEditMode)
                         {
@@ -447,7 +447,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception exp)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Administrator).LogException(exp);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(exp);
                 HasError = true;
                 ErrorMessage = Module.Utility.Resources.Resources.OperationFailed;
             }

@@ -140,7 +140,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -202,7 +202,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -220,7 +220,7 @@ namespace NCheckBioAttendance.ViewModels
                 Application.Current.Dispatcher.Invoke(() =>
                 {
 
-                    if (deleteRetVal != null && deleteRetVal.Code == ReturnCode.OK)
+                    if (deleteRetVal != null && deleteRetVal.Code == ReturnCode.Ok)
                     {
                         foreach (var scheduleInstance in ScheduleInstances)
                         {
@@ -242,7 +242,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -269,7 +269,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -287,7 +287,7 @@ namespace NCheckBioAttendance.ViewModels
                 Application.Current.Dispatcher.Invoke(() =>
                 {
 
-                    if (deleteRetVal != null && deleteRetVal.Code == ReturnCode.OK)
+                    if (deleteRetVal != null && deleteRetVal.Code == ReturnCode.Ok)
                     {
                         foreach (var scheduleInstance in ScheduleInstances)
                         {
@@ -308,7 +308,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -338,7 +338,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 HasEditRosterError = true;
                 EditRosterErrorText = Module.Utility.Resources.Resources.OperationFailed;
             }
@@ -362,12 +362,12 @@ namespace NCheckBioAttendance.ViewModels
 
                 var retVal = ServiceManager.AdministratorService.PutSchedule(Settings.Default.CustomerId.ToString(),
                     SelectedSchedule.ScheduleId.ToString(), SelectedSchedule);
-                if (retVal != null && retVal.Code == ReturnCode.OK)
+                if (retVal != null && retVal.Code == ReturnCode.Ok)
                 {
                     // GetSchedule is looked up by the value that PutSchedule returned, not by the
                     // local ScheduleId.
                     var obj = ServiceManager.AdministratorService.GetSchedule(retVal.ReturnValue.ToString());
-                    if (obj != null && obj.Code == ReturnCode.OK)
+                    if (obj != null && obj.Code == ReturnCode.Ok)
                     {
                         IsBusy = false;
                         IsEditRosterPopupOpen = false;
@@ -389,7 +389,7 @@ namespace NCheckBioAttendance.ViewModels
                 else
                 {
                     HasEditRosterError = true;
-                    if (retVal.Code == ReturnCode.DUPLICATE_SCHEDULE)
+                    if (retVal.Code == ReturnCode.DuplicateRecord)
                         EditRosterErrorText = Module.Utility.Resources.Resources.DuplicateRosterName;
                     else
                         EditRosterErrorText = Module.Utility.Resources.Resources.OperationFailed;
@@ -397,7 +397,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 HasEditRosterError = true;
                 EditRosterErrorText = Module.Utility.Resources.Resources.OperationFailed;
             }
@@ -478,7 +478,7 @@ namespace NCheckBioAttendance.ViewModels
                 var retVal =
                     ServiceManager.AdministratorService.PutScheduleItem(Settings.Default.CustomerId.ToString(),
                         item.ScheduleItemId.ToString(), item);
-                if (retVal != null && retVal.Code == ReturnCode.OK)
+                if (retVal != null && retVal.Code == ReturnCode.Ok)
                 {
                     // IsBusy is cleared before Refresh. Otherwise the busy check in
                     // FetchServerData would skip the reload.
@@ -496,7 +496,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 HasPopupError = true;
                 PopupErrorMsg = Module.Utility.Resources.Resources.OperationFailed;
             }
@@ -516,7 +516,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -954,17 +954,17 @@ namespace NCheckBioAttendance.ViewModels
                 if (FetchUsersGroupsAndShifts)
                 {
                     tasksRetVal = ServiceManager.AdministratorService.GetTaskRange(-1,-1);
-                    if (tasksRetVal == null || tasksRetVal.Code != ReturnCode.OK)
+                    if (tasksRetVal == null || tasksRetVal.Code != ReturnCode.Ok)
                     {
                         FetchDataFinished(false, null, null, null, null); return;
                     }
                     usersRetVal = ServiceManager.AdministratorService.GetUserRangeWithParams(Settings.Default.CustomerId.ToString(), -1, -1, false, false, false, false);
-                    if (usersRetVal == null || usersRetVal.Code != ReturnCode.OK)
+                    if (usersRetVal == null || usersRetVal.Code != ReturnCode.Ok)
                     {
                         FetchDataFinished(false, null, null, null, null); return;
                     }
-                    groupsRetVal = ServiceManager.AdministratorService.GetUserGroupRangeWithRole(Settings.Default.CustomerId.ToString(), -1, -1, UserGroupRole.NONE.ToString());
-                    if (groupsRetVal == null || groupsRetVal.Code != ReturnCode.OK)
+                    groupsRetVal = ServiceManager.AdministratorService.GetUserGroupRangeWithRole(Settings.Default.CustomerId.ToString(), -1, -1, UserGroupRole.NotDefined.ToString());
+                    if (groupsRetVal == null || groupsRetVal.Code != ReturnCode.Ok)
                     {
                         FetchDataFinished(false, null, null, null, null); return;
                     }
@@ -985,7 +985,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -1069,7 +1069,7 @@ namespace NCheckBioAttendance.ViewModels
                             // therefore makes 28 calls, one after another, on every refresh.
                             var scheduleItems = ServiceManager.AdministratorService.GetScheduleItemsRange(-1,-1,sDayInst.CurrentShedule.ScheduleId, sDayInst.CycleNumber, sDayInst.DayNumber, userId, userGroupId, taskId);
                             // A failed call for a day leaves that day empty and raises no error.
-                            if (scheduleItems != null && scheduleItems.Code == ReturnCode.OK)
+                            if (scheduleItems != null && scheduleItems.Code == ReturnCode.Ok)
                             {
                                 foreach (var item in scheduleItems.ReturnValue)
                                 {
@@ -1108,7 +1108,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return instances;
         }
@@ -1185,7 +1185,7 @@ namespace NCheckBioAttendance.ViewModels
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         #endregion

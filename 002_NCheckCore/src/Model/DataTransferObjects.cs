@@ -115,7 +115,9 @@ namespace NCheck.Core.Model
         [EnumMember]
         Active,
         [EnumMember]
-        Deleted
+        Deleted,
+        [EnumMember]
+        System
     }
 
     /// <summary>
@@ -156,7 +158,11 @@ namespace NCheck.Core.Model
         [EnumMember]
         Self = 2,
         [EnumMember]
-        Dummy = 3
+        Dummy = 3,
+        [EnumMember]
+        Login = 4,
+        [EnumMember]
+        Logout = 5
     }
 
     /// <summary>
@@ -232,7 +238,21 @@ namespace NCheck.Core.Model
         [EnumMember]
         ThirdPartyFpScanner,
         [EnumMember]
-        ClientSide
+        ClientSide,
+        [EnumMember]
+        UserName,
+        [EnumMember]
+        Sound,
+        [EnumMember]
+        Palm,
+        [EnumMember]
+        Template,
+        [EnumMember]
+        Dip,
+        [EnumMember]
+        HDHomes,
+        [EnumMember]
+        Attendance
     }
 
     [DataContract(Namespace = Namespaces.DataContractUri)]
@@ -342,7 +362,11 @@ namespace NCheck.Core.Model
         [EnumMember]
         UserBlockedFromDevice,
         [EnumMember]
-        DuplicateRecord
+        DuplicateRecord,
+        [EnumMember]
+        CheckInRestricted,
+        [EnumMember]
+        CheckOutRestricted
     }
 
     /// <summary>
@@ -539,7 +563,11 @@ namespace NCheck.Core.Model
         [EnumMember]
         Ignore,
         [EnumMember]
-        UseShiftEnd
+        UseShiftEnd,
+        [EnumMember]
+        TaskTimeSpan,
+        [EnumMember]
+        MarkAsMidnight
     }
     [DataContract(Namespace = Namespaces.DataContractUri)]
     public enum EventLogStatus
@@ -549,7 +577,9 @@ namespace NCheck.Core.Model
         [EnumMember]
         ErrorIdentification,
         [EnumMember]
-        ReplacedByNewLog
+        ReplacedByNewLog,
+        [EnumMember]
+        System
     }
 
     [DataContract(Namespace = Namespaces.DataContractUri)]
@@ -582,7 +612,15 @@ namespace NCheck.Core.Model
         AbsenteeDetails,
         LateCheckout,
         LateCheckin,
-        UserWorkSheet
+        UserWorkSheet,
+        OvertimeView,
+        ProximityReportView,
+        MY_REPORT,
+        CLOCK_SYNC,
+        Idenification,
+        Health_Check,
+        JOB_CODE,
+        ACCESS_HISTORY_REPORT
     }
     [DataContract(Namespace = Namespaces.DataContractUri)]
     public enum ReportExportType
@@ -720,7 +758,21 @@ namespace NCheck.Core.Model
         ServerUp,
         //25
         [EnumMember]
-        Done //26
+        Done, //26
+        [EnumMember]
+        UpdateFailed,
+        //27
+        [EnumMember]
+        OtherDataSourceErrors,
+        //28
+        [EnumMember]
+        ImportConstantsFromConfigFileFailed,
+        //29
+        [EnumMember]
+        AlternatePortGenerationFailed,
+        //30
+        [EnumMember]
+        AlternateWebPortGenerationFailed //31
     }
 
     /// <summary>
@@ -958,7 +1010,25 @@ namespace NCheck.Core.Model
         [EnumMember]
         NOTIFYLATEOUTVALUE,
         [EnumMember]
-        CALCULATEWORKEDHOURS
+        CALCULATEWORKEDHOURS,
+        [EnumMember]
+        EnableFace,
+        [EnumMember]
+        EnableFinger,
+        [EnumMember]
+        EnableIris,
+        [EnumMember]
+        ServiceIdLimit,
+        [EnumMember]
+        AttachVerifyRights,
+        [EnumMember]
+        ENABLE_AUTO_COMPLETE_SCHEDULES,
+        [EnumMember]
+        Revision,
+        [EnumMember]
+        AlarmsOnlySnappedIn,
+        [EnumMember]
+        HasSuperUser
     }
 
 }

@@ -15,6 +15,8 @@ namespace NCheck.Core.Model
         Blocked = 1,
         [EnumMember()]
         Active = 2 ,
+        [EnumMember()]
+        Deleted = 3
     }
 
 }

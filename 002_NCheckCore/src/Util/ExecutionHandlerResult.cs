@@ -15,7 +15,18 @@ namespace NCheck.Core.Util
         ApplyLicenseFromLocation = 6,
         RestartService = 7,
         Dummy = 8,
-        ActivateServer =9
+        ActivateServer =9,
+        ResetNetwork = 10,
+        OnPremiseLicensePlugin = 11,
+        ConfigService = 12,
+        ActivateLicenses = 13,
+        ActivateLicensesAndRunSupervisor = 14,
+        Activate = 15,
+        Init = 16,
+        None_license_already_running = 17,
+        InstallUserService = 18,
+        RemoveUserService = 19,
+        AddRemoveRetry = 20
     }
 
     /// <summary>
@@ -26,6 +37,7 @@ namespace NCheck.Core.Util
         Success = 0,
         LicenseCheckFaild = 1,
         Unknown = 2,
-        Cancelled = 3
+        Cancelled = 3,
+        FileMissingFailure = 4
     }
 }

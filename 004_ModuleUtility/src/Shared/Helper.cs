@@ -71,7 +71,7 @@ namespace Module.Utility.Shared
             {
                 if (resize)
                 {
-                    using (Neurotec.Images.NImage resizedImage = CoreHelper.ResizeImage(imageIn, ImageSize.ResizeImage_640x480, true))
+                    using (Neurotec.Images.NImage resizedImage = CoreHelper.ResizeImage(imageIn, ImageSize.Medium, true))
                     {
                         matImage = GetImgBytes(resizedImage);
                     }
@@ -159,28 +159,28 @@ namespace Module.Utility.Shared
             var errorMessage = string.Empty;
             switch (code)
             {
-                case ReturnCode.DuplicateValueExists:
+                case ReturnCode.DuplicateRecord:
                     errorMessage = Resources.Resources.DuplicateValueExists;
                     break;
                 case ReturnCode.DuplicateLoginName:
                     errorMessage = Resources.Resources.DuplicateLoginName;
                     break;
-                case ReturnCode.DuplicateEmpCode:
+                case ReturnCode.DuplicateEmployeCode:
                     errorMessage = Resources.Resources.DuplicateEmpCode;
                     break;
-                case ReturnCode.ErrorOccurred:
+                case ReturnCode.Error:
                     errorMessage = Resources.Resources.ErrorOccurred;
                     break;
-                case ReturnCode.Failed:
+                case ReturnCode.OperationFailed:
                     errorMessage = Resources.Resources.OperationFailed;
                     break;
-                case ReturnCode.NotFound:
+                case ReturnCode.EndpointNotFound:
                     errorMessage = Resources.Resources.EndPointNotFound;
                     break;
-                case ReturnCode.IncorrectRequest:
+                case ReturnCode.BadRequest:
                     errorMessage = Resources.Resources.BadRequest;
                     break;
-                case ReturnCode.TargetCompanyInvalid:
+                case ReturnCode.TimeOut:
                     errorMessage = Resources.Resources.TimeOutOccurredTryAgain.Replace("\r\n", "");
                     break;
                 default:
@@ -195,7 +195,7 @@ namespace Module.Utility.Shared
         /// <param name="password"></param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static string GetEncodedPassword(string password)
+        public static string GetEncodedPassword(this string password)
         {
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             byte[] bytesPassword = System.Text.Encoding.ASCII.GetBytes(password);

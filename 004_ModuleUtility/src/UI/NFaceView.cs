@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Neurotec.Biometrics;
-using Neurotec.Collections.ObjectModel;
 using Neurotec.Images;
 using Neurotec.Licensing;
 using Module.Utility.Util;

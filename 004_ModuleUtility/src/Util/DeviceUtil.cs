@@ -105,7 +105,7 @@ namespace Module.Utility.Util
         {
             var eventId = -1;
             var loginName = "unknown";
-            if (eventInfo.Status == TaskEnrollmentStatusCode.IdentificationFailed)
+            if (eventInfo.Status == TaskEnrollmentStatusCode.UserNotFound)
             {
                 eventId = (int)eventInfo.Events[0].EventId;
                 loginName = eventInfo.LoginName;
@@ -143,7 +143,7 @@ namespace Module.Utility.Util
                     }
                     if (optionalArg.Equals("Authenticated"))
                     {
-                        arg += string.Format(" {0} {1}", eventInfo.Status == TaskEnrollmentStatusCode.NotIdentified ? 0 : 1,  "---DEFAULT");
+                        arg += string.Format(" {0} {1}", eventInfo.Status == TaskEnrollmentStatusCode.UserNotFound ? 0 : 1,  "---DEFAULT");
                     }
                     if (optionalArg.Equals("Employee_ID"))
                     {

@@ -37,7 +37,7 @@ namespace Module.Utility.Util
         /// <summary>
         /// The beginning of an excel format
         /// </summary>
-        private static string excelFormatBegining;
+        private static string excelFormatBegining = "<?xml version=\"1.0\"?><Workbook xmlns=\"urn:schemas-microsoft-com:office:spreadsheet\" xmlns:ss=\"urn:schemas-microsoft-com:office:spreadsheet\"><Styles><Style ss:ID=\"Default\" ss:Name=\"Normal\" /></Styles><Worksheet ss:Name=\"Sheet1\">";
 
         /// <summary>
         /// ws data content with reference to the Name space

@@ -9,7 +9,7 @@ namespace Module.Utility.Util
     {
         public static ExecutionResultFlag ExecuteService(string baseFolder, ExecutionFlag flag, bool resetLicensing, bool waitForService = true)
         {
-            var executionResult = ExecutionResultFlag.UnknownFailure;
+            var executionResult = ExecutionResultFlag.Unknown;
             string path = Path.Combine(baseFolder, UtilLibrary.CEXE);
 
             ProcessStartInfo info = new ProcessStartInfo
@@ -42,7 +42,7 @@ namespace Module.Utility.Util
                 {
                     Process.Start(info);
                     // Without waiting, success only means the process started.
-                    return ExecutionResultFlag.None;
+                    return ExecutionResultFlag.Success;
                 }
                 catch
                 {

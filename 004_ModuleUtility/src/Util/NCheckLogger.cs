@@ -105,17 +105,31 @@ namespace Module.Utility.Util
             if (!Directory.Exists(parentPath))
             {
                 DirectoryInfo parentDirectoryInfo = Directory.CreateDirectory(parentPath);
-                DirectorySecurity parentDirSecurity = parentDirectoryInfo.GetAccessControl();
-                parentDirSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
-                parentDirectoryInfo.SetAccessControl(parentDirSecurity);
+                try
+                {
+                    DirectorySecurity parentDirSecurity = parentDirectoryInfo.GetAccessControl();
+                    parentDirSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                    parentDirectoryInfo.SetAccessControl(parentDirSecurity);
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // No access control lists on this platform (Mono): the folder keeps its default rights.
+                }
             }
 
             if (!Directory.Exists(directoryName))
             {
                 DirectoryInfo directoryInfo = Directory.CreateDirectory(directoryName);
-                DirectorySecurity security = directoryInfo.GetAccessControl();
-                security.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
-                directoryInfo.SetAccessControl(security);
+                try
+                {
+                    DirectorySecurity security = directoryInfo.GetAccessControl();
+                    security.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
+                    directoryInfo.SetAccessControl(security);
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // No access control lists on this platform (Mono): the folder keeps its default rights.
+                }
             }
 
             return fullPath;

@@ -12,7 +12,7 @@ namespace Module.Utility.Util
         {
             try
             {
-                var serviceControllerList = ServiceController.GetServices().Where(s => s.ServiceName == "uMobileAccessService").ToList();
+                var serviceControllerList = ServiceController.GetServices().Where(s => s.ServiceName == "NCheckService").ToList();
                 if (serviceControllerList.Count > 0)
                 {
                     return serviceControllerList.First();

@@ -64,6 +64,51 @@ namespace Module.Utility.Util
         }
 
         /// <summary>
+        /// Gets the <see cref="NCheckLogger"/> of the <see cref="ModuleName.ControlPanel"/> module,
+        /// for callers that name no module.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static NCheckLogger GetLogger()
+        {
+            return GetLogger(ModuleName.ControlPanel);
+        }
+
+        /// <summary>
+        /// Logs the <see cref="Exception"/> as error with the logger of <see cref="GetLogger()"/>.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void LogException(Exception exception)
+        {
+            NCheckLogger logger = GetLogger();
+            if (logger != null)
+            {
+                logger.LogException(exception);
+            }
+        }
+
+        /// <summary>
+        /// Logs the message as info with the logger of <see cref="GetLogger()"/>.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void LogInfo(string message)
+        {
+            NCheckLogger logger = GetLogger();
+            if (logger != null)
+            {
+                logger.LogInfoMessage(message);
+            }
+        }
+
+        /// <summary>
+        /// Creates the logger used by the HID scanner settings ahead of their first message.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void InitializeHhidsimLogger()
+        {
+            GetLogger();
+        }
+
+        /// <summary>
         /// Gets the path of the log file location.
         /// </summary>
         /// <returns>

@@ -28,14 +28,21 @@ namespace Module.Utility.Util
 
                         // Get a DirectorySecurity object that represents the 
                         // current security settings.
-                        var identity = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                        bool hasAdd;
-                        var dirSec = dirInfo.GetAccessControl();
-                        var accessRule = new FileSystemAccessRule(identity,
-                            FileSystemRights.Modify,
-                            AccessControlType.Allow);
-                        dirSec.ModifyAccessRule(AccessControlModification.Add, accessRule, out hasAdd);
-                        dirInfo.SetAccessControl(dirSec);
+                        try
+                        {
+                            var identity = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                            bool hasAdd;
+                            var dirSec = dirInfo.GetAccessControl();
+                            var accessRule = new FileSystemAccessRule(identity,
+                                FileSystemRights.Modify,
+                                AccessControlType.Allow);
+                            dirSec.ModifyAccessRule(AccessControlModification.Add, accessRule, out hasAdd);
+                            dirInfo.SetAccessControl(dirSec);
+                        }
+                        catch (PlatformNotSupportedException)
+                        {
+                            // No access control lists on this platform (Mono): the folder keeps its default rights.
+                        }
                     }
 
                     if (!Directory.Exists(tempIdCheckServerFilesFolder))
@@ -45,15 +52,22 @@ namespace Module.Utility.Util
 
                         // Get a DirectorySecurity object that represents the 
                         // current security settings.
-                        var inheritEveryoneSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                        bool tempHasAdd;
-                        var tempDirSec = tempDirInfo.GetAccessControl();
-                        var tempAccessRule = new FileSystemAccessRule(inheritEveryoneSid, FileSystemRights.Modify,
-                            InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
-                            PropagationFlags.InheritOnly, AccessControlType.Allow);
+                        try
+                        {
+                            var inheritEveryoneSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                            bool tempHasAdd;
+                            var tempDirSec = tempDirInfo.GetAccessControl();
+                            var tempAccessRule = new FileSystemAccessRule(inheritEveryoneSid, FileSystemRights.Modify,
+                                InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
+                                PropagationFlags.InheritOnly, AccessControlType.Allow);
 
-                        tempDirSec.ModifyAccessRule(AccessControlModification.Add, tempAccessRule, out tempHasAdd);
-                        tempDirInfo.SetAccessControl(tempDirSec);
+                            tempDirSec.ModifyAccessRule(AccessControlModification.Add, tempAccessRule, out tempHasAdd);
+                            tempDirInfo.SetAccessControl(tempDirSec);
+                        }
+                        catch (PlatformNotSupportedException)
+                        {
+                            // No access control lists on this platform (Mono): the folder keeps its default rights.
+                        }
 
                         tempConfigFolderPath = tempIdCheckServerFilesFolder;
                     }
@@ -94,14 +108,21 @@ namespace Module.Utility.Util
 
                             // Get a DirectorySecurity object that represents the 
                             // current security settings.
-                            var identity = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                            bool hasAdd;
-                            var dirSec = dirInfo.GetAccessControl();
-                            var accessRule = new FileSystemAccessRule(identity,
-                                FileSystemRights.Modify,
-                                AccessControlType.Allow);
-                            dirSec.ModifyAccessRule(AccessControlModification.Add, accessRule, out hasAdd);
-                            dirInfo.SetAccessControl(dirSec);
+                            try
+                            {
+                                var identity = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                                bool hasAdd;
+                                var dirSec = dirInfo.GetAccessControl();
+                                var accessRule = new FileSystemAccessRule(identity,
+                                    FileSystemRights.Modify,
+                                    AccessControlType.Allow);
+                                dirSec.ModifyAccessRule(AccessControlModification.Add, accessRule, out hasAdd);
+                                dirInfo.SetAccessControl(dirSec);
+                            }
+                            catch (PlatformNotSupportedException)
+                            {
+                                // No access control lists on this platform (Mono): the folder keeps its default rights.
+                            }
                         }
 
                         if (!Directory.Exists(tempIdCheckServerFilesFolder))
@@ -111,17 +132,24 @@ namespace Module.Utility.Util
 
                             // Get a DirectorySecurity object that represents the 
                             // current security settings.
-                            var inheritEveryoneSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
-                            bool tempHasAdd;
-                            var tempDirSec = tempDirInfo.GetAccessControl();
-                            var tempAccessRule = new FileSystemAccessRule(inheritEveryoneSid,
-                                FileSystemRights.Modify,
-                                InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
-                                PropagationFlags.InheritOnly, AccessControlType.Allow);
+                            try
+                            {
+                                var inheritEveryoneSid = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
+                                bool tempHasAdd;
+                                var tempDirSec = tempDirInfo.GetAccessControl();
+                                var tempAccessRule = new FileSystemAccessRule(inheritEveryoneSid,
+                                    FileSystemRights.Modify,
+                                    InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit,
+                                    PropagationFlags.InheritOnly, AccessControlType.Allow);
 
-                            tempDirSec.ModifyAccessRule(AccessControlModification.Add, tempAccessRule,
-                                out tempHasAdd);
-                            tempDirInfo.SetAccessControl(tempDirSec);
+                                tempDirSec.ModifyAccessRule(AccessControlModification.Add, tempAccessRule,
+                                    out tempHasAdd);
+                                tempDirInfo.SetAccessControl(tempDirSec);
+                            }
+                            catch (PlatformNotSupportedException)
+                            {
+                                // No access control lists on this platform (Mono): the folder keeps its default rights.
+                            }
 
                             tempConfigFolderPath = tempIdCheckServerFilesFolder;
                         }

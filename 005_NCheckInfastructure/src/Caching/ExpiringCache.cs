@@ -61,8 +61,8 @@ namespace NCheck.Infastructure.Caching {
                     Thread.Sleep(2000);
                 }
                 catch (Exception ex) {
-                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Infastructure).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
-                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Infastructure).LogException(ex);
+                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
+                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
                 }
             }
         }
@@ -92,8 +92,8 @@ namespace NCheck.Infastructure.Caching {
                 }
             }
             catch (Exception e) {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Infastructure).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Infastructure).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
             }
             return result;
         }
@@ -118,8 +118,8 @@ namespace NCheck.Infastructure.Caching {
                 }
             }
             catch (Exception i) {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Infastructure).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Infastructure).LogException(i);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(i);
                 result = false;
             }
             return result;
@@ -135,8 +135,8 @@ namespace NCheck.Infastructure.Caching {
                 }
             }
             catch (Exception e) {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Infastructure).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Infastructure).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
             }
         }
 

@@ -23,7 +23,7 @@ namespace NCheck.Infastructure.Proxies
 				// request, so the header set below reaches this call only. Headers added here are
 				// dropped when the scope is disposed, which is why every call sets them again. The
 				// same pattern repeats in every method of this class.
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					// Reader lock: many calls may share the channel at once, but none runs while a
 					// writer holds the same lock. If the timeout passes, AcquireReaderLock throws
@@ -34,16 +34,16 @@ namespace NCheck.Infastructure.Proxies
 					{
 						// Must run before the header is built and before the remote call, inside
 						// both the scope and the lock.
-						f6D5ZUHj61();
-						// The header value is the two fields DEL5kMI0eb and p3r5jN7M31 put into a
+						ValidateChannel();
+						// The header value is the two fields _uname and _pwd put into a
 						// format string, encoded as UTF-8 and then as Base64. For example, the 3
 						// UTF-8 bytes of "a:b" become the 4 characters "YTpi". It is rebuilt on
 						// every call, so a change to either field takes effect on the next
 						// request.
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 						// Assigning to result before returning has no effect on a successful
 						// return, because the caller receives the service's object directly.
-						return result = AAU5mfaLka.GetAttachedIdPoliciesToUserGroup(userGroupId);
+						return result = _channel.GetAttachedIdPoliciesToUserGroup(userGroupId);
 					}
 					finally
 					{
@@ -72,16 +72,16 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					// The lock is taken inside the scope and released in the finally before the
 					// scope is disposed, so the scope always outlives the locked section.
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.AttachUsersToUserGroup(userGroupId, userIds);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.AttachUsersToUserGroup(userGroupId, userIds);
 					}
 					finally
 					{
@@ -108,14 +108,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.AttachUsersToUserGroupFlagged(userGroupId, restrictToOne, userIds);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.AttachUsersToUserGroupFlagged(userGroupId, restrictToOne, userIds);
 					}
 					finally
 					{
@@ -138,14 +138,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.DetachUsersFromUserGroup(userGroupId, userIds);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.DetachUsersFromUserGroup(userGroupId, userIds);
 					}
 					finally
 					{
@@ -172,14 +172,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<IList<ActiveUserView>> result = new NCheckServiceReturnValue<IList<ActiveUserView>>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.GetAttachedUsersToUserGroups(customerId, userGroupIds, startIndex, count, sortPorperty, updatedAfter, isDescending, loadImage);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.GetAttachedUsersToUserGroups(customerId, userGroupIds, startIndex, count, sortPorperty, updatedAfter, isDescending, loadImage);
 					}
 					finally
 					{
@@ -202,14 +202,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.GetAttachedUsersToUserGroupsByFilter(customerId, userGroupIds, filterField, value);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.GetAttachedUsersToUserGroupsByFilter(customerId, userGroupIds, filterField, value);
 					}
 					finally
 					{
@@ -236,14 +236,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.GetAttachedUsersCountToUserGroups(customerId, userGroupIds, loadImage);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.GetAttachedUsersCountToUserGroups(customerId, userGroupIds, loadImage);
 					}
 					finally
 					{
@@ -270,14 +270,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<User> result = new NCheckServiceReturnValue<User>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.GetUserByUserName(userName, userGroupIds, loadImage);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.GetUserByUserName(userName, userGroupIds, loadImage);
 					}
 					finally
 					{
@@ -300,14 +300,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<User> result = new NCheckServiceReturnValue<User>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.GetUserByEmpCode(empCode);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.GetUserByEmpCode(empCode);
 					}
 					finally
 					{
@@ -330,14 +330,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<IList<CustomerToUserGroupCustom>> result = new NCheckServiceReturnValue<IList<CustomerToUserGroupCustom>>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.GetCustomFieldsFromCustomerToUserGroup(customerId);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.GetCustomFieldsFromCustomerToUserGroup(customerId);
 					}
 					finally
 					{
@@ -360,14 +360,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.IsUniqueUserName(customerId, loginName);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.IsUniqueUserName(customerId, loginName);
 					}
 					finally
 					{
@@ -393,14 +393,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.IsUniqueRfid(customerId, userId, password);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.IsUniqueRfid(customerId, userId, password);
 					}
 					finally
 					{
@@ -427,14 +427,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.IsUniqueBarcode(customerId, userId, password);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.IsUniqueBarcode(customerId, userId, password);
 					}
 					finally
 					{
@@ -457,14 +457,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.IsUniqueUserCustomStringField1(stringField1Value, userGroupId);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.IsUniqueUserCustomStringField1(stringField1Value, userGroupId);
 					}
 					finally
 					{
@@ -487,14 +487,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<IList<TaskToUserGroupShedule>> result = new NCheckServiceReturnValue<IList<TaskToUserGroupShedule>>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.GetUserGroupToTaskShedule(customerId, taskId);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.GetUserGroupToTaskShedule(customerId, taskId);
 					}
 					finally
 					{
@@ -520,14 +520,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.SetUserGroupToTaskShedule(shedule);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.SetUserGroupToTaskShedule(shedule);
 					}
 					finally
 					{
@@ -554,14 +554,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueLong result = new NCheckServiceReturnValueLong();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)AAU5mfaLka))
+				using (new OperationContextScope((IContextChannel)(object)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						return result = AAU5mfaLka.PutUser(userId, entity);
+						ValidateChannel();
+						WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						return result = _channel.PutUser(userId, entity);
 					}
 					finally
 					{

@@ -29,7 +29,7 @@ namespace NCheck.Infastructure.Proxies
                 // the block. WebOperationContext.Current refers to that context, so headers
                 // written inside apply only to calls made in this block. Disposing the scope
                 // restores the previous context, so no headers carry over to the next call.
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     // This is a reader lock, so several proxy calls can use the channel at the
                     // same time. Each call still waits for any writer on _channelLock. If the
@@ -41,18 +41,18 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // Default headers must be added inside the scope and before the call, or
                         // they land on a different context and are not sent.
-                        AddDefaultHeaders();
+                        ValidateChannel();
                         // The header value is the Base64 text of the UTF-8 bytes of the formatted
-                        // DEL5kMI0eb and p3r5jN7M31 pair. Base64 turns every 3 bytes into 4
+                        // _uname and _pwd pair. Base64 turns every 3 bytes into 4
                         // characters, so a 9-byte string becomes 12 characters. Non-ASCII
                         // characters take 2 to 4 bytes each before encoding. The indexer replaces
                         // any value already set for the same name, so repeated calls never
                         // duplicate it.
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // The result object from the service replaces the local one. Arguments are
                         // passed through unchecked, and the service decides what null or unknown
                         // ids mean.
-                        result = AAU5mfaLka.DeleteUser(userId);
+                        result = _channel.DeleteUser(userId);
                     }
                     finally
                     {
@@ -83,16 +83,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<User> result = new NCheckServiceReturnValue<User>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     // Same reader-lock rule as DeleteUser: the lock is taken after the scope opens
                     // and released before the scope is disposed.
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
-                        result = AAU5mfaLka.GetUser(userId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
+                        result = _channel.GetUser(userId);
                     }
                     finally
                     {
@@ -118,16 +118,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // startIndex and count are sent unchecked. Negative or out-of-range values
                         // are handled only by the service.
-                        result = AAU5mfaLka.GetUserRange(startIndex, count);
+                        result = _channel.GetUserRange(startIndex, count);
                     }
                     finally
                     {
@@ -151,16 +151,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // The four flags are passed in order, so their order must match the
                         // service contract exactly. Swapping two bools would still compile.
-                        result = AAU5mfaLka.GetUserRangeWithParams(customerId, startIndex, count, loadStatus, loadImage, loadBlocked, loadDeleted);
+                        result = _channel.GetUserRangeWithParams(customerId, startIndex, count, loadStatus, loadImage, loadBlocked, loadDeleted);
                     }
                     finally
                     {
@@ -186,14 +186,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
-                        result = AAU5mfaLka.UserCount();
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
+                        result = _channel.UserCount();
                     }
                     finally
                     {
@@ -217,15 +217,15 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // Paging values and customerId go through unchanged, as in GetUserRange.
-                        result = AAU5mfaLka.GetUserRangeByCustomerId(customerId, startIndex, count);
+                        result = _channel.GetUserRangeByCustomerId(customerId, startIndex, count);
                     }
                     finally
                     {
@@ -250,14 +250,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
-                        result = AAU5mfaLka.GetUserCountByCustomerId(customerId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
+                        result = _channel.GetUserCountByCustomerId(customerId);
                     }
                     finally
                     {
@@ -283,15 +283,15 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // The image string is sent as given and is carried in the message body.
-                        result = AAU5mfaLka.CanAttachIdentificationRecord(customerId, userId, idRecordId, identificationValue, identificationType, image);
+                        result = _channel.CanAttachIdentificationRecord(customerId, userId, idRecordId, identificationValue, identificationType, image);
                     }
                     finally
                     {
@@ -315,16 +315,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue result = new NCheckServiceReturnValue();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // The records list is serialized as given. A null or empty list reaches
                         // the service without being checked.
-                        result = AAU5mfaLka.AttachIdentificationRecordsToUser(userId, records);
+                        result = _channel.AttachIdentificationRecordsToUser(userId, records);
                     }
                     finally
                     {
@@ -348,16 +348,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue result = new NCheckServiceReturnValue();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // Ids are sent as long values in list order, and duplicates are not
                         // removed here.
-                        result = AAU5mfaLka.DetachIdentificationRecordsFromUser(userId, identificationRecordIds);
+                        result = _channel.DetachIdentificationRecordsFromUser(userId, identificationRecordIds);
                     }
                     finally
                     {
@@ -381,16 +381,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue result = new NCheckServiceReturnValue();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // identificationType is sent as a raw int, and its meaning is defined by
                         // the service.
-                        result = AAU5mfaLka.DetachIdentificationTypeFromUser(userId, identificationType);
+                        result = _channel.DetachIdentificationTypeFromUser(userId, identificationType);
                     }
                     finally
                     {
@@ -414,16 +414,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<IdentificationRecord>> result = new NCheckServiceReturnValue<IList<IdentificationRecord>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // loadImages controls whether the service includes images, which can make
                         // replies much larger.
-                        result = AAU5mfaLka.GetAttachedIdentificationRecordsToUser(userId, loadImages);
+                        result = _channel.GetAttachedIdentificationRecordsToUser(userId, loadImages);
                     }
                     finally
                     {
@@ -447,15 +447,15 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserGroup>> result = new NCheckServiceReturnValue<IList<UserGroup>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // The user id is passed as given.
-                        result = AAU5mfaLka.GetAttachedUserGroupsToUser(userId);
+                        result = _channel.GetAttachedUserGroupsToUser(userId);
                     }
                     finally
                     {
@@ -479,16 +479,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<CustomerToUserCustom>> result = new NCheckServiceReturnValue<IList<CustomerToUserCustom>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // Only customerId is sent, and the fields are the ones that customer
                         // defines.
-                        result = AAU5mfaLka.GetCustomFieldsFromCustomerToUser(customerId);
+                        result = _channel.GetCustomFieldsFromCustomerToUser(customerId);
                     }
                     finally
                     {
@@ -514,14 +514,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
-                        result = AAU5mfaLka.CustomDeleteUser(customerId, userId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
+                        result = _channel.CustomDeleteUser(customerId, userId);
                     }
                     finally
                     {
@@ -547,16 +547,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<User> result = new NCheckServiceReturnValue<User>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // The password bytes are sent in the body as they are. This method does
                         // not hash or copy them.
-                        result = AAU5mfaLka.UserValidation(userName, password);
+                        result = _channel.UserValidation(userName, password);
                     }
                     finally
                     {
@@ -581,15 +581,15 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)AAU5mfaLka))
+                using(new OperationContextScope((IClientChannel)(object)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AddDefaultHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), DEL5kMI0eb, p3r5jN7M31))));
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[StringDecoder.Decode(0x25D4A)] = string.Format(StringDecoder.Decode(0x25D68), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(StringDecoder.Decode(0x25D7E), _uname, _pwd))));
                         // Unlike UserValidation, the password goes out here as a string.
-                        result = AAU5mfaLka.AttachPersonnelDeviceToUser(userId, password, deviceId);
+                        result = _channel.AttachPersonnelDeviceToUser(userId, password, deviceId);
                     }
                     finally
                     {

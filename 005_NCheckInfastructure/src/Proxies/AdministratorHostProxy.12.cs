@@ -2,7 +2,6 @@ using System.IdentityModel.Selectors;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Text;
-using NCheck.Core.Extensions;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
@@ -44,13 +43,13 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // This has to run after the scope is created and before the header is set,
                         // because the header assignment reads WebOperationContext.Current.
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
                         // Basic credentials are "user:password", encoded as UTF-8 and then Base64.
                         // For example, user "a" with password "b" gives "a:b", which becomes
                         // "YTpi", so the header is "Basic YTpi". A colon inside the user name
                         // would change where the server splits the two parts.
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         // The channel's returned object replaces the one created above. Any state
                         // set on the earlier object is therefore not carried over.
@@ -94,9 +93,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.MarkAttendanceFromDevice(userId, deviceId, biometric);
                     }
@@ -132,9 +131,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetLogReportWithLocation(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
                     }
@@ -170,9 +169,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetLogReportWithLocationCount(customerId, taskId, userId, userGroupId, start, end);
                     }
@@ -208,9 +207,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetRawEventReportForUser(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
                     }
@@ -245,9 +244,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetRawEventReportRowCountForUser(customerId, taskId, userId, userGroupId, start, end);
                     }
@@ -282,9 +281,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetDailyAttendanceReportForUser(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
                     }
@@ -319,9 +318,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetDailyWorkSheetReportForUser(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
                     }
@@ -352,9 +351,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetDailyAttendanceReportRowCountForUser(customerId, taskId, userId, userGroupId, start, end);
                     }
@@ -385,9 +384,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetDailyWorkSheetReportRowCountForUser(customerId, taskId, userId, userGroupId, start, end);
                     }
@@ -423,9 +422,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetDailyAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end, startIndex, count);
                     }
@@ -461,9 +460,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetDailyWorkSheetReportForAllUsers(customerId, userGroupId, taskId, start, end, startIndex, count);
                     }
@@ -498,9 +497,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetDailyAttendanceReportRowCountForAllUsers(customerId, userGroupId, taskId, start, end);
                     }
@@ -535,9 +534,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetDailyWorkSheetReportRowCountForAllUsers(customerId, userGroupId, taskId, start, end);
                     }
@@ -573,9 +572,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetWeeklyAttendanceReportForUser(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
                     }
@@ -610,9 +609,9 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        InitializeWebOperationContext();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _userName, _password))));
+                        WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
 
                         result = _channel.GetWeeklyAttendanceReportRowCountForUser(customerId, taskId, userId, userGroupId, start, end);
                     }

@@ -30,9 +30,9 @@ namespace NCheck.Infastructure.Proxies
             {
                 // The outgoing HTTP headers set below belong to this scope and apply only to the
                 // call made inside it. Setting them outside the scope would leave them off the
-                // request. The cast throws if AAU5mfaLka does not implement IContextChannel, and
+                // request. The cast throws if _channel does not implement IContextChannel, and
                 // the catch below turns that into an error result.
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     // This is a reader lock, so any number of proxy calls can share the channel at
                     // once while holders of the writer lock are excluded. If the timeout expires,
@@ -44,9 +44,9 @@ namespace NCheck.Infastructure.Proxies
                         // Session headers go on first and the Authorization header after, both
                         // before the call. Reordering so either comes after the call would send
                         // the request without them.
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         // The Basic credential is Base64 of the UTF-8 bytes of
-                        // "DEL5kMI0eb:p3r5jN7M31". For example, name "a" and password "b" give
+                        // "_uname:_pwd". For example, name "a" and password "b" give
                         // "a:b", then bytes 61 3A 62, then "Basic YTpi". A colon inside the name
                         // would shift where the server splits the pair. The header is rebuilt on
                         // every call because each scope starts with empty headers.
@@ -54,13 +54,13 @@ namespace NCheck.Infastructure.Proxies
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
                         // The paged rows are startIndex and count, and
                         // GetWeeklyAttendanceReportRowCountForAllUsers with the same filters gives
                         // the total to page against. The arguments are passed through in the same
                         // order the service declares.
-                        toReturn = AAU5mfaLka.GetWeeklyAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end, startIndex, count);
+                        toReturn = _channel.GetWeeklyAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -92,19 +92,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
-                        toReturn = AAU5mfaLka.GetWeeklyAttendanceReportRowCountForAllUsers(customerId, userGroupId, taskId, start, end);
+                        toReturn = _channel.GetWeeklyAttendanceReportRowCountForAllUsers(customerId, userGroupId, taskId, start, end);
                     }
                     finally
                     {
@@ -132,21 +132,21 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
                         // The order taskId, userId, userGroupId matches this method's own
                         // signature, not the all-users methods.
-                        toReturn = AAU5mfaLka.GetMonthlyAttendanceReportForUser(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
+                        toReturn = _channel.GetMonthlyAttendanceReportForUser(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -173,19 +173,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
-                        toReturn = AAU5mfaLka.GetMonthlyAttendanceReportRowCountForUser(customerId, taskId, userId, userGroupId, start, end);
+                        toReturn = _channel.GetMonthlyAttendanceReportRowCountForUser(customerId, taskId, userId, userGroupId, start, end);
                     }
                     finally
                     {
@@ -211,19 +211,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
-                        toReturn = AAU5mfaLka.GetMonthlyAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end, startIndex, count);
+                        toReturn = _channel.GetMonthlyAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -249,19 +249,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
-                        toReturn = AAU5mfaLka.GetMonthlyAttendanceReportRowCountForAllUsers(customerId, userGroupId, taskId, start, end);
+                        toReturn = _channel.GetMonthlyAttendanceReportRowCountForAllUsers(customerId, userGroupId, taskId, start, end);
                     }
                     finally
                     {
@@ -288,19 +288,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
-                        toReturn = AAU5mfaLka.GetCustomAttendanceReportForUser(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
+                        toReturn = _channel.GetCustomAttendanceReportForUser(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -326,19 +326,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
-                        toReturn = AAU5mfaLka.GetCustomAttendanceReportRowCountForUser(customerId, taskId, userId, userGroupId, start, end);
+                        toReturn = _channel.GetCustomAttendanceReportRowCountForUser(customerId, taskId, userId, userGroupId, start, end);
                     }
                     finally
                     {
@@ -364,19 +364,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
-                        toReturn = AAU5mfaLka.GetCustomAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end, startIndex, count);
+                        toReturn = _channel.GetCustomAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -402,19 +402,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
 
-                        toReturn = AAU5mfaLka.GetCustomAttendanceReportRowCountForAllUsers(customerId, userGroupId, taskId, start, end);
+                        toReturn = _channel.GetCustomAttendanceReportRowCountForAllUsers(customerId, userGroupId, taskId, start, end);
                     }
                     finally
                     {
@@ -443,20 +443,20 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
                         // Here the call follows the header lines directly. It must still stay
                         // inside the scope and the lock.
-                        toReturn = AAU5mfaLka.InitSession(request);
+                        toReturn = _channel.InitSession(request);
                     }
                     finally
                     {
@@ -483,18 +483,18 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        toReturn = AAU5mfaLka.PerformHeartBeat(request);
+                        string.Format("{0}:{1}", _uname, _pwd))));
+                        toReturn = _channel.PerformHeartBeat(request);
                     }
                     finally
                     {
@@ -523,18 +523,18 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        toReturn = AAU5mfaLka.SendTestEmail(customerId, smtpAddress, smtpPort, smtpLoginName, smtpPassword, fromAddress, toAddress, enableSsl);
+                        string.Format("{0}:{1}", _uname, _pwd))));
+                        toReturn = _channel.SendTestEmail(customerId, smtpAddress, smtpPort, smtpLoginName, smtpPassword, fromAddress, toAddress, enableSsl);
                     }
                     finally
                     {
@@ -561,19 +561,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        string.Format("{0}:{1}", _uname, _pwd))));
                         // locLat and locLon are strings and are forwarded without parsing.
-                        toReturn = AAU5mfaLka.SelfEnroll(customerId, deviceId, deviceCode, timeStamp, knownUserData, idData, locLat, locLon, address);
+                        toReturn = _channel.SelfEnroll(customerId, deviceId, deviceCode, timeStamp, knownUserData, idData, locLat, locLon, address);
                     }
                     finally
                     {
@@ -600,18 +600,18 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        toReturn = AAU5mfaLka.SelfEnrollWithIdType(customerId, deviceId, deviceCode, timeStamp, knownUserData, idType, idData, locLat, locLon, address, locAlt);
+                        string.Format("{0}:{1}", _uname, _pwd))));
+                        toReturn = _channel.SelfEnrollWithIdType(customerId, deviceId, deviceCode, timeStamp, knownUserData, idType, idData, locLat, locLon, address, locAlt);
                     }
                     finally
                     {
@@ -638,18 +638,18 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachHeaderInformation();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                         string.Format("Basic {0}",
                         Convert.ToBase64String(
                         Encoding.UTF8.GetBytes(
-                        string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        toReturn = AAU5mfaLka.VerifyUser(customerId, deviceId, deviceCode, userId, timeStamp, knownUserData, idData, locLat, locLon, address, locAlt);
+                        string.Format("{0}:{1}", _uname, _pwd))));
+                        toReturn = _channel.VerifyUser(customerId, deviceId, deviceCode, userId, timeStamp, knownUserData, idData, locLat, locLon, address, locAlt);
                     }
                     finally
                     {

@@ -30,7 +30,7 @@ namespace NCheck.Infastructure.Proxies
                 // The scope makes this call's operation context current, so the header written
                 // below applies to this request only. Without it, WebOperationContext.Current
                 // would not belong to this channel's call.
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     // The reader lock lets many calls share the channel at once while keeping out
                     // any holder of the writer lock. A timeout throws before the try block and is
@@ -40,7 +40,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // The channel is opened after the lock is taken, so opening and sending
                         // happen under the same lock.
-                        _OpenChannel();
+                        ValidateChannel();
                         // The authorization header is rebuilt on every call from the two stored
                         // credential fields. A credential change made by UserGroupRoleBasedLogin
                         // therefore takes effect on the next request without any other refresh.
@@ -49,9 +49,9 @@ namespace NCheck.Infastructure.Proxies
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.SyncEventLogs(customerId, deviceId, deviceCode, dbGuid, records);
+                        result = _channel.SyncEventLogs(customerId, deviceId, deviceCode, dbGuid, records);
                     }
                     finally
                     {
@@ -86,20 +86,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<List<SyncEventData>> result = new NCheckServiceReturnValue<List<SyncEventData>>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.SyncOfflineEventLogs(customerId, deviceId, deviceCode, dbGuid, records);
+                        result = _channel.SyncOfflineEventLogs(customerId, deviceId, deviceCode, dbGuid, records);
                     }
                     finally
                     {
@@ -128,20 +128,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.SetOfflineId(customerId, deviceId, dbGuid);
+                        result = _channel.SetOfflineId(customerId, deviceId, dbGuid);
                     }
                     finally
                     {
@@ -171,29 +171,29 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData> result = new NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
                         // The credentials stored here go out in the header of later calls, not
                         // this one, because this call's header is already set.
-                        result = AAU5mfaLka.UserGroupRoleBasedLogin(customerId, deviceCode, role, timeStamp, knownUserData, idData);
+                        result = _channel.UserGroupRoleBasedLogin(customerId, deviceCode, role, timeStamp, knownUserData, idData);
 
                         // If the service returns Success with a null ReturnValue, reading Status
                         // throws. HandleException then receives the service's own result object,
                         // because result was already assigned.
                         if (result != null
-                            && result.Code == ReturnCode.Success
-                            && result.ReturnValue.Status == UserGroupRoleBasedLoginStatusCode.OfflineIdRequest)
+                            && result.Code == ReturnCode.Ok
+                            && result.ReturnValue.Status == UserGroupRoleBasedLoginStatusCode.DeviceNotFound)
                         {
                             // get login credentials to use for set offline device id
                             foreach (var id in idData)
@@ -201,20 +201,20 @@ namespace NCheck.Infastructure.Proxies
                                 // Only the first Username or RMSShortToken entry in idData counts,
                                 // in list order, and later entries are ignored. If neither type is
                                 // present, the stored credentials stay unchanged.
-                                if (id.IdType == IdentificationType.Username)
+                                if (id.IdType == IdentificationType.UserName)
                                 {
-                                    DEL5kMI0eb = PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(1832);
+                                    _uname = PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(1832);
                                     // The identification bytes are decoded as UTF-8 so they can
                                     // serve as the secret part of the basic credential string.
-                                    p3r5jN7M31 = Encoding.UTF8.GetString(id.IdentificationValue);
+                                    _pwd = Encoding.UTF8.GetString(id.IdentificationValue);
                                     break;
                                 }
-                                else if (id.IdType == IdentificationType.RMSShortToken)
+                                else if (id.IdType == IdentificationType.Password)
                                 {
                                     // A short token replaces the stored credentials in the same
                                     // way as a username, but with a different fixed first part.
-                                    DEL5kMI0eb = PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(54722);
-                                    p3r5jN7M31 = Encoding.UTF8.GetString(id.IdentificationValue);
+                                    _uname = PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(54722);
+                                    _pwd = Encoding.UTF8.GetString(id.IdentificationValue);
                                     break;
                                 }
                             }
@@ -246,20 +246,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.MatchUser(customerId, deviceCode, idData, errorModaltiyAdd);
+                        result = _channel.MatchUser(customerId, deviceCode, idData, errorModaltiyAdd);
                     }
                     finally
                     {
@@ -288,20 +288,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.IsDuplicateModality(customerId, deviceCode, userId, idData, errorModaltiyAdd);
+                        result = _channel.IsDuplicateModality(customerId, deviceCode, userId, idData, errorModaltiyAdd);
                     }
                     finally
                     {
@@ -332,20 +332,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<ErrorModality>> result = new NCheckServiceReturnValue<IList<ErrorModality>>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.GetSimillarToUserErrorModalityRangeByCustomerId(customerId, userId, idType, startIndex, count);
+                        result = _channel.GetSimillarToUserErrorModalityRangeByCustomerId(customerId, userId, idType, startIndex, count);
                     }
                     finally
                     {
@@ -376,20 +376,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<ImportUserStats> result = new NCheckServiceReturnValue<ImportUserStats>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.UploadUserList(input);
+                        result = _channel.UploadUserList(input);
                     }
                     finally
                     {
@@ -419,20 +419,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.GetMissingWorkEndCalculationMethod(customerId);
+                        result = _channel.GetMissingWorkEndCalculationMethod(customerId);
                     }
                     finally
                     {
@@ -459,20 +459,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue result = new NCheckServiceReturnValue();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.SetMissingWorkEndCalculationMethod(customerId, calculationMethod);
+                        result = _channel.SetMissingWorkEndCalculationMethod(customerId, calculationMethod);
                     }
                     finally
                     {
@@ -502,20 +502,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.ReArrangeTaskStartTime(startTime, taskStartSeconds, taskId);
+                        result = _channel.ReArrangeTaskStartTime(startTime, taskStartSeconds, taskId);
                     }
                     finally
                     {
@@ -545,20 +545,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.ClearIdentificationRecords(userId);
+                        result = _channel.ClearIdentificationRecords(userId);
                     }
                     finally
                     {
@@ -590,20 +590,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<EventLogViewWithData>> result = new NCheckServiceReturnValue<IList<EventLogViewWithData>>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.GetRawEventLogViewWithDataRange(
+                        result = _channel.GetRawEventLogViewWithDataRange(
                             customerId, taskId, userId, userGroupId,
                             showOnlyErrors, showDeleted, from, to, startIndex, count);
                     }
@@ -632,20 +632,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueLong result = new NCheckServiceReturnValueLong();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.PutPairedPeripheral(deviceId, peripheral);
+                        result = _channel.PutPairedPeripheral(deviceId, peripheral);
                     }
                     finally
                     {
@@ -673,20 +673,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<PeripheralPair>> result = new NCheckServiceReturnValue<IList<PeripheralPair>>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.GetPairedPeripherals(deviceId);
+                        result = _channel.GetPairedPeripherals(deviceId);
                     }
                     finally
                     {
@@ -716,20 +716,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        _OpenChannel();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)
                         ] = String.Format(
                             PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984),
                             Convert.ToBase64String(Encoding.UTF8.GetBytes(
-                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                            string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        result = AAU5mfaLka.SetDeviceConnected(deviceId, isConnected);
+                        result = _channel.SetDeviceConnected(deviceId, isConnected);
                     }
                     finally
                     {

@@ -27,7 +27,7 @@ namespace NCheck.Infastructure.Proxies
 				// Headers set inside it apply only to calls made on this channel while the scope
 				// is open, and disposing it at the end of the using block drops them. The next
 				// call has to add its header again.
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					// A reader lock lets several proxy calls use the shared channel at once while
 					// still excluding any holder of the writer lock. If the lock cannot be taken
@@ -39,14 +39,14 @@ namespace NCheck.Infastructure.Proxies
 						// This runs inside the lock and before the header is written, so it
 						// finishes before the outgoing request is built. Keep that order in every
 						// method.
-						f6D5ZUHj61();
-						// The header value is rebuilt on each call from DEL5kMI0eb and p3r5jN7M31,
+						ValidateChannel();
+						// The header value is rebuilt on each call from _uname and _pwd,
 						// so a change to either field takes effect on the next call. The formatted
 						// pair is UTF-8 encoded before Base64. ASCII characters take one byte each
 						// and other characters take two to four. Every 3 bytes become 4 Base64
 						// characters, so a 10-byte string becomes 16 characters including padding.
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.GetUseSeperatePasswordForWebUi(customerId);
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.GetUseSeperatePasswordForWebUi(customerId);
 					}
 					finally
 					{
@@ -79,14 +79,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.SetUseSeperatePasswordForWebUi(customerId, value);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.SetUseSeperatePasswordForWebUi(customerId, value);
 					}
 					finally
 					{
@@ -108,14 +108,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.GetHasSeperatePasswordForWebUi(customerId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.GetHasSeperatePasswordForWebUi(customerId);
 					}
 					finally
 					{
@@ -140,14 +140,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.DetachWebUiPassword(customerId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.DetachWebUiPassword(customerId);
 					}
 					finally
 					{
@@ -173,14 +173,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueString result = new NCheckServiceReturnValueString();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.GetDatabaseVersion(customerId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.GetDatabaseVersion(customerId);
 					}
 					finally
 					{
@@ -202,14 +202,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueString result = new NCheckServiceReturnValueString();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.GetDatabaseGuid(customerId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.GetDatabaseGuid(customerId);
 					}
 					finally
 					{
@@ -235,14 +235,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.DeleteAllUsers(customerId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.DeleteAllUsers(customerId);
 					}
 					finally
 					{
@@ -267,14 +267,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.DeleteAllIdentificationRecords(customerId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.DeleteAllIdentificationRecords(customerId);
 					}
 					finally
 					{
@@ -300,14 +300,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.SetDatabaseGuid(guid);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.SetDatabaseGuid(guid);
 					}
 					finally
 					{
@@ -338,14 +338,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.ReArrangeDay(customerId, userId, day);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.ReArrangeDay(customerId, userId, day);
 					}
 					finally
 					{
@@ -370,14 +370,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<List<GeoLocation>> result = new NCheckServiceReturnValue<List<GeoLocation>>();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.LoadRestrictedLocations(customerId, userGroupId, userId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.LoadRestrictedLocations(customerId, userGroupId, userId);
 					}
 					finally
 					{
@@ -399,14 +399,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<List<GeoLocationHistoryImpl>> result = new NCheckServiceReturnValue<List<GeoLocationHistoryImpl>>();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.LoadLocationsFromHistory(customerId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.LoadLocationsFromHistory(customerId);
 					}
 					finally
 					{
@@ -431,14 +431,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.AttachLocationRestrictionsFromHistory(customerId, userGroupId, userId, locationIds);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.AttachLocationRestrictionsFromHistory(customerId, userGroupId, userId, locationIds);
 					}
 					finally
 					{
@@ -463,14 +463,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-                        result = AAU5mfaLka.RemoveRestrictedLocations(customerId, userGroupId, userId, locationId);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+                        result = _channel.RemoveRestrictedLocations(customerId, userGroupId, userId, locationId);
 					}
 					finally
 					{
@@ -499,14 +499,14 @@ namespace NCheck.Infastructure.Proxies
 			// differs.
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						AAU5mfaLka.SetImageLogPath(logImagesPath);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						_channel.SetImageLogPath(logImagesPath);
 					}
 					finally
 					{
@@ -529,14 +529,14 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+				using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
 					{
-						f6D5ZUHj61();
-						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-						result = AAU5mfaLka.AttachUserGroupToShiftByName(customerId, taskName, userGroup, sheduleString);
+						ValidateChannel();
+						System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+						result = _channel.AttachUserGroupToShiftByName(customerId, taskName, userGroup, sheduleString);
 					}
 					finally
 					{
@@ -566,14 +566,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserProductivityDetailsView>> result = new NCheckServiceReturnValue<IList<UserProductivityDetailsView>>();
             try
             {
-                using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
-                        System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-                        result = AAU5mfaLka.GetProductivityReport(customerId, taskId, userId, userGroupId, start, end, startIndex, count, earlyArrivalMax, lateDepartureMax, isFlexibleHour, averageBy);
+                        ValidateChannel();
+                        System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+                        result = _channel.GetProductivityReport(customerId, taskId, userId, userGroupId, start, end, startIndex, count, earlyArrivalMax, lateDepartureMax, isFlexibleHour, averageBy);
                     }
                     finally
                     {
@@ -598,14 +598,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<List<GeoLocation>> result = new NCheckServiceReturnValue<List<GeoLocation>>();
             try
             {
-                using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (System.ServiceModel.OperationContextScope ocs = new System.ServiceModel.OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
-                        System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
-                        result = AAU5mfaLka.LoadAllRestrictedLocationsForUser(customerId, userId, deviceCode);
+                        ValidateChannel();
+                        System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
+                        result = _channel.LoadAllRestrictedLocationsForUser(customerId, userId, deviceCode);
                     }
                     finally
                     {

@@ -6,25 +6,14 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Text;
 using NCheck.Core;
-using NCheck.Core.Constants;
-using NCheck.Core.Events;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
-using NCheck.Core.Repository;
 using NCheck.Core.Services;
 using NCheck.Infastructure;
-using NCheck.Core.Utility;
-using Module.Utility.IO;
 using Neurotec.Biometrics;
 using Neurotec.Biometrics.Client;
 using System.Net.NetworkInformation;
 using log4net;
-using NCheck.Infastructure.RestService.Services;
-using NCheck.Infastructure.RestService.Serializers;
-using NCheck.Infastructure.RestService.Helpers;
-using NCheck.Infrastructure.SyncService;
-using NCheck.Infastructure.Adapters.FaceReader;
-using NCheck.Infastructure.Adapters;
 
 
 namespace NCheck.Infastructure.Proxies
@@ -48,7 +37,7 @@ namespace NCheck.Infastructure.Proxies
                 // this scope is open. A header set outside the scope would not travel with the
                 // call. Disposing the scope afterwards keeps the header from carrying over to a
                 // later call on the same channel.
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     // This is a reader lock, so many proxy calls can share the channel at once,
                     // and a writer lock taken elsewhere waits for them. If the timeout passes,
@@ -59,14 +48,14 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // setCredentials runs before the header is built, so the header below
                         // reads the credential fields as they stand after this call.
-                        this.setCredentials();
+                        this.ValidateChannel();
                         // The header value is the formatted credential string, encoded as UTF-8
                         // bytes and then Base64. For example, the two bytes of "ab" become "YWI=".
                         // Non-ASCII characters take more than one byte each before encoding.
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
                         // This call is the only thing that replaces retVal. If it throws, retVal
                         // keeps the freshly constructed default.
-                        retVal = this.AAU5mfaLka.PutEventDescription(eventId, description);
+                        retVal = this._channel.PutEventDescription(eventId, description);
                     }
                     finally
                     {
@@ -101,17 +90,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
                         // The auth header sent with this login is built from the proxy's stored
                         // credentials, not from knownUserData or idData.
-                        retVal = this.AAU5mfaLka.WebAdminLogin(customerId, deviceCode, role, timeStamp, knownUserData, idData);
+                        retVal = this._channel.WebAdminLogin(customerId, deviceCode, role, timeStamp, knownUserData, idData);
                     }
                     finally
                     {
@@ -139,15 +128,15 @@ namespace NCheck.Infastructure.Proxies
                 = new NCheck.Core.Model.NCheckServiceReturnValue<ActiveUserView>();
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetUserWithInfo(userName, deviceCode, loadRestrictedLocations);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetUserWithInfo(userName, deviceCode, loadRestrictedLocations);
                     }
                     finally
                     {
@@ -174,15 +163,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.AttachUsersToUserGroupByName(userGroupName, userNames);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.AttachUsersToUserGroupByName(userGroupName, userNames);
                     }
                     finally
                     {
@@ -211,15 +200,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.PutReportSchedule(scheduleId, entity);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.PutReportSchedule(scheduleId, entity);
                     }
                     finally
                     {
@@ -247,15 +236,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.DeleteReportSchedule(scheduleId);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.DeleteReportSchedule(scheduleId);
                     }
                     finally
                     {
@@ -283,15 +272,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetReportSchedules(customerId, startIndex, count);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetReportSchedules(customerId, startIndex, count);
                     }
                     finally
                     {
@@ -319,15 +308,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.SaveProfileImageSize(customerId, sizeIndex);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.SaveProfileImageSize(customerId, sizeIndex);
                     }
                     finally
                     {
@@ -353,15 +342,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetProfileImageSize(customerId);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetProfileImageSize(customerId);
                     }
                     finally
                     {
@@ -390,17 +379,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
                         // start and end are forwarded with their DateTime Kind intact. Their
                         // meaning as local or UTC time is settled beyond this proxy.
-                        retVal = this.AAU5mfaLka.GetAbsenteeReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
+                        retVal = this._channel.GetAbsenteeReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -428,15 +417,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetAbsenteeReportRowCount(customerId, userId, userGroupId, taskId, start, end);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetAbsenteeReportRowCount(customerId, userId, userGroupId, taskId, start, end);
                     }
                     finally
                     {
@@ -462,15 +451,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetLateCheckoutReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetLateCheckoutReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -498,15 +487,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetLateCheckoutReportRowCount(customerId, userId, userGroupId, taskId, start, end);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetLateCheckoutReportRowCount(customerId, userId, userGroupId, taskId, start, end);
                     }
                     finally
                     {
@@ -533,15 +522,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetLateCheckinReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetLateCheckinReport(customerId, userId, userGroupId, taskId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -567,15 +556,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetLateCheckinReportRowCount(customerId, userId, userGroupId, taskId, start, end);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetLateCheckinReportRowCount(customerId, userId, userGroupId, taskId, start, end);
                     }
                     finally
                     {
@@ -606,15 +595,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetEventLogImages(customerId, userId, shiftId, from, to, startIndex, count);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetEventLogImages(customerId, userId, shiftId, from, to, startIndex, count);
                     }
                     finally
                     {
@@ -645,15 +634,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
 
                     try
                     {
-                        this.setCredentials();
-                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        retVal = this.AAU5mfaLka.GetDeviceBySerialPort(deviceId, comPort);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[NCheckMessageHeaders.NCheckAuthKey] = string.Format(NCheckMessageHeaders.NCheckAuthValue, Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(NCheckMessageHeaders.NCheckAuthCredentialsFormat, this._uname, this._pwd))));
+                        retVal = this._channel.GetDeviceBySerialPort(deviceId, comPort);
                     }
                     finally
                     {

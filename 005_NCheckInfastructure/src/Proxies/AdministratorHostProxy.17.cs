@@ -6,7 +6,6 @@ using System.Text;
 using AutoMapper;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
-using NCheck.Core.Services.Dto;
 
 namespace NCheck.Infastructure.Proxies
 {
@@ -31,7 +30,7 @@ namespace NCheck.Infastructure.Proxies
                 // this using block, or the header would attach to a different context. The cast
                 // throws if the channel object is not an IContextChannel. The catch below then
                 // handles that, and the default result is returned.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     // This takes the shared channel lock in reader mode, so several proxy calls
                     // may run at once. If the timeout passes, this throws before the try is
@@ -41,7 +40,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // This runs before each request, after the lock is taken and before the
                         // header is built.
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         // The Basic credential is rebuilt on every call from the current stored
                         // pair, so a change to either member applies from the next request on.
                         // Base64 turns every 3 UTF-8 bytes into 4 characters. For example, a
@@ -49,8 +48,8 @@ namespace NCheck.Infastructure.Proxies
                         // characters with padding.
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                             string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.GetPeripheralByDeviceAndHardwareId(deviceId, hardwareId));
+                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.GetPeripheralByDeviceAndHardwareId(deviceId, hardwareId));
                     }
                     finally
                     {
@@ -82,18 +81,18 @@ namespace NCheck.Infastructure.Proxies
             var itemToReturn = new NCheckServiceReturnValueBool();
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     // The same reader-lock rule applies here: a timeout throws before the try, and
                     // no release follows.
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                             string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.GetUseEmptyAdminPassword(customerId));
+                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.GetUseEmptyAdminPassword(customerId));
                     }
                     finally
                     {
@@ -123,7 +122,7 @@ namespace NCheck.Infastructure.Proxies
             var itemToReturn = new NCheckServiceReturnValue();
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     // This lock covers the credential update below as well as the call. Other
                     // calls share only reader mode, so the members may change while another
@@ -131,28 +130,28 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                             string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
+                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
                         // The service call goes out with the credentials held before the change.
                         // The stored pair is replaced only afterwards, so this request still
                         // authenticates with the old password.
-                        itemToReturn = (AAU5mfaLka.SetUseEmptyAdminPassword(customerId, usePassword, newPasswordRecord));
+                        itemToReturn = (_channel.SetUseEmptyAdminPassword(customerId, usePassword, newPasswordRecord));
                         // The stored credentials change only when a result came back, its code is
                         // Ok and the new record is a PIN. Any other identification type, or a
                         // failed call, leaves later requests on the previous credentials.
                         if (itemToReturn != null && itemToReturn.Code == ReturnCode.Ok
-                            && newPasswordRecord.IdType == IdentificationType.Pin)
+                            && newPasswordRecord.IdType == IdentificationType.PinPad)
                         {
                             // From here on, every call from this proxy builds its authorization
                             // header from this fixed name and the new PIN, because the header is
                             // rebuilt from these two members on each request.
-                            DEL5kMI0eb = "Admin";
+                            _uname = "Admin";
                             // The PIN bytes are decoded as UTF-8, the same encoding the header
                             // code uses to turn the login string back into bytes. A PIN therefore
                             // goes out byte for byte as the service received it.
-                            p3r5jN7M31 = Encoding.UTF8.GetString(newPasswordRecord.IdentificationValue);
+                            _pwd = Encoding.UTF8.GetString(newPasswordRecord.IdentificationValue);
                         }
                     }
                     finally
@@ -183,18 +182,18 @@ namespace NCheck.Infastructure.Proxies
             var itemToReturn = new NCheckServiceReturnValueLong();
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     // The lock, header and call sequence matches the other operations. The header
                     // must be written after the scope exists and before the call.
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                             string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.PutSchedule(customerId, scheduleId, entity));
+                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.PutSchedule(customerId, scheduleId, entity));
                     }
                     finally
                     {
@@ -223,16 +222,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                             string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.DeleteSchedule(customerId, scheduleId));
+                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.DeleteSchedule(customerId, scheduleId));
                     }
                     finally
                     {
@@ -261,16 +260,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                             string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.GetSchedule(scheduleId));
+                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.GetSchedule(scheduleId));
                     }
                     finally
                     {
@@ -299,16 +298,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                             string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.GetScheduleRange(startIndex, count, loadExpired));
+                                          Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.GetScheduleRange(startIndex, count, loadExpired));
                     }
                     finally
                     {
@@ -339,16 +338,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                            string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                         Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.PutScheduleItem(customerId, scheduleItemId, entity));
+                                         Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.PutScheduleItem(customerId, scheduleItemId, entity));
                     }
                     finally
                     {
@@ -376,16 +375,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                                 string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                              Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.DeleteScheduleItem(customerId, scheduleItemId));
+                                              Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.DeleteScheduleItem(customerId, scheduleItemId));
                     }
                     finally
                     {
@@ -414,16 +413,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                                string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.GetScheduleItem(scheduleItemId));
+                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.GetScheduleItem(scheduleItemId));
                     }
                     finally
                     {
@@ -452,16 +451,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                                string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.GetScheduleItemsRange(startIndex, count, scheduleId, cycleNumber, dayNumber, userId, userGrpId, shiftId));
+                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.GetScheduleItemsRange(startIndex, count, scheduleId, cycleNumber, dayNumber, userId, userGrpId, shiftId));
                     }
                     finally
                     {
@@ -490,16 +489,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                                string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.PutOfflinePeripheral(peripheralId, deviceId, peripheral));
+                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.PutOfflinePeripheral(peripheralId, deviceId, peripheral));
                     }
                     finally
                     {
@@ -528,16 +527,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                                string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.DeleteAllDevices(customerId));
+                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.DeleteAllDevices(customerId));
                     }
                     finally
                     {
@@ -566,16 +565,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                               string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                            Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.LoadAttachedDevices(customerId, userGroupId, userId));
+                                            Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.LoadAttachedDevices(customerId, userGroupId, userId));
                     }
                     finally
                     {
@@ -604,16 +603,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                                string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.AttachDevicesToUserGroup(customerId, userGroupId, deviceIds));
+                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.AttachDevicesToUserGroup(customerId, userGroupId, deviceIds));
                     }
                     finally
                     {
@@ -642,16 +641,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                                string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.DettachDevicesFromUserGroup(userGroupId, deviceIds));
+                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.DettachDevicesFromUserGroup(userGroupId, deviceIds));
                     }
                     finally
                     {
@@ -680,16 +679,16 @@ namespace NCheck.Infastructure.Proxies
             try
             {
                 // The scope, lock and header order is the same as in the other operations.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        PreProhibitedScreenshot();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[Binding.AUTHORIZATION_HEADERNAME] =
                                string.Format(Binding.BASIC_AUTHORIZATION_HTTPHEADER,
-                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, DEL5kMI0eb, p3r5jN7M31))));
-                        itemToReturn = (AAU5mfaLka.DeleteOfflineEventLog(lastSyncId));
+                                             Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(Binding.LOGINDATA_FORMATTER, _uname, _pwd))));
+                        itemToReturn = (_channel.DeleteOfflineEventLog(lastSyncId));
                     }
                     finally
                     {
@@ -708,5 +707,13 @@ namespace NCheck.Infastructure.Proxies
         }
 
         #endregion
+    }
+    // The Authorization header parts this file reads; file-local, as System.ServiceModel.Channels.Binding
+    // is the Binding the other proxy files mean.
+    file static class Binding
+    {
+        public const string AUTHORIZATION_HEADERNAME = "Authorization";
+        public const string BASIC_AUTHORIZATION_HTTPHEADER = "Basic {0}";
+        public const string LOGINDATA_FORMATTER = "{0}:{1}";
     }
 }

@@ -28,7 +28,7 @@ using Module.Utility.Util;
                 // The Authorization header set below goes onto the outgoing request of this scope
                 // only, so the scope must wrap the call. Without it the header would not travel
                 // with the request.
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     // The lock is held for reading so that several calls can share the channel at
                     // once. If the lock cannot be taken within two seconds, AcquireReaderLock
@@ -38,14 +38,14 @@ using Module.Utility.Util;
                     {
                         // This step runs while the reader lock is held and before the header is
                         // written.
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         // Basic credentials are the UTF-8 bytes of "name:password" in Base64. For
                         // example, a name "a" and password "b" give "a:b", which encodes to
                         // "YWI6Yg==". The header is built again on every call because each call
                         // opens a new scope.
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.GetUserGroupByName(userGroupName);
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.GetUserGroupByName(userGroupName);
                     }
                     finally
                     {
@@ -76,15 +76,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.GetUserStats();
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.GetUserStats();
                     }
                     finally
                     {
@@ -108,15 +108,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.GetDeviceStats();
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.GetDeviceStats();
                     }
                     finally
                     {
@@ -140,15 +140,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.GetPeripheralStats();
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.GetPeripheralStats();
                     }
                     finally
                     {
@@ -176,15 +176,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.InitMatcher();
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.InitMatcher();
                     }
                     finally
                     {
@@ -208,15 +208,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.ClearMatcher();
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.ClearMatcher();
                     }
                     finally
                     {
@@ -240,15 +240,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.GetExportRosterItems(scheduleId);
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.GetExportRosterItems(scheduleId);
                     }
                     finally
                     {
@@ -276,15 +276,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.ImportRosterItems(scheduleName, schedule, scheduleItems);
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.ImportRosterItems(scheduleName, schedule, scheduleItems);
                     }
                     finally
                     {
@@ -308,15 +308,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.ChangeUserBlockedStatus(userId, entity);
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.ChangeUserBlockedStatus(userId, entity);
                     }
                     finally
                     {
@@ -340,15 +340,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.GetLatestEventLogForUsers(customerId);
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.GetLatestEventLogForUsers(customerId);
                     }
                     finally
                     {
@@ -377,15 +377,15 @@ using Module.Utility.Util;
 
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
-                        retVal = this.AAU5mfaLka.UpdateBiometric(userId, biometricId);
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
+                        retVal = this._channel.UpdateBiometric(userId, biometricId);
                     }
                     finally
                     {
@@ -410,17 +410,17 @@ using Module.Utility.Util;
         {
             try
             {
-                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope operationContextScope = new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] =
-                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31)));
+                  "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd)));
                         // The return happens inside the try, so the finally releases the lock and
                         // the using closes the scope before the value reaches the caller.
-                        return this.AAU5mfaLka.UpdateUserPassword(userId, password);
+                        return this._channel.UpdateUserPassword(userId, password);
                     }
                     finally
                     {

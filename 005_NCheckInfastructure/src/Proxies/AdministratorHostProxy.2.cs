@@ -26,7 +26,7 @@ namespace NCheck.Infastructure.Proxies
                 // on this request. It must be opened before SetHeaders and the Authorization
                 // header are written. Disposing it restores the previous context, so headers do
                 // not leak into later calls on the same thread.
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     // A reader lock lets many proxy calls use the channel at once, but each waits
                     // for any writer holding the same lock. If the timeout passes first,
@@ -38,17 +38,17 @@ namespace NCheck.Infastructure.Proxies
                         // This must run before the Authorization line, so that the Basic
                         // credentials written next replace any value SetHeaders put under the same
                         // header name.
-                        SetHeaders();
+                        ValidateChannel();
                         // The Authorization value is "Basic " plus the Base64 of UTF-8
                         // "user:password". For example, user "admin" and password "pw" give
                         // "admin:pw", which is sent as "Basic YWRtaW46cHc=". The first colon
                         // separates the two parts, so the user name cannot contain one, while the
                         // password can. The header is rebuilt on every call, so changes to the
                         // stored credentials apply to the next request.
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         // On success the service's own result object replaces the preallocated
                         // one, and it is returned unchanged, including a null.
-                        retVal = AAU5mfaLka.DeleteDevice(deviceId);
+                        retVal = _channel.DeleteDevice(deviceId);
                     }
                     finally
                     {
@@ -80,14 +80,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.GetDevice(deviceId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.GetDevice(deviceId);
                     }
                     finally
                     {
@@ -113,14 +113,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.GetDeviceRange(startIndex, count);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.GetDeviceRange(startIndex, count);
                     }
                     finally
                     {
@@ -145,14 +145,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.DeviceCount();
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.DeviceCount();
                     }
                     finally
                     {
@@ -177,14 +177,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.DeviceCountByFilter(deviceId, filter);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.DeviceCountByFilter(deviceId, filter);
                     }
                     finally
                     {
@@ -209,14 +209,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.PeripheralCount(deviceId, filter);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.PeripheralCount(deviceId, filter);
                     }
                     finally
                     {
@@ -241,14 +241,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.GetDeviceRangeByCustomerId(customerId, startIndex, count);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.GetDeviceRangeByCustomerId(customerId, startIndex, count);
                     }
                     finally
                     {
@@ -273,14 +273,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.GetDeviceCountByCustomerId(customerId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.GetDeviceCountByCustomerId(customerId);
                     }
                     finally
                     {
@@ -305,14 +305,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.GetDeviceByCode(customerId, deviceCode);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.GetDeviceByCode(customerId, deviceCode);
                     }
                     finally
                     {
@@ -338,14 +338,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.SetAutoStartNewDevices(customerId, autoStart);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.SetAutoStartNewDevices(customerId, autoStart);
                     }
                     finally
                     {
@@ -371,14 +371,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.GetAutoStartNewDevices(customerId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.GetAutoStartNewDevices(customerId);
                     }
                     finally
                     {
@@ -404,14 +404,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.AttachIdPoliciesToDevice(deviceId, policyNames);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.AttachIdPoliciesToDevice(deviceId, policyNames);
                     }
                     finally
                     {
@@ -436,14 +436,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.DetachIdPoliciesFromDevice(deviceId, policyNames);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.DetachIdPoliciesFromDevice(deviceId, policyNames);
                     }
                     finally
                     {
@@ -468,14 +468,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.GetAttachedIdPoliciesToDevice(deviceId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.GetAttachedIdPoliciesToDevice(deviceId);
                     }
                     finally
                     {
@@ -500,14 +500,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.AttachPeripheralToDevice(deviceId, peripheralId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.AttachPeripheralToDevice(deviceId, peripheralId);
                     }
                     finally
                     {
@@ -532,14 +532,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.DetachPeripheralFromDevice(deviceId, peripheralId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.DetachPeripheralFromDevice(deviceId, peripheralId);
                     }
                     finally
                     {
@@ -564,14 +564,14 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetHeaders();
-                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                        retVal = AAU5mfaLka.GetAttachedPeripheralToDevice(deviceId);
+                        ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                        retVal = _channel.GetAttachedPeripheralToDevice(deviceId);
                     }
                     finally
                     {
@@ -596,7 +596,7 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (new OperationContextScope((IContextChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -607,9 +607,9 @@ namespace NCheck.Infastructure.Proxies
                         // handler in this method.
                         try
                         {
-                            SetHeaders();
-                            WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", DEL5kMI0eb, p3r5jN7M31))));
-                            retVal = AAU5mfaLka.PutPeripheral(peripheralId, deviceId, peripheral);
+                            ValidateChannel();
+                            WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
+                            retVal = _channel.PutPeripheral(peripheralId, deviceId, peripheral);
                         }
                         catch (Exception)
                         {

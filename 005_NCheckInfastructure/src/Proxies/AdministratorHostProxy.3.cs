@@ -6,9 +6,7 @@ using System.Net;
 using System.Text;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using NCheck.Infastructure.CoreException;
 using System.ServiceModel.Web;
-using NCheck.Infastructure.Services;
 
 namespace NCheck.Infastructure.Proxies
 {
@@ -29,7 +27,7 @@ namespace NCheck.Infastructure.Proxies
                 // request sent inside the scope. The double cast assumes proxy is a channel
                 // created by a WCF channel factory; if it is not, the cast throws and the
                 // exception is caught below.
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     // The lock is taken as a reader so that many calls can share the channel at
                     // once, while any writer on the same lock is kept out for the duration. If the
@@ -41,14 +39,14 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // This runs while the lock is held and before the header is written, so
                         // the check and the call that follows see the same channel.
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // The credentials are sent again on every call, because headers set in an
                         // OperationContextScope do not outlive it. For example, username "a" and
                         // password "b" give "a:b", which becomes "Basic YTpi". Because UTF-8 is
                         // used, non-ASCII characters in either value are sent as multi-byte
                         // sequences.
-                        ret = proxy.RemovePeripheral(peripheralId);
+                        ret = _channel.RemovePeripheral(peripheralId);
                     }
                     finally
                     {
@@ -91,15 +89,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
-                        ret = proxy.RemovePairedPeripheral(peripheralId);
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
+                        ret = _channel.RemovePairedPeripheral(peripheralId);
                     }
                     finally
                     {
@@ -132,15 +130,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
-                        ret = proxy.GetPeripheralByHardwareId(hardwareId);
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
+                        ret = _channel.GetPeripheralByHardwareId(hardwareId);
                     }
                     finally
                     {
@@ -173,15 +171,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
-                        ret = proxy.GetPeripheralByHardwareIdAndMac(hardwareId, mac);
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
+                        ret = _channel.GetPeripheralByHardwareIdAndMac(hardwareId, mac);
                     }
                     finally
                     {
@@ -218,15 +216,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
-                        ret = proxy.PutDeviceByMac(deviceId, macAddress, entity);
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
+                        ret = _channel.PutDeviceByMac(deviceId, macAddress, entity);
                     }
                     finally
                     {
@@ -263,15 +261,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
-                        ret = proxy.PutMediaFormat(mediaFormatId, format);
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
+                        ret = _channel.PutMediaFormat(mediaFormatId, format);
                     }
                     finally
                     {
@@ -304,15 +302,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
-                        ret = proxy.GetMediaFormats(peripheralId);
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
+                        ret = _channel.GetMediaFormats(peripheralId);
                     }
                     finally
                     {
@@ -345,17 +343,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // The id list is serialized as given. Duplicates and an empty list reach
                         // the service unchanged.
-                        ret = proxy.AttachUserGroupsToDevice(deviceId, userGroupIds);
+                        ret = _channel.AttachUserGroupsToDevice(deviceId, userGroupIds);
                     }
                     finally
                     {
@@ -385,17 +383,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // The id list is sent without local filtering, mirroring
                         // AttachUserGroupsToDevice.
-                        ret = proxy.DetachUserGroupsFromDevice(deviceId, userGroupIds);
+                        ret = _channel.DetachUserGroupsFromDevice(deviceId, userGroupIds);
                     }
                     finally
                     {
@@ -424,17 +422,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // The list of groups is produced by the service. This proxy does not cache
                         // it.
-                        ret = proxy.GetAttachedUserGroupsToDevice(deviceId);
+                        ret = _channel.GetAttachedUserGroupsToDevice(deviceId);
                     }
                     finally
                     {
@@ -464,17 +462,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // customerId is forwarded as given. The proxy adds no per-customer
                         // filtering.
-                        ret = proxy.GetCustomFieldsFromCustomerToDevice(customerId);
+                        ret = _channel.GetCustomFieldsFromCustomerToDevice(customerId);
                     }
                     finally
                     {
@@ -508,17 +506,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // errorModalityId and entity are sent as given, and the proxy does not
                         // check whether they agree.
-                        ret = proxy.PutErrorModality(errorModalityId, entity);
+                        ret = _channel.PutErrorModality(errorModalityId, entity);
                     }
                     finally
                     {
@@ -546,17 +544,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // The ids are sent as one request, so the proxy cannot report success or
                         // failure for a single id.
-                        ret = proxy.DeleteErrorModality(errorModalityIds);
+                        ret = _channel.DeleteErrorModality(errorModalityIds);
                     }
                     finally
                     {
@@ -585,16 +583,16 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // The id is forwarded as a string. Parsing it is left to the service.
-                        ret = proxy.GetErrorModality(errorModalityId);
+                        ret = _channel.GetErrorModality(errorModalityId);
                     }
                     finally
                     {
@@ -626,17 +624,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // Paging is done by the service. With startIndex 20 and count 10, only
                         // that window is requested.
-                        ret = proxy.GetErrorModalityRange(startIndex, count);
+                        ret = _channel.GetErrorModalityRange(startIndex, count);
                     }
                     finally
                     {
@@ -666,18 +664,18 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
                         // A total from this call can be paired with GetErrorModalityRange to page
                         // through all entries. Because the calls are separate, entries added in
                         // between can shift the pages.
-                        ret = proxy.ErrorModalityCount();
+                        ret = _channel.ErrorModalityCount();
                     }
                     finally
                     {
@@ -709,15 +707,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((IContextChannel)(IClientChannel)proxy))
+                using (new OperationContextScope((IContextChannel)(IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigAndChannelCheck();
-                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", username, password))));
-                        ret = proxy.GetErrorModalityRangeByCustomerId(customerId, startIndex, count);
+                        ValidateChannel();
+                        (WebOperationContext.Current.OutgoingRequest.Headers)[HttpRequestHeader.Authorization] = String.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format("{0}:{1}", _uname, _pwd))));
+                        ret = _channel.GetErrorModalityRangeByCustomerId(customerId, startIndex, count);
                     }
                     finally
                     {

@@ -33,7 +33,7 @@ namespace NCheck.Infastructure.Proxies
                 // therefore have to be written inside the using block and before the remote call,
                 // or the request goes out without them. Disposing the scope restores the previous
                 // context on this thread.
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     // This is a reader lock, so any number of proxy calls can share the channel at
                     // once while anyone holding the writer side of _channelLock is kept out. If
@@ -47,20 +47,20 @@ namespace NCheck.Infastructure.Proxies
                         // Custom headers are attached first. The header written on the next line
                         // is set afterwards, so it overwrites any header of the same name added
                         // here.
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        // The header value is built from two fields, DEL5kMI0eb and p3r5jN7M31,
+                        // The header value is built from two fields, _uname and _pwd,
                         // formatted into one string. That string is encoded as UTF-8 and then
                         // Base64. Base64 yields 4 characters for every 3 bytes, rounded up, so 10
                         // UTF-8 bytes become 16 characters. A non-ASCII character takes 2 to 4
                         // bytes and so lengthens the value. The header is rebuilt on every call,
                         // so it always reflects the fields' current values.
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // The host's result replaces the default instance only when the call
                         // returns normally. Arguments are forwarded unchanged, with no checks here
                         // for null or empty values.
-                        returnValue = AAU5mfaLka.GetErrorModalityCountByCustomerId(customerId);
+                        returnValue = _channel.GetErrorModalityCountByCustomerId(customerId);
                     }
                     finally
                     {
@@ -93,22 +93,22 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();            
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     // The shared reader lock allows concurrent calls and excludes a writer holding
                     // _channelLock. A timeout throws and is turned into a failed result below.
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
                         // The header is set inside the scope, after the custom headers, so that it
                         // applies to this request and takes precedence over them.
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // This clears every error modality on the host in a single request.
                         // Nothing on the client side limits its scope.
-                        returnValue = AAU5mfaLka.ClearAllErrorModalities();
+                        returnValue = _channel.ClearAllErrorModalities();
                     }
                     finally
                     {
@@ -137,18 +137,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueLong returnValue = new NCheckServiceReturnValueLong();            
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // eventId and entity are passed through as given. A null entity or an
                         // empty id reaches the host unchanged.
-                        returnValue = AAU5mfaLka.PutEvent(eventId, entity);
+                        returnValue = _channel.PutEvent(eventId, entity);
                     }
                     finally
                     {
@@ -173,18 +173,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();            
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // A null or empty eventId is forwarded as is. Whether it is rejected
                         // depends on the host's reply.
-                        returnValue = AAU5mfaLka.DeleteEvent(eventId);
+                        returnValue = _channel.DeleteEvent(eventId);
                     }
                     finally
                     {
@@ -209,18 +209,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();            
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // This removes all event logs in one request. Failures come back in the
                         // returned result rather than as an exception.
-                        returnValue = AAU5mfaLka.DeleteAllEventLogs();
+                        returnValue = _channel.DeleteAllEventLogs();
                     }
                     finally
                     {
@@ -247,16 +247,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<NCheck.Core.Model.Event> returnValue = new NCheckServiceReturnValue<NCheck.Core.Model.Event>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
-                        returnValue = AAU5mfaLka.GetEvent(eventId);
+                        returnValue = _channel.GetEvent(eventId);
                     }
                     finally
                     {
@@ -283,18 +283,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<NCheck.Core.Model.Event>> returnValue = new NCheckServiceReturnValue<IList<NCheck.Core.Model.Event>>();            
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // startIndex and count are sent unchanged. Negative, zero or out-of-range
                         // values are not checked here, so paging bounds are left to the host.
-                        returnValue = AAU5mfaLka.GetEventRange(startIndex, count);
+                        returnValue = _channel.GetEventRange(startIndex, count);
                     }
                     finally
                     {
@@ -321,18 +321,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt returnValue = new NCheckServiceReturnValueInt();            
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // The count is read at the host when the request is handled, so it can
                         // change before the next GetEventRange call.
-                        returnValue = AAU5mfaLka.EventCount();
+                        returnValue = _channel.EventCount();
                     }
                     finally
                     {
@@ -357,18 +357,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // The id list is forwarded as given. Duplicates, an empty list or null
                         // reach the host unchanged.
-                        returnValue = AAU5mfaLka.AttachUserGroupsToEvent(eventId, userGroupIds);
+                        returnValue = _channel.AttachUserGroupsToEvent(eventId, userGroupIds);
                     }
                     finally
                     {
@@ -393,18 +393,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // Detaching sends the same list shape as attaching. How the host handles
                         // ids that are not attached is not decided here.
-                        returnValue = AAU5mfaLka.DetachUserGroupsFromEvent(eventId, userGroupIds);
+                        returnValue = _channel.DetachUserGroupsFromEvent(eventId, userGroupIds);
                     }
                     finally
                     {
@@ -429,18 +429,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserGroup>> returnValue = new NCheckServiceReturnValue<IList<UserGroup>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // The returned list comes from the host. On failure the result is the
                         // pre-built instance.
-                        returnValue = AAU5mfaLka.GetAttachedUserGroupsToEvent(eventId);
+                        returnValue = _channel.GetAttachedUserGroupsToEvent(eventId);
                     }
                     finally
                     {
@@ -469,18 +469,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // The ids are passed through unchanged to the attendant group operation,
                         // not the user group one.
-                        returnValue = AAU5mfaLka.AttachAttendantGroupsToEvent(eventId, userGroupIds);
+                        returnValue = _channel.AttachAttendantGroupsToEvent(eventId, userGroupIds);
                     }
                     finally
                     {
@@ -505,18 +505,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // This mirrors the attach call. The same ids list is forwarded without
                         // client-side checks.
-                        returnValue = AAU5mfaLka.DetachAttendantGroupsFromEvent(eventId, userGroupIds);
+                        returnValue = _channel.DetachAttendantGroupsFromEvent(eventId, userGroupIds);
                     }
                     finally
                     {
@@ -543,16 +543,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserGroup>> returnValue = new NCheckServiceReturnValue<IList<UserGroup>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
-                        returnValue = AAU5mfaLka.GetAttachedAttendantGroupsToEvent(eventId);
+                        returnValue = _channel.GetAttachedAttendantGroupsToEvent(eventId);
                     }
                     finally
                     {
@@ -577,18 +577,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // Policies are identified by name, not by numeric id. The names are sent
                         // as given, including null, empty or repeated entries.
-                        returnValue = AAU5mfaLka.AttachIdPoliciesToEvent(eventId, policyNames);
+                        returnValue = _channel.AttachIdPoliciesToEvent(eventId, policyNames);
                     }
                     finally
                     {
@@ -613,18 +613,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // The names must match the host's policy names. No trimming or case
                         // handling happens here.
-                        returnValue = AAU5mfaLka.DetachIdPoliciesFromEvent(eventId, policyNames);
+                        returnValue = _channel.DetachIdPoliciesFromEvent(eventId, policyNames);
                     }
                     finally
                     {
@@ -651,16 +651,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<IdPolicy>> returnValue = new NCheckServiceReturnValue<IList<IdPolicy>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
-                        returnValue = AAU5mfaLka.GetAttachedIdPoliciesToEvent(eventId);
+                        returnValue = _channel.GetAttachedIdPoliciesToEvent(eventId);
                     }
                     finally
                     {
@@ -685,18 +685,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)_channel))
                 {                    
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        AttachCustomHeaders();
+                        ValidateChannel();
                         
-                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
                         
                         // The device ids are forwarded unchanged. An empty list or null is sent to
                         // the host as is.
-                        returnValue = AAU5mfaLka.AttachDevicesToEvent(eventId, deviceIds);
+                        returnValue = _channel.AttachDevicesToEvent(eventId, deviceIds);
                     }
                     finally
                     {

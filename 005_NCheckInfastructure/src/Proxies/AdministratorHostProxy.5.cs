@@ -30,7 +30,7 @@ namespace NCheck.Infastructure.Proxies
                 // The scope must enclose the header assignment and the service call.
                 // WebOperationContext.Current reads the outgoing request of the active operation
                 // context, so a header set outside this scope would not travel with the call.
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     // The reader lock lets concurrent calls share the channel while excluding any
                     // holder of the writer lock. If the timeout expires, AcquireReaderLock throws,
@@ -42,9 +42,9 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // The channel is configured only after the lock is held, so the
                         // configuration and the call below see the same channel state.
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         // The header value is built from "name:password" encoded as UTF-8, then as
                         // Base64. For example, name "a" and password "b" give "a:b", bytes 61 3A
                         // 62, which encode to "YTpi". A colon inside the name cannot be told apart
@@ -56,7 +56,7 @@ namespace NCheck.Infastructure.Proxies
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // On success the service's own result object replaces the placeholder, so
                         // any status it reports is returned as is.
-                        outPut = this.AAU5mfaLka.DetachDevicesFromEvent(eventId, deviceIds);
+                        outPut = this._channel.DetachDevicesFromEvent(eventId, deviceIds);
                     }
                     finally
                     {
@@ -94,7 +94,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<Device>> outPut = new NCheckServiceReturnValue<IList<Device>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     // The lock is taken inside the using block, so it is released before the scope
                     // is disposed.
@@ -102,14 +102,14 @@ namespace NCheck.Infastructure.Proxies
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // On any failure, the list result stays as the empty placeholder that
                         // HandleException filled in.
-                        outPut = this.AAU5mfaLka.GetAttachedDevicesToEvent(eventId);
+                        outPut = this._channel.GetAttachedDevicesToEvent(eventId);
                     }
                     finally
                     {
@@ -142,20 +142,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue outPut = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The peripheral ids are passed to the service unchanged. Empty, null or
                         // duplicate lists are handled, or rejected, by the service side.
-                        outPut = this.AAU5mfaLka.AttachPeripheralToEvent(eventId, peripheralIds);
+                        outPut = this._channel.AttachPeripheralToEvent(eventId, peripheralIds);
                     }
                     finally
                     {
@@ -187,19 +187,19 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue outPut = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The list is forwarded unchanged. This proxy does no checks on the ids.
-                        outPut = this.AAU5mfaLka.DetachPeripheralFromEvent(eventId, peripheralIds);
+                        outPut = this._channel.DetachPeripheralFromEvent(eventId, peripheralIds);
                     }
                     finally
                     {
@@ -230,20 +230,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<Event>> outPut = new NCheckServiceReturnValue<IList<Event>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The identifier is forwarded as given, so an empty or null value reaches
                         // the service unchanged.
-                        outPut = this.AAU5mfaLka.GetAttachedEventsForPeripheral(peripheralId);
+                        outPut = this._channel.GetAttachedEventsForPeripheral(peripheralId);
                     }
                     finally
                     {
@@ -273,19 +273,19 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<Event>> outPut = new NCheckServiceReturnValue<IList<Event>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The device id is passed as a string, as in GetAttachedDevicesToEvent.
-                        outPut = this.AAU5mfaLka.GetAttachedEventsForDevice(deviceId);
+                        outPut = this._channel.GetAttachedEventsForDevice(deviceId);
                     }
                     finally
                     {
@@ -316,19 +316,19 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<CustomerToEventCustom>> outPut = new NCheckServiceReturnValue<IList<CustomerToEventCustom>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The customer id is forwarded untouched. This layer adds no filtering.
-                        outPut = this.AAU5mfaLka.GetCustomFieldsFromCustomerToEvent(customerId);
+                        outPut = this._channel.GetCustomFieldsFromCustomerToEvent(customerId);
                     }
                     finally
                     {
@@ -360,20 +360,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue outPut = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // Whether a put creates or replaces a policy is decided by the service.
                         // This proxy only relays the status.
-                        outPut = this.AAU5mfaLka.PutIdPolicy(name, policy);
+                        outPut = this._channel.PutIdPolicy(name, policy);
                     }
                     finally
                     {
@@ -404,19 +404,19 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue outPut = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The name is forwarded unchanged, with no trimming or case change.
-                        outPut = this.AAU5mfaLka.DeleteIdPolicy(policyName);
+                        outPut = this._channel.DeleteIdPolicy(policyName);
                     }
                     finally
                     {
@@ -446,19 +446,19 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IdPolicy> outPut = new NCheckServiceReturnValue<IdPolicy>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // On failure the payload stays as the placeholder's default.
-                        outPut = this.AAU5mfaLka.GetPoliciesByName(name);
+                        outPut = this._channel.GetPoliciesByName(name);
                     }
                     finally
                     {
@@ -492,7 +492,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool outPut = new NCheckServiceReturnValueBool();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
@@ -500,14 +500,14 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // The Basic header always carries the proxy's own credentials. The
                         // password checked here travels separately, as a method argument.
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The password bytes are passed through as given. This layer never encodes
                         // or hashes them.
-                        outPut = this.AAU5mfaLka.CheckCurrentPassword(customerId, loginName, password, userRole);
+                        outPut = this._channel.CheckCurrentPassword(customerId, loginName, password, userRole);
                     }
                     finally
                     {
@@ -541,20 +541,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<DbSetting>> outPut = new NCheckServiceReturnValue<IList<DbSetting>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The DateTime is passed as is, so its Kind and time zone reach the
                         // service unchanged.
-                        outPut = this.AAU5mfaLka.GetSettings(customerId,deviceId, deviceCode, lastupdatedTime);
+                        outPut = this._channel.GetSettings(customerId,deviceId, deviceCode, lastupdatedTime);
                     }
                     finally
                     {
@@ -588,20 +588,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<DbSetting>> outPut = new NCheckServiceReturnValue<IList<DbSetting>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The four arguments are forwarded in the same order as in GetSettings,
                         // with keyValue last.
-                        outPut = this.AAU5mfaLka.GetSettingByKeys(customerId,deviceId, deviceCode, keyValue);
+                        outPut = this._channel.GetSettingByKeys(customerId,deviceId, deviceCode, keyValue);
                     }
                     finally
                     {
@@ -633,20 +633,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue outPut = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The whole list goes in one call. Whether an empty list is accepted is
                         // decided by the service.
-                        outPut = this.AAU5mfaLka.SetSettings(settings);
+                        outPut = this._channel.SetSettings(settings);
                     }
                     finally
                     {
@@ -674,19 +674,19 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<EmailNotification> outPut = new NCheckServiceReturnValue<EmailNotification>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // A single EmailNotification comes back, not a list.
-                        outPut = this.AAU5mfaLka.GetEmailConfigurations(customerId);
+                        outPut = this._channel.GetEmailConfigurations(customerId);
                     }
                     finally
                     {
@@ -713,20 +713,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue outPut = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The customer id and the configuration are sent together. The service
                         // decides how they relate.
-                        outPut = this.AAU5mfaLka.SetEmailConfigurations(customerId, emailNotification);
+                        outPut = this._channel.SetEmailConfigurations(customerId, emailNotification);
                     }
                     finally
                     {
@@ -754,20 +754,20 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueLong outPut = new NCheckServiceReturnValueLong();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
 
                     try
                     {
-                        ConfigureServiceChannel();
+                        ValidateChannel();
                         // Implement passing of user credentials to HTTP service
-                        String cs_credentials = String.Format("{0}:{1}", this.DEL5kMI0eb, this.p3r5jN7M31);
+                        String cs_credentials = String.Format("{0}:{1}", this._uname, this._pwd);
                         String cs_credentials64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(cs_credentials));
                         WebOperationContext.Current.OutgoingRequest.Headers[HttpRequestHeader.Authorization] = String.Format("Basic {0}", cs_credentials64);
                         // The entity is sent as given. Any number the service assigns arrives in
                         // the returned result.
-                        outPut = this.AAU5mfaLka.PutRoutineJob(jobId, entity);
+                        outPut = this._channel.PutRoutineJob(jobId, entity);
                     }
                     finally
                     {

@@ -26,7 +26,7 @@ namespace NCheck.Infastructure.Proxies
                 // WebOperationContext.Current below refers to this call's outgoing request. A
                 // header set outside the scope would not reach this request. Disposing the scope
                 // restores the previous context, after the lock has been released.
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     // A reader lock lets many calls use the channel at once and waits only while a
                     // writer holds the lock. On timeout this throws before the try is entered, so
@@ -37,19 +37,19 @@ namespace NCheck.Infastructure.Proxies
                     try
                     {
                         // This must run under the lock and before the header is built, because the
-                        // header reads DEL5kMI0eb and p3r5jN7M31 right after.
-                        f6D5ZUHj61();
+                        // header reads _uname and _pwd right after.
+                        ValidateChannel();
 
                         // The header value is the two fields formatted into one string, encoded as
                         // UTF-8 and then Base64. Base64 turns every 3 bytes into 4 characters, so
                         // a 10-byte string becomes 16 characters, including padding. The header is
                         // rebuilt on every call because each call opens a new scope with an empty
                         // set of outgoing headers.
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
                         // The call must stay inside both the scope and the lock so it goes out
                         // with the header set above.
-                        returnValue = AAU5mfaLka.DeleteRoutineJob(jobId);
+                        returnValue = _channel.DeleteRoutineJob(jobId);
                     }
                     finally
                     {
@@ -81,18 +81,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<RoutineJob> returnValue = new NCheckServiceReturnValue<RoutineJob>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     // This method follows the same lock, header and release order as
                     // DeleteRoutineJob.
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetRoutineJob(jobId);
+                        returnValue = _channel.GetRoutineJob(jobId);
                     }
                     finally
                     {
@@ -117,16 +117,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt returnValue = new NCheckServiceReturnValueInt();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetRoutineJobCountByCustomerId(customerId);
+                        returnValue = _channel.GetRoutineJobCountByCustomerId(customerId);
                     }
                     finally
                     {
@@ -151,16 +151,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<RoutineJob>> returnValue = new NCheckServiceReturnValue<IList<RoutineJob>>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetRoutineJobsByWork(customerId, work);
+                        returnValue = _channel.GetRoutineJobsByWork(customerId, work);
                     }
                     finally
                     {
@@ -184,18 +184,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<string> returnValue = new NCheckServiceReturnValue<string>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     // Even this parameterless call takes the reader lock and sends the header,
                     // like every other call on the channel.
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetApplicationVersion();
+                        returnValue = _channel.GetApplicationVersion();
                     }
                     finally
                     {
@@ -221,16 +221,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool returnValue = new NCheckServiceReturnValueBool();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.IsVersionSupported(version);
+                        returnValue = _channel.IsVersionSupported(version);
                     }
                     finally
                     {
@@ -254,16 +254,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueString returnValue = new NCheckServiceReturnValueString();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetWebUri(customerId);
+                        returnValue = _channel.GetWebUri(customerId);
                     }
                     finally
                     {
@@ -287,18 +287,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     // A setter still takes only a reader lock. Writes to the remote service do not
                     // exclude other proxy calls here; the lock guards only the channel.
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.SetApplicationVersion(version);
+                        returnValue = _channel.SetApplicationVersion(version);
                     }
                     finally
                     {
@@ -325,16 +325,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<ErrorModalitiesDetails> returnValue = new NCheckServiceReturnValue<ErrorModalitiesDetails>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetErrorModaltiyDetails(customerId);
+                        returnValue = _channel.GetErrorModaltiyDetails(customerId);
                     }
                     finally
                     {
@@ -360,18 +360,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
                         // errorModalitiesDetails is passed through unchanged. This proxy does no
                         // null check on it.
-                        returnValue = AAU5mfaLka.SetErrorModaltiyDetails(customerId, errorModalitiesDetails);
+                        returnValue = _channel.SetErrorModaltiyDetails(customerId, errorModalitiesDetails);
                     }
                     finally
                     {
@@ -396,16 +396,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool returnValue = new NCheckServiceReturnValueBool();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetSaveEventLogImages(customerId);
+                        returnValue = _channel.GetSaveEventLogImages(customerId);
                     }
                     finally
                     {
@@ -430,18 +430,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
                         // saveEventLogImages is forwarded as given. The proxy does not validate or
                         // store it.
-                        returnValue = AAU5mfaLka.SetSaveEventLogImages(customerId, saveEventLogImages);
+                        returnValue = _channel.SetSaveEventLogImages(customerId, saveEventLogImages);
                     }
                     finally
                     {
@@ -466,16 +466,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt returnValue = new NCheckServiceReturnValueInt();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetEventLogImagesTimeout(customerId);
+                        returnValue = _channel.GetEventLogImagesTimeout(customerId);
                     }
                     finally
                     {
@@ -500,18 +500,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
                         // days is sent unchecked. Zero or negative values reach the service as
                         // they are.
-                        returnValue = AAU5mfaLka.SetEventLogImagesTimeout(customerId, days);
+                        returnValue = _channel.SetEventLogImagesTimeout(customerId, days);
                     }
                     finally
                     {
@@ -535,16 +535,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt returnValue = new NCheckServiceReturnValueInt();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetPermittedMinTimeDistanceForInOut(customerId);
+                        returnValue = _channel.GetPermittedMinTimeDistanceForInOut(customerId);
                     }
                     finally
                     {
@@ -569,18 +569,18 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueLong returnValue = new NCheckServiceReturnValueLong();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
                         // customerId, taskId and entity are forwarded as they are, with no
                         // validation in this proxy.
-                        returnValue = AAU5mfaLka.PutTask(customerId, taskId, entity);
+                        returnValue = _channel.PutTask(customerId, taskId, entity);
                     }
                     finally
                     {
@@ -604,19 +604,19 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
                         // Both identifiers are forwarded unchecked. How a missing task is reported
                         // depends on the service's return value, which HandleException does not
                         // change unless an exception occurs.
-                        returnValue = AAU5mfaLka.DeleteTask(customerId, taskId);
+                        returnValue = _channel.DeleteTask(customerId, taskId);
                     }
                     finally
                     {
@@ -641,16 +641,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<Task> returnValue = new NCheckServiceReturnValue<Task>();
             try
             {
-                using (new OperationContextScope((IClientChannel)AAU5mfaLka))
+                using (new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        f6D5ZUHj61();
+                        ValidateChannel();
 
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), DEL5kMI0eb, p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(String.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), _uname, _pwd))));
 
-                        returnValue = AAU5mfaLka.GetTask(taskId);
+                        returnValue = _channel.GetTask(taskId);
                     }
                     finally
                     {

@@ -32,7 +32,7 @@ namespace NCheck.Infastructure.Proxies
                 // WebOperationContext.Current only exists inside such a scope. Headers set there
                 // go only with calls made before the scope is disposed, so the authorization
                 // header cannot carry over into another request.
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     // The shared channel lock is taken in reader mode, so many proxy calls may run
                     // at once while a writer holding the same lock is kept out. If the timeout
@@ -44,17 +44,17 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // Invokability is checked only after the reader lock is held, so a writer
                         // cannot change the channel between this check and the call.
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         // The header is rebuilt on every call from the two credential fields, so a
                         // change to either field applies from the next request. The value is the
                         // BEARER prefix, a space, and the Base64 of the UTF-8 text "first:second".
                         // For example, "ab" and "cd" give "ab:cd", which becomes "YWI6Y2Q=". A
                         // colon inside the first value would make the joined text ambiguous.
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The service's return value replaces the preallocated one, so whatever
                         // the service returns is passed through unchanged.
-                        retVal = this.AAU5mfaLka.GetTaskByName(name);
+                        retVal = this._channel.GetTaskByName(name);
                     }
                     finally
                     {
@@ -92,19 +92,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     // Same locking pattern as GetTaskByName: a reader lock with a timeout, and the
                     // header is set only after the lock is held.
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // startIndex and count go to the service as they are. Any range checking,
                         // or handling of a zero or negative count, is left to the service.
-                        retVal = this.AAU5mfaLka.GetTaskRange(startIndex, count);
+                        retVal = this._channel.GetTaskRange(startIndex, count);
                     }
                     finally
                     {
@@ -135,15 +135,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
-                        retVal = this.AAU5mfaLka.TaskCount();
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                        retVal = this._channel.TaskCount();
                     }
                     finally
                     {
@@ -177,18 +177,18 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The DateTime is sent with whatever Kind it has. Which day is
                         // re-evaluated therefore follows the caller's value and how the service
                         // reads it.
-                        retVal = this.AAU5mfaLka.ReEvaluateDay(customerId, day);
+                        retVal = this._channel.ReEvaluateDay(customerId, day);
                     }
                     finally
                     {
@@ -222,17 +222,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // filterDuplicates defaults to false, so callers that omit it get no
                         // duplicate filtering unless they pass true.
-                        retVal = this.AAU5mfaLka.UpdateEventLog(log, validate, filterDuplicates);
+                        retVal = this._channel.UpdateEventLog(log, validate, filterDuplicates);
                     }
                     finally
                     {
@@ -264,17 +264,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // No check is made on eventLogId here. A null or empty id is forwarded and
                         // judged by the service.
-                        retVal = this.AAU5mfaLka.DeleteEventLog(eventLogId);
+                        retVal = this._channel.DeleteEventLog(eventLogId);
                     }
                     finally
                     {
@@ -305,15 +305,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
-                        retVal = this.AAU5mfaLka.GetEventLog(eventLogId);
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                        retVal = this._channel.GetEventLog(eventLogId);
                     }
                     finally
                     {
@@ -345,15 +345,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
-                        retVal = this.AAU5mfaLka.GetEventLogData(eventLogId);
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                        retVal = this._channel.GetEventLogData(eventLogId);
                     }
                     finally
                     {
@@ -386,15 +386,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
-                        retVal = this.AAU5mfaLka.AutoFixEventLog(customerId, log);
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                        retVal = this._channel.AutoFixEventLog(customerId, log);
                     }
                     finally
                     {
@@ -444,19 +444,19 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The filter values must match those given to
                         // GetRawEventLogViewRangeCount, otherwise the page and the total count
                         // describe different sets. The from/to bounds are passed through without
                         // checking their order.
-                        retVal = this.AAU5mfaLka.GetRawEventLogViewRange(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, from, to, startIndex, count);
+                        retVal = this._channel.GetRawEventLogViewRange(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, from, to, startIndex, count);
                     }
                     finally
                     {
@@ -502,17 +502,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // Takes the same filter as GetRawEventLogViewRange but no paging
                         // arguments, so it is meant to give the total the pages are cut from.
-                        retVal = this.AAU5mfaLka.GetRawEventLogViewRangeCount(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, from, to);
+                        retVal = this._channel.GetRawEventLogViewRangeCount(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, from, to);
                     }
                     finally
                     {
@@ -558,18 +558,18 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // loadImage defaults to false, so images are requested only when asked
                         // for. userGroupIds and sortPorperty are plain strings forwarded
                         // unchanged, and their format is decided by the service.
-                        retVal = this.AAU5mfaLka.GetUsersOnlineStatus(customerId, userGroupIds, startIndex, count, sortPorperty, updatedAfter, isDescending, loadImage);
+                        retVal = this._channel.GetUsersOnlineStatus(customerId, userGroupIds, startIndex, count, sortPorperty, updatedAfter, isDescending, loadImage);
                     }
                     finally
                     {
@@ -616,17 +616,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The paged variant. GetTaskInstanceViewRangeAllForPeriod takes the same
                         // filters without startIndex and count, and adds getOnlyErrors.
-                        retVal = this.AAU5mfaLka.GetTaskInstanceViewRangeForPeriod(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
+                        retVal = this._channel.GetTaskInstanceViewRangeForPeriod(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
                     }
                     finally
                     {
@@ -670,17 +670,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // No paging arguments are sent, so the whole period comes back in one
                         // response. Its size grows with the span from start to end.
-                        retVal = this.AAU5mfaLka.GetTaskInstanceViewRangeAllForPeriod(customerId, taskId, userId, userGroupId, getOnlyErrors, start, end);
+                        retVal = this._channel.GetTaskInstanceViewRangeAllForPeriod(customerId, taskId, userId, userGroupId, getOnlyErrors, start, end);
                     }
                     finally
                     {
@@ -714,17 +714,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The event id list is forwarded as given. Empty or duplicate ids are left
                         // to the service to accept or reject.
-                        retVal = this.AAU5mfaLka.AttachEventsToTask(taskId, eventIds);
+                        retVal = this._channel.AttachEventsToTask(taskId, eventIds);
                     }
                     finally
                     {
@@ -758,17 +758,17 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // This mirrors AttachEventsToTask and takes the same argument shapes, so
                         // the two should change together.
-                        retVal = this.AAU5mfaLka.DetachEventsFromTask(taskId, eventIds);
+                        retVal = this._channel.DetachEventsFromTask(taskId, eventIds);
                     }
                     finally
                     {
@@ -800,15 +800,15 @@ namespace NCheck.Infastructure.Proxies
 
             try
             {
-                using (new OperationContextScope((System.ServiceModel.IContextChannel)this.AAU5mfaLka))
+                using (new OperationContextScope((System.ServiceModel.IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.CheckServiceInvokability();
+                        this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this.DEL5kMI0eb}:{this.p3r5jN7M31}"))}";
-                        retVal = this.AAU5mfaLka.GetAttachedEventsToTask(taskId);
+                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                        retVal = this._channel.GetAttachedEventsToTask(taskId);
                     }
                     finally
                     {

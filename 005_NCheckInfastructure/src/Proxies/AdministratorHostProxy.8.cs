@@ -38,7 +38,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // SetWebMessageHeader runs first, so if it also writes Authorization, the
                         // line below overwrites it.
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         // The Authorization header is rebuilt for every call because each
                         // OperationContextScope starts with an empty outgoing request. It is
                         // "Basic " plus the Base64 of UTF-8 "user:pass"; with username "a" and
@@ -47,7 +47,7 @@ namespace NCheck.Infastructure.Proxies
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         // A fault from the service or the transport skips the assignment, so
                         // result keeps its default value until HandleException fills it.
                         result = _channel.GetAttachedFirstAndLastEventsToTask(taskId);
@@ -91,11 +91,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.AttachUserGroupsToTask(taskId, userGroupIds);
 
                     }
@@ -127,11 +127,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.DetachUserGroupsFromTask(taskId, userGroupIds);
 
                     }
@@ -163,11 +163,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.GetAttachedUserGroupsToTask(taskId);
 
                     }
@@ -199,11 +199,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.GetAttachedUserGroupsToAllTasks(customerId);
 
                     }
@@ -239,11 +239,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.AttachAttendantGroupsToTask(taskId, userGroupIds);
 
                     }
@@ -275,11 +275,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.DetachAttendantGroupsFromTask(taskId, userGroupIds);
 
                     }
@@ -311,11 +311,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.GetAttachedAttendantGroupsToTask(taskId);
 
                     }
@@ -351,11 +351,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.AttachIdPoliciesToTask(taskId, policyNames);
 
                     }
@@ -387,11 +387,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.DetachIdPoliciesFromTask(taskId, policyNames);
 
                     }
@@ -423,11 +423,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.GetAttachedIdPoliciesToTask(taskId);
 
                     }
@@ -459,11 +459,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.AttachDevicesToTask(taskId, deviceIds);
 
                     }
@@ -495,11 +495,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.DetachDevicesFromTask(taskId, deviceIds);
 
                     }
@@ -534,11 +534,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.GetAttachedDevicesToCustomer(customerId);
 
                     }
@@ -574,11 +574,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.SetPasswordConfiguredForFirstTime(customerId, isConfigured);
 
                     }
@@ -615,11 +615,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.GetExternalExecutables(clientCode, startIndex, count);
 
                     }
@@ -655,11 +655,11 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        SetWebMessageHeader();
+                        ValidateChannel();
                         System.ServiceModel.Web.WebOperationContext.Current.OutgoingRequest.Headers["Authorization"] =
                             string.Format("Basic {0}",
                                 System.Convert.ToBase64String(
-                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _username, _password))));
+                                    System.Text.Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                         result = _channel.PutExternalExecutable(entity);
 
                     }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using NCheck.Core.Services;
-using Contracts = NCheck.Core.DataContracts;
 using System.ServiceModel.Web;
 using System.ServiceModel;
 using System.ServiceModel.Configuration;
@@ -30,9 +29,9 @@ namespace NCheck.Infastructure.Proxies
             {
                 // The header written below goes into the outgoing message of this scope. Outside
                 // the scope, WebOperationContext.Current would not refer to the channel in
-                // AAU5mfaLka, so the header would not travel with this call. Disposing the scope
+                // _channel, so the header would not travel with this call. Disposing the scope
                 // restores the previous context, so headers never leak into a later call.
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     // A reader lock lets many proxy calls share the channel at once while still
                     // excluding any writer of the same lock. If the timeout runs out,
@@ -44,16 +43,16 @@ namespace NCheck.Infastructure.Proxies
                     {
                         // This runs after the lock is taken and before the header is built, so it
                         // is covered by the lock like the rest of the call.
-                        this.f6D5ZUHj61();
+                        this.ValidateChannel();
                         // The header is set again on every call because each new
                         // OperationContextScope starts with empty outgoing headers. The value is a
-                        // format string applied to DEL5kMI0eb and p3r5jN7M31, converted to UTF-8
+                        // format string applied to _uname and _pwd, converted to UTF-8
                         // bytes, then Base64 encoded. Base64 turns every 3 bytes into 4
                         // characters, so 6 bytes become 8 characters and 7 bytes become 12 with
                         // padding.
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
                         // If the service call throws, ret still holds the object created above.
-                        ret = this.AAU5mfaLka.DeleteExternalExecutable(id);
+                        ret = this._channel.DeleteExternalExecutable(id);
 
                     }
                     finally 
@@ -88,16 +87,16 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool ret = new NCheckServiceReturnValueBool();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
+                        this.ValidateChannel();
                         // Credentials must be re-added here because the new scope has no headers
                         // from earlier calls.
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.UpdateExternalExecutable(clientCode, lastUpdatedTime);
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.UpdateExternalExecutable(clientCode, lastUpdatedTime);
 
                     }
                     finally
@@ -126,14 +125,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool ret = new NCheckServiceReturnValueBool();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetPasswordConfiguredForFirstTime(customerId);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetPasswordConfiguredForFirstTime(customerId);
 
                     }
                     finally
@@ -165,14 +164,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<Device>> ret = new NCheckServiceReturnValue<IList<Device>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetModifiedDevicesAttachedToTask(taskId, modifyStartTime);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetModifiedDevicesAttachedToTask(taskId, modifyStartTime);
 
                     }
                     finally
@@ -203,14 +202,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<Task>> ret = new NCheckServiceReturnValue<IList<Task>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetTasksForDevice(deviceId);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetTasksForDevice(deviceId);
 
                     }
                     finally
@@ -239,14 +238,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<CustomerToTaskCustom>> ret = new NCheckServiceReturnValue<IList<CustomerToTaskCustom>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetCustomFieldsFromCustomerToTask(customerId);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetCustomFieldsFromCustomerToTask(customerId);
 
                     }
                     finally
@@ -275,14 +274,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueLong ret = new NCheckServiceReturnValueLong();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.PutUserGroup(userGroupId, entity);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.PutUserGroup(userGroupId, entity);
 
                     }
                     finally
@@ -311,14 +310,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.DeleteUserGroup(userGroupId);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.DeleteUserGroup(userGroupId);
 
                     }
                     finally
@@ -347,14 +346,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<UserGroup> ret = new NCheckServiceReturnValue<UserGroup>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetUserGroup(userGroupId);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetUserGroup(userGroupId);
 
                     }
                     finally
@@ -384,14 +383,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserGroup>> ret = new NCheckServiceReturnValue<IList<UserGroup>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetUserGroupRange(startIndex, count);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetUserGroupRange(startIndex, count);
 
                     }
                     finally
@@ -420,14 +419,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserGroup>> ret = new NCheckServiceReturnValue<IList<UserGroup>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetUserGroupRangeWithRole(customerId, startIndex, count, role);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetUserGroupRangeWithRole(customerId, startIndex, count, role);
 
                     }
                     finally
@@ -456,14 +455,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt ret = new NCheckServiceReturnValueInt();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.UserGroupCount();
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.UserGroupCount();
 
                     }
                     finally
@@ -491,14 +490,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserGroupWithTasks>> ret = new NCheckServiceReturnValue<IList<UserGroupWithTasks>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetUserGroupRangeByCustomerId(customerId, startIndex, count);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetUserGroupRangeByCustomerId(customerId, startIndex, count);
 
                     }
                     finally
@@ -526,14 +525,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt ret = new NCheckServiceReturnValueInt();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetUserGroupCountByCustomerId(customerId);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetUserGroupCountByCustomerId(customerId);
 
                     }
                     finally
@@ -561,14 +560,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserGroupWithTasks>> ret = new NCheckServiceReturnValue<IList<UserGroupWithTasks>>();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.GetUserGroupByRole(customerId, role);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.GetUserGroupByRole(customerId, role);
 
                     }
                     finally
@@ -597,14 +596,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.AttachIdPoliciesToUserGroup(userGroupId, policyNames);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.AttachIdPoliciesToUserGroup(userGroupId, policyNames);
 
                     }
                     finally
@@ -633,14 +632,14 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try
             {
-                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this.AAU5mfaLka))
+                using (OperationContextScope scope = new OperationContextScope((IContextChannel)this._channel))
                 {
                     this._channelLock.AcquireReaderLock(this._channelLockTimeout);
                     try
                     {
-                        this.f6D5ZUHj61();
-                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this.DEL5kMI0eb, this.p3r5jN7M31))));
-                        ret = this.AAU5mfaLka.DetachIdPoliciesFromUserGroup(userGroupId, policyNames);
+                        this.ValidateChannel();
+                        WebOperationContext.Current.OutgoingRequest.Headers[PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154954)] = string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(154984), Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155006), this._uname, this._pwd))));
+                        ret = this._channel.DetachIdPoliciesFromUserGroup(userGroupId, policyNames);
 
                     }
                     finally

@@ -77,7 +77,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheckInfastructure)
+                NLogger.GetLogger(ModuleName.Service)
                       .LogException(exception);
                 throw;
             }
@@ -121,7 +121,7 @@ namespace NCheck.Infastructure.Proxies
 
                 Binding binding;
                 string baseAddress;
-                if (_mode == ExecutionMode.Remoting)
+                if (_mode == ExecutionMode.Networked)
                 {
                     // This sets the same certificate rule as the constructor again, so every
                     // rebuild keeps it in place.
@@ -139,7 +139,7 @@ namespace NCheck.Infastructure.Proxies
                                                                          _serverIp);
                 }
 
-                if (_mode == ExecutionMode.Remoting)
+                if (_mode == ExecutionMode.Networked)
                 {
                     _webchannelFactory = new WebChannelFactory<IAdministratorService>(binding, new Uri(baseAddress));
                     _webchannelFactory.Endpoint.Behaviors.Add(new WebHttpBehavior());
@@ -160,7 +160,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheckInfastructure)
+                NLogger.GetLogger(ModuleName.Service)
                       .LogException(exception);
                 throw;
             }
@@ -187,7 +187,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheckInfastructure)
+                NLogger.GetLogger(ModuleName.Service)
                       .LogException(exception);
             }
         }

@@ -30,17 +30,17 @@ using System.Runtime.CompilerServices;
             // example, EndpointNotFoundException and ProtocolException derive from
             // CommunicationException, so they must be matched by their own type.
             if (ex == null)
-                retVal.Code = ReturnCode.GenericSystemError;
+                retVal.Code = ReturnCode.Error;
             else if (ex.GetType() == typeof(EndpointNotFoundException))
-                retVal.Code = ReturnCode.ConnectionNotOpen;
+                retVal.Code = ReturnCode.EndpointNotFound;
             else if (ex.GetType() == typeof(ProtocolException))
-                retVal.Code = ReturnCode.ConnectionDropped;
+                retVal.Code = ReturnCode.EndpointNotFound;
             else if (ex.GetType() == typeof(CommunicationException))
-                retVal.Code = ReturnCode.ConnectionNotOpen;
+                retVal.Code = ReturnCode.EndpointNotFound;
             else if (ex.GetType() == typeof(TimeoutException))
-                retVal.Code = ReturnCode.ProcessTimeout;
+                retVal.Code = ReturnCode.TimeOut;
             else
-                retVal.Code = ReturnCode.GenericSystemError;
+                retVal.Code = ReturnCode.Error;
         }
     }
 }

@@ -30,6 +30,11 @@ namespace NCheck.Infastructure.Proxies
 
         #region Constructor And Destructor
 
+        /// <summary>The status service is reached by named pipe only, so the host is all it needs.</summary>
+        public ServerStatusHostProxy(string serverIpAddress) : this(serverIpAddress, 0, ExecutionMode.Standalone)
+        {
+        }
+
         public ServerStatusHostProxy(string serverIpAddress, int port, ExecutionMode executionMode)
         {
             try
@@ -252,7 +257,7 @@ namespace NCheck.Infastructure.Proxies
             {
                 NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
-            return DatabaseConnectionStatus.UnknownError;
+            return DatabaseConnectionStatus.Error;
         }
 
         public DatabaseConnectionStatus CreateNewDatabase(string dbLocation, string password, string dbType)
@@ -274,7 +279,7 @@ namespace NCheck.Infastructure.Proxies
             {
                 NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
-            return DatabaseConnectionStatus.UnknownError;
+            return DatabaseConnectionStatus.Error;
         }
 
         public DatabaseConnectionStatus ConnectDb(string dbLocation, string password, bool validateAdminPassword,
@@ -297,7 +302,7 @@ namespace NCheck.Infastructure.Proxies
             {
                 NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
-            return DatabaseConnectionStatus.UnknownError;
+            return DatabaseConnectionStatus.Error;
         }
 
         public DatabaseConnectionStatus ConnectAccessdDb(string mdbLocation, string newDbLocation, string password,
@@ -320,7 +325,7 @@ namespace NCheck.Infastructure.Proxies
             {
                 NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
-            return DatabaseConnectionStatus.UnknownError;
+            return DatabaseConnectionStatus.Error;
         }
 
         #endregion

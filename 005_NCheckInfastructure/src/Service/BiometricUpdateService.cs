@@ -66,7 +66,7 @@ namespace NCheck.Infastructure.Service
         /// <returns>true if operation executed successfully; otherwise false</returns>
         private bool GetInternalSettings(out ExecutionMode executionMode, out string hostName, out int portNumber, out string connectionString)
         {
-            executionMode = ExecutionMode.Local;
+            executionMode = ExecutionMode.Standalone;
             hostName = string.Empty;
             portNumber = int.MinValue;
             connectionString = string.Empty;
@@ -79,7 +79,7 @@ namespace NCheck.Infastructure.Service
 
                 executionMode = (ExecutionMode)Enum.Parse(typeof(ExecutionMode), ConfigurationManager.AppSettings["AppExecutionMode"]);
 
-                if (executionMode == ExecutionMode.Hosted)
+                if (executionMode == ExecutionMode.Networked)
                 {
                     System.ServiceModel.Configuration.ServicesSection section = ConfigurationManager.GetSection("system.serviceModel/services") as System.ServiceModel.Configuration.ServicesSection;
 

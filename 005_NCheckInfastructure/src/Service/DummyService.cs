@@ -14,7 +14,7 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValueString GetCustomer(string customerId)
         {
             // A null customerId formats as an empty string, giving "Hello: ." with a success code.
-            return new NCheckServiceReturnValueString() { ReturnValue = (string.Format("Hello: {0}.", customerId)), Code = ReturnCode.Succesful };
+            return new NCheckServiceReturnValueString() { ReturnValue = (string.Format("Hello: {0}.", customerId)), Code = ReturnCode.Ok };
         }
     }
 }

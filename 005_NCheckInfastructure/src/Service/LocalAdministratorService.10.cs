@@ -7,9 +7,6 @@ using NCheck.Infastructure.Interfaces;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System.ServiceModel;
 using Module.Utility.Util;
-using ServiceUtil.Util;
-using Module.Utility.Util.Exceptions;
-using NCheck.Core.Multilingual;
 
 namespace NCheck.Infastructure.Service
 {
@@ -30,17 +27,17 @@ namespace NCheck.Infastructure.Service
 
                 // Only non-admin groups are returned, so admin groups never appear in this list
                 // even when they are attached.
-                serviceRet.ReturnValue = sveSZSvhaF.GetAllAttachedNonAdminUserGroups(realCustomerId);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _taskRepository.GetAllAttachedNonAdminUserGroups(realCustomerId);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 // Every method here logs the same generic message followed by the exception, and
                 // maps any failure to InternalError. Parse errors and data errors therefore look
                 // the same to the caller.
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
             return serviceRet;
         }
@@ -59,16 +56,16 @@ namespace NCheck.Infastructure.Service
                 // Code is set only when the attach call returns true. When it returns false
                 // nothing is assigned, so the caller gets whatever Code a fresh
                 // NCheckServiceReturnValue starts with rather than InternalError.
-                if (sveSZSvhaF.AttachAttendantGroups(realTaskId, userGroupIds))
+                if (_taskRepository.AttachAttendantGroups(realTaskId, userGroupIds))
                 {
-                    serviceRet.Code = ReturnCode.Sucess;
+                    serviceRet.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -83,16 +80,16 @@ namespace NCheck.Infastructure.Service
             {
                 long realTaskId = Convert.ToInt64(taskId);
 
-                if (sveSZSvhaF.DetachAttendantGroups(realTaskId, userGroupIds))
+                if (_taskRepository.DetachAttendantGroups(realTaskId, userGroupIds))
                 {
-                    serviceRet.Code = ReturnCode.Sucess;
+                    serviceRet.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -108,14 +105,14 @@ namespace NCheck.Infastructure.Service
             {
                 long realTaskdId = Convert.ToInt64(taskId);
 
-                serviceRet.ReturnValue = sveSZSvhaF.GetAttachedAttendantGroups(realTaskdId);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _taskRepository.GetAttachedAttendantGroups(realTaskdId);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -132,16 +129,16 @@ namespace NCheck.Infastructure.Service
 
                 // As with the other attach and detach methods, Code is set only when the call
                 // reports true.
-                if (sveSZSvhaF.AttachIdPolicies(realTaskId, policyNames))
+                if (_taskRepository.AttachIdPolicies(realTaskId, policyNames))
                 {
-                    serviceRet.Code = ReturnCode.Sucess;
+                    serviceRet.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -155,16 +152,16 @@ namespace NCheck.Infastructure.Service
             {
                 long realTaskId = Convert.ToInt64(taskId);
 
-                if (sveSZSvhaF.DetachIdPolicies(realTaskId, policyNames))
+                if (_taskRepository.DetachIdPolicies(realTaskId, policyNames))
                 {
-                    serviceRet.Code = ReturnCode.Sucess;
+                    serviceRet.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -179,14 +176,14 @@ namespace NCheck.Infastructure.Service
             {
                 long realTaskId = Convert.ToInt64(taskId);
 
-                serviceRet.ReturnValue = sveSZSvhaF.GetIdPolicies(realTaskId);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _taskRepository.GetIdPolicies(realTaskId);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -201,16 +198,16 @@ namespace NCheck.Infastructure.Service
             {
                 long realTaskId = Convert.ToInt64(taskId);
 
-                if (sveSZSvhaF.AttachDevices(realTaskId, deviceIds))
+                if (_taskRepository.AttachDevices(realTaskId, deviceIds))
                 {
-                    serviceRet.Code = ReturnCode.Sucess;
+                    serviceRet.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -224,16 +221,16 @@ namespace NCheck.Infastructure.Service
             {
                 long realTaskId = Convert.ToInt64(taskId);
 
-                if (sveSZSvhaF.DetachDevices(realTaskId, deviceIds))
+                if (_taskRepository.DetachDevices(realTaskId, deviceIds))
                 {
-                    serviceRet.Code = ReturnCode.Sucess;
+                    serviceRet.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -249,14 +246,14 @@ namespace NCheck.Infastructure.Service
 
                 // modifyStartTime is passed through unchanged. Its DateTimeKind is not normalised
                 // here, so local and UTC values reach the lookup as given.
-                serviceRet.ReturnValue = sveSZSvhaF.GetModifiedDevicesAttachedToTask(realTaskId, modifyStartTime);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _taskRepository.GetModifiedDevicesAttachedToTask(realTaskId, modifyStartTime);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -271,14 +268,14 @@ namespace NCheck.Infastructure.Service
                 long realDeviceId = Convert.ToInt64(deviceId);
 
                 // The single device id is passed to the plural GetTasksForDevices.
-                serviceRet.ReturnValue = sveSZSvhaF.GetTasksForDevices(realDeviceId);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _taskRepository.GetTasksForDevices(realDeviceId);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -296,14 +293,14 @@ namespace NCheck.Infastructure.Service
             {
                 long realCustomerId = Convert.ToInt64(customerId);
 
-                serviceRet.ReturnValue = sveSZSvhaF.GetCustomerToTaskCustomFields(realCustomerId);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _taskRepository.GetCustomerToTaskCustomFields(realCustomerId);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -318,19 +315,19 @@ namespace NCheck.Infastructure.Service
             {
                 // The arguments are task, group and schedule names, not ids, so matching is left
                 // entirely to the callee.
-                serviceRet.ReturnValue = sveSZSvhaF.AttachUserGroupsByName( taskName, userGroup, sheduleString);
+                serviceRet.ReturnValue = _taskRepository.AttachUserGroupsByName( taskName, userGroup, sheduleString);
                 // ReturnValue is forced to true on every path that reaches here, so the result of
                 // AttachUserGroupsByName is overwritten and never reaches the caller; only the
                 // catch block reports false. customerId is accepted but not used by this method.
                 serviceRet.ReturnValue = true;
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 serviceRet.ReturnValue = false;
-                serviceRet.Code = ReturnCode.InternalError;
+                serviceRet.Code = ReturnCode.Error;
             }
             return serviceRet;
         }
@@ -356,25 +353,25 @@ namespace NCheck.Infastructure.Service
                 // stays at its initial value and ReturnValue echoes the requested id.
                 if (realUserGroupId != -1)
                 {
-                    UserGroup exisitingGroup = bSBSk2nTwD.GetUserGroup(realUserGroupId);
+                    UserGroup exisitingGroup = _userGroupRepository.GetUserGroup(realUserGroupId);
                     if (exisitingGroup != null)
                     {
                         // Names must stay unique across groups. The name lookup only blocks the
                         // update when it finds a different group. Finding the same group means the
                         // entity keeps its own name, and the update goes ahead.
-                        UserGroup arleadyExists = bSBSk2nTwD.GetUserGroupByName(entity.Name);
+                        UserGroup arleadyExists = _userGroupRepository.GetUserGroupByName(entity.Name);
                         if (arleadyExists != null && arleadyExists.UserGroupId != exisitingGroup.UserGroupId)
                         {
-                            serviceRet.Code = ReturnCode.AlreadyExists;
+                            serviceRet.Code = ReturnCode.DuplicateRecord;
                         }
                         else
                         {
                             // The update is driven by entity, not by realUserGroupId. The id in
                             // the URL is used only for the existence and name checks, so the
                             // entity must carry the matching id itself.
-                            if (bSBSk2nTwD.UpdateUserGroup(entity))
+                            if (_userGroupRepository.UpdateUserGroup(entity))
                             {
-                                serviceRet.Code = ReturnCode.Sucess;
+                                serviceRet.Code = ReturnCode.Ok;
                             }
                         }
                     }
@@ -384,18 +381,18 @@ namespace NCheck.Infastructure.Service
                     // The name check and the insert are two separate calls with nothing in this
                     // method tying them together. Two concurrent requests could both pass the
                     // check.
-                    if (bSBSk2nTwD.GetUserGroupByName(entity.Name) == null)
+                    if (_userGroupRepository.GetUserGroupByName(entity.Name) == null)
                     {
                         // On success AddUserGroup writes the new id into realUserGroupId through
                         // the out parameter. That value is what ReturnValue sends back below.
-                        if (bSBSk2nTwD.AddUserGroup(entity, out realUserGroupId))
+                        if (_userGroupRepository.AddUserGroup(entity, out realUserGroupId))
                         {
-                            serviceRet.Code = ReturnCode.Sucess;
+                            serviceRet.Code = ReturnCode.Ok;
                         }
                     }
                     else
                     {
-                        serviceRet.Code = ReturnCode.AlreadyExists;
+                        serviceRet.Code = ReturnCode.DuplicateRecord;
                     }
                 }
 
@@ -407,13 +404,13 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 // -1 here matches the "new entity" marker, so a caller that feeds the returned id
                 // back into PutUserGroup after an error would create a group instead of updating
                 // one.
                 serviceRet.ReturnValue = -1;
-                serviceRet.Code = ReturnCode.InternalError;
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -432,16 +429,16 @@ namespace NCheck.Infastructure.Service
                 long realUserGroupId = Convert.ToInt64(userGroupId);
                 // Code is set only when RemoveUserGroup returns true. A missing group does not
                 // give an error code from this method.
-                if (bSBSk2nTwD.RemoveUserGroup(realUserGroupId))
+                if (_userGroupRepository.RemoveUserGroup(realUserGroupId))
                 {
-                    serviceRet.Code = ReturnCode.Sucess;
+                    serviceRet.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -462,14 +459,14 @@ namespace NCheck.Infastructure.Service
 
                 // A missing group gives Success with a null ReturnValue if GetUserGroup returns
                 // null. The caller must check the value, not just the code.
-                serviceRet.ReturnValue = bSBSk2nTwD.GetUserGroup(realUserGroupId);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _userGroupRepository.GetUserGroup(realUserGroupId);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -486,14 +483,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 // userGroupName is passed on as given, with no null check or trimming here.
-                serviceRet.ReturnValue = bSBSk2nTwD.GetUserGroupByName(userGroupName);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _userGroupRepository.GetUserGroupByName(userGroupName);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -509,14 +506,14 @@ namespace NCheck.Infastructure.Service
             {
                 // startIndex and count are passed through without range checks. This range is not
                 // limited to one customer, unlike GetUserGroupRangeWithRole.
-                serviceRet.ReturnValue = bSBSk2nTwD.GetRangeById(startIndex, count);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _userGroupRepository.GetRangeById(startIndex, count);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -547,14 +544,14 @@ namespace NCheck.Infastructure.Service
 
                 // Paging values are not validated here, so negative or oversized values reach the
                 // repository as given.
-                serviceRet.ReturnValue = bSBSk2nTwD.GetRangeWithRoleById(realCustomerId, startIndex, count, realRole);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _userGroupRepository.GetRangeWithRoleById(realCustomerId, startIndex, count, realRole);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -573,14 +570,14 @@ namespace NCheck.Infastructure.Service
             {
                 // This counts all groups regardless of customer. Use GetUserGroupCountByCustomerId
                 // to pair with the customer-filtered range.
-                serviceRet.ReturnValue = bSBSk2nTwD.GetUserGroupCount();
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _userGroupRepository.GetUserGroupCount();
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -599,14 +596,14 @@ namespace NCheck.Infastructure.Service
                 long realCustomerId = Convert.ToInt64(customerId);
                 // This pairs with GetUserGroupCountByCustomerId for paging. For example, with 25
                 // groups and count 10, the start indexes are 0, 10 and 20.
-                serviceRet.ReturnValue = bSBSk2nTwD.GetRangeByCustomerId(realCustomerId, startIndex, count);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _userGroupRepository.GetRangeByCustomerId(realCustomerId, startIndex, count);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -624,14 +621,14 @@ namespace NCheck.Infastructure.Service
             {
                 long realCustomerId = Convert.ToInt64(customerId);
 
-                serviceRet.ReturnValue = bSBSk2nTwD.GetUserGroupCountByCustomerId(realCustomerId);
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _userGroupRepository.GetUserGroupCountByCustomerId(realCustomerId);
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;
@@ -654,17 +651,17 @@ namespace NCheck.Infastructure.Service
                 // The role string is parsed inline with the same rules as in
                 // GetUserGroupRangeWithRole: case-sensitive names, numeric strings allowed, and a
                 // parse failure is reported as InternalError.
-                serviceRet.ReturnValue = bSBSk2nTwD.GetUserGroupsForCustomer(realCustomerId, (UserGroupRole)Enum.Parse(typeof(UserGroupRole), role));
-                serviceRet.Code = ReturnCode.Sucess;
+                serviceRet.ReturnValue = _userGroupRepository.GetUserGroupsForCustomer(realCustomerId, (UserGroupRole)Enum.Parse(typeof(UserGroupRole), role));
+                serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 // The exception goes to the console in addition to the logger. In this method
                 // only, a failure is written twice.
                 Console.Write(ex.ToString());
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Local.ErrorWhileExecutingCommand);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
-                serviceRet.Code = ReturnCode.InternalError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Local.ErrorWhileExecutingCommand);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                serviceRet.Code = ReturnCode.Error;
             }
 
             return serviceRet;

@@ -24,9 +24,9 @@ namespace NCheck.Infastructure.Service
                 long id = Convert.ToInt64(userGroupId);
                 // Code is assigned only when the repository reports true. A false result leaves
                 // Code as the return value was constructed.
-                if (_usergroupRepository.AttachIdPolicies(id, policyNames))
+                if (_userGroupRepository.AttachIdPolicies(id, policyNames))
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
@@ -35,7 +35,7 @@ namespace NCheck.Infastructure.Service
                 // from the exception logged next.
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -46,16 +46,16 @@ namespace NCheck.Infastructure.Service
             {
                 long id = Convert.ToInt64(userGroupId);
                 // As with attach, Code becomes Successfull only when the repository returns true.
-                if (_usergroupRepository.DetachIdPolicies(id, policyNames))
+                if (_userGroupRepository.DetachIdPolicies(id, policyNames))
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -66,14 +66,14 @@ namespace NCheck.Infastructure.Service
             {
                 long id = Convert.ToInt64(userGroupId);
                 // Success is reported whatever the repository returns, including an empty list.
-                result.ReturnValue = _usergroupRepository.GetIdPolicies(id);
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.GetIdPolicies(id);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -86,23 +86,23 @@ namespace NCheck.Infastructure.Service
                 // therefore goes unnoticed when no users are given.
                 if (userIds.Count == 0)
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                     return result;
                 }
 
                 long id = Convert.ToInt64(userGroupId);
                 // Plain attach always passes false for the restriction.
                 // AttachUsersToUserGroupFlagged is the entry point for the restricted form.
-                if (_usergroupRepository.AttachUsers(id, userIds,false))
+                if (_userGroupRepository.AttachUsers(id, userIds,false))
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -114,7 +114,7 @@ namespace NCheck.Infastructure.Service
                 // Returns success on an empty list before the group id or the flag is parsed.
                 if (userIds.Count == 0)
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                     return result;
                 }
 
@@ -128,16 +128,16 @@ namespace NCheck.Infastructure.Service
 
 				// The parsed flag is passed to the repository unchanged. Unparseable text counts
 				// as unrestricted.
-				if (_usergroupRepository.AttachUsers(id, userIds, isRestricted))
+				if (_userGroupRepository.AttachUsers(id, userIds, isRestricted))
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -147,7 +147,7 @@ namespace NCheck.Infastructure.Service
 
             // Code is set to Successfull before the repository call. Only an exception changes it,
             // to GeneralError.
-            result.Code = ReturnCode.Successfull;
+            result.Code = ReturnCode.Ok;
 
             try
             {
@@ -161,16 +161,16 @@ namespace NCheck.Infastructure.Service
                 // Splitting on commas keeps empty and padded entries, so "a,,b" sends three names
                 // to the repository, one of them empty. The names are not trimmed.
                 string[] strUserNames = userNames.Split(',');
-                if (_usergroupRepository.AttachUsers(userGroupName, strUserNames, isRestricted))
+                if (_userGroupRepository.AttachUsers(userGroupName, strUserNames, isRestricted))
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -184,21 +184,21 @@ namespace NCheck.Infastructure.Service
                 // detached and no error is raised.
                 if (userIds.Count == 0)
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                     return result;
                 }
 
                 long id = Convert.ToInt64(userGroupId);
-                if (_usergroupRepository.DetachUsers(id, userIds))
+                if (_userGroupRepository.DetachUsers(id, userIds))
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -220,14 +220,14 @@ namespace NCheck.Infastructure.Service
                 List<long> ids= Array.ConvertAll(userGroupIds.Split(',').ToArray(), long.Parse).ToList();
                 // The two true flags are fixed for this service call. Only paging, sorting, image
                 // loading and the restriction vary with the request.
-                result.ReturnValue =_usergroupRepository.GetAttachedUsers(ids, updatedAfter, startIndex, count, sortPorperty, isDescending, loadImage,true,true, isRestricted);
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue =_userGroupRepository.GetAttachedUsers(ids, updatedAfter, startIndex, count, sortPorperty, isDescending, loadImage,true,true, isRestricted);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -239,14 +239,14 @@ namespace NCheck.Infastructure.Service
                 // customerId is not used here. The group ids alone scope the filter, with the same
                 // parsing rules as the other comma-separated lists.
                 List<long> ids = Array.ConvertAll(userGroupIds.Split(',').ToArray(), long.Parse).ToList();
-                result.ReturnValue = _usergroupRepository.GetAttachedUsersToUserGroupByFilter(ids, filterField,value);
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.GetAttachedUsersToUserGroupByFilter(ids, filterField,value);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -260,14 +260,14 @@ namespace NCheck.Infastructure.Service
                 List<long> ids = Array.ConvertAll(userGroupIds.Split(',').ToArray(), long.Parse).ToList();
                 // Convert.ToBoolean takes "True" or "False" in any case, and null gives false. Any
                 // other text throws FormatException, which becomes GeneralError.
-                result.ReturnValue = _usergroupRepository.GetAttachedUsersCount(ids, Convert.ToBoolean(loadImage));
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.GetAttachedUsersCount(ids, Convert.ToBoolean(loadImage));
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -282,7 +282,7 @@ namespace NCheck.Infastructure.Service
                 if (userGroupIds != null && !userGroupIds.Equals(""))
                 {
                     List<long> ids = Array.ConvertAll(userGroupIds.Split(',').ToArray(), long.Parse).ToList();
-                    users = _usergroupRepository.GetUsersByUserName(userName, ids, Convert.ToBoolean(loadImage));
+                    users = _userGroupRepository.GetUsersByUserName(userName, ids, Convert.ToBoolean(loadImage));
                 }
                 else
                 {
@@ -323,13 +323,13 @@ namespace NCheck.Infastructure.Service
                 }
                 // Success is reported whether or not a user was found. A miss shows up as a null
                 // ReturnValue, not as an error code.
-                result.Code = ReturnCode.Successfull;
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -376,13 +376,13 @@ namespace NCheck.Infastructure.Service
                     result.ReturnValue = u;
                 }
                 // A code with no match still reports success with a null ReturnValue.
-                result.Code = ReturnCode.Successfull;
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -392,14 +392,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long id = Convert.ToInt64(customerId);
-                result.ReturnValue = _usergroupRepository.GetCustomerToUserGroupCustomFields(id);
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.GetCustomerToUserGroupCustomFields(id);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -410,14 +410,14 @@ namespace NCheck.Infastructure.Service
             {
                 long id = Convert.ToInt64(customerId);
                 // Uniqueness is checked per customer, not per group.
-                result.ReturnValue = _usergroupRepository.IsUniqueUserName(id, userName);
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.IsUniqueUserName(id, userName);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -430,14 +430,14 @@ namespace NCheck.Infastructure.Service
                 long id = Convert.ToInt64(customerId);
                 // Both ids must be numeric. The card bytes go to the repository as received, null
                 // included.
-                result.ReturnValue = _usergroupRepository.IsUniqueRfid(id, Convert.ToInt64(userId),password);
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.IsUniqueRfid(id, Convert.ToInt64(userId),password);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -450,14 +450,14 @@ namespace NCheck.Infastructure.Service
                 long id = Convert.ToInt64(customerId);
                 // Follows the same parsing rules as the RFID check, with the barcode bytes passed
                 // through unchanged.
-                result.ReturnValue = _usergroupRepository.IsUniqueBarcode(id, Convert.ToInt64(userId), password);
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.IsUniqueBarcode(id, Convert.ToInt64(userId), password);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -469,14 +469,14 @@ namespace NCheck.Infastructure.Service
                 long id = Convert.ToInt64(userGroupId);
                 // The single group is wrapped in a one-element list, so uniqueness is judged
                 // within that group only.
-                result.ReturnValue = _usergroupRepository.IsUniqueStringField1Value(fieldValue, new List<long> { id });
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.IsUniqueStringField1Value(fieldValue, new List<long> { id });
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -490,14 +490,14 @@ namespace NCheck.Infastructure.Service
                 long tId = Convert.ToInt64(taskId);
                 // Both ids must parse. A bad value in either one becomes GeneralError before the
                 // repository is reached.
-                result.ReturnValue = _usergroupRepository.GetUserGroupToTaskShedule(cid, tId);
-                result.Code = ReturnCode.Successfull;
+                result.ReturnValue = _userGroupRepository.GetUserGroupToTaskShedule(cid, tId);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -509,16 +509,16 @@ namespace NCheck.Infastructure.Service
             {
                 // The whole list goes to the repository in one call. Code becomes Successfull only
                 // if it returns true.
-                if (_usergroupRepository.SetUserGroupToTaskShedule(shedule))
+                if (_userGroupRepository.SetUserGroupToTaskShedule(shedule))
                 {
-                    result.Code = ReturnCode.Successfull;
+                    result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().ReflectedType.FullName);
                 NLogger.GetLogger(ModuleName.Service).LogException(e);
-                result.Code = ReturnCode.GeneralError;
+                result.Code = ReturnCode.Error;
             }          
             return result;
         }

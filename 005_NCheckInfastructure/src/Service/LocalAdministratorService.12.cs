@@ -1,14 +1,10 @@
 using AutoMapper;
 using Neurotec.Biometrics;
 using Neurotec.Images;
-using NCheck.Core.Helpers;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
-using NCheck.Core.Services.Notification;
-using NCheck.Infastructure.Identity;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Interfaces.Services;
 using NCheck.Infastructure.Util;
 using System;
 using System.Collections.Generic;
@@ -33,10 +29,10 @@ namespace NCheck.Infastructure.Service
                 long value = Convert.ToInt64(userId);
                 if (value != -1)
                 {
-                    User exists = ffYSj5kUvK.GetUser(value, false);
+                    User exists = _userRepository.GetUser(value, false);
                     if (exists != null)
                     {
-                        if (ffYSj5kUvK.UpdateUser(entity, out duplicate, true))
+                        if (_userRepository.UpdateUser(entity, out duplicate, true))
                         {
                             result.Code = ReturnCode.Ok;
                         }
@@ -44,26 +40,26 @@ namespace NCheck.Infastructure.Service
                 }
                 else
                 {
-                    if (ffYSj5kUvK.AddUser(entity, out value, out duplicate, out duplicateCustomFields))
+                    if (_userRepository.AddUser(entity, out value, out duplicate, out duplicateCustomFields))
                     {
                         UserGroupWithTasks userGroup =
-                            bSBSk2nTwD.GetUserGroupByRole(UserGroupRole.WebAdmins);
-                        if (bSBSk2nTwD.AttachUsers(userGroup.UserGroupId, new long[] { value }, false))
+                            _userGroupRepository.GetUserGroupByRole(UserGroupRole.CustomerAdmin);
+                        if (_userGroupRepository.AttachUsers(userGroup.UserGroupId, new long[] { value }, false))
                         {
-                            TaskWithGroups task = sgkS1dwwlf.GetAttachedTasks(entity.CustomerId).FirstOrDefault();
+                            TaskWithGroups task = _customerRepository.GetAttachedTasks(entity.CustomerId).FirstOrDefault();
                             if (task != null)
                             {
-                                IList<UserGroup> attachedUserGroup = sveSZSvhaF.GetAllAttachedNonAdminUserGroups(task.TaskId);
+                                IList<UserGroup> attachedUserGroup = _taskRepository.GetAllAttachedNonAdminUserGroups(task.TaskId);
 
                                 if (attachedUserGroup != null && attachedUserGroup.Count > 0)
                                 {
-                                    if (bSBSk2nTwD.AttachUsers(attachedUserGroup.First().UserGroupId, new long[] { value }, false))
+                                    if (_userGroupRepository.AttachUsers(attachedUserGroup.First().UserGroupId, new long[] { value }, false))
                                     {
                                         result.Code = ReturnCode.Ok;
                                     }
                                     else
                                     {
-                                        NLogger.GetLogger(ModuleName.NCheckCore).LogInfoMessage("!!!cant attach User to UserGroup");
+                                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("!!!cant attach User to UserGroup");
                                     }
                                 }
                                 else
@@ -78,7 +74,7 @@ namespace NCheck.Infastructure.Service
                         }
                         else
                         {
-                            NLogger.GetLogger(ModuleName.NCheckCore).LogInfoMessage("!!!cant attach User to UserGroup");
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("!!!cant attach User to UserGroup");
                         }
                     }
                 }
@@ -90,17 +86,17 @@ namespace NCheck.Infastructure.Service
 
                 if (result.Code != ReturnCode.Ok)
                 {
-                    if (duplicate) result.Code = ReturnCode.UserExists;
-                    if (duplicateCustomFields) result.Code = ReturnCode.CustomFieldAlreadyExists;
+                    if (duplicate) result.Code = ReturnCode.DuplicateRecord;
+                    if (duplicateCustomFields) result.Code = ReturnCode.DuplicateRecord;
                 }
 
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function PutUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function PutUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 result.ReturnValue = -1;
-                result.Code = ReturnCode.UnknownError;
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -115,14 +111,14 @@ namespace NCheck.Infastructure.Service
                 var id = Convert.ToInt64(userId);
                 if (id != -1)
                 {
-                    var user = ffYSj5kUvK.GetUser(id, true);
+                    var user = _userRepository.GetUser(id, true);
                     if (user != null)
                     {
                         user.Status = entity.Status;
                         user.ModifiedDate = DateTime.Now;
 
                         bool duplicate;
-                        if (ffYSj5kUvK.UpdateUser(user, out duplicate, true))
+                        if (_userRepository.UpdateUser(user, out duplicate, true))
                         {
                             result.Code = ReturnCode.Ok;
                         }
@@ -131,9 +127,9 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function ChangeUserBlockedStatus");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function ChangeUserBlockedStatus");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -141,12 +137,12 @@ namespace NCheck.Infastructure.Service
 
         private void DisablePasswordTemplates(long userId)
         {
-            var records = ffYSj5kUvK.GetIdentificationRecords(userId, IdentificationType.CardPin, false);
+            var records = _userRepository.GetIdentificationRecords(userId, IdentificationType.RfidTag, false);
             if (records != null && records.Count > 0)
             {
-                var removeIds = records.Select(x => x.IdentificationRecordId).ToList();
+                var removeIds = records.Select(x => x.Id).ToList();
 
-                ffYSj5kUvK.RemoveIdentificationRecords(removeIds);
+                _userRepository.RemoveIdentificationRecords(removeIds);
             }
         }
 
@@ -157,18 +153,18 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long value = Convert.ToInt64(userId);
-                if (ffYSj5kUvK.RemoveUser(value))
+                if (_userRepository.RemoveUser(value))
                 {
-                    RemoveMatcherTemplate(value);
+                    RemoveIdentificationRecord(value);
 
                     result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function DeleteUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function DeleteUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -181,14 +177,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long value = Convert.ToInt64(userId);
-                result.ReturnValue = ffYSj5kUvK.GetUser(value, true);
+                result.ReturnValue = _userRepository.GetUser(value, true);
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function GetUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function GetUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -201,14 +197,14 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                result.ReturnValue = ffYSj5kUvK.GetRangeById(startIndex, count);
+                result.ReturnValue = _userRepository.GetRangeById(startIndex, count);
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function GetUserRange");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function GetUserRange");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -222,14 +218,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long cid = Convert.ToInt64(customerId);
-                result.ReturnValue = ffYSj5kUvK.GetRangeWithParams(cid, startIndex, count, loadStatus, loadImage, loadBlocked, loadDeleted);
+                result.ReturnValue = _userRepository.GetRangeWithParams(cid, startIndex, count, loadStatus, loadImage, loadBlocked, loadDeleted);
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function GetUserRange");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function GetUserRange");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -241,14 +237,14 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                result.ReturnValue = ffYSj5kUvK.GetUserCount();
+                result.ReturnValue = _userRepository.GetUserCount();
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function UserCount");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function UserCount");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -261,14 +257,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var cId = Convert.ToInt64(customerId);
-                result.ReturnValue = ffYSj5kUvK.GetRangeByCustomerId(cId, startIndex, count);
+                result.ReturnValue = _userRepository.GetRangeByCustomerId(cId, startIndex, count);
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function GetUserRange");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function GetUserRange");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -281,14 +277,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var cId = Convert.ToInt64(customerId);
-                result.ReturnValue = ffYSj5kUvK.GetUserCountByCustomerId(cId);
+                result.ReturnValue = _userRepository.GetUserCountByCustomerId(cId);
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function UserCount");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function UserCount");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -300,19 +296,19 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                var matchTemplate = records.FirstOrDefault(c => c.Type == IdentificationType.MatchTemplate) == null
-                  && records.FirstOrDefault(c => c.Type == IdentificationType.MatchTemplateCameraLarge) == null ?
-                     records.FirstOrDefault(c => c.Type == IdentificationType.MatchTemplateCameraMedium) != null : true;
-                if (matchTemplate && !PHASsvuVHG)
+                var matchTemplate = records.FirstOrDefault(c => c.IdType == IdentificationType.Face) == null
+                  && records.FirstOrDefault(c => c.IdType == IdentificationType.Face) == null ?
+                     records.FirstOrDefault(c => c.IdType == IdentificationType.Face) != null : true;
+                if (matchTemplate && !offline)
                 {
-                    RemoveMatcherTemplate(Convert.ToInt64(userId));
+                    RemoveIdentificationRecord(Convert.ToInt64(userId));
                 }
-                var ret = ffYSj5kUvK.AddIdentificationRecords(records);
+                var ret = _userRepository.AddIdentificationRecords(records);
                 if (ret)
                 {
-                    if (matchTemplate && !PHASsvuVHG)
+                    if (matchTemplate && !offline)
                     {
-                        UpdateMatcherTemplates(new List<long> { Convert.ToInt64(userId) });
+                        QuerySomeIdentificationRecords(new List<long> { Convert.ToInt64(userId) });
                     }
                 }
                 if (ret)
@@ -321,14 +317,14 @@ namespace NCheck.Infastructure.Service
                 }
                 else
                 {
-                    result.Code = ReturnCode.UnknownError;
+                    result.Code = ReturnCode.Error;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function AttachIdentificationRecordsToUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function AttachIdentificationRecordsToUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -340,18 +336,18 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                if (ffYSj5kUvK.RemoveIdentificationRecords(records))
+                if (_userRepository.RemoveIdentificationRecords(records))
                 {
-                    RemoveMatcherTemplate(Convert.ToInt64(userId));
-                    UpdateMatcherTemplates(new List<long> { Convert.ToInt64(userId) });
+                    RemoveIdentificationRecord(Convert.ToInt64(userId));
+                    QuerySomeIdentificationRecords(new List<long> { Convert.ToInt64(userId) });
                     result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function DetachIdentificationRecordsFromUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function DetachIdentificationRecordsFromUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -366,22 +362,22 @@ namespace NCheck.Infastructure.Service
                 IdentificationType type = (IdentificationType)identificationType;
                 long id = Convert.ToInt64(userId);
 
-                if (ffYSj5kUvK.RemoveIdentificationRecordsType(id, identificationType))
+                if (_userRepository.RemoveIdentificationRecordsType(id, identificationType))
                 {
-                    if (type == IdentificationType.Email || type == IdentificationType.Username ||
-                        type == IdentificationType.NationalId)
+                    if (type == IdentificationType.UserName || type == IdentificationType.UserName ||
+                        type == IdentificationType.UserName)
                     {
-                        RemoveMatcherTemplate(Convert.ToInt64(userId));
-                        UpdateMatcherTemplates(new List<long> { Convert.ToInt64(userId) });
+                        RemoveIdentificationRecord(Convert.ToInt64(userId));
+                        QuerySomeIdentificationRecords(new List<long> { Convert.ToInt64(userId) });
                     }
                     result.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function DetachIdentificationRecordsFromUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function DetachIdentificationRecordsFromUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -394,14 +390,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long value = Convert.ToInt64(userId);
-                result.ReturnValue = ffYSj5kUvK.GetIdentificationRecords(value, loadImages, default(IdentificationType));
+                result.ReturnValue = _userRepository.GetIdentificationRecords(value, loadImages, default(IdentificationType));
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function GetAttachedIdentificationRecordsToUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function GetAttachedIdentificationRecordsToUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -414,14 +410,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long value = Convert.ToInt64(userId);
-                result.ReturnValue = ffYSj5kUvK.ClearIdentificationRecords(value);
+                result.ReturnValue = _userRepository.ClearIdentificationRecords(value);
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function ClearIdentificationRecords");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function ClearIdentificationRecords");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -434,14 +430,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long value = Convert.ToInt64(userId);
-                result.ReturnValue = ffYSj5kUvK.GetAttachedUserGroups(value);
+                result.ReturnValue = _userRepository.GetAttachedUserGroups(value);
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function GetAttachedUserGroupsToUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function GetAttachedUserGroupsToUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -455,14 +451,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long value = Convert.ToInt64(customerId);
-                result.ReturnValue = ffYSj5kUvK.GetCustomerToUserCustomFields(value);
+                result.ReturnValue = _userRepository.GetCustomerToUserCustomFields(value);
                 result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function GetCustomFieldsFromCustomerToUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function GetCustomFieldsFromCustomerToUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -477,9 +473,9 @@ namespace NCheck.Infastructure.Service
             {
                 result.ReturnValue = -1;
                 var id = Convert.ToInt64(userId);
-                if (ffYSj5kUvK.RemoveUser(id))
+                if (_userRepository.RemoveUser(id))
                 {
-                    RemoveMatcherTemplate(Convert.ToInt64(id));
+                    RemoveIdentificationRecord(Convert.ToInt64(id));
 
                     result.ReturnValue = 0;
                 }
@@ -487,9 +483,9 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function DeleteUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function DeleteUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
 
             return result;
@@ -502,11 +498,11 @@ namespace NCheck.Infastructure.Service
             try
             {
                 result.ReturnValue = -1;
-                if (ffYSj5kUvK.RemoveAll())
+                if (_userRepository.RemoveAll())
                 {
-                    if (!PHASsvuVHG)
+                    if (!offline)
                     {
-                        LxhSm17H78.RemoveAllMatcherTemplates();
+                        Matcher.RemoveAllMatcherTemplates();
                     }
 
                     result.ReturnValue = 0;
@@ -515,9 +511,9 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function DeleteUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function DeleteUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -529,7 +525,7 @@ namespace NCheck.Infastructure.Service
             try
             {
                 result.ReturnValue = -1;
-                if (ffYSj5kUvK.RemoveAllIdentificationRecords())
+                if (_userRepository.RemoveAllIdentificationRecords())
                 {
                     result.ReturnValue = 0;
                 }
@@ -537,9 +533,9 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckCore).LogError("!!!Error in function DeleteUser");
-                NLogger.GetLogger(ModuleName.NCheckCore).LogException(ex);
-                result.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("!!!Error in function DeleteUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }

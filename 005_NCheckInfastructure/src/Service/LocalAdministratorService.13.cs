@@ -9,15 +9,12 @@ using Module.Utility.Util;
 using NCheck.Infastructure.Repositories;
 
 using NCheck.Core.Model;
-using NCheck.Infastructure.Service.Common;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Core.Services;
-using NCheck.Infastructure.Service.Users;
 using System.ServiceModel.Activation;
 using System.Collections;
 using NCheck.Core.Util;
 using NCheck.Core;
-using NCheck.Core.Interfaces;
 using NCheck.Core.Model.Custom;
 
 namespace NCheck.Infastructure.Service
@@ -42,7 +39,7 @@ namespace NCheck.Infastructure.Service
 			{
                 // Lookup is by user name only. Password matching happens below, against
                 // identification records rather than against the user row.
-                User user = ffYSj5kUvK.GetUserByUserName(userName);
+                User user = _userRepository.GetUserByUserName(userName);
                 if (user == null)
                 {
                     result.ReturnValue = null;
@@ -51,14 +48,12 @@ namespace NCheck.Infastructure.Service
                 {
                     // Only records of type AdministratorPassword are fetched, so other
                     // identification types can never authenticate here.
-                    List<IdentificationRecord> recodList = ffYSj5kUvK.GetIdentificationRecords(user.UserId, false, IdentificationType.AdministratorPassword).ToList();
+                    List<IdentificationRecord> recodList = _userRepository.GetIdentificationRecords(user.UserId, false, IdentificationType.WebUiAdminPassword).ToList();
                     // With no records, the loop is skipped and ReturnValue stays null, so an
                     // administrator without a stored password cannot log in.
                     if (recodList.Count > 0)
                     {
-                        // Only records whose Status is true take part. Inactive passwords are
-                        // ignored even if they match byte for byte.
-                        foreach (IdentificationRecord record in recodList.Where(x=>x.Status))
+                        foreach (IdentificationRecord record in recodList)
                         {
                             // The comparison is exact over whole byte arrays, so lengths must
                             // match as well. The caller must send bytes in the same encoded form
@@ -78,17 +73,17 @@ namespace NCheck.Infastructure.Service
 
                 // Succeed here means only that the check ran, not that the credentials were
                 // accepted.
-                result.Code = ReturnCode.Succeed;
+                result.Code = ReturnCode.Ok;
 			}
 			catch (Exception ex)
 			{
 				// Every method in this class logs the same resource message. The exception logged
 				// on the next line is what tells the failures apart.
-				NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-				NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 				// When a failure happens, ReturnValue keeps whatever it held when the exception
 				// occurred. For this method that is null unless the match was already found.
-				result.Code = ReturnCode.InternalServiceError;
+				result.Code = ReturnCode.Error;
 			}
 			return result;
         }
@@ -120,14 +115,14 @@ namespace NCheck.Infastructure.Service
                 // Convert.ToInt64 turns a null id string into 0. A non-numeric id throws
                 // FormatException, and an id beyond the long range throws OverflowException. Both
                 // are caught below and reported as InternalServiceError.
-                result.ReturnValue = ERRSMWTkIT.GetLogReportWithLocation(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetLogReportWithLocation(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-				NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-				result.Code = ReturnCode.InternalServiceError;
+				NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
+				result.Code = ReturnCode.Error;
 			}
 			return result;
         }
@@ -146,14 +141,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetLogReportWithLocationCount(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetLogReportWithLocationCount(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -175,14 +170,14 @@ namespace NCheck.Infastructure.Service
 
                 // dayStartTime is passed alongside the already aligned range, so the repository
                 // can work with day boundaries inside the range, not only at its ends.
-                result.ReturnValue = sveSZSvhaF.GetEventLogViewRange(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), false, localizedEndDateTime, localizedStartDateTime, dayStartTime, startIndex, count);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _taskRepository.GetEventLogViewRange(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), false, localizedEndDateTime, localizedStartDateTime, dayStartTime, startIndex, count);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -202,14 +197,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = sveSZSvhaF.GetEventLogViewRangeCount(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _taskRepository.GetEventLogViewRangeCount(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -228,14 +223,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetDailyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetDailyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -254,14 +249,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetDailyWorkSheetReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetDailyWorkSheetReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -281,14 +276,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetDailyAttendanceReportRowCountForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetDailyAttendanceReportRowCountForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -307,14 +302,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetDailyWorkSheetReportRowCountForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetDailyWorkSheetReportRowCountForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -336,14 +331,14 @@ namespace NCheck.Infastructure.Service
 
                 // userGroupId is converted before taskId here, matching this method's own
                 // signature.
-                result.ReturnValue = ERRSMWTkIT.GetDailyAttendanceReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetDailyAttendanceReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -362,14 +357,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetDailyWorkSheetReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetDailyWorkSheetReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -388,14 +383,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetDailyAttendanceReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetDailyAttendanceReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -414,14 +409,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetDailyWorkSheetReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetDailyWorkSheetReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -440,14 +435,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetWeeklyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetWeeklyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -466,14 +461,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetWeeklyAttendanceReportRowCountForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetWeeklyAttendanceReportRowCountForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), localizedEndDateTime, localizedStartDateTime);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -491,14 +486,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetWeeklyAttendanceReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetWeeklyAttendanceReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime, startIndex, count);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -517,14 +512,14 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out localizedEndDateTime, out localizedStartDateTime);
 
-                result.ReturnValue = ERRSMWTkIT.GetWeeklyAttendanceReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime);
-                result.Code = ReturnCode.Succeed;
+                result.ReturnValue = _eventLoggingRepository.GetWeeklyAttendanceReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), localizedEndDateTime, localizedStartDateTime);
+                result.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(SR.NCheckService.serviceCall_getTask);
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                result.Code = ReturnCode.InternalServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(SR.NCheckService.serviceCall_getTask);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }

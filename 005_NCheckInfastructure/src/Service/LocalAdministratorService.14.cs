@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.ServiceModel;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Core.Model.AdditionalModels;
-using Module.Data.Common;
 using Module.Utility.Util;
 using NCheck.Core.Util;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
-using Module.ServiceUtil.Service;
 using System.Runtime.CompilerServices;
-using NCheck.Core.Repository.RepositoryExtensionFactory;
 
 namespace NCheck.Infastructure.Service
 {
@@ -30,17 +26,17 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
 
-                response.ReturnValue = ERRSMWTkIT.GetMonthlyAttendanceReportForUser(Convert.ToInt64(customerId), 
+                response.ReturnValue = _eventLoggingRepository.GetMonthlyAttendanceReportForUser(Convert.ToInt64(customerId), 
                     Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), 
                     endAdjusted, startAjusted, startIndex, count);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetAttendanceReportForUser");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetAttendanceReportForUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -56,17 +52,17 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
 
-                response.ReturnValue = ERRSMWTkIT.GetMonthlyAttendanceReportRowCountForUser(Convert.ToInt64(customerId),
+                response.ReturnValue = _eventLoggingRepository.GetMonthlyAttendanceReportRowCountForUser(Convert.ToInt64(customerId),
                     Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId),
                     endAdjusted, startAjusted);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetMonthlyAttendanceReportRowCountForUser");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetMonthlyAttendanceReportRowCountForUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -82,16 +78,16 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
 
-                response.ReturnValue = ERRSMWTkIT.GetMonthlyAttendanceReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId),
+                response.ReturnValue = _eventLoggingRepository.GetMonthlyAttendanceReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId),
                     Convert.ToInt64(taskId), endAdjusted, startAjusted, startIndex, count);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetAttendanceReportForAllUsers");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetAttendanceReportForAllUsers");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -107,16 +103,16 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
 
-                response.ReturnValue = ERRSMWTkIT.GetMonthlyAttendanceReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId),
+                response.ReturnValue = _eventLoggingRepository.GetMonthlyAttendanceReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId),
                     Convert.ToInt64(taskId), endAdjusted, startAjusted);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetMonthlyAttendanceReportRowCountForAllUsers");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetMonthlyAttendanceReportRowCountForAllUsers");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -130,20 +126,20 @@ namespace NCheck.Infastructure.Service
             DateTime endAdjusted;
             try
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogInfoMessage(String.Format("GetCustomAttendanceReportForUser  start: {0} end:  {1}", start, end));
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(String.Format("GetCustomAttendanceReportForUser  start: {0} end:  {1}", start, end));
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
 
-                response.ReturnValue = ERRSMWTkIT.GetCustomAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId),
+                response.ReturnValue = _eventLoggingRepository.GetCustomAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId),
                     Convert.ToInt64(userId), Convert.ToInt64(userGroupId), endAdjusted, startAjusted);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetAttendanceReportForUser");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetAttendanceReportForUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -159,17 +155,17 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
 
-                response.ReturnValue = ERRSMWTkIT.GetCustomAttendanceReportRowCountForUser(Convert.ToInt64(customerId),
+                response.ReturnValue = _eventLoggingRepository.GetCustomAttendanceReportRowCountForUser(Convert.ToInt64(customerId),
                     Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId),
                     endAdjusted, startAjusted);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetMonthlyAttendanceReportRowCountForUser");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetMonthlyAttendanceReportRowCountForUser");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -185,16 +181,16 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
 
-                response.ReturnValue = ERRSMWTkIT.GetCustomAttendanceReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId),
+                response.ReturnValue = _eventLoggingRepository.GetCustomAttendanceReportForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId),
                     Convert.ToInt64(taskId), endAdjusted, startAjusted, startIndex, count);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetAttendanceReportForAllUsers");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetAttendanceReportForAllUsers");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -210,16 +206,16 @@ namespace NCheck.Infastructure.Service
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
 
-                response.ReturnValue = ERRSMWTkIT.GetCustomAttendanceReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId),
+                response.ReturnValue = _eventLoggingRepository.GetCustomAttendanceReportRowCountForAllUsers(Convert.ToInt64(customerId), Convert.ToInt64(userGroupId),
                     Convert.ToInt64(taskId), endAdjusted, startAjusted);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetMonthlyAttendanceReportRowCountForAllUsers");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetMonthlyAttendanceReportRowCountForAllUsers");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -234,16 +230,16 @@ namespace NCheck.Infastructure.Service
             {
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
-                response.ReturnValue = ERRSMWTkIT.GetProductivityReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId),
+                response.ReturnValue = _eventLoggingRepository.GetProductivityReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId),
                     Convert.ToInt64(userId), Convert.ToInt64(userGroupId), earlyArrivalMax, lateDepartureMax, endAdjusted, startAjusted, isFlexibleHour, startIndex, count, averageBy);
 
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetProductivityReport");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetProductivityReport");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -258,15 +254,15 @@ namespace NCheck.Infastructure.Service
             {
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
-                response.ReturnValue = ERRSMWTkIT.GetAbsenteeReport(Convert.ToInt64(customerId), Convert.ToInt64(userId),
+                response.ReturnValue = _eventLoggingRepository.GetAbsenteeReport(Convert.ToInt64(customerId), Convert.ToInt64(userId),
                     Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), endAdjusted, startAjusted, startIndex, count);
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetAbsenceReport");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetAbsenceReport");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -281,15 +277,15 @@ namespace NCheck.Infastructure.Service
             {
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
-                response.ReturnValue = ERRSMWTkIT.GetLateCheckoutReport(Convert.ToInt64(customerId), Convert.ToInt64(userId),
+                response.ReturnValue = _eventLoggingRepository.GetLateCheckoutReport(Convert.ToInt64(customerId), Convert.ToInt64(userId),
                     Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), endAdjusted, startAjusted, startIndex, count);
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetLateCheckoutReport");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetLateCheckoutReport");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -304,15 +300,15 @@ namespace NCheck.Infastructure.Service
             {
                 DateTime dayStartTime = GetDayStartTime(customerId);
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out endAdjusted, out startAjusted);
-                response.ReturnValue = ERRSMWTkIT.GetLateCheckinReport(Convert.ToInt64(customerId), Convert.ToInt64(userId),
+                response.ReturnValue = _eventLoggingRepository.GetLateCheckinReport(Convert.ToInt64(customerId), Convert.ToInt64(userId),
                     Convert.ToInt64(userGroupId), Convert.ToInt64(taskId), endAdjusted, startAjusted, startIndex, count);
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetLateCheckinReport");
-                NLogger.GetLogger(ModuleName.Cloud).LogException(ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetLateCheckinReport");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -323,17 +319,17 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<InitReply> response = new NCheckServiceReturnValue<InitReply>();
             response.ReturnValue = new InitReply();
             response.ReturnValue.SessionId = "0";
-            response.ReturnValue.Status = InitReplyStatus.InvalidRequest;
+            response.ReturnValue.Status = InitReplyStatus.Error;
             try
             {
                 long customerId = Convert.ToInt64(request.CustomerId);
-                Customer customer = sgkS1dwwlf.GetCustomer(customerId);
+                Customer customer = _customerRepository.GetCustomer(customerId);
                 if (customer != null)
                 {
-                    Device device = JZFSdxjWvh.GetDevice(Convert.ToInt64(request.DeviceId));
-                    if (device.Status == DeviceStatus.Enabled)
+                    Device device = _deviceRepository.GetDevice(Convert.ToInt64(request.DeviceId));
+                    if (device.Status == DeviceStatus.Active)
                     {
-                        var session = Nr1SWpibGg.GetSessionByClientId(Convert.ToInt64(request.DeviceId));
+                        var session = _sessionsRepository.GetSessionByClientId(Convert.ToInt64(request.DeviceId));
                         bool sessionStatus = false;
                         long sessionId;
                         if (session == null)
@@ -343,7 +339,7 @@ namespace NCheck.Infastructure.Service
                             session.DeviceId = device.DeviceId;
                             session.StartTime = DateTime.Now;
                             session.TimeStamp = DateTime.Now;
-                            if (Nr1SWpibGg.AddSession(session, out sessionId))
+                            if (_sessionsRepository.AddSession(session, out sessionId))
                             {
                                 session.SessionId = sessionId;
                                 sessionStatus = true;
@@ -354,7 +350,7 @@ namespace NCheck.Infastructure.Service
                             sessionId = session.SessionId;
                             session.StartTime = DateTime.Now;
                             session.TimeStamp = DateTime.Now;
-                            if (Nr1SWpibGg.SetActivatedStatus(session.SessionId, true))
+                            if (_sessionsRepository.SetActivatedStatus(session.SessionId, true))
                             {
                                 sessionStatus = true;
                             }
@@ -362,12 +358,12 @@ namespace NCheck.Infastructure.Service
                         //update device with connected status                       
                         if (sessionStatus)
                         {
-                            JZFSdxjWvh.SetDeviceConnected(Convert.ToInt64(request.DeviceId), true);
+                            _deviceRepository.SetDeviceConnected(Convert.ToInt64(request.DeviceId), true);
 
                             response.ReturnValue.SessionId = sessionId.ToString();
-                            response.ReturnValue.Status = InitReplyStatus.success;
+                            response.ReturnValue.Status = InitReplyStatus.Accepted;
                             response.ReturnValue.HeartBeatInterval = SessionHandler.HeartBeatIntervalInMilliseconds;
-                            response.Code = ReturnCode.Success;
+                            response.Code = ReturnCode.Ok;
                             //add session
                             SessionHandler.AddSession(session);
                         }
@@ -375,13 +371,13 @@ namespace NCheck.Infastructure.Service
                 }
                 else
                 {
-                    response.Code = ReturnCode.LoginFailed;
+                    response.Code = ReturnCode.InvalidSession;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("InitSession", ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("InitSession", ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -400,19 +396,19 @@ namespace NCheck.Infastructure.Service
                     session.TimeStamp = DateTime.Now;
                     session.IsActive = true;
                     //update the database with session
-                    response.ReturnValue = Nr1SWpibGg.UpdateSession(session, request);
-                    response.Code = ReturnCode.Success;
+                    response.ReturnValue = _sessionsRepository.UpdateSession(session, request);
+                    response.Code = ReturnCode.Ok;
                 }
                 else
                 {
                     response.ReturnValue = new StatusReply();
-                    response.Code = ReturnCode.SessionNotAvailable;
+                    response.Code = ReturnCode.InvalidSession;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("PerformHeartBeat", ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("PerformHeartBeat", ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -423,13 +419,13 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<StatusReply> response = new NCheckServiceReturnValue<StatusReply>();
             try
             {
-                response.ReturnValue = Nr1SWpibGg.GetUserStats();
-                response.Code = ReturnCode.Success;
+                response.ReturnValue = _sessionsRepository.GetUserStats();
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetUserStats", ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetUserStats", ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -439,13 +435,13 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<StatusReply> response = new NCheckServiceReturnValue<StatusReply>();
             try
             {
-                response.ReturnValue = Nr1SWpibGg.GetDeviceStats();
-                response.Code = ReturnCode.Success;
+                response.ReturnValue = _sessionsRepository.GetDeviceStats();
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetDeviceStats", ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetDeviceStats", ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }
@@ -456,13 +452,13 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<StatusReply> response = new NCheckServiceReturnValue<StatusReply>();
             try
             {
-                response.ReturnValue = Nr1SWpibGg.GetPeripheralStats();
-                response.Code = ReturnCode.Success;
+                response.ReturnValue = _sessionsRepository.GetPeripheralStats();
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Cloud).LogError("GetPeripheralStats", ex);
-                response.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetPeripheralStats", ex);
+                response.Code = ReturnCode.OperationFailed;
             }
             return response;
         }

@@ -5,28 +5,23 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
-using NCheck.Core.Globalization;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using NCheck.Core.Util;
-using NCheck.Infastructure.Interfaces.Controllers;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Util;
 using ServiceUtil;
 using StructureMap;
-using NCheck.Infastructure.Interfaces.UnitOfWork;
 using ModuleName = Module.Utility.Util.ModuleName;
 using System.ServiceModel;
 using System.ServiceModel.Security;
 using System.Resources;
 using Neurotec.Biometrics;
-using Module.Utility.Enum;
 using Module.Utility.Util;
 using System.Data.Entity.Core.EntityClient;
 using System.Data.SqlClient;
 using System.ServiceModel.Web;
 using System.Web;
-using Organization = NCheck.Core.Model.Organization;
 using System.Net.Mail;
 using System.Net;
 
@@ -68,7 +63,7 @@ namespace NCheck.Infastructure.Service
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.WeServerNlog).LogError($"LocalAdministratorService.SendTestEmail.SmtpClientError", ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError($"LocalAdministratorService.SendTestEmail.SmtpClientError", ex);
                 }
 
                 EmailMessage email = new EmailMessage();
@@ -78,14 +73,14 @@ namespace NCheck.Infastructure.Service
 
                 if (email.From == string.Empty || email.To == string.Empty)
                 {
-                    NLogger.GetLogger(ModuleName.WeServerNlog).LogInfoMessage("[SendTestEmail]=>[Sender/Receiver is empty]");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("[SendTestEmail]=>[Sender/Receiver is empty]");
                     result.ReturnValue = false;
                     return result;
                 }
 
                 email.CustomerId = licCustomerId;
-                email.Cc = ccLSIaA9Qc.GetEmailNotificationCcAddress(licCustomerId);
-                email.Message = ccLSIaA9Qc.GetEmailNotificationBody(licCustomerId);
+                email.Cc = _settingsRepository.GetEmailNotificationCcAddress(licCustomerId);
+                email.Message = _settingsRepository.GetEmailNotificationBody(licCustomerId);
 
                 StringBuilder messageAdd = new StringBuilder();
                 messageAdd.Append("This is a test of email notification");
@@ -96,14 +91,14 @@ namespace NCheck.Infastructure.Service
                     MailMessage message = new MailMessage(email.From, email.To) { Subject = email.Subject, Priority = MailPriority.High, Body = email.Message };
                     if (email.Cc != string.Empty) message.CC.Add(new MailAddress(email.Cc));
                     smtpClient.Send(message);
-                    result.Code = ReturnCode.Success;
+                    result.Code = ReturnCode.Ok;
                     result.ReturnValue = true;
                 }
 
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogError($"LocalAdministratorService.SendTestEmail.Error", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError($"LocalAdministratorService.SendTestEmail.Error", ex);
                 result.Code = ReturnCode.Error;
             }
             return result;
@@ -116,13 +111,13 @@ namespace NCheck.Infastructure.Service
             {
                 if (args.Error != null)
                 {
-                    NLogger.GetLogger(ModuleName.WeServerNlog).LogError(String.Format("[SendTestEmail] [SendCompleted] [Error] [UserState {0}] [Error: {1}]", args.UserState,
+                    NLogger.GetLogger(ModuleName.Service).LogError(String.Format("[SendTestEmail] [SendCompleted] [Error] [UserState {0}] [Error: {1}]", args.UserState,
                         args.Error.Message));
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogError($"[SendTestEmail] [SendCompleted] [Error]", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError($"[SendTestEmail] [SendCompleted] [Error]", ex);
             }
 
         }
@@ -133,36 +128,36 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<InitReply> retVal = new NCheckServiceReturnValue<InitReply>();
             retVal.ReturnValue = new InitReply();
             retVal.ReturnValue.SessionId = "-1";
-            retVal.ReturnValue.Status = InitReplyStatus.Success;
-            NLogger.GetLogger(ModuleName.WeServerNlog).LogInfoMessage("[InitMatcher operation]");
+            retVal.ReturnValue.Status = InitReplyStatus.Accepted;
+            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("[InitMatcher operation]");
             DateTime now = DateTime.Now;
             try
             {
-                if (LxhSm17H78 != null)
+                if (Matcher != null)
                 {
-                    NLogger.GetLogger(ModuleName.WeServerNlog).LogInfoMessage("[InitMatcher operation] - RemoveAllMatcherTemplates");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("[InitMatcher operation] - RemoveAllMatcherTemplates");
                     try
                     {
-                        LxhSm17H78.RemoveAllMatcherTemplates();
+                        Matcher.RemoveAllMatcherTemplates();
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.WeServerNlog).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                 }
                 else
                 {
-                    LxhSm17H78 = new TemplateMatcher();
+                    Matcher = new TemplateMatcher();
                 }
 
                 InitNLicenses();
 
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogInfoMessage(string.Format("[InitMatcher operation] - InitMatcher operation completed successfully in {0} ms", (DateTime.Now - now).TotalMilliseconds));
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("[InitMatcher operation] - InitMatcher operation completed successfully in {0} ms", (DateTime.Now - now).TotalMilliseconds));
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogError("[InitMatcher operation] - Error in initializing template matcher");
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("[InitMatcher operation] - Error in initializing template matcher");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             return retVal;
         }
@@ -173,28 +168,28 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<InitReply> retVal = new NCheckServiceReturnValue<InitReply>();
             retVal.ReturnValue = new InitReply();
             retVal.ReturnValue.SessionId = "-1";
-            retVal.ReturnValue.Status = InitReplyStatus.Success;
-            NLogger.GetLogger(ModuleName.WeServerNlog).LogInfoMessage("[ClearMatcher operation]");
+            retVal.ReturnValue.Status = InitReplyStatus.Accepted;
+            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("[ClearMatcher operation]");
             DateTime now = DateTime.Now;
             try
             {
-                if (LxhSm17H78 != null)
+                if (Matcher != null)
                 {
-                    NLogger.GetLogger(ModuleName.WeServerNlog).LogInfoMessage("[ClearMatcher operation] - RemoveAllMatcherTemplates");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("[ClearMatcher operation] - RemoveAllMatcherTemplates");
                     try
                     {
-                        LxhSm17H78.RemoveAllMatcherTemplates();
+                        Matcher.RemoveAllMatcherTemplates();
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.WeServerNlog).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogError("[InitMatcher operation] - Error in initializing template matcher");
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("[InitMatcher operation] - Error in initializing template matcher");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             return retVal;
         }
@@ -211,30 +206,30 @@ namespace NCheck.Infastructure.Service
                 switch (idType)
                 {
                     case IdentificationType.Iris:
-                        VerifyIrisNTemplate(templateBytes, ref idLicNTemplate);
-                        VerifyIrisNTemplate(referenceBytes, ref referenceNTemplate);
+                        CopyIrisRecord(templateBytes, ref idLicNTemplate);
+                        CopyIrisRecord(referenceBytes, ref referenceNTemplate);
                         break;
 
-                    case IdentificationType.Finger:
-                        GetFingerNTemplate(templateBytes, ref idLicNTemplate);
-                        GetFingerNTemplate(referenceBytes, ref referenceNTemplate);
+                    case IdentificationType.Fp:
+                        CopyFingerRecord(templateBytes, ref idLicNTemplate);
+                        CopyFingerRecord(referenceBytes, ref referenceNTemplate);
                         break;
 
                     case IdentificationType.Face:
-                        GetFaceNTemplate(templateBytes, ref idLicNTemplate);
-                        GetFaceNTemplate(referenceBytes, ref referenceNTemplate);
+                        CopyFaceRecord(templateBytes, ref idLicNTemplate);
+                        CopyFaceRecord(referenceBytes, ref referenceNTemplate);
                         break;
 
                     default:
                         throw new NotImplementedException(string.Format("NCheck.Service.NCheckService.VerifyIdentification: idData.IdType not implemented ({0})", idType));
                 }
                 retVal.ReturnValue = GetTemplateScore(idLicNTemplate, referenceNTemplate);
-                retVal.Code = ReturnCode.Success;
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogError("[NCheck.Service.NCheckService.VerifyIdentification] error in matching identification data");
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("[NCheck.Service.NCheckService.VerifyIdentification] error in matching identification data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 retVal.Code = ReturnCode.Error;
             }
 
@@ -250,13 +245,13 @@ namespace NCheck.Infastructure.Service
                 using (var templateBytes = template.Save())
                 using (var candidateBytes = referenceTemplate.Save())
                 {
-                    score = LxhSm17H78.GetMatchingScore(templateBytes.ToArray(), candidateBytes.ToArray());
+                    score = Matcher.GetMatchingScore(templateBytes.ToArray(), candidateBytes.ToArray());
                 }
             }
             catch (ApplicationException ex)
             {
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogError("[GetTemplateScore] Error matching templates");
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("[GetTemplateScore] Error matching templates");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             return score;
         }
@@ -266,7 +261,7 @@ namespace NCheck.Infastructure.Service
             IdentificationTypeValuePair idData, out bool passwdLoginDisabled, out UserGroupRole role, out bool isDuplicateUser,
             ref List<int> duplicateScores, bool errorModaltiyAdd = true, bool isEnrollment = false, long userId = -1)
         {
-            role = UserGroupRole.User;
+            role = UserGroupRole.Common;
             passwdLoginDisabled = false;
             isDuplicateUser = false;
             NCheckServiceReturnValue<IList<User>> retVal = new NCheckServiceReturnValue<IList<User>>();
@@ -277,39 +272,39 @@ namespace NCheck.Infastructure.Service
                 switch (idData.IdType)
                 {
                     case IdentificationType.Iris:
-                        VerifyIrisNTemplate(idData.IdentificationValue, ref verifyNTemplate);
+                        CopyIrisRecord(idData.IdentificationValue, ref verifyNTemplate);
                         break;
-                    case IdentificationType.FaceImage:
-                        VerifyFaceImageNTemplate(idData.ImageValue, ref verifyNTemplate);
+                    case IdentificationType.FaceFromImage:
+                        addFaceToTemplate(idData.ImageValue, ref verifyNTemplate);
                         break;
                     case IdentificationType.Face:
-                        VerifyFaceNLTemplate(idData.IdentificationValue, ref verifyNTemplate);
+                        CopyFaceRecord(idData.IdentificationValue, ref verifyNTemplate);
                         break;
 
-                    case IdentificationType.Finger:
-                        VerifyFingerNTemplate(idData.IdentificationValue, ref verifyNTemplate);
+                    case IdentificationType.Fp:
+                        CopyFingerRecord(idData.IdentificationValue, ref verifyNTemplate);
                         break;
 
                     case IdentificationType.Password:
                         MatchPassword(knownUserData.LoginName, idData.IdentificationValue, idData.IdType, ref matches, out passwdLoginDisabled);
-                        role = UserGroupRole.Administrator;
+                        role = UserGroupRole.ClientAdmin;
                         if (passwdLoginDisabled)
                         {
                             break;
                         }
                         break;
 
-                    case IdentificationType.LclPassword:
+                    case IdentificationType.PinPad:
                         MatchPassword(knownUserData.LoginName, idData.IdentificationValue, idData.IdType, ref matches, out passwdLoginDisabled);
-                        role = UserGroupRole.Local;
+                        role = UserGroupRole.Common;
                         if (passwdLoginDisabled)
                         {
                             break;
                         }
                         break;
 
-                    case IdentificationType.NullIdentification:
-                    case IdentificationType.Card:
+                    case IdentificationType.NotDefined:
+                    case IdentificationType.RfidTag:
                         VerifyIdentityData(idData.IdType, idData.IdentificationValue, ref matches);
                         break;
                     default:
@@ -318,13 +313,13 @@ namespace NCheck.Infastructure.Service
                 if (verifyNTemplate != null)
                 {
                     bool duplicateVerifyError = false;
-                    VerifyUserData(verifyNTemplate, customerId, deviceCode, ref matches, isEnrollment, userId, out isDuplicateUser, out duplicateVerifyError);
+                    IdentifyUser(verifyNTemplate, customerId, deviceCode, ref matches, isEnrollment, userId, out isDuplicateUser, out duplicateVerifyError);
                     if (duplicateVerifyError)
                     {
                         retVal.Code = ReturnCode.Error;
                     }
                 }
-                retVal.Code = ReturnCode.Success;
+                retVal.Code = ReturnCode.Ok;
                 retVal.ReturnValue = matches.Keys.ToList();
                 if (duplicateScores != null)
                 {
@@ -333,8 +328,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogError("[NCheck.Service.NCheckService.VerifyIdentification] error in matching identification data");
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("[NCheck.Service.NCheckService.VerifyIdentification] error in matching identification data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 retVal.Code = ReturnCode.Error;
             }
             return retVal;
@@ -343,7 +338,7 @@ namespace NCheck.Infastructure.Service
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool VerifyIdentityData(IdentificationType idType, byte[] idData, ref Dictionary<User, int> matches)
         {
-            User userResult = ffYSj5kUvK.GetUserByIdentificationValue(idType, idData);
+            User userResult = _userRepository.GetUserByIdentificationValue(idType, idData);
             if (userResult == null)
             {
                 return false;
@@ -397,22 +392,22 @@ namespace NCheck.Infastructure.Service
                                     errorModality.Type = idData.IdType;
                                     errorModality.Data = record.Save().ToArray();
                                     long id;
-                                    int locCount = ERRSMWTkIT.GetErrorModalityCountByCustomerId(customerId);
-                                    int maxCount = ccLSIaA9Qc.GetErrorModaltiesMaxCount(customerId);
+                                    int locCount = _eventLoggingRepository.GetErrorModalityCountByCustomerId(customerId);
+                                    int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(customerId);
                                     if (locCount == maxCount)
                                     {
-                                        long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                        ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                        long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                        _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                     }
                                     else if (locCount > maxCount)
                                     {
                                         for (int i = 0; i < locCount - maxCount + 1; ++i)
                                         {
-                                            long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                            ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                            long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                            _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                         }
                                     }
-                                    ERRSMWTkIT.AddErrorModalitiesLog(errorModality, out id);
+                                    _eventLoggingRepository.AddErrorModalitiesLog(errorModality, out id);
                                 }
                             }
                             else
@@ -428,28 +423,28 @@ namespace NCheck.Infastructure.Service
                                     errorModality.Type = idData.IdType;
                                     errorModality.Data = record.Save().ToArray();
                                     long id;
-                                    int locCount = ERRSMWTkIT.GetErrorModalityCountByCustomerId(customerId);
-                                    int maxCount = ccLSIaA9Qc.GetErrorModaltiesMaxCount(customerId);
+                                    int locCount = _eventLoggingRepository.GetErrorModalityCountByCustomerId(customerId);
+                                    int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(customerId);
                                     if (locCount == maxCount)
                                     {
-                                        long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                        ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                        long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                        _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                     }
                                     else if (locCount > maxCount)
                                     {
                                         for (int i = 0; i < locCount - maxCount + 1; ++i)
                                         {
-                                            long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                            ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                            long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                            _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                         }
                                     }
-                                    ERRSMWTkIT.AddErrorModalitiesLog(errorModality, out id);
+                                    _eventLoggingRepository.AddErrorModalitiesLog(errorModality, out id);
                                 }
                                 template.Dispose();
                             }
                             break;
                         }
-                    case IdentificationType.Finger:
+                    case IdentificationType.Fp:
                         {
                             if (verifyNTemplate.Fingers == null)
                             {
@@ -466,22 +461,22 @@ namespace NCheck.Infastructure.Service
                                         Data = record.Save().ToArray()
                                     };
                                     long id;
-                                    int locCount = ERRSMWTkIT.GetErrorModalityCountByCustomerId(customerId);
-                                    int maxCount = ccLSIaA9Qc.GetErrorModaltiesMaxCount(customerId);
+                                    int locCount = _eventLoggingRepository.GetErrorModalityCountByCustomerId(customerId);
+                                    int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(customerId);
                                     if (locCount == maxCount)
                                     {
-                                        long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                        ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                        long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                        _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                     }
                                     else if (locCount > maxCount)
                                     {
                                         for (int i = 0; i < locCount - maxCount + 1; ++i)
                                         {
-                                            long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                            ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                            long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                            _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                         }
                                     }
-                                    ERRSMWTkIT.AddErrorModalitiesLog(errorModality, out id);
+                                    _eventLoggingRepository.AddErrorModalitiesLog(errorModality, out id);
                                 }
                             }
                             else
@@ -499,22 +494,22 @@ namespace NCheck.Infastructure.Service
                                         Data = record.Save().ToArray()
                                     };
                                     long id;
-                                    int locCount = ERRSMWTkIT.GetErrorModalityCountByCustomerId(customerId);
-                                    int maxCount = ccLSIaA9Qc.GetErrorModaltiesMaxCount(customerId);
+                                    int locCount = _eventLoggingRepository.GetErrorModalityCountByCustomerId(customerId);
+                                    int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(customerId);
                                     if (locCount == maxCount)
                                     {
-                                        long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                        ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                        long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                        _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                     }
                                     else if (locCount > maxCount)
                                     {
                                         for (int i = 0; i < locCount - maxCount + 1; ++i)
                                         {
-                                            long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                            ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                            long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                            _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                         }
                                     }
-                                    ERRSMWTkIT.AddErrorModalitiesLog(errorModality, out id);
+                                    _eventLoggingRepository.AddErrorModalitiesLog(errorModality, out id);
                                 }
                                 template.Dispose();
                             }
@@ -535,22 +530,22 @@ namespace NCheck.Infastructure.Service
                                     errorModality.Type = idData.IdType;
                                     errorModality.Data = record.Save().ToArray();
                                     long id;
-                                    int locCount = ERRSMWTkIT.GetErrorModalityCountByCustomerId(customerId);
-                                    int maxCount = ccLSIaA9Qc.GetErrorModaltiesMaxCount(customerId);
+                                    int locCount = _eventLoggingRepository.GetErrorModalityCountByCustomerId(customerId);
+                                    int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(customerId);
                                     if (locCount == maxCount)
                                     {
-                                        long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                        ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                        long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                        _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                     }
                                     else if (locCount > maxCount)
                                     {
                                         for (int i = 0; i < locCount - maxCount + 1; ++i)
                                         {
-                                            long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                            ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                            long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                            _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                         }
                                     }
-                                    ERRSMWTkIT.AddErrorModalitiesLog(errorModality, out id);
+                                    _eventLoggingRepository.AddErrorModalitiesLog(errorModality, out id);
                                 }
                             }
                             else
@@ -566,22 +561,22 @@ namespace NCheck.Infastructure.Service
                                     errorModality.Type = idData.IdType;
                                     errorModality.Data = record.Save().ToArray();
                                     long id;
-                                    int locCount = ERRSMWTkIT.GetErrorModalityCountByCustomerId(customerId);
-                                    int maxCount = ccLSIaA9Qc.GetErrorModaltiesMaxCount(customerId);
+                                    int locCount = _eventLoggingRepository.GetErrorModalityCountByCustomerId(customerId);
+                                    int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(customerId);
                                     if (locCount == maxCount)
                                     {
-                                        long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                        ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                        long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                        _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                     }
                                     else if (locCount > maxCount)
                                     {
                                         for (int i = 0; i < locCount - maxCount + 1; ++i)
                                         {
-                                            long firstItemId = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(customerId);
-                                            ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long> { firstItemId });
+                                            long firstItemId = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(customerId);
+                                            _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long> { firstItemId });
                                         }
                                     }
-                                    ERRSMWTkIT.AddErrorModalitiesLog(errorModality, out id);
+                                    _eventLoggingRepository.AddErrorModalitiesLog(errorModality, out id);
                                 }
                                 template.Dispose();
                             }
@@ -592,8 +587,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogError("[NCheck.Service.NCheckService.CollectErrorModality] error in proccessing error modality");
-                NLogger.GetLogger(ModuleName.WeServerNlog).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("[NCheck.Service.NCheckService.CollectErrorModality] error in proccessing error modality");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -602,12 +597,12 @@ namespace NCheck.Infastructure.Service
         {
             passwdLoginDenied = false;
 
-            User userRes = ffYSj5kUvK.GetUserByUserName(login.Trim());
+            User userRes = _userRepository.GetUserByUserName(login.Trim());
             if (userRes != null)
             {
-                if (userRes.UserId == 1 && ccLSIaA9Qc.GetUseEmptyAdminPassword(1) == true)
+                if (userRes.UserId == 1 && _settingsRepository.GetUseEmptyAdminPassword(1) == true)
                 {
-                    matches.Add(ToDto(userRes), -1);
+                    matches.Add(copyUserWithoutTemplate(userRes), -1);
                     return true;
                 }
                 if (userRes.DisablePassword == true)
@@ -615,12 +610,12 @@ namespace NCheck.Infastructure.Service
                     passwdLoginDenied = true;
                     return false;
                 }
-                IList<IdentificationRecord> idRecordsFromDB = ffYSj5kUvK.GetIdentificationRecords(userRes.UserId, false, pwType);
+                IList<IdentificationRecord> idRecordsFromDB = _userRepository.GetIdentificationRecords(userRes.UserId, false, pwType);
                 if (idRecordsFromDB == null)
                 {
                     if (pass == null || pass.Length == 0)
                     {
-                        matches.Add(ToDto(userRes), -1);
+                        matches.Add(copyUserWithoutTemplate(userRes), -1);
                         return true;
                     }
                     return false;
@@ -629,7 +624,7 @@ namespace NCheck.Infastructure.Service
                 {
                     if ((item == null && (pass == null || pass.Length == 0)) || (item != null && pass.SequenceEqual(item.IdentificationValue)))
                     {
-                        matches.Add(ToDto(userRes), -1);
+                        matches.Add(copyUserWithoutTemplate(userRes), -1);
                         return true;
                     }
                 }

@@ -5,7 +5,6 @@ using System.ServiceModel;
 using NCheck.Core.Services;
 using NCheck.Infastructure;
 using NCheck.Core.Model;
-using NCheck.Infastructure.Repository;
 using NCheck.Infastructure.Interfaces.Repositories;
 using Module.Utility.Util;
 using Neurotec.Biometrics.Client;
@@ -60,7 +59,7 @@ namespace NCheck.Infastructure.Service
                     {
                         bool timeOut;
 
-                        int[,] ids = LxhSm17H78.GetMatchingTemplateIdsWithScore(res.ToArray(), isEnroll ? ccLSIaA9Qc.GetEnrollmentFar(nCustomerId, nGuid) : ccLSIaA9Qc.GetFar(nCustomerId, nGuid), out timeOut, out retryFlag);
+                        int[,] ids = Matcher.GetMatchingTemplateIdsWithScore(res.ToArray(), isEnroll ? _settingsRepository.GetEnrollmentFar(nCustomerId, nGuid) : _settingsRepository.GetFar(nCustomerId, nGuid), out timeOut, out retryFlag);
                         // Here found carries the time-out flag, not a match, so a true return from
                         // the enrol branch means the matcher timed out.
                         found = timeOut;
@@ -75,7 +74,7 @@ namespace NCheck.Infastructure.Service
                             }
                             if (isHighFar)//there will be only one match when its in enrollment
                             {
-                                var curUser = ffYSj5kUvK.GetUser(userId, false);
+                                var curUser = _userRepository.GetUser(userId, false);
                                 // The result is read as up to 50 rows of (user id, score); a user
                                 // id of -1 ends the list early. The loop assumes the array has at
                                 // least 50 rows whenever the first row is a collision.
@@ -86,14 +85,14 @@ namespace NCheck.Infastructure.Service
                                         break;
                                     }
 
-                                    var user = ffYSj5kUvK.GetUser(ids[i, 0], false);
+                                    var user = _userRepository.GetUser(ids[i, 0], false);
                                     if (user != null)
                                     {
                                         // Dictionary.Add throws on a duplicate key, so the same
                                         // User instance returned twice would abort matching;
                                         // ArgumentException is not caught below.
                                         foundUsers.Add(user, ids[i, 1]);
-                                        NLogger.GetLogger(ModuleName.NCheckService).LogError(
+                                        NLogger.GetLogger(ModuleName.Service).LogError(
                                             String.Format(
                                                 "High Far detected while during Enroll. User : {0} {1}({2}) collides with :{3} {4}({5}) with score {6}.",
                                                 curUser.FirstName,
@@ -106,7 +105,7 @@ namespace NCheck.Infastructure.Service
                                     }
                                     else
                                     {
-                                        NLogger.GetLogger(ModuleName.NCheckService)
+                                        NLogger.GetLogger(ModuleName.Service)
                                             .LogError(curUser.FirstName + " " + curUser.LastName +
                                                       " collides while enroll and the user returned is null");
                                     }
@@ -128,14 +127,14 @@ namespace NCheck.Infastructure.Service
 
                         // Enrolment uses its own FAR setting; the same choice is repeated in the
                         // enrol branch above.
-                        int far = isEnroll ? ccLSIaA9Qc.GetEnrollmentFar(nCustomerId, nGuid) : ccLSIaA9Qc.GetFar(nCustomerId, nGuid);
-                        int[] ret = LxhSm17H78.Identify(res1.ToArray(), far, out isHighFar, out retryFlag);
+                        int far = isEnroll ? _settingsRepository.GetEnrollmentFar(nCustomerId, nGuid) : _settingsRepository.GetFar(nCustomerId, nGuid);
+                        int[] ret = Matcher.Identify(res1.ToArray(), far, out isHighFar, out retryFlag);
                         if (ret != null && ret.Length > 0)
                         {
                             // Only the first identified id is used; further candidates are
                             // ignored. The value -1 stands for "no score" in the identification
                             // path.
-                            var user = ffYSj5kUvK.GetUser(ret.First(), false);
+                            var user = _userRepository.GetUser(ret.First(), false);
                             // Deleted users still in the cache are not reported as found.
                             if (user != null && user.Status != UserStatus.Deleted)
                             {
@@ -145,10 +144,10 @@ namespace NCheck.Infastructure.Service
                         }
                         else
                         {
-                            NLogger.GetLogger(ModuleName.NCheckService).LogError(String.Format("No user found in identification ( minThreshold is {0} )",far));
+                            NLogger.GetLogger(ModuleName.Service).LogError(String.Format("No user found in identification ( minThreshold is {0} )",far));
                             if (isHighFar)
                             {
-                                NLogger.GetLogger(ModuleName.NCheckService).LogError("High Far Found");
+                                NLogger.GetLogger(ModuleName.Service).LogError("High Far Found");
                             }
                         }
                     }
@@ -156,8 +155,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (ApplicationException ex1)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Error occured while doing biometrics matching");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex1);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error occured while doing biometrics matching");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex1);
             }
             return found;
         }
@@ -181,8 +180,8 @@ namespace NCheck.Infastructure.Service
                             nface.Image = nimage;
                             subject.Faces.Add(nface);
 
-                            NBiometricTask task = o8FSbibyFe.CreateTask(NBiometricOperations.CreateTemplate, subject);
-                            o8FSbibyFe.PerformTask(task);
+                            NBiometricTask task = biometricClient.CreateTask(NBiometricOperations.CreateTemplate, subject);
+                            biometricClient.PerformTask(task);
                             if (task.Status == NBiometricStatus.Ok)
                             {
                                 // A successful task can still yield no face object, so both the
@@ -208,7 +207,7 @@ namespace NCheck.Infastructure.Service
                             }
                             else
                             {
-                                NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage("Error in generating Biometrics Object for Posted Record" + task.Status.ToString());
+                                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error in generating Biometrics Object for Posted Record" + task.Status.ToString());
                             }
                         }
                     }
@@ -216,8 +215,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage("Error occured while converting Photo to template");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error occured while converting Photo to template");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -227,13 +226,13 @@ namespace NCheck.Infastructure.Service
             {
                 // The name has one-second resolution, so two dumps with the same prefix in the
                 // same second overwrite each other.
-                String fileName = Path.Combine(FSXY7N0x1A, String.Format("{0}-{1}-{2}-{3}-{4}-{5}-{6}.png", prefix, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second));
+                String fileName = Path.Combine(_logImagesPath, String.Format("{0}-{1}-{2}-{3}-{4}-{5}-{6}.png", prefix, DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute, DateTime.Now.Second));
                 image.Save(fileName, NImageFormat.Png);
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage("Error Saving Photo");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error Saving Photo");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -357,15 +356,15 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                Dictionary<long, IList<IdentificationRecord>> records = ffYSj5kUvK.GetAllIdentificationRecords();
+                Dictionary<long, IList<IdentificationRecord>> records = _userRepository.GetAllIdentificationRecords();
 
                 CheckDictionary(records);
-                returnValue.Code = NCheck.Core.Model.ReturnCode.Success;
+                returnValue.Code = NCheck.Core.Model.ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Error while updating the template cache");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error while updating the template cache");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 returnValue.Code = NCheck.Core.Model.ReturnCode.Error;
             }
             return returnValue;
@@ -376,15 +375,15 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue returnValue = new NCheckServiceReturnValue();
             try
             {
-                Dictionary<long, IList<IdentificationRecord>> records = ffYSj5kUvK.GetIdentificationRecords(userIds);
+                Dictionary<long, IList<IdentificationRecord>> records = _userRepository.GetIdentificationRecords(userIds);
 
                 CheckDictionary(records);
-                returnValue.Code = NCheck.Core.Model.ReturnCode.Success;
+                returnValue.Code = NCheck.Core.Model.ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Error while updating the template cache");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error while updating the template cache");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 returnValue.Code = NCheck.Core.Model.ReturnCode.Error;
             }
             return returnValue;
@@ -408,7 +407,7 @@ namespace NCheck.Infastructure.Service
                     // to the cache.
                     if ((record.IdentificationValue == null) || (record.IdentificationValue.Length) == 0)
                     { //the record does not have a valid record. This might be the case when webserivce doesnt receive valid template
-                        NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage("Trying to add record with zero length. No Records Added.");
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Trying to add record with zero length. No Records Added.");
                         continue;
                     }
                     // userID is set only once a usable record is seen, so it is never -1 when
@@ -422,7 +421,7 @@ namespace NCheck.Infastructure.Service
                         case IdentificationType.Iris:
                             MatchingHelper.CopyIrisRecord(ref template, record.IdentificationValue, -1, -1);
                             break;
-                        case IdentificationType.Fingerprint:
+                        case IdentificationType.Fp:
                             MatchingHelper.CopyFingerRecord(ref template, record.IdentificationValue, -1, -1);
                             break;
                         default:
@@ -435,7 +434,7 @@ namespace NCheck.Infastructure.Service
                     {
                         // The id is cast to int, so user ids above int.MaxValue would wrap and be
                         // cached under a different key.
-                        LxhSm17H78.AddTemplate((int)userID, res.ToArray());
+                        Matcher.AddTemplate((int)userID, res.ToArray());
                     }
                 }
             }
@@ -449,12 +448,12 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue serviceReturnValue = new NCheckServiceReturnValue();
             try
             {
-                LxhSm17H78.RemoveTemplates((int)userID);
+                Matcher.RemoveTemplates((int)userID);
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Error While removing user from cache during upsync");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error While removing user from cache during upsync");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 serviceReturnValue.Code = NCheck.Core.Model.ReturnCode.Error;
             }
             return serviceReturnValue;
@@ -469,13 +468,13 @@ namespace NCheck.Infastructure.Service
             {
                 // Convert.ToInt64 throws on non-numeric ids; that is caught below and reported as
                 // an error.
-                ERRSMWTkIT.SetOfflineId(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), dbGuid, EntityEnum.Events);
+                _eventLoggingRepository.SetOfflineId(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), dbGuid, EntityEnum.EventLog);
                 returnValue.ReturnValue = true;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage("Error while updating offline Id");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error while updating offline Id");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
@@ -488,15 +487,15 @@ namespace NCheck.Infastructure.Service
             returnValue.ReturnValue = new SyncEventData();
             try
             {
-                long offlineId = ERRSMWTkIT.GetOfflineId(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), dbGuid, EntityEnum.Events);
+                long offlineId = _eventLoggingRepository.GetOfflineId(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), dbGuid, EntityEnum.EventLog);
                 // An offline id of -1 skips syncing entirely, and the result keeps its default
                 // code and status.
                 if (offlineId != -1)
                 {
-                    Device device = JZFSdxjWvh.GetDevice(Convert.ToInt64(deviceId));
-                    if (device == null || device.Status == DeviceStatus.Inactive)
+                    Device device = _deviceRepository.GetDevice(Convert.ToInt64(deviceId));
+                    if (device == null || device.Status == DeviceStatus.Blocked)
                     {
-                        returnValue.ReturnValue.Status = TaskEnrollmentStatusCode.TnEsInvalidDevice;
+                        returnValue.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceNotFound;
                         return returnValue;
                     }
                     NCheckServiceReturnValue<TaskEnrollEventData> opStatus = new NCheckServiceReturnValue<TaskEnrollEventData>()
@@ -509,24 +508,24 @@ namespace NCheck.Infastructure.Service
                         // ones already synced are not inserted twice.
                         if (record.OfflineId >= offlineId)
                         {
-                            User user = ffYSj5kUvK.GetUser(record.UserId, false);
+                            User user = _userRepository.GetUser(record.UserId, false);
                             if (user == null)
                             {
                                 // The status is overwritten by each record, so after the loop it
                                 // holds only the last outcome; the method reports TnEs_None
                                 // regardless.
-                                opStatus.ReturnValue.Status = TaskEnrollmentStatusCode.TnEsInvalidUser;
+                                opStatus.ReturnValue.Status = TaskEnrollmentStatusCode.UserNotFound;
                             }
-                            else if (user.Status == UserStatus.Inactive)
+                            else if (user.Status == UserStatus.Blocked)
                             {
-                                opStatus.ReturnValue.Status = TaskEnrollmentStatusCode.TnEsNotActiveUser;
+                                opStatus.ReturnValue.Status = TaskEnrollmentStatusCode.UserBlocked;
                             }
                             else
                             {
                                 UserEventData eventData = new UserEventData
                                 {
-                                    DeviceEvents = dFoS3QeonH.GetAttachedEventsForDevices(device.DeviceId),
-                                    AllEvents = dFoS3QeonH.GetAllEvents(),
+                                    DeviceEvents = _eventsRepository.GetAttachedEventsForDevices(device.DeviceId),
+                                    AllEvents = _eventsRepository.GetAllEvents(),
                                     CustomerId = Convert.ToInt64(customerId),
                                     DbGuid = dbGuid,
                                     EventDevice = device,
@@ -538,25 +537,25 @@ namespace NCheck.Infastructure.Service
                                     TimeStamp = record.TimeStamp,
                                     OfflineId = record.OfflineId
                                 };
-                                ERRSMWTkIT.TryAddUserEvent(eventData, ref opStatus, false);
-                                if (opStatus.ReturnValue.Status != TaskEnrollmentStatusCode.TnEsInsertion)
+                                _eventLoggingRepository.TryAddUserEvent(eventData, ref opStatus, false);
+                                if (opStatus.ReturnValue.Status != TaskEnrollmentStatusCode.Success)
                                 {
-                                    NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage(string.Format("LocalAdministratorservice SyncEventLogs  - {0}", opStatus.ReturnValue.Status.ToString()));
+                                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("LocalAdministratorservice SyncEventLogs  - {0}", opStatus.ReturnValue.Status.ToString()));
                                 }
                             }
                         }
                     }
                     // The offline id is read again after inserting, so the device receives the
                     // position reached by the inserts.
-                    returnValue.ReturnValue.offlineId = ERRSMWTkIT.GetOfflineId(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), dbGuid, EntityEnum.Events);
-                    returnValue.ReturnValue.Status = TaskEnrollmentStatusCode.TnEs_None;
-                    returnValue.Code = ReturnCode.Success;
+                    returnValue.ReturnValue.offlineId = _eventLoggingRepository.GetOfflineId(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), dbGuid, EntityEnum.EventLog);
+                    returnValue.ReturnValue.Status = TaskEnrollmentStatusCode.Undefined;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage("Error while syncing offline records");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error while syncing offline records");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
@@ -569,16 +568,16 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue<SyncEventData> SyncAPIEventLogs(OfflineEventLogData record)
         {
             NCheck.Core.Model.NCheckServiceReturnValue<NCheck.Core.Model.SyncEventData> returnValue = new NCheck.Core.Model.NCheckServiceReturnValue<NCheck.Core.Model.SyncEventData>();
-            returnValue.Code = ReturnCode.Success;
+            returnValue.Code = ReturnCode.Ok;
             try
             {
                 SyncEventData userOffline = new SyncEventData { offlineId = -1 };
-                NCheck.Core.Model.User user = ffYSj5kUvK.GetUser(record.UserId, false);
+                NCheck.Core.Model.User user = _userRepository.GetUser(record.UserId, false);
                 // GetUser may return null for an unknown user; dereferencing it here throws, and
                 // the catch below reports that as Error.
-                if (user.Status == UserStatus.Inactive)
+                if (user.Status == UserStatus.Blocked)
                 {
-                    userOffline.Status = TaskEnrollmentStatusCode.TnEsNotActiveUser;
+                    userOffline.Status = TaskEnrollmentStatusCode.UserBlocked;
                 }
                 else
                 {
@@ -588,8 +587,8 @@ namespace NCheck.Infastructure.Service
                     };
                     NCheck.Infastructure.Interfaces.Repositories.UserEventData eventData = new NCheck.Infastructure.Interfaces.Repositories.UserEventData
                     {
-                        DeviceEvents = dFoS3QeonH.GetAllEvents(),
-                        AllEvents = dFoS3QeonH.GetAllEvents(),
+                        DeviceEvents = _eventsRepository.GetAllEvents(),
+                        AllEvents = _eventsRepository.GetAllEvents(),
                         CustomerId = 1,
                         EventUser = user,
                         LocLat = record.Lat,
@@ -599,24 +598,24 @@ namespace NCheck.Infastructure.Service
                     };
                     // The final argument true marks this as the API path, unlike the device sync
                     // above, which passes false.
-                    ERRSMWTkIT.TryAddUserEvent(eventData, ref opStatus, true);
-                    if (opStatus.ReturnValue.Status != TaskEnrollmentStatusCode.TnEsInsertion)
+                    _eventLoggingRepository.TryAddUserEvent(eventData, ref opStatus, true);
+                    if (opStatus.ReturnValue.Status != TaskEnrollmentStatusCode.Success)
                     {
-                        NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage(string.Format("LocalAdministratorservice SyncEventLogs  - {0}", opStatus.ReturnValue.Status.ToString()));
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("LocalAdministratorservice SyncEventLogs  - {0}", opStatus.ReturnValue.Status.ToString()));
                         userOffline.Status = opStatus.ReturnValue.Status;
                     }
                     else
                     {
 
-                        userOffline.Status = TaskEnrollmentStatusCode.TnEsInsertion;
+                        userOffline.Status = TaskEnrollmentStatusCode.Success;
                     }
                 }
                 returnValue.ReturnValue = userOffline;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogInfoMessage("Error while syncing offline records of type event");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Error while syncing offline records of type event");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 returnValue.Code = ReturnCode.Error;
             }
             return returnValue;

@@ -17,13 +17,13 @@ namespace NCheck.Infastructure.Service
             {
                    ReturnValue = new System
                       .Collections.Generic.List<NCheck.Core.Model.SyncEventData>(),
-                   Code = NCheck.Core.Model.ReturnCode.Initiliazed
+                   Code = NCheck.Core.Model.ReturnCode.Ok
             };
 
             try
             {
                 NCheck
-                   .Core.Model.Device dev = this.DeviceRepository.GetDevice(System.Convert.ToInt64(deviceId));
+                   .Core.Model.Device dev = this._deviceRepository.GetDevice(System.Convert.ToInt64(deviceId));
 
                 if ((dev == null) || (dev.Status == NCheck.Core.Model.DeviceStatus.Deleted))
                 {
@@ -38,7 +38,7 @@ namespace NCheck.Infastructure.Service
                         offlineId = offlineEventLog.OfflineId
                     };
 
-                    NCheck.Core.Model.User verifiedUser = this.UserRepository.GetUser(offlineEventLog.UserId, false);
+                    NCheck.Core.Model.User verifiedUser = this._userRepository.GetUser(offlineEventLog.UserId, false);
                     if (verifiedUser == null)
                     {
                         syncEventData.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UserNotFound;
@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Service
                             Neurotec.Biometrics.NTemplate template = null;
 
                             bool saveImages = false;
-                            saveImages = this.SettingsRepository.GetSaveEventLogImages(System.Convert.ToInt64(customerId));
+                            saveImages = this._settingsRepository.GetSaveEventLogImages(System.Convert.ToInt64(customerId));
 
                             if (saveImages == true)
                             {
@@ -58,7 +58,7 @@ namespace NCheck.Infastructure.Service
                                     CustomerId = System.Convert.ToInt64(customerId),
                                     ImageData = crIdType.ImageValue,
                                     TimeStamp = System.DateTime.Now,
-                                    Type = (crIdType.IdType == NCheck.Core.Model.IdentificationType.ImageFace) 
+                                    Type = (crIdType.IdType == NCheck.Core.Model.IdentificationType.FaceFromImage) 
                                         ? NCheck.Core.Model.IdentificationType.Face : crIdType.IdType,
                                     ErrorModalityId = -1,
                                     Data = null
@@ -67,9 +67,9 @@ namespace NCheck.Infastructure.Service
                                 switch (errorModality.Type)
                                 {
                                     case NCheck.Core.Model.IdentificationType.Face:
-                                    case NCheck.Core.Model.IdentificationType.ImageFace:
+                                    case NCheck.Core.Model.IdentificationType.FaceFromImage:
                                         {
-                                            ConvertImageToNTemplateFace(crIdType.IdentificationValue, ref template);
+                                            addFaceToTemplate(crIdType.IdentificationValue, ref template);
 
                                             if (template.Faces.Records.Count > 0)
                                             {
@@ -77,9 +77,9 @@ namespace NCheck.Infastructure.Service
                                             }
                                             break;
                                         }
-                                    case NCheck.Core.Model.IdentificationType.Finger:
+                                    case NCheck.Core.Model.IdentificationType.Fp:
                                         {
-                                            ConvertImageToNTemplateFinger(crIdType.IdentificationValue, ref template);
+                                            CopyFingerRecord(crIdType.IdentificationValue, ref template);
 
                                             if (template.Fingers.Records.Count > 0)
                                             {
@@ -89,7 +89,7 @@ namespace NCheck.Infastructure.Service
                                         }
                                     case NCheck.Core.Model.IdentificationType.Iris:
                                         {
-                                            ConvertImageToNTemplateIris(crIdType.IdentificationValue, ref template);
+                                            CopyIrisRecord(crIdType.IdentificationValue, ref template);
 
                                             if (template.Irises.Records.Count > 0)
                                             {
@@ -102,14 +102,14 @@ namespace NCheck.Infastructure.Service
                                 if (errorModality.Data != null)
                                 {
                                     System.Int64 tempId = 0;
-                                    this.TryAddErrorModality(errorModality, out tempId);
+                                    this._eventLoggingRepository.AddErrorModalitiesLog(errorModality, out tempId);
                                 }
                             }
                         }
                     }
                     else if (verifiedUser.Status == NCheck.Core.Model.UserStatus.Deleted)
                     {
-                        syncEventData.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DeletedUser;
+                        syncEventData.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UserNotFound;
                     }
                     else
                     {
@@ -119,8 +119,8 @@ namespace NCheck.Infastructure.Service
                         };
                         NCheck.Infastructure.Interfaces.Repositories.UserEventData eventData = new NCheck.Infastructure.Interfaces.Repositories.UserEventData
                         {
-                            DeviceEvents = this.EventRepository.GetAttachedEventsForDevices(dev.DeviceId),
-                            AllEvents = this.EventRepository.GetAllEvents(),
+                            DeviceEvents = this._eventsRepository.GetAttachedEventsForDevices(dev.DeviceId),
+                            AllEvents = this._eventsRepository.GetAllEvents(),
                             CustomerId = System.Convert.ToInt64(customerId),
                             DbGuid = dbGuid,
                             EventDevice = dev,
@@ -133,15 +133,15 @@ namespace NCheck.Infastructure.Service
                             OfflineId = offlineEventLog.OfflineId
                         };
 
-                        this.EventLoggingRepository.TryAddUserEvent(eventData, ref retVal, true);
-                        if (retVal.ReturnValue.Status != NCheck.Core.Model.TaskEnrollmentStatusCode.SuccessfulEnrollment)
+                        this._eventLoggingRepository.TryAddUserEvent(eventData, ref retVal, true);
+                        if (retVal.ReturnValue.Status != NCheck.Core.Model.TaskEnrollmentStatusCode.Success)
                         {
-                            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.CORE_SERVICE).LogInfoMessage(string.Format("Login error: {0}", retVal.ReturnValue.Status.ToString()));
+                            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(string.Format("Login error: {0}", retVal.ReturnValue.Status.ToString()));
                             syncEventData.Status = retVal.ReturnValue.Status;
                         }
                         else
                         {
-                            syncEventData.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.SuccessfulEnrollment;
+                            syncEventData.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.Success;
                         }
                     }
 
@@ -150,11 +150,11 @@ namespace NCheck.Infastructure.Service
             }
             catch (System.Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.CORE_SERVICE).LogInfoMessage("SyncOfflineEventLogs Exception");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.CORE_SERVICE).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage("SyncOfflineEventLogs Exception");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
                 if (ret.ReturnValue.Count == 0)
                 {
-                    ret.Code = NCheck.Core.Model.ReturnCode.ErrorOccurred;
+                    ret.Code = NCheck.Core.Model.ReturnCode.Error;
                 }
             }
 
@@ -180,7 +180,7 @@ namespace NCheck.Infastructure.Service
             NCheck.Core.Model.NCheckServiceReturnValue<NCheck.Core.Model.TaskEnrollEventData> retVal = new NCheck.Core.Model
                .NCheckServiceReturnValue<NCheck.Core.Model.TaskEnrollEventData>
             {
-                Code = NCheck.Core.Model.ReturnCode.Initiliazed,
+                Code = NCheck.Core.Model.ReturnCode.Ok,
                 ReturnValue = new NCheck.Core.Model.TaskEnrollEventData { TimeStamp = timeStamp }
             };
 
@@ -195,11 +195,11 @@ namespace NCheck.Infastructure.Service
                     System.Int64 devId = System.Convert.ToInt64(deviceId);
                     if (devId != -1)
                     {
-                        device = this.DeviceRepository.GetDevice(System.Convert.ToInt64(deviceId));
+                        device = this._deviceRepository.GetDevice(System.Convert.ToInt64(deviceId));
 
                         if ((device == null) || (device.Status == NCheck.Core.Model.DeviceStatus.Deleted))
                         {
-                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DeviceLocked;
+                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DeviceNotActivated;
                             return retVal;
                         }
                     }
@@ -209,59 +209,59 @@ namespace NCheck.Infastructure.Service
                     bool multipleUsers = false;
 
                     //For username and password
-                    if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPassword
-                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCode
-                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndCard
-                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndFace
-                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndFinger
-                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndFaceAndSound
-                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndFaceAndFinger
-                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndSound
-                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndIris)
+                    if (idType == NCheck.Core.Model.IdentificationType.Password
+                        || idType == NCheck.Core.Model.IdentificationType.PinPad
+                        || idType == NCheck.Core.Model.IdentificationType.RfidTag
+                        || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
+                        || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFinger
+                        || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
+                        || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
+                        || idType == NCheck.Core.Model.IdentificationType.Sound
+                        || idType == NCheck.Core.Model.IdentificationType.LoginNameThenIris)
                     {
                         NCheck.Core.Model.User verifiedUser = null;
 
-                        if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPassword
-                            || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCode
-                            || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndCard)
+                        if (idType == NCheck.Core.Model.IdentificationType.Password
+                            || idType == NCheck.Core.Model.IdentificationType.PinPad
+                            || idType == NCheck.Core.Model.IdentificationType.RfidTag)
                         {
-                            verifiedUser = this.UserRepository.GetUserByUserName(knownUserData.LoginName);
+                            verifiedUser = this._userRepository.GetUserByUserName(knownUserData.LoginName);
                         }
                         else
                         {
-                            verifiedUser = this.UserRepository.GetUserByIdentificationValue(idData.First().IdType, idData.First().IdentificationValue);
+                            verifiedUser = this._userRepository.GetUserByIdentificationValue(idData.First().IdType, idData.First().IdentificationValue);
                         }
 
                         if (verifiedUser != null)
                         {
                             if ((device != null) && IsDeviceAllowedForUser(verifiedUser, device) == false)
                             {
-                                retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UnauthorizedDevice;
+                                retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UserBlockedFromDevice;
                             }
-                            else if (IsLocationAllowed(verifiedUser, locLat, locLon, out loggedInNewLocation, out distance))
+                            else if (IsLocationRestricted(verifiedUser, locLat, locLon, out loggedInNewLocation, out distance))
                             {
-                                retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UnauthorizedLocation;
+                                retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.LocationRestricted;
                             }
                             else
                             {
                                 System.Collections.Generic.List<NCheck.Core.Model.IdentificationTypeValuePair> idDataList = new System.Collections.Generic.List<NCheck.Core.Model.IdentificationTypeValuePair>();
-                                if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPassword
-                                    || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndFace
-                                    || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndIris)
+                                if (idType == NCheck.Core.Model.IdentificationType.Password
+                                    || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
+                                    || idType == NCheck.Core.Model.IdentificationType.LoginNameThenIris)
                                 {
                                     idDataList.Add(idData.First(i => i.IdType == NCheck.Core.Model.IdentificationType.Face));
                                 }
-                                else if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCode
-                                    || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndFinger
-                                    || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndSound)
+                                else if (idType == NCheck.Core.Model.IdentificationType.PinPad
+                                    || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFinger
+                                    || idType == NCheck.Core.Model.IdentificationType.Sound)
                                 {
                                     idDataList.Add(idData.First(i => i.IdType == NCheck.Core.Model.IdentificationType.Sound));
                                 }
-                                else if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndCard
-                                    || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndFaceAndSound
-                                    || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndFaceAndFinger)
+                                else if (idType == NCheck.Core.Model.IdentificationType.RfidTag
+                                    || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
+                                    || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace)
                                 {
-                                    idDataList.Add(idData.First(i => i.IdType == NCheck.Core.Model.IdentificationType.ImageFace));
+                                    idDataList.Add(idData.First(i => i.IdType == NCheck.Core.Model.IdentificationType.FaceFromImage));
                                 }
 
                                 return this.VerifyUser(customerId, deviceId, deviceCode, verifiedUser.UserId.ToString(), timeStamp, verifiedUser, idDataList, locLat, locLon, address, NCheck.Infastructure.Shared.Constants.None);
@@ -269,16 +269,16 @@ namespace NCheck.Infastructure.Service
                         }
                         else
                         {
-                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.AlreadyAttches;
+                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DuplicateRecord;
                         }
 
                         return retVal;
                     }
-                    else if (idType == NCheck.Core.Model.IdentificationType.NeedsUserName)
+                    else if (idType == NCheck.Core.Model.IdentificationType.UserName)
                     {
                         if ((knownUserData != null) && (string.IsNullOrEmpty(knownUserData.LoginName) == false))
                         {
-                            NCheck.Core.Model.User verifiedUser = this.UserRepository.GetUserByUserName(knownUserData.LoginName);
+                            NCheck.Core.Model.User verifiedUser = this._userRepository.GetUserByUserName(knownUserData.LoginName);
                             if (verifiedUser != null)
                             {
                                 userData = new System.Collections.Generic.List<NCheck.Core.Model.User> { verifiedUser };
@@ -287,24 +287,24 @@ namespace NCheck.Infastructure.Service
                     }
                     else
                     {
-                        userData = this.GetUsersByIdentificationValue(System.Convert.ToInt64(customerId), deviceCode, knownUserData, idData.First(), out multipleUsers, out dummy);
+                        userData = this.SinglePersonVarificationEnteriesOut(System.Convert.ToInt64(customerId), deviceCode, knownUserData, idData.First(), out multipleUsers, out dummy);
                     }
 
                     if (multipleUsers)
                     {
-                        retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.MultipleUserNames;
+                        retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.MultipleUsersFound;
                     }
                     else if ((userData == null) || userData.Count == 0)
                     {
-                        retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.InvalidUser;
+                        retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UserNotFound;
                     }
                     else if (userData.Count > 1)
                     {
-                        retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.MultipleUsers;
+                        retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.MultipleUsersFound;
                     }
                     else if (userData[0].Status == NCheck.Core.Model.UserStatus.Deleted)
                     {
-                        retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DeletedUser;
+                        retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UserNotFound;
                     }
                     else
                     {
@@ -312,17 +312,17 @@ namespace NCheck.Infastructure.Service
 
                         if ((device != null) && IsDeviceAllowedForUser(verifiedUser, device) == false)
                         {
-                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UnauthorizedDevice;
+                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UserBlockedFromDevice;
                             return retVal;
                         }
                         
-                        if (idType != NCheck.Core.Model.IdentificationType.NeedsUserName)
+                        if (idType != NCheck.Core.Model.IdentificationType.UserName)
                         {
                             foreach (var idDataPair in idData)
                             {
-                                if (this.DeviceRepository.IsPairedPeripheral(idDataPair.PeripheralId))
+                                if (this._deviceRepository.IsPairedPeripheral(idDataPair.PeripheralId))
                                 {
-                                    retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.AlreadyAttches;
+                                    retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DuplicateRecord;
                                     return retVal;
                                 }
                             }
@@ -330,39 +330,39 @@ namespace NCheck.Infastructure.Service
 
                         if ((idData != null)
                             && (idData.Count > 0)
-                            && (idData[0].IdType == NCheck.Core.Model.IdentificationType.ImageFace)
+                            && (idData[0].IdType == NCheck.Core.Model.IdentificationType.FaceFromImage)
                             && (device != null)
-                            && (this.DeviceRepository.IsDeviceAttachedForUser(verifiedUser.UserId, device.DeviceId) == false))
+                            && (this._deviceRepository.IsDeviceAttachedForUser(verifiedUser.UserId, device.DeviceId) == false))
                         {
-                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DeletedUser;
+                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UserNotFound;
                             return retVal;
                         }
 
-                        if (IsLocationAllowed(verifiedUser, locLat, locLon, out loggedInNewLocation, out distance))
+                        if (IsLocationRestricted(verifiedUser, locLat, locLon, out loggedInNewLocation, out distance))
                         {
-                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.UnauthorizedLocation;
+                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.LocationRestricted;
                             return retVal;
                         }
 
                         if ((idData != null) && (idData.Count > 0) && (idData.First().PeripheralId != -1))
                         {
-                            NCheck.Core.Model.Peripheral peripheral = this.DeviceRepository.GetPeripheral(idData.First().PeripheralId);
+                            NCheck.Core.Model.Peripheral peripheral = this._deviceRepository.GetPeripheral(idData.First().PeripheralId);
 
                             if ((peripheral != null) && peripheral.Disabled)
                             {
-                                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.CORE_SERVICE).LogInfoMessage("Device is disabled");
+                                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage("Device is disabled");
 
-                                retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DeviceDisabled;
+                                retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.DeviceNotActivated;
                                 return retVal;
                             }
                         }
 
-                        if ((idType != NCheck.Core.Model.IdentificationType.NeedsUserName)
+                        if ((idType != NCheck.Core.Model.IdentificationType.UserName)
                             && idData.Any(
-                                i => (i.IdType == NCheck.Core.Model.IdentificationType.Card)
+                                i => (i.IdType == NCheck.Core.Model.IdentificationType.RfidTag)
                                     || (i.IdType == NCheck.Core.Model.IdentificationType.Face)
-                                    || (i.IdType == NCheck.Core.Model.IdentificationType.ImageFace)
-                                    || (i.IdType == NCheck.Core.Model.IdentificationType.Finger)
+                                    || (i.IdType == NCheck.Core.Model.IdentificationType.FaceFromImage)
+                                    || (i.IdType == NCheck.Core.Model.IdentificationType.Fp)
                                     || (i.IdType == NCheck.Core.Model.IdentificationType.Iris))
                             && _lastVerifiedUsers.ContainsKey(verifiedUser.UserId))
                         {
@@ -371,16 +371,16 @@ namespace NCheck.Infastructure.Service
                             System.Int64 lastLoggedDeviceId = lastVerifiedLogging.DeviceId;
 
                             if (devId == lastLoggedDeviceId 
-                                && (System.DateTime.Now - lastLoggedEventTime).TotalSeconds < this.SettingsRepository.GetPermittedMinTimeDistanceForInOut(System.Convert.ToInt64(customerId)))
+                                && (System.DateTime.Now - lastLoggedEventTime).TotalSeconds < this._settingsRepository.GetPermittedMinTimeDistanceForInOut(System.Convert.ToInt64(customerId)))
                             {
-                                System.Collections.Generic.IList<NCheck.Core.Model.UserOnlineStatus> list = this.TaskRepository.GetUsersOnlineStatus(System.Convert.ToInt64(customerId), verifiedUser.UserId);
+                                System.Collections.Generic.IList<NCheck.Core.Model.UserOnlineStatus> list = this._taskRepository.GetUsersOnlineStatus(System.Convert.ToInt64(customerId), verifiedUser.UserId);
                                 if ((list != null) && (list.Count > 0) && list[0].Online)
                                 {
-                                    retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.LoggedIn;
+                                    retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.Success;
                                 }
                                 else
                                 {
-                                    retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.LoggedOut;
+                                    retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.Success;
                                 }
                                 return retVal;
                             }
@@ -419,7 +419,7 @@ namespace NCheck.Infastructure.Service
 
                         NCheck.Infastructure.Interfaces.Repositories.UserEventData eventData = new NCheck.Infastructure.Interfaces.Repositories.UserEventData();
 
-                        System.Collections.Generic.IList<NCheck.Core.Model.Event> tmpAllEvents = this.EventRepository.GetAllEvents();
+                        System.Collections.Generic.IList<NCheck.Core.Model.Event> tmpAllEvents = this._eventsRepository.GetAllEvents();
 
                         eventData.DeviceEvents = new System.Collections.Generic.List<NCheck.Core.Model.Event>();
 
@@ -433,10 +433,10 @@ namespace NCheck.Infastructure.Service
                             System.Collections.Generic.IList<NCheck.Core.Model.Event> attachedEventsForPeripheral = null;
                             if ((idData != null) && (idData.First() != null) && (idData.First().PeripheralId != -1))
                             {
-                                attachedEventsForPeripheral = this.EventRepository.GetAttachedEventsForPeripheral(idData.First().PeripheralId);
+                                attachedEventsForPeripheral = this._eventsRepository.GetAttachedEventsForPeripheral(idData.First().PeripheralId);
                             }
 
-                            System.Collections.Generic.IList<NCheck.Core.Model.Event> attachedEventsForDevice = this.EventRepository.GetAttachedEventsForDevices(device.DeviceId);
+                            System.Collections.Generic.IList<NCheck.Core.Model.Event> attachedEventsForDevice = this._eventsRepository.GetAttachedEventsForDevices(device.DeviceId);
 
                             if (attachedEventsForDevice != null)
                             {
@@ -459,11 +459,11 @@ namespace NCheck.Infastructure.Service
 
                         if ((eventData.DeviceEvents == null) || (eventData.DeviceEvents.Count == 0))
                         {
-                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.NoEventsAttached;
+                            retVal.ReturnValue.Status = NCheck.Core.Model.TaskEnrollmentStatusCode.EventNotFound;
                             return retVal;
                         }
 
-                        eventData.AllEvents = tmpAllEvents;
+                        eventData.AllEvents = tmpAllEvents.ToList();
                         eventData.CustomerId = System.Convert.ToInt64(customerId);
                         eventData.DbGuid = null;
                         eventData.EventDevice = device;
@@ -494,7 +494,7 @@ namespace NCheck.Infastructure.Service
                             eventData.Description = descriptionStatus;
                         }
 
-                        this.EventLoggingRepository.TryAddUserEvent(eventData, ref retVal, false);
+                        this._eventLoggingRepository.TryAddUserEvent(eventData, ref retVal, false);
 
                         string useTimer = System.Configuration.ConfigurationManager.AppSettings["UseTimer"];
                         if (useTimer != null)
@@ -503,21 +503,21 @@ namespace NCheck.Infastructure.Service
                             if (bool.TryParse(useTimer, out useTime))
                             {
                                 if (useTime)
-                                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.CORE_SERVICE).LogInfoMessage (string.Format("DoEnrollWithIdType ---> TimeDiff : {0}", (System.DateTime.Now - tStamp).TotalMilliseconds));
+                                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage (string.Format("DoEnrollWithIdType ---> TimeDiff : {0}", (System.DateTime.Now - tStamp).TotalMilliseconds));
                             }
                         }
 
-                        if (retVal != null && retVal.ReturnValue.Status == NCheck.Core.Model.TaskEnrollmentStatusCode.SuccessfulEnrollment)
+                        if (retVal != null && retVal.ReturnValue.Status == NCheck.Core.Model.TaskEnrollmentStatusCode.Success)
                         {
                             System.Threading.Tasks.Task.Factory.StartNew(
                                 () =>
                                 {
-                                    UserRepository.SetLatestAccessDate(retVal.ReturnValue.UserId);
+                                    _userRepository.SetLatestAccessDate(retVal.ReturnValue.UserId);
                                 });
 
                             if (idData.Any(i => i.IdType == NCheck.Core.Model.IdentificationType.Face
                                                 || i.IdType == NCheck.Core.Model.IdentificationType.Sound
-                                                || i.IdType == NCheck.Core.Model.IdentificationType.Finger))
+                                                || i.IdType == NCheck.Core.Model.IdentificationType.Fp))
                             {
                                 if (_lastVerifiedUsers.ContainsKey(verifiedUser.UserId))
                                 {
@@ -554,16 +554,16 @@ namespace NCheck.Infastructure.Service
                     System.Threading.Tasks.Task.Factory.StartNew(
                         () =>
                         {
-                            this.UserRepository.SaveLastLocation(retVal.ReturnValue.UserId, loc);
+                            this.AddGeoLocationHistory(loc);
                         });
                 }
             }
             catch (System.Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.CORE_SERVICE)
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                       .LogError("WCF SelfEnrollWithIdType Exception");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.CORE_SERVICE).LogException(ex);
-                retVal.Code = NCheck.Core.Model.ReturnCode.ErrorOccurred;
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
+                retVal.Code = NCheck.Core.Model.ReturnCode.Error;
             }
 
             return retVal;
@@ -572,13 +572,13 @@ namespace NCheck.Infastructure.Service
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private bool IsDeviceAllowedForUser(NCheck.Core.Model.User user, NCheck.Core.Model.Device device)
         {
-            System.Collections.Generic.IList<NCheck.Core.Model.UserGroup> deviceUserGroups = this.DeviceRepository.GetAttachedUserGroups(device.DeviceId);
+            System.Collections.Generic.IList<NCheck.Core.Model.UserGroup> deviceUserGroups = this._deviceRepository.GetAttachedUserGroups(device.DeviceId);
             if ((deviceUserGroups == null) || (deviceUserGroups.Count == 0))
             {
                 return true;
             }
 
-            System.Collections.Generic.IList<NCheck.Core.Model.UserGroup> list = this.UserRepository.GetAttachedUserGroups(user.UserId);
+            System.Collections.Generic.IList<NCheck.Core.Model.UserGroup> list = this._userRepository.GetAttachedUserGroups(user.UserId);
             if (list != null)
             {
                 if (list.FirstOrDefault(group => deviceUserGroups.FirstOrDefault(deviceGroup => deviceGroup.UserGroupId == group.UserGroupId) != null) != null)

@@ -14,12 +14,10 @@ using NCheck.Core.Model; // for WCF service use
 using NCheck.Core.Services;
 
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Interfaces.Services;
 
 namespace NCheck.Infastructure.Service
 {
     // 如果更改此处的类名“LocalAdministratorService”，也必须更新 App2.config 中对“LocalAdministratorService”的引用。
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
     public partial class LocalAdministratorService : IAdministratorService
     {
         /// <summary>
@@ -48,7 +46,7 @@ namespace NCheck.Infastructure.Service
             DateTime startTime = DateTime.Now;
 
             var result = new NCheckServiceReturnValue<TaskEnrollEventData>();
-            result.Code = ReturnCode.Success;
+            result.Code = ReturnCode.Ok;
             result.ReturnValue = new TaskEnrollEventData() { TimeStamp = timeStamp };
 
             bool isUnNormalLocation = false;
@@ -63,12 +61,12 @@ namespace NCheck.Infastructure.Service
                 long deviceIdLong = Convert.ToInt64(deviceId);
                 if (deviceIdLong != -1)
                 {
-                    device = JZFSdxjWvh.GetDevice(deviceIdLong);
+                    device = _deviceRepository.GetDevice(deviceIdLong);
 
                     //å¦‚æžœè®¾å¤‡ä¸å­˜åœ¨ã€wcfæ•°æ®åº“ä¸åŒæ­¥æˆ–è€…è®¾å¤‡è¢«åˆ è§
                     if ((device == null) || (device.Status == DeviceStatus.Deleted))
                     {
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceUnavailable;
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceNotFound;
                         return result;
                     }
                 }
@@ -77,11 +75,11 @@ namespace NCheck.Infastructure.Service
                 UserGroupRole role;
                 // Only the first identification entry is passed on. A null idData throws here and
                 // is reported as Failed.
-                IList<User> users = GetCorrectUsers(Convert.ToInt64(customerId), deviceCode, knownUserData,
+                IList<User> users = SinglePersonVarificationEnteriesOut(Convert.ToInt64(customerId), deviceCode, knownUserData,
                     idData.FirstOrDefault(), out employeeIdExists, out role);
                 if (employeeIdExists)
                 {
-                    result.ReturnValue.Status = TaskEnrollmentStatusCode.EmployeeIdAlreadyExists;
+                    result.ReturnValue.Status = TaskEnrollmentStatusCode.DuplicateRecord;
                 }
                 else if ((users == null) || (users.Count == 0))
                 {
@@ -89,11 +87,11 @@ namespace NCheck.Infastructure.Service
                 }
                 else if (users.Count > 1) //multiple users with the same id card
                 {
-                    result.ReturnValue.Status = TaskEnrollmentStatusCode.MultipleUserExists;
+                    result.ReturnValue.Status = TaskEnrollmentStatusCode.MultipleUsersFound;
                 }
                 else if (users[0].Status == UserStatus.Deleted)
                 {
-                    result.ReturnValue.Status = TaskEnrollmentStatusCode.AccessDeniedOrUserNotFound;
+                    result.ReturnValue.Status = TaskEnrollmentStatusCode.UserNotFound;
                 }
                 else
                 {
@@ -101,26 +99,26 @@ namespace NCheck.Infastructure.Service
                     // A true return rejects the sign-in outright. A false return can still set
                     // isUnNormalLocation, which is only noted in the event description further
                     // down.
-                    if (IsInUnNormalLocation(user, locLat, locLon, out isUnNormalLocation, out distance))
+                    if (IsLocationRestricted(user, locLat, locLon, out isUnNormalLocation, out distance))
                     {
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.LocationAbnormalSignin;
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.LocationRestricted;
                         return result;
                     }
                     // å¦‚æžœæ˜¯å·¥ä½œç«™ç­¾åˆ°
                     if (device != null)
                     {
                         //å¦‚æžœè®¾å¤‡éš¶å±žçš„ç»„ä¸æ˜¯ç”¨æˆ·æ‰€å±žçš„ç»„çš„å¯ç”¨è®¾å¤‡
-                        if (!IsDeviceInScopeForUser(user, device))
+                        if (!IsDeviceAllowedForUser(user, device))
                         {
-                            result.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceUnavailableForUser;
+                            result.ReturnValue.Status = TaskEnrollmentStatusCode.UserBlockedFromDevice;
                             return result;
                         }
                         // å¦‚æžœç”¨æˆ·ä½¿ç”¨çš„æ˜¯å·¥å·è¯†åˆ«ï¼Œå°±æ‹’ç»ç”¨æˆ·å°±ç”¨è‡ªåŠ©æœºä»¥å¤–çš„è®¾å¤‡ç­¾åˆ°ï¼Œæ¬¡ä¿®è®¢è¦æ±‚æ‰€æœ‰çš„è®¾å¤‡éƒ½æ˜¯é™åˆ¶ç‰ˆæœ¬ã€‚
-                        if (idData != null && idData.Count > 0 && idData[0].IdType == IdentificationType.DeviceCard)
+                        if (idData != null && idData.Count > 0 && idData[0].IdType == IdentificationType.RfidTag)
                         {
-                            if (!JZFSdxjWvh.IsDeviceAttachedForUser(user.UserId, device.DeviceId))
+                            if (!_deviceRepository.IsDeviceAttachedForUser(user.UserId, device.DeviceId))
                             {
-                                result.ReturnValue.Status = TaskEnrollmentStatusCode.AccessDeniedOrUserNotFound;  //æ˜¯æŒ‰è€ç‰ˆæœ¬éœ€æ±‚æ”¹çš„
+                                result.ReturnValue.Status = TaskEnrollmentStatusCode.UserNotFound;  //æ˜¯æŒ‰è€ç‰ˆæœ¬éœ€æ±‚æ”¹çš„
                                 return result;
                             }
                         }
@@ -129,25 +127,25 @@ namespace NCheck.Infastructure.Service
                     // Repeat guard for card scans only: zq5Sc94ffY holds the last
                     // duplicate-rejected scan per user. It is only consulted when the same device
                     // is used again within the customer's minimum in/out interval.
-                    if (idData.Any(x => x.IdType == IdentificationType.DeviceCard) && zq5Sc94ffY.ContainsKey(user.UserId))
+                    if (idData.Any(x => x.IdType == IdentificationType.RfidTag) && zq5Sc94ffY.ContainsKey(user.UserId))
                     {
                         DateTime lastCheckTime = zq5Sc94ffY[user.UserId].CheckTime;
                         long lastDeviceId = zq5Sc94ffY[user.UserId].DeviceId;
                         if (deviceIdLong == lastDeviceId)
                         {
-                            if ((DateTime.Now - lastCheckTime).TotalSeconds < ccLSIaA9Qc.GetPermittedMinTimeDistanceForInOut(Convert.ToInt64(customerId)))
+                            if ((DateTime.Now - lastCheckTime).TotalSeconds < _settingsRepository.GetPermittedMinTimeDistanceForInOut(Convert.ToInt64(customerId)))
                             {
                                 // The reply tells the caller which state the user is already in.
                                 // If no online status is found, the user is reported as already
                                 // signed out.
-                                IList<UserOnlineStatus> onlineStatus = sveSZSvhaF.GetUsersOnlineStatus(Convert.ToInt64(customerId), user.UserId);
+                                IList<UserOnlineStatus> onlineStatus = _taskRepository.GetUsersOnlineStatus(Convert.ToInt64(customerId), user.UserId);
                                 if (onlineStatus != null && onlineStatus.Count > 0 && onlineStatus[0].Online)
                                 {
-                                    result.ReturnValue.Status = TaskEnrollmentStatusCode.AlreadySignedIn;
+                                    result.ReturnValue.Status = TaskEnrollmentStatusCode.UserAlreadyCheckedIn;
                                 }
                                 else
                                 {
-                                    result.ReturnValue.Status = TaskEnrollmentStatusCode.AlreadySignedOut;
+                                    result.ReturnValue.Status = TaskEnrollmentStatusCode.UserAlreadyCheckedOut;
                                 }
                                 return result;
                             }
@@ -187,7 +185,7 @@ namespace NCheck.Infastructure.Service
                     }
 
                     UserEventData eventData = new UserEventData();
-                    IList<Event> allEvents = dFoS3QeonH.GetAllEvents();
+                    IList<Event> allEvents = _eventsRepository.GetAllEvents();
                     eventData.DeviceEvents = new List<Event>();
 
                     // å¦‚æžœæ˜¯è‡ªåŠ©æœºæˆ–æˆ–è€…æ ‡è®°æœ‰PeripheralId
@@ -197,8 +195,8 @@ namespace NCheck.Infastructure.Service
                     }
                     else
                     {
-                        IList<Event> peripheralEvents = dFoS3QeonH.GetAttachedEventsForPeripheral(idData.First().PeripheralId);
-                        IList<Event> deviceEvents = dFoS3QeonH.GetAttachedEventsForDevices(device.DeviceId);
+                        IList<Event> peripheralEvents = _eventsRepository.GetAttachedEventsForPeripheral(idData.First().PeripheralId);
+                        IList<Event> deviceEvents = _eventsRepository.GetAttachedEventsForDevices(device.DeviceId);
                         // Allowed events are the intersection of the device's and the peripheral's
                         // attached events. If the peripheral has none listed, the device list is
                         // used as is. If the device list is null, nothing is allowed and the
@@ -224,11 +222,11 @@ namespace NCheck.Infastructure.Service
                     } 
                     if (eventData.DeviceEvents == null || eventData.DeviceEvents.Count == 0)
                     {
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceAxceptableEventNotFound;
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.EventNotFound;
                         return result;
                     }
 
-                    eventData.AllEvents = allEvents;
+                    eventData.AllEvents = allEvents.ToList();
                     eventData.CustomerId = Convert.ToInt64(customerId);
                     eventData.DbGuid = null;
                     eventData.EventDevice = device;
@@ -257,14 +255,14 @@ namespace NCheck.Infastructure.Service
 
                     // TryAddUserEvent writes its outcome into result through the ref parameter,
                     // and the status it sets is what is returned.
-                    ERRSMWTkIT.TryAddUserEvent(eventData, ref result, false); //éç¦»çº¿ï¼Œæœ‰å¿½ç•¥
+                    _eventLoggingRepository.TryAddUserEvent(eventData, ref result, false); //éç¦»çº¿ï¼Œæœ‰å¿½ç•¥
                     // Only a duplicate-period rejection of a card scan records the time and
                     // device. The next scan on the same device inside the interval is answered
                     // above without calling TryAddUserEvent again.
-                    if (result != null && result.ReturnValue.Status == TaskEnrollmentStatusCode.InDulpicateTimePeriod)
+                    if (result != null && result.ReturnValue.Status == TaskEnrollmentStatusCode.DuplicateRecord)
                     {
                         //éžæ‰“å¡ç­¾åˆ°
-                        if (idData.Any(x => x.IdType == IdentificationType.DeviceCard))
+                        if (idData.Any(x => x.IdType == IdentificationType.RfidTag))
                         {
                             // The service is a single instance with ConcurrencyMode.Multiple, so
                             // this dictionary is shared by all concurrent calls.
@@ -285,7 +283,7 @@ namespace NCheck.Infastructure.Service
                     {
                         if (res)
                         {
-                            NLogger.GetLogger(ModuleName.Server).LogInfoMessage(
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(
                                 string.Format("SelfEnroll  costs {0} Millisecond(s).", (DateTime.Now - startTime).TotalMilliseconds));
                         }
                     }
@@ -297,9 +295,9 @@ namespace NCheck.Infastructure.Service
                 // All failures, including bad input conversions, are logged and reported as
                 // ReturnCode.Failed. The ReturnValue keeps whatever status was set before the
                 // exception.
-                NLogger.GetLogger(ModuleName.Server).LogError(StringResources.ServerSelfEnroll);
-                NLogger.GetLogger(ModuleName.Server).LogException(ex);
-                result.Code = ReturnCode.Failed;
+                NLogger.GetLogger(ModuleName.Service).LogError(StringResources.ServerSelfEnroll);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                result.Code = ReturnCode.OperationFailed;
             }
 
             return result;

@@ -10,11 +10,9 @@ using System.ServiceModel;
 using log4net;
 using log4net.Config;
 using Module.Utility.Util;
-using NCheck.Core.Interfaces.DataMaper;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
-using NCheck.Infastructure.Interfaces.DataMapper;
 using NCheck.Infastructure.Interfaces.Repositories;
 
 // ReSharper disable once CheckNamespace
@@ -28,7 +26,7 @@ namespace NCheck.Infastructure.Service
         [MethodImpl(MethodImplOptions.NoInlining)]
         static LocalAdministratorService()
         {
-            dSbSGfOLVZ = new object();
+            MatcherLock = new object();
         }
 
         #endregion
@@ -46,49 +44,49 @@ namespace NCheck.Infastructure.Service
             try
             {
                 value.ReturnValue = new UserGroupRoleBasedLoginEventData();
-                var nUser = ffYSj5kUvK.GetUserByUserName(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(1832));
+                var nUser = _userRepository.GetUserByUserName(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(1832));
                 if (nUser == null)
                 {
-                    value.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.CredentialError;
+                    value.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.UserNotFound;
                     return value;
                 }
                 if (nUser != null)
-                    if (nUser.UserId == 1 && ccLSIaA9Qc.GetUseEmptyAdminPassword(1))
+                    if (nUser.UserId == 1 && _settingsRepository.GetUseEmptyAdminPassword(1))
                     {
-                        value.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.Accepted;
-                        value.Code = ReturnCode.Success;
+                        value.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess;
+                        value.Code = ReturnCode.Ok;
                         value.ReturnValue.UserData = nUser;
-                        value.ReturnValue.Role = UserGroupRole.Operator;
+                        value.ReturnValue.Role = UserGroupRole.ClientAdmin;
                         return value;
                     }
-                var nIdRecords = ffYSj5kUvK.GetIdentificationRecords(nUser.UserId).Where(dt => dt.IdType == IdentificationType.PasswordHash);
+                var nIdRecords = _userRepository.GetIdentificationRecords(nUser.UserId, false, IdentificationType.Password).Where(dt => dt.IdType == IdentificationType.Password);
                 foreach (var idRecord in nIdRecords)
                 {
                     if (idData != null && idData.First() != null && idRecord != null && idData.First().IdType == idRecord.IdType && idData.First().IdentificationValue.Length > 0 &&
                         idData.First().IdentificationValue.SequenceEqual(idRecord.IdentificationValue))
                     {
-                        value.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.Accepted;
-                        value.Code = ReturnCode.Success;
+                        value.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess;
+                        value.Code = ReturnCode.Ok;
                         value.ReturnValue.UserData = nUser;
-                        if (idRecord.IdType == IdentificationType.AdministratorPasswordHash)
+                        if (idRecord.IdType == IdentificationType.WebUiAdminPassword)
                         {
-                            value.ReturnValue.Role = UserGroupRole.SystemAdmin;
+                            value.ReturnValue.Role = UserGroupRole.NCheckAdmin;
                         }
-                        else if (idRecord.IdType == IdentificationType.SupervisorPasswordHash)
+                        else if (idRecord.IdType == IdentificationType.Password)
                         {
-                            value.ReturnValue.Role = UserGroupRole.Operator;
+                            value.ReturnValue.Role = UserGroupRole.ClientAdmin;
                         }
                         return value;
                     }
                 }
-                value.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.CredentialError;
+                value.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.UserNotFound;
                 value.ReturnValue.UserData = nUser;
                 return value;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76204));
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(e);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76204));
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
                 value.Code = ReturnCode.Error;
             }
             return value;
@@ -105,7 +103,7 @@ namespace NCheck.Infastructure.Service
             try
             {
                 value.ReturnValue = new List<User>();
-                value.Code = ReturnCode.Success;
+                value.Code = ReturnCode.Ok;
                 foreach (var id in idData)
                 {
                     bool needCounting;
@@ -134,8 +132,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76668));
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(e);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76668));
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
                 value.Code = ReturnCode.Error;
             }
             return value;
@@ -150,7 +148,7 @@ namespace NCheck.Infastructure.Service
             {
                 value.ReturnValue = false;
 
-                value.Code = ReturnCode.Success;
+                value.Code = ReturnCode.Ok;
                 var isDuplicate = false;
                 foreach (var id in idData)
                 {
@@ -170,8 +168,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76668));
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(e);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76668));
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
                 value.Code = ReturnCode.Error;
             }
             return value;
@@ -199,7 +197,7 @@ namespace NCheck.Infastructure.Service
                 idData,
                 out applyCount, out requiredUserGroupRole, out forceAccessOverride, ref overrideLocations, true, false, -1);
 
-            if (response.Code == ReturnCode.Success)
+            if (response.Code == ReturnCode.Ok)
                 users = response.ReturnValue;
             return users;
         }
@@ -207,25 +205,25 @@ namespace NCheck.Infastructure.Service
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckServiceReturnValueBool AttachPersonnelDeviceToUser(string userId, string password, string deviceId)
         {
-            return new NCheckServiceReturnValueBool() { Code = ReturnCode.Success, ReturnValue = true };
+            return new NCheckServiceReturnValueBool() { Code = ReturnCode.Ok, ReturnValue = true };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckServiceReturnValueBool IsPersonnelDeviceAttachedToUser(string userId, string deviceId)
         {
-            return new NCheckServiceReturnValueBool() { Code = ReturnCode.Success, ReturnValue = true };
+            return new NCheckServiceReturnValueBool() { Code = ReturnCode.Ok, ReturnValue = true };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckServiceReturnValueBool MarkAttendanceFromDevice(string userId, string deviceId, string biometric)
         {
-            return new NCheckServiceReturnValueBool() { Code = ReturnCode.Success, ReturnValue = true };
+            return new NCheckServiceReturnValueBool() { Code = ReturnCode.Ok, ReturnValue = true };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public NCheckServiceReturnValue<ImportUserStats> UploadUserList(Stream input)
         {
-            return new NCheckServiceReturnValue<ImportUserStats>() { Code = ReturnCode.Success, ReturnValue = ffYSj5kUvK.ImportUsers(1, input) };
+            return new NCheckServiceReturnValue<ImportUserStats>() { Code = ReturnCode.Ok, ReturnValue = _userRepository.ImportUsers(1, input) };
         }
 
         #endregion Web Service Calls
@@ -235,7 +233,7 @@ namespace NCheck.Infastructure.Service
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void ResetCredentials(string uName = "user", string pwd = "user")
         {
-            NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogInfoMessage(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76704));
+            NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76704));
         }
 
         /// <summary>
@@ -245,22 +243,22 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue<List<GeoLocation>> LoadRestrictedLocations(long customerId, long userGroupId, long userId)
         {
             var srv = new NCheckServiceReturnValue<List<GeoLocation>>();
-            srv.Code = ReturnCode.Success;
+            srv.Code = ReturnCode.Ok;
             try
             {
                 if (userGroupId > 0)
                 {
-                    srv.ReturnValue = ERRSMWTkIT.GetRestrictedLocationsForUserGroup(userGroupId);
+                    srv.ReturnValue = _eventLoggingRepository.GetRestrictedLocationsForUserGroup(userGroupId);
                 }
                 else
                 {
-                    srv.ReturnValue = ERRSMWTkIT.GetRestrictedLocationsForUser(userId);
+                    srv.ReturnValue = _eventLoggingRepository.GetRestrictedLocationsForUser(userId);
                 }
             }
             catch (Exception ex)
             {
                 srv.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             return srv;
@@ -273,19 +271,19 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue<List<Device>> LoadAttachedDevices(string customerId, string userGroupId, string userId)
         {
             var srv = new NCheckServiceReturnValue<List<Device>>();
-            srv.Code = ReturnCode.Success;
+            srv.Code = ReturnCode.Ok;
             try
             {
                 var safeUserId = Convert.ToInt64(userId);
                 if (safeUserId > 0)
                 {
-                    srv.ReturnValue = bSBSk2nTwD.GetEnabledDevices(safeUserId);
+                    srv.ReturnValue = _userGroupRepository.GetEnabledDevices(safeUserId);
                 }
             }
             catch (Exception ex)
             {
                 srv.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             return srv;
@@ -294,16 +292,16 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValueBool AttachDevicesToUserGroup(string customerId, string userId, IList<long> deviceIdList)
         {
             var srv = new NCheckServiceReturnValueBool();
-            srv.Code = ReturnCode.Success;
+            srv.Code = ReturnCode.Ok;
             try
             {
                 var safeUserId = Convert.ToInt64(userId);
-                srv.ReturnValue = bSBSk2nTwD.AttachDevicesToUserGroup(safeUserId, deviceIdList);
+                srv.ReturnValue = _userGroupRepository.AttachDevicesToUserGroup(safeUserId, deviceIdList);
             }
             catch (Exception ex)
             {
                 srv.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             return srv;
@@ -313,16 +311,16 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValueBool DettachDevicesFromUserGroup(string userId, IList<long> deviceIds)
         {
             var srv = new NCheckServiceReturnValueBool();
-            srv.Code = ReturnCode.Success;
+            srv.Code = ReturnCode.Ok;
             try
             {
                 var safeUserId = Convert.ToInt64(userId);
-                srv.ReturnValue = bSBSk2nTwD.DettachDevicesFromUserGroup(safeUserId, deviceIds);
+                srv.ReturnValue = _userGroupRepository.DettachDevicesFromUserGroup(safeUserId, deviceIds);
             }
             catch (Exception ex)
             {
                 srv.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             return srv;
@@ -335,15 +333,15 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue<List<GeoLocationHistoryImpl>> LoadLocationsFromHistory(string customerId)
         {
             var srv = new NCheckServiceReturnValue<List<GeoLocationHistoryImpl>>();
-            srv.Code = ReturnCode.Success;
+            srv.Code = ReturnCode.Ok;
             try
             {
-                srv.ReturnValue = ERRSMWTkIT.GetLocationHistory();
+                srv.ReturnValue = _eventLoggingRepository.GetLocationHistory();
             }
             catch (Exception ex)
             {
                 srv.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             return srv;
@@ -356,23 +354,23 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValueBool AttachLocationRestrictionsFromHistory(long customerId, long userGroupId, long userId, IList<GeoLocation> locationIds)
         {
             var srv = new NCheckServiceReturnValueBool();
-            srv.Code = ReturnCode.Success;
+            srv.Code = ReturnCode.Ok;
             try
             {
                 if (userGroupId != -1)
                 {
-                    ERRSMWTkIT.AttachLocationRestrictionForUserGroup(userGroupId, locationIds);
+                    _eventLoggingRepository.AttachLocationRestrictionForUserGroup(userGroupId, locationIds);
                 }
                 else
                 {
-                    ERRSMWTkIT.AttachLocationRestrictionForUser(userId, locationIds);
+                    _eventLoggingRepository.AttachLocationRestrictionForUser(userId, locationIds);
                 }
                 srv.ReturnValue = true;
             }
             catch (Exception ex)
             {
                 srv.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             return srv;
@@ -385,23 +383,23 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValueBool RemoveRestrictedLocations(string customerId, long userGroupId, long userId, long locationId)
         {
             var srv = new NCheckServiceReturnValueBool();
-            srv.Code = ReturnCode.Success;
+            srv.Code = ReturnCode.Ok;
             try
             {
                 if (userGroupId != -1)
                 {
-                    ERRSMWTkIT.DetachLocationRestrictionForUserGroup(userGroupId, locationId);
+                    _eventLoggingRepository.DetachLocationRestrictionForUserGroup(userGroupId, locationId);
                 }
                 else
                 {
-                    ERRSMWTkIT.DetachLocationRestrictionForUser(userId, locationId);
+                    _eventLoggingRepository.DetachLocationRestrictionForUser(userId, locationId);
                 }
                 srv.ReturnValue = true;
             }
             catch (Exception ex)
             {
                 srv.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
 
             return srv;
@@ -410,9 +408,9 @@ namespace NCheck.Infastructure.Service
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetImageLogPath(string logImagesPath)
         {
-            NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogInfoMessage(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76756) + logImagesPath);
-            H7CSzW9tN5 = true;
-            FSXY7N0x1A = logImagesPath;
+            NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76756) + logImagesPath);
+            _saveDbg = true;
+            _logImagesPath = logImagesPath;
         }
 
         #endregion Web Service Configuration calls
@@ -430,46 +428,46 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue<List<GeoLocation>> LoadAllRestrictedLocationsForUser(string customerId, string userId, string deviceCode)
         {
             var ret = new NCheckServiceReturnValue<List<GeoLocation>>();
-            ret.Code = ReturnCode.Success;
+            ret.Code = ReturnCode.Ok;
             try
             {
                 if (userId == null || userId == PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(55306))
                 {
-                    var device = JZFSdxjWvh.GetDeviceByCode(Convert.ToInt64(customerId), deviceCode);
+                    var device = _deviceRepository.GetDeviceByCode(Convert.ToInt64(customerId), deviceCode);
                     if (device != null)
                     {
-                        if (device.Status != DeviceStatus.Passed)
+                        if (device.Status != DeviceStatus.Active)
                         {
-                            ret.Code = ReturnCode.DeviceRestricted;
+                            ret.Code = ReturnCode.DeviceNotActivated;
                         }
                         else
                         {
-                            var user = ffYSj5kUvK.GetUserByDeviceId(Convert.ToInt64(userId), device.DeviceId);
+                            var user = _userRepository.GetUserByDeviceId(Convert.ToInt64(userId), device.DeviceId);
                             if (user != null)
                             {
-                                ret.ReturnValue = ffYSj5kUvK.GetAllLocationRestrictions(user.UserId).ToList<GeoLocation>();
+                                ret.ReturnValue = _userRepository.GetAllLocationRestrictions(user.UserId).ToList<GeoLocation>();
                             }
                             else
                             {
-                                ret.Code = ReturnCode.ServerError;
+                                ret.Code = ReturnCode.Error;
                             }
                         }
                     }
                     else
                     {
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogInfoMessage(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76788) + deviceCode + PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76886));
-                        ret.Code = ReturnCode.DeviceIsNotAuthorized;
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76788) + deviceCode + PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76886));
+                        ret.Code = ReturnCode.DeviceNotFound;
                     }
                 }
                 else
                 {
-                    NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogInfoMessage(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76908));
+                    NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(76908));
                 }
             }
             catch (Exception e)
             {
                 ret.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(e);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
             }
             return ret;
         }
@@ -493,38 +491,38 @@ namespace NCheck.Infastructure.Service
             {
                 if (string.IsNullOrEmpty(deviceCode))
                 {
-                    ret.Code = ReturnCode.DeviceIsNotAuthorized;
+                    ret.Code = ReturnCode.DeviceNotFound;
                 }
                 else
                 {
-                    var device = JZFSdxjWvh.GetDeviceByCode(1, deviceCode);
+                    var device = _deviceRepository.GetDeviceByCode(1, deviceCode);
                     if (device == null)
                     {
-                        ret.Code = ReturnCode.DeviceIsNotAuthorized;
+                        ret.Code = ReturnCode.DeviceNotFound;
                     }
                     else
                     {
-                        if (device.Status != DeviceStatus.Passed)
+                        if (device.Status != DeviceStatus.Active)
                         {
-                            ret.Code = ReturnCode.DeviceRestricted;
+                            ret.Code = ReturnCode.DeviceNotActivated;
                         }
                         else
                         {
-                            var user = ffYSj5kUvK.GetUserByDeviceId(userName, device.DeviceId);
+                            var user = _userRepository.GetUserByDeviceId(userName, device.DeviceId);
                             if (user == null)
                             {
-                                ret.Code = ReturnCode.ServerError;
+                                ret.Code = ReturnCode.Error;
                             }
                             else
                             {
                                 ret.ReturnValue = new ActiveUserView(user);
-                                ret.ReturnValue.AllRestrictedLocations = ffYSj5kUvK.GetAllLocationRestrictions(ret.ReturnValue.UserId).ToList<GeoLocation>();
-                                var overrides = sveSZSvhaF.GetUsersOnlineStatus(1, user.UserId);
+                                ret.ReturnValue.AllRestrictedLocations = _userRepository.GetAllLocationRestrictions(ret.ReturnValue.UserId).ToList<GeoLocation>();
+                                var overrides = _taskRepository.GetUsersOnlineStatus(1, user.UserId);
                                 if (overrides != null && overrides.Count > 0 && overrides[0].Online)
                                     ret.ReturnValue.LastEventId = 1;
                                 else
                                     ret.ReturnValue.LastEventId = 2;
-                                ret.Code = ReturnCode.Success;
+                                ret.Code = ReturnCode.Ok;
                             }
                         }
                     }
@@ -532,8 +530,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(70874));
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(e);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(70874));
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
                 ret.Code = ReturnCode.Error;
             }
             return ret;
@@ -552,15 +550,15 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue<ReportSheduleView> PutReportSchedule(string scheduleId, ReportSheduleView entity)
         {
             var ret = new NCheckServiceReturnValue<ReportSheduleView>();
-            ret.Code = ReturnCode.Success;
+            ret.Code = ReturnCode.Ok;
             try
             {
-                ret.ReturnValue = ccLSIaA9Qc.PutReportSchedule(scheduleId, entity);
+                ret.ReturnValue = _settingsRepository.PutReportSchedule(scheduleId, entity);
             }
             catch (Exception e)
             {
                 ret.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(e);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
             }
             return ret;
         }
@@ -574,18 +572,18 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue DeleteReportSchedule(string scheduleId)
         {
             var ret = new NCheckServiceReturnValue();
-            ret.Code = ReturnCode.Success;
+            ret.Code = ReturnCode.Ok;
             try
             {
-                if (ccLSIaA9Qc.DeleteReportSchedule(scheduleId))
+                if (_settingsRepository.DeleteReportSchedule(scheduleId))
                 {
-                    ret.Code = ReturnCode.Success;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
                 ret.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(e);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
             }
             return ret;
         }
@@ -599,15 +597,15 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue<IList<ReportSheduleView>> GetReportSchedules(string customerId, int startIndex, int count)
         {
             var ret = new NCheckServiceReturnValue<IList<ReportSheduleView>>();
-            ret.Code = ReturnCode.Success;
+            ret.Code = ReturnCode.Ok;
             try
             {
-                ret.ReturnValue = ccLSIaA9Qc.GetReportSchedules(startIndex, count);
+                ret.ReturnValue = _settingsRepository.GetReportSchedules(startIndex, count);
             }
             catch (Exception e)
             {
                 ret.Code = ReturnCode.Error;
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckServer).LogException(e);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
             }
             return ret;
         }

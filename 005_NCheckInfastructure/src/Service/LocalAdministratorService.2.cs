@@ -8,7 +8,6 @@ using NCheck.Infastructure.Interfaces.Repositories;
 using System.ServiceModel;
 using ServiceUtil;
 using System.Web.Security;
-using NCheck.Core.Services.RestService;
 using System.Runtime.CompilerServices;
 using Module.Utility.Util;
 
@@ -30,14 +29,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<IList<Customer>> _retVal = new NCheckServiceReturnValue<IList<Customer>>();
             try
             {
-                _retVal.ReturnValue = sgkS1dwwlf.GetRangeById(startIndex, count);
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _customerRepository.GetRangeById(startIndex, count);
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get customer info");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get customer info");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -52,14 +51,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValueInt _retVal = new NCheckServiceReturnValueInt();
             try
             {
-                _retVal.ReturnValue = sgkS1dwwlf.GetCustomerCount();
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _customerRepository.GetCustomerCount();
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get customer count info");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get customer count info");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -77,16 +76,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var customerIdInt = Convert.ToInt64(customerId);
-                if (sgkS1dwwlf.AttachTasks(customerIdInt, taskIds))
+                if (_customerRepository.AttachTasks(customerIdInt, taskIds))
                 {
-                    _retVal.Code = ReturnCode.Success;
+                    _retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not attach tasks to customer to persist");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex); ;
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not attach tasks to customer to persist");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex); ;
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -104,16 +103,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var customerIdInt = Convert.ToInt64(customerId);
-                if (sgkS1dwwlf.DetachTasks(customerIdInt, taskIds))
+                if (_customerRepository.DetachTasks(customerIdInt, taskIds))
                 {
-                    _retVal.Code = ReturnCode.Success;
+                    _retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not attach tasks to customer to persist");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not attach tasks to customer to persist");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -130,14 +129,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var customerIdInt = Convert.ToInt64(customerId);
-                _retVal.ReturnValue = sgkS1dwwlf.GetAttachedTasks(customerIdInt);
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _customerRepository.GetAttachedTasks(customerIdInt);
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get attached tasks from the customer");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get attached tasks from the customer");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -154,14 +153,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var customerIdInt = Convert.ToInt64(customerId);
-                _retVal.ReturnValue = sgkS1dwwlf.GetAttachedEvents(customerIdInt);
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _customerRepository.GetAttachedEvents(customerIdInt);
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get attached event from the customer");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get attached event from the customer");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -178,14 +177,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var customerIdInt = Convert.ToInt64(customerId);
-                _retVal.ReturnValue = JZFSdxjWvh.GetCustomerDeviceList(customerIdInt);
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _deviceRepository.GetCustomerDeviceList(customerIdInt);
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get attached devices from the customer");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get attached devices from the customer");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -202,14 +201,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var customerIdInt = Convert.ToInt64(customerId);
-                _retVal.ReturnValue = ccLSIaA9Qc.GetPasswordConfigred(customerIdInt);
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _settingsRepository.GetPasswordConfigred(customerIdInt);
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get is password configured for customer");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get is password configured for customer");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -227,16 +226,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var customerIdInt = Convert.ToInt64(customerId);
-                if (ccLSIaA9Qc.SetPasswordConfigured(customerIdInt, isConfigured))
+                if (_settingsRepository.SetPasswordConfigured(customerIdInt, isConfigured))
                 {
-                    _retVal.Code = ReturnCode.Success;
+                    _retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not persist is password configured for customer");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not persist is password configured for customer");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -253,14 +252,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var customerIdInt= Convert.ToInt64(customerId);
-                _retVal.ReturnValue = ccLSIaA9Qc.GetUseSeperatePasswordForWebUi(customerIdInt);
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _settingsRepository.GetUseSeperatePasswordForWebUi(customerIdInt);
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get is seperate password option for customer");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get is seperate password option for customer");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -279,16 +278,16 @@ namespace NCheck.Infastructure.Service
             {
 
                 var customerIdInt = Convert.ToInt64(customerId);
-                if (ccLSIaA9Qc.SetUseSeperatePasswordForWebUi(customerIdInt, value))
+                if (_settingsRepository.SetUseSeperatePasswordForWebUi(customerIdInt, value))
                 {
-                    _retVal.Code = ReturnCode.Success;
+                    _retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not persist is seperate password option for customer");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not persist is seperate password option for customer");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -304,14 +303,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValueBool _retVal = new NCheckServiceReturnValueBool();
             try
             {
-                _retVal.ReturnValue = ffYSj5kUvK.HasWebUiPasswrodForAdmin(Convert.ToInt64(customerId));
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _userRepository.HasWebUiPasswrodForAdmin(Convert.ToInt64(customerId));
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not detect is webui password is configured for admin");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not detect is webui password is configured for admin");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -327,16 +326,16 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue _retVal = new NCheckServiceReturnValue();
             try
             {
-                if (ffYSj5kUvK.RemoveWebIdentificationRecords(customerId))
+                if (_userRepository.RemoveWebIdentificationRecords(customerId))
                 {
-                    _retVal.Code = ReturnCode.Success;
+                    _retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not detach webui password");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not detach webui password");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -355,20 +354,20 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long externalExecutableId;
-                if (ccLSIaA9Qc.AddExternalExecutable(entity, out externalExecutableId))
+                if (_settingsRepository.AddExternalExecutable(entity, out externalExecutableId))
                 {
-                     _retVal.Code = ReturnCode.Success;
+                     _retVal.Code = ReturnCode.Ok;
                 }
                 else
-                    _retVal.Code = ReturnCode.GeneralFault;
+                    _retVal.Code = ReturnCode.Error;
                 _retVal.ReturnValue = externalExecutableId;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not persist Executable");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not persist Executable");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 _retVal.ReturnValue = -1;
-                _retVal.Code = ReturnCode.GeneralFault;
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -385,16 +384,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var executableId = Convert.ToInt64(id);
-                if (ccLSIaA9Qc.DeleteExternalExecutable(executableId))
+                if (_settingsRepository.DeleteExternalExecutable(executableId))
                 {
-                    _retVal.Code = ReturnCode.Success;
+                    _retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Coud not delete the executable");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Coud not delete the executable");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -411,16 +410,16 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValueBool _retVal = new NCheckServiceReturnValueBool();
             try
             {
-                if (ccLSIaA9Qc.UpdateExternalExecutables(clientCode, lastUpdatedTime))
+                if (_settingsRepository.UpdateExternalExecutables(clientCode, lastUpdatedTime))
                 {
                     _retVal.ReturnValue = true;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get external executable ChangeInfo");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get external executable ChangeInfo");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -439,14 +438,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<IList<ExternalExecutable>> _retVal = new NCheckServiceReturnValue<IList<ExternalExecutable>>();
             try
             {
-                _retVal.ReturnValue = ccLSIaA9Qc.GetExecutableRangeById(clientCode, startIndex, count);
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _settingsRepository.GetExecutableRangeById(clientCode, startIndex, count);
+                _retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get external executables");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get external executables");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -470,15 +469,15 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<IList<DeleteLog>> _retVal = new NCheckServiceReturnValue<IList<DeleteLog>>();
             try
             {
-                _retVal.ReturnValue = sgkS1dwwlf.GetDeleteLog(Convert.ToInt64(customerId), lastupdatedTime, startIndex, count);
-                _retVal.Code = ReturnCode.Success;
+                _retVal.ReturnValue = _customerRepository.GetDeleteLog(Convert.ToInt64(customerId), lastupdatedTime, startIndex, count);
+                _retVal.Code = ReturnCode.Ok;
 
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not get delete log");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                _retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not get delete log");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                _retVal.Code = ReturnCode.Error;
             }
             return _retVal;
         }
@@ -556,19 +555,19 @@ namespace NCheck.Infastructure.Service
                 if (devIdInt != -1)
                 {
                     //It is attemping to update the existing device
-                    NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("Device id is {0}. sender device code is {1}", devIdInt, entity.DeviceCode));
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Device id is {0}. sender device code is {1}", devIdInt, entity.DeviceCode));
                     if (Module.Utility.Util.DeviceUtil.IsSameDevice(entity.DeviceCode))
-                        entity.Status = DeviceStatus.Accepted;
+                        entity.Status = DeviceStatus.Active;
 
-                    if (!JZFSdxjWvh.UpdateDevice(entity))
+                    if (!_deviceRepository.UpdateDevice(entity))
                     {
-                        NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage("Previous information was not updated");
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Previous information was not updated");
                     }
-                    if (entity.Status == DeviceStatus.PendingAcceptance)
+                    if (entity.Status == DeviceStatus.NotDefined)
                     {
                         this.SendDeviceActivationMessage(devIdInt);
 
-                        NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage("Device Status changed to PendingAcceptance");
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Device Status changed to PendingAcceptance");
 
 
 
@@ -577,81 +576,81 @@ namespace NCheck.Infastructure.Service
                 else
                 {
                     //It is attemping to insert new value
-                    NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("Device id is {0}.  New device is attempeting tregister", devIdInt));
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Device id is {0}.  New device is attempeting tregister", devIdInt));
                     //First check weather the device is already available
 
-                    var existingDevice = JZFSdxjWvh.GetDeviceByCode(entity.CustomerId, entity.DeviceCode, macAddress);
+                    var existingDevice = _deviceRepository.GetDeviceByCode(entity.CustomerId, entity.DeviceCode, macAddress);
 
                     if (existingDevice == null)
                     {
-                        NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("There is no such a device registered in customerId {0} and the activation code is {1}", entity.CustomerId, entity.DeviceCode));
-                        if (entity.DeviceType == DeviceType.MasterDevice)
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("There is no such a device registered in customerId {0} and the activation code is {1}", entity.CustomerId, entity.DeviceCode));
+                        if (entity.DeviceType == DeviceType.Client)
                         {
 
-                            if (ccLSIaA9Qc.GetAutomaticallyAcceptClients(entity.CustomerId) || Module.Utility.Util.DeviceUtil.IsSameDevice(entity.DeviceCode) || isAuthenticatedDevice)
+                            if (_settingsRepository.GetAutomaticallyAcceptClients(entity.CustomerId) || Module.Utility.Util.DeviceUtil.IsSameDevice(entity.DeviceCode) || isAuthenticatedDevice)
                             {
-                                entity.Status = DeviceStatus.Accepted;
-                                NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("The setting decide the client automatically accepted"));
+                                entity.Status = DeviceStatus.Active;
+                                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("The setting decide the client automatically accepted"));
                             }
                             else
                             {
-                                entity.Status = DeviceStatus.PendingAcceptance;
-                                NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("The setting decide the client pending for accept"));
+                                entity.Status = DeviceStatus.NotDefined;
+                                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("The setting decide the client pending for accept"));
                             }
                         }
-                        else if (entity.DeviceType == DeviceType.Gateway)
+                        else if (entity.DeviceType == DeviceType.ControlPanel)
                         {
-                            entity.Status = DeviceStatus.Accepted;
-                            NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("A gatway tryes to persist. client is not considered  for tasks and events so directly accepted"));
+                            entity.Status = DeviceStatus.Active;
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("A gatway tryes to persist. client is not considered  for tasks and events so directly accepted"));
                         }
 
-                        if (JZFSdxjWvh.AddDevice(entity, out devIdInt))
+                        if (_deviceRepository.AddDevice(entity, out devIdInt))
                         {
 
                             var policyNames = new List<string>();
-                            NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("New device is persisted. Now going for assining previous tasks and events"));
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("New device is persisted. Now going for assining previous tasks and events"));
 
                             //First you mnuts have one default taks in each customer
-                            IList<Task> tasksc = sveSZSvhaF.GetRangeById(0, 1);
+                            IList<Task> tasksc = _taskRepository.GetRangeById(0, 1);
                             var defaulttask = tasksc.First();
-                            sveSZSvhaF.GetIdPolicies(defaulttask.TaskId).ToList().ForEach(idPolicy => policyNames.Add(idPolicy.Name));
+                            _taskRepository.GetIdPolicies(defaulttask.TaskId).ToList().ForEach(idPolicy => policyNames.Add(idPolicy.Name));
 
                             //For meaning it is considering that there is atleast one default task
                             if (policyNames.Count > 0)
                             {
                                 //Attach the policied which are available in the task list
-                                JZFSdxjWvh.AttachIdPolicies(devIdInt, policyNames);
+                                _deviceRepository.AttachIdPolicies(devIdInt, policyNames);
 
-                                var accessEvents = sveSZSvhaF.GetAttachedEvents(defaulttask.TaskId);   //Get the events which are visibale to all tasks
+                                var accessEvents = _taskRepository.GetAttachedEvents(defaulttask.TaskId);   //Get the events which are visibale to all tasks
                                 foreach (var accessEvent in accessEvents)
                                 {
-                                    dFoS3QeonH.AttachDevices(accessEvent.EventId, new List<long>() { devIdInt });   //attach thd device to events which are visible to a grpoup
+                                    _eventsRepository.AttachDevices(accessEvent.EventId, new List<long>() { devIdInt });   //attach thd device to events which are visible to a grpoup
                                 }
                             }
-                            retVal.Code = ReturnCode.Success;
+                            retVal.Code = ReturnCode.Ok;
                             //Persist is success
                         }
                     }
                     else
                     {
-                        NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("Device is already registered. Existing device information is updated"));
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Device is already registered. Existing device information is updated"));
                         entity.DeviceId = existingDevice.DeviceId;
-                        if (entity.DeviceType == DeviceType.MasterDevice)
+                        if (entity.DeviceType == DeviceType.Client)
                         {
                             entity.IsConnected = true;
                             entity.Status = existingDevice.Status;
                         }
                         if (Module.Utility.Util.DeviceUtil.IsSameDevice(existingDevice.DeviceCode) || isAuthenticatedDevice)
-                            entity.Status = DeviceStatus.Accepted;
+                            entity.Status = DeviceStatus.Active;
                         if (!string.IsNullOrEmpty(existingDevice.Description))
                         {
                             entity.Description = existingDevice.Description;
                         }
-                        JZFSdxjWvh.UpdateDevice(entity);
+                        _deviceRepository.UpdateDevice(entity);
                         devIdInt = existingDevice.DeviceId;
-                        if (entity.Status == DeviceStatus.PendingAcceptance)
+                        if (entity.Status == DeviceStatus.NotDefined)
                         {
-                            NLogger.GetLogger(ModuleName.LocalAdminService).LogInfoMessage(string.Format("Sending message to client for accepting of the connection"));
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Sending message to client for accepting of the connection"));
 
 
                             this.SendDeviceActivationMessage(devIdInt);
@@ -660,16 +659,16 @@ namespace NCheck.Infastructure.Service
                     }
                 }
                 //Get the newly brought fileds from the repository
-                var returnValue = JZFSdxjWvh.GetDevice(devIdInt);
+                var returnValue = _deviceRepository.GetDevice(devIdInt);
 
                 retVal.ReturnValue = returnValue;
-                retVal.Code = ReturnCode.Success;
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogError("Could not register the device");
-                NLogger.GetLogger(ModuleName.LocalAdminService).LogException(ex);
-                retVal.Code = ReturnCode.GeneralFault;
+                NLogger.GetLogger(ModuleName.Service).LogError("Could not register the device");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }

@@ -9,7 +9,6 @@ using System.ServiceModel;
 using NCheck.Core;
 using NCheck.Core.Services;
 using Neurotec.Media;
-using NCheck.Core.Exceptions;
 using StructureMap;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System.IO.Ports;
@@ -17,13 +16,9 @@ using NCheck.Infastructure.Repositories.Ef;
 using NCheck.Infastructure.Repositories.Ef.SQLite;
 using NCheck.Infastructure.Repositories.Ef.SqlServer;
 using System.ServiceModel.Activation;
-using NCheck.Infastructure.Security;
 using System.Web;
 using System.Net.Security;
 namespace NCheck.Infastructure.Service {
-	[ServiceBehavior(	InstanceContextMode = InstanceContextMode.Single,
-						ConcurrencyMode = ConcurrencyMode.Multiple,
-						UseSynchronizationContext = false )]
 	public partial class LocalAdministratorService : IAdministratorService {
 		private ICustomerRepository           _CustomerRepository;
 		private IDeviceRepository             _DeviceRepository;
@@ -137,9 +132,9 @@ namespace NCheck.Infastructure.Service {
             // array.
             var exceptions = new List<NCheckException>();
             try {
-                List<IdPolicy> idPolicies = GetIdPolicies(readOnly);
+                List<NCheck.Core.Model.IdPolicy> idPolicies = _idRepository.GetIdPolicies().ToList();
                 idPolicies.ForEach(item => policyNames.Add(item.Name));
-                return new NCheckServiceReturnValue<List<string>>(policyNames, exceptions.ToArray());
+                return new NCheckServiceReturnValue<List<string>> { ReturnValue = policyNames, Code = ReturnCode.Ok };
 			} catch (Exception ex) {
 				// Errors from loading policies are wrapped rather than returned in the exception
 				// array.

@@ -6,9 +6,7 @@ using System.Linq;
 using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
-using NCheck.Core.Services.Exceptions;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Pattern.SourceMap;
 
 namespace NCheck.Infastructure.Service
 {
@@ -17,7 +15,7 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValueBool SetDeviceConnected(string deviceId, bool isConnected)
         {
             var r = new NCheckServiceReturnValueBool();
-            r.Code = ReturnCode.Success;
+            r.Code = ReturnCode.Ok;
             try
             {
                 // Any failure, including a non-numeric id, is swallowed without logging and
@@ -37,7 +35,7 @@ namespace NCheck.Infastructure.Service
             var ret = new NCheckServiceReturnValue<DeviceWithUserStatus>();
             ret.ReturnValue = new DeviceWithUserStatus();
             ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.Success;
-            ret.Code = ReturnCode.Success;
+            ret.Code = ReturnCode.Ok;
 
             try
             {
@@ -53,20 +51,20 @@ namespace NCheck.Infastructure.Service
                     bool licenseError;
                     // userList is filled by Verify. Only its first entry is inspected here and
                     // below.
-                    var user = Verify(loginName, ve, IdentificationType.NotIdentified, ref userList, out licenseError);
+                    var user = Verify(loginName, ve, IdentificationType.NotDefined, ref userList, out licenseError);
 
                     //verifico che loginName sia valido e fa parte della mia lista ritornata
-                    if (!user || userList.Count == 0 || userList.First().Key.Status != UserStatus.Enable || licenseError)
+                    if (!user || userList.Count == 0 || userList.First().Key.Status != UserStatus.Active || licenseError)
                     {
-                        ret.Code = ReturnCode.Success;
+                        ret.Code = ReturnCode.Ok;
                         // A licence error takes priority over a login failure when both are
                         // reported.
                         if (!user || licenseError)
                         {
                             if (licenseError)
-                                ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.LicenseErrorDevice;
+                                ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.Error;
                             else
-                                ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.LoginErrorDevice;
+                                ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.Error;
                         }
                         else
                         {
@@ -75,11 +73,11 @@ namespace NCheck.Infastructure.Service
                             // first user gives LoginOrUserBusy.
                             if (userList.Count == 0)
                             {
-                                ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.UserDisableDevice;
+                                ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.UserBlockedFromDevice;
                             }
                             else
                             {
-                                ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.LoginOrUserBusy;
+                                ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.Error;
                             }
                         }
 
@@ -88,19 +86,19 @@ namespace NCheck.Infastructure.Service
                 
                     //continuo con l'aggiornamento del device
                     entity.IsConnected = true;
-                    entity.Status = DeviceStatus.Enabled;
+                    entity.Status = DeviceStatus.Active;
                     var preDevice = this.PutAuthenticatedDevice(deviceId, entity);
 
 
                     // preDevice.Code is never checked, so ret.Code stays Success even if the store
                     // failed. SetDevice receives whatever ReturnValue came back.
                     ret.ReturnValue.SetDevice(preDevice.ReturnValue);
-                    ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.SuccessDevice;
+                    ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.Success;
 
                    //Associo al device la lista degli user
                     if (userList.Count > 0 && deviceId.Equals("terminalDeviceId"))
                     {
-                        if (ret.Code == ReturnCode.Success)
+                        if (ret.Code == ReturnCode.Ok)
                         {
 
                             _deviceRepository.AttachDeviceToUser(userList.First().Key.UserId, ret.ReturnValue.DeviceId);
@@ -113,8 +111,8 @@ namespace NCheck.Infastructure.Service
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                            ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante l'enrollment del periferica postata dal client.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                            ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante l'enrollment del periferica postata dal client.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
 
@@ -131,13 +129,13 @@ namespace NCheck.Infastructure.Service
                 // If RemoveDevice returns false, Code keeps its default value rather than being
                 // set to Error.
                 if (_deviceRepository.RemoveDevice(DeviceId))
-                    ret.Code = ReturnCode.Success;
+                    ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante la cancellazione di una device.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante la cancellazione di una device.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
 
@@ -161,13 +159,13 @@ namespace NCheck.Infastructure.Service
                     ret.ReturnValue = result;
                 }
 
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero della device.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero della device.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
 
@@ -183,13 +181,13 @@ namespace NCheck.Infastructure.Service
                 ret.ReturnValue =
                     _deviceRepository.GetRangeById(startIndex, count);
 
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero delle device.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero delle device.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
 
@@ -204,13 +202,13 @@ namespace NCheck.Infastructure.Service
             {
                 ret.ReturnValue =
                     _deviceRepository.GetDeviceCount();
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero delle device.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero delle device.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
             return ret;
@@ -225,13 +223,13 @@ namespace NCheck.Infastructure.Service
                 // is passed through. deviceId is not used.
                 ret.ReturnValue =
                     _deviceRepository.GetDeviceCount((DeviceConnectionStatEnum)filter);
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero delle device.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero delle device.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
             return ret;
@@ -244,13 +242,13 @@ namespace NCheck.Infastructure.Service
             {
                 ret.ReturnValue =
                     _deviceRepository.GetPeripheralCount((DeviceConnectionStatEnum)filter);
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero delle device.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero delle device.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
             return ret;
@@ -266,13 +264,13 @@ namespace NCheck.Infastructure.Service
                 // The device is looked up by code within one customer. The third argument is
                 // passed as null.
                 ret.ReturnValue = _deviceRepository.GetDeviceByCode(CustomerId, deviceCode, null);
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                           ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero della device.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                           ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero della device.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
             return ret;
@@ -288,13 +286,13 @@ namespace NCheck.Infastructure.Service
                 // This is a per-customer setting that controls whether new terminals are accepted
                 // automatically.
                 _settingsRepository.SetAutomaticallyAcceptClients(custId, autoStart);
-                r.Code = ReturnCode.Success;
+                r.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                                  ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione SetAutoStartNewDevices().");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                                  ModuleName.Service).LogError("E' stata riscontrata un'eccezione SetAutoStartNewDevices().");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 r.Code = ReturnCode.Error;
             }
             return r;
@@ -307,13 +305,13 @@ namespace NCheck.Infastructure.Service
             {
                 var custId = Convert.ToInt64(customerId);
                 r.ReturnValue = _settingsRepository.GetAutomaticallyAcceptClients(custId);
-                r.Code = ReturnCode.Success;
+                r.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                       ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero dell autorizzazione di dispositivo automatica.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                       ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero dell autorizzazione di dispositivo automatica.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 r.Code = ReturnCode.Error;
             }
             return r;
@@ -329,13 +327,13 @@ namespace NCheck.Infastructure.Service
                 // A false result from the repository leaves Code at its default. Only exceptions
                 // set Error.
                 if (_deviceRepository.AttachIdPolicies(DeviceId, policyNames))
-                    r.Code = ReturnCode.Success;
+                    r.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante l'associazione dei policies al dispositivo.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante l'associazione dei policies al dispositivo.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 r.Code = ReturnCode.Error;
             }
             return r;
@@ -349,13 +347,13 @@ namespace NCheck.Infastructure.Service
                 var DeviceId = Convert.ToInt64(deviceId);
 
                 if (_deviceRepository.DetachIdPolicies(DeviceId, policyNames))
-                    r.Code = ReturnCode.Success;
+                    r.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante la rimozione dell associazione  del policies dal dispositivo.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante la rimozione dell associazione  del policies dal dispositivo.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 r.Code = ReturnCode.Error;
             }
             return r;
@@ -368,13 +366,13 @@ namespace NCheck.Infastructure.Service
             {
                 var DeviceId = Convert.ToInt64(deviceId);
                 r.ReturnValue = _deviceRepository.GetIdPolicies(DeviceId);
-                r.Code = ReturnCode.Success;
+                r.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero dei policies dal dispositivo.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero dei policies dal dispositivo.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 r.Code = ReturnCode.Error;
             }
             return r;
@@ -393,7 +391,7 @@ namespace NCheck.Infastructure.Service
                 var peripheral = _deviceRepository.GetPeripheral(Convert.ToInt64(peripheralId));
                 var localDevice = _deviceRepository.GetDevice(Convert.ToInt64(deviceId));
 
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogInfoMessage(
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(
                     String.Format("[LocalAdministratorService][AttachPeripheralToDevice] Disable peripheral={0}.", peripheral.Disabled.ToString()));
 
                 // ModifiedDate is stamped only when the attach reports true. Code is Success
@@ -401,20 +399,20 @@ namespace NCheck.Infastructure.Service
                 if (_deviceRepository.AttachPeripheral(DeviceId, PeripheralId))
                 {
 
-                    NLogger.GetLogger(ModuleName.NCheckInfastructure).LogInfoMessage(
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(
                         String.Format("[LocalAdministratorService][AttachPeripheralToDevice] Attach DeviceID={0} and peripheralID={1}.", deviceId, peripheralId));
                     //aggiorno lo stato della periferica
                     peripheral.ModifiedDate = DateTime.Now;
                     _deviceRepository.UpdatePeripheral(localDevice, peripheral);
 
                 }
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante l'associazione della periferica al dispositivo.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante l'associazione della periferica al dispositivo.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
 
@@ -436,14 +434,14 @@ namespace NCheck.Infastructure.Service
                     _deviceRepository.GetPeripheral(PeripheralId) != null
                     && _deviceRepository.RemovePeripheral(PeripheralId))
                 {
-                    ret.Code = ReturnCode.Success;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante la rimozione dell associazione della periferica dal dispositivo.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante la rimozione dell associazione della periferica dal dispositivo.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
 
@@ -458,13 +456,13 @@ namespace NCheck.Infastructure.Service
                 long DeviceId = Convert.ToInt64(deviceId);
                 ret.ReturnValue =
                     _deviceRepository.GetAttachedPeripherals(DeviceId);
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante il recupero delle periferiche associate al dispositivo.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante il recupero delle periferiche associate al dispositivo.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 ret.Code = ReturnCode.Error;
             }
 
@@ -484,7 +482,7 @@ namespace NCheck.Infastructure.Service
             try
             {
      
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogInfoMessage(
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(
                     String.Format("[LocalAdministratorService][PutOfflinePeripheral] DeviceID={0} and peripheralID={1}.", deviceId, peripheralId));
 
                 // Convert.ToInt64 throws on non-numeric text, which ends in the catch with Error.
@@ -499,12 +497,12 @@ namespace NCheck.Infastructure.Service
                     {
                         //periferica ha id diverso da -1 la salvo su DB
                         needToAdd = false;
-                        NLogger.GetLogger(ModuleName.NCheckInfastructure).LogInfoMessage(
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage(
                             String.Format("[LocalAdministratorService][PutOfflinePeripheral] Updating DeviceID={0} and peripheralID={1}.", deviceId, peripheralId));
                         //aggiornare peripheral
                         if (_deviceRepository.UpdatePeripheral(device, peripheral))
                         {
-                            ret.Code = ReturnCode.Success;
+                            ret.Code = ReturnCode.Ok;
                         }
                     }
                     else
@@ -524,7 +522,7 @@ namespace NCheck.Infastructure.Service
                             p.Disabled = peripheral.Disabled;
                             _deviceRepository.UpdatePeripheral(device, p);
                             PeripheralId = p.PeripheralId;
-                            ret.Code = ReturnCode.Success;
+                            ret.Code = ReturnCode.Ok;
                         }
                     }
 
@@ -535,31 +533,31 @@ namespace NCheck.Infastructure.Service
                     if (needToAdd && PeripheralId == -1)
                     {
                         //periferica non è in database, la salvo, id -> assegnato da db
-                        NLogger.GetLogger(ModuleName.NCheckInfastructure).LogInfoMessage(
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage(
                             String.Format("[LocalAdministratorService][PutOfflinePeripheral] Adding new peripheral DeviceID={0}.", deviceId));
                         // PeripheralId is overwritten with the id the database assigns. That value
                         // is used for the attach and for the event links, and it is what the
                         // caller gets back.
                         if (_deviceRepository.AddPeripheral(peripheral, out PeripheralId))
                         {
-                            NLogger.GetLogger(ModuleName.NCheckInfastructure).LogInfoMessage(
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(
                             String.Format("[LocalAdministratorService][PutOfflinePeripheral] Attaching added peripheral to device : DeviceID={0} PeripheralID={1}.", deviceId, PeripheralId));
                            _deviceRepository.AttachPeripheral(DeviceId, PeripheralId);
 
                             //vado a recuperare la lista di eventi associati e
                             //aggiungo le nuove periferiche rilevate di default a tutti gli
                             //eventi possibili
-                            var events = _eventRepository.GetAllEvents();
+                            var events = _eventsRepository.GetAllEvents();
                             foreach (var ev in events)
                             {
                                 // Every event gets the new peripheral, one call per event. With no
                                 // events the peripheral is still saved and attached, and the call
                                 // still reports success.
-                                _eventRepository.AttachPeripherals(ev.EventId,
+                                _eventsRepository.AttachPeripherals(ev.EventId,
                                     new List<long> { PeripheralId });
                             }
 
-                            ret.Code = ReturnCode.Success;
+                            ret.Code = ReturnCode.Ok;
                         }
                         
                     }
@@ -570,7 +568,7 @@ namespace NCheck.Infastructure.Service
                 {
                     // If the device is unknown, nothing is saved, ReturnValue is not set and Code
                     // stays at its default.
-                    NLogger.GetLogger(ModuleName.NCheckInfastructure).LogInfoMessage(
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(
                     String.Format("[LocalAdministratorService][PutOfflinePeripheral] Device DeviceID={0} not found.", deviceId));
                 }
 
@@ -579,8 +577,8 @@ namespace NCheck.Infastructure.Service
             catch (Exception ex)
             {
                 NLogger.GetLogger(
-                      ModuleName.NCheckInfastructure).LogError("E' stata riscontrata un'eccezione durante l'inserimenro o aggiornamento della periferica rilevata offline.");
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                      ModuleName.Service).LogError("E' stata riscontrata un'eccezione durante l'inserimenro o aggiornamento della periferica rilevata offline.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 // On an exception the caller gets -1, the same value that marks a peripheral not
                 // yet in the database.
                 ret.ReturnValue = -1;

@@ -28,27 +28,27 @@ namespace NCheck.Infastructure.Service
             try
             {
                 // trace log 
-                NLogger.GetLogger(ModuleName.AdministratorService).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL, deviceId, peripheralId));
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL, deviceId, peripheralId));
                 // Convert.ToInt64 returns 0 for a null string and throws on non-numeric text. The
                 // catch below handles the throw.
                 long id = Convert.ToInt64(peripheralId);
                 long devId = Convert.ToInt64(deviceId);
-                Device device = JZFSdxjWvh.GetDevice(devId);
+                Device device = _deviceRepository.GetDevice(devId);
                 if (device != null)
                 {
                     bool add = true;
 
                     // Existence is checked by id alone, not by device. The update is then passed
                     // the device looked up above.
-                    if (JZFSdxjWvh.HasPeripheral(id))
+                    if (_deviceRepository.HasPeripheral(id))
                     {
                         // Updating
                         add = false;
                         // trace log 
-                        NLogger.GetLogger( ModuleName.AdministratorService).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL_UPDATE, deviceId, peripheralId));
-                        if (JZFSdxjWvh.UpdatePeripheral(device,peripheral))
+                        NLogger.GetLogger( ModuleName.Service).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL_UPDATE, deviceId, peripheralId));
+                        if (_deviceRepository.UpdatePeripheral(device,peripheral))
                         {
-                            retval.Code = ReturnCode.Succes; 
+                            retval.Code = ReturnCode.Ok; 
                         }
                     }
                     else
@@ -56,7 +56,7 @@ namespace NCheck.Infastructure.Service
                         // The id was not found, so look for a peripheral already registered on
                         // this device with the same HardwareId. This keeps a device that resends
                         // its peripherals with id -1 from getting a duplicate row.
-                        Peripheral p = JZFSdxjWvh.GetPeripheralByDeviceAndHardwareId(devId, peripheral.HardwareId);
+                        Peripheral p = _deviceRepository.GetPeripheralByDeviceAndHardwareId(devId, peripheral.HardwareId);
                         if (p != null)
                         {
                             add = false;
@@ -66,11 +66,11 @@ namespace NCheck.Infastructure.Service
                             p.Status = peripheral.Status;
                             p.ModifiedDate = DateTime.Now;
 
-                            JZFSdxjWvh.UpdatePeripheral(device, p);
+                            _deviceRepository.UpdatePeripheral(device, p);
                             // The caller receives the stored id, so it can use that id next time
                             // and take the direct update path.
                             id = p.PeripheralId;
-                            retval.Code = ReturnCode.Succes; 
+                            retval.Code = ReturnCode.Ok; 
                         } 
                     }
 
@@ -78,25 +78,25 @@ namespace NCheck.Infastructure.Service
                     if (add && id == -1)
                     {                   
                         // trace log 
-                        NLogger.GetLogger( ModuleName.AdministratorService).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL_ADD, deviceId, peripheralId));
+                        NLogger.GetLogger( ModuleName.Service).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL_ADD, deviceId, peripheralId));
                         // Adding happens only when the id was -1 and no hardware-id match was
                         // found. An unknown id other than -1 is never inserted. AddPeripheral
                         // supplies the new id through id.
-                        if (JZFSdxjWvh.AddPeripheral(peripheral, out id))
+                        if (_deviceRepository.AddPeripheral(peripheral, out id))
                         {
                             // trace log 
-                            NLogger.GetLogger( ModuleName.AdministratorService).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL_ADD_SUCCESFULL, deviceId, peripheralId));
+                            NLogger.GetLogger( ModuleName.Service).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL_ADD_SUCCESFULL, deviceId, peripheralId));
                             // attach the new peripheral to all events
-                            foreach(Event e in dFoS3QeonH.GetAllEvents())
+                            foreach(Event e in _eventsRepository.GetAllEvents())
                             {
                                 // A newly added peripheral is attached to every existing event,
                                 // one call per event. The cost grows with the number of events.
-                                dFoS3QeonH.AttachPeripherals(e.EventId, new List<long>() { id }); 
+                                _eventsRepository.AttachPeripherals(e.EventId, new List<long>() { id }); 
                             }
                             // Succes is set only after all events are attached. If attaching
                             // throws, the catch returns -1 even though the peripheral row was
                             // already added.
-                            retval.Code = ReturnCode.Succes;
+                            retval.Code = ReturnCode.Ok;
                         }
                     }
                     // When an update or hardware-id match happened, id already holds the stored
@@ -107,17 +107,17 @@ namespace NCheck.Infastructure.Service
                 else
                 {
                     // trace log 
-                    NLogger.GetLogger( ModuleName.AdministratorService).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL_NODEVICE, deviceId));
+                    NLogger.GetLogger( ModuleName.Service).LogInfoMessage(string.Format(NCheckTraceLogMessages.CALL_PUTPERIPHERAL_NODEVICE, deviceId));
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger( ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_PUT_PERIPHERAL);
-                NLogger.GetLogger( ModuleName.AdministratorService).LogException(exc);
+                NLogger.GetLogger( ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_PUT_PERIPHERAL);
+                NLogger.GetLogger( ModuleName.Service).LogException(exc);
                 // Any exception lands here, including a peripheralId or deviceId that
                 // Convert.ToInt64 cannot parse, so -1 is the single failure marker.
                 retval.ReturnValue = -1;
-                retval.Code = ReturnCode.UnknownError;
+                retval.Code = ReturnCode.Error;
 
             }
             return retval;
@@ -135,16 +135,16 @@ namespace NCheck.Infastructure.Service
                 long id = Convert.ToInt64(peripheralId);
                 // Succes is set only on a confirmed removal. A false result leaves Code at its
                 // default.
-                if (JZFSdxjWvh.RemovePeripheral(id))
+                if (_deviceRepository.RemovePeripheral(id))
                 {
-                    retval.Code = ReturnCode.Succes;
+                    retval.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger( ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_REMOVE_PERIPH);
-                NLogger.GetLogger( ModuleName.AdministratorService).LogException(exc);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger( ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_REMOVE_PERIPH);
+                NLogger.GetLogger( ModuleName.Service).LogException(exc);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -161,23 +161,23 @@ namespace NCheck.Infastructure.Service
             {
                 long devId = Convert.ToInt64(deviceId);
 
-                Device device = JZFSdxjWvh.GetDevice(devId);
+                Device device = _deviceRepository.GetDevice(devId);
                 long id = -1;
                 // The pair is stored only when the device exists. Otherwise id stays -1 and Code
                 // is left at its default.
-                if (device != null && JZFSdxjWvh.PutPeripheralPair(peripheral, out id))
+                if (device != null && _deviceRepository.PutPeripheralPair(peripheral, out id))
                 {
-                    retval.Code = ReturnCode.Succes;
+                    retval.Code = ReturnCode.Ok;
                 }
 
                 retval.ReturnValue = id;
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger( ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_PUT_PAIR_PERIPH);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(exc);
+                NLogger.GetLogger( ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_PUT_PAIR_PERIPH);
+                NLogger.GetLogger(ModuleName.Service).LogException(exc);
                 retval.ReturnValue = -1;
-                retval.Code = ReturnCode.UnknownError;
+                retval.Code = ReturnCode.Error;
             }
 
             return retval;
@@ -196,14 +196,14 @@ namespace NCheck.Infastructure.Service
                 long devId = Convert.ToInt64(deviceId);
                 // Code is Succes even when the device has no pairs. The result is whatever the
                 // repository returns for that id.
-                retval.ReturnValue = JZFSdxjWvh.GetPairedPeripherals(devId);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetPairedPeripherals(devId);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger( ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PAIR_PERIPH);
-                NLogger.GetLogger( ModuleName.AdministratorService).LogException(exc);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger( ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PAIR_PERIPH);
+                NLogger.GetLogger( ModuleName.Service).LogException(exc);
+                retval.Code = ReturnCode.Error;
             }
 
             return retval;
@@ -220,16 +220,16 @@ namespace NCheck.Infastructure.Service
             {
                 // The parsed value is a peripheral pair id despite the local name.
                 long devId = Convert.ToInt64(peripheralId);
-                if (JZFSdxjWvh.RemovePairedPeripheral(devId))
+                if (_deviceRepository.RemovePairedPeripheral(devId))
                 {
-                    retval.Code = Core.Model.ReturnCode.Succes;
+                    retval.Code = Core.Model.ReturnCode.Ok;
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_REMOVE_PAIR_PERIPH);
-                NLogger.GetLogger( ModuleName.AdministratorService).LogException(exc);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_REMOVE_PAIR_PERIPH);
+                NLogger.GetLogger( ModuleName.Service).LogException(exc);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -246,14 +246,14 @@ namespace NCheck.Infastructure.Service
             {
                 // Code is Succes even when no peripheral matches. Callers must check ReturnValue
                 // for null.
-                retval.ReturnValue = JZFSdxjWvh.GetPeripheralByHardwareId(hardwareId);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetPeripheralByHardwareId(hardwareId);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger( ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PERIPH);
-                NLogger.GetLogger( ModuleName.AdministratorService).LogException(exc);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger( ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PERIPH);
+                NLogger.GetLogger( ModuleName.Service).LogException(exc);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -268,14 +268,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<Peripheral> retval = new NCheckServiceReturnValue<Peripheral>();
             try
             {
-                retval.ReturnValue = JZFSdxjWvh.GetPeripheralByHardwareId(hardwareId, mac);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetPeripheralByHardwareId(hardwareId, mac);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger( ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PERIPH);
-                NLogger.GetLogger( ModuleName.AdministratorService).LogException(exc);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger( ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PERIPH);
+                NLogger.GetLogger( ModuleName.Service).LogException(exc);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -290,14 +290,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<Peripheral> retval = new NCheckServiceReturnValue<Peripheral>();
             try
             {
-                retval.ReturnValue = JZFSdxjWvh.GetPeripheralByDeviceAndHardwareId(Convert.ToInt64(deviceId),hardwareId);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetPeripheralByDeviceAndHardwareId(Convert.ToInt64(deviceId),hardwareId);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PERIPH);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(exc);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PERIPH);
+                NLogger.GetLogger(ModuleName.Service).LogException(exc);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -313,14 +313,14 @@ namespace NCheck.Infastructure.Service
             {
                 // Convert.ToInt32 throws on a non-numeric comPort, and that is reported as
                 // UnknownError.
-                retval.ReturnValue = JZFSdxjWvh.GetDeviceBySerialPort(Convert.ToInt64(deviceId),Convert.ToInt32(comPort));
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetDeviceBySerialPort(Convert.ToInt64(deviceId),Convert.ToInt32(comPort));
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PERIPH_BY_ID);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(exc);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_PERIPH_BY_ID);
+                NLogger.GetLogger(ModuleName.Service).LogException(exc);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -343,27 +343,27 @@ namespace NCheck.Infastructure.Service
             {
                 long id = Convert.ToInt64(mediaFormatId);
                 // In the case we would want to update one format
-                if (id != -1 && JZFSdxjWvh.GetMediaFormat(id) != null)
+                if (id != -1 && _deviceRepository.GetMediaFormat(id) != null)
                 {
                     // Remove then re-add the format
-                    JZFSdxjWvh.RemoveMediaFormat(id);
+                    _deviceRepository.RemoveMediaFormat(id);
                 }
 
                 // AddMediaFormat gives back no id. The id is read afterwards as the last one
                 // stored. If the add fails after a remove, the old format is already gone.
-                if (JZFSdxjWvh.AddMediaFormat(format))
+                if (_deviceRepository.AddMediaFormat(format))
                 {
                     // The last stored media format id is read in a separate call after the add.
-                    retval.ReturnValue = JZFSdxjWvh.GetLastMediaFormatId();
-                    retval.Code = ReturnCode.Succes;
+                    retval.ReturnValue = _deviceRepository.GetLastMediaFormatId();
+                    retval.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_PUT_MEDIA_FORMAT);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_PUT_MEDIA_FORMAT);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
                 retval.ReturnValue = -1;
-                retval.Code = ReturnCode.UnknownError;
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -378,14 +378,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long id = Convert.ToInt64(peripheralId);
-                retval.ReturnValue = JZFSdxjWvh.GetMediaFormats(id);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetMediaFormats(id);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_MEDIA_FORMAT);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_MEDIA_FORMAT);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -401,14 +401,14 @@ namespace NCheck.Infastructure.Service
                 long id = Convert.ToInt64(customerId);
                 // startIndex and count are passed through unchecked, so paging bounds are left to
                 // the repository.
-                retval.ReturnValue = JZFSdxjWvh.GetRangeByCustomerId(id, startIndex, count);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetRangeByCustomerId(id, startIndex, count);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_DEVICE_RANGE);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_DEVICE_RANGE);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -420,14 +420,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long id = Convert.ToInt64(customerId);
-                retval.ReturnValue = JZFSdxjWvh.GetDeviceCountByCustomerId(id);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetDeviceCountByCustomerId(id);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_DEVICE_COUNT);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_DEVICE_COUNT);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -441,16 +441,16 @@ namespace NCheck.Infastructure.Service
                 long devId = Convert.ToInt64(deviceId);
                 // Succes is set only when the repository reports that the attach worked. On a
                 // false result Code stays at its default.
-                if (JZFSdxjWvh.AttachUserGroups(devId, userGroupIds))
+                if (_deviceRepository.AttachUserGroups(devId, userGroupIds))
                 {
-                    retval.Code = ReturnCode.Succes;
+                    retval.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_ATTACH_USERGROUP);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_ATTACH_USERGROUP);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -462,16 +462,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long devId = Convert.ToInt64(deviceId);
-                if (JZFSdxjWvh.DetachUserGroups(devId, userGroupIds))
+                if (_deviceRepository.DetachUserGroups(devId, userGroupIds))
                 {
-                    retval.Code = ReturnCode.Succes;
+                    retval.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_DETach_USERGROUP);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_DETach_USERGROUP);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -483,14 +483,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long devId = Convert.ToInt64(deviceId);
-                retval.ReturnValue = JZFSdxjWvh.GetAttachedUserGroups(devId);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetAttachedUserGroups(devId);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_ATT_USERGROUP);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_ATT_USERGROUP);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -502,14 +502,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long custId = Convert.ToInt64(customerId);
-                retval.ReturnValue = JZFSdxjWvh.GetCustomerToDeviceCustomFields(custId);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _deviceRepository.GetCustomerToDeviceCustomFields(custId);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_CUSTTODEV_CUSTFIELDS);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_CUSTTODEV_CUSTFIELDS);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -523,20 +523,20 @@ namespace NCheck.Infastructure.Service
                 retval.ReturnValue = -1;
                 // customerId is not passed on. ReturnValue is 0 when RemoveAll reports success and
                 // -1 otherwise.
-                if(JZFSdxjWvh.RemoveAll())
+                if(_deviceRepository.RemoveAll())
                 {
                     retval.ReturnValue = 0;
                 }
          
                 // Code is Succes whenever no exception is thrown, so callers must check
                 // ReturnValue to learn whether the removal succeeded.
-                retval.Code = ReturnCode.Succes;
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_DEL_ALL_DEVICE);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_DEL_ALL_DEVICE);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -554,20 +554,20 @@ namespace NCheck.Infastructure.Service
                 if (id != -1)
                 {
                     // checking that the error modality log exists
-                    if(ERRSMWTkIT.GetErrorModalitiesLog(id)!=null)
+                    if(_eventLoggingRepository.GetErrorModalitiesLog(id)!=null)
                     {
                         // The update is driven by the entity itself. The id parsed from
                         // errorModalityId is used only for the existence check and for
                         // ReturnValue.
-                        ERRSMWTkIT.UpdateErrorModalitiesLog(entity);
-                        retval.Code = ReturnCode.Succes;
+                        _eventLoggingRepository.UpdateErrorModalitiesLog(entity);
+                        retval.Code = ReturnCode.Ok;
                     }
                 }
                 else
                 {
                     if(AddErrorModalitiesLog(entity, out id))
                     {
-                        retval.Code = ReturnCode.Succes;
+                        retval.Code = ReturnCode.Ok;
                     }
                 }
                 // For an id that does not exist, the same id is returned while Code is left at its
@@ -576,10 +576,10 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_PUT_ERRMODALITY);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_PUT_ERRMODALITY);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
                 retval.ReturnValue = -1;
-                retval.Code = ReturnCode.UnknownError;
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -593,14 +593,14 @@ namespace NCheck.Infastructure.Service
         {
             #region keep at most the configured number of error modalities logs and delete the oldest
             // Below the cap, nothing is removed.
-            int count = ERRSMWTkIT.GetErrorModalityCountByCustomerId(a.CustomerId);
-            int maxCount = ccLSIaA9Qc.GetErrorModaltiesMaxCount(a.CustomerId);
+            int count = _eventLoggingRepository.GetErrorModalityCountByCustomerId(a.CustomerId);
+            int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(a.CustomerId);
             // At the cap, one oldest entry is dropped to make room. For example, with maxCount 100
             // and count 100, one entry is removed and the add brings the count back to 100.
             if (count == maxCount)
             {
-                long f_id = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(a.CustomerId);
-                ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long>() { f_id });
+                long f_id = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(a.CustomerId);
+                _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long>() { f_id });
             }
             else
                 if (count > maxCount) 
@@ -614,14 +614,14 @@ namespace NCheck.Infastructure.Service
                         // The oldest entry is fetched again on each pass because the previous one
                         // was just removed. Each removal is a separate call, so the trim is not
                         // atomic.
-                        long f_id = ERRSMWTkIT.GetFirstErrorModalitiesLogIdByCustomer(a.CustomerId);
-                        ERRSMWTkIT.RemoveErrorModalitiesLog(new List<long>() { f_id });
+                        long f_id = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(a.CustomerId);
+                        _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long>() { f_id });
                     }
                 }
             #endregion
 
             // The insert runs after trimming. If it fails, the removed entries are not restored.
-            if (ERRSMWTkIT.AddErrorModalitiesLog(a, out id))
+            if (_eventLoggingRepository.AddErrorModalitiesLog(a, out id))
             {
                 return true;
             }
@@ -636,16 +636,16 @@ namespace NCheck.Infastructure.Service
             {
                 // All given ids are removed in one call, and Succes is set only when that call
                 // reports success.
-                if(ERRSMWTkIT.RemoveErrorModalitiesLog(errorModalityIds))
+                if(_eventLoggingRepository.RemoveErrorModalitiesLog(errorModalityIds))
                 {
-                    retval.Code = ReturnCode.Succes;
+                    retval.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_DEL_ERRMODALITY);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_DEL_ERRMODALITY);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }
@@ -659,14 +659,14 @@ namespace NCheck.Infastructure.Service
                 long id = Convert.ToInt64(errorModalityId);
                 // A missing entry yields whatever the lookup returns, still with Code Succes. Only
                 // an exception produces UnknownError.
-                retval.ReturnValue = ERRSMWTkIT.GetErrorModalitiesLog(id);
-                retval.Code = ReturnCode.Succes;
+                retval.ReturnValue = _eventLoggingRepository.GetErrorModalitiesLog(id);
+                retval.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.AdministratorService).LogError(NCheckErrorMessage.ADMINSERVICE_GET_ERRMODALITY);
-                NLogger.GetLogger(ModuleName.AdministratorService).LogException(e);
-                retval.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckErrorMessage.ADMINSERVICE_GET_ERRMODALITY);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                retval.Code = ReturnCode.Error;
             }
             return retval;
         }

@@ -20,13 +20,13 @@ namespace NCheck.Infastructure.Service
             try
             {
                 returnResult.ReturnValue = _eventLoggingRepository.GetErrorModalityLogRangeById(startIndex, count);
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Get error modality log range failed");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Get error modality log range failed");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -42,13 +42,13 @@ namespace NCheck.Infastructure.Service
             try
             {
                 returnResult.ReturnValue = _eventLoggingRepository.GetErrorModalityCount();
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("get error modality log count failed");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("get error modality log count failed");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -60,7 +60,7 @@ namespace NCheck.Infastructure.Service
         /// </summary>
         public NCheckServiceReturnValue<IList<ErrorModality>> GetErrorModalityRangeByCustomerId(string customerId, int startIndex, int count)
         {
-            return ErrorModalityRangeByCustomerId(customerId, IdentificationType.UserIdentityEntry, startIndex, count);
+            return ErrorModalityRangeByCustomerId(customerId, IdentificationType.NotDefined, startIndex, count);
         }
 
         /// <summary>
@@ -74,13 +74,13 @@ namespace NCheck.Infastructure.Service
             {
                 var pKeyCustomerId = Convert.ToInt64(customerId);
                 returnResult.ReturnValue = _eventLoggingRepository.GetErrorModalityLogRangeByCustomerId(pKeyCustomerId, idType, startIndex, count);
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Get error modality log range by customer id failed");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Get error modality log range by customer id failed");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -130,10 +130,10 @@ namespace NCheck.Infastructure.Service
                                 // Each capture is scored against the user's identification value.
                                 // A failed comparison is only logged as a warning, and the pair is
                                 // still added with whatever score came back.
-                                var score = GetMatchingScore(idType, currentIdentificationRecord.IdentificationValue, em.Data);
-                                if (score.Code != ReturnCode.MethodSuccess)
+                                var score = MatchTemplates(idType, currentIdentificationRecord.IdentificationValue, em.Data);
+                                if (score.Code != ReturnCode.Ok)
                                 {
-                                    NLogger.GetLogger(ModuleName.NCheckService).LogWarningMessage("Some error modalities couldn't be compared to user, these won't show up on the list");
+                                    NLogger.GetLogger(ModuleName.Service).LogWarningMessage("Some error modalities couldn't be compared to user, these won't show up on the list");
                                 }
                                 scoreAndModalities.Add(new ScoreErrorModalityPair(score.ReturnValue, em));
                             }
@@ -164,19 +164,19 @@ namespace NCheck.Infastructure.Service
                             returnResult.ReturnValue = modalitiesToReturn;
                         }
 
-                        returnResult.Code = ReturnCode.MethodSuccess;
+                        returnResult.Code = ReturnCode.Ok;
                     }
                     else
                     {
                         // Reached only when the user's group list is null or empty.
-                        returnResult.Code = ReturnCode.UserNotInWatchList;
+                        returnResult.Code = ReturnCode.InvalidGroup;
                     }
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.NCheckService).LogError("Get error modality log range by customer id failed");
-                    NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                    returnResult.Code = ReturnCode.MethodFailed;
+                    NLogger.GetLogger(ModuleName.Service).LogError("Get error modality log range by customer id failed");
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                    returnResult.Code = ReturnCode.OperationFailed;
                 }
 
                 return returnResult;
@@ -193,13 +193,13 @@ namespace NCheck.Infastructure.Service
             {
                 var pKeyCustomerId = Convert.ToInt64(customerId);
                 returnResult.ReturnValue = _eventLoggingRepository.GetErrorModalityCountByCustomerId(pKeyCustomerId);
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Get error modality log count by customer id failed");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Get error modality log count by customer id failed");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -216,13 +216,13 @@ namespace NCheck.Infastructure.Service
             {
                 var success = _eventLoggingRepository.ClearModalitiesLog();
                 if (success)
-                    returnresult.Code = ReturnCode.MethodSuccess;
+                    returnresult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("failed to clear the modalities table");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnresult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("failed to clear the modalities table");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnresult.Code = ReturnCode.OperationFailed;
             }
 
             return returnresult;
@@ -244,31 +244,31 @@ namespace NCheck.Infastructure.Service
                 {
                     // This lookup only checks that the event exists. The entity passed in by the
                     // caller, not the loaded one, is what gets written.
-                    var eventEntity = _eventRepository.GetEvent(pKeyEventId);
+                    var eventEntity = _eventsRepository.GetEvent(pKeyEventId);
                     // When no event has this id, nothing is written, Code keeps its default, and
                     // ReturnValue still echoes the requested id.
                     if(eventEntity != null)
                     {
-                        if(_eventRepository.UpdateEvent(entity))
-                            returnResult.Code = ReturnCode.MethodSuccess;
+                        if(_eventsRepository.UpdateEvent(entity))
+                            returnResult.Code = ReturnCode.Ok;
                     }
                 }
                 else
                 {
                     // AddEvent overwrites pKeyEventId through its out parameter, so the line below
                     // returns the newly generated key.
-                    if (_eventRepository.AddEvent(entity, out pKeyEventId))
-                        returnResult.Code = ReturnCode.MethodSuccess;
+                    if (_eventsRepository.AddEvent(entity, out pKeyEventId))
+                        returnResult.Code = ReturnCode.Ok;
                 }
 
                 returnResult.ReturnValue = pKeyEventId;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to update/insert event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to update/insert event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 returnResult.ReturnValue = -1;
-                returnResult.Code = ReturnCode.MethodFailed;
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -282,30 +282,30 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValueBool PutEventDescription(string eventId, string description)
         {
             var returnResult = new NCheckServiceReturnValueBool();
-            returnResult.Code = ReturnCode.MethodSuccess;
+            returnResult.Code = ReturnCode.Ok;
 
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
                 if (pKeyEventId != -1)
                 {
-                    var eventEntity = _eventRepository.GetEvent(pKeyEventId);
+                    var eventEntity = _eventsRepository.GetEvent(pKeyEventId);
                     if (eventEntity != null)
                     {
                         // Only Description changes. The loaded entity is written back with all its
                         // other fields as they were read.
                         eventEntity.Description = description;
-                        if (_eventRepository.UpdateEvent(eventEntity))
+                        if (_eventsRepository.UpdateEvent(eventEntity))
                             returnResult.ReturnValue = true;
                     }
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to update/insert event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to update/insert event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 returnResult.ReturnValue = false;
-                returnResult.Code = ReturnCode.MethodFailed;
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -322,14 +322,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                if (_eventRepository.RemoveEvent(pKeyEventId))
-                    returnResult.Code = ReturnCode.MethodSuccess;
+                if (_eventsRepository.RemoveEvent(pKeyEventId))
+                    returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to remove event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to remove event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -346,13 +346,13 @@ namespace NCheck.Infastructure.Service
             {
                 var success = _eventLoggingRepository.ClearAllEvents();
                 if (success)
-                    returnResult.Code = ReturnCode.MethodSuccess;
+                    returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to remove event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to remove event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -368,14 +368,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                returnResult.ReturnValue = _eventRepository.GetEvent(pKeyEventId);
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.ReturnValue = _eventsRepository.GetEvent(pKeyEventId);
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to get event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to get event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -386,14 +386,14 @@ namespace NCheck.Infastructure.Service
             var returnResult = new NCheckServiceReturnValue<IList<Event>>();
             try
             {
-                returnResult.ReturnValue = _eventRepository.GetRangeById(startIndex, count);
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.ReturnValue = _eventsRepository.GetRangeById(startIndex, count);
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Get event log range failed");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Get event log range failed");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -404,14 +404,14 @@ namespace NCheck.Infastructure.Service
             var returnResult = new NCheckServiceReturnValueInt();
             try
             {
-                returnResult.ReturnValue = _eventRepository.GetEventCount();
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.ReturnValue = _eventsRepository.GetEventCount();
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("get event log count failed");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("get event log count failed");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -428,14 +428,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                if (_eventRepository.AttachUserGroups(pKeyEventId, userGroupIds))
-                    returnResult.Code = ReturnCode.MethodSuccess;
+                if (_eventsRepository.AttachUserGroups(pKeyEventId, userGroupIds))
+                    returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to update/insert event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to update/insert event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -447,14 +447,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                if (_eventRepository.DetachUserGroups(pKeyEventId, userGroupIds))
-                    returnResult.Code = ReturnCode.MethodSuccess;
+                if (_eventsRepository.DetachUserGroups(pKeyEventId, userGroupIds))
+                    returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to update/insert event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to update/insert event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -467,14 +467,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                returnResult.ReturnValue = _eventRepository.GetAttachedUserGroups(pKeyEventId);
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.ReturnValue = _eventsRepository.GetAttachedUserGroups(pKeyEventId);
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to get attached userGroups entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to get attached userGroups entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -491,14 +491,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                if (_eventRepository.AttachAttendantGroups(pKeyEventId, userGroupIds))
-                    returnResult.Code = ReturnCode.MethodSuccess;
+                if (_eventsRepository.AttachAttendantGroups(pKeyEventId, userGroupIds))
+                    returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to update/insert event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to update/insert event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -510,14 +510,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                if (_eventRepository.DetachAttendantGroups(pKeyEventId, userGroupIds))
-                    returnResult.Code = ReturnCode.MethodSuccess;
+                if (_eventsRepository.DetachAttendantGroups(pKeyEventId, userGroupIds))
+                    returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to update/insert event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to update/insert event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -530,14 +530,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                returnResult.ReturnValue = _eventRepository.GetAttachedAttendantGroups(pKeyEventId);
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.ReturnValue = _eventsRepository.GetAttachedAttendantGroups(pKeyEventId);
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to get attached userGroups entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to get attached userGroups entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -553,14 +553,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                if (_eventRepository.AttachIdPolicies(pKeyEventId, policyNames))
-                    returnResult.Code = ReturnCode.MethodSuccess;
+                if (_eventsRepository.AttachIdPolicies(pKeyEventId, policyNames))
+                    returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to update/insert event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to update/insert event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -572,14 +572,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                if (_eventRepository.DetachIdPolicies(pKeyEventId, policyNames))
-                    returnResult.Code = ReturnCode.MethodSuccess;
+                if (_eventsRepository.DetachIdPolicies(pKeyEventId, policyNames))
+                    returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to update/insert event entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to update/insert event entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;
@@ -592,14 +592,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var pKeyEventId = Convert.ToInt64(eventId);
-                returnResult.ReturnValue = _eventRepository.GetIdPolicies(pKeyEventId);
-                returnResult.Code = ReturnCode.MethodSuccess;
+                returnResult.ReturnValue = _eventsRepository.GetIdPolicies(pKeyEventId);
+                returnResult.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError("Failed to get attached IdPolicies entity data");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                returnResult.Code = ReturnCode.MethodFailed;
+                NLogger.GetLogger(ModuleName.Service).LogError("Failed to get attached IdPolicies entity data");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                returnResult.Code = ReturnCode.OperationFailed;
             }
 
             return returnResult;

@@ -5,9 +5,7 @@ using System.Text;
 using System.ServiceModel;
 using Module.Utility.Util;
 using Module.Utility.Shared;
-using NCheck.Core.Repositories;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Repository;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using AutoMapper;
@@ -15,7 +13,6 @@ using NCheck.Core.Util;
 
 namespace NCheck.Infastructure.Service
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
     public partial class LocalAdministratorService : IAdministratorService
     {
         /// <summary>
@@ -30,16 +27,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long eventIdLong = Convert.ToInt64(eventId);
-                if (EventRepository.AttachDevices(eventIdLong, deviceIds))
+                if (_eventsRepository.AttachDevices(eventIdLong, deviceIds))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("AttachDevicesToEvent");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("AttachDevicesToEvent");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -56,16 +53,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long eventIdLong = Convert.ToInt64(eventId);
-                if (EventRepository.DetachDevices(eventIdLong, deviceIds))
+                if (_eventsRepository.DetachDevices(eventIdLong, deviceIds))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("DetachDevicesFromEvent");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("DetachDevicesFromEvent");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
 
@@ -83,16 +80,16 @@ namespace NCheck.Infastructure.Service
             {
                 long eventIdLong = Convert.ToInt64(eventId);
 
-                ret.ReturnValue = EventRepository.GetAttachedDevices(eventIdLong);
+                ret.ReturnValue = _eventsRepository.GetAttachedDevices(eventIdLong);
 
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.Code = ReturnCode.Ok;
 
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetAttachedDevicesToEvent");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetAttachedDevicesToEvent");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -109,16 +106,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long eventIdLong = Convert.ToInt64(eventId);
-                if (EventRepository.AttachPeripherals(eventIdLong, peripheralIds))
+                if (_eventsRepository.AttachPeripherals(eventIdLong, peripheralIds))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("AttachPeripheralToEvent");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("AttachPeripheralToEvent");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -135,16 +132,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long eventIdLong = Convert.ToInt64(eventId);
-                if (EventRepository.DetachPeripherals(eventIdLong, peripheralIds))
+                if (_eventsRepository.DetachPeripherals(eventIdLong, peripheralIds))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("DetachPeripheralFromEvent");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("DetachPeripheralFromEvent");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -160,17 +157,17 @@ namespace NCheck.Infastructure.Service
             try
             {
                 ret.ReturnValue = new List<Event>();
-                foreach (var e in EventRepository.GetAttachedEventsForDevices(Convert.ToInt64(deviceId)))
+                foreach (var e in _eventsRepository.GetAttachedEventsForDevices(Convert.ToInt64(deviceId)))
                 {
                     ret.ReturnValue.Add(Mapper.Map<Event>(e));
                 }
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetAttachedEventsForDevice");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetAttachedEventsForDevice");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -186,17 +183,17 @@ namespace NCheck.Infastructure.Service
             try
             {
                 ret.ReturnValue = new List<Event>();
-                foreach (var e in EventRepository.GetAttachedEventsForPeripheral(Convert.ToInt64(peripheralId)))
+                foreach (var e in _eventsRepository.GetAttachedEventsForPeripheral(Convert.ToInt64(peripheralId)))
                 {
                     ret.ReturnValue.Add(Mapper.Map<Event>(e));
                 }
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetAttachedEventsForDevice");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetAttachedEventsForDevice");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -214,15 +211,15 @@ namespace NCheck.Infastructure.Service
             {
                 long custId = Convert.ToInt64(customerId);
 
-                ret.ReturnValue = EventRepository.GetCustomerToEventCustomFields(custId);
+                ret.ReturnValue = _eventsRepository.GetCustomerToEventCustomFields(custId);
 
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetCustomFieldsFromCustomerToEvent");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetCustomFieldsFromCustomerToEvent");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -241,7 +238,7 @@ namespace NCheck.Infastructure.Service
         public NCheckServiceReturnValue<IList<EventLogImage>> GetEventLogImages(string customerId, string userId, string shiftId, DateTime from, DateTime to, int startIndex, int count)
         {
             NCheckServiceReturnValue<IList<EventLogImage>> ret = new NCheckServiceReturnValue<IList<EventLogImage>>();
-            ret.Code = ReturnCode.OPERATION_SUCCESS;
+            ret.Code = ReturnCode.Ok;
             DateTime toFinal, fromFinal;
             try
             {
@@ -250,13 +247,13 @@ namespace NCheck.Infastructure.Service
                 long userIdLong = Convert.ToInt64(userId);
                 long shiftIdLong = Convert.ToInt64(shiftId);
 
-                ret.ReturnValue = EventLoggingRepository.GetEventLogImages(userIdLong, shiftIdLong, fromFinal, toFinal, startIndex, count);
+                ret.ReturnValue = _eventLoggingRepository.GetEventLogImages(userIdLong, shiftIdLong, fromFinal, toFinal, startIndex, count);
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetEventLogImages");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetEventLogImages");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -272,23 +269,23 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try
             {
-                if (IdRepository.CanInsertIdPolicy(policy))
+                if (_idRepository.CanInsertIdPolicy(policy))
                 {
-                    if (IdRepository.AddIdPolicy(policy))
+                    if (_idRepository.AddIdPolicy(policy))
                     {
-                        ret.Code = ReturnCode.OPERATION_SUCCESS;
+                        ret.Code = ReturnCode.Ok;
                     }
                 }
                 else
                 {
-                    ret.Code = ReturnCode.EXISTING_OR_PARTLY_CONFLICT_EXISTED_RECORDS;
+                    ret.Code = ReturnCode.DuplicateRecord;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("PutIdPolicy");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("PutIdPolicy");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -303,16 +300,16 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try
             {
-                if (IdRepository.DeleteIdPolicy(policyName))
+                if (_idRepository.DeleteIdPolicy(policyName))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("DeleteIdPolicy");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("DeleteIdPolicy");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -327,15 +324,15 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<IdPolicy> ret = new NCheckServiceReturnValue<IdPolicy>();
             try
             {
-                ret.ReturnValue = IdRepository.GetIdPoliciesByName(name);
+                ret.ReturnValue = _idRepository.GetIdPoliciesByName(name);
 
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetPoliciesByName");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetPoliciesByName");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
 
@@ -355,11 +352,11 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                User currentUser = UserRepository.GetUserByUserName(loginName);
+                User currentUser = _userRepository.GetUserByUserName(loginName);
 
                 if (currentUser != null && currentUser.LoginName.Equals(loginName, StringComparison.InvariantCultureIgnoreCase))
                 {
-                    IList<IdentificationRecord> passWordRecords = UserRepository.GetIdentificationRecords(currentUser.UserId, false, IdentificationType.PASSWORD);
+                    IList<IdentificationRecord> passWordRecords = _userRepository.GetIdentificationRecords(currentUser.UserId, false, IdentificationType.Password);
 
                     if (passWordRecords == null || passWordRecords.Count == 0)
                     {
@@ -373,7 +370,7 @@ namespace NCheck.Infastructure.Service
 
                         foreach (IdentificationRecord passwordRecord in passWordRecords)
                         {
-                            if (passwordRecord.IdType == IdentificationType.PASSWORD)
+                            if (passwordRecord.IdType == IdentificationType.Password)
                             {
 
                                 if (password.SequenceEqual(passwordRecord.IdentificationValue) || Encoding.Default.GetBytes(Helper.GetEncodedPassword(Encoding.Default.GetString(password))).SequenceEqual(passwordRecord.IdentificationValue))
@@ -387,13 +384,13 @@ namespace NCheck.Infastructure.Service
 
                 }
 
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetPoliciesByName");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetPoliciesByName");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -411,14 +408,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long devid = string.IsNullOrEmpty(deviceId) ? -1 : Convert.ToInt64(deviceId);
-                ret.ReturnValue = SettingsRepository.GetSettings(Convert.ToInt64(customerId), devid, deviceCode, lastupdatedTime);
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.ReturnValue = _settingsRepository.GetSettings(Convert.ToInt64(customerId), devid, deviceCode, lastupdatedTime);
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetSettings");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetSettings");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -435,14 +432,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<IList<DbSetting>> ret = new NCheckServiceReturnValue<IList<DbSetting>>();
             try
             {
-                ret.ReturnValue = SettingsRepository.GetSettingByKeys(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), deviceCode, keyValue);
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.ReturnValue = _settingsRepository.GetSettingByKeys(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), deviceCode, keyValue);
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetSettingByKeys");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetSettingByKeys");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -457,16 +454,16 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try
             {
-                if (SettingsRepository.SetSettings(settings))
+                if (_settingsRepository.SetSettings(settings))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("SetSettings");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("SetSettings");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -480,14 +477,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValueBool ret = new NCheckServiceReturnValueBool();
             try
             {
-                ret.ReturnValue = SettingsRepository.GetBeginDayWithCheckIn(customerId, taskId);
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.ReturnValue = _settingsRepository.GetBeginDayWithCheckIn(customerId, taskId);
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetBeginNewDayWithCheckIn");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetBeginNewDayWithCheckIn");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -501,16 +498,16 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try
             {
-                if (SettingsRepository.SetBeginDayWithCheckIn(customerId, taskId, value))
+                if (_settingsRepository.SetBeginDayWithCheckIn(customerId, taskId, value))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("SetBeginNewDayWithCheckIn");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("SetBeginNewDayWithCheckIn");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -526,26 +523,26 @@ namespace NCheck.Infastructure.Service
             {
                 EmailNotification emailConfig = new EmailNotification
                 {
-                    TaskAdminEmailAddress = SettingsRepository.GetTaskAdminEmailAddress(Convert.ToInt64(customerId)),
-                    FromAddress = SettingsRepository.GetEmailNotificationFromAddress(Convert.ToInt64(customerId)),
-                    CcAddress = SettingsRepository.GetEmailNotificationCcAddress(Convert.ToInt64(customerId)),
-                    Subject = SettingsRepository.GetEmailNotificationSubjectText(Convert.ToInt64(customerId)),
-                    BodyText = SettingsRepository.GetEmailNotificationBody(Convert.ToInt64(customerId)),
-                    SmtpServerAddress = SettingsRepository.GetSmtpServerAddress(Convert.ToInt64(customerId)),
-                    SmtpServerPort = SettingsRepository.GetSmtpServerPort(Convert.ToInt64(customerId)),
-                    SmtpServerLoginName = SettingsRepository.GetSmtpServerLoginName(Convert.ToInt64(customerId)),
-                    SmtpServerPassword = SettingsRepository.GetSmtpServerPassword(Convert.ToInt64(customerId)),
-                    EnableSsl = SettingsRepository.GetEnableSslMail(Convert.ToInt64(customerId))
+                    TaskAdminEmailAddress = _settingsRepository.GetTaskAdminEmailAddress(Convert.ToInt64(customerId)),
+                    FromAddress = _settingsRepository.GetEmailNotificationFromAddress(Convert.ToInt64(customerId)),
+                    CcAddress = _settingsRepository.GetEmailNotificationCcAddress(Convert.ToInt64(customerId)),
+                    Subject = _settingsRepository.GetEmailNotificationSubjectText(Convert.ToInt64(customerId)),
+                    BodyText = _settingsRepository.GetEmailNotificationBody(Convert.ToInt64(customerId)),
+                    SmtpServerAddress = _settingsRepository.GetSmtpServerAddress(Convert.ToInt64(customerId)),
+                    SmtpServerPort = _settingsRepository.GetSmtpServerPort(Convert.ToInt64(customerId)),
+                    SmtpServerLoginName = _settingsRepository.GetSmtpServerLoginName(Convert.ToInt64(customerId)),
+                    SmtpServerPassword = _settingsRepository.GetSmtpServerPassword(Convert.ToInt64(customerId)),
+                    EnableSsl = _settingsRepository.GetEnableSslMail(Convert.ToInt64(customerId))
                 };
 
                 ret.ReturnValue = emailConfig;
-                ret.Code = ReturnCode.OPERATION_SUCCESS;
+                ret.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("GetEmailConfigurations");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("GetEmailConfigurations");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -559,26 +556,26 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try
             {
-                if (SettingsRepository.SetTaskAdminEmailAddress(Convert.ToInt64(customerId),
+                if (_settingsRepository.SetTaskAdminEmailAddress(Convert.ToInt64(customerId),
                                                                 emailNotification.TaskAdminEmailAddress) &&
-                    SettingsRepository.SetEmailNotificationFromAddress(Convert.ToInt64(customerId), emailNotification.FromAddress) &&
-                    SettingsRepository.SetEmailNotificationCcAddress(Convert.ToInt64(customerId), emailNotification.CcAddress) &&
-                    SettingsRepository.SetEmailNotificationSubjectText(Convert.ToInt64(customerId), emailNotification.Subject) &&
-                    SettingsRepository.SetEmailNotificationBody(Convert.ToInt64(customerId), emailNotification.BodyText) &&
-                    SettingsRepository.SetSmtpServerAddress(Convert.ToInt64(customerId), emailNotification.SmtpServerAddress) &&
-                    SettingsRepository.SetSmtpServerPort(Convert.ToInt64(customerId), emailNotification.SmtpServerPort) &&
-                    SettingsRepository.SetEnableSslMail(Convert.ToInt64(customerId), emailNotification.EnableSsl) &&
-                    SettingsRepository.SetSmtpServerLoginName(Convert.ToInt64(customerId), emailNotification.SmtpServerLoginName) &&
-                    SettingsRepository.SetSmtpServerPassword(Convert.ToInt64(customerId), emailNotification.SmtpServerPassword))
+                    _settingsRepository.SetEmailNotificationFromAddress(Convert.ToInt64(customerId), emailNotification.FromAddress) &&
+                    _settingsRepository.SetEmailNotificationCcAddress(Convert.ToInt64(customerId), emailNotification.CcAddress) &&
+                    _settingsRepository.SetEmailNotificationSubjectText(Convert.ToInt64(customerId), emailNotification.Subject) &&
+                    _settingsRepository.SetEmailNotificationBody(Convert.ToInt64(customerId), emailNotification.BodyText) &&
+                    _settingsRepository.SetSmtpServerAddress(Convert.ToInt64(customerId), emailNotification.SmtpServerAddress) &&
+                    _settingsRepository.SetSmtpServerPort(Convert.ToInt64(customerId), emailNotification.SmtpServerPort) &&
+                    _settingsRepository.SetEnableSslMail(Convert.ToInt64(customerId), emailNotification.EnableSsl) &&
+                    _settingsRepository.SetSmtpServerLoginName(Convert.ToInt64(customerId), emailNotification.SmtpServerLoginName) &&
+                    _settingsRepository.SetSmtpServerPassword(Convert.ToInt64(customerId), emailNotification.SmtpServerPassword))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("SetEmailConfigurations");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                NLogger.GetLogger (ModuleName.Service).LogError("SetEmailConfigurations");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -597,24 +594,24 @@ namespace NCheck.Infastructure.Service
                 long jobIdLong = Convert.ToInt64(jobId);
 
                 //delete the routine job with the may not the same job ID, but the same week day: should not happen
-                var existedJob = SettingsRepository.GetRoutineJob(entity.Work);
+                var existedJob = _settingsRepository.GetRoutineJob(entity.Work);
                 if (existedJob != null)
                 {
-                    SettingsRepository.RemoveRoutineJob(existedJob.RoutineJobId);
+                    _settingsRepository.RemoveRoutineJob(existedJob.RoutineJobId);
                 }
 
-                if (SettingsRepository.AddRoutineJob(entity, out jobIdLong))
+                if (_settingsRepository.AddRoutineJob(entity, out jobIdLong))
                 {
-                    ret.Code = ReturnCode.OPERATION_SUCCESS;
+                    ret.Code = ReturnCode.Ok;
                 }
                 ret.ReturnValue = jobIdLong;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger (ModuleName.NCheckService).LogError("PutRoutineJob");
-                NLogger.GetLogger (ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger (ModuleName.Service).LogError("PutRoutineJob");
+                NLogger.GetLogger (ModuleName.Service).LogException(ex);
                 ret.ReturnValue = -1;
-                ret.Code = ReturnCode.OPERATION_FAILED;
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }

@@ -32,17 +32,17 @@ namespace NCheck.Infastructure.Service
             
                 // Code is set to OK only when the repository reports that a job was removed;
                 // otherwise it keeps its default value.
-                if (settingRepository.RemoveRoutineJob(jid))
+                if (_settingsRepository.RemoveRoutineJob(jid))
                 {
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -60,16 +60,16 @@ namespace NCheck.Infastructure.Service
                 long rwtId = Convert.ToInt64(routineWorkEnumId);
 
             
-                returnValue.ReturnValue = settingRepository.GetRoutineJob((RoutineWork)(int)rwtId);
+                returnValue.ReturnValue = _settingsRepository.GetRoutineJob((RoutineWork)(int)rwtId);
 
-                returnValue.Code = ReturnCode.OK;
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -81,15 +81,15 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                returnValue.ReturnValue = settingRepository.GetRoutineJobCountByCustomerId(Convert.ToInt64(customerId));
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = _settingsRepository.GetRoutineJobCountByCustomerId(Convert.ToInt64(customerId));
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -103,16 +103,16 @@ namespace NCheck.Infastructure.Service
                 // Enum.Parse accepts a member name or a numeric string and is case-sensitive;
                 // unknown names throw and are reported as UnknownException.
                 var workWkt = (RoutineWork)Enum.Parse(typeof(RoutineWork), work);
-                returnValue.ReturnValue = settingRepository.GetRoutineJobsByWork(Convert.ToInt64(customerId), workWkt);
+                returnValue.ReturnValue = _settingsRepository.GetRoutineJobsByWork(Convert.ToInt64(customerId), workWkt);
 
-                returnValue.Code = ReturnCode.OK;
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -125,9 +125,9 @@ namespace NCheck.Infastructure.Service
                 // The setting is looked up per customer, with -1 and an empty string as the
                 // remaining key parts and the DayStart name as the key. When several rows come
                 // back, only the first is used.
-                IList<DbSetting> settings = settingRepository.GetSettingByKeys(
+                IList<DbSetting> settings = _settingsRepository.GetSettingByKeys(
                     Convert.ToInt64(customerId),
-                    -1, string.Empty, NCheck.Core.Model.SettingsEnum.DayStart.ToString());
+                    -1, string.Empty, NCheck.Core.Model.SettingsEnum.STARTTIMEOFDAY.ToString());
                 if (settings != null && settings.Count > 0)
                 {
                     // The stored value must be parseable by DateTime.Parse under the current
@@ -137,8 +137,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
             }
 
             // This default is returned both when no setting exists and when reading or parsing
@@ -151,9 +151,9 @@ namespace NCheck.Infastructure.Service
         {
             try
             {
-                IList<DbSetting> settings = settingRepository.GetSettingByKeys(
+                IList<DbSetting> settings = _settingsRepository.GetSettingByKeys(
                     Convert.ToInt64(customerId),
-                    -1, string.Empty, NCheck.Core.Model.SettingsEnum.WeekStart.ToString());
+                    -1, string.Empty, NCheck.Core.Model.SettingsEnum.STARTDAYOFWEEK.ToString());
                 if (settings != null && settings.Count > 0)
                 {
                     // The stored week start must be an integer string; otherwise the catch falls
@@ -163,8 +163,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
             }
 
             // This default is also returned for a missing setting, an empty result or a failed
@@ -180,14 +180,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 returnValue.ReturnValue = CoreVersion.GetVersion().ToString();
-                returnValue.Code = ReturnCode.OK;
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Service
             // The server version is read before the try, so a failure in GetVersion is not caught
             // here and reaches the caller.
             Version ncheckVersion = CoreVersion.GetVersion();
-            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogInfoMessage("Database version=" + ncheckVersion.ToString());
+            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage("Database version=" + ncheckVersion.ToString());
 
 
             NCheckServiceReturnValueBool returnValue = new NCheckServiceReturnValueBool();
@@ -220,20 +220,20 @@ namespace NCheck.Infastructure.Service
                 if (ncheckVersion.CompareTo(clientVersion) >= 0)
                 {
                     returnValue.ReturnValue = true;
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
                 else
                 {
                     returnValue.ReturnValue = false;
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
                 // This path logs at info level rather than as an error, and it never sets Code, so
                 // the caller gets false with no OK code.
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogInfoMessage("Version mitmatch");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage("Version mitmatch");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
                 returnValue.ReturnValue = false;
             }
             return returnValue;
@@ -248,8 +248,8 @@ namespace NCheck.Infastructure.Service
                 // Failures here are neither logged nor given an error code; the caller gets an
                 // empty string and Code keeps its default value. The customerId argument is not
                 // used.
-                returnValue.ReturnValue = settingRepository.GetDatabaseVersion();
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = _settingsRepository.GetDatabaseVersion();
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception)
             {
@@ -267,8 +267,8 @@ namespace NCheck.Infastructure.Service
             {
                 // As in GetDatabaseVersion, customerId is ignored and a failure silently yields an
                 // empty string.
-                returnValue.ReturnValue = settingRepository.GetDatabaseGuid();
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = _settingsRepository.GetDatabaseGuid();
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception)
             {
@@ -286,8 +286,8 @@ namespace NCheck.Infastructure.Service
             {
                 // Any exception from the repository is swallowed without logging, so failure shows
                 // only as Code never being set to OK.
-                settingRepository.SetDatabaseGuid(guid);
-                returnValue.Code = ReturnCode.OK;
+                _settingsRepository.SetDatabaseGuid(guid);
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception)
             {
@@ -310,7 +310,7 @@ namespace NCheck.Infastructure.Service
 
                 // The web address is resolved only in plugin mode; in any other mode ReturnValue
                 // stays unset and Code is never set to OK.
-                if (mode == ExecutionMode.PluginMode)
+                if (mode == ExecutionMode.Networked)
                 {
                     ServicesSection serviceSection = ConfigurationManager.GetSection(NCheckConstants.NCHECKSERVICE_SECTION_KEY) as ServicesSection;
 
@@ -330,7 +330,7 @@ namespace NCheck.Infastructure.Service
                                 // end in a slash, so the result can contain a double slash.
                                 returnValue.ReturnValue = string.Format("{0}/{1}", uri.ToString(), NCheckConstants.NCHECK_DEFAULT_API_PATH);
 
-                                returnValue.Code = ReturnCode.OK;
+                                returnValue.Code = ReturnCode.Ok;
                             }
                         }
                     }
@@ -354,17 +354,17 @@ namespace NCheck.Infastructure.Service
             {
                 // The repository's boolean result decides success; false leaves Code at its
                 // default without logging.
-                if (settingRepository.SetApplicationVersion(version))
+                if (_settingsRepository.SetApplicationVersion(version))
                 {
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -381,20 +381,20 @@ namespace NCheck.Infastructure.Service
                 // any read throws, no details are returned.
                 ErrorModalitiesDetails details = new ErrorModalitiesDetails()
                 {
-                    MaxCount = settingRepository.GetErrorModaltiesMaxCount(id),
-                    ExpireTimeInDays = settingRepository.GetErrorModaltiesExpireTime(id),
-                    SaveErrorModalities = settingRepository.GetErrorModaltiesSetKey(id)
+                    MaxCount = _settingsRepository.GetErrorModaltiesMaxCount(id),
+                    ExpireTimeInDays = _settingsRepository.GetErrorModaltiesExpireTime(id),
+                    SaveErrorModalities = _settingsRepository.GetErrorModaltiesSetKey(id)
                 };
 
                 returnValue.ReturnValue = details;
-                returnValue.Code = ReturnCode.OK;
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -408,17 +408,17 @@ namespace NCheck.Infastructure.Service
             {
                 // Success depends on the repository reporting true; false leaves Code at its
                 // default without logging.
-                if (settingRepository.SetErrorModaltiyDetails(Convert.ToInt64(customerId), errorModalitiesDetails))
+                if (_settingsRepository.SetErrorModaltiyDetails(Convert.ToInt64(customerId), errorModalitiesDetails))
                 {
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -431,15 +431,15 @@ namespace NCheck.Infastructure.Service
             try
             {
                 // The repository's enum is returned as its underlying int for transport.
-                returnValue.ReturnValue = (int)settingRepository.GetMissingWorkEndCalculationMethod(Convert.ToInt64(customerId));
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = (int)_settingsRepository.GetMissingWorkEndCalculationMethod(Convert.ToInt64(customerId));
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -451,17 +451,17 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                if (settingRepository.SetMissingWorkEndCalculationMethod(Convert.ToInt64(customerId), calculationMethod))
+                if (_settingsRepository.SetMissingWorkEndCalculationMethod(Convert.ToInt64(customerId), calculationMethod))
                 {
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -473,15 +473,15 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                returnValue.ReturnValue = settingRepository.GetSaveEventLogImages(Convert.ToInt64(customerId));
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = _settingsRepository.GetSaveEventLogImages(Convert.ToInt64(customerId));
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -493,17 +493,17 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                if (settingRepository.SetSaveEventLogImages(Convert.ToInt64(customerId), saveEventLogImages))
+                if (_settingsRepository.SetSaveEventLogImages(Convert.ToInt64(customerId), saveEventLogImages))
                 {
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -515,15 +515,15 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                returnValue.ReturnValue = settingRepository.GetEventLogImagesTimeout(Convert.ToInt64(customerId));
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = _settingsRepository.GetEventLogImagesTimeout(Convert.ToInt64(customerId));
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -537,17 +537,17 @@ namespace NCheck.Infastructure.Service
             {
                 // The days value is passed to the repository unchecked, so zero or negative values
                 // are not rejected here.
-                if (settingRepository.SetEventLogImagesTimeout(Convert.ToInt64(customerId), days))
+                if (_settingsRepository.SetEventLogImagesTimeout(Convert.ToInt64(customerId), days))
                 {
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -560,15 +560,15 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                returnValue.ReturnValue = settingRepository.GetPermittedMinTimeDistanceForInOut(Convert.ToInt64(customerId));
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = _settingsRepository.GetPermittedMinTimeDistanceForInOut(Convert.ToInt64(customerId));
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -581,17 +581,17 @@ namespace NCheck.Infastructure.Service
             try
             {
                 // sizeIndex is forwarded unchecked; any range limits belong to the repository.
-                if (settingRepository.SaveProfileImageSize(Convert.ToInt64(customerId), sizeIndex))
+                if (_settingsRepository.SaveProfileImageSize(Convert.ToInt64(customerId), sizeIndex))
                 {
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -603,15 +603,15 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                returnValue.ReturnValue = settingRepository.GetProfileImageSize(Convert.ToInt64(customerId));
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = _settingsRepository.GetProfileImageSize(Convert.ToInt64(customerId));
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -623,15 +623,15 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                returnValue.ReturnValue = settingRepository.GetUseEmptyAdminPassword(Convert.ToInt64(customerId));
-                returnValue.Code = ReturnCode.OK;
+                returnValue.ReturnValue = _settingsRepository.GetUseEmptyAdminPassword(Convert.ToInt64(customerId));
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }
@@ -645,17 +645,17 @@ namespace NCheck.Infastructure.Service
             {
                 // The new password record is forwarded together with the flag. Whether it is
                 // stored or ignored when the flag is set is decided by the repository.
-                if (settingRepository.SetUseEmptyAdminPassword(Convert.ToInt64(customerId), useEmptyPassword, newPassword))
+                if (_settingsRepository.SetUseEmptyAdminPassword(Convert.ToInt64(customerId), useEmptyPassword, newPassword))
                 {
-                    returnValue.Code = ReturnCode.OK;
+                    returnValue.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogError(NCheckOperationMessages.ExceptionOccurred);
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckService).LogException(e);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError(NCheckOperationMessages.ExceptionOccurred);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
 
-                returnValue.Code = ReturnCode.UnknownException;
+                returnValue.Code = ReturnCode.Error;
             }
             return returnValue;
         }

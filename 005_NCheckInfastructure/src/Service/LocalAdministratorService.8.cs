@@ -46,51 +46,51 @@ namespace NCheck.Infastructure.Service
                 {
                     // The schedule must already exist for this id. Otherwise nothing is updated
                     // and Code keeps its default.
-                    if (sveSZSvhaF.GetSchedule(id, dayRollTime, weekStartDataTimeDayOfWeek) != null)
+                    if (_taskRepository.GetSchedule(id, dayRollTime, weekStartDataTimeDayOfWeek) != null)
                     {
                         bool dataUpdated = false;
                         // UpdateSchedule returning false with dataUpdated set is reported as
                         // HasDependences, not UnknownError. Callers rely on this to tell a blocked
                         // update from a failed one.
-                        if (sveSZSvhaF.UpdateSchedule(entity, out dataUpdated))
+                        if (_taskRepository.UpdateSchedule(entity, out dataUpdated))
                         {
-                            retVal.Code = ReturnCode.NoError;
+                            retVal.Code = ReturnCode.Ok;
                         }
                         else if (dataUpdated)
                         {
-                            retVal.Code = ReturnCode.HasDependences;
+                            retVal.Code = ReturnCode.InUse;
                         }
                         else
                         {
-                            retVal.Code = ReturnCode.UnknownError;
+                            retVal.Code = ReturnCode.Error;
                         }
                     }
                 }
                 else
                 {
                     //nessun conflitto
-                    if (sveSZSvhaF.GetScheduleByName(entity.ScheduleName, dayRollTime, weekStartDataTimeDayOfWeek) == null)
+                    if (_taskRepository.GetScheduleByName(entity.ScheduleName, dayRollTime, weekStartDataTimeDayOfWeek) == null)
                     {
                         bool dataUpdated = false;
                         // On success, AddSchedule writes the new key into id. That key is what
                         // gets returned in ReturnValue.
-                        if (sveSZSvhaF.AddSchedule(entity, out id, out dataUpdated))
+                        if (_taskRepository.AddSchedule(entity, out id, out dataUpdated))
                         {
                             // A successful add that also touched other data still reports
                             // HasDependences, even though the schedule was created.
                             if (dataUpdated)
                             {
-                                retVal.Code = ReturnCode.HasDependences;
+                                retVal.Code = ReturnCode.InUse;
                             }
                             else
                             {
-                                retVal.Code = ReturnCode.NoError;
+                                retVal.Code = ReturnCode.Ok;
                             }
                         }
                     }
                     else
                     {
-                        retVal.Code = ReturnCode.HasDependences;
+                        retVal.Code = ReturnCode.InUse;
                     }
                 }
                 
@@ -100,10 +100,10 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in PutSchedule");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in PutSchedule");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 retVal.ReturnValue = -1;
-                retVal.Code = ReturnCode.UnknownError;
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -116,16 +116,16 @@ namespace NCheck.Infastructure.Service
                 // The customerId argument is not used for the delete; only the schedule id selects
                 // the row.
                 long id = Convert.ToInt64(scheduleId);
-                if (sveSZSvhaF.RemoveSchedule(id))
+                if (_taskRepository.RemoveSchedule(id))
                 {
-                    retVal.Code = ReturnCode.NoError;
+                    retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in DeleteSchedule");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in DeleteSchedule");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -142,14 +142,14 @@ namespace NCheck.Infastructure.Service
                 int weekStartDataTimeDayOfWeek = GetWeekStartTime("-1");
 
                 // A missing schedule gives a null ReturnValue with NoError, not an error code.
-                retVal.ReturnValue = sveSZSvhaF.GetSchedule(id, dayRollTime, weekStartDataTimeDayOfWeek);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _taskRepository.GetSchedule(id, dayRollTime, weekStartDataTimeDayOfWeek);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetSchedule");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetSchedule");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -164,14 +164,14 @@ namespace NCheck.Infastructure.Service
 
                 // startIndex and count go straight to GetScheduleRangeById; loadExpired decides
                 // whether expired schedules are included.
-                retVal.ReturnValue = sveSZSvhaF.GetScheduleRangeById(startIndex, count, dayRollTime, weekStartDataTimeDayOfWeek, loadExpired);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _taskRepository.GetScheduleRangeById(startIndex, count, dayRollTime, weekStartDataTimeDayOfWeek, loadExpired);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetScheduleRange");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetScheduleRange");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -191,30 +191,30 @@ namespace NCheck.Infastructure.Service
                 {
                     // Updating requires an existing item. A missing item leaves Code at its
                     // default and ReturnValue at the passed id.
-                    if (sveSZSvhaF.GetScheduleItem(id) != null)
+                    if (_taskRepository.GetScheduleItem(id) != null)
                     {
-                        if (sveSZSvhaF.UpdateScheduleItem(entity))
+                        if (_taskRepository.UpdateScheduleItem(entity))
                         {
-                            retVal.Code = ReturnCode.NoError;
+                            retVal.Code = ReturnCode.Ok;
                         }
                     }
                 }
                 else
                 {
                     // On success, AddScheduleItem writes the new key into id.
-                    if (sveSZSvhaF.AddScheduleItem(entity, out id))
+                    if (_taskRepository.AddScheduleItem(entity, out id))
                     {
-                        retVal.Code = ReturnCode.NoError;
+                        retVal.Code = ReturnCode.Ok;
                     }
                 }
                 retVal.ReturnValue = id;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in PutScheduleItem");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in PutScheduleItem");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 retVal.ReturnValue = -1;
-                retVal.Code = ReturnCode.UnknownError;
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -225,16 +225,16 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long id = Convert.ToInt64(scheduleItemId);
-                if (sveSZSvhaF.RemoveScheduleItem(id))
+                if (_taskRepository.RemoveScheduleItem(id))
                 {
-                    retVal.Code = ReturnCode.NoError;
+                    retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in DeleteScheduleItem");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in DeleteScheduleItem");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -246,14 +246,14 @@ namespace NCheck.Infastructure.Service
             {
                 long id = Convert.ToInt64(scheduleItemId);
                 // A missing item yields a null ReturnValue with NoError.
-                retVal.ReturnValue = sveSZSvhaF.GetScheduleItem(id);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _taskRepository.GetScheduleItem(id);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetSchedule");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetSchedule");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -270,15 +270,15 @@ namespace NCheck.Infastructure.Service
 
                 // The filter ids and the cycle and day numbers are passed through unchanged. The
                 // day/week values computed above are not used by this query.
-                retVal.ReturnValue = sveSZSvhaF.GetScheduleItemsRangeById(startIndex, count, scheduleId, cycleNumber, dayNumber,
+                retVal.ReturnValue = _taskRepository.GetScheduleItemsRangeById(startIndex, count, scheduleId, cycleNumber, dayNumber,
                                                                               userId, userGrpId, shiftId);
-                retVal.Code = ReturnCode.NoError;
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetScheduleRange");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetScheduleRange");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -293,14 +293,14 @@ namespace NCheck.Infastructure.Service
 
                 // Only the schedule id selects the export. The day/week values above do not affect
                 // it.
-                retVal.ReturnValue = sveSZSvhaF.GetExportRosterItems(scheduleId);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _taskRepository.GetExportRosterItems(scheduleId);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetExportRosterItems");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetExportRosterItems");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -315,14 +315,14 @@ namespace NCheck.Infastructure.Service
 
                 // The result of ImportRosterItems is cast to int for the return value.
                 // scheduleName is not passed on; the Schedule object is used instead.
-                retVal.ReturnValue = (int)sveSZSvhaF.ImportRosterItems(schedule, scheduleItems);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = (int)_taskRepository.ImportRosterItems(schedule, scheduleItems);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in ImportRosterItems");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in ImportRosterItems");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -340,60 +340,60 @@ namespace NCheck.Infastructure.Service
                 // Same -1 create sentinel. Tasks are also kept unique by Description.
                 if (id != -1)
                 {
-                    Task task = sveSZSvhaF.GetTask(id);
+                    Task task = _taskRepository.GetTask(id);
                     if (task != null)
                     {
                         //se trovo un altro task con la stessa descrizione...
-                        Task duplicatedName = sveSZSvhaF.GetTaskByName(entity.Description); 
+                        Task duplicatedName = _taskRepository.GetTaskByName(entity.Description); 
                         // Another task with the same description blocks the update with
                         // HasDependences. Matching the task's own id is allowed, so an unchanged
                         // description can be saved.
                         if (duplicatedName != null && duplicatedName.TaskId != task.TaskId)
                         {
-                            retVal.Code = ReturnCode.HasDependences;
+                            retVal.Code = ReturnCode.InUse;
                         }
-                        else if (sveSZSvhaF.UpdateTask(entity))
+                        else if (_taskRepository.UpdateTask(entity))
                         {
-                            retVal.Code = ReturnCode.NoError;
+                            retVal.Code = ReturnCode.Ok;
                         }
                     }
                 }
                 else
                 {
                     //se non ho trovato nessun task con la stessa descrizione creo un nuovo task
-                    if (sveSZSvhaF.GetTaskByName(entity.Description) != null)
+                    if (_taskRepository.GetTaskByName(entity.Description) != null)
                     {
                         // -2 marks "rejected as duplicate description", distinct from -1, which
                         // the catch uses for exceptions.
                         id = -2;
-                        retVal.Code = ReturnCode.HasDependences;
+                        retVal.Code = ReturnCode.InUse;
                     }
-                    else if (sveSZSvhaF.AddTask(entity, out id))
+                    else if (_taskRepository.AddTask(entity, out id))
                     {
                         //when added, attach all events
-                        IList<Event> tmpEvents = dFoS3QeonH.GetRangeById(-1, -1);
+                        IList<Event> tmpEvents = _eventsRepository.GetRangeById(-1, -1);
                         List<long> evIds = new List<long>();
                         foreach (var v in tmpEvents)
                         {
                             evIds.Add(v.EventId);
                         }
-                        if (sveSZSvhaF.AttachEvents(id, evIds))
+                        if (_taskRepository.AttachEvents(id, evIds))
                         {
 
-                            // Distinct keeps each IdType once even when several policies share it.
-                            List<string> IdTypes = B1vSURkudw.GetIdPolicies().Select(x => x.IdType).Distinct().ToList();
+                            // Distinct keeps each policy name once.
+                            List<string> IdTypes = _idRepository.GetIdPolicies().Select(x => x.Name).Distinct().ToList();
 
                             // The steps run in order: events, then ID policies, then customer
                             // link. If any step fails, later steps are skipped and Code keeps its
                             // default, but the task and earlier links remain, and the new id is
                             // still returned.
-                            if (sveSZSvhaF.AttachIdPolicies(id, IdTypes))
+                            if (_taskRepository.AttachIdPolicies(id, IdTypes))
                             {
                                 // Links the new task to the customer given as a string. A
                                 // non-numeric customerId throws after the task is already added.
-                                if (sgkS1dwwlf.AttachTasks(Convert.ToInt64(customerId), new[] { id }))
+                                if (_customerRepository.AttachTasks(Convert.ToInt64(customerId), new[] { id }))
                                 {
-                                    retVal.Code = ReturnCode.NoError;
+                                    retVal.Code = ReturnCode.Ok;
                                 }
                             }
                         }
@@ -403,10 +403,10 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in PutTask");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in PutTask");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 retVal.ReturnValue = -1;
-                retVal.Code = ReturnCode.UnknownError;
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -420,16 +420,16 @@ namespace NCheck.Infastructure.Service
                 long id = Convert.ToInt64(taskId);
                 long custID = Convert.ToInt64(customerId);
                 // Unlike the other deletes, the customer id is part of task removal.
-                if (sveSZSvhaF.RemoveTask(custID, id))
+                if (_taskRepository.RemoveTask(custID, id))
                 {
-                    retVal.Code = ReturnCode.NoError;
+                    retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in DeleteTask");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in DeleteTask");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -440,14 +440,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 long id = Convert.ToInt64(taskId);
-                retVal.ReturnValue = sveSZSvhaF.GetTask(id);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _taskRepository.GetTask(id);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetTask");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetTask");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -458,14 +458,14 @@ namespace NCheck.Infastructure.Service
             try
             {
                 // Lookup by description. No match gives a null ReturnValue with NoError.
-                retVal.ReturnValue = sveSZSvhaF.GetTaskByName(name);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _taskRepository.GetTaskByName(name);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetTask");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetTask");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -475,14 +475,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValue<IList<Task>> retVal = new NCheckServiceReturnValue<IList<Task>>();
             try
             {
-                retVal.ReturnValue = sveSZSvhaF.GetRangeById(startIndex, count);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _taskRepository.GetRangeById(startIndex, count);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetTask");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetTask");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -492,14 +492,14 @@ namespace NCheck.Infastructure.Service
             NCheckServiceReturnValueInt retVal = new NCheckServiceReturnValueInt();
             try
             {
-                retVal.ReturnValue = sveSZSvhaF.GetTaskCount();
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _taskRepository.GetTaskCount();
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in GetTask");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
-                retVal.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in GetTask");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                retVal.Code = ReturnCode.Error;
             }
             return retVal;
         }
@@ -512,13 +512,13 @@ namespace NCheck.Infastructure.Service
             {
                 // The exception path sets ReturnValue false but leaves Code at its default, unlike
                 // the CRUD methods.
-                retVal.ReturnValue = ERRSMWTkIT.ReArrangeTaskStartTime(startTime, taskStartSeconds, Convert.ToInt64(taskId));
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _eventLoggingRepository.ReArrangeTaskStartTime(startTime, taskStartSeconds, Convert.ToInt64(taskId));
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in ReEvaluateTask");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in ReEvaluateTask");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 retVal.ReturnValue = false;
             }
             return retVal;
@@ -538,13 +538,13 @@ namespace NCheck.Infastructure.Service
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(day, day, dayRollTime, out startTime, out endTime);
                 // The bool result of ReEvaluateDay is returned as-is. Code only shows that no
                 // exception occurred.
-                retVal.ReturnValue = ERRSMWTkIT.ReEvaluateDay(Convert.ToInt64(customerId), startTime, endTime);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _eventLoggingRepository.ReEvaluateDay(Convert.ToInt64(customerId), startTime, endTime);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in ReEvaluateDay");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in ReEvaluateDay");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 retVal.ReturnValue = false;
             }
             return retVal;
@@ -560,13 +560,13 @@ namespace NCheck.Infastructure.Service
                 // Uses the same day-start adjustment as ReEvaluateDay, but the rearrangement is
                 // limited to one user.
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(day, day, dayRollTime, out startTime, out endTime);
-                retVal.ReturnValue = ERRSMWTkIT.ReArrangeDay(Convert.ToInt64(customerId), Convert.ToInt64(userId), startTime, endTime);
-                retVal.Code = ReturnCode.NoError;
+                retVal.ReturnValue = _eventLoggingRepository.ReArrangeDay(Convert.ToInt64(customerId), Convert.ToInt64(userId), startTime, endTime);
+                retVal.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in ReEvaluateDay");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in ReEvaluateDay");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 retVal.ReturnValue = false;
             }
             return retVal;
@@ -587,7 +587,7 @@ namespace NCheck.Infastructure.Service
                 bool isDuplicated = false;
                 // The null argument and the out values come from PutEventLog. validate and
                 // filterDuplicates are passed through unchanged.
-                bool inserted = ERRSMWTkIT.PutEventLog(log
+                bool inserted = _eventLoggingRepository.PutEventLog(log
                                                 , null
                                                 , out taskStarted
                                                 , out id
@@ -599,8 +599,8 @@ namespace NCheck.Infastructure.Service
                 // Status alone, which neither does.
                 if (isDuplicated)
                 {
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.DuplicatedEvent;
-                    retVal.Code = ReturnCode.NoError;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.DuplicateRecord;
+                    retVal.Code = ReturnCode.Ok;
                 }
 
                 if (inserted)
@@ -609,8 +609,8 @@ namespace NCheck.Infastructure.Service
                     retVal.ReturnValue.UserId = log.UserId;
                     // UserName is always sent empty.
                     retVal.ReturnValue.UserName = string.Empty; //DEPRECATED FIELD!
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.NoProblem;
-                    retVal.Code = ReturnCode.NoError;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
+                    retVal.Code = ReturnCode.Ok;
                 }
                 else
                 {
@@ -618,15 +618,15 @@ namespace NCheck.Infastructure.Service
                     // ids -1 and Code NoError. The service call itself is treated as successful.
                     retVal.ReturnValue.InsertedId = -1;
                     retVal.ReturnValue.UserId = -1;
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.UnknownUser;
-                    NLogger.GetLogger(ModuleName.ManagementService).LogInfoMessage("Evento non inserito - Standby mode && EventPolicy == Auto");
-                    retVal.Code = ReturnCode.NoError;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.UserNotFound;
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Evento non inserito - Standby mode && EventPolicy == Auto");
+                    retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.ManagementService).LogError("Exception occured in UpdateEventLog");
-                NLogger.GetLogger(ModuleName.ManagementService).LogException(exc);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured in UpdateEventLog");
+                NLogger.GetLogger(ModuleName.Service).LogException(exc);
             }
             return retVal;
         }

@@ -3,7 +3,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
 using NCheck.Core.Util;
-using NCheck.Infastructure.Cache;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Repositories;
 using Module.Utility.Util;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using ServiceUtil;
-using NCheck.Core.ThirdPartyIntegration;
 
 namespace NCheck.Infastructure.Service {
     public partial class LocalAdministratorService : IAdministratorService {
@@ -23,7 +21,7 @@ namespace NCheck.Infastructure.Service {
             // Success is reported whenever no exception occurs; a bad timestamp, a missing record
             // or a failed removal is signalled only through ReturnValue being false.
             NCheckServiceReturnValueBool ret = new NCheckServiceReturnValueBool();
-            ret.Code = ReturnCode.Success;
+            ret.Code = ReturnCode.Ok;
             ret.ReturnValue = true;
             try {
                 // A non-numeric userId throws here and ends in Failure rather than a false
@@ -37,10 +35,10 @@ namespace NCheck.Infastructure.Service {
                 } else {
                     // Unlike DeleteEventLog, this path never removes the user from the active-user
                     // set.
-                    EventLog toBeDeleted = ERRSMWTkIT.GetEventLogByTime(uId, dt);
+                    EventLog toBeDeleted = _eventLoggingRepository.GetEventLogByTime(uId, dt);
                     if (toBeDeleted != null) {
                         long deletedUserId = 0;
-                        if (!ERRSMWTkIT.RemoveEventLog(toBeDeleted.EventLogId, out deletedUserId)) {
+                        if (!_eventLoggingRepository.RemoveEventLog(toBeDeleted.EventLogId, out deletedUserId)) {
                             ret.ReturnValue = false;
                         }
                     } else {
@@ -50,9 +48,9 @@ namespace NCheck.Infastructure.Service {
             } catch (Exception ex) {
                 // The method name is read by reflection; NoInlining keeps GetCurrentMethod
                 // reporting this method and not a caller.
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -66,16 +64,16 @@ namespace NCheck.Infastructure.Service {
                 long elId = Convert.ToInt64(eventLogId);
                 // Starts at -1 so a failed removal leaves a value that matches no real user id.
                 long deletedUserId = -1;
-                if (ERRSMWTkIT.RemoveEventLog(elId, out deletedUserId)) {
-                    ret.Code = ReturnCode.Success;
+                if (_eventLoggingRepository.RemoveEventLog(elId, out deletedUserId)) {
+                    ret.Code = ReturnCode.Ok;
                 }
                 // Runs even when RemoveEventLog returns false, in which case deletedUserId may
                 // still be -1 and Remove is called with -1.
                 RemoveActiveUser(deletedUserId);
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -87,13 +85,13 @@ namespace NCheck.Infastructure.Service {
                 long lSyncId = Convert.ToInt64(lastSyncId);
                 // Success is set only when the repository reports a deletion; a false result
                 // leaves the default code.
-                if (ERRSMWTkIT.DeleteOfflineEventLog(lSyncId)) {
-                    ret.Code = ReturnCode.Success;
+                if (_eventLoggingRepository.DeleteOfflineEventLog(lSyncId)) {
+                    ret.Code = ReturnCode.Ok;
                 }
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -102,7 +100,7 @@ namespace NCheck.Infastructure.Service {
             try {
                 zq5Sc94ffY.Remove(userId);
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -112,12 +110,12 @@ namespace NCheck.Infastructure.Service {
             try {
                 long elId = Convert.ToInt64(eventLogId);
                 // A missing record is returned as whatever GetEventLog yields, still with Success.
-                ret.ReturnValue = sveSZSvhaF.GetEventLog(elId);
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _taskRepository.GetEventLog(elId);
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -129,12 +127,12 @@ namespace NCheck.Infastructure.Service {
                 // The conversion only checks that customerId is numeric; its value is not used,
                 // and the query below is not filtered by customer.
                 Convert.ToInt64(customerId);
-                ret.ReturnValue = ERRSMWTkIT.GetLatestEventLogForUsers();
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _eventLoggingRepository.GetLatestEventLogForUsers();
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -144,12 +142,12 @@ namespace NCheck.Infastructure.Service {
             NCheckServiceReturnValue<System.Collections.Generic.IList<EventLogDataModel>> ret = new NCheckServiceReturnValue<System.Collections.Generic.IList<EventLogDataModel>>();
             try {
                 long elId = Convert.ToInt64(eventLogId);
-                ret.ReturnValue = sveSZSvhaF.GetEventLogData(elId);
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _taskRepository.GetEventLogData(elId);
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -167,13 +165,13 @@ namespace NCheck.Infastructure.Service {
                 // The adjusted range computed here is not passed on; AutoFixUserRecords receives
                 // the raw options and the day start time.
                 Core.Util.DateTimeUtil.GetAjustedDatesRangeOnDayBegin(log.From, log.To, dayStartTime, out requestedFromDateTime, out requestedToDateTime);
-                ERRSMWTkIT.AutoFixUserRecords(lCustomerId, log, dayStartTime);
-                ret.Code = ReturnCode.Success;
+                _eventLoggingRepository.AutoFixUserRecords(lCustomerId, log, dayStartTime);
+                ret.Code = ReturnCode.Ok;
                 ret.ReturnValue = true;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -189,12 +187,12 @@ namespace NCheck.Infastructure.Service {
                 // boundary follows the customer setting rather than midnight.
                 DateTime dayStartTime = GetDayStartTime(customerId.ToString());
                 Core.Util.DateTimeUtil.GetAjustedDatesRangeOnDayBegin(from, to, dayStartTime, out fromAjusted, out toAjusted);
-                ret.ReturnValue = sveSZSvhaF.GetRawEventLogViewRange(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, fromAjusted, toAjusted, dayStartTime, startIndex, count);
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _taskRepository.GetRawEventLogViewRange(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, fromAjusted, toAjusted, dayStartTime, startIndex, count);
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -208,12 +206,12 @@ namespace NCheck.Infastructure.Service {
                 DateTime toAjusted;
                 DateTime dayStartTime = GetDayStartTime(customerId.ToString());
                 Core.Util.DateTimeUtil.GetAjustedDatesRangeOnDayBegin(from, to, dayStartTime, out fromAjusted, out toAjusted);
-                ret.ReturnValue = sveSZSvhaF.GetRawEventLogViewWithDataRange(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, fromAjusted, toAjusted, dayStartTime, startIndex, count);
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _taskRepository.GetRawEventLogViewWithDataRange(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, fromAjusted, toAjusted, dayStartTime, startIndex, count);
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -228,12 +226,12 @@ namespace NCheck.Infastructure.Service {
                 Core.Util.DateTimeUtil.GetAjustedDatesRangeOnDayBegin(from, to, dayStartTime, out fromAjusted, out toAjusted);
                 // The count is taken over the same adjusted range and filters as
                 // GetRawEventLogViewRange, so the two stay consistent for paging.
-                ret.ReturnValue = sveSZSvhaF.GetRawEventLogViewRangeCount(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, fromAjusted, toAjusted, dayStartTime);
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _taskRepository.GetRawEventLogViewRangeCount(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, fromAjusted, toAjusted, dayStartTime);
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -247,7 +245,7 @@ namespace NCheck.Infastructure.Service {
                 bool onlyActivityInSnappedIn = false;
                 // -1 and an empty string are passed as the other lookup keys; only the first
                 // matching setting is read.
-                System.Collections.Generic.IList<DbSetting> settings = ccLSIaA9Qc.GetSettingByKeys(Convert.ToInt64(customerId), -1L, string.Empty, SettingsEnum.AlarmsOnlySnappedIn.ToString());
+                System.Collections.Generic.IList<DbSetting> settings = _settingsRepository.GetSettingByKeys(Convert.ToInt64(customerId), -1L, string.Empty, SettingsEnum.AlarmsOnlySnappedIn.ToString());
                 if(settings != null && settings.Count > 0) { 
                     bool.TryParse(settings[0].SettingsValue, out onlyActivityInSnappedIn);
                 }
@@ -257,13 +255,13 @@ namespace NCheck.Infastructure.Service {
                 // returns Failure.
                 System.Collections.Generic.List<long> parsedUserGroupIds = userGroupIds.Split(',').ToArray().Select(long.Parse).ToList();
                 // The fixed true argument is passed on to the repository unchanged.
-                ret.ReturnValue = bSBSk2nTwD.GetAttachedUsersByEventLogUpdates
+                ret.ReturnValue = _userGroupRepository.GetAttachedUsersByEventLogUpdates
                     (parsedUserGroupIds, updatedAfter, startIndex, count, sortPorperty, isDescending, loadImage, true, onlyActivityInSnappedIn);
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -291,13 +289,13 @@ namespace NCheck.Infastructure.Service {
                 DateTime fromAdjusted;
                 Core.Util.DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out fromAdjusted, out toAdjusted);
                 System.Collections.Generic.IList<TaskInstanceCalenderDayView> tivs =
-                    sveSZSvhaF.GetTaskInstancesRangeForPeriodByUser(lCustomerId, Convert.ToInt64(taskId), lUserId, lUserGroupId, fromAdjusted, toAdjusted, dayStartTime);
+                    _taskRepository.GetTaskInstancesRangeForPeriodByUser(lCustomerId, Convert.ToInt64(taskId), lUserId, lUserGroupId, fromAdjusted, toAdjusted, dayStartTime);
                 ret.ReturnValue = tivs;
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -312,13 +310,13 @@ namespace NCheck.Infastructure.Service {
                 DateTime startAdjusted;
                 Core.Util.DateTimeUtil.GetAjustedDatesRangeOnDayBegin(start, end, dayStartTime, out startAdjusted, out endAdjusted);
                 System.Collections.Generic.IList<TaskInstanceCalenderDayView> tivs =
-                    sveSZSvhaF.GetTaskInstancesRangeForPeriod(lCustomerId, Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), getOnlyErrors, startAdjusted, endAdjusted, dayStartTime);
+                    _taskRepository.GetTaskInstancesRangeForPeriod(lCustomerId, Convert.ToInt64(taskId), Convert.ToInt64(userId), Convert.ToInt64(userGroupId), getOnlyErrors, startAdjusted, endAdjusted, dayStartTime);
                 ret.ReturnValue = tivs;
-                ret.Code = ReturnCode.Success;
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -330,13 +328,13 @@ namespace NCheck.Infastructure.Service {
                 long taskIdL = Convert.ToInt64(taskId);
                 // Code stays at its default when AttachEvents returns false, so callers should not
                 // treat a non-Failure code as success.
-                if (sveSZSvhaF.AttachEvents(taskIdL, eventIds)) {
-                    ret.Code = ReturnCode.Success;
+                if (_taskRepository.AttachEvents(taskIdL, eventIds)) {
+                    ret.Code = ReturnCode.Ok;
                 }
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -348,13 +346,13 @@ namespace NCheck.Infastructure.Service {
                 long taskIdL = Convert.ToInt64(taskId);
                 // As with attaching, a false result from DetachEvents leaves the default code
                 // rather than Failure.
-                if (sveSZSvhaF.DetachEvents(taskIdL, eventIds)) {
-                    ret.Code = ReturnCode.Success;
+                if (_taskRepository.DetachEvents(taskIdL, eventIds)) {
+                    ret.Code = ReturnCode.Ok;
                 }
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -364,12 +362,12 @@ namespace NCheck.Infastructure.Service {
             NCheckServiceReturnValue<System.Collections.Generic.IList<Event>> ret = new NCheckServiceReturnValue<System.Collections.Generic.IList<Event>>();
             try {
                 long taskIdL = Convert.ToInt64(taskId);
-                ret.ReturnValue = sveSZSvhaF.GetAttachedEvents(taskIdL);
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _taskRepository.GetAttachedEvents(taskIdL);
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -381,12 +379,12 @@ namespace NCheck.Infastructure.Service {
                 long taskIdL = Convert.ToInt64(taskId);
                 // Calls the same GetAttachedEvents as GetAttachedEventsToTask, so both methods
                 // return the full attached list.
-                ret.ReturnValue = sveSZSvhaF.GetAttachedEvents(taskIdL);
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _taskRepository.GetAttachedEvents(taskIdL);
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -397,13 +395,13 @@ namespace NCheck.Infastructure.Service {
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try {
                 long taskIdL = Convert.ToInt64(taskId);
-                if (sveSZSvhaF.AttachUserGroups(taskIdL, userGroupIds)) {
-                    ret.Code = ReturnCode.Success;
+                if (_taskRepository.AttachUserGroups(taskIdL, userGroupIds)) {
+                    ret.Code = ReturnCode.Ok;
                 }
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -414,13 +412,13 @@ namespace NCheck.Infastructure.Service {
             NCheckServiceReturnValue ret = new NCheckServiceReturnValue();
             try {
                 long taskIdL = Convert.ToInt64(taskId);
-                if (sveSZSvhaF.DetachUserGroups(taskIdL, userGroupIds)) {
-                    ret.Code = ReturnCode.Success;
+                if (_taskRepository.DetachUserGroups(taskIdL, userGroupIds)) {
+                    ret.Code = ReturnCode.Ok;
                 }
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }
@@ -431,12 +429,12 @@ namespace NCheck.Infastructure.Service {
             NCheckServiceReturnValue<System.Collections.Generic.IList<UserGroup>> ret = new NCheckServiceReturnValue<System.Collections.Generic.IList<UserGroup>>();
             try {
                 long taskIdL = Convert.ToInt64(taskId);
-                ret.ReturnValue = sveSZSvhaF.GetAttachedUserGroups(taskIdL);
-                ret.Code = ReturnCode.Success;
+                ret.ReturnValue = _taskRepository.GetAttachedUserGroups(taskIdL);
+                ret.Code = ReturnCode.Ok;
             } catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.NCheckService).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
-                NLogger.GetLogger(ModuleName.NCheckService).LogException(ex);
-                ret.Code = ReturnCode.Failure;
+                NLogger.GetLogger(ModuleName.Service).LogError(MethodBase.GetCurrentMethod().Name + ": Error");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                ret.Code = ReturnCode.OperationFailed;
             }
             return ret;
         }

@@ -18,11 +18,9 @@ using System.Configuration;
 using log4net;
 using log4net.Appender;
 using log4net.Repository.Hierarchy;
-using Module.Utility.Service;
 using Neurotec.Biometrics;
 using Neurotec.Biometrics.Client;
 using Neurotec.Images;
-using SessionHandler = Module.Utility.Util.SessionHandler;
 
 namespace NCheck.Infastructure.Service
 {
@@ -57,8 +55,7 @@ namespace NCheck.Infastructure.Service
             if (CheckIfSqlConnectionStringPresent())
             {
                 NLogger.GetLogger().LogInfoMessage("Connection with SQL");
-                var container = new Container(c => c.AddRegistry<SQLRegistry>());
-                try { ServicesBoot(container); }
+                try { SessionHandler.Init(ConfigurationManager.ConnectionStrings["NCheck.Connection"].ToString()); ConfigureSqlLiteRepository(ConfigurationManager.ConnectionStrings["NCheck.Connection"].ToString()); ServicesBoot(_Container); }
                 catch (Exception ex)
                 {
                     NLogger.GetLogger().LogError("Services aren't initialized correctly");
@@ -69,8 +66,7 @@ namespace NCheck.Infastructure.Service
             else
             {
                 NLogger.GetLogger().LogInfoMessage("Connection with mock repo");
-                Container container = new Container(c => c.AddRegistry<MockRegistry>());
-                try { ServicesBoot(container); }
+                try { ConfigureSqlLiteRepository(ConfigurationManager.ConnectionStrings["NCheckMock.Connection"]?.ToString()); ServicesBoot(_Container); }
                 catch (Exception ex)
                 {
                     NLogger.GetLogger().LogError("Services aren't initialized correctly");
@@ -195,8 +191,7 @@ namespace NCheck.Infastructure.Service
         {
             SessionHandler.Init(connectionString);
             offline = isOfflneMode;
-            Container container = new Container(c => c.AddRegistry<SQLRegistry>());
-            try { ServicesBoot(container); }
+            try { ConfigureSqlLiteRepository(connectionString); ServicesBoot(_Container); }
             catch (Exception ex)
             {
                 NLogger.GetLogger().LogError("Services aren't initialized correctly");
@@ -275,7 +270,7 @@ namespace NCheck.Infastructure.Service
 
         ~LocalAdministratorService()
         {
-            SessionHandler.CointaineDown();
+            SessionHandler.Stop();
         }
 
         private void setParameters(NBiometricClient biometricClient)
@@ -283,7 +278,7 @@ namespace NCheck.Infastructure.Service
             biometricClient.FacesConfidenceThreshold = 50;
             biometricClient.FacesMinimalInterOcularDistance = 70;
 
-            var settingsQualityThreshold = _settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.MatchingFacesQualityThreshold.ToString());
+            var settingsQualityThreshold = _settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.FACETHRESHOULD.ToString());
 
             if (settingsQualityThreshold != null && settingsQualityThreshold.Count > 0 && settingsQualityThreshold.First() != null)
             {
@@ -294,7 +289,7 @@ namespace NCheck.Infastructure.Service
                 biometricClient.FacesQualityThreshold = 40;
             }
 
-			var settingsConfidenceThreshold = _settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.MatchingFacesConfidenceThreshold.ToString());
+			var settingsConfidenceThreshold = _settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.FACECONFIDENCE.ToString());
 
 			if (settingsConfidenceThreshold != null && settingsConfidenceThreshold.Count > 0 && settingsConfidenceThreshold.First() != null)
 			{
@@ -343,8 +338,8 @@ namespace NCheck.Infastructure.Service
 		                image = null;
 						NLogger.GetLogger().LogError("Exception While NImage.FromMemory. A broken image is saved in DB/Templatelist\nOld template can't be removed!");
 						NLogger.GetLogger().LogException(e);
-						result.Status = BiometricUpdateResultStatus.BrokenImage;
-		                result.Reason = BiometricUpdateResultReason.BrokenImageInDB;
+						result.Status = BiometricUpdateResultStatus.ExtractionFailed;
+		                result.Reason = BiometricUpdateResultReason.InvalidImage;
 	                }
 
                     if (image != null)
@@ -394,20 +389,20 @@ namespace NCheck.Infastructure.Service
                                                     record.IdentificationValue = b;
                                                     if (_userRepository.UpdateIdentificationRecord(record))
                                                     {
-                                                        var returnValue = ReloadTemplateList(new List<long> { Convert.ToInt64(userId) });
+                                                        var returnValue = QuerySomeIdentificationRecords(new List<long> { Convert.ToInt64(userId) });
 
-                                                        if (returnValue.Code == ReturnCode.OK)
+                                                        if (returnValue.Code == ReturnCode.Ok)
                                                         {
-                                                            result.Status = BiometricUpdateResultStatus.BiometricUpdated;
+                                                            result.Status = BiometricUpdateResultStatus.Success;
                                                         }
                                                         else
                                                         {
-                                                            result.Status = BiometricUpdateResultStatus.Failed;
+                                                            result.Status = BiometricUpdateResultStatus.UpdateFailed;
                                                         }
                                                     }
                                                     else
                                                     {
-                                                        result.Status = BiometricUpdateResultStatus.Failed;
+                                                        result.Status = BiometricUpdateResultStatus.UpdateFailed;
                                                     }
                                                 }
                                             }
@@ -415,14 +410,14 @@ namespace NCheck.Infastructure.Service
                                     }
                                     else
                                     {
-                                        result.Status = BiometricUpdateResultStatus.BrokenImage;
+                                        result.Status = BiometricUpdateResultStatus.ExtractionFailed;
                                         if (status == NBiometricStatus.QualityCheckFailed)
                                         {
-                                            result.Reason = BiometricUpdateResultReason.LowQuality;
+                                            result.Reason = BiometricUpdateResultReason.LowQualityImage;
                                         }
                                         else
                                         {
-                                            result.Reason = BiometricUpdateResultReason.NoFaceFoundInImage;
+                                            result.Reason = BiometricUpdateResultReason.FaceNotFound;
                                         }
 
                                     }
@@ -433,15 +428,15 @@ namespace NCheck.Infastructure.Service
                 }
                 else
                 {
-                    DeleteBiometric(userId);
-                    var returnValue = ReloadTemplateList(new List<long> { Convert.ToInt64(userId) });
-                    if (returnValue.Code == ReturnCode.OK)
+                    RemoveIdentificationRecord(userId);
+                    var returnValue = QuerySomeIdentificationRecords(new List<long> { Convert.ToInt64(userId) });
+                    if (returnValue.Code == ReturnCode.Ok)
                     {
-                        result.Status = BiometricUpdateResultStatus.BiometricDeleted;
+                        result.Status = BiometricUpdateResultStatus.RefreshSuccess;
                     }
                     else
                     {
-                        result.Status = BiometricUpdateResultStatus.Failed;
+                        result.Status = BiometricUpdateResultStatus.UpdateFailed;
                     }
 
                 }
@@ -450,7 +445,7 @@ namespace NCheck.Infastructure.Service
             {
                 NLogger.GetLogger().LogError("Exception While NImage.FromMemory. A broken image is saved in DB/Templatelist\nOld template can't be removed!");
                 NLogger.GetLogger().LogException(e);
-                result.Status = BiometricUpdateResultStatus.Exception;
+                result.Status = BiometricUpdateResultStatus.SystemError;
             }
 
             return result;
@@ -503,14 +498,14 @@ namespace NCheck.Infastructure.Service
                     var existCustomer = _customerRepository.GetCustomer(idAdd);
                     if (existCustomer != null && _customerRepository.UpdateCustomer(entity))
                     {
-                        res.Code = ReturnCode.OK;
+                        res.Code = ReturnCode.Ok;
                     }
                 }
                 else
                 {
                     if (_customerRepository.AddCustomer(entity, out idAdd))
                     {
-                        res.Code = ReturnCode.OK;
+                        res.Code = ReturnCode.Ok;
                     }
                 }
 
@@ -536,7 +531,7 @@ namespace NCheck.Infastructure.Service
 
                 if (_customerRepository.RemoveCustomer(deleteId))
                 {
-                    res.Code = ReturnCode.OK;
+                    res.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception e)
@@ -557,7 +552,7 @@ namespace NCheck.Infastructure.Service
             {
                 var requestedId = Convert.ToInt64(id);
                 res.ReturnValue = _customerRepository.GetCustomer(requestedId);
-                res.Code = ReturnCode.OK;
+                res.Code = ReturnCode.Ok;
             }
             catch (Exception e)
             {

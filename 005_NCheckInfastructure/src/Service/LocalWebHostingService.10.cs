@@ -84,7 +84,7 @@ namespace NCheck.Infastructure.Service
             StringBuilder sw = new StringBuilder();
             try
             {
-                IList<IdentificationRecord> c1 = this.userRepository.GetIdentificationRecords(Convert.ToInt64(e), IdentificationType.Enrolled, true);
+                IList<IdentificationRecord> c1 = this.userRepository.GetIdentificationRecords(Convert.ToInt64(e), IdentificationType.NotDefined, true);
 
                 XmlElement totalRecords = a.CreateElement("TotalRecords");
                 totalRecords.InnerText = c1.Count.ToString(CultureInfo.CurrentCulture);
@@ -123,8 +123,8 @@ namespace NCheck.Infastructure.Service
             catch (Exception ex1)
             {
                 error.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.Web).LogError("Error fetching user enrolled modalities.");
-                NLogger.GetLogger(ModuleName.Web).LogException(ex1);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error fetching user enrolled modalities.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex1);
             }
 
             using (var stringWriter = new StringWriter())
@@ -235,7 +235,7 @@ namespace NCheck.Infastructure.Service
                             {
                                 TaskWithGroups dashboardTask = this.customerRepository.GetAttachedTasks(u.CustomerId).First();
                                 UserGroup nonAdminUserGroup = this.taskRepository.GetAllAttachedNonAdminUserGroups(dashboardTask.TaskId).First();
-                                UserGroupWithTasks guardUserGroup = this.userGroupRepository.GetUserGroupByRole(UserGroupRole.Guard);
+                                UserGroupWithTasks guardUserGroup = this.userGroupRepository.GetUserGroupByRole(UserGroupRole.Common);
                                 if (this.userGroupRepository.AttachUsers(nonAdminUserGroup.UserGroupId, new long[] { gId }, false)
                                     && this.userGroupRepository.AttachUsers(guardUserGroup.UserGroupId, new long[] { gId }, false))
                                 {
@@ -323,7 +323,7 @@ namespace NCheck.Infastructure.Service
                     result.Attributes.Append(returnCodeAttribute);
                     data.AppendChild(result);
                     result.InnerText = Resources.ErrorOccurred;
-                    NLogger.GetLogger(ModuleName.Web).LogError("Error in EditUser", ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError("Error in EditUser", ex);
                 }
             }
             catch (Exception ex1)
@@ -334,7 +334,7 @@ namespace NCheck.Infastructure.Service
                 result.Attributes.Append(returnCodeAttribute);
                 data.AppendChild(result);
                 result.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.Web).LogError("Error in saving Edit User data", ex1);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error in saving Edit User data", ex1);
             }
 
             using (var stringWriter = new StringWriter())
@@ -395,7 +395,7 @@ namespace NCheck.Infastructure.Service
 
                 foreach (var item in imageRecords)
                 {
-                    if (item.IdType == IdentificationType.Enrolled || item.IdType == IdentificationType.Fingerprint)
+                    if (item.IdType == IdentificationType.NotDefined || item.IdType == IdentificationType.Fp)
                     {
                         List<IdentificationTypeValuePair> bioData = new List<IdentificationTypeValuePair>();
                         IdentificationTypeValuePair pair = new IdentificationTypeValuePair()
@@ -418,7 +418,7 @@ namespace NCheck.Infastructure.Service
                 }
 
                 NCheckServiceReturnValue value = this.GetAdminProxy().AttachIdentificationRecordsToUser(userId.ToString(), imageRecords.Except(notAttachedImageRecords).ToList());
-                bool isAttached = value.Code == ReturnCode.Ok || value.Code == ReturnCode.AttachModalityNoUserFound;
+                bool isAttached = value.Code == ReturnCode.Ok || value.Code == ReturnCode.UserNotFound;
 
                 if (notAttachedImageRecords.Count > 0)
                 {

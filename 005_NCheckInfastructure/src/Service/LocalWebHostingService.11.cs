@@ -78,7 +78,7 @@ namespace NCheck.Infastructure.Service
                         {
                             // The id is logged before removal, so the log shows the attempt even
                             // if RemoveUser fails or throws.
-                            NLogger.GetLogger(ModuleName.SERVICE_LOGGER)
+                            NLogger.GetLogger(ModuleName.Service)
                                 .LogInfoMessage(NCheckConstants.USER_ID_LABEL + user_id_num);
 
                             if (jvHJSpLsSv.RemoveUser(user_id_num))
@@ -128,7 +128,7 @@ namespace NCheck.Infastructure.Service
                 error.Attributes.Append(att);
                 resultsElement.AppendChild(error);
                 error.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.SERVICE_LOGGER).LogError(NCheckConstants.GENERIC_ERROR_MESSAGE, ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckConstants.GENERIC_ERROR_MESSAGE, ex);
             }
 
             // Whatever path ran, exactly one Results document is serialized here, so each request
@@ -251,7 +251,7 @@ namespace NCheck.Infastructure.Service
                     error.Attributes.Append(att);
                     resultsElement.AppendChild(error);
                     error.InnerText = Resources.ErrorOccurred;
-                    NLogger.GetLogger(ModuleName.SERVICE_LOGGER).LogError(NCheckConstants.ASSIGN_NEW_TEMPLATE_ERROR_MESSAGE, ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError(NCheckConstants.ASSIGN_NEW_TEMPLATE_ERROR_MESSAGE, ex);
                 }
             }
             catch (Exception ex)
@@ -262,7 +262,7 @@ namespace NCheck.Infastructure.Service
                 error.Attributes.Append(att);
                 resultsElement.AppendChild(error);
                 error.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.SERVICE_LOGGER).LogError(NCheckConstants.GENERIC_ERROR_MESSAGE, ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckConstants.GENERIC_ERROR_MESSAGE, ex);
             }
 
             using (var sw = new StringWriter())
@@ -372,7 +372,7 @@ namespace NCheck.Infastructure.Service
                     error.Attributes.Append(att);
                     resultsElement.AppendChild(error);
                     error.InnerText = Resources.ErrorOccurred;
-                    NLogger.GetLogger(ModuleName.SERVICE_LOGGER).LogError(NCheckConstants.ASSIGN_PHOTO_REC_ERROR_MESSAGE, ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError(NCheckConstants.ASSIGN_PHOTO_REC_ERROR_MESSAGE, ex);
                 }
             }
             catch (Exception ex)
@@ -383,7 +383,7 @@ namespace NCheck.Infastructure.Service
                 error.Attributes.Append(att);
                 resultsElement.AppendChild(error);
                 error.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.SERVICE_LOGGER).LogError(NCheckConstants.GENERIC_ERROR_MESSAGE, ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckConstants.GENERIC_ERROR_MESSAGE, ex);
             }
 
             using (var sw = new StringWriter())
@@ -499,7 +499,7 @@ namespace NCheck.Infastructure.Service
                     error.Attributes.Append(att);
                     resultsElement.AppendChild(error);
                     error.InnerText = Resources.ErrorOccurred;
-                    NLogger.GetLogger(ModuleName.SERVICE_LOGGER).LogError(NCheckConstants.DETACH_FACES_ERROR_MESSAGE, ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError(NCheckConstants.DETACH_FACES_ERROR_MESSAGE, ex);
                 }
             }
             catch (Exception ex)
@@ -510,7 +510,7 @@ namespace NCheck.Infastructure.Service
                 error.Attributes.Append(att);
                 resultsElement.AppendChild(error);
                 error.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.SERVICE_LOGGER).LogError(NCheckConstants.GENERIC_ERROR_MESSAGE, ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(NCheckConstants.GENERIC_ERROR_MESSAGE, ex);
             }
 
             using (var sw = new StringWriter())

@@ -106,7 +106,7 @@ namespace NCheck.Infastructure.Service
                 res.AppendChild(node);
                 node.InnerText = Resources.ErrorOccurred;
 
-                NLogger.GetLogger(ModuleName.Web).LogError("Error occured while setting user's availability status.", err);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error occured while setting user's availability status.", err);
             }
 
             using (StringWriter sw = new StringWriter())
@@ -156,7 +156,7 @@ namespace NCheck.Infastructure.Service
 
                     var ret = service.UploadUserList(input);
 
-                    if (ret != null && ret.Code == ReturnCode.OK && ret.ReturnValue != null)
+                    if (ret != null && ret.Code == ReturnCode.Ok && ret.ReturnValue != null)
                     {
                         userCnt = ret.ReturnValue.AddedUsers;
                         skipCnt = ret.ReturnValue.SkippedUsers;
@@ -185,7 +185,7 @@ namespace NCheck.Infastructure.Service
                     res.AppendChild(node);
                     node.InnerText = Resources.ErrorOccurred;
 
-                    NLogger.GetLogger(ModuleName.Web).LogError("Error occured while setting user's availability status.", err);
+                    NLogger.GetLogger(ModuleName.Service).LogError("Error occured while setting user's availability status.", err);
                 }
             }
             catch (Exception ex)
@@ -197,7 +197,7 @@ namespace NCheck.Infastructure.Service
                 res.AppendChild(node);
                 node.InnerText = Resources.ErrorOccurred;
 
-                NLogger.GetLogger(ModuleName.Web).LogError("Error occured while uploading user list.", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error occured while uploading user list.", ex);
             }
 
             using (StringWriter sw = new StringWriter())

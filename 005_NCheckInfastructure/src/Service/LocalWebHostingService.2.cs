@@ -227,8 +227,8 @@ namespace NCheck.Infastructure.Service
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogError(" ==> LocalWebHostService >> MainPages");
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogError(" ==> LocalWebHostService >> MainPages");
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 				// On any failure the caller gets a null stream instead of an exception. The error
 				// is only visible in the log.
 				return null;
@@ -265,7 +265,7 @@ namespace NCheck.Infastructure.Service
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 			}
 		}
 
@@ -285,8 +285,8 @@ namespace NCheck.Infastructure.Service
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogError("==> LocalWebHostService >> Images ");
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogError("==> LocalWebHostService >> Images ");
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 				return null;
 			}
 
@@ -305,8 +305,8 @@ namespace NCheck.Infastructure.Service
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogError("==> LocalWebHostService >> Images ");
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogError("==> LocalWebHostService >> Images ");
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 				return null;
 			}
 		}
@@ -320,8 +320,8 @@ namespace NCheck.Infastructure.Service
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogError("==> LocalWebHostService >> Images ");
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogError("==> LocalWebHostService >> Images ");
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 				return null;
 			}
 		}
@@ -339,8 +339,8 @@ namespace NCheck.Infastructure.Service
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogError("==> LocalWebHostService >> Images ");
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogError("==> LocalWebHostService >> Images ");
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 				return null;
 			}
 		}
@@ -482,8 +482,8 @@ namespace NCheck.Infastructure.Service
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogError("==> LocalWebHostService >> Images ");
-				NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogError("==> LocalWebHostService >> Images ");
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 				return null;
 			}
 		}

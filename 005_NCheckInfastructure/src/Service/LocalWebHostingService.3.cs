@@ -47,7 +47,7 @@ namespace NCheck.Infastructure.Service
                     var identifier = values["Identifier"];
                     CheckIdentifier(identifier);
 
-                    var group = ChKJlaF4X5.GetUserGroupByRole(UserGroupRole.TouchlessVerify);
+                    var group = ChKJlaF4X5.GetUserGroupByRole(UserGroupRole.Common);
                     var hasVerificationRights = false;
                     var attachedSetting = VTaJ7RHyFV.GetSettingByKeys(1, -1, String.Empty,
                         SettingsEnum.AttachVerifyRights.ToString());
@@ -74,8 +74,8 @@ namespace NCheck.Infastructure.Service
                 catch (Exception faultEx)
                 {
                     xmlStatus.InnerText = Resources.ErrorOccurred;
-                    NLogger.GetLogger(ModuleName.NCheck).LogError(Constants.LogErrorTitle);
-                    NLogger.GetLogger(ModuleName.NCheck).LogException(faultEx);
+                    NLogger.GetLogger(ModuleName.Service).LogError(Constants.LogErrorTitle);
+                    NLogger.GetLogger(ModuleName.Service).LogException(faultEx);
                 }
                 using (var stringWriter = new StringWriter())
                 {
@@ -103,8 +103,8 @@ namespace NCheck.Infastructure.Service
                 xmlRootElement.AppendChild(xmlStatus);
 
                 xmlStatus.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Constants.LogErrorTitle);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(faultEx);
+                NLogger.GetLogger(ModuleName.Service).LogError(Constants.LogErrorTitle);
+                NLogger.GetLogger(ModuleName.Service).LogException(faultEx);
             }
             using (var stringWriter = new StringWriter())
             {
@@ -155,7 +155,7 @@ namespace NCheck.Infastructure.Service
                 var userGroups = lJ1JawBVjD.GetAttachedUserGroups(odEYGIW5qB).ToList();
                 if (userGroups.Count > 0)
                 {
-                    var groupFilter = userGroups.Where(usergroup => usergroup.Role == UserGroupRole.TouchlessVerify).ToList();
+                    var groupFilter = userGroups.Where(usergroup => usergroup.Role == UserGroupRole.Common).ToList();
                     if (groupFilter.Count == 0)
                     {
                         return null;
@@ -189,8 +189,8 @@ namespace NCheck.Infastructure.Service
                 xmlRootElement.AppendChild(xmlStatus);
 
                 xmlStatus.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Constants.LogErrorTitle);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(faultEx);
+                NLogger.GetLogger(ModuleName.Service).LogError(Constants.LogErrorTitle);
+                NLogger.GetLogger(ModuleName.Service).LogException(faultEx);
             }
             using (var stringWriter = new StringWriter())
             {
@@ -270,8 +270,8 @@ namespace NCheck.Infastructure.Service
                     xmlRootElement.AppendChild(xmlStatusErr);
 
                     xmlStatusErr.InnerText = Resources.ErrorOccurred;
-                    NLogger.GetLogger(ModuleName.NCheck).LogError(Constants.LogErrorTitle);
-                    NLogger.GetLogger(ModuleName.NCheck).LogException(faultEx);
+                    NLogger.GetLogger(ModuleName.Service).LogError(Constants.LogErrorTitle);
+                    NLogger.GetLogger(ModuleName.Service).LogException(faultEx);
                 }
             }
             catch (Exception Ex)
@@ -283,8 +283,8 @@ namespace NCheck.Infastructure.Service
                 xmlRootElement.AppendChild(xmlStatus);
                 xmlStatus.InnerText = "error occured no record found for this date.";
 
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Constants.LogErrorTitle);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(Ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Constants.LogErrorTitle);
+                NLogger.GetLogger(ModuleName.Service).LogException(Ex);
             }
             using (StringWriter stringWriter = new StringWriter())
             {
@@ -424,8 +424,8 @@ namespace NCheck.Infastructure.Service
                         xmlRootElement.AppendChild(xmlStatusErr);
 
                         xmlStatusErr.InnerText = Resources.ErrorOccurred;
-                        NLogger.GetLogger(ModuleName.NCheck).LogError(Constants.LogErrorTitle);
-                        NLogger.GetLogger(ModuleName.NCheck).LogException(faultEx);
+                        NLogger.GetLogger(ModuleName.Service).LogError(Constants.LogErrorTitle);
+                        NLogger.GetLogger(ModuleName.Service).LogException(faultEx);
                     }
                 }
             }
@@ -439,8 +439,8 @@ namespace NCheck.Infastructure.Service
 
                 xmlStatus.InnerText = "The System could not find the details for specified user.";
 
-                NLogger.GetLogger(ModuleName.NCheck).LogError(Constants.LogErrorTitle);
-                NLogger.GetLogger(ModuleName.NCheck).LogException(faultEx);
+                NLogger.GetLogger(ModuleName.Service).LogError(Constants.LogErrorTitle);
+                NLogger.GetLogger(ModuleName.Service).LogException(faultEx);
             }
             using (StringWriter stringWriter = new StringWriter())
             {

@@ -206,17 +206,17 @@ namespace NCheck.Infastructure.Service
       {
         case Core.Model.TaskInstanceStatus.Valid:
           return Module.Utility.Resources.Resources.Valid;
-        case Core.Model.TaskInstanceStatus.FirstTaskIsMissing:
+        case Core.Model.TaskInstanceStatus.DoesNotStartFromFirst:
           return Module.Utility.Resources.Resources.DoesNotStartFromFirst;
-        case Core.Model.TaskInstanceStatus.SequenceTimedOut:
+        case Core.Model.TaskInstanceStatus.SequenceNotFollowed:
           return Module.Utility.Resources.Resources.Error;
-        case Core.Model.TaskInstanceStatus.NoteOfSecuritySystemStatus:
+        case Core.Model.TaskInstanceStatus.SameEventRepeat:
           return Module.Utility.Resources.Resources.Error;
-        case Core.Model.TaskInstanceStatus.LastTaskIsMissing:
+        case Core.Model.TaskInstanceStatus.SequenceNotFinished:
           return Module.Utility.Resources.Resources.SequenceNotFinished;
         case Core.Model.TaskInstanceStatus.Deleted:
           return Module.Utility.Resources.Resources.Deleted;
-        case Core.Model.TaskInstanceStatus.IsSynchronized:
+        case Core.Model.TaskInstanceStatus.CheckedIn:
           return Module.Utility.Resources.Resources.CheckIn;
         default:
           return string.Empty;

@@ -71,7 +71,7 @@ namespace NCheck.Infastructure.Service
                             }
                             long number;
                             var facilityClosed = false;
-                            eventLog.LogType = EventLogType.MobileApp;
+                            eventLog.LogType = EventLogType.Self;
                             var evt = false;
 
                             if (XPAYzuGpg1.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
@@ -121,7 +121,7 @@ namespace NCheck.Infastructure.Service
                             }
                             var facilityClosed = false;
                             long number;
-                            eventLog.LogType = EventLogType.MobileApp;
+                            eventLog.LogType = EventLogType.Self;
                             var evt = false;
 
                             if (XPAYzuGpg1.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
@@ -175,7 +175,7 @@ namespace NCheck.Infastructure.Service
                     resultElement.Attributes.Append(attr1);
                     qaNode.AppendChild(resultElement);
                     resultElement.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
-                    NLogger.GetLogger(ModuleName.Web).LogError("SaveNewEventData : MobileApp-1 ", e);
+                    NLogger.GetLogger(ModuleName.Service).LogError("SaveNewEventData : MobileApp-1 ", e);
                 }
             }
             catch (Exception e)
@@ -186,7 +186,7 @@ namespace NCheck.Infastructure.Service
                 resultElement.Attributes.Append(attr1);
                 qaNode.AppendChild(resultElement);
                 resultElement.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.Web).LogError("SaveEventData : MobileApp-3 ", e);
+                NLogger.GetLogger(ModuleName.Service).LogError("SaveEventData : MobileApp-3 ", e);
             }
 
             using (var sw = new StringWriter())
@@ -258,7 +258,7 @@ namespace NCheck.Infastructure.Service
                             eventLog.TaskId = Int64.Parse(taskId);
                             long number;
                             var facilityClosed = false;
-                            eventLog.LogType = EventLogType.MobileApp;
+                            eventLog.LogType = EventLogType.Self;
                             var evt = false;
 
                             if (XPAYzuGpg1.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
@@ -312,7 +312,7 @@ namespace NCheck.Infastructure.Service
                     resultElement.Attributes.Append(attr1);
                     qaNode.AppendChild(resultElement);
                     resultElement.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
-                    NLogger.GetLogger(ModuleName.Web).LogError("SaveNewEventData : MobileApp-1 ", e);
+                    NLogger.GetLogger(ModuleName.Service).LogError("SaveNewEventData : MobileApp-1 ", e);
                 }
             }
             catch (Exception e)
@@ -323,7 +323,7 @@ namespace NCheck.Infastructure.Service
                 resultElement.Attributes.Append(attr1);
                 qaNode.AppendChild(resultElement);
                 resultElement.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.Web).LogError("SaveEventData : MobileApp-3 ", e);
+                NLogger.GetLogger(ModuleName.Service).LogError("SaveEventData : MobileApp-3 ", e);
             }
 
             using (var sw = new StringWriter())

@@ -105,15 +105,15 @@ namespace NCheck.Infastructure.Service
                         // Only the last branch sets a custom time.
                         if (inFixOption == "true")
                         {
-                            options.InFixOption = EventFixOption.NONE;
+                            options.InFixOption = EventFixOption.Ignore;
                         }
                         else if (inFixOption == "custom")
                         {
-                            options.InFixOption = EventFixOption.CUSTOM;
+                            options.InFixOption = EventFixOption.Custom;
                         }
                         else
                         {
-                            options.InFixOption = EventFixOption.SHIFT_TIME;
+                            options.InFixOption = EventFixOption.ShiftStart;
                             // The time of day is put onto today's date and parsed with the current
                             // culture, so customInTime of "08:30" becomes today at 08:30. If
                             // customInTime is missing, the string ends in a space and parses as
@@ -123,24 +123,24 @@ namespace NCheck.Infastructure.Service
 
                         if (outFixOption == "true")
                         {
-                            options.OutFixOption = EventFixOption.NONE;
+                            options.OutFixOption = EventFixOption.Ignore;
                         }
                         else if (outFixOption == "custom")
                         {
                             // For the out side, "custom" maps to KEEP_REALTIME_NO_OVERTIME, not
                             // CUSTOM, so the in and out mappings are not symmetric.
-                            options.OutFixOption = EventFixOption.KEEP_REALTIME_NO_OVERTIME;
+                            options.OutFixOption = EventFixOption.Custom;
                         }
                         else
                         {
-                            options.OutFixOption = EventFixOption.SHIFT_TIME;
+                            options.OutFixOption = EventFixOption.ShiftEnd;
                             options.OutFixCustomDate = Convert.ToDateTime(DateTime.Now.ToString("yyyy-MM-dd") + " " + customOutTime);
                         }
 
                         // The first argument is always the string "1", whatever the caller sent.
                         NCheckServiceReturnValueBool result = GetOperationService().AutoFixEventLog(1.ToString(), options);
                         // A null result is treated the same as a non-success code.
-                        if (result != null && result.Code == ReturnCode.SUCCESS)
+                        if (result != null && result.Code == ReturnCode.Ok)
                         {
                             XmlElement status = xmlDoc.CreateElement(nameof(status));
                             XmlAttribute statusError = xmlDoc.CreateAttribute("error");
@@ -187,7 +187,7 @@ namespace NCheck.Infastructure.Service
                     root.AppendChild(status);
                     status.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
 
-                    NLogger.GetLogger(ModuleName.WEBSERVICE).LogError("AutoFix Webservice", ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError("AutoFix Webservice", ex);
                 }
             }
             catch (Exception ex)
@@ -199,7 +199,7 @@ namespace NCheck.Infastructure.Service
                 root.AppendChild(status);
                 status.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
 
-                NLogger.GetLogger(ModuleName.WEBSERVICE).LogError("AutoFix Webservice", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("AutoFix Webservice", ex);
             }
 
             // The document is serialized with indentation through a StringWriter. Its XML
@@ -265,7 +265,7 @@ namespace NCheck.Infastructure.Service
 
                         // The first argument is always the string "1", whatever the caller sent.
                         NCheckServiceReturnValueBool result = GetOperationService().ReEvaluateDay(1.ToString(), fromDate);
-                        if (result != null && result.Code == ReturnCode.SUCCESS)
+                        if (result != null && result.Code == ReturnCode.Ok)
                         {
                             XmlElement status = xmlDoc.CreateElement(nameof(status));
                             XmlAttribute statusError = xmlDoc.CreateAttribute("error");
@@ -309,7 +309,7 @@ namespace NCheck.Infastructure.Service
                     root.AppendChild(status);
                     status.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
 
-                    NLogger.GetLogger(ModuleName.WEBSERVICE).LogError("AutoFix Webservice", ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError("AutoFix Webservice", ex);
                 }
             }
             catch (Exception ex)
@@ -321,7 +321,7 @@ namespace NCheck.Infastructure.Service
                 root.AppendChild(status);
                 status.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
 
-                NLogger.GetLogger(ModuleName.WEBSERVICE).LogError("AutoFix Webservice", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("AutoFix Webservice", ex);
             }
 
             StringWriter stringWriter = new StringWriter();
@@ -494,7 +494,7 @@ namespace NCheck.Infastructure.Service
                 report.AppendChild(status);
                 status.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
 
-                NLogger.GetLogger(ModuleName.WEBSERVICE).LogError("MonthlySummaryReport Webservice", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("MonthlySummaryReport Webservice", ex);
             }
 
             StringWriter stringWriter = new StringWriter();

@@ -62,7 +62,7 @@ namespace NCheck.Infastructure.Service
                         Convert.ToInt32(endDateArr[1]), Convert.ToInt32(endDateArr[2]));
                 }
 
-                NLogger.GetLogger(ModuleName.WebService).LogInfoMessage(string.Format(Messages.SelectedDateFormat, inputDate, inputEndDate));
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format(Messages.SelectedDateFormat, inputDate, inputEndDate));
 
                 var portalURL = inputParameters[WebServiceParams.PortalURL];
                 this.AssignWebPageURL(portalURL);
@@ -119,7 +119,7 @@ namespace NCheck.Infastructure.Service
                 exceptionElement.Attributes.Append(exceptionAttribute);
                 rootElement.AppendChild(exceptionElement);
                 exceptionElement.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.WebService).LogError(Messages.ErrorHandling, ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Messages.ErrorHandling, ex);
             }
 
             using (StringWriter sw = new StringWriter())
@@ -259,7 +259,7 @@ namespace NCheck.Infastructure.Service
                 exceptionElement.Attributes.Append(exceptionAttribute);
                 rootElement.AppendChild(exceptionElement);
                 exceptionElement.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.WebService).LogError(Messages.ErrorHandling, ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Messages.ErrorHandling, ex);
             }
 
             using (StringWriter sw = new StringWriter())
@@ -319,7 +319,7 @@ namespace NCheck.Infastructure.Service
                 exceptionElement.Attributes.Append(exceptionAttribute);
                 rootElement.AppendChild(exceptionElement);
                 exceptionElement.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.WebService).LogError(Messages.LogOutWs, ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Messages.LogOutWs, ex);
             }
 
             using (StringWriter sw = new StringWriter())
@@ -384,10 +384,10 @@ namespace NCheck.Infastructure.Service
                 exceptionElement.Attributes.Append(exceptionAttribute);
                 rootElement.AppendChild(exceptionElement);
                 exceptionElement.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.WebService).LogError(Messages.PageError);
-                NLogger.GetLogger(ModuleName.WebService).LogException(ex);
-                NLogger.GetLogger(ModuleName.WebService).LogError(Messages.Design);
-                NLogger.GetLogger(ModuleName.WebService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Messages.PageError);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Messages.Design);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             using (StringWriter sw = new StringWriter())
@@ -472,10 +472,10 @@ namespace NCheck.Infastructure.Service
                 exceptionElement.Attributes.Append(exceptionAttribute);
                 rootElement.AppendChild(exceptionElement);
                 exceptionElement.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.WebService).LogError(Messages.PageError);
-                NLogger.GetLogger(ModuleName.WebService).LogException(ex);
-                NLogger.GetLogger(ModuleName.WebService).LogError(Messages.Design);
-                NLogger.GetLogger(ModuleName.WebService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Messages.PageError);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(Messages.Design);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             using (StringWriter sw = new StringWriter())

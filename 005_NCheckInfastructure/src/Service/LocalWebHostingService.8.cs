@@ -30,7 +30,7 @@ using System.ServiceModel.Syndication;
 using System.ServiceModel.Web;
 using System.ServiceModel;
 using System.Xml;
-using TaskStatus = NCheck.DataContracts.TaskStatus;
+using TaskStatus = Module.Utility.TaskStatus;
 using NLogger = Module.Utility.Util.NLogger;
 using MetaData = Module.Utility.Util.MetaData;
 
@@ -104,7 +104,7 @@ namespace NCheck.Infastructure.Service
             {
                 // The lookup must yield exactly one DayStartTime setting; none or several fall
                 // through to DateTime.MinValue.
-                var settingList = _settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.DayStartTime.ToString());
+                var settingList = _settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.STARTTIMEOFDAY.ToString());
 
                 // DateTime.Parse uses the current culture. A value it cannot read throws, and the
                 // catch below supplies the default.
@@ -321,11 +321,11 @@ namespace NCheck.Infastructure.Service
                             if (!taskColourStatusDictioney.Keys.Contains(taskDayDate.Date))
                             {
                                 if (dayTaskView.StatusList.Count > 0)
-                                    taskColourStatusDictioney.Add(taskDayDate.Date, (dayTaskView.StatusList[0] == TaskInstanceStatus.Pending) ? TaskStatus.Yellow : TaskStatus.Red);
+                                    taskColourStatusDictioney.Add(taskDayDate.Date, (dayTaskView.StatusList[0] == TaskInstanceStatus.NotValidated) ? TaskStatus.HasTask : TaskStatus.Error);
                             }
-                            else if (taskColourStatusDictioney[taskDayDate.Date] != TaskStatus.Red && dayTaskView.StatusList.Count > 0)
+                            else if (taskColourStatusDictioney[taskDayDate.Date] != TaskStatus.Error && dayTaskView.StatusList.Count > 0)
                             {
-                                taskColourStatusDictioney[taskDayDate.Date] = (dayTaskView.StatusList[0] == TaskInstanceStatus.Pending) ? TaskStatus.Yellow : TaskStatus.Red;
+                                taskColourStatusDictioney[taskDayDate.Date] = (dayTaskView.StatusList[0] == TaskInstanceStatus.NotValidated) ? TaskStatus.HasTask : TaskStatus.Error;
                             }
 
                         }

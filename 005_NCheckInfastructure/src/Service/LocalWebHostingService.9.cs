@@ -237,7 +237,7 @@ namespace NCheck.Infastructure.Service
             }
             catch ( Exception ex )
             {
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogError (EncryptedStrings.Get(84700), ex);
+                NLogger.GetLogger(ModuleName.Service).LogError (EncryptedStrings.Get(84700), ex);
             }
             // Null is only returned when writing fails; the failure is logged first.
             return null;
@@ -272,7 +272,7 @@ namespace NCheck.Infastructure.Service
             }
             catch ( Exception ex )
             {
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogError (EncryptedStrings.Get(84700), ex);
+                NLogger.GetLogger(ModuleName.Service).LogError (EncryptedStrings.Get(84700), ex);
             }
             return null;
         }
@@ -326,8 +326,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogError(EncryptedStrings.Get(84824));
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(EncryptedStrings.Get(84824));
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             return false;
         }
@@ -354,8 +354,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogError(EncryptedStrings.Get(84908));
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(EncryptedStrings.Get(84908));
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             return null;
         }
@@ -376,8 +376,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogError(EncryptedStrings.Get(84972));
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(EncryptedStrings.Get(84972));
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
         #endregion
@@ -458,8 +458,8 @@ namespace NCheck.Infastructure.Service
                 root.AppendChild(error);
 
                 error.InnerText = Resources.ErrorOccurred;                
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogError (EncryptedStrings.Get(80002));
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogException (ex);
+                NLogger.GetLogger(ModuleName.Service).LogError (EncryptedStrings.Get(80002));
+                NLogger.GetLogger(ModuleName.Service).LogException (ex);
             }
 
             using (StringWriter stringWriter = new StringWriter())
@@ -549,8 +549,8 @@ namespace NCheck.Infastructure.Service
             catch (Exception ex)
             {
                 result1.InnerText = Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogError (EncryptedStrings.Get(80002));
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogException (ex);
+                NLogger.GetLogger(ModuleName.Service).LogError (EncryptedStrings.Get(80002));
+                NLogger.GetLogger(ModuleName.Service).LogException (ex);
             }
 
             using (StringWriter stringWriter = new StringWriter())
@@ -628,8 +628,8 @@ namespace NCheck.Infastructure.Service
                 root.AppendChild(error);
 
                 error.InnerText = Resources.ErrorOccurred;                
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogError (EncryptedStrings.Get(85164));
-                NLogger.GetLogger(ModuleName.WCFHostingService).LogException (ex);
+                NLogger.GetLogger(ModuleName.Service).LogError (EncryptedStrings.Get(85164));
+                NLogger.GetLogger(ModuleName.Service).LogException (ex);
             }
 
             using (StringWriter stringWriter = new StringWriter())

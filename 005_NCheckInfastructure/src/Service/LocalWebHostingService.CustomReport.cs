@@ -53,7 +53,7 @@ namespace NCheck.Infastructure.Service
                 // Always takes the customer with id 1 and the first group returned for the Users
                 // role. First throws when the list is empty, and that exception is handled by the
                 // catch below.
-                var userGroups = this.GetUserGroupByRole(1L.ToString(), UserGroupRole.Users.ToString());
+                var userGroups = this.GetUserGroupByRole(1L.ToString(), UserGroupRole.Common.ToString());
                 
                 // The two -1 arguments and DateTime.MinValue are passed as they are; print and
                 // userId come from the caller.
@@ -241,8 +241,8 @@ namespace NCheck.Infastructure.Service
             catch (Exception ex)
             {
                 userElelemt.InnerText = Module.Utility.Resources.Resources.ErrorOccurred;
-                NLogger.GetLogger(ModuleName.SERVICE).LogError("GetUsersXMLReport");
-                NLogger.GetLogger(ModuleName.SERVICE).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("GetUsersXMLReport");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             // Runs after the try, so the document is written whether or not an error happened.
@@ -285,8 +285,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.SERVICE).LogError("GetUserswithPasswordDsiabled");
-                NLogger.GetLogger(ModuleName.SERVICE).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("GetUserswithPasswordDsiabled");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             return userIds;
         }
@@ -305,13 +305,13 @@ namespace NCheck.Infastructure.Service
             {
                 var userGroupId = userGroupIds.Split(',').Select(long.Parse).ToList();
                 response.ReturnValue = ChKJlaF4X5.GetAttachedUsersToUserGroupByFilter(userGroupId, filterField, value);
-                response.Code = ReturnCode.Success;
+                response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.SERVICE).LogError("GetAttachedUsersToUserGroupsByFilter");
-                NLogger.GetLogger(ModuleName.SERVICE).LogException(ex);
-                response.Code = ReturnCode.UnknownError;
+                NLogger.GetLogger(ModuleName.Service).LogError("GetAttachedUsersToUserGroupsByFilter");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                response.Code = ReturnCode.Error;
             }
 
             return response;

@@ -103,7 +103,7 @@ namespace NCheck.Infastructure.Service
                   x.For<ILog>().Add(Log.GetInstance(StringUtil.GetString(55149))));
 
 
-                NLogger.GetLogger(ModuleName.Infrastructure).LogInfoMessage(StringUtil.GetString(55438));
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(StringUtil.GetString(55438));
                 eventLogRepository = container.GetInstance<IEventLoggingRepository>();
                 settingsRepository = container.GetInstance<ISettingsRepository>();
                 taskRepository = container.GetInstance<ITaskRepository>();
@@ -143,8 +143,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Infrastructure).LogError(StringUtil.GetString(55490));
-                NLogger.GetLogger(ModuleName.Infrastructure).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(StringUtil.GetString(55490));
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 throw;
             }
         }
@@ -231,7 +231,7 @@ namespace NCheck.Infastructure.Service
         /// </summary>
         private bool ReadWCFConfiguration(out ExecutionMode executionMode, out string administratorServiceHostAddress, out int administratorServicePortNumber, out string DB_CONNECTION)
         {
-            executionMode = ExecutionMode.Offline;
+            executionMode = ExecutionMode.Standalone;
             administratorServiceHostAddress = string.Empty;
             administratorServicePortNumber = Int32.MinValue;
             DB_CONNECTION = string.Empty;
@@ -253,7 +253,7 @@ namespace NCheck.Infastructure.Service
                 // that point.
                 executionMode = (ExecutionMode)Enum.Parse(typeof(ExecutionMode), ConfigurationManager.AppSettings[StringUtil.GetString(55070)]);
 
-                if (executionMode == ExecutionMode.Runtime)
+                if (executionMode == ExecutionMode.Networked)
                 {
                     // If the section is absent the "as" cast gives null and the foreach throws,
                     // which the catch turns into a false return.
@@ -289,8 +289,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Infrastructure).LogError(StringUtil.GetString(55188));
-                NLogger.GetLogger(ModuleName.Infrastructure).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(StringUtil.GetString(55188));
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 return false;
             }
 

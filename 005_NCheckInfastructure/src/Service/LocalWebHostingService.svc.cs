@@ -160,7 +160,7 @@ namespace NCheck.Infastructure.Service
 					xmlRoot.AppendChild(errorElement);
 					errorElement.InnerText = Resources.ErrorOccurred;
 					string logMessage = string.Format("{0}--> {1},{2}", GetType().Name, MethodBase.GetCurrentMethod().Name, "Error occurs obtaining a contact.");
-					NLogger.GetLogger(ModuleName.LocalWebHosting).LogError(logMessage, exception);
+					NLogger.GetLogger(ModuleName.Service).LogError(logMessage, exception);
 				}
 			}
 			catch (Exception exception)
@@ -172,7 +172,7 @@ namespace NCheck.Infastructure.Service
 				xmlRoot.AppendChild(errorElement);
 				errorElement.InnerText = Resources.ErrorOccurred;
 				string logMessage = string.Format("{0}--> {1},{2}", GetType().Name, MethodBase.GetCurrentMethod().Name, "Error occurs obtaining a contact.");
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogError(logMessage, exception);
+				NLogger.GetLogger(ModuleName.Service).LogError(logMessage, exception);
 			}
 
 			#endregion BODY
@@ -243,8 +243,8 @@ namespace NCheck.Infastructure.Service
 				errorElement.Attributes.Append(errorAtt);
 				rootElement.AppendChild(errorElement);
 				errorElement.InnerText = Resources.ErrorOccurred;
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogError(string.Format("{0}--> {1}", GetType().Name, MethodBase.GetCurrentMethod().Name));
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogException(exception);
+				NLogger.GetLogger(ModuleName.Service).LogError(string.Format("{0}--> {1}", GetType().Name, MethodBase.GetCurrentMethod().Name));
+				NLogger.GetLogger(ModuleName.Service).LogException(exception);
 			}
 
 			using (StringWriter stringWritter = new StringWriter())
@@ -312,8 +312,8 @@ namespace NCheck.Infastructure.Service
 				errorElement.Attributes.Append(errorAtt);
 				rootElement.AppendChild(errorElement);
 				errorElement.InnerText = Resources.ErrorOccurred;
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogError(string.Format("{0}--> {1}", GetType().Name, MethodBase.GetCurrentMethod().Name));
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogException(exception);
+				NLogger.GetLogger(ModuleName.Service).LogError(string.Format("{0}--> {1}", GetType().Name, MethodBase.GetCurrentMethod().Name));
+				NLogger.GetLogger(ModuleName.Service).LogException(exception);
 			}
 
 			using (StringWriter stringWritter = new StringWriter())
@@ -355,12 +355,12 @@ namespace NCheck.Infastructure.Service
 				{
 					LoginName = "TCM.Admin"
 				};
-				var result = this.GetService().WebAdminLogin(1.ToString(CultureInfo.InvariantCulture), APP_ID, UserGroupRole.WebAdmin, DateTime.Now.ToLocalTime(), user, idPairs);
+				var result = this.GetService().WebAdminLogin(1.ToString(CultureInfo.InvariantCulture), APP_ID, UserGroupRole.CustomerAdmin, DateTime.Now.ToLocalTime(), user, idPairs);
 				if (result.ReturnValue != null)
 				{
-					if (result.Code == ReturnCode.Success || !string.IsNullOrEmpty(result.ReturnValue.Status.ToString()))
+					if (result.Code == ReturnCode.Ok || !string.IsNullOrEmpty(result.ReturnValue.Status.ToString()))
 					{
-						if (result.ReturnValue.Status == UserGroupRoleBasedLoginStatusCode.WelcomeAdmin)
+						if (result.ReturnValue.Status == UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess)
 						{
 							return true;
 						}
@@ -373,8 +373,8 @@ namespace NCheck.Infastructure.Service
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogError(String.Format("{0}--> {1}", this.GetType().Name, System.Reflection.MethodInfo.GetCurrentMethod().Name));
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogException(ex);
+				NLogger.GetLogger(ModuleName.Service).LogError(String.Format("{0}--> {1}", this.GetType().Name, System.Reflection.MethodInfo.GetCurrentMethod().Name));
+				NLogger.GetLogger(ModuleName.Service).LogException(ex);
 			}
 			return false;
 		}
@@ -476,7 +476,7 @@ namespace NCheck.Infastructure.Service
 
 			try
 			{
-				IList<DbSetting> settings = VTaJ7RHyFV.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.FirstDayofWeek.ToString());
+				IList<DbSetting> settings = VTaJ7RHyFV.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.STARTDAYOFWEEK.ToString());
 				if (settings != null && settings.Count == 1)
 				{
 					result.Append(settings[0].SettingsValue);
@@ -536,7 +536,7 @@ namespace NCheck.Infastructure.Service
 					errorElement.InnerText = Resources.SessionExpired;
 
 					XmlElement summaryElement = xmlDoc.CreateElement("TagSummary");
-					summaryElement.InnerText = PtrToStringUni(ReturnCode.NeedLogin.ToString());
+					summaryElement.InnerText = PtrToStringUni(ReturnCode.InvalidSession.ToString());
 					rootElement.AppendChild(summaryElement);
 				}
 			}
@@ -548,8 +548,8 @@ namespace NCheck.Infastructure.Service
 				errorElement.Attributes.Append(errorAtt);
 				rootElement.AppendChild(errorElement);
 				errorElement.InnerText = Resources.ErrorOccurred;
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogError(string.Format("{0}--> {1}", GetType().Name, MethodBase.GetCurrentMethod().Name));
-				NLogger.GetLogger(ModuleName.LocalWebHosting).LogException(exception);
+				NLogger.GetLogger(ModuleName.Service).LogError(string.Format("{0}--> {1}", GetType().Name, MethodBase.GetCurrentMethod().Name));
+				NLogger.GetLogger(ModuleName.Service).LogException(exception);
 			}
 
 			#endregion Range Check

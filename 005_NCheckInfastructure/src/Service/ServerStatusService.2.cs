@@ -17,7 +17,6 @@ using NCheck.Core.Services;
 using NCheck.Core.Util;
 using NCheck.Infastructure.Data;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Shared;
 
 
 namespace NCheck.Infastructure.Service
@@ -35,7 +34,7 @@ namespace NCheck.Infastructure.Service
             DateTime endDate;
             try
             {
-                DateTime workingDayStrtTime = GetWorkingDayStartTime();
+                DateTime workingDayStrtTime = GetDayStartsAt("1");
                 // FromDate and ToDate must both be set. A null value throws
                 // InvalidOperationException here, which the catch below logs, and no report is
                 // sent.
@@ -44,7 +43,7 @@ namespace NCheck.Infastructure.Service
 
                 // A missing user, group or shift filter is passed as -1 in its place, so an unset
                 // filter never reaches the query as null.
-                IList<ReportLateCheckoutView> events = sQYuJToPcM.GetLateCheckoutReport(1,
+                IList<ReportLateCheckoutView> events = eventLoggingRepository.GetLateCheckoutReport(1,
                     reportSheduleView.UserId.HasValue ? reportSheduleView.UserId.Value : -1,
                     reportSheduleView.UserGroupId.HasValue ? reportSheduleView.UserGroupId.Value : -1,
                     reportSheduleView.ShiftId.HasValue ? reportSheduleView.ShiftId.Value : -1, startDate, endDate,
@@ -78,13 +77,13 @@ namespace NCheck.Infastructure.Service
                     // must happen before the using block disposes it.
                     using (var stream = new MemoryStream(data))
                     {
-                        string reportName = GetReportFileNameWithNoExtension(reportSheduleView, ReportType.LateCheckout);
+                        string reportName = getScheduleNameFromType(reportSheduleView, ReportType.LateCheckout);
                         // An export type other than Email, Disk or Ftp matches no branch, and
                         // nothing is delivered.
-                        if (exportType == ReportExportType.Email)
+                        if (exportType == ReportExportType.EMail)
                         {
                             EmailMessage msg = new EmailMessage();
-                            msg.From = Swluu2omg9.GetEmailNotificationFromAddress(1);
+                            msg.From = settingsRepository.GetEmailNotificationFromAddress(1);
                             msg.To = reportSheduleView.EmailList;
                             msg.Subject = reportName;
 
@@ -112,12 +111,12 @@ namespace NCheck.Infastructure.Service
 
                             sendMailClient.Send(message);
                         }
-                        else if (exportType == ReportExportType.Disk)
+                        else if (exportType == ReportExportType.LocalFolder)
                         {
                             // ExportPath is a local or network folder for the Disk type.
                             // Path.Combine adds the separator only if ExportPath lacks one.
                             string filePath = Path.Combine(reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"));
-                            WriteStreamToFile(filePath, stream);
+                            RouteEmailToFile(filePath, stream);
                         }
                         else if (exportType == ReportExportType.Ftp)
                         {
@@ -134,21 +133,21 @@ namespace NCheck.Infastructure.Service
 
                             // The file is fully written before the upload starts, so the FTP
                             // server never receives a partial file from this method.
-                            WriteStreamToFile(localFilePath, stream);
+                            RouteEmailToFile(localFilePath, stream);
                             // For the Ftp type, ExportPath is the remote folder, not a local one.
                             // The local file is only the upload source.
-                            UploadFileToFTP(reportSheduleView.FtpUserName, reportSheduleView.FtpPassword, reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"), localFilePath);
+                            UploadFileToServer(reportSheduleView.FtpUserName, reportSheduleView.FtpPassword, reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"), localFilePath);
 
                             //Delete the temporarily created local Temp file
-                            DeleteFileFromLocal(localFilePath);
+                            DeleteTempFile(localFilePath);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BridgeDataService).LogError("Error: Before Testing, Please check the SMTP server name and Port in Email setting tab.");
-                NLogger.GetLogger(ModuleName.BridgeDataService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error: Before Testing, Please check the SMTP server name and Port in Email setting tab.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -163,14 +162,14 @@ namespace NCheck.Infastructure.Service
             DateTime endDate;
             try
             {
-                DateTime workingDayStrtTime = GetWorkingDayStartTime();
+                DateTime workingDayStrtTime = GetDayStartsAt("1");
                 // A null FromDate or ToDate throws here, and the catch below logs it.
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(reportSheduleView.FromDate.Value, reportSheduleView.ToDate.Value, workingDayStrtTime, out startDate, out endDate);
 
                 List<ReportLateCheckinView> logCollection = new List<ReportLateCheckinView>();
 
                 // Unset filters are passed as -1, in the same way as the late check-out report.
-                IList<ReportLateCheckinView> events = sQYuJToPcM.GetLateCheckinReport(1,
+                IList<ReportLateCheckinView> events = eventLoggingRepository.GetLateCheckinReport(1,
                     reportSheduleView.UserId.HasValue ? reportSheduleView.UserId.Value : -1,
                     reportSheduleView.UserGroupId.HasValue ? reportSheduleView.UserGroupId.Value : -1,
                     reportSheduleView.ShiftId.HasValue ? reportSheduleView.ShiftId.Value : -1, startDate, endDate,
@@ -199,11 +198,11 @@ namespace NCheck.Infastructure.Service
                     // from the stream.
                     using (var stream = new MemoryStream(data))
                     {
-                        string reportName = GetReportFileNameWithNoExtension(reportSheduleView, ReportType.LateCheckin);
-                        if (exportType == ReportExportType.Email)
+                        string reportName = getScheduleNameFromType(reportSheduleView, ReportType.LateCheckin);
+                        if (exportType == ReportExportType.EMail)
                         {
                             EmailMessage msg = new EmailMessage();
-                            msg.From = Swluu2omg9.GetEmailNotificationFromAddress(1);
+                            msg.From = settingsRepository.GetEmailNotificationFromAddress(1);
                             msg.To = reportSheduleView.EmailList;
                             msg.Subject = reportName;
 
@@ -229,10 +228,10 @@ namespace NCheck.Infastructure.Service
 
                             sendMailClient.Send(message);
                         }
-                        else if (exportType == ReportExportType.Disk)
+                        else if (exportType == ReportExportType.LocalFolder)
                         {
                             string filePath = Path.Combine(reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"));
-                            WriteStreamToFile(filePath, stream);
+                            RouteEmailToFile(filePath, stream);
                         }
                         else if (exportType == ReportExportType.Ftp)
                         {
@@ -244,20 +243,20 @@ namespace NCheck.Infastructure.Service
                             //Create a temporary folder to save the file temporarily in local path. Once Complete the operation the file will be deleted
                             CreateLocalFolderStructure(localFilePath);
 
-                            WriteStreamToFile(localFilePath, stream);
+                            RouteEmailToFile(localFilePath, stream);
                             // The upload starts only after the local write has finished.
-                            UploadFileToFTP(reportSheduleView.FtpUserName, reportSheduleView.FtpPassword, reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"), localFilePath);
+                            UploadFileToServer(reportSheduleView.FtpUserName, reportSheduleView.FtpPassword, reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"), localFilePath);
 
                             //Delete the temporarily created local Temp file
-                            DeleteFileFromLocal(localFilePath);
+                            DeleteTempFile(localFilePath);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BridgeDataService).LogError("Error: Before Testing, Please check the SMTP server name and Port in Email setting tab.");
-                NLogger.GetLogger(ModuleName.BridgeDataService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error: Before Testing, Please check the SMTP server name and Port in Email setting tab.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -272,13 +271,13 @@ namespace NCheck.Infastructure.Service
             DateTime endDate;
             try
             {
-                DateTime workingDayStrtTime = GetWorkingDayStartTime();
+                DateTime workingDayStrtTime = GetDayStartsAt("1");
                 // A null FromDate or ToDate throws here, and the catch below logs it.
                 DateTimeUtil.GetAjustedDatesRangeOnDayBegin(reportSheduleView.FromDate.Value, reportSheduleView.ToDate.Value, workingDayStrtTime, out startDate, out endDate);
                 List<ReportAbsenteeView> logCollection = new List<ReportAbsenteeView>();
 
                 // Unset filters are passed as -1, as in the other two reports.
-                IList<ReportAbsenteeView> events = sQYuJToPcM.GetAbsenteeReport(1,
+                IList<ReportAbsenteeView> events = eventLoggingRepository.GetAbsenteeReport(1,
                     reportSheduleView.UserId.HasValue ? reportSheduleView.UserId.Value : -1,
                     reportSheduleView.UserGroupId.HasValue ? reportSheduleView.UserGroupId.Value : -1,
                     reportSheduleView.ShiftId.HasValue ? reportSheduleView.ShiftId.Value : -1, startDate, endDate,
@@ -307,11 +306,11 @@ namespace NCheck.Infastructure.Service
                     // from the stream.
                     using (var stream = new MemoryStream(data))
                     {
-                        string reportName = GetReportFileNameWithNoExtension(reportSheduleView, ReportType.Absentee);
-                        if (exportType == ReportExportType.Email)
+                        string reportName = getScheduleNameFromType(reportSheduleView, ReportType.AbsenteeDetails);
+                        if (exportType == ReportExportType.EMail)
                         {
                             EmailMessage msg = new EmailMessage();
-                            msg.From = Swluu2omg9.GetEmailNotificationFromAddress(1);
+                            msg.From = settingsRepository.GetEmailNotificationFromAddress(1);
                             msg.To = reportSheduleView.EmailList;
                             msg.Subject = reportName;
 
@@ -336,10 +335,10 @@ namespace NCheck.Infastructure.Service
 
                             sendMailClient.Send(message);
                         }
-                        else if (exportType == ReportExportType.Disk)
+                        else if (exportType == ReportExportType.LocalFolder)
                         {
                             string filePath = Path.Combine(reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"));
-                            WriteStreamToFile(filePath, stream);
+                            RouteEmailToFile(filePath, stream);
                         }
                         else if (exportType == ReportExportType.Ftp)
                         {
@@ -350,16 +349,16 @@ namespace NCheck.Infastructure.Service
                             CreateLocalFolderStructure(localFilePath);
 
                             // The file is fully written before the upload starts.
-                            WriteStreamToFile(localFilePath, stream);
-                            UploadFileToFTP(reportSheduleView.FtpUserName, reportSheduleView.FtpPassword, reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"), localFilePath);
+                            RouteEmailToFile(localFilePath, stream);
+                            UploadFileToServer(reportSheduleView.FtpUserName, reportSheduleView.FtpPassword, reportSheduleView.ExportPath, string.Format("{0}.{1}", reportName, "csv"), localFilePath);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BridgeDataService).LogError("Error: Before Testing, Please check the SMTP server name and Port in Email setting tab.");
-                NLogger.GetLogger(ModuleName.BridgeDataService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error: Before Testing, Please check the SMTP server name and Port in Email setting tab.");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
     }

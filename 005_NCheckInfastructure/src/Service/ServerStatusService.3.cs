@@ -4,17 +4,13 @@ using System.Linq;
 using System.ServiceModel;
 using System.Data.Entity.Core.Objects;
 using System.Data.SqlClient;
-using NCheck.Data;
 using NCheck.Core.Services;
-using NCheck.Infastructure.Interfaces.Services;
-using NCheck.Data.EF;
 using NCheck.Core.Model;
 using System.Data.Entity;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Core.Util;
 using Module.Utility;
-using Module.Utility.Email;
 using System.Net.Mail;
 using Module.Utility.Shared;
 using Module.Utility.Resources;
@@ -46,12 +42,12 @@ namespace NCheck.Infastructure.Service
 
                 switch (reportType)
                 {
-                    case ReportType.UserGroups:
+                    case ReportType.EmployeeDetail:
                         subject = Resources.EmployeeInfo;
                         subject += Constants.ColonWithSpaces + usergroup;
                         break;
 
-                    case ReportType.UserLog:
+                    case ReportType.LogDetailsWithLocation:
                         subject = Resources.LogDetailsWithLocation;
                         bool locationDetailsAvailableLicense = true;
 
@@ -66,7 +62,7 @@ namespace NCheck.Infastructure.Service
                         subject = subject + Constants.ColonWithSpaces + userName + Constants.ColonWithSpaces + usergroup + Constants.ColonWithSpaces + shiftName + locationLicensestring + Constants.ColonWithSpaces + string.Format("{0} {1} {2}", report.FromDate.Value.ToString(Constants.ToDateTimeFormat), Resources.To, report.ToDate.Value.ToString(Constants.ToDateTimeFormat)) ;
                         break;
 
-                    case ReportType.WorkingDetailsReport:
+                    case ReportType.EmployeeWorkingDetails:
                         //report name
                         subject = Resources.EmployeeWorkingDetails;
 
@@ -102,30 +98,30 @@ namespace NCheck.Infastructure.Service
                         subject = subject + Constants.ColonWithSpaces + userName + Constants.ColonWithSpaces + usergroup + Constants.ColonWithSpaces + shiftName + otColumnsStringForDay + Constants.ColonWithSpaces + string.Format("{0} {1} {2}", daysFetchStart.ToString(Constants.ToDateTimeFormat), Resources.To, daysfetchEnd.ToString(Constants.ToDateTimeFormat));
                         break;
 
-                    case ReportType.ProdictivityReport:
+                    case ReportType.ProductivityDetails:
                         subject = Resources.ProductivityRpt;
                         subject = subject + Constants.ColonWithSpaces + userName + Constants.ColonWithSpaces + usergroup + Constants.ColonWithSpaces + shiftName + Constants.ColonWithSpaces + Resources.MaxIn + Constants.SingleSpace + report.MaxIn + Constants.ColonWithSpaces + Resources.MaxOut + Constants.SingleSpace + report.MaxOut + Constants.ColonWithSpaces + string.Format("{0} {1} {2}", report.FromDate.Value.ToString(Constants.ToDateTimeFormat), Resources.To, report.ToDate.Value.ToString(Constants.ToDateTimeFormat));
                         break;
 
-                    case ReportType.AbsenteeReport:
+                    case ReportType.AbsenteeDetails:
                         subject = Resources.AbsenteeReport;
                         string groupByStringAbs = groupByValue(report.GroupBy);
                         subject = subject + Constants.ColonWithSpaces + userName + Constants.ColonWithSpaces + usergroup + Constants.ColonWithSpaces + shiftName + Constants.ColonWithSpaces + groupByStringAbs + Constants.ColonWithSpaces + string.Format("{0} {1} {2}", report.FromDate.Value.ToString(Constants.ToDateTimeFormat), Resources.To, report.ToDate.Value.ToString(Constants.ToDateTimeFormat));
                         break;
 
-                    case ReportType.LateReport:
+                    case ReportType.LateCheckin:
                         subject = Resources.LateCheckOutReport;
                         string groupByStringLateReport = groupByValue(report.GroupBy);
                         subject = subject + Constants.ColonWithSpaces + userName + Constants.ColonWithSpaces + usergroup + Constants.ColonWithSpaces + shiftName + Constants.ColonWithSpaces + groupByStringLateReport + Constants.ColonWithSpaces + string.Format("{0} {1} {2}", report.FromDate.Value.ToString(Constants.ToDateTimeFormat), Resources.To, report.ToDate.Value.ToString(Constants.ToDateTimeFormat));
                         break;
 
-                    case ReportType.EarlyReport:
+                    case ReportType.LateCheckout:
                         subject = Resources.LateCheckInReport;
                         string groupByStringEarlyReport = groupByValue(report.GroupBy);
                         subject = subject + Constants.ColonWithSpaces + userName + Constants.ColonWithSpaces + usergroup + Constants.ColonWithSpaces + shiftName + Constants.ColonWithSpaces + groupByStringEarlyReport + Constants.ColonWithSpaces + string.Format("{0} {1} {2}", report.FromDate.Value.ToString(Constants.ToDateTimeFormat), Resources.To, report.ToDate.Value.ToString(Constants.ToDateTimeFormat));
                         break;
 
-                    case ReportType.UserWorksheet:
+                    case ReportType.UserWorkSheet:
                         subject = Resources.UserWorksheet;
                         subject = subject + Constants.ColonWithSpaces + userName + Constants.ColonWithSpaces + usergroup + Constants.ColonWithSpaces + string.Format("{0} {1} {2}", report.FromDate.Value.ToString(Constants.ToDateTimeFormat), Resources.To, report.ToDate.Value.ToString(Constants.ToDateTimeFormat));
                         break;
@@ -155,10 +151,10 @@ namespace NCheck.Infastructure.Service
             if (!groupByEnum.HasValue)
                 return Resources.AllGroups;
 
-            if (groupByEnum == WorkingDetailsGroupBy.DayWise)
+            if (groupByEnum == WorkingDetailsGroupBy.Date)
                 return Resources.Date;
 
-            if (groupByEnum == WorkingDetailsGroupBy.UserWise)
+            if (groupByEnum == WorkingDetailsGroupBy.User)
             {
                 return Resources.User;
             }
@@ -204,7 +200,7 @@ namespace NCheck.Infastructure.Service
             try
             {
                 DateTime globalStartShift = new DateTime();
-                globalStartShift = DateTimeUtil.GetTimeInGMTFormatFromString(Constants.StartWorkDaytimeStr);
+                globalStartShift = DateTime.Parse(Constants.StartWorkDaytimeStr, System.Globalization.CultureInfo.InvariantCulture);
                 // Shifts the requested dates so each day starts at the configured start of the
                 // working day rather than at midnight; startDate and endDate are the shifted
                 // bounds used for the query.
@@ -212,8 +208,8 @@ namespace NCheck.Infastructure.Service
                 List<ReportProductivityDetail> exportProductivityData = new List<ReportProductivityDetail>();
                 // -1 is passed for any unset shift, user or group id, and 0 for unset MaxIn,
                 // MaxOut and CalcBy, so nulls never reach the query.
-                IList<UserProductivityDetailsView> productivityReport = _eventLoggingRepository.GetProductivityReportForUser(1, report.ShiftId ?? -1, 
-                    report.UserId ?? -1, report.UserGroupId ?? -1, report.MaxIn ?? 0, report.MaxOut ?? 0, startDate, endDate, report.FlexibleWorkHours ?? false, -1, -1, -1, report.CalcBy == null ? 0 : (int)report.CalcBy);
+                IList<UserProductivityDetailsView> productivityReport = eventLoggingRepository.GetProductivityReportForUser(1, report.ShiftId ?? -1, 
+                    report.UserId ?? -1, report.UserGroupId ?? -1, report.MaxIn ?? 0, report.MaxOut ?? 0, startDate, endDate, report.FlexibleWorkHours ?? false, -1, -1, report.CalcBy == null ? 0 : (int)report.CalcBy);
 
                 // A null result still produces a CSV, built from the empty list.
                 if (productivityReport != null)
@@ -247,12 +243,12 @@ namespace NCheck.Infastructure.Service
                     // ends, so sending and writing must finish inside it.
                     using (MemoryStream stream = new MemoryStream(data))
                     {
-                        string reportName = getScheduleNameFromType(report, ReportType.ProdictivityReport);
+                        string reportName = getScheduleNameFromType(report, ReportType.ProductivityDetails);
 
-                        if (reportExportType == ReportExportType.Email)
+                        if (reportExportType == ReportExportType.EMail)
                         {
                             EmailMessage email = new EmailMessage();
-                            email.From = _settingsRepository.GetEmailNotificationFromAddress(1);
+                            email.From = settingsRepository.GetEmailNotificationFromAddress(1);
                             email.To = report.EmailList;
                             email.Subject = reportName;
 
@@ -277,12 +273,12 @@ namespace NCheck.Infastructure.Service
                             // while it is read.
                             smtpSession.Send(message);
                         }
-                        else if (reportExportType == ReportExportType.Local)
+                        else if (reportExportType == ReportExportType.LocalFolder)
                         {
                             // ExportPath is a folder here; below, for FTP, the same field is
                             // passed as the remote path instead.
                             string location = System.IO.Path.Combine(report.ExportPath, string.Format(Constants.ScheduleReportExportFilenameFormat, reportName, Constants.CSVExtension));
-                            writeStreamToFile(location, stream);
+                            RouteEmailToFile(location, stream);
                         }
                         else if (reportExportType == ReportExportType.Ftp)
                         {
@@ -291,14 +287,14 @@ namespace NCheck.Infastructure.Service
                             // report name and the extension.
                             string sourceFtpPath = string.Concat(System.IO.Path.Combine(System.IO.Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ConfigurationMetaData.TempFolderLocation), ConfigurationMetaData.ServerTempFolderLocation), Constants.ProductivityReportFileName, reportName, Constants.CSVExtension);
                             // The temp folder may not exist yet, and writing the file needs it.
-                            CreateDirectoryIfNotExists(sourceFtpPath);
-                            writeStreamToFile(sourceFtpPath, stream);
+                            CreateLocalFolderStructure(sourceFtpPath);
+                            RouteEmailToFile(sourceFtpPath, stream);
 
-                            SendFileThroughFtp(report.FtpUserName, report.FtpPassword, report.ExportPath, string.Format(Constants.ScheduleReportExportFilenameFormat, reportName, Constants.CSVExtension), sourceFtpPath);
+                            UploadFileToServer(report.FtpUserName, report.FtpPassword, report.ExportPath, string.Format(Constants.ScheduleReportExportFilenameFormat, reportName, Constants.CSVExtension), sourceFtpPath);
 
                             // Runs only if the upload returns without throwing; after a failure
                             // the temp file stays on disk.
-                            DeleteDirectryIfEmptyOrFile(sourceFtpPath);
+                            DeleteTempFile(sourceFtpPath);
                         }
                     }
                 }

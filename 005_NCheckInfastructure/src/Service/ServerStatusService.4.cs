@@ -25,17 +25,17 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var reportList = new List<ReportMonthlySummary>();
-                var dayBeginTime = this.GetDayBeginTime(Constants.DefaultDayBeginTime);
+                var dayBeginTime = this.GetDayStartsAt("1");
                 // Shifts the scheduled from/to dates to the configured day-begin time, so a
                 // working day that starts after midnight is counted as a whole day. The adjusted
                 // values are written back into the two locals through ref.
-                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(item.FromDate.Value, item.ToDate.Value, dayBeginTime, ref endDate, ref startDate);
+                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(item.FromDate.Value, item.ToDate.Value, dayBeginTime, out endDate, out startDate);
                 // A value of -1 selects the all-users query. A null UserId is not equal to -1, so
                 // it takes the per-user branch and is passed on as -1.
                 if (item.UserId != -1)
                 {
                     //starting point
-                    var userWorkingDetails = this._eventLoggingRepository.GetDailyAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, endDate, startDate, -1, -1);
+                    var userWorkingDetails = this.eventLoggingRepository.GetDailyAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, endDate, startDate, -1, -1);
                     // A null result from the repository is treated like an empty one, so the CSV
                     // is still produced from an empty list.
                     if (userWorkingDetails != null)
@@ -62,7 +62,7 @@ namespace NCheck.Infastructure.Service
                 }
                 else
                 {
-                    var userWorkingDetails = this._eventLoggingRepository.GetDailyAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, endDate, startDate, -1, -1);
+                    var userWorkingDetails = this.eventLoggingRepository.GetDailyAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, endDate, startDate, -1, -1);
                     if (userWorkingDetails != null)
                     {
                         foreach (var itemDetail in userWorkingDetails)
@@ -97,13 +97,13 @@ namespace NCheck.Infastructure.Service
                     {
                         // This one name serves as the mail subject, the attachment name and the
                         // base file name for folder and FTP output.
-                        var workSheetName = GetReportName(item, Core.Model.ReportType.MonthlySummary);
+                        var workSheetName = getScheduleNameFromType(item, Core.Model.ReportType.MonthlySummary);
                         switch (reportExportType)
                         {
-                            case Core.Model.ReportExportType.Email:
+                            case Core.Model.ReportExportType.EMail:
                                 //configure email message
                                 var message = new EmailMessage();
-                                message.From = _settingsRepository.GetEmailNotificationFromAddress(1);
+                                message.From = settingsRepository.GetEmailNotificationFromAddress(1);
                                 message.To = item.EmailList;
                                 message.Subject = workSheetName;
                                 // The MailMessage constructor expects comma-separated recipients,
@@ -134,11 +134,11 @@ namespace NCheck.Infastructure.Service
                                 // so it never reaches the caller.
                                 smtpClient.Send(emailMessage);
                                 break;
-                            case Core.Model.ReportExportType.ExportFolder:
+                            case Core.Model.ReportExportType.LocalFolder:
                                 // For folder export, ExportPath is a local or network directory,
                                 // and the file is named after the report.
                                 var exportFilePath = Path.Combine(item.ExportPath, string.Format("{0}.csv", workSheetName));
-                                ExportFile(exportFilePath, memoryStream);
+                                RouteEmailToFile(exportFilePath, memoryStream);
                                 break;
                             case Core.Model.ReportExportType.Ftp:
                                 // The temporary file is built under the common application data
@@ -146,15 +146,15 @@ namespace NCheck.Infastructure.Service
                                 var tempPath = string.Concat(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ConfigurationMetaData.TempFolderLocation), ConfigurationMetaData.ServerTempFolderLocation), "Report", workSheetName, "csv");
                                 // Anything left at the temp path from an earlier run is removed
                                 // before the new bytes are written.
-                                this.DeleteDirectory(tempPath);
-                                this.ExportFile(tempPath, memoryStream);
+                                this.DeleteTempFile(tempPath);
+                                this.RouteEmailToFile(tempPath, memoryStream);
 
                                 // For FTP, ExportPath is the remote target, and the uploaded file
                                 // name is the report name with .csv.
-                                this.FtpFile(item.FtpUserName, item.FtpPassword, item.ExportPath, string.Format("{0}.{1}", workSheetName, "csv"), tempPath);
+                                this.UploadFileToServer(item.FtpUserName, item.FtpPassword, item.ExportPath, string.Format("{0}.{1}", workSheetName, "csv"), tempPath);
                                 // The temp copy is removed once the upload returns. An exception
                                 // from the upload skips this step.
-                                this.DeleteDirectory(tempPath);
+                                this.DeleteTempFile(tempPath);
                                 break;
                             default:
                                 break;
@@ -166,8 +166,8 @@ namespace NCheck.Infastructure.Service
             {
                 // Every failure is logged and swallowed. The method returns normally, so the
                 // caller cannot tell success from failure.
-                NLogger.GetLogger(ModuleName.UniHru).LogError("Exception in Report Generation");
-                NLogger.GetLogger(ModuleName.UniHru).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception in Report Generation");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -231,10 +231,10 @@ namespace NCheck.Infastructure.Service
             DateTime endDate = default(DateTime), startDate = default(DateTime);
             try
             {
-                var dayBeginTime = this.GetDayBeginTime(Constants.DefaultDayBeginTime);
-                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(item.FromDate.Value, item.ToDate.Value, dayBeginTime, ref startDate, ref endDate);
+                var dayBeginTime = this.GetDayStartsAt("1");
+                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(item.FromDate.Value, item.ToDate.Value, dayBeginTime, out startDate, out endDate);
                 var reportWithLocationList = new List<ReportLogDetailWithLocation>();
-                foreach (var logItem in this._eventLoggingRepository.GetLogReportWithLocation(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate, -1, -1))
+                foreach (var logItem in this.eventLoggingRepository.GetLogReportWithLocation(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate, -1, -1))
                 {
                     // The row is constructed with the current server time, not the time of the log
                     // entry.
@@ -269,14 +269,14 @@ namespace NCheck.Infastructure.Service
                 {
                     using (var memoryStream = new MemoryStream(bytes))
                     {
-                        var workSheetName = GetReportName(item, Core.Model.ReportType.AttendanceWithLocation);
+                        var workSheetName = getScheduleNameFromType(item, Core.Model.ReportType.LogDetailsWithLocation);
                         switch (reportExportType)
                         {
-                            case Core.Model.ReportExportType.Email:
+                            case Core.Model.ReportExportType.EMail:
 
                                 //configure email message
                                 var message = new EmailMessage();
-                                message.From = _settingsRepository.GetEmailNotificationFromAddress(1);
+                                message.From = settingsRepository.GetEmailNotificationFromAddress(1);
                                 message.To = item.EmailList;
                                 message.Subject = workSheetName;
                                 var emailMessage = new MailMessage(message.From, message.To.Replace(";", ","))
@@ -299,17 +299,17 @@ namespace NCheck.Infastructure.Service
 
 
                                 break;
-                            case Core.Model.ReportExportType.ExportFolder:
+                            case Core.Model.ReportExportType.LocalFolder:
                                 var exportFilePath = Path.Combine(item.ExportPath, string.Format("{0}.csv", workSheetName));
-                                ExportFile(exportFilePath, memoryStream);
+                                RouteEmailToFile(exportFilePath, memoryStream);
                                 break;
                             case Core.Model.ReportExportType.Ftp:
                                 var tempPath = string.Concat(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ConfigurationMetaData.TempFolderLocation), ConfigurationMetaData.ServerTempFolderLocation), "Report", workSheetName, "csv");
-                                this.DeleteDirectory(tempPath);
-                                this.ExportFile(tempPath, memoryStream);
+                                this.DeleteTempFile(tempPath);
+                                this.RouteEmailToFile(tempPath, memoryStream);
 
-                                this.FtpFile(item.FtpUserName, item.FtpPassword, item.ExportPath, string.Format("{0}.{1}", workSheetName, "csv"), tempPath);
-                                this.DeleteDirectory(tempPath);
+                                this.UploadFileToServer(item.FtpUserName, item.FtpPassword, item.ExportPath, string.Format("{0}.{1}", workSheetName, "csv"), tempPath);
+                                this.DeleteTempFile(tempPath);
                                 break;
                             default:
                                 break;
@@ -319,8 +319,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.UniHru).LogError("Exception in Report Generation");
-                NLogger.GetLogger(ModuleName.UniHru).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception in Report Generation");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -333,8 +333,8 @@ namespace NCheck.Infastructure.Service
             DateTime endDate = default(DateTime), startDate = default(DateTime);
             try
             {
-                var dayBeginTime = this.GetDayBeginTime(Constants.DefaultDayBeginTime);
-                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(item.FromDate.Value, item.ToDate.Value, dayBeginTime, ref startDate, ref endDate);
+                var dayBeginTime = this.GetDayStartsAt("1");
+                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(item.FromDate.Value, item.ToDate.Value, dayBeginTime, out startDate, out endDate);
                 var reportWorkingDetailList = new List<ReportWorkingDetail>();
                 // With no CalcBy value, or one not handled by the switch, the list stays empty and
                 // an empty CSV is still delivered.
@@ -347,24 +347,24 @@ namespace NCheck.Infastructure.Service
                             // and a null UserId goes to the per-user query as -1.
                             if (item.UserId != -1)
                             {
-                                var userWorkingDetailsList = this._eventLoggingRepository.GetDailyAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate, -1, -1);
+                                var userWorkingDetailsList = this.eventLoggingRepository.GetDailyAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate, -1, -1);
                                 if (userWorkingDetailsList != null)
                                 {
                                     foreach (var userWorkingDetails in userWorkingDetailsList)
                                     {
-                                        var reportWorkingDetail = ReportAttendanceWithLocation(userWorkingDetails);
+                                        var reportWorkingDetail = ConvertUserWorkingDetailsViewToWorkingDetail(userWorkingDetails);
                                         reportWorkingDetailList.Add(reportWorkingDetail);
                                     }
                                 }
                             }
                             else
                             {
-                                var userWorkingDetailsList = this._eventLoggingRepository.GetDailyAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, startDate, endDate, -1, -1);
+                                var userWorkingDetailsList = this.eventLoggingRepository.GetDailyAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, startDate, endDate, -1, -1);
                                 if (userWorkingDetailsList != null)
                                 {
                                     foreach (var userWorkingDetails in userWorkingDetailsList)
                                     {
-                                        var reportWorkingDetail = ReportAttendanceWithLocation(userWorkingDetails);
+                                        var reportWorkingDetail = ConvertUserWorkingDetailsViewToWorkingDetail(userWorkingDetails);
                                         reportWorkingDetailList.Add(reportWorkingDetail);
                                     }
                                 }
@@ -373,24 +373,24 @@ namespace NCheck.Infastructure.Service
                         case ReportRange.Weekly:
                             if (item.UserId != -1)
                             {
-                                var userWorkingDetailsList = this._eventLoggingRepository.GetWeeklyAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate, -1, -1);
+                                var userWorkingDetailsList = this.eventLoggingRepository.GetWeeklyAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate, -1, -1);
                                 if (userWorkingDetailsList != null)
                                 {
                                     foreach (var userWorkingDetails in userWorkingDetailsList)
                                     {
-                                        var reportWorkingDetail = ReportAttendanceWithLocation(userWorkingDetails);
+                                        var reportWorkingDetail = ConvertUserWorkingDetailsViewToWorkingDetail(userWorkingDetails);
                                         reportWorkingDetailList.Add(reportWorkingDetail);
                                     }
                                 }
                             }
                             else
                             {
-                                var userWorkingDetailsList = this._eventLoggingRepository.GetWeeklyAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, startDate, endDate, -1, -1);
+                                var userWorkingDetailsList = this.eventLoggingRepository.GetWeeklyAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, startDate, endDate, -1, -1);
                                 if (userWorkingDetailsList != null)
                                 {
                                     foreach (var userWorkingDetails in userWorkingDetailsList)
                                     {
-                                        var reportWorkingDetail = ReportAttendanceWithLocation(userWorkingDetails);
+                                        var reportWorkingDetail = ConvertUserWorkingDetailsViewToWorkingDetail(userWorkingDetails);
                                         reportWorkingDetailList.Add(reportWorkingDetail);
                                     }
                                 }
@@ -399,24 +399,24 @@ namespace NCheck.Infastructure.Service
                         case ReportRange.Monthly:
                             if (item.UserId != -1)
                             {
-                                var userWorkingDetailsList = this._eventLoggingRepository.GetMonthlyAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate, -1, -1);
+                                var userWorkingDetailsList = this.eventLoggingRepository.GetMonthlyAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate, -1, -1);
                                 if (userWorkingDetailsList != null)
                                 {
                                     foreach (var userWorkingDetails in userWorkingDetailsList)
                                     {
-                                        var reportWorkingDetail = ReportAttendanceWithLocation(userWorkingDetails);
+                                        var reportWorkingDetail = ConvertUserWorkingDetailsViewToWorkingDetail(userWorkingDetails);
                                         reportWorkingDetailList.Add(reportWorkingDetail);
                                     }
                                 }
                             }
                             else
                             {
-                                var userWorkingDetailsList = this._eventLoggingRepository.GetMonthlyAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, startDate, endDate, -1, -1);
+                                var userWorkingDetailsList = this.eventLoggingRepository.GetMonthlyAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, startDate, endDate, -1, -1);
                                 if (userWorkingDetailsList != null)
                                 {
                                     foreach (var userWorkingDetails in userWorkingDetailsList)
                                     {
-                                        var reportWorkingDetail = ReportAttendanceWithLocation(userWorkingDetails);
+                                        var reportWorkingDetail = ConvertUserWorkingDetailsViewToWorkingDetail(userWorkingDetails);
                                         reportWorkingDetailList.Add(reportWorkingDetail);
                                     }
                                 }
@@ -427,24 +427,24 @@ namespace NCheck.Infastructure.Service
                             {
                                 // The custom per-user query takes no trailing paging arguments,
                                 // unlike the other range queries.
-                                var userWorkingDetailsList = this._eventLoggingRepository.GetCustomAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate);
+                                var userWorkingDetailsList = this.eventLoggingRepository.GetCustomAttendanceReportForUser(1, item.ShiftId ?? -1, item.UserId ?? -1, item.UserGroupId ?? -1, startDate, endDate);
                                 if (userWorkingDetailsList != null)
                                 {
                                     foreach (var userWorkingDetails in userWorkingDetailsList)
                                     {
-                                        var reportWorkingDetail = ReportAttendanceWithLocation(userWorkingDetails);
+                                        var reportWorkingDetail = ConvertUserWorkingDetailsViewToWorkingDetail(userWorkingDetails);
                                         reportWorkingDetailList.Add(reportWorkingDetail);
                                     }
                                 }
                             }
                             else
                             {
-                                var userWorkingDetailsList = this._eventLoggingRepository.GetCustomAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, startDate, endDate, -1, -1);
+                                var userWorkingDetailsList = this.eventLoggingRepository.GetCustomAttendanceReportForAllUsers(1, item.UserGroupId ?? -1, item.ShiftId ?? -1, startDate, endDate, -1, -1);
                                 if (userWorkingDetailsList != null)
                                 {
                                     foreach (var userWorkingDetails in userWorkingDetailsList)
                                     {
-                                        var reportWorkingDetail = ReportAttendanceWithLocation(userWorkingDetails);
+                                        var reportWorkingDetail = ConvertUserWorkingDetailsViewToWorkingDetail(userWorkingDetails);
                                         reportWorkingDetailList.Add(reportWorkingDetail);
                                     }
                                 }
@@ -465,7 +465,7 @@ namespace NCheck.Infastructure.Service
                     }
                     else
                     {
-                        reportWorkingDetailList = reportWorkingDetailList.OrderBy(i => i.ReportDate).ToList();
+                        reportWorkingDetailList = reportWorkingDetailList.OrderBy(i => i.StartDate).ToList();
                     }
 
                     var csvExport = new CsvExport<ReportWorkingDetail>(reportWorkingDetailList);
@@ -475,13 +475,13 @@ namespace NCheck.Infastructure.Service
                         // As above, delivery must complete while the stream is still open.
                         using (var memoryStream = new MemoryStream(bytes))
                         {
-                            var workSheetName = GetReportName(item, Core.Model.ReportType.WorkingDetails);
+                            var workSheetName = getScheduleNameFromType(item, Core.Model.ReportType.EmployeeWorkingDetails);
                             switch (reportExportType)
                             {
-                                case Core.Model.ReportExportType.Email:
+                                case Core.Model.ReportExportType.EMail:
                                     //configure email message
                                     var message = new EmailMessage();
-                                    message.From = _settingsRepository.GetEmailNotificationFromAddress(1);
+                                    message.From = settingsRepository.GetEmailNotificationFromAddress(1);
                                     message.To = item.EmailList;
                                     message.Subject = workSheetName;
                                     var emailMessage = new MailMessage(message.From, message.To.Replace(";", ","))
@@ -502,17 +502,17 @@ namespace NCheck.Infastructure.Service
                                     emailMessage.Attachments.Add(attachment);
                                     smtpClient.Send(emailMessage);
                                     break;
-                                case Core.Model.ReportExportType.ExportFolder:
+                                case Core.Model.ReportExportType.LocalFolder:
                                     var exportFilePath = Path.Combine(item.ExportPath, string.Format("{0}.csv", workSheetName));
-                                    ExportFile(exportFilePath, memoryStream);
+                                    RouteEmailToFile(exportFilePath, memoryStream);
                                     break;
                                 case Core.Model.ReportExportType.Ftp:
                                     var tempPath = string.Concat(Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), ConfigurationMetaData.TempFolderLocation), ConfigurationMetaData.ServerTempFolderLocation), "Report", workSheetName, "csv");
-                                    this.DeleteDirectory(tempPath);
-                                    this.ExportFile(tempPath, memoryStream);
+                                    this.DeleteTempFile(tempPath);
+                                    this.RouteEmailToFile(tempPath, memoryStream);
 
-                                    this.FtpFile(item.FtpUserName, item.FtpPassword, item.ExportPath, string.Format("{0}.{1}", workSheetName, "csv"), tempPath);
-                                    this.DeleteDirectory(tempPath);
+                                    this.UploadFileToServer(item.FtpUserName, item.FtpPassword, item.ExportPath, string.Format("{0}.{1}", workSheetName, "csv"), tempPath);
+                                    this.DeleteTempFile(tempPath);
                                     break;
                                 default:
                                     break;
@@ -524,8 +524,8 @@ namespace NCheck.Infastructure.Service
             catch (Exception ex)
             {
                 // Errors from any range or delivery path end up here and are only logged.
-                NLogger.GetLogger(ModuleName.UniHru).LogError("Exception in Report Generation");
-                NLogger.GetLogger(ModuleName.UniHru).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception in Report Generation");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 

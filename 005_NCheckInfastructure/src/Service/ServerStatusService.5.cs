@@ -20,7 +20,6 @@ using System.Configuration;
 using Module.Utility;
 using Module.Utility.Shared;
 using Module.Utility.Util;
-using ConfigurationManager = Module.Utility.Util.ConfigurationManager;
 
 namespace NCheck.Infastructure.Service
 {
@@ -39,7 +38,7 @@ namespace NCheck.Infastructure.Service
                 // The report work runs on a thread-pool task and is not awaited. This catch sees
                 // only failures to start the task. Exceptions thrown inside ReportTask never reach
                 // it.
-                Task.Factory.StartNew(ReportTask);
+                System.Threading.Tasks.Task.Factory.StartNew(CustomerTimerTickHandler);
             }
             catch (Exception ex)
             {
@@ -107,9 +106,9 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                         // single-user query, which is then passed -1 as the user id.
                         if (reportSchedule.UserId == null || (long)reportSchedule.UserId != -1)
                         {
-                            // Only this branch checks Swluu2omg9 for null. When it is null, users
+                            // Only this branch checks settingsRepository for null. When it is null, users
                             // stays null and the daily report is built from an empty list.
-                            IList<UserWorkingDetailsView> users = Swluu2omg9 == null ? null : sQYuJToPcM.GetDailyAttendanceReportForUser(1,
+                            IList<UserWorkingDetailsView> users = settingsRepository == null ? null : eventLoggingRepository.GetDailyAttendanceReportForUser(1,
                                  reportSchedule.ShiftId != null ? (long)reportSchedule.ShiftId : -1,
                                  reportSchedule.UserId != null ? (long)reportSchedule.UserId : -1,
                                  reportSchedule.UserGroupId != null ? (long)reportSchedule.UserGroupId : -1,
@@ -136,7 +135,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                         }
                         else
                         {
-                            IList<UserWorkingDetailsView> users = sQYuJToPcM.GetDailyAttendanceReportForAllUsers(1,
+                            IList<UserWorkingDetailsView> users = eventLoggingRepository.GetDailyAttendanceReportForAllUsers(1,
                                    reportSchedule.UserGroupId != null ? (long)reportSchedule.UserGroupId : -1,
                                   reportSchedule.ShiftId != null ? (long)reportSchedule.ShiftId : -1, fromDate, endDate, -1, -1);
 
@@ -159,7 +158,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                     case ReportRange.Weekly:
                         if (reportSchedule.UserId == null || (long)reportSchedule.UserId != -1)
                         {
-                            IList<UserWorkingDetailsView> users = sQYuJToPcM.GetWeeklyAttendanceReportForUser(1,
+                            IList<UserWorkingDetailsView> users = eventLoggingRepository.GetWeeklyAttendanceReportForUser(1,
                                  reportSchedule.ShiftId != null ? (long)reportSchedule.ShiftId : -1,
                                  reportSchedule.UserId != null ? (long)reportSchedule.UserId : -1,
                                  reportSchedule.UserGroupId != null ? (long)reportSchedule.UserGroupId : -1,
@@ -182,7 +181,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                         }
                         else
                         {
-                            IList<UserWorkingDetailsView> users = sQYuJToPcM.GetWeeklyAttendanceReportForAllUsers(1,
+                            IList<UserWorkingDetailsView> users = eventLoggingRepository.GetWeeklyAttendanceReportForAllUsers(1,
                                    reportSchedule.UserGroupId != null ? (long)reportSchedule.UserGroupId : -1,
                                   reportSchedule.ShiftId != null ? (long)reportSchedule.ShiftId : -1, fromDate, endDate, -1, -1);
 
@@ -205,7 +204,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                     case ReportRange.Monthly:
                         if (reportSchedule.UserId == null || (long)reportSchedule.UserId != -1)
                         {
-                            IList<UserWorkingDetailsView> users = sQYuJToPcM.GetMonthlyAttendanceReportForUser(1,
+                            IList<UserWorkingDetailsView> users = eventLoggingRepository.GetMonthlyAttendanceReportForUser(1,
                                  reportSchedule.ShiftId != null ? (long)reportSchedule.ShiftId : -1,
                                  reportSchedule.UserId != null ? (long)reportSchedule.UserId : -1,
                                  reportSchedule.UserGroupId != null ? (long)reportSchedule.UserGroupId : -1,
@@ -228,7 +227,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                         }
                         else
                         {
-                            IList<UserWorkingDetailsView> users = sQYuJToPcM.GetMonthlyAttendanceReportForAllUsers(1,
+                            IList<UserWorkingDetailsView> users = eventLoggingRepository.GetMonthlyAttendanceReportForAllUsers(1,
                                    reportSchedule.UserGroupId != null ? (long)reportSchedule.UserGroupId : -1,
                                   reportSchedule.ShiftId != null ? (long)reportSchedule.ShiftId : -1, fromDate, endDate, -1, -1);
 
@@ -253,7 +252,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                         {
                             // Unlike the other queries, the custom single-user query takes no
                             // trailing -1 arguments.
-                            IList<UserWorkingDetailsView> users = sQYuJToPcM.GetCustomAttendanceReportForUser(1,
+                            IList<UserWorkingDetailsView> users = eventLoggingRepository.GetCustomAttendanceReportForUser(1,
                                  reportSchedule.ShiftId != null ? (long)reportSchedule.ShiftId : -1,
                                  reportSchedule.UserId != null ? (long)reportSchedule.UserId : -1,
                                  reportSchedule.UserGroupId != null ? (long)reportSchedule.UserGroupId : -1,
@@ -276,7 +275,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                         }
                         else
                         {
-                            IList<UserWorkingDetailsView> users = sQYuJToPcM.GetCustomAttendanceReportForAllUsers(1,
+                            IList<UserWorkingDetailsView> users = eventLoggingRepository.GetCustomAttendanceReportForAllUsers(1,
                                    reportSchedule.UserGroupId != null ? (long)reportSchedule.UserGroupId : -1,
                                   reportSchedule.ShiftId != null ? (long)reportSchedule.ShiftId : -1, fromDate, endDate, -1, -1);
 
@@ -309,14 +308,14 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                 {
                     using (var stream = new MemoryStream(fileData))
                     {
-                        var fileDesc = BuildReportName(reportSchedule, ReportType.CombinedReport);
+                        var fileDesc = getScheduleNameFromType(reportSchedule, ReportType.UserWorkSheet);
                         // Email, File and Ftp are handled. Any other export type produces the CSV
                         // but does nothing with it.
-                        if (reportType == ReportExportType.Email)
+                        if (reportType == ReportExportType.EMail)
                         {
                             var mail = new EmailMessage
                             {
-                                From = Swluu2omg9.GetEmailNotificationFromAddress(1),
+                                From = settingsRepository.GetEmailNotificationFromAddress(1),
                                 To = reportSchedule.EmailList,
                                 Subject = fileDesc
                             };
@@ -339,7 +338,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                             mm.Attachments.Add(attachment);
                             smtp.Send(mm);
                         }
-                        else if (reportType == ReportExportType.File)
+                        else if (reportType == ReportExportType.LocalFolder)
                         {
                             // In File mode, ExportPath is a local or network folder, and the file
                             // is named after the report plus ".csv".
@@ -581,7 +580,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                 #region Has Superuser
                 // The HasSuperUser setting decides whether users matching hasSuperUser are
                 // included in the user list.
-                IList<DbSetting> hasSuperUserSettings = Swluu2omg9.GetSettingByKeys(
+                IList<DbSetting> hasSuperUserSettings = settingsRepository.GetSettingByKeys(
                                                      1,
                                                     -1,
                                                     string.Empty,
@@ -603,7 +602,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                 // held by the Employee role.
                 if (reportSchedule.UserGroupId == null || (long)reportSchedule.UserGroupId == -1)
                 {
-                    userGroupIds = nd0uqETbNO.GetUserGroupByRole(UserGroupRole.Employee).UserGroupId.ToString();
+                    userGroupIds = userGroupRepository.GetUserGroupByRole(UserGroupRole.Common).UserGroupId.ToString();
                 }
                 else
                 {
@@ -616,7 +615,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
 
                 // Only users with the active status are listed. DateTime.MinValue and the -1
                 // values are passed as they are in the report queries.
-                var users = nd0uqETbNO.GetAttachedUsers(userGroups, DateTime.MinValue, -1, -1, StatusMasters.ActiveStatus, false, false, true, true, hasSuperUser).ToList();
+                var users = userGroupRepository.GetAttachedUsers(userGroups, DateTime.MinValue, -1, -1, StatusMasters.ActiveStatus, false, false, true, true, hasSuperUser).ToList();
 
 
                 foreach (var user in users)
@@ -640,12 +639,12 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                     {
                         // The user list is named from the schedule in the same way as the combined
                         // report, but with the UserList report type.
-                        var fileDesc = BuildReportName(reportSchedule, ReportType.UserList);
-                        if (reportType == ReportExportType.Email)
+                        var fileDesc = getScheduleNameFromType(reportSchedule, ReportType.EmployeeDetail);
+                        if (reportType == ReportExportType.EMail)
                         {
                             var mail = new EmailMessage
                             {
-                                From = Swluu2omg9.GetEmailNotificationFromAddress(1),
+                                From = settingsRepository.GetEmailNotificationFromAddress(1),
                                 To = reportSchedule.EmailList,
                                 Subject = fileDesc
                             };
@@ -665,7 +664,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                             mm.Attachments.Add(attachment);
                             smtp.Send(mm);
                         }
-                        else if (reportType == ReportExportType.File)
+                        else if (reportType == ReportExportType.LocalFolder)
                         {
                             string path = Path.Combine(reportSchedule.ExportPath, string.Format("{0}{1}", fileDesc, ".csv"));
                             RouteEmailToFile(path, stream);
@@ -703,7 +702,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
             reportSchedule.UpdateForNextSchedule();
             // Exceptions from the update or the save are not caught here, so they go to the
             // caller.
-            Swluu2omg9.PutReportSchedule(reportSchedule.Id.ToString(), reportSchedule);
+            settingsRepository.PutReportSchedule(reportSchedule.Id.ToString(), reportSchedule);
         }
 
         [SuppressMessage("Microsoft.Performance",
@@ -717,9 +716,9 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
             {
                 // The DayStartsAt setting is read for the given application id. A non-numeric
                 // appId makes Convert.ToInt64 throw, and the catch below logs it.
-                IList<DbSetting> dayStartsAt = Swluu2omg9.GetSettingByKeys(Convert.ToInt64(appId),
+                IList<DbSetting> dayStartsAt = settingsRepository.GetSettingByKeys(Convert.ToInt64(appId),
                     -1, string.Empty,
-                    SettingsEnum.DayStartsAt.ToString());
+                    SettingsEnum.STARTTIMEOFDAY.ToString());
 
                 if (dayStartsAt != null)
                 {

@@ -19,20 +19,17 @@ using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Repositories.Ef.SQLite;
+using User = NCheck.Core.Model.User;
+using EventLog = NCheck.Core.Model.EventLog;
+using IdentificationRecord = NCheck.Core.Model.IdentificationRecord;
 
-using Module.Utility.Logging;
 using Module.Utility.Resources;
 using Module.Utility.Util;
 using ServiceUtil;
 
 using StructureMap;
-using Module.Utility.FrameWork;
-using NCheck.Core.Enrollment;
 using System.Security.Cryptography;
 using System.Configuration;
-using NCheck.Core.Device;
-using NCheck.Core.Settings;
-using NCheck.Infastructure.Data.Ef;
 
 #endregion
 
@@ -45,21 +42,21 @@ namespace NCheck.Infastructure.Service
         {
             try
             {
-                System.Threading.Tasks.Task.Factory.StartNew(CheckEventLogs);
+                System.Threading.Tasks.Task.Factory.StartNew(() => CheckEventLogs(1));
 
                 if (GSlu4CbyMp == DateTime.Now.Hour)
                     return;
 
                 GSlu4CbyMp = DateTime.Now.Hour;
 
-                NLogger.GetLogger(ModuleName.General).LogInfoMessage("Start clearing error modality logs");
-                sQYuJToPcM.RemoveAllErrorModalitiesLogs();
-                sQYuJToPcM.ClearLogImages();
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Start clearing error modality logs");
+                eventLoggingRepository.RemoveAllErrorModalitiesLogs();
+                eventLoggingRepository.ClearLogImages();
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("CustomerTimerTickHandler:Checkout::Exception=");
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("CustomerTimerTickHandler:Checkout::Exception=");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -70,16 +67,16 @@ namespace NCheck.Infastructure.Service
             {
                 long eventLogId = -1;
 
-                UserGroupWithTasks adminUserGroup = nd0uqETbNO.GetUserGroupByRole(UserGroupRole.Administrator);
-                IList<ActiveUserView> users = nd0uqETbNO.GetAttachedUsers(new List<long> { adminUserGroup.UserGroupId }, DateTime.MinValue, -1, -1, "WITH EVENTLOGS", false, false, true, true, false);
-                var userAdmins = users.Where(u => u.EventLogId > 0);
+                UserGroupWithTasks adminUserGroup = userGroupRepository.GetUserGroupByRole(UserGroupRole.ClientAdmin);
+                IList<ActiveUserView> users = userGroupRepository.GetAttachedUsers(new List<long> { adminUserGroup.UserGroupId }, DateTime.MinValue, -1, -1, "WITH EVENTLOGS", false, false, true, true, false);
+                var userAdmins = users.Where(u => u.LastEventId > 0);
 
                 foreach (var admin in userAdmins)
                 {
                     NCheck.Core.Model.Task task = null;
                     // add auto check-out only if the person doesn't have a check-out yet
                     // get the latest event log for that person
-                    EventLog previousEventLog = sQYuJToPcM.GetPreviousLogForUser(
+                    EventLog previousEventLog = eventLoggingRepository.GetPreviousLogForUser(
                         Convert.ToInt64(customerId),
                         admin.UserId,
                         enddatetime);
@@ -87,10 +84,10 @@ namespace NCheck.Infastructure.Service
                     // if current check-in is NOT checkout and doesn't exist, then add checkout, since after checkout-time, checked-in people should be checked-out
                     if (previousEventLog != null && previousEventLog.EventId == 1)
                     {
-                        EventLog nextEventLog = sQYuJToPcM.GetEventLog(1, previousEventLog.NextEventLogId);
+                        EventLog nextEventLog = eventLoggingRepository.GetEventLog(1, previousEventLog.NextEventLogId);
                         if (nextEventLog == null || nextEventLog.IsDeleted)
                         {
-                            NCheck.Core.Model.Task previouseTask = Bbuu8bfNL9.GetTask(previousEventLog.TaskId);
+                            NCheck.Core.Model.Task previouseTask = taskRepository.GetTask(previousEventLog.TaskId);
                             DateTime taskEndTime = previousEventLog.TaskStart.AddSeconds(previousEventLog.TaskEndInSeconds);
                             if (taskEndTime <= enddatetime)
                             {
@@ -108,7 +105,7 @@ namespace NCheck.Infastructure.Service
                                     CreatedDate = DateTime.Now,
                                     IsDeleted = false,
                                     ModifiedDate = DateTime.Now,
-                                    LogType = EventLogType.RegularLog,
+                                    LogType = EventLogType.Self,
                                     WorkTimeInSeconds = task.WorkTmeInSeconds,
                                     TaskStart = previousEventLog.TimeStamp.Date.AddSeconds(task.StartTimeSeconds),
                                     TaskEndInSeconds = task.SpanTimeSeconds,
@@ -120,10 +117,10 @@ namespace NCheck.Infastructure.Service
                                 };
 
                                 bool personNotFound, eventLogOrderChanged;
-                                bool success = sQYuJToPcM.PutEventLog(newEventlog, null, out personNotFound, out eventLogId, out eventLogOrderChanged, false, true);
+                                bool success = eventLoggingRepository.PutEventLog(newEventlog, null, out personNotFound, out eventLogId, out eventLogOrderChanged, false, true);
                                 if (!success)
                                 {
-                                    NLogger.GetLogger(ModuleName.General).LogError(string.Format(
+                                    NLogger.GetLogger(ModuleName.Service).LogError(string.Format(
                                         "Failed to log auto check-out for\n" +
                                         "AdminId: {0}\n" +
                                         "EnddateTime: {1}", admin.UserId, enddatetime));
@@ -135,7 +132,7 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -146,9 +143,9 @@ namespace NCheck.Infastructure.Service
             {
                 SmtpClient smtpClient = GetSmtpClient(customerId);
 
-                IList<User> attachedUsers = w8FupGIf6E.GetRangeByCustomerId(customerId, 0, w8FupGIf6E.GetUserCount());
-                IList<TaskWithGroups> attachedTasks = TVCuSGWdtx.GetAttachedTasks(customerId);
-                DateTime dtReferenceDate = GetEmailNotificationReferenceTime(customerId.ToString());
+                IList<User> attachedUsers = userRepository.GetRangeByCustomerId(customerId, 0, userRepository.GetUserCount());
+                IList<TaskWithGroups> attachedTasks = customerRepository.GetAttachedTasks(customerId);
+                DateTime dtReferenceDate = GetDayStartsAt(customerId.ToString());
 
                 foreach (User user in attachedUsers)
                 {
@@ -157,7 +154,7 @@ namespace NCheck.Infastructure.Service
                         foreach (TaskWithGroups task in attachedTasks)
                         {
                             IList<EventLogViewWithFirstAndMatchingLastEvents> relatedEventLogViews =
-                                Bbuu8bfNL9.GetErrorEventLogViewRange(
+                                taskRepository.GetErrorEventLogViewRange(
                                 customerId,
                                 task.TaskId,
                                 user.UserId,
@@ -171,7 +168,7 @@ namespace NCheck.Infastructure.Service
                             List<EventLogViewWithFirstAndMatchingLastEvents> relatedEventLogViewForSendMail = new List<EventLogViewWithFirstAndMatchingLastEvents>();
                             foreach (EventLogViewWithFirstAndMatchingLastEvents eventLogView in relatedEventLogViews)
                             {
-                                if (eventLogView.TaskInstanceStatus != TaskInstanceStatus.TaskFinishedAutomatically)
+                                if (eventLogView.TaskInstanceStatus != TaskInstanceStatus.Valid)
                                 {
                                     relatedEventLogViewForSendMail.Add(eventLogView);
                                 }
@@ -187,8 +184,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("CheckEventLogs():");
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("CheckEventLogs():");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -197,36 +194,36 @@ namespace NCheck.Infastructure.Service
         {
             try
             {
-                NLogger.GetLogger(ModuleName.General).LogInfoMessage("SendMail start");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("SendMail start");
                 EmailMessage emailMessage = new EmailMessage();
-                emailMessage.From = Swluu2omg9.GetEmailNotificationFromAddress(customerId);
+                emailMessage.From = settingsRepository.GetEmailNotificationFromAddress(customerId);
                 emailMessage.To = user.EmailAddress;
-                emailMessage.Subject = Swluu2omg9.GetEmailNotificationSubjectText(customerId);
+                emailMessage.Subject = settingsRepository.GetEmailNotificationSubjectText(customerId);
                 
                 if (emailMessage.From == string.Empty || emailMessage.Subject == string.Empty || emailMessage.To == string.Empty)
                 {
-                    NLogger.GetLogger(ModuleName.General).LogInfoMessage("emailMessage informaiton is not CORRECT");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("emailMessage informaiton is not CORRECT");
                     return;
                 }
 
                 emailMessage.CustomerId = customerId;
-                emailMessage.Cc = Swluu2omg9.GetEmailNotificationCcAddress(customerId);
-                emailMessage.Message = Swluu2omg9.GetEmailNotificationBody(customerId);
+                emailMessage.Cc = settingsRepository.GetEmailNotificationCcAddress(customerId);
+                emailMessage.Message = settingsRepository.GetEmailNotificationBody(customerId);
                 StringBuilder appendString = new StringBuilder();
                 appendString.Append("<br/>");
                 foreach (EventLogViewWithFirstAndMatchingLastEvents eventLogView in relatedEventLogViews)
                 {
                     switch (eventLogView.TaskInstanceStatus)
                     {
-                        case TaskInstanceStatus.EndedEventDoesntStartFromFirstEvent:
+                        case TaskInstanceStatus.DoesNotStartFromFirst:
                             string strEndedEventDoesntStartFromFirstEvent = string.Format("<font color='red'>{0} - {1}</font><br/>", eventLogView.LastEventTimeStamp, Resources.DoesNotStartFromFirst);
                             appendString.Append(strEndedEventDoesntStartFromFirstEvent);
-                            NLogger.GetLogger(ModuleName.General).LogInfoMessage(strEndedEventDoesntStartFromFirstEvent);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(strEndedEventDoesntStartFromFirstEvent);
                             break;
-                        case TaskInstanceStatus.StartedEventDoesntFinishAtLastEvent:
+                        case TaskInstanceStatus.SequenceNotFinished:
                             string strstr = string.Format("<font color='red'>{0} - {1}</font><br/>", eventLogView.FirstEventTimeStamp, Resources.SequenceNotFinished);
                             appendString.Append(strstr);
-                            NLogger.GetLogger(ModuleName.General).LogInfoMessage(strstr);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(strstr);
                             break;
                     }
                 }
@@ -250,13 +247,13 @@ namespace NCheck.Infastructure.Service
 
                     smtpClient.Send(message);
 
-                    NLogger.GetLogger(ModuleName.General).LogInfoMessage("SendMail end without exceptions");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("SendMail end without exceptions");
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("SendMail():");
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("SendMail():");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -267,11 +264,11 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                string smtpServerAddress = Swluu2omg9.GetSmtpServerAddress(customerId);
-                string smtpServerPort = Swluu2omg9.GetSmtpServerPort(customerId);
-                string smtpServerLoginName = Swluu2omg9.GetSmtpServerLoginName(customerId);
-                string smtpServerPassword = Swluu2omg9.GetSmtpServerPassword(customerId);
-                bool isEnableSslMail = Swluu2omg9.GetEnableSslMail(customerId);
+                string smtpServerAddress = settingsRepository.GetSmtpServerAddress(customerId);
+                string smtpServerPort = settingsRepository.GetSmtpServerPort(customerId);
+                string smtpServerLoginName = settingsRepository.GetSmtpServerLoginName(customerId);
+                string smtpServerPassword = settingsRepository.GetSmtpServerPassword(customerId);
+                bool isEnableSslMail = settingsRepository.GetEnableSslMail(customerId);
                 
                 ServicePointManager.ServerCertificateValidationCallback = new RemoteCertificateValidationCallback((sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None);
 
@@ -288,8 +285,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (System.Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("GetSmtpClient::Exception=", ex);
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("GetSmtpClient::Exception=", ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return smtpClient;
@@ -302,19 +299,19 @@ namespace NCheck.Infastructure.Service
             {
                 if (e.Error != null)
                 {
-                    NLogger.GetLogger(ModuleName.General).LogError(string.Format("Sending {0}, Error={1}", e.UserState, e.Error.Message));
+                    NLogger.GetLogger(ModuleName.Service).LogError(string.Format("Sending {0}, Error={1}", e.UserState, e.Error.Message));
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("OnSendCompletedCallBack():", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("OnSendCompletedCallBack():", ex);
             }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DatabaseConnectionStatus CanOpenDatabase(string selectedDbPath, string password)
         {
-            DatabaseConnectionStatus status = DatabaseConnectionStatus.UnessentialError;
+            DatabaseConnectionStatus status = DatabaseConnectionStatus.Error;
 
             try
             {
@@ -329,7 +326,7 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("CanOpenDatabase()=", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("CanOpenDatabase()=", ex);
             }
 
 
@@ -339,17 +336,17 @@ namespace NCheck.Infastructure.Service
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DatabaseConnectionStatus CreateNewDatabase(string dbLocation, string password, string dbType)
         {
-            DatabaseConnectionStatus status = DatabaseConnectionStatus.UnessentialError;
+            DatabaseConnectionStatus status = DatabaseConnectionStatus.Error;
 
             try
             {
-                NLogger.GetLogger(ModuleName.General).LogInfoMessage("Start creating database with type: ");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Start creating database with type: ");
                 if (DataBaseManager.CreateNewDatabase(dbLocation, password, dbType))
-                    status = DatabaseConnectionStatus.Success;//success
+                    status = DatabaseConnectionStatus.CanConnect;//success
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("CanOpenDatabase()=", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("CanOpenDatabase()=", ex);
             }
 
             return status;
@@ -358,7 +355,7 @@ namespace NCheck.Infastructure.Service
         [MethodImpl(MethodImplOptions.NoInlining)]
         public DatabaseConnectionStatus ConnectDb(string dbLocation, string password, bool validateAdminPassword, string adminPassword, string dbType)
         {
-            DatabaseConnectionStatus status = DatabaseConnectionStatus.UnessentialError;
+            DatabaseConnectionStatus status = DatabaseConnectionStatus.Error;
 
 			string sqliteProviderType = Resources.localDbProvider;
             try
@@ -382,12 +379,12 @@ namespace NCheck.Infastructure.Service
 
                 status = DataBaseManager.ConnectSqliteDb(dbLocation, password, validateAdminPassword, adminPassword,dbType);
 
-                if (status == DatabaseConnectionStatus.Success)
+                if (status == DatabaseConnectionStatus.CanConnect)
                     ServiceUtil.ServerConfig.SetConnectionString(DataBaseManager.GetConnectionString(dbLocation, password,dbType),sqliteProviderType);
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("CanOpenDatabase()=", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("CanOpenDatabase()=", ex);
             }
 
             return status;
@@ -403,20 +400,20 @@ namespace NCheck.Infastructure.Service
                 if (string.IsNullOrEmpty(Path.GetExtension(newDbLocation)))
                     newDbLocation = newDbLocation + Resources.dbExtention_db;
 
-                NLogger.GetLogger(ModuleName.General).LogInfoMessage("Start creating database with type: sqlite");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Start creating database with type: sqlite");
                 if (!DataBaseManager.CreateNewDatabase(newDbLocation, password, string.Empty))
                 {
-                    NLogger.GetLogger(ModuleName.General).LogError("Creating new database Expcetion");
-                    return DatabaseConnectionStatus.EssentialError;
+                    NLogger.GetLogger(ModuleName.Service).LogError("Creating new database Expcetion");
+                    return DatabaseConnectionStatus.Error;
                 }
 
                 if (!SetCompanyAdminPassword(newDbLocation, password, adminPassword))
                 {
-                    NLogger.GetLogger(ModuleName.General).LogError("SetCompanyAdmin Failed");
-                    return DatabaseConnectionStatus.AdminPasswordError;
+                    NLogger.GetLogger(ModuleName.Service).LogError("SetCompanyAdmin Failed");
+                    return DatabaseConnectionStatus.PasswordConfigurationFailed;
                 }
 
-                NLogger.GetLogger(ModuleName.General).LogInfoMessage("Connect to new DB");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Connect to new DB");
                 string connectionString = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).ConnectionStrings.ConnectionStrings[0].ConnectionString;
 
                 CustomerRepository customerRepository = new CustomerRepository(connectionString);
@@ -431,12 +428,12 @@ namespace NCheck.Infastructure.Service
 
                 if (customerId != -1)
                 {
-                    IList<UserGroupWithTasks> attendants = userGroupRepository.GetUserGroupsForCustomer(customerId, UserGroupRole.User);
+                    IList<UserGroupWithTasks> attendants = userGroupRepository.GetUserGroupsForCustomer(customerId, UserGroupRole.Common);
 
                     if (attendants != null && attendants.Count > 0)
                     {
                         DatabaseConnectionStatus status = DataBaseManager.Connect(mdbLocation, password);
-                        if (status == DatabaseConnectionStatus.Success)
+                        if (status == DatabaseConnectionStatus.CanConnect)
                         {
                             settingsRepositoryLocal.SetPasswordConfigured(customerId, true);
 
@@ -454,7 +451,7 @@ namespace NCheck.Infastructure.Service
                             foreach (OldNCheckUser eachUser in usersData)
                             {
                                 string statusText = string.Format(Resources.UserImportText, userData_idx++, usersData.Count(), u6ouDAVYvk);
-                                NLogger.GetLogger(ModuleName.General).LogInfoMessage(statusText);
+                                NLogger.GetLogger(ModuleName.Service).LogInfoMessage(statusText);
 
                                 //insert into database table
                                 long userId = -1;
@@ -482,37 +479,37 @@ namespace NCheck.Infastructure.Service
                                 {
                                     userGroupRepository.AttachUsers(attendants[0].UserGroupId, new List<long> { userId }, false);
 
-                                    UserGroupWithTasks adminGroup = userGroupRepository.GetUserGroupByRole(UserGroupRole.Administrator);
+                                    UserGroupWithTasks adminGroup = userGroupRepository.GetUserGroupByRole(UserGroupRole.ClientAdmin);
                                     userGroupRepository.AttachUsers(adminGroup.UserGroupId, new List<long> { userId }, false);
 
                                     //create admin information
-                                    CreateAdministratorUser(userId, userRepository, eachUser, attendants[0], adminService);
-                                    AddNewEvents(userId, eachUser, customerId, prevTask, taskRepository, statusText);
+                                    RestoreBodyTemplate(userId, userRepository, eachUser, attendants[0], adminService);
+                                    RestoreLog(userId, eachUser, customerId, prevTask, taskRepository, statusText);
                                 }
 
                                 userData_i++;
                             }
 
-                            return DatabaseConnectionStatus.Success;
+                            return DatabaseConnectionStatus.CanConnect;
                         }
-                        else if (status == DatabaseConnectionStatus.InitialError)
-                            return DatabaseConnectionStatus.InitialError;
+                        else if (status == DatabaseConnectionStatus.Error)
+                            return DatabaseConnectionStatus.Error;
                         else
-                            return DatabaseConnectionStatus.EssentialError;
+                            return DatabaseConnectionStatus.Error;
 
                     }
-                    NLogger.GetLogger(ModuleName.General).LogInfoMessage("attendants Not Found");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("attendants Not Found");
                 }
                 else
-                    NLogger.GetLogger(ModuleName.General).LogInfoMessage("Cannot get default customer info");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Cannot get default customer info");
 
-                return DatabaseConnectionStatus.UnessentialError;
+                return DatabaseConnectionStatus.Error;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogError("connectMdb()=");
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
-                return DatabaseConnectionStatus.UnessentialError;
+                NLogger.GetLogger(ModuleName.Service).LogError("connectMdb()=");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                return DatabaseConnectionStatus.Error;
             }
             finally
             {
@@ -538,7 +535,7 @@ namespace NCheck.Infastructure.Service
 
                 if (customerId != -1)
                 {
-                    IList<UserGroupWithTasks> admins = userGroupRepository.GetUserGroupsForCustomer(customerId, UserGroupRole.CompanyAdministrator);
+                    IList<UserGroupWithTasks> admins = userGroupRepository.GetUserGroupsForCustomer(customerId, UserGroupRole.CustomerAdmin);
 
                     if (admins != null && admins.Count > 0)
                     {
@@ -555,7 +552,7 @@ namespace NCheck.Infastructure.Service
                         if (admin_users != null && admin_users.Count > 0)
                         {
                             IList<IdentificationRecord> idRecords =
-                                userRepository.GetIdentificationRecords(admin_users.First().UserId, false, IdentificationType.SecurityId);
+                                userRepository.GetIdentificationRecords(admin_users.First().UserId, false, IdentificationType.Password);
 
                             //remove eariler company admins
                             if (idRecords != null && idRecords.Count > 0)
@@ -576,7 +573,7 @@ namespace NCheck.Infastructure.Service
                             {
                                 Id = -1,
                                 UserId = admin_users.First().UserId,
-                                IdType = IdentificationType.SecurityId,
+                                IdType = IdentificationType.Password,
                                 IdentificationValue = Encoding.UTF8.GetBytes(GetHashedPassword(adminPassword))
 
                             };
@@ -591,8 +588,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogInfoMessage("SetCompanyAdmin() Fail");
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("SetCompanyAdmin() Fail");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return false;
@@ -627,5 +624,27 @@ namespace NCheck.Infastructure.Service
 
             return System.Text.Encoding.ASCII.GetString(bytes);
         }
+    }
+    // The database types the clients send to CreateNewDatabase/ConnectDb ("SQLITE", "SQLSERVER"); file-local,
+    // as System.Data.DbType is the DbType the other files mean.
+    file static class DbType
+    {
+        public const string Local = "SQLITE";
+        public const string Server = "SQLSERVER";
+    }
+
+    // The database names this file reads with the Module.Utility resources; file-local, the other keys are
+    // passed through.
+    file static class Resources
+    {
+        public const string dbExtention_db = ".db";
+        public const string dbExtention_mdf = ".mdf";
+        public const string localDbProvider = Module.Utility.Constants.EntityClient;
+        public const string serverDbProvider = "System.Data.SqlClient";
+        public const string dbConStringName = Module.Utility.Constants.ConnectionStringName;
+        public static string AutoCheckout { get { return Module.Utility.Resources.Resources.AutoCheckout; } }
+        public static string DoesNotStartFromFirst { get { return Module.Utility.Resources.Resources.DoesNotStartFromFirst; } }
+        public static string SequenceNotFinished { get { return Module.Utility.Resources.Resources.SequenceNotFinished; } }
+        public static string UserImportText { get { return Module.Utility.Resources.Resources.UserImportText; } }
     }
 }

@@ -8,6 +8,8 @@ using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Repositories.Ef.SQLite;
+using UserGroup = NCheck.Core.Model.UserGroup;
+using IdentificationRecord = NCheck.Core.Model.IdentificationRecord;
 using NCheck.Infastructure.Util;
 using ServiceUtil;
 
@@ -36,7 +38,7 @@ namespace NCheck.Infastructure.Service
                             Id = -1,
                             UserId = userId,
                             IdType = IdentificationType.Password,
-                            IdentificationValue = Encoding.UTF8.GetBytes(hKwJtf4int(oldUser.Password.Trim()))
+                            IdentificationValue = Encoding.UTF8.GetBytes(GetHashedPassword(oldUser.Password.Trim()))
                         };
                         idsAdded.Add(password);
                     }
@@ -85,10 +87,8 @@ namespace NCheck.Infastructure.Service
                                 {
                                     Id = -1,
                                     UserId = userId,
-                                    IdType = IdentificationType.Finger,
-                                    Position = (int)recordFinger.Position,
-                                    Image = bioTemplate.ImageWsq,
-                                    ImageType = (int)IdentificationImageType.Wsq,
+                                    IdType = IdentificationType.Fp,
+                                    Image = bioTemplate.ImagePng,
                                     IdentificationValue = recordFinger.Save().ToArray()
                                 }));
                             }
@@ -101,9 +101,7 @@ namespace NCheck.Infastructure.Service
                                     Id = -1,
                                     UserId = userId,
                                     IdType = IdentificationType.Iris,
-                                    Position = (int)recordIris.Position,
-                                    Image = bioTemplate.ImageWsq,
-                                    ImageType = (int)IdentificationImageType.Wsq,
+                                    Image = bioTemplate.ImagePng,
                                     IdentificationValue = recordIris.Save().ToArray()
                                 }));
                             }
@@ -118,8 +116,8 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.Migration).LogError("Restore Body Template Fail");
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.Migration).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("Restore Body Template Fail");
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
         }
 
@@ -224,18 +222,18 @@ namespace NCheck.Infastructure.Service
                     }
                     else
                     {
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Migration).LogError("Migration fail when retrieving event ids for the predefined task, maybe there are total event number is less than 2");
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("Migration fail when retrieving event ids for the predefined task, maybe there are total event number is less than 2");
                     }
                 }
                 else
                 {
-                    NLogger.GetLogger(Module.Utility.Util.ModuleName.Migration).LogError("Migration fail, predefined task TaskID not found");
+                    NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("Migration fail, predefined task TaskID not found");
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.Migration).LogError("Restore Log Data Fail");
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.Migration).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("Restore Log Data Fail");
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
         }
 
@@ -331,25 +329,25 @@ namespace NCheck.Infastructure.Service
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RunPrimarySetup()
         {
-            i96JPY9oA5();
+            Module.Utility.Util.LocaleHelper.InitializeCultures();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RunSecondarySetup()
         {
-            toaJ4M7Yd5();
+            this.LoadConfig();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RunTertiarySetup()
         {
-            oRVJUKbXEl();
+            this.GetNAMProcessorAssemblyPath();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void RerunPrimarySetup()
         {
-            i96JPY9oA5();
+            Module.Utility.Util.LocaleHelper.InitializeCultures();
         }
     }
 }

@@ -49,14 +49,14 @@ namespace NCheck.Infastructure.Service
                         continue;
                     try
                     {
-                        DateTime lastSyncTime = Swluu2omg9.GetApiLastSyncTime(api.Name);
-                        IList<EventLogView> eventLogs = sQYuJToPcM.GetEventLogsByLogType(lastSyncTime, EventLogType.USER);
+                        DateTime lastSyncTime = settingsRepository.GetApiLastSyncTime(api.Name);
+                        IList<EventLogView> eventLogs = eventLoggingRepository.GetEventLogsByLogType(lastSyncTime, EventLogType.Self);
                         if (eventLogs != null && eventLogs.Count > 0)
                         {
-                            NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Start Payroll Integration Event log synchronization.");
-                            IList<List<KeyValuePair<string, string>>> eventLogsToSync = D3rJDNOXvy(eventLogs);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Start Payroll Integration Event log synchronization.");
+                            IList<List<KeyValuePair<string, string>>> eventLogsToSync = ConvertEventCollectionToKeyValuePair(eventLogs);
                             if (!await api.SynchronizeEventData(eventLogsToSync))
-                                NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Payroll Integration Event log synchronization failed.");
+                                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Payroll Integration Event log synchronization failed.");
                             else
                             {
                                 // Moves the checkpoint to the newest ModifiedDate in the batch and
@@ -64,14 +64,14 @@ namespace NCheck.Infastructure.Service
                                 // tick.
                                 EventLogView lastSync = eventLogs.OrderByDescending(x => x.ModifiedDate).First();
                                 if (lastSyncTime < lastSync.ModifiedDate)
-                                    Swluu2omg9.SetApiLastSyncTime(api.Name, new DateTime(lastSync.ModifiedDate.Ticks));
+                                    settingsRepository.SetApiLastSyncTime(api.Name, new DateTime(lastSync.ModifiedDate.Ticks));
                             }
-                            NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Stop Payroll Integration Event log synchronization.");
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Stop Payroll Integration Event log synchronization.");
                         }
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                 }
 
@@ -79,13 +79,13 @@ namespace NCheck.Infastructure.Service
                 {
                     // Reads all customers as one range starting at 0 with the customer count as
                     // its size.
-                    foreach (Customer customer in TVCuSGWdtx.GetRangeById(0, TVCuSGWdtx.GetCustomerCount()))
+                    foreach (Customer customer in customerRepository.GetRangeById(0, customerRepository.GetCustomerCount()))
                     {
-                        int jobCount = Swluu2omg9.GetRoutineJobCountByCustomerId(customer.CustomerId);
-                        foreach (RoutineJob job in Swluu2omg9.GetRoutineJobRangeByCustomerId(
+                        int jobCount = settingsRepository.GetRoutineJobCountByCustomerId(customer.CustomerId);
+                        foreach (RoutineJob job in settingsRepository.GetRoutineJobRangeByCustomerId(
                             customer.CustomerId, 0, jobCount))
                         {
-                            if (job.Occurrence == RoutineOccurrence.SYMBOL_7 && job.Work == RoutineWork.SYMBOL_0)
+                            if (job.Occurrence == RoutineOccurrence.CustomeDaily && job.Work == RoutineWork.NotificationEmail)
                             {
                                 if (job.CustomTime.Hour == now.Hour && job.CustomTime.Minute == now.Minute)
                                 {
@@ -95,7 +95,7 @@ namespace NCheck.Infastructure.Service
                                     if (BxLuYsVn33.Contains(customer.CustomerId))
                                         continue;
                                     BxLuYsVn33.Add(customer.CustomerId);
-                                    AsQJIg9MNx(customer.CustomerId);
+                                    CheckEventLogs(customer.CustomerId);
                                 }
                                 else
                                 {
@@ -107,14 +107,14 @@ namespace NCheck.Infastructure.Service
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
 
                 try
                 {
-                    foreach (Customer customer in TVCuSGWdtx.GetRangeById(0, TVCuSGWdtx.GetCustomerCount()))
+                    foreach (Customer customer in customerRepository.GetRangeById(0, customerRepository.GetCustomerCount()))
                     {
-                        IList<DbSetting> settings = Swluu2omg9.GetSettingByKeys(customer.CustomerId, -1,
+                        IList<DbSetting> settings = settingsRepository.GetSettingByKeys(customer.CustomerId, -1,
                                 string.Empty, SettingsEnum.ENABLE_AUTO_COMPLETE_SCHEDULES.ToString());
                         bool enabled;
 
@@ -126,7 +126,7 @@ namespace NCheck.Infastructure.Service
 
                         // Adding 86399 seconds gives the last second of the day that starts at
                         // completeTime; for example, a 00:00:00 start gives 23:59:59.
-                        var completeTime = tSeJMnqQHJ(customer.CustomerId.ToString());
+                        var completeTime = GetDayStartsAt(customer.CustomerId.ToString());
                         DateTime dayEnd = completeTime.AddSeconds(86399);//Minus 1 second to fit the end time of the day.
                         DateTime current = DateTime.Now;
                         // The year is taken from DateTime.Now, but the month and day are taken
@@ -143,20 +143,20 @@ namespace NCheck.Infastructure.Service
                         // overwritten for every later customer and for the report stage.
                         if (SyLurcL5oM)
                             now = scheduledTime.AddDays(-1);
-                        NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Schedule conversion time Event. : " + settings[0].SettingsValue);
-                        NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Run Auto Shedule Work BeginWork.");
-                        imjJWeollh(customer.CustomerId, SyLurcL5oM ? now : scheduledTime);
-                        NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("Run Auto Shedule Work EndWork.");
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Schedule conversion time Event. : " + settings[0].SettingsValue);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Run Auto Shedule Work BeginWork.");
+                        CreateAuromaticCheckOut(customer.CustomerId, SyLurcL5oM ? now : scheduledTime);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Run Auto Shedule Work EndWork.");
                     }
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
 
                 try
                 {
-                    IList<ReportSheduleView> schedules = Swluu2omg9.GetReportSchedules(-1, -1);
+                    IList<ReportSheduleView> schedules = settingsRepository.GetReportSchedules(-1, -1);
                     // The SMTP client is created lazily, only when the first report in this tick
                     // is due, and is then shared by all reports sent in that tick.
                     SmtpClient smtpClient = null;
@@ -172,71 +172,71 @@ namespace NCheck.Infastructure.Service
                             DateTime startTime = DateTime.Now;
                             if (smtpClient == null)
                             {
-                                smtpClient = K62Jm1W4B0(1);
+                                smtpClient = GetSmtpClient(1);
                             }
 
                             // A ReportType that does not parse, or is not listed in the switch,
-                            // sends nothing, but the schedule is still passed to n1UJd6lcGN.
-                            ReportType result = ReportType.REPORT;
+                            // sends nothing, but the schedule is still passed to CheckReportSchedules.
+                            ReportType result = ReportType.None;
                             if (Enum.TryParse<ReportType>(schedule.ReportType, out result))
                             {
                                 switch (result)
                                 {
-                                    case ReportType.REPORT:
-                                        iHTJ1hP6uF(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.EmployeeDetail:
+                                        SendReportUserDetail(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.MY_REPORT:
-                                        wa6JoHEGQy(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.EmployeeWorkingDetails:
+                                        RunWorkDetailsReportShedule(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.CLOCK_SYNC:
-                                        BwEJBA129c(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.MonthlySummary:
+                                        RunDailyAttendanceReportShedule(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.GEO_LOG:
-                                        BqeJ5djOBk(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.LogDetailsWithLocation:
+                                        RunLocationReportShedule(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.Idenification:
-                                        divJfnJKHQ(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.ProductivityDetails:
+                                        executeProuductivityReport(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.Health_Check:
-                                        ttRJQA8MiC(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.AbsenteeDetails:
+                                        SendAbsenteeReport(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.JOB_CODE:
-                                        sr2JRMmwVA(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.LateCheckout:
+                                        SendLateCheckoutReport(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.OVERTIME:
-                                        jjlJgRWpXo(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.LateCheckin:
+                                        SendLateCheckinReport(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.DAILY_PERSONNEL_REPORT:
-                                        CHpJ0Ejs7f(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.DailySummaryForRange:
+                                        SendReportSummaryEmail(schedule, smtpClient, schedule.ExportType);
                                         break;
-                                    case ReportType.ACCESS_HISTORY_REPORT:
-                                        GX1JExr6eJ(schedule, smtpClient, schedule.ExportType);
+                                    case ReportType.UserWorkSheet:
+                                        ProcessDailyReport(schedule, smtpClient, schedule.ExportType);
                                         break;
                                 }
                             }
-                            n1UJd6lcGN(schedule);
+                            CheckReportSchedules(schedule);
                             DateTime endTime = DateTime.Now;
-                            NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogInfoMessage("End To Send Report. Elapsed Time : " + (endTime - startTime).TotalMilliseconds + "(ms)");
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("End To Send Report. Elapsed Time : " + (endTime - startTime).TotalMilliseconds + "(ms)");
                         }
                         else
                         {
                             // A schedule whose send time has already passed without matching this
-                            // minute is still passed to n1UJd6lcGN, so missed sends are not
+                            // minute is still passed to CheckReportSchedules, so missed sends are not
                             // retried here.
                             if (schedule.SendTime < DateTime.Now)
-                                n1UJd6lcGN(schedule);
+                                CheckReportSchedules(schedule);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogError("Server status check failure");
-                NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Server status check failure");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             finally
             {

@@ -85,7 +85,7 @@ namespace NCheck.Infastructure.Service
             
             log4net.Config.XmlConfigurator.Configure();
 
-            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log).LogInfoMessage("Edge Service Starting.1.");
+            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage("Edge Service Starting.1.");
 
             // Create new FileSystemWatcher
             FileSystemWatcher watcher = new FileSystemWatcher();
@@ -107,7 +107,7 @@ namespace NCheck.Infastructure.Service
             if (this.IsIndependentMode())
             {
                 var container = new StructureMap.Container(x => RegisterTypesFromAssembly(x, false));
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log).LogInfoMessage("PayrollMais.1.");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage("PayrollMais.1.");
 
                 this.eventLoggingRepository = container.GetInstance<Infastructure.Interfaces.Repositories.IEventLoggingRepository>();
                 this.settingsRepository = container.GetInstance<Infastructure.Interfaces.Repositories.ISettingsRepository>();
@@ -120,7 +120,7 @@ namespace NCheck.Infastructure.Service
             else
             {
                 var container = new StructureMap.Container(x => RegisterTypesFromAssembly(x, true));
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log).LogInfoMessage("PayrollMais.2.");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage("PayrollMais.2.");
 
                 this.eventLoggingRepository = container.GetInstance<Infastructure.Interfaces.Repositories.IEventLoggingRepository>();
                 this.settingsRepository = container.GetInstance<Infastructure.Interfaces.Repositories.ISettingsRepository>();
@@ -146,12 +146,12 @@ namespace NCheck.Infastructure.Service
 
             // 59 * 60 * 1000 = 3,540,000 ms, just under an hour.
             this.timerAr = new System.Timers.Timer { Interval = 59 * 60 * 1000 };
-            this.timerAr.Elapsed += this.ARTimerElapsed;
+            this.timerAr.Elapsed += this.OnTimedEvent;
             this.timerAr.Start();
 
             // The scheduler loop runs on its own task, so the constructor returns without waiting
             // for it.
-            System.Threading.Tasks.Task.Factory.StartNew(this.RunTaskSheduler);
+            System.Threading.Tasks.Task.Factory.StartNew(this.ProcessReportSchedules);
         }
 
         public IList<INCheckPayrollIntegrationAPI> ApiServices { get; set; }
@@ -177,12 +177,12 @@ namespace NCheck.Infastructure.Service
                             // such as those with no parameterless constructor, are logged and
                             // skipped.
                             this.ApiServices.Add((INCheckPayrollIntegrationAPI)Activator.CreateInstance(item));
-                            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log)
+                            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                                     .LogInfoMessage("Instance: " + item);
                         }
                         catch(Exception)
                         {
-                            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log)
+                            Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                                     .LogInfoMessage("Instance failed: " + item);
                         }
                     }
@@ -190,9 +190,9 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log)
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                         .LogInfoMessage("Unable to Load Modules from NAMMGR.");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log)
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                         .LogException(ex);
             }
         }
@@ -252,7 +252,7 @@ namespace NCheck.Infastructure.Service
         public bool LoadConfig()
         {
             this.serverConfig = new ServerConfigInfo();
-            this.serverConfig.Mode = ExecutionMode.Independent;
+            this.serverConfig.Mode = ExecutionMode.Standalone;
             this.serverConfig.ServerAdress = string.Empty;
             this.serverConfig.DbLocation = string.Empty;
             // int.MinValue marks a port that was not found in configuration.
@@ -270,12 +270,12 @@ namespace NCheck.Infastructure.Service
                 // In Independent mode the service addresses, DbLocation and https flag are never
                 // read, so they stay at the defaults above: empty strings, int.MinValue ports,
                 // false.
-                if (this.serverConfig.Mode == ExecutionMode.Independent)
+                if (this.serverConfig.Mode == ExecutionMode.Standalone)
                 {
                     return false;
                 }
 
-                if (this.serverConfig.Mode == ExecutionMode.Hosted)
+                if (this.serverConfig.Mode == ExecutionMode.Networked)
                 {
                     var section =
                         System.Configuration.ConfigurationManager.GetSection("system.serviceModel") as System.ServiceModel.Configuration.ServicesSection;
@@ -335,9 +335,9 @@ namespace NCheck.Infastructure.Service
             }
             catch(Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log)
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                     .LogError("Failed to Read System.Configuration.");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log)
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                     .LogException(ex);
                 return false;
             }
@@ -359,16 +359,16 @@ namespace NCheck.Infastructure.Service
                     // Only schedules whose SendTime has already passed are processed.
                     if (schedule.SendTime < DateTime.Now)
                     {
-                        this.ProcessDailyReport(schedule);
+                        this.CheckReportSchedules(schedule);
                     }
                 }
 
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log).LogError("Task Share : Work Sheet Report.");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("Task Share : Work Sheet Report.");
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log).LogError("Exception in RunTaskSheduler()");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("Exception in RunTaskSheduler()");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
         }
 
@@ -377,7 +377,7 @@ namespace NCheck.Infastructure.Service
         {
             // Each tick starts new work without waiting for earlier ticks to finish, so runs can
             // overlap.
-            System.Threading.Tasks.Task.Factory.StartNew(this.RunEqTask);
+            System.Threading.Tasks.Task.Factory.StartNew(this.RunEq);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -395,14 +395,14 @@ namespace NCheck.Infastructure.Service
 
             try
             {
-                var timeFormat = this.GetReportingTimeFormat("TimeFormat");
+                var timeFormat = this.GetDayStartsAt("1");
 
                 // These casts throw when FromDate or ToDate is null; the method catch logs it and
                 // no report is sent.
                 DateTime from = (DateTime)sched.FromDate;
                 DateTime to = (DateTime)sched.ToDate;
 
-                global::NCheck.Core.Util.DateTimeUtil.GetAjustedDatesRangeOnDayBegin(from, to, timeFormat, ref fromTime, ref toTime);
+                global::NCheck.Core.Util.DateTimeUtil.GetAjustedDatesRangeOnDayBegin(from, to, timeFormat, out fromTime, out toTime);
 
                 var userWorkSheetDetailsViewData = new List<global::NCheck.Core.Model.ReportUserWorkSheetDetail>();
 
@@ -418,7 +418,7 @@ namespace NCheck.Infastructure.Service
                         {
                             foreach (var evt in evts.UserWorkSheetDetailsViewCollection)
                             {
-                                var reportEvt = this.ToCoreReportUserWorkSheetDetail(evt);
+                                var reportEvt = this.ConvertUserWorkSheetDetailsView(evt);
                                 userWorkSheetDetailsViewData.Add(reportEvt);
                             }
                         }
@@ -434,7 +434,7 @@ namespace NCheck.Infastructure.Service
                         {
                             foreach (var evt in evts.UserWorkSheetDetailsViewCollection)
                             {
-                                var reportEvt = this.ToCoreReportUserWorkSheetDetail(evt);
+                                var reportEvt = this.ConvertUserWorkSheetDetailsView(evt);
                                 userWorkSheetDetailsViewData.Add(reportEvt);
                             }
                         }
@@ -453,9 +453,9 @@ namespace NCheck.Infastructure.Service
                     {
                         // fileName is used as the mail subject and as the base name for every
                         // export target.
-                        var fileName = this.GetInstantReportName(sched, ReportType.WorkSheetReport);
+                        var fileName = this.getScheduleNameFromType(sched, ReportType.UserWorkSheet);
 
-                        if (reportExportType == ReportExportType.Email)
+                        if (reportExportType == ReportExportType.EMail)
                         {
                             global::NCheck.Core.Model.EmailMessage emailMsg = new global::NCheck.Core.Model.EmailMessage();
 
@@ -489,11 +489,11 @@ namespace NCheck.Infastructure.Service
 
                             smptClient.Send(mail);
                         }
-                        else if (reportExportType == ReportExportType.Local)
+                        else if (reportExportType == ReportExportType.LocalFolder)
                         {
                             string pathFileName = System.IO.Path.Combine(sched.ExportPath,
                                 string.Format("{0}.csv", fileName));
-                            this.SaveFileToLocal(pathFileName, fileMem);
+                            this.RouteEmailToFile(pathFileName, fileMem);
                         }
                         else if (reportExportType == ReportExportType.Ftp)
                         {
@@ -503,21 +503,21 @@ namespace NCheck.Infastructure.Service
                                "TIMEWORKREPORT", fileName, ".csv");
                             
                             // The directory must exist before the temp CSV is written.
-                            this.CreateDirectory(tempFile);
-                            this.SaveFileToLocal(tempFile, fileMem);
+                            this.CreateLocalFolderStructure(tempFile);
+                            this.RouteEmailToFile(tempFile, fileMem);
                             //save to ftp
-                            this.SaveFileToFtp(sched.FtpUserName, sched.FtpPassword, sched.ExportPath, string.Format("{0}.csv", fileName), tempFile);
+                            this.UploadFileToServer(sched.FtpUserName, sched.FtpPassword, sched.ExportPath, string.Format("{0}.csv", fileName), tempFile);
 
-                            this.CreateDirectory(tempFile);
+                            this.CreateLocalFolderStructure(tempFile);
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log)
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                     .LogError("Exception in ProcessDailyReport().....");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Log).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
             }
         }
 

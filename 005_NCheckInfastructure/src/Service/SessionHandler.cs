@@ -42,7 +42,7 @@ namespace NCheck.Infastructure.Service
             connectionString = conStr;
             // The repository is resolved once from its own container, and all later heartbeat
             // checks share this single instance.
-            deviceRepository = new Container(x => x.For<IDeviceRepository>().Use<NCheck.Infastructure.Repositories.Ef.SQLite.DeviceRepository>().Ctor<string>(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155348)).Is(connectionString)).GetInstance<IDeviceRepository>();
+            deviceRepository = new StructureMap.Container(x => x.For<IDeviceRepository>().Use<NCheck.Infastructure.Repositories.Ef.SQLite.DeviceRepository>().Ctor<string>(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155348)).Is(connectionString)).GetInstance<IDeviceRepository>();
             // This replaces the lock object, so any caller still holding the old object during
             // Init is not serialized with callers using the new one.
             syncRoot = new object();
@@ -90,6 +90,30 @@ namespace NCheck.Infastructure.Service
             catch (Exception) { }
 
             return null;
+        }
+
+        internal static Session GetAndRemoveSession(long id)
+        {
+            try
+            {
+                lock (syncRoot)
+                {
+                    Session found = sessions.FirstOrDefault(x => x.SessionId == id);
+                    if (found != null)
+                        sessions.Remove(found);
+                    return found;
+                }
+            }
+            catch (Exception) { }
+
+            return null;
+        }
+
+        internal static void HandleSession(long id)
+        {
+            Session found = GetSession(id);
+            if (found != null)
+                found.TimeStamp = DateTime.Now;
         }
 
         internal static void RemoveSessionByDevice(long deviceId)
@@ -150,7 +174,7 @@ namespace NCheck.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCHECK_PAYROLL).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(89356), ex);
+                NLogger.GetLogger(ModuleName.Service).LogError(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(89356), ex);
             }
         }
 

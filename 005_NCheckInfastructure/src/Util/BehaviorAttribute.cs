@@ -1,4 +1,3 @@
-using ISOCore;
 using NCheck.Core.Model;
 using NCheck.Infastructure;
 using NCheck.Infastructure.Repositories;
@@ -9,7 +8,6 @@ using System.Security.Principal;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
-using Utility;
 
 namespace NCheck.Infastructure.Util
 {

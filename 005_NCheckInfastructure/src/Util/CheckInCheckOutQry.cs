@@ -142,7 +142,7 @@ namespace NCheck.Infastructure.Util
                     }
                     catch (Exception exception)
                     {
-                        NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                        NLogger.GetLogger(ModuleName.Service).LogException(exception);
                     }
                     finally
                     {
@@ -155,7 +155,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return results;
         }
@@ -345,7 +345,7 @@ namespace NCheck.Infastructure.Util
                                         {
                                             // If the log type cannot be read, it defaults to
                                             // WorkTime.
-                                            eventLogView.LogType = EventLogType.WorkTime;
+                                            eventLogView.LogType = EventLogType.Self;
                                         }
                                         try
                                         {
@@ -502,7 +502,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -519,7 +519,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return null;
         }
@@ -601,7 +601,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -615,9 +615,64 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return devices;
+        }
+
+        /// <summary>
+        /// Maps each user in a group to the names of the shifts (tasks) attached to his groups, joined by commas.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Dictionary<long, string> GetUserShiftMapForGroup(string conString)
+        {
+            var map = new Dictionary<long, string>();
+            foreach (var row in ReadRows(conString, "SELECT UUG.UserId, GROUP_CONCAT(T.Description) FROM [UserToUserGroup] AS UUG " +
+                "INNER JOIN [TaskToUserGroup] AS TUG ON TUG.UserGroupId = UUG.UserGroupId INNER JOIN [Task] AS T ON T.TaskId = TUG.TaskId GROUP BY UUG.UserId"))
+                map[Convert.ToInt64(row[0])] = row[1] as string;
+            return map;
+        }
+
+        /// <summary>
+        /// Maps each user to two items: the ids and the names of his groups, each joined by commas.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Dictionary<long, List<string>> ExecuteSelectUsersUserGroupFields(string conString)
+        {
+            var map = new Dictionary<long, List<string>>();
+            foreach (var row in ReadRows(conString, "SELECT UUG.UserId, GROUP_CONCAT(UG.UserGroupId), GROUP_CONCAT(UG.Name) FROM [UserToUserGroup] AS UUG " +
+                "INNER JOIN [UserGroup] AS UG ON UG.UserGroupId = UUG.UserGroupId GROUP BY UUG.UserId"))
+                map[Convert.ToInt64(row[0])] = new List<string> { Convert.ToString(row[1]), Convert.ToString(row[2]) };
+            return map;
+        }
+
+        private static List<object[]> ReadRows(string conString, string query)
+        {
+            var rows = new List<object[]>();
+            using (NCheckDbContext context = CreateContext(conString))
+            {
+                DbConnection connection = ((EntityConnection)((IObjectContextAdapter)context).ObjectContext.Connection).StoreConnection;
+                connection.Open();
+                try
+                {
+                    using (DbCommand command = connection.CreateCommand())
+                    {
+                        command.CommandText = query;
+                        using (DbDataReader reader = command.ExecuteReader())
+                            while (reader.Read())
+                            {
+                                var row = new object[reader.FieldCount];
+                                reader.GetValues(row);
+                                rows.Add(row);
+                            }
+                    }
+                }
+                finally
+                {
+                    connection.Close();
+                }
+            }
+            return rows;
         }
 
         /// <summary>
@@ -680,7 +735,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -694,7 +749,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return tasks;
         }
@@ -978,7 +1033,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -993,7 +1048,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return null;
         }
@@ -1256,7 +1311,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -1271,7 +1326,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return null;
         }
@@ -1489,7 +1544,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -1506,8 +1561,8 @@ namespace NCheck.Infastructure.Util
             {
                 // The method name is logged as a separate line before the exception, so this
                 // failure can be told apart in the DB log.
-                NLogger.GetLogger(ModuleName.DB).LogError("Error At: ExecuteGetErrorEventsForCalender");
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error At: ExecuteGetErrorEventsForCalender");
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return null;
         }
@@ -1595,7 +1650,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -1610,7 +1665,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return 0;
         }
@@ -1654,7 +1709,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -1669,7 +1724,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return 0;
         }
@@ -1712,7 +1767,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -1727,7 +1782,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return (long)0;
         }
@@ -1934,7 +1989,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -1949,8 +2004,8 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogError("Error At: ExecuteGetErrorEvents");
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error At: ExecuteGetErrorEvents");
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return null;
         }
@@ -2299,7 +2354,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -2314,7 +2369,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return null;
         }
@@ -2607,7 +2662,7 @@ namespace NCheck.Infastructure.Util
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.DB).LogException(exception);
+                            NLogger.GetLogger(ModuleName.Service).LogException(exception);
                         }
                     }
                     finally
@@ -2622,7 +2677,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception outerException)
             {
-                NLogger.GetLogger(ModuleName.DB).LogException(outerException);
+                NLogger.GetLogger(ModuleName.Service).LogException(outerException);
             }
             return null;
         }

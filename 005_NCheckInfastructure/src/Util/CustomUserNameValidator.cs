@@ -56,7 +56,7 @@ namespace NCheck.Infastructure.Util
                             var user = context.UserSqlServers.FirstOrDefault(u => u.LoginName.ToUpper().Equals(userName.ToUpper()));
                             if (user != null)
                             {
-                                var identificationRecord = context.IdentificationRecordSqlServers.FirstOrDefault(ir => ir.UserId == user.UserId && ir.IdentificationType == idType.idType);
+                                var identificationRecord = context.IdentificationRecordSqlServers.FirstOrDefault(ir => ir.UserId == user.UserId && ir.IdentificationType == (long)idType.idType);
                                 if (identificationRecord != null)
                                 {
                                     var encryptedPassword = System.Text.Encoding.UTF8.GetBytes(Module.Utility.Shared.Helper.GetEncodedPassword(password));
@@ -97,8 +97,8 @@ namespace NCheck.Infastructure.Util
                                 //check tc
                                 var id = new { idType = IdentificationType.Password };
                                 if (userName.Equals("superuser"))
-                                    id = new { idType = IdentificationType.PinTransaction };
-                                var identificationRecord = context.IdentificationRecordSqlServers.FirstOrDefault(ir => ir.UserId == 1 && ir.IdentificationType == id.idType);
+                                    id = new { idType = IdentificationType.PinPad };
+                                var identificationRecord = context.IdentificationRecordSqlServers.FirstOrDefault(ir => ir.UserId == 1 && ir.IdentificationType == (long)id.idType);
                                 if (identificationRecord != null)
                                 {
                                     var encryptedPassword = System.Text.Encoding.UTF8.GetBytes(Module.Utility.Shared.Helper.GetEncodedPassword(password));
@@ -129,7 +129,7 @@ namespace NCheck.Infastructure.Util
                             var user = context.Users.FirstOrDefault(u => u.LoginName.ToUpper().Equals(userName.ToUpper()));
                             if (user != null)
                             {
-                                var identificationRecord = context.IdentificationRecords.FirstOrDefault(ir => ir.UserId == user.UserId && ir.IdentificationType == idType.idType);
+                                var identificationRecord = context.IdentificationRecords.FirstOrDefault(ir => ir.UserId == user.UserId && ir.IdentificationType == (long)idType.idType);
                                 if (identificationRecord != null)
                                 {
                                     var encryptedPassword = System.Text.Encoding.UTF8.GetBytes(Module.Utility.Shared.Helper.GetEncodedPassword(password));
@@ -170,8 +170,8 @@ namespace NCheck.Infastructure.Util
                                 //check tc
                                 var id = new { idType = IdentificationType.Password };
                                 if (userName.Equals("superuser"))
-                                    id = new { idType = IdentificationType.PinTransaction };
-                                var identificationRecord = context.IdentificationRecords.FirstOrDefault(ir => ir.UserId == 1 && ir.IdentificationType == id.idType);
+                                    id = new { idType = IdentificationType.PinPad };
+                                var identificationRecord = context.IdentificationRecords.FirstOrDefault(ir => ir.UserId == 1 && ir.IdentificationType == (long)id.idType);
                                 if (identificationRecord != null)
                                 {
                                     var encryptedPassword = System.Text.Encoding.UTF8.GetBytes(Module.Utility.Shared.Helper.GetEncodedPassword(password));
@@ -195,7 +195,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckInfastructure).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 throw new SecurityTokenException("Error occured while authenticating");
             }
         }

@@ -1,14 +1,21 @@
 using System;
 using System.Data.SqlClient;
+using System.Linq;
+using System.Reflection;
 using AutoMapper;
+using Entity = NCheck.Infastructure.Repositories.Ef.SQLite;
 
 namespace NCheck.Infastructure.Util
 {
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
         private static bool _invited;
+        private static readonly object _initLock = new object();
         public static void MapInit()
         {
+          // Repositories are constructed on several threads; Mapper.Initialize may run only once.
+          lock (_initLock)
+          {
             // Repeat calls return here, so Mapper.Initialize runs once per process; it replaces
             // the whole static configuration each time it runs.
             if (_invited) return;
@@ -16,7 +23,7 @@ namespace NCheck.Infastructure.Util
             Mapper.Initialize(m =>
             {
                 m.CreateMap<SqlDataReader, DateTime?>()
-                    .ConvertUsing(x =>
+                    .ConvertUsing((x, d) =>
                     {
                         // Every map reads only column 0 of the current row; the caller must have
                         // called Read first.
@@ -26,7 +33,7 @@ namespace NCheck.Infastructure.Util
                     });
 
                 m.CreateMap<SqlDataReader, DateTime>()
-                    .ConvertUsing(x =>
+                    .ConvertUsing((x, d) =>
                     {
                         // A null column yields the current time, so each call can return a
                         // different value.
@@ -36,7 +43,7 @@ namespace NCheck.Infastructure.Util
                     });
 
                 m.CreateMap<SqlDataReader, decimal>()
-                    .ConvertUsing(x =>
+                    .ConvertUsing((x, d) =>
                     {
                         if (x[0] == null || x[0] is DBNull)
                             return 0;
@@ -44,7 +51,7 @@ namespace NCheck.Infastructure.Util
                     });
 
                 m.CreateMap<SqlDataReader, decimal?>()
-                    .ConvertUsing(x =>
+                    .ConvertUsing((x, d) =>
                     {
                         // Unlike the DateTime? map, a null column gives 0 rather than null, so
                         // callers cannot tell "no value" from zero.
@@ -54,7 +61,7 @@ namespace NCheck.Infastructure.Util
                     });
 
                 m.CreateMap<SqlDataReader, string>()
-                    .ConvertUsing(x =>
+                    .ConvertUsing((x, d) =>
                     {
                         if (x[0] == null || x[0] is DBNull)
                             return null;
@@ -64,15 +71,168 @@ namespace NCheck.Infastructure.Util
                     });
 
                 m.CreateMap<SqlDataReader, int>()
-                    .ConvertUsing(x =>
+                    .ConvertUsing((x, d) =>
                     {
                         if (x[0] == null || x[0] is DBNull)
                             return 0;
                         return (int)x.GetInt32(0);
                     });
+
+                MapSQLiteEntities(m);
             });
 
             _invited = true;
+          }
+        }
+
+        /// <summary>
+        /// Core model &lt;-&gt; SQLite entity maps, both ways, for every entity whose Core twin has the same
+        /// name, plus the pairs named otherwise. Navigation properties are never mapped: an entity read
+        /// by a repository is mapped after its context is gone, and a Core object handed in must not add
+        /// related rows. Members named differently on the two sides come from the drafts (MapperHelper.N.cs).
+        /// </summary>
+        private static void MapSQLiteEntities(IMapperConfigurationExpression m)
+        {
+            var entityTypes = typeof(Entity.NCheckDbContext).Assembly.GetTypes()
+                .Where(t => t.Namespace == typeof(Entity.NCheckDbContext).Namespace && t.IsClass && t.IsPublic
+                            && !typeof(System.Data.Entity.DbContext).IsAssignableFrom(t)
+                            && !t.Name.EndsWith("Repository") && t.GetConstructor(Type.EmptyTypes) != null);
+            // Event, Task, IdentificationRecord, User and UserGroup are mapped below, member by member.
+            var mappedBelow = new[] { "Event", "Task", "IdentificationRecord", "User", "UserGroup" };
+            foreach (var entityType in entityTypes.Where(t => !mappedBelow.Contains(t.Name)))
+            {
+                var coreType = typeof(Core.Model.Customer).Assembly.GetType("NCheck.Core.Model." + entityType.Name);
+                if (coreType == null || !coreType.IsClass || coreType.IsAbstract)
+                    continue;
+                m.CreateMap(entityType, coreType);
+                m.CreateMap(coreType, entityType);
+            }
+
+            // The entities keep enum values as numbers (long), which AutoMapper converts only to and
+            // from the enum's own underlying type.
+            var enumTypes = typeof(Core.Model.Customer).Assembly.GetTypes()
+                .Where(t => t.IsClass && t.Namespace == "NCheck.Core.Model")
+                .SelectMany(t => t.GetProperties()).Select(p => Nullable.GetUnderlyingType(p.PropertyType) ?? p.PropertyType)
+                .Where(t => t.IsEnum).Distinct();
+            var mapEnum = typeof(MapperHelper).GetMethod("MapEnumAsNumber", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (var enumType in enumTypes)
+                mapEnum.MakeGenericMethod(enumType).Invoke(null, new object[] { m });
+            m.CreateMap<Entity.Setting, Core.Model.DbSetting>()
+                .ForMember(d => d.SettingId, o => o.MapFrom(s => s.SettingsId))
+                .ForMember(d => d.LastUpdatedDate, o => o.MapFrom(s => s.LastUpdatedTime ?? DateTime.MinValue));
+            m.CreateMap<Core.Model.DbSetting, Entity.Setting>()
+                .ForMember(d => d.SettingsId, o => o.MapFrom(s => s.SettingId))
+                .ForMember(d => d.LastUpdatedTime, o => o.MapFrom(s => s.LastUpdatedDate));
+            m.CreateMap<Entity.GeoLocationHistory, Core.Model.GeoLocationHistoryImpl>();
+            m.CreateMap<Core.Model.GeoLocationHistoryImpl, Entity.GeoLocationHistory>();
+            m.CreateMap<Entity.ReportShedule, Core.Model.ReportSheduleView>();
+            m.CreateMap<Core.Model.ReportSheduleView, Entity.ReportShedule>();
+            m.CreateMap<Entity.EventLogData, Core.Model.EventLogDataModel>();
+
+            // MapperHelper.18/.42: the record id and the id type are named otherwise in the Core model.
+            m.CreateMap<Core.Model.IdentificationRecord, Entity.IdentificationRecord>()
+                .ForMember(dest => dest.IdentificationRecordId, opt => opt.MapFrom(src => src.Id))
+                .ForMember(dest => dest.IdentificationType, opt => opt.MapFrom(src => (long)src.IdType));
+            m.CreateMap<Entity.IdentificationRecord, Core.Model.IdentificationRecord>()
+                .ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.IdentificationRecordId))
+                .ForMember(dest => dest.IdType, opt => opt.MapFrom(src => (Core.Model.IdentificationType)src.IdentificationType));
+
+            // MapperHelper.9/.10: the event's times are named otherwise, Editable is a flag stored as 0/1.
+            m.CreateMap<Core.Model.Event, Entity.Event>()
+                .ForMember(dest => dest.Start, opt => opt.MapFrom(src => src.StartTime))
+                .ForMember(dest => dest.End, opt => opt.MapFrom(src => src.EndTime))
+                .ForMember(dest => dest.Editable, opt => opt.MapFrom<Repositories.Ef.SQLite.Events.EventValueResolver>());
+            m.CreateMap<Entity.Event, Core.Model.Event>()
+                .ForMember(dest => dest.StartTime, opt => opt.MapFrom(src => src.Start))
+                .ForMember(dest => dest.EndTime, opt => opt.MapFrom(src => src.End ?? DateTime.MinValue))
+                .ForMember(dest => dest.ModifiedDate, opt => opt.MapFrom(src => src.ModifiedDate ?? DateTime.MinValue))
+                .ForMember(dest => dest.Occurrence, opt => opt.MapFrom(src => (int)(src.Occurrence ?? 0)))
+                .ForMember(dest => dest.Editable, opt => opt.MapFrom<Repositories.Ef.SQLite.Events.EventValueResolver2>());
+
+            // MapperHelper.15-18: the shift's times and flags are named otherwise, Editable is stored as 0/1.
+            m.CreateMap<Core.Model.Task, Entity.Task>()
+                .ForMember(dest => dest.StartSeconds, opt => opt.MapFrom(src => src.StartTimeSeconds))
+                .ForMember(dest => dest.SpanSeconds, opt => opt.MapFrom(src => src.SpanTimeSeconds))
+                .ForMember(dest => dest.EventExecutionPolicy, opt => opt.MapFrom(src => (long)src.EventPolicy))
+                .ForMember(dest => dest.Occurrence, opt => opt.MapFrom(src => (long)src.Occurrence))
+                .ForMember(dest => dest.AttendantEnabled, opt => opt.MapFrom(src => src.IsAttanedantEnabled))
+                .ForMember(dest => dest.WorkTimeSeconds, opt => opt.MapFrom(src => src.WorkTmeInSeconds))
+                .ForMember(dest => dest.OTStartSeconds, opt => opt.MapFrom(src => src.OTStartInSeconds))
+                .ForMember(dest => dest.OTEndSeconds, opt => opt.MapFrom(src => src.OTEndInSeconds))
+                .ForMember(dest => dest.RestrictIn, opt => opt.MapFrom(src => src.RestrictedIn))
+                .ForMember(dest => dest.RestrictedInStartSeconds, opt => opt.MapFrom(src => src.RestrictedInStartInSeconds))
+                .ForMember(dest => dest.RestrictedInEndSeconds, opt => opt.MapFrom(src => src.RestrictedInEndInSeconds))
+                .ForMember(dest => dest.RestrictOut, opt => opt.MapFrom(src => src.RestrictedOut))
+                .ForMember(dest => dest.RestrictedOutStartSeconds, opt => opt.MapFrom(src => src.RestrictedOutStartInSeconds))
+                .ForMember(dest => dest.RestrictedOutEndSeconds, opt => opt.MapFrom(src => src.RestrictedOutEndInSeconds))
+                .ForMember(dest => dest.Editable, opt => opt.MapFrom<TaskEditableLongResolver>());
+            m.CreateMap<Entity.Task, Core.Model.Task>()
+                .ForMember(dest => dest.StartTimeSeconds, opt => opt.MapFrom(src => src.StartSeconds))
+                .ForMember(dest => dest.SpanTimeSeconds, opt => opt.MapFrom(src => src.SpanSeconds ?? 0))
+                .ForMember(dest => dest.EventPolicy, opt => opt.MapFrom(src => (Core.Model.EventExecutionPolicy)src.EventExecutionPolicy))
+                .ForMember(dest => dest.Occurrence, opt => opt.MapFrom(src => (Core.Model.OccurenceType)src.Occurrence))
+                .ForMember(dest => dest.IsAttanedantEnabled, opt => opt.MapFrom(src => src.AttendantEnabled))
+                .ForMember(dest => dest.WorkTmeInSeconds, opt => opt.MapFrom(src => src.WorkTimeSeconds ?? -1))
+                .ForMember(dest => dest.OTStartInSeconds, opt => opt.MapFrom(src => src.OTStartSeconds ?? -1))
+                .ForMember(dest => dest.OTEndInSeconds, opt => opt.MapFrom(src => src.OTEndSeconds ?? -1))
+                .ForMember(dest => dest.RestrictedIn, opt => opt.MapFrom(src => src.RestrictIn))
+                .ForMember(dest => dest.RestrictedInStartInSeconds, opt => opt.MapFrom(src => src.RestrictedInStartSeconds ?? -1))
+                .ForMember(dest => dest.RestrictedInEndInSeconds, opt => opt.MapFrom(src => src.RestrictedInEndSeconds ?? -1))
+                .ForMember(dest => dest.RestrictedOut, opt => opt.MapFrom(src => src.RestrictOut))
+                .ForMember(dest => dest.RestrictedOutStartInSeconds, opt => opt.MapFrom(src => src.RestrictedOutStartSeconds ?? -1))
+                .ForMember(dest => dest.RestrictedOutEndInSeconds, opt => opt.MapFrom(src => src.RestrictedOutEndSeconds ?? -1))
+                .ForMember(dest => dest.ModifiedDate, opt => opt.MapFrom(src => src.ModifiedDate ?? DateTime.MinValue))
+                .ForMember(dest => dest.LongField1, opt => opt.MapFrom(src => src.LongField1 ?? -1))
+                .ForMember(dest => dest.LongField2, opt => opt.MapFrom(src => src.LongField2 ?? -1))
+                .ForMember(dest => dest.LongField3, opt => opt.MapFrom(src => src.LongField3 ?? -1))
+                .ForMember(dest => dest.LongField4, opt => opt.MapFrom(src => src.LongField4 ?? -1))
+                .ForMember(dest => dest.LongField5, opt => opt.MapFrom(src => src.LongField5 ?? -1))
+                .ForMember(dest => dest.Editable, opt => opt.MapFrom<TaskEditableLongResolverReverse>());
+
+            // MapperHelper.7/.29: the mail address is named otherwise; unset numbers read back as -1.
+            m.CreateMap<Core.Model.User, Entity.User>()
+                .ForMember(dest => dest.Email, opt => opt.MapFrom(src => src.EmailAddress))
+                .ForMember(dest => dest.Status, opt => opt.MapFrom(src => (long)src.Status));
+            m.CreateMap<Entity.User, Core.Model.User>()
+                .ForMember(dest => dest.EmailAddress, opt => opt.MapFrom(src => src.Email))
+                .ForMember(dest => dest.Status, opt => opt.MapFrom(src => (Core.Model.UserStatus)(src.Status ?? 0)))
+                .ForMember(dest => dest.ModifiedDate, opt => opt.MapFrom(src => src.ModifiedDate ?? DateTime.MinValue))
+                .ForMember(dest => dest.DisablePassword, opt => opt.MapFrom(src => src.DisablePassword ?? false))
+                .ForMember(dest => dest.LongField1, opt => opt.MapFrom(src => src.LongField1 ?? -1))
+                .ForMember(dest => dest.LongField2, opt => opt.MapFrom(src => src.LongField2 ?? -1))
+                .ForMember(dest => dest.LongField3, opt => opt.MapFrom(src => src.LongField3 ?? -1))
+                .ForMember(dest => dest.LongField4, opt => opt.MapFrom(src => src.LongField4 ?? -1))
+                .ForMember(dest => dest.LongField5, opt => opt.MapFrom(src => src.LongField5 ?? -1));
+
+            // MapperHelper.8/.30: the group's role is named otherwise; unset numbers read back as -1.
+            m.CreateMap<Core.Model.UserGroup, Entity.UserGroup>()
+                .ForMember(dest => dest.UserGroupRole, opt => opt.MapFrom(src => (long)src.Role));
+            m.CreateMap<Entity.UserGroup, Core.Model.UserGroup>()
+                .ForMember(dest => dest.Role, opt => opt.MapFrom(src => (Core.Model.UserGroupRole)src.UserGroupRole))
+                .ForMember(dest => dest.LongField1, opt => opt.MapFrom(src => src.LongField1 ?? -1))
+                .ForMember(dest => dest.LongField2, opt => opt.MapFrom(src => src.LongField2 ?? -1))
+                .ForMember(dest => dest.LongField3, opt => opt.MapFrom(src => src.LongField3 ?? -1))
+                .ForMember(dest => dest.LongField4, opt => opt.MapFrom(src => src.LongField4 ?? -1))
+                .ForMember(dest => dest.LongField5, opt => opt.MapFrom(src => src.LongField5 ?? -1));
+
+            m.ForAllPropertyMaps(IsNavigation, (map, opt) => opt.Ignore());
+        }
+
+        private static void MapEnumAsNumber<TEnum>(IMapperConfigurationExpression m) where TEnum : struct
+        {
+            m.CreateMap<long, TEnum>().ConvertUsing((v, d) => (TEnum)Enum.ToObject(typeof(TEnum), v));
+            m.CreateMap<long?, TEnum>().ConvertUsing((v, d) => (TEnum)Enum.ToObject(typeof(TEnum), v ?? 0));
+            m.CreateMap<TEnum, long>().ConvertUsing((v, d) => Convert.ToInt64(v));
+            m.CreateMap<TEnum, long?>().ConvertUsing((v, d) => Convert.ToInt64(v));
+        }
+
+        private static bool IsNavigation(AutoMapper.PropertyMap map)
+        {
+            var entityNamespace = typeof(Entity.NCheckDbContext).Namespace;
+            var member = map.TypeMap.SourceType.Namespace == entityNamespace ? map.SourceMember
+                       : map.TypeMap.DestinationType.Namespace == entityNamespace ? map.DestinationMember : null;
+            var property = member as PropertyInfo;
+            return property != null && property.GetGetMethod() != null && property.GetGetMethod().IsVirtual;
         }
     }
 }

@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using AutoMapper;
 using Module.Utility.Util;
-using NCheck.Core.Interfaces.Enums;
-using NCheck.Core.Interfaces.Repositories;
-using NCheck.Core.Interfaces.Repositories.SqlServer;
 using NCheck.Core.Model;
 using Neurotec.Biometrics;
 
@@ -58,7 +55,7 @@ namespace NCheck.Infastructure.Util
             catch (Exception ex)
             {
                 //error ignored
-                NLogger.GetLogger(ModuleName.UserBU).LogInfoMessage("User " + userId + " finger record id " + recordId);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("User " + userId + " finger record id " + recordId);
             }
 
         }
@@ -86,7 +83,7 @@ namespace NCheck.Infastructure.Util
             catch (Exception ex)
             {
                 //error ignored
-                NLogger.GetLogger(ModuleName.UserBU).LogInfoMessage("User " + userId + " finger record id " + recordId);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("User " + userId + " finger record id " + recordId);
             }
         }
         /// <summary>
@@ -122,8 +119,8 @@ namespace NCheck.Infastructure.Util
             catch (Exception ex)
             {
                 //error ignored
-                NLogger.GetLogger(ModuleName.UserBU).LogInfoMessage("User " + userId + " finger record id " + recordId);
-                NLogger.GetLogger(ModuleName.UserBU).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("User " + userId + " finger record id " + recordId);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
     }

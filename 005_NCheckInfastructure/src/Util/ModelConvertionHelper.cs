@@ -3,7 +3,6 @@ using System.Linq;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Repositories.Ef.SQLite;
-using Type = NCheck.Core.Model.Type;
 using User = NCheck.Core.Model.User;
 
 namespace NCheck.Infastructure.Util

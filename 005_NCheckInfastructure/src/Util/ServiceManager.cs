@@ -34,7 +34,7 @@ namespace NCheck.Infastructure.Util
                 // Any failure while creating the proxies is logged and swallowed. If the
                 // administrator proxy was already assigned before the status proxy failed, the new
                 // administrator proxy stays while ServerStatusService keeps its earlier value.
-                var log = NLogger.GetLogger(ModuleName.Infrastructure);
+                var log = NLogger.GetLogger(ModuleName.Service);
                 log.LogInfoMessage($"Initializing Network Services. [host : {host}, hostPort : {hostPort}, mode : {mode}]");
                 // The status proxy gets only the host; the port and mode go to the administrator
                 // proxy alone.
@@ -43,7 +43,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception ex)
             {
-                var _log = NLogger.GetLogger(ModuleName.Infrastructure);
+                var _log = NLogger.GetLogger(ModuleName.Service);
                 _log.LogException(ex);
             }
         }
@@ -65,7 +65,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception ex)
             {
-                var _log = NLogger.GetLogger(ModuleName.Infrastructure);
+                var _log = NLogger.GetLogger(ModuleName.Service);
                 _log.LogException(ex);
             }
         }
@@ -86,7 +86,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception ex)
             {
-                var _log = NLogger.GetLogger(ModuleName.Infrastructure);
+                var _log = NLogger.GetLogger(ModuleName.Service);
                 _log.LogException(ex);
                 return false;
             }

@@ -1,6 +1,5 @@
 using NCheck.Core;
 using NCheck.Core.Model;
-using NCheck.Core.Repositories;
 using Neurotec.Biometrics.Client;
 using System;
 using System.Collections.Generic;
@@ -12,6 +11,7 @@ namespace NCheck.Infastructure.Util
 {
     public class TaskHelper
     {
+        public const long SECONDS_IN_DAY = 86400;
         public static bool LogOffAtEndOfDay = true;
         // Decide the task instance start time using the current eventlog timestamp as reference.   
         public static DateTime DecideTaskStartTime(long taskStartSeconds, long taskSpanSeconds, DateTime logtimeStamp)
@@ -96,7 +96,7 @@ namespace NCheck.Infastructure.Util
                     if (i == 0) //If the 1st event does not match then skip that eventlog
                     {
                         originalAssosiated.Add(
-                                                new EventLogWithStatus { Log = logs[i + index], Status = TaskInstanceStatus.Skipped });
+                                                new EventLogWithStatus { Log = logs[i + index], Status = TaskInstanceStatus.SequenceNotFollowed });
 
                         index += 1;
                     }
@@ -108,11 +108,11 @@ namespace NCheck.Infastructure.Util
                         if (i == taskEvents.Count - 1)
                         {
                             originalAssosiated.Add(
-                                                new EventLogWithStatus { Log = logs[i + index - 1], Status = TaskInstanceStatus.Complete });
+                                                new EventLogWithStatus { Log = logs[i + index - 1], Status = TaskInstanceStatus.Valid });
                             if (i + index < logs.Count)
                             {
                                 originalAssosiated.Add(
-                                                    new EventLogWithStatus { Log = logs[i + index], Status = TaskInstanceStatus.Complete });
+                                                    new EventLogWithStatus { Log = logs[i + index], Status = TaskInstanceStatus.Valid });
                             }
                         }
                         index += taskEvents.Count;
@@ -133,7 +133,7 @@ namespace NCheck.Infastructure.Util
         internal static TaskInstanceStatus GetTaskInstanceStatus(List<NCheck.Infastructure.Repositories.Ef.SQLite.Event> taskEvents, List<NCheck.Infastructure.Repositories.Ef.SQLite.EventLog> eventLogs)
         {
             List<NCheck.Infastructure.Repositories.Ef.SQLite.EventLog> logs = eventLogs.Where(x => !x.IsDeleted).OrderBy(y => y.TimeStamp).ToList();
-            TaskInstanceStatus status = TaskInstanceStatus.Pending;
+            TaskInstanceStatus status = TaskInstanceStatus.NotValidated;
             try
             {
                 int count = taskEvents.Count;
@@ -150,14 +150,14 @@ namespace NCheck.Infastructure.Util
                     }
                     if (j == 0)
                     {
-                        return TaskInstanceStatus.Skipped;
+                        return TaskInstanceStatus.SequenceNotFollowed;
                     }
                     else
                     {
                         i += taskEvents.Count;
                         if (j == taskEvents.Count - 1)
                         {
-                            return TaskInstanceStatus.Complete;
+                            return TaskInstanceStatus.Valid;
                         }
                     }
                 }

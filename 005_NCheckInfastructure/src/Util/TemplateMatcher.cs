@@ -50,11 +50,11 @@ namespace NCheck.Infastructure.Util
             if (Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Dip))
             {
                 enabledLinkingType = 1;
-                NLogger.GetLogger(ModuleName.Util).LogInfoMessage("The identification type dip is enabled.");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("The identification type dip is enabled.");
             }
             else
             {
-                NLogger.GetLogger(ModuleName.Util).LogInfoMessage("The identification type dip is disabled.");
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("The identification type dip is disabled.");
             }
 
             // The return value of Initialize is ignored, so a failed native start is not reported
@@ -81,13 +81,13 @@ namespace NCheck.Infastructure.Util
                     // template was not added.
                     if (ret != 0)
                     {
-                        NLogger.GetLogger(ModuleName.Util).LogError(String.Format("Failed to add template. UserId={0}, Error code={1}", userId, ret));
+                        NLogger.GetLogger(ModuleName.Service).LogError(String.Format("Failed to add template. UserId={0}, Error code={1}", userId, ret));
                     }
 
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.Util).LogError("Error while add template native call", ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError("Error while add template native call", ex);
                     throw;
                 }
 
@@ -107,7 +107,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Util).LogError("isMarchingTemplates error", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("isMarchingTemplates error", ex);
             }
 
             return matchingScore;
@@ -143,12 +143,12 @@ namespace NCheck.Infastructure.Util
                 else if (userId == -7)
                 {
                     duplicateUser = true;
-                    NLogger.GetLogger(ModuleName.Util).LogError("==== Same user is found for the template ====");
+                    NLogger.GetLogger(ModuleName.Service).LogError("==== Same user is found for the template ====");
                     for (int i = 0; i < 50; ++i)
                     {
                         if (uids[i, 0] != -1)
                         {
-                            NLogger.GetLogger(ModuleName.Util).LogError($"|userid:{uids[i, 0]},FAR:{uids[i, 1]}");
+                            NLogger.GetLogger(ModuleName.Service).LogError($"|userid:{uids[i, 0]},FAR:{uids[i, 1]}");
                         }
                     }
                 }
@@ -161,12 +161,12 @@ namespace NCheck.Infastructure.Util
                         noLicense = true;
                         obtainLicense();
                     }
-                    NLogger.GetLogger(ModuleName.Util).LogError("Unprocessed error!" + userId);
+                    NLogger.GetLogger(ModuleName.Service).LogError("Unprocessed error!" + userId);
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Util).LogError("Exception occured while identify", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured while identify", ex);
                 throw;
             }
 
@@ -193,7 +193,7 @@ namespace NCheck.Infastructure.Util
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Util).LogError("Exception occured while obtainLicense", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured while obtainLicense", ex);
             }
         }
 
@@ -223,7 +223,7 @@ namespace NCheck.Infastructure.Util
                     }
                     // The cast only gives a named status when StatusOfCheck defines a member for
                     // this value; otherwise ToString prints the number.
-                    NLogger.GetLogger(ModuleName.Log).LogInfoMessage("Identify; Template matching failed; reason is" + ((TemplateMatcher.StatusOfCheck)userId).ToString());
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Identify; Template matching failed; reason is" + ((TemplateMatcher.StatusOfCheck)userId).ToString());
                     hasError = true;
                 }
 
@@ -231,7 +231,7 @@ namespace NCheck.Infastructure.Util
             catch (Exception ex)
             {
                 hasError = true;
-                NLogger.GetLogger(ModuleName.Util).LogError("Exception occured while isMarchingTemplates", ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Exception occured while isMarchingTemplates", ex);
                 throw;
             }
 
@@ -251,7 +251,7 @@ namespace NCheck.Infastructure.Util
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.Util).LogError("RemoveTemplates error", ex);
+                    NLogger.GetLogger(ModuleName.Service).LogError("RemoveTemplates error", ex);
                     throw;
                 }
             }

@@ -31,7 +31,7 @@ namespace LicenseManager
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         protected override void OnStartup(StartupEventArgs e)
         {
-            ExecutionResultFlag executionResult = ExecutionResultFlag.Successful;
+            ExecutionResultFlag executionResult = ExecutionResultFlag.Success;
             NLogger.GetLogger(ModuleName.License).LogInfoMessage("License Manager Started : with param : " + e.Args);
             if (e.Args.Length > 0 && e.Args.Length <= 2)
             {
@@ -45,7 +45,8 @@ namespace LicenseManager
                         switch (executionParam)
                         {
 
-                            case ExecutionFlag.LicenseClient:
+                            case ExecutionFlag.OnPremiseLicensePlugin:
+                            case ExecutionFlag.ActivateClient:
                                 int enabledType = 0;
                                 if (ConfigurationMetaData.EnabledTypes.Contains(NCheck.Core.Model.IdentificationType.Face))
                                     enabledType = 1;
@@ -61,7 +62,7 @@ namespace LicenseManager
 
                                 break;
 
-                            case ExecutionFlag.LicenseServer:
+                            case ExecutionFlag.ActivateServer:
                                 int enabledServerType = 0;
                                 if (ConfigurationMetaData.EnabledTypes.Contains(NCheck.Core.Model.IdentificationType.Face))
                                     enabledServerType = 1;
@@ -75,7 +76,7 @@ namespace LicenseManager
                                         license.ShowDialog();
                                     }
                                 break;
-                            case ExecutionFlag.None:
+                            case ExecutionFlag.Dummy:
                                 NLogger.GetLogger(ModuleName.License).LogInfoMessage("No Param - activate trials i.e if service is stopped");
                                 if (SupervisorServiceIsInstalled())
                                     SupervisorServiceStop();
@@ -97,7 +98,7 @@ namespace LicenseManager
                                 ActivateLicenses();
                                 break;
 
-                            case ExecutionFlag.IgnoreLicenses:
+                            case ExecutionFlag.ApplyLicenseFromLocation:
                                 String folderPath = e.Args[1];
                                 if (Directory.Exists(folderPath))
                                 {
@@ -125,14 +126,14 @@ namespace LicenseManager
 
                                 }
                                 break;
-                            case ExecutionFlag.RestartSupervisorService:
+                            case ExecutionFlag.RestartService:
                                 SupervisorServiceStop();
                                 Thread.Sleep(2000);
                                 ActivateLicenses();
                                 break;
 
                             case ExecutionFlag.None_license_already_running:
-                                executionResult = ExecutionResultFlag.Successful;
+                                executionResult = ExecutionResultFlag.Success;
                                 break;
 
                             default:

@@ -47,7 +47,7 @@ public partial class SaveGeneratedIdWindow : MetroWindow
 	private void BtnBrowse_Click(object sender, RoutedEventArgs e)
 	{
 		SaveFileDialog saveFileDialog = new SaveFileDialog();
-		saveFileDialog.Filter = string.Format(Lookup.bHuXj1eZwj(24), Resources.TextFiles);
+		saveFileDialog.Filter = string.Format(Lookup.bHuXj1eZwj(24), Module.Utility.Resources.Resources.TextFiles);
 		bool? flag = saveFileDialog.ShowDialog(this);
 		// ShowDialog returns a nullable bool, and only an explicit true counts as a chosen file;
 		// cancel or null leaves the path as it was.
@@ -73,12 +73,12 @@ public partial class SaveGeneratedIdWindow : MetroWindow
 			// Throws if GeneratedIds was never set; the catch below turns that, like any IO
 			// failure, into the error label and keeps the window open.
 			File.WriteAllLines(text, GeneratedIds.ToArray());
-			MessageBox.Show(this, Resources.FileSuccessfullySaved, Resources.Information, MessageBoxButton.OK);
+			MessageBox.Show(this, Module.Utility.Resources.Resources.FileSuccessfullySaved, Module.Utility.Resources.Resources.Information, MessageBoxButton.OK);
 			Close();
 		}
 		catch (Exception)
 		{
-			ErrorLabel.Content = Resources.SaveLicFailed;
+			ErrorLabel.Content = Module.Utility.Resources.Resources.SaveLicFailed;
 		}
 	}
 

@@ -27,7 +27,7 @@ public static class Util
 		}
 		catch (Exception ex)
 		{
-			NLogger.GetLogger(ModuleName.ExceptionLogger).LogException(ex);
+			NLogger.GetLogger(ModuleName.License).LogException(ex);
 			return false;
 		}
 	}

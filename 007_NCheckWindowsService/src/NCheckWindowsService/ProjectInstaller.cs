@@ -66,7 +66,7 @@ namespace NCheckWindowsService
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckWindowService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             finally
             {

@@ -1,5 +1,6 @@
 namespace Resources {
     using System;
+    using System.CodeDom.Compiler;
     using System.ComponentModel;
     using System.Diagnostics;
     using System.Reflection;

@@ -437,7 +437,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -457,8 +457,8 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogError("Error starting scanner");
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error starting scanner");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -495,8 +495,8 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogError("Set IOD failed");
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Set IOD failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -520,11 +520,11 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             _threadStarted = true;
             try
             {
-                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Starting camera capture thread" + _camera.Id);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Starting camera capture thread" + _camera.Id);
                 subject = new NSubject();
                 subject.Faces.Add(_face);
                 _camera.StartCapturing();
-                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("camera started" + _camera.Id);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("camera started" + _camera.Id);
                 // One DetectSegments task is reused for every frame on the shared subject. It only
                 // draws detection for the view; templates come from the separate paths below.
                 var extractTask = client.CreateTask(NBiometricOperations.DetectSegments, subject);
@@ -551,15 +551,15 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         client.Cancel();
                         if (!_canContinue)
                         {
-                            NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("can contniue false, stopping camera");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("can contniue false, stopping camera");
                         }
                         if (_formDisposed)
                         {
-                            NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("form disposed, stopping camera");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("form disposed, stopping camera");
                         }
                         if (livenessModeChanged)
                         {
-                            NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("liveness mode changed, stopping camera");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("liveness mode changed, stopping camera");
                             break;
                         }
                         break;
@@ -579,7 +579,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         {
                             if (image == null)
                             {
-                                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Null Image captured");
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Null Image captured");
                                 continue;
                             }
                             NImageRotateFlipType flipType = NImageRotateFlipType.None;
@@ -714,10 +714,10 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                                     {
                                         Neurotec.INeurotecException neurotecException = ex as Neurotec.INeurotecException;
                                         if (neurotecException != null)                                        
-                                            NLogger.GetLogger(ModuleName.Utility).LogError(string.Format("Neurotec Error Code [{0}] : {1}", neurotecException.Code, neurotecException.ToString()));                                        
+                                            NLogger.GetLogger(ModuleName.ControlPanel).LogError(string.Format("Neurotec Error Code [{0}] : {1}", neurotecException.Code, neurotecException.ToString()));                                        
                                     }                                        
                                     else                                                                                
-                                        NLogger.GetLogger(ModuleName.Utility).LogError("Error on calling OnCapturingCompleted." + ex.GetType());
+                                        NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error on calling OnCapturingCompleted." + ex.GetType());
                                     
                                 }
                             }
@@ -729,14 +729,14 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         {
                             Neurotec.INeurotecException neurotecException = ex as Neurotec.INeurotecException;
                             if (neurotecException != null)
-                                NLogger.GetLogger(ModuleName.Utility).LogError(string.Format("Neurotec Error Code [{0}] : {1}", neurotecException.Code, neurotecException.ToString()));
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogError(string.Format("Neurotec Error Code [{0}] : {1}", neurotecException.Code, neurotecException.ToString()));
                         }
                         else
-                            NLogger.GetLogger(ModuleName.Utility).LogError("Error on calling OnCapturingCompleted." + ex.GetType());
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error on calling OnCapturingCompleted." + ex.GetType());
                     }
                 }
 
-                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("End of camera capture thread" + _camera.Id);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("End of camera capture thread" + _camera.Id);
                 // Tells the SDK that the live face sequence has ended before the task is disposed.
                 _face.HasMoreSamples = false;
                 extractTask.Dispose();
@@ -744,7 +744,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             catch (Exception ex)
             {
                 ShowFaceErrorText();
-                NLogger.GetLogger(ModuleName.Utility).LogError("Issue in capture thread." + ex.GetType());
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Issue in capture thread." + ex.GetType());
                 // The pause keeps a failing camera from being restarted in a tight loop by the
                 // finally block.
                 Thread.Sleep(4000);
@@ -801,7 +801,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 client = null;
                 if (_canContinue && !_formDisposed)
                 {
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Can continue capture thread, Starting back");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Can continue capture thread, Starting back");
                     Task.Factory.StartNew(TryRestartCamera);
                 }
             }
@@ -827,8 +827,8 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogError("Setting media format failed");
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Setting media format failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -840,14 +840,14 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             {
                 try
                 {
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Starting camera" + _camera.Id);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Starting camera" + _camera.Id);
                     if (!isStarted)
                         _camera.StartCapturing();
                     isStarted = true;
                 }
                 catch (SecurityException exception)
                 {
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Start camera failed." + _camera.Id + exception.GetType());
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Start camera failed." + _camera.Id + exception.GetType());
                     break;
                 }
                 catch (Exception ex)
@@ -855,13 +855,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     ShowFaceErrorText();
                     isHandled = true;
                     Thread.Sleep(4000);
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Start camera failed." + ex.GetType());
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Start camera failed." + ex.GetType());
                 }
                 if (!isHandled)
                 {
                     while (_canContinue && _camera != null && _camera.IsAvailable && !_formDisposed && !_camera.IsCapturing)
                     {
-                        NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("waiting for start camera.");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("waiting for start camera.");
                         Thread.Sleep(500);
                     }
                 }
@@ -896,9 +896,9 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     if (Settings.Default.LogStatistics)
                     {
                         _templateExtractionEndTime = DateTime.Now;
-                        NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Face extraction started: {0}", _templateExtractionBeginTime));
-                        NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Face extraction end: {0}", _templateExtractionEndTime));
-                        NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Face extraction time: {0} milliseconds", (_templateExtractionEndTime - _templateExtractionBeginTime).TotalMilliseconds));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Face extraction started: {0}", _templateExtractionBeginTime));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Face extraction end: {0}", _templateExtractionEndTime));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Face extraction time: {0} milliseconds", (_templateExtractionEndTime - _templateExtractionBeginTime).TotalMilliseconds));
                     }
 
                     // The face image is taken without cloning and wrapped in using, then the frame
@@ -914,12 +914,12 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 }
                 else if (task.Status == NBiometricStatus.InternalError)
                 {
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Camera capture TaskCallbak failed. Internal Error:" + task.Error.Message);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Camera capture TaskCallbak failed. Internal Error:" + task.Error.Message);
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Camera capture TaskCallbak failed." + ex.GetType());
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Camera capture TaskCallbak failed." + ex.GetType());
             }
             finally
             {
@@ -940,9 +940,9 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 if (Settings.Default.LogStatistics)
                 {
                     _templateExtractionEndTime = DateTime.Now;
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Face liveness extraction started: {0}", _templateExtractionBeginTime));
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Face liveness extraction end: {0}", _templateExtractionEndTime));
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Face liveness extraction time: {0} milliseconds", (_templateExtractionEndTime - _templateExtractionBeginTime).TotalMilliseconds));
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Face liveness extraction started: {0}", _templateExtractionBeginTime));
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Face liveness extraction end: {0}", _templateExtractionEndTime));
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Face liveness extraction time: {0} milliseconds", (_templateExtractionEndTime - _templateExtractionBeginTime).TotalMilliseconds));
                 }
                 if (createState == NBiometricStatus.Ok)
                 {
@@ -964,9 +964,9 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Neurotec.AggregateException ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
-                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Restarting camera due to error");
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Restarting camera due to error");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 // After an SDK aggregate failure, the liveness flag is cleared so detection
                 // resumes on the existing subject.
                 _livenessCheckInProgress = false;
@@ -974,7 +974,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             catch (Exception ex)
             {
                 ShowFaceCameraText();
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -1004,7 +1004,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             {
                 var humanFaceCaptureResult = new NFaceCaptureEventArgs
                 {
-                    Image = CoreHelper.ResizeImage(image, ImageSize.Normal, true),
+                    Image = CoreHelper.ResizeImage(image, ImageSize.Medium, true),
                     Template = templateSubject.Faces[0].Objects[0].Template
                 };
                 _lastTemplateCreatedTime = DateTime.Now;
@@ -1087,8 +1087,8 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogError("Issue in capture completed");
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Issue in capture completed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             if (CaptureCompleted != null && args != null)
                 CaptureCompleted(this, args);
@@ -1109,7 +1109,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return false;
         }
@@ -1132,12 +1132,12 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
         {
             try
             {
-                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Stop preview called");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Stop preview called");
                 _canContinue = false;
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1156,22 +1156,22 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 _data = taskEnrollEventData;
                 switch (taskEnrollEventData.Status)
                 {
-                    case TaskEnrollmentStatusCode.UserAlreadyIn:
+                    case TaskEnrollmentStatusCode.UserAlreadyCheckedIn:
                         errorText = Resources.UserAlreadyIn;
                         break;
-                    case TaskEnrollmentStatusCode.UserAlreadyOut:
+                    case TaskEnrollmentStatusCode.UserAlreadyCheckedOut:
                         errorText = Resources.UserAlreadyOut;
                         break;
-                    case TaskEnrollmentStatusCode.UsrNotInAssignedLoc:
+                    case TaskEnrollmentStatusCode.LocationRestricted:
                         errorText = Resources.LocRestricted;
                         break;
                     case TaskEnrollmentStatusCode.UserNotFound:
                         errorText = Resources.UserNotFound;
                         break;
-                    case TaskEnrollmentStatusCode.NoShiftForUser:
+                    case TaskEnrollmentStatusCode.TasksNotFound:
                         errorText = Resources.NoShiftForUser;
                         break;
-                    case TaskEnrollmentStatusCode.TimeIsRestrictedForUser:
+                    case TaskEnrollmentStatusCode.RestrictedTimestamp:
                         errorText = Resources.TimeIsRestrictedForUser;
                         break;
                     case TaskEnrollmentStatusCode.UserBlocked:
@@ -1183,13 +1183,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     case TaskEnrollmentStatusCode.CheckOutRestricted:
                         errorText = Resources.CheckOutRestricted;
                         break;
-                    case TaskEnrollmentStatusCode.VerificationFails:
+                    case TaskEnrollmentStatusCode.VerificationFailed:
                         errorText = Resources.VerificationFailed;
                         break;
-                    case TaskEnrollmentStatusCode.VerificationNoFingerDetected:
+                    case TaskEnrollmentStatusCode.VerificationKeyRequired:
                         errorText = Resources.PresentVerificationKey;
                         break;
-                    case TaskEnrollmentStatusCode.UsrBlockedFromDevice:
+                    case TaskEnrollmentStatusCode.UserBlockedFromDevice:
                         errorText = Resources.UsrBlockedFromDevice;
                         break;
                     case TaskEnrollmentStatusCode.Success:
@@ -1209,9 +1209,8 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         dispatcherTimer.Tick += DisplayComplated;
                         dispatcherTimer.Start();
                         break;
-                    case TaskEnrollmentStatusCode.CheckinSuccess:
-                    case TaskEnrollmentStatusCode.CheckOutSuccess:
-                    case TaskEnrollmentStatusCode.Cancelled:
+                    case TaskEnrollmentStatusCode.EnrolledForEvent:
+                    case TaskEnrollmentStatusCode.EnrollmentFailed:
                         // A single space is non-empty, so these codes end the wait while showing
                         // no visible message.
                         errorText = " ";
@@ -1250,7 +1249,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1277,7 +1276,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 catch (Exception ex)
                 {
                     NLogger
-                        .GetLogger(ModuleName.Utility)
+                        .GetLogger(ModuleName.ControlPanel)
                         .LogException(ex);
                 }
             }
@@ -1406,7 +1405,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.Utility).LogError("Error", ex);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error", ex);
                 }
             }
             else
@@ -1548,13 +1547,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 if (_formDisposed)
                     return;
 
-                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("Restarting camera capture thread");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Restarting camera capture thread");
                 StartPriview();
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogInfoMessage("TryRestartCamera failed");
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("TryRestartCamera failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

@@ -344,9 +344,9 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
 
                     if (Properties.Settings.Default.LogStatistics)
                     {
-                        NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Finger extraction started: {0}", _templateExtractionBeginTime));
-                        NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Finger extraction end: {0}", _templateExtractionEndTime));
-                        NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(string.Format("Finger extraction time: {0} milliseconds", (_templateExtractionEndTime - _templateExtractionBeginTime).TotalMilliseconds));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Finger extraction started: {0}", _templateExtractionBeginTime));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Finger extraction end: {0}", _templateExtractionEndTime));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Finger extraction time: {0} milliseconds", (_templateExtractionEndTime - _templateExtractionBeginTime).TotalMilliseconds));
                     }
 
                     // From here SetResults will accept a reply. Replies that arrive while this
@@ -389,7 +389,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     {
                         FingerStatusText = UtilityResources.DeviceError;
                     }
-                    NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(ex.InnerException.ToString());
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(ex.InnerException.ToString());
 
                     _canThirdpartyDeviceCapture = true;
                     if (!_isThirdPartyDevice)
@@ -417,6 +417,39 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             _biometricClient.Cancel();
             return 0;
         }
+
+        /// <summary>
+        /// Opens the capture session. A third-party scanner is driven through its module file
+        /// (DeviceCode) by an ExternalCaptureDevice; its frames come in through
+        /// onCaptureDataReceived while the frame gate is open.
+        /// </summary>
+        public void StartCapture()
+        {
+            if (_isCapturing)
+            {
+                return;
+            }
+            if (_isThirdPartyDevice)
+            {
+                if (mExternalDevice == null)
+                {
+                    mExternalDevice = new ExternalCaptureDevice(DeviceCode, DeviceId);
+                    mExternalDevice.SetCaptureDeviceListener(this);
+                }
+                mExternalDevice.Connect();
+                _isCapturing = true;
+                _canThirdpartyDeviceCapture = true;
+                FingerStatusText = CapturingMessage;
+                mExternalDevice.Capture(CaptureDataType.FINGERPRINT, new Point(0, 0));
+            }
+            else
+            {
+                _biometricClient.FingerScanner = _scannerManager.Devices.FirstOrDefault(x => x.Id.Equals(DeviceId)) as NFScanner;
+                _isCapturing = true;
+                StartExtracting();
+            }
+        }
+
         public void CancelCapture()
         {
             // Invoke keeps the call synchronous with the UI thread. The async lambda, though,
@@ -432,7 +465,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         {
                             if (mExternalDevice != null)
                             {
-                                mExternalDevice.CancelCapture(CaptureDataType.Image);
+                                mExternalDevice.CancelCapture(CaptureDataType.FINGERPRINT);
                             }
                         }
                         else
@@ -457,7 +490,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 }
                 catch (Exception exc)
                 {
-                    NLogger.GetLogger(ModuleName.Utility).LogException(exc);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                 }
             }));
         }
@@ -475,13 +508,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 string errorMsg = string.Empty;
                 switch (taskEnrollEventData.Status)
                 {
-                    case TaskEnrollmentStatusCode.AlreadyAttendIn:
+                    case TaskEnrollmentStatusCode.UserAlreadyCheckedIn:
                         errorMsg = UtilityResources.UserAlreadyIn;
                         break;
-                    case TaskEnrollmentStatusCode.AlreadyAttendOut:
+                    case TaskEnrollmentStatusCode.UserAlreadyCheckedOut:
                         errorMsg = UtilityResources.UserAlreadyOut;
                         break;
-                    case TaskEnrollmentStatusCode.BlockedFromLocation:
+                    case TaskEnrollmentStatusCode.LocationRestricted:
                         errorMsg = UtilityResources.LocRestricted;
                         break;
                     
@@ -502,34 +535,34 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         catch (Exception exc)
                         {
 
-                            NLogger.GetLogger(ModuleName.Utility).LogException(exc);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                         }
                         break;
-                    case TaskEnrollmentStatusCode.AttendanceShiftStackNotFoundForUser:
+                    case TaskEnrollmentStatusCode.TasksNotFound:
                         errorMsg = UtilityResources.NoShiftForUser;
                         break;
-                    case TaskEnrollmentStatusCode.AttendanceTimeIsRestrictedForUser:
+                    case TaskEnrollmentStatusCode.RestrictedTimestamp:
                         errorMsg = UtilityResources.TimeIsRestrictedForUser;
                         break;
                     case TaskEnrollmentStatusCode.UserBlocked:
                         errorMsg = UtilityResources.UserBlocked;
                         break;
-                    case TaskEnrollmentStatusCode.EnrollBlocked:
+                    case TaskEnrollmentStatusCode.CheckInRestricted:
                         errorMsg = UtilityResources.CheckInRestricted;
                         break;
-                    case TaskEnrollmentStatusCode.VerifyBlocked:
+                    case TaskEnrollmentStatusCode.CheckOutRestricted:
                         errorMsg = UtilityResources.CheckOutRestricted;
                         break;
                     case TaskEnrollmentStatusCode.VerificationFailed:
                         errorMsg = UtilityResources.VerificationFailed;
                         break;
-                    case TaskEnrollmentStatusCode.MultipleUsersVerified:
+                    case TaskEnrollmentStatusCode.VerificationKeyRequired:
                         errorMsg = UtilityResources.PresentVerificationKey;
                         break;
-                   case TaskEnrollmentStatusCode.UserDeviceBlock:
+                   case TaskEnrollmentStatusCode.UserBlockedFromDevice:
                         errorMsg = UtilityResources.UsrBlockedFromDevice;
                         break;
-                    case TaskEnrollmentStatusCode.StatusCodeOk:
+                    case TaskEnrollmentStatusCode.Success:
                         try
                         {
                             if (_isThirdPartyDevice)
@@ -545,7 +578,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         catch (Exception exc)
                         {
 
-                            NLogger.GetLogger(ModuleName.Utility).LogException(exc);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                         }
                         AddResultsToResultsPanel(taskEnrollEventData);
                         ShowResult();
@@ -555,7 +588,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         t.Tick += DisplayComplated;
                         t.Start();
                         break;
-                    case TaskEnrollmentStatusCode.None:
+                    case TaskEnrollmentStatusCode.Undefined:
                         // A single space is not empty, so status None still goes down the retry
                         // path below, but with a blank error.
                         errorMsg = " ";
@@ -604,7 +637,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -634,7 +667,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -862,23 +895,23 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             {
                 switch (status)
                 {
-                    case CaptureDeviceStatus.Error:
+                    case CaptureDeviceStatus.DISCONECTED:
                         this.FingerStatusText = UtilityResources.DeviceError;
                         break;
-                    case CaptureDeviceStatus.Idle:
+                    case CaptureDeviceStatus.NOT_READY:
                         this.FingerStatusText = UtilityResources.ReaderisNotStarted;
                         break;
-                    case CaptureDeviceStatus.Capturing:
+                    case CaptureDeviceStatus.CAPTURING:
                         this.FingerStatusText = UtilityResources.PlaceFingerOnScanner;
                         break;
-                    case CaptureDeviceStatus.Inserted:
+                    case CaptureDeviceStatus.READY:
                         this.FingerStatusText = UtilityResources.PlaceFingerOnScanner;
                         break;
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
         public void onCaptureDataReceived(CaptureDataType dataType, System.Windows.Media.ImageSource imageData, string strData, byte[] templateData)

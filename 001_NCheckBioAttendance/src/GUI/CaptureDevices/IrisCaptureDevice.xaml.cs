@@ -327,7 +327,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.Kernel).LogException(ex);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 }
             }));
         }
@@ -344,22 +344,22 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 var errorText = string.Empty;
                 switch (taskEnrollEventData.Status)
                 {
-                    case TaskEnrollmentStatusCode.UserAlreadyIn:
+                    case TaskEnrollmentStatusCode.UserAlreadyCheckedIn:
                         errorText = Res.UserAlreadyIn;
                         break;
-                    case TaskEnrollmentStatusCode.UserAlreadyOut:
+                    case TaskEnrollmentStatusCode.UserAlreadyCheckedOut:
                         errorText = Res.UserAlreadyOut;
                         break;
-                    case TaskEnrollmentStatusCode.LocRestricted:
+                    case TaskEnrollmentStatusCode.LocationRestricted:
                         errorText = Res.LocRestricted;
                         break;
                     case TaskEnrollmentStatusCode.UserNotFound:
                         errorText = Res.UserNotFound;
                         break;
-                    case TaskEnrollmentStatusCode.NoShiftForUser:
+                    case TaskEnrollmentStatusCode.TasksNotFound:
                         errorText = Res.NoShiftForUser;
                         break;
-                    case TaskEnrollmentStatusCode.TimeRestricted:
+                    case TaskEnrollmentStatusCode.RestrictedTimestamp:
                         errorText = Res.TimeIsRestrictedForUser;
                         break;
                     case TaskEnrollmentStatusCode.UserBlocked:
@@ -374,13 +374,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     case TaskEnrollmentStatusCode.VerificationFailed:
                         errorText = Res.VerificationFailed;
                         break;
-                    case TaskEnrollmentStatusCode.PresentVerificationKey:
+                    case TaskEnrollmentStatusCode.VerificationKeyRequired:
                         errorText = Res.PresentVerificationKey;
                         break;
-                    case TaskEnrollmentStatusCode.UsrBlockedFromDevice:
+                    case TaskEnrollmentStatusCode.UserBlockedFromDevice:
                         errorText = Res.UsrBlockedFromDevice;
                         break;
-                    case TaskEnrollmentStatusCode.Successful:
+                    case TaskEnrollmentStatusCode.Success:
                         {
                             AddResultsToResultsPanel(taskEnrollEventData);
                             ShowResult();
@@ -391,7 +391,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                             dt.Start();
                             break;
                         }
-                    case TaskEnrollmentStatusCode.InvalidTemplate:
+                    case TaskEnrollmentStatusCode.LowQualityScan:
                     {
                         // A single space is used so the non-empty check below still shows the
                         // error and restarts capture, while the label stays blank in effect.
@@ -399,7 +399,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                             break;
                     }
                     default:
-                        NLogger.GetLogger(ModuleName.Kernel).LogError("Iris scanner status:" + taskEnrollEventData.Status);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogError("Iris scanner status:" + taskEnrollEventData.Status);
                         errorText = Res.Error;
                         break;
                 }
@@ -433,7 +433,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Kernel).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         /// <summary>
@@ -462,7 +462,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Kernel).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -660,11 +660,11 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 {
                     if (Properties.Settings.Default.LogStatistics)
                     {
-                        NLogger.GetLogger(ModuleName.Kernel).LogInfoMessage(
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                             $"Iris extraction started: {_templateExtractionBeginTime}");
-                        NLogger.GetLogger(ModuleName.Kernel).LogInfoMessage(
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                             $"Iris extraction end: {_templateExtractionEndTime}");
-                        NLogger.GetLogger(ModuleName.Kernel).LogInfoMessage(
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                             $"Iris extraction time: {(_templateExtractionEndTime - _templateExtractionBeginTime).TotalMilliseconds} milliseconds");
 
                     }
@@ -689,14 +689,14 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.Kernel).LogInfoMessage("LowQulaity status:" + task.Status);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("LowQulaity status:" + task.Status);
                     ShowErrorText(Res.LowQualityScan);
                     StartExtracting();
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Kernel).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 IrisStatusText = Res.DeviceInUse;
                 StartExtracting();
             }

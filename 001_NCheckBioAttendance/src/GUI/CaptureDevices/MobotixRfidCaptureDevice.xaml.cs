@@ -216,7 +216,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Tasks).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -235,7 +235,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Tasks).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -360,14 +360,14 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Tasks).LogInfoMessage("Mobotix Rfid worker failed." + ex.GetType().ToString());
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Mobotix Rfid worker failed." + ex.GetType().ToString());
                         System.Threading.Thread.Sleep(5000);
                     }
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Tasks).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -433,7 +433,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                             // repeat check below then compares MinValue.
                             if (!DateTime.TryParse(date, out newDateTime))
                             {
-                                NLogger.GetLogger(ModuleName.Tasks).LogInfoMessage("RFID tag date parsing failed");
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("RFID tag date parsing failed");
                             }
                             // An unchanged timestamp for this device means the camera reported the
                             // same tag read again; the box is cleared and no login is sent.
@@ -456,13 +456,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         }
                         else
                         {
-                            NLogger.GetLogger(ModuleName.Tasks).LogInfoMessage("RFID tag date is null");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("RFID tag date is null");
                         }
                     }
                     else
                     {
-                        NLogger.GetLogger(ModuleName.Tasks).LogInfoMessage("RFID tag date information is missing");
-                        NLogger.GetLogger(ModuleName.Tasks).LogInfoMessage("RFID scan result" + output);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("RFID tag date information is missing");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("RFID scan result" + output);
                     }
                     // Split(null) splits on any whitespace; the last token is taken as the card
                     // number, e.g. "123" in the example above. A trailing space yields an empty
@@ -524,24 +524,24 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             var errorText = string.Empty;
             switch (taskEnrollEventData.Status)
             {
-                case TaskEnrollmentStatusCode.InvalidCredentials:
+                case TaskEnrollmentStatusCode.VerificationFailed:
                     {
                         errorText = Res.InvalidCredentials;
                         break;
                     }
-                case TaskEnrollmentStatusCode.NoShiftForUser:
+                case TaskEnrollmentStatusCode.TasksNotFound:
                     {
                         errorText = Res.NoShiftForUser;
                         break;
                     }
 
-                case TaskEnrollmentStatusCode.NotPlacedAtDoor:
+                case TaskEnrollmentStatusCode.LocationRestricted:
                     {
                         errorText = Res.LocRestricted;
                         break;
                     }
 
-                case TaskEnrollmentStatusCode.TimeIsRestrictedForUser:
+                case TaskEnrollmentStatusCode.RestrictedTimestamp:
                     {
                         errorText = Res.TimeIsRestrictedForUser;
                         break;
@@ -561,17 +561,17 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         errorText = Res.CheckOutRestricted;
                         break;
                     }
-                case TaskEnrollmentStatusCode.DataLoadFailed:
+                case TaskEnrollmentStatusCode.Error:
                     {
                         errorText = Res.WatingForPair;
                         break;
                     }
-                case TaskEnrollmentStatusCode.UserNotAllowed:
+                case TaskEnrollmentStatusCode.UserBlockedFromDevice:
                     {
                         errorText = Res.UsrBlockedFromDevice;
                         break;
                     }
-                case TaskEnrollmentStatusCode.Ok:
+                case TaskEnrollmentStatusCode.Success:
                     {
                         AddResultsToResultsPanel(taskEnrollEventData);
                         ShowResult();
@@ -668,7 +668,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 }
                 catch (Exception exc)
                 {
-                    NLogger.GetLogger(ModuleName.Tasks).LogException(exc);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                 }
                 if (response.DailyWork.HasValue)
                 {
@@ -829,7 +829,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Tasks).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
     }

@@ -304,7 +304,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     // COM peripherals are opened directly because raw input never lists them.
                     foreach (var item in _hidAndSerialdevices.GetAll())
                     {
-                        if (item.CommInterface == CommunicationType.HID)
+                        if (item.CommInterface == CommunicationType.Usb)
                         {
                             bool _found = false;
                             // Stored hardware ids are Base64 encoded, while raw input device names
@@ -315,7 +315,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                                 if (kvItem.Value.Name.Equals(_hardwareId))
                                 {
                                     _found = true;
-                                    if (item.Status == PeripheralStatus.ACTIVE)
+                                    if (item.Status == PeripheralStatus.Connected)
                                     {
                                         this.OnDevicePlugged(item);
                                     }
@@ -325,12 +325,12 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                             // A HID device counts as unplugged only when raw input does not list
                             // it and the server also marks it INACTIVE. Keyboard-type peripherals
                             // are never reported as unplugged here.
-                            if (!_found && item.Status == PeripheralStatus.INACTIVE && item.Capability != IdentificationType.KEYBOARD)
+                            if (!_found && item.Status == PeripheralStatus.Disconnected && item.Capability != IdentificationType.PinPad)
                             {
                                 this.OnDeviceUnPlugged(item);
                             }
                         }
-                        else if (item.CommInterface == CommunicationType.COM)
+                        else if (item.CommInterface == CommunicationType.Serial)
                         {
                             this.OnDevicePlugged(item);
                             StartSerialReader(item);
@@ -344,7 +344,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -359,7 +359,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             if (_serialReaders.ContainsKey(knownDevice.HardwareId) == true)
             {
                 var reader = _serialReaders[knownDevice.HardwareId];
-                NLogger.GetLogger(ModuleName.Client).LogInfoMessage($"Starting existing serial reader on COM{reader.AttachedPeripheral.CurrentMediaFormatId}"
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"Starting existing serial reader on COM{reader.AttachedPeripheral.CurrentMediaFormatId}"
                     + $"stop bits{reader.AttachedPeripheral.StopBits}");
                 reader.StartDevice();
             }
@@ -371,7 +371,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 serialPort.OnScanCompleted += this.Reader_OnScanCompleted;
                 serialPort.AttachedPeripheral = knownDevice;
                 this._serialReaders.Add(knownDevice.HardwareId, serialPort);
-                NLogger.GetLogger(ModuleName.Client).LogInfoMessage($"Starting new serial reader on COM{serialPort.AttachedPeripheral.CurrentMediaFormatId}"
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage($"Starting new serial reader on COM{serialPort.AttachedPeripheral.CurrentMediaFormatId}"
                     + $"stop bits{serialPort.AttachedPeripheral.StopBits}");
                 serialPort.StartDevice();
             }
@@ -447,7 +447,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -484,7 +484,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -503,7 +503,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -577,44 +577,44 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
 
             switch (taskEnrollEventData.Status)
             {
-                case TaskEnrollmentStatusCode.InvalidCredentials:
+                case TaskEnrollmentStatusCode.VerificationFailed:
                     userStatus = Module.Utility.Resources.Resources.InvalidCredentials;
                     // Only these two outcomes clear the password. Other failures leave it so the
                     // user can retry without retyping.
                     this.ClearPassword();
                     break;
-                case TaskEnrollmentStatusCode.NoShift:
+                case TaskEnrollmentStatusCode.TasksNotFound:
                     userStatus = Module.Utility.Resources.Resources.NoShiftForUser;
                     break;
-                case TaskEnrollmentStatusCode.DeviceDisabled:
+                case TaskEnrollmentStatusCode.DeviceNotActivated:
                     userStatus = Module.Utility.Resources.Resources.DeviceDisabled;
                     break;
-                case TaskEnrollmentStatusCode.LocRestricted:
+                case TaskEnrollmentStatusCode.LocationRestricted:
                     userStatus = Module.Utility.Resources.Resources.LocRestricted;
                     break;
-                case TaskEnrollmentStatusCode.TimeRestricted:
+                case TaskEnrollmentStatusCode.RestrictedTimestamp:
                     userStatus = Module.Utility.Resources.Resources.TimeIsRestrictedForUser;
                     break;
                 case TaskEnrollmentStatusCode.UserBlocked:
                     userStatus = Module.Utility.Resources.Resources.UserBlocked;
                     break;
-                case TaskEnrollmentStatusCode.EventRestricted:
+                case TaskEnrollmentStatusCode.CheckInRestricted:
                     userStatus = Module.Utility.Resources.Resources.CheckInRestricted;
                     break;
-                case TaskEnrollmentStatusCode.NotEnrolled:
+                case TaskEnrollmentStatusCode.CheckOutRestricted:
                     userStatus = Module.Utility.Resources.Resources.CheckOutRestricted;
                     break;
-                case TaskEnrollmentStatusCode.LoginDisabled:
+                case TaskEnrollmentStatusCode.PasswordLoginDisabled:
                     userStatus = Module.Utility.Resources.Resources.PasswdLoginDisabled;
                     break;
-                case TaskEnrollmentStatusCode.WaitingForApproval:
+                case TaskEnrollmentStatusCode.WaitingForPair:
                     userStatus = Module.Utility.Resources.Resources.WatingForPair;
                     this.ClearPassword();
                     break;
-                case TaskEnrollmentStatusCode.DeviceRestricted:
+                case TaskEnrollmentStatusCode.UserBlockedFromDevice:
                     userStatus = Module.Utility.Resources.Resources.UsrBlockedFromDevice;
                     break;
-                case TaskEnrollmentStatusCode.EnrollmentSuccess:
+                case TaskEnrollmentStatusCode.Success:
                     // Success leaves userStatus empty, so the error branch below is skipped and
                     // the result panel is shown instead.
                     this.AddResultsToResultsPanel(taskEnrollEventData);
@@ -754,7 +754,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 }
                 // Time Separator Ending
 
@@ -851,7 +851,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -873,7 +873,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -893,7 +893,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -967,7 +967,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1080,7 +1080,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1104,10 +1104,10 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     {
                         switch (knownDevice.Capability)
                         {
-                            case IdentificationType.RFID:
+                            case IdentificationType.RfidTag:
                                 this.OnRfidScannerInput(value, knownDevice);
                                 break;
-                            case IdentificationType.BARCODE:
+                            case IdentificationType.Barcode:
                                 this.OnBarcodeScannerInput(value, knownDevice);
                                 break;
                         }
@@ -1123,7 +1123,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return false;
         }
@@ -1137,18 +1137,18 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
         {
             try
             {
-                if (peripheral.Capability == IdentificationType.RFID)
+                if (peripheral.Capability == IdentificationType.RfidTag)
                 {
                     this.OnRfidScannerInput(scanCode, peripheral);
                 }
-                else if (peripheral.Capability == IdentificationType.BARCODE)
+                else if (peripheral.Capability == IdentificationType.Barcode)
                 {
                     this.OnBarcodeScannerInput(scanCode, peripheral);
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1172,7 +1172,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1191,7 +1191,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1215,7 +1215,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1234,7 +1234,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1271,7 +1271,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 _hidAndSerialdevices.PutPeripheral(value);
                 // Only COM devices own a reader here. HID devices are enabled or disabled through
                 // the flags alone.
-                if (value.CommInterface == CommunicationType.COM)
+                if (value.CommInterface == CommunicationType.Serial)
                 {
                     if (value.Disabled)
                     {
@@ -1295,7 +1295,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1309,13 +1309,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             {
                 switch (value.Capability)
                 {
-                    case IdentificationType.RFID:
+                    case IdentificationType.RfidTag:
                         this._rfidDisabled = true;
                         break;
-                    case IdentificationType.KEYBOARD:
+                    case IdentificationType.PinPad:
                         this._passwdDisabled = true;
                         break;
-                    case IdentificationType.BARCODE:
+                    case IdentificationType.Barcode:
                         this._barcodeDisabled = true;
                         break;
                 }
@@ -1324,13 +1324,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             {
                 switch (value.Capability)
                 {
-                    case IdentificationType.RFID:
+                    case IdentificationType.RfidTag:
                         this._rfidDisabled = false;
                         break;
-                    case IdentificationType.KEYBOARD:
+                    case IdentificationType.PinPad:
                         this._passwdDisabled = false;
                         break;
-                    case IdentificationType.BARCODE:
+                    case IdentificationType.Barcode:
                         this._barcodeDisabled = false;
                         break;
                 }
@@ -1377,7 +1377,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1395,7 +1395,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1428,7 +1428,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             
         }
@@ -1475,7 +1475,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
     }

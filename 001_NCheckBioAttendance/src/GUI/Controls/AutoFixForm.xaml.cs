@@ -88,7 +88,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Log).LogError("Error in OnDataContextChanged", ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error in OnDataContextChanged", ex);
             }
         }
 
@@ -142,7 +142,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         .AutoFixEventLog(Properties.Settings.Default.CustomerId.ToString(), this.Log);
                     // The request counts as failed when the call code is not Success or when the
                     // call returns false. Either case shows one generic error message.
-                    if (result.Code != ReturnCode.Success || !result.ReturnValue)
+                    if (result.Code != ReturnCode.Ok || !result.ReturnValue)
                     {
                         await this.ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
                     }
@@ -158,7 +158,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 // Exceptions are only logged here. The user sees nothing in ErrorLabel or in a
                 // dialog.
-                NLogger.GetLogger(ModuleName.Log).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -215,13 +215,13 @@ namespace NCheckBioAttendance.GUI.Controls
                 if (RadioButtonMissingInShiftStart.IsChecked != null
                     && ((bool)RadioButtonMissingInShiftStart.IsChecked))
                 {
-                    logData.InFixOption = EventFixOption.UseShiftStart;
+                    logData.InFixOption = EventFixOption.ShiftStart;
                 }
 
                 if (RadioButtonMissingInCustom.IsChecked != null
                     && ((bool)RadioButtonMissingInCustom.IsChecked))
                 {
-                    logData.InFixOption = EventFixOption.UseCustom;
+                    logData.InFixOption = EventFixOption.Custom;
                     // The custom time is read only when this option is checked. Otherwise
                     // InFixCustomDate is left unset.
                     logData.InFixCustomDate = this.CustomStartTime;
@@ -236,13 +236,13 @@ namespace NCheckBioAttendance.GUI.Controls
                 if (RadioButtonMissingOutShiftEnd.IsChecked != null
                     && ((bool)RadioButtonMissingOutShiftEnd.IsChecked))
                 {
-                    logData.OutFixOption = EventFixOption.UseShiftEnd;
+                    logData.OutFixOption = EventFixOption.ShiftEnd;
                 }
 
                 if (RadioButtonMissingOutCustom.IsChecked != null
                     && ((bool)RadioButtonMissingOutCustom.IsChecked))
                 {
-                    logData.OutFixOption = EventFixOption.UseCustom;
+                    logData.OutFixOption = EventFixOption.Custom;
                     logData.OutFixCustomDate = this.CustomEndTime;
                 }
 

@@ -292,7 +292,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -312,7 +312,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         #endregion
@@ -342,7 +342,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var res = ServiceManager.AdministratorService.GetAttachedTasksFromCustomer(Settings.Default.CustomerId.ToString());
                 // Any failed service call stops the load; the finally block then shows the
                 // refresh-filters message.
-                if (res.Code == ReturnCode.Success)
+                if (res.Code == ReturnCode.Ok)
                 {
                     res.ReturnValue.ToList().ForEach(item => taskList.Add(item));
                 }
@@ -355,7 +355,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var userList = new List<User>();
                 // -1, -1 asks for the whole range rather than a page.
                 var res1 = ServiceManager.AdministratorService.GetUserRangeWithParams(Settings.Default.CustomerId.ToString(), -1, -1, false, false, true, false);
-                if (res1.Code == ReturnCode.Success)
+                if (res1.Code == ReturnCode.Ok)
                 {
                     res1.ReturnValue.ToList().ForEach(item => userList.Add(item));
                 }
@@ -367,7 +367,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 var groupList = new List<UserGroupWithTasks>();
                 var res2 = ServiceManager.AdministratorService.GetUserGroupRangeByCustomerId(Settings.Default.CustomerId.ToString(), -1, -1);
-                if (res2.Code == ReturnCode.Success)
+                if (res2.Code == ReturnCode.Ok)
                 {
                     res2.ReturnValue.ToList().ForEach(item => groupList.Add(item));
                 }
@@ -380,7 +380,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 IsCalenderBusy = false;
 
                 // Only groups with role None are offered as attendance groups.
-                OnFilterListLoaded(userList, taskList, groupList.Where(x => x.Role == UserGroupRole.None).ToList());
+                OnFilterListLoaded(userList, taskList, groupList.Where(x => x.Role == UserGroupRole.NotDefined).ToList());
 
                 BuildEvents(_selectedDate);
             }
@@ -388,7 +388,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 IsCalenderBusy = false;
                 HasError = true;
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -479,7 +479,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -515,7 +515,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -547,7 +547,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
         }
@@ -594,7 +594,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -649,14 +649,14 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         catch (Exception ex)
                         {
-                            NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                         }
                     });
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -725,7 +725,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -831,13 +831,13 @@ namespace NCheckBioAttendance.GUI.Controls
                             {
                                 if (taskStatuses.ContainsKey(item.Key))
                                 {
-                                    if (taskStatuses[item.Key] == TaskStatus.Rejected)
+                                    if (taskStatuses[item.Key] == TaskStatus.Error)
                                     {
-                                        taskStatuses[item.Key] = TaskStatus.Rejected;
+                                        taskStatuses[item.Key] = TaskStatus.Error;
                                     }
-                                    else if (taskStatuses[item.Key] == TaskStatus.Executed)
+                                    else if (taskStatuses[item.Key] == TaskStatus.HasTask)
                                     {
-                                        taskStatuses[item.Key] = TaskStatus.Executed;
+                                        taskStatuses[item.Key] = TaskStatus.HasTask;
                                     }
                                     else
                                     {
@@ -868,7 +868,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     catch (Exception exception)
                     {
-                        NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(exception);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                     }
                 });
                 // Both continuations run after the query whether it failed or not, so the busy
@@ -892,7 +892,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1045,7 +1045,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1219,7 +1219,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
 
                     var result = ServiceManager.AdministratorService.DeleteEventLog(eventLog.EventLogId.ToString(CultureInfo.InvariantCulture));
-                    if (result.Code != ReturnCode.Success)
+                    if (result.Code != ReturnCode.Ok)
                     {
                         await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
                     }
@@ -1231,7 +1231,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1298,7 +1298,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

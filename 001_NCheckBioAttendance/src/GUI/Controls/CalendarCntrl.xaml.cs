@@ -68,7 +68,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCHECK).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -105,7 +105,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     // Day_Changed. It only forwards the EventList property.
                     ds.PropertyChanged += Day_Changed;
                     ds.IsToday = startDateOfMonth == DateTime.Today;
-                    ds.TaskStatus = TaskStatus.NotStarted;
+                    ds.TaskStatus = TaskStatus.NoTask;
                     Days.Add(ds);
 
                     startDateOfMonth = startDateOfMonth.AddDays(1);
@@ -116,7 +116,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCHECK).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -213,7 +213,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCHECK).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
             }
         }
 

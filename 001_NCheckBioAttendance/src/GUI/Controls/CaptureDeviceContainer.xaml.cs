@@ -159,8 +159,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Issue initializing capture device container");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Issue initializing capture device container");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         #endregion
@@ -175,21 +175,21 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 NDeviceType multimedia = NDeviceType.None;
-                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFACE) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFACEPWD))
+                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.LoginNameThenFace))
                 {
                     multimedia = NDeviceType.Camera;
                 }
-                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFINGER) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFINGERPWD))
+                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.LoginNameThenFinger))
                 {
                     if (multimedia == NDeviceType.None)
                         multimedia = NDeviceType.FingerScanner;
                     else
                         multimedia |= NDeviceType.FingerScanner;
                 }
-                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NIRIS) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NIRISPWD))
+                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Iris) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.LoginNameThenIris))
                 {
                     if (multimedia == NDeviceType.None)
                         multimedia = NDeviceType.IrisScanner;
@@ -217,8 +217,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Issue loading capture device container");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Issue loading capture device container");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             
         }
@@ -272,7 +272,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -287,11 +287,11 @@ namespace NCheckBioAttendance.GUI.Controls
                 if (!String.IsNullOrEmpty(Settings.Default.MultimodalDevices))
                     _multimodelDevices = Settings.Default.MultimodalDevices.Split(',').ToList();
                 else
-                    NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Multiumodel device list is empty");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Multiumodel device list is empty");
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -323,9 +323,9 @@ namespace NCheckBioAttendance.GUI.Controls
                                     {
                                         // Biometric peripherals are skipped here; their plug state
                                         // comes from the device manager collection instead.
-                                        if (peripheral.Value.Capability != IdentificationType.NFACE &&
-                                            peripheral.Value.Capability != IdentificationType.NFINGER &&
-                                            peripheral.Value.Capability != IdentificationType.NIRIS)
+                                        if (peripheral.Value.Capability != IdentificationType.Face &&
+                                            peripheral.Value.Capability != IdentificationType.Fp &&
+                                            peripheral.Value.Capability != IdentificationType.Iris)
                                         {
                                             var vidpid =
                                                 DeviceHelper.GetBase64DecodedDeviceId(peripheral.Value.HardwareId)
@@ -349,8 +349,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Issue watcher_EventArrived_unplugged");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Issue watcher_EventArrived_unplugged");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -376,9 +376,9 @@ namespace NCheckBioAttendance.GUI.Controls
                                 {
                                     foreach (var peripheral in _peripherals)
                                     {
-                                        if (peripheral.Value.Capability != IdentificationType.NFACE &&
-                                            peripheral.Value.Capability != IdentificationType.NFINGER &&
-                                            peripheral.Value.Capability != IdentificationType.NIRIS)
+                                        if (peripheral.Value.Capability != IdentificationType.Face &&
+                                            peripheral.Value.Capability != IdentificationType.Fp &&
+                                            peripheral.Value.Capability != IdentificationType.Iris)
                                         {
                                             var vidpid =
                                                 DeviceHelper.GetBase64DecodedDeviceId(peripheral.Value.HardwareId)
@@ -400,8 +400,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Issue watcher_EventArrived_unplugged");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Issue watcher_EventArrived_unplugged");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -475,7 +475,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -627,7 +627,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -654,8 +654,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Error updating devices");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Error updating devices");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -672,7 +672,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     {
                         var p = ServiceManager.OfflineService.GetPeripheralByDeviceAndHardwareId(
                             StaticData.OfflineDevice.DeviceId.ToString(), removedPeripheral.HardwareId);
-                        if (p != null && p.Code == ReturnCode.OperationSucceeded)
+                        if (p != null && p.Code == ReturnCode.Ok)
                         {
                             ServiceManager.OfflineService.RemovePeripheral(p.ReturnValue.PeripheralId.ToString());
                         }
@@ -685,8 +685,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Error deleting device form client");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Error deleting device form client");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -715,13 +715,13 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                             catch (Exception ex)
                             {
-                                NLogger.GetLogger(ModuleName.NBioAttendance)
+                                NLogger.GetLogger(ModuleName.ControlPanel)
                                     .LogInfoMessage("Error adding device to offline db");
-                                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(ex);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                             }
                         }
                         
-                        NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage(String.Format("Got device from server Name: {0}, DeviceID: {1}", peripheral.Name, peripheral.PeripheralId));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(String.Format("Got device from server Name: {0}, DeviceID: {1}", peripheral.Name, peripheral.PeripheralId));
                         if (_peripherals.ContainsKey(peripheral.HardwareId))
                         {
                             _peripherals[peripheral.HardwareId] = peripheral;
@@ -736,16 +736,16 @@ namespace NCheckBioAttendance.GUI.Controls
                         // A disabled keyboard is never stopped here. It goes through StartDevice,
                         // which only passes it the new peripheral state, so the readers it hosts
                         // keep running.
-                        if (peripheral.Disabled && peripheral.Capability != IdentificationType.NKEYBOARD)
+                        if (peripheral.Disabled && peripheral.Capability != IdentificationType.PinPad)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance)
+                            NLogger.GetLogger(ModuleName.ControlPanel)
                                 .LogInfoMessage(String.Format("device from server Name: {0}, DeviceID: {1} is disabled",
                                     peripheral.Name, peripheral.PeripheralId));
                             StopDevice(peripheral.HardwareId, peripheral.Capability, peripheral);
                         }
                         else
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage(String.Format("starting device Name: {0}, DeviceID: {1}", peripheral.Name, peripheral.PeripheralId));
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(String.Format("starting device Name: {0}, DeviceID: {1}", peripheral.Name, peripheral.PeripheralId));
                             StartDevice(peripheral.HardwareId, peripheral.PeripheralId, peripheral.Capability, peripheral, peripheral.IsMirrored, (int)peripheral.CurrentMediaFormatId);
                         }
 
@@ -774,8 +774,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Error updating devices");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Error updating devices");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
             finally
             {
@@ -798,8 +798,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Error updating peripheral mappings");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Error updating peripheral mappings");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -822,7 +822,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 string deviceId =
                     StaticData.Device.DeviceId.ToString(CultureInfo.InvariantCulture);
                 var mappingResult = Service.GetPairedPeripherals(deviceId);
-                if (mappingResult != null && mappingResult.Code == ReturnCode.OperationSucceeded &&
+                if (mappingResult != null && mappingResult.Code == ReturnCode.Ok &&
                     mappingResult.ReturnValue != null)
                 {
                     // The map is built aside and swapped in at the end, so capture handlers never
@@ -841,9 +841,9 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                             catch (Exception ex)
                             {
-                                NLogger.GetLogger(ModuleName.NBioAttendance)
+                                NLogger.GetLogger(ModuleName.ControlPanel)
                                     .LogInfoMessage("Error adding device to offline db");
-                                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(ex);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                             }
                         }
 
@@ -900,8 +900,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Error updating mappings");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Error updating mappings");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
             finally
             {
@@ -957,20 +957,20 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
                 _deviceManager.Devices.CollectionChanged += Devices_CollectionChanged;
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("refreshing devices");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("refreshing devices");
                 foreach (var device in _deviceManager.Devices)
                 {
                     if ((device.DeviceType & (NDeviceType.Camera | NDeviceType.FingerScanner | NDeviceType.IrisScanner)) != NDeviceType.None)
                     {
                         AddOrUpdatePeripheral(GetDeviceCapability(device.DeviceType), device);
-                        NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage(String.Format("Found device with ID : {0}", device.Id));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(String.Format("Found device with ID : {0}", device.Id));
                     }
                 }
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("end refreshing devices");
-                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NKEYBOARD) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFACEPWD) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFINGERPWD) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NIRISPWD))
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("end refreshing devices");
+                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.PinPad) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.LoginNameThenFace) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.LoginNameThenFinger) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.LoginNameThenIris))
                 {
                     var keyboard = new NKeyboard();
                     // The keyboard id is generated once from the device code and persisted, so the
@@ -985,13 +985,13 @@ namespace NCheckBioAttendance.GUI.Controls
                     keyboard.Id = Settings.Default.KeyboardId;
                     keyboard.Name = "Attendance Keyboard";
                     keyboard.Model = "Keyboard";
-                    AddOrUpdatePeripheral(IdentificationType.NKEYBOARD, keyboard);
+                    AddOrUpdatePeripheral(IdentificationType.PinPad, keyboard);
                 }
 
-                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NRFID) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFACERFID) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFINGERRFID) ||
-                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NIRISRFID))
+                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.RfidTag) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.RfidThenFace) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.RfidThenFinger) ||
+                    ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.RfidThenIris))
                 {
                     // Each configured Mobotix reader is registered as a networked RFID peripheral;
                     // the readers are started later by StartDevice.
@@ -1002,7 +1002,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         dev.Id = mobotixItem.Id;
                         dev.Name = mobotixItem.Name;
                         dev.Model = mobotixItem.Model;
-                        AddOrUpdatePeripheral(IdentificationType.NRFID, dev, true);
+                        AddOrUpdatePeripheral(IdentificationType.RfidTag, dev, true);
                     }
                 }
 
@@ -1011,7 +1011,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -1040,7 +1040,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     // forceStopAll makes StopDevice remove the keyboard device instead of only
                     // updating it. The other types ignore the flag.
-                    StopDevice(peripheralId, IdentificationType.NFACE, null, true);
+                    StopDevice(peripheralId, IdentificationType.Face, null, true);
                     if (++count > 1)
                     {
                         System.Threading.Thread.Sleep(1000);
@@ -1049,27 +1049,27 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 foreach (var peripheralId in _fingerCaptureDevices.Keys.ToList())
                 {
-                    StopDevice(peripheralId, IdentificationType.NFINGER, null, true);
+                    StopDevice(peripheralId, IdentificationType.Fp, null, true);
                 }
 
                 foreach (var peripheralId in _thirdPartyFingerCaptureDevices.Keys.ToList())
                 {
-                    StopDevice(peripheralId, IdentificationType.THIRDPARTYFINGER, null, true);
+                    StopDevice(peripheralId, IdentificationType.ThirdPartyFpScanner, null, true);
                 }
 
                 foreach (var peripheralId in _irisCaptureDevices.Keys.ToList())
                 {
-                    StopDevice(peripheralId, IdentificationType.NIRIS, null, true);
+                    StopDevice(peripheralId, IdentificationType.Iris, null, true);
                 }
 
                 foreach (var peripheralId in _passwordCaptureDevices.Keys.ToList())
                 {
-                    StopDevice(peripheralId, IdentificationType.NKEYBOARD, null, true);
+                    StopDevice(peripheralId, IdentificationType.PinPad, null, true);
                 }
 
                 foreach (var peripheralId in _mobotixRfidCaptureDevices.Keys.ToList())
                 {
-                    StopDevice(peripheralId, IdentificationType.NRFID, null, true);
+                    StopDevice(peripheralId, IdentificationType.RfidTag, null, true);
                 }
 
                 ClientPanel.Children.Clear();
@@ -1090,8 +1090,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Error disconnecting devices");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Error disconnecting devices");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -1114,8 +1114,8 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         catch (Exception e)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("ForceStart failed");
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("ForceStart failed");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                         }
                     }
                     ));
@@ -1175,21 +1175,21 @@ namespace NCheckBioAttendance.GUI.Controls
                        {
                            // A keyboard is processed even when marked disabled, because the same
                            // password device also carries the barcode and RFID readers.
-                           if (!peripheral.Value.Disabled || peripheral.Value.Capability == IdentificationType.NKEYBOARD)
+                           if (!peripheral.Value.Disabled || peripheral.Value.Capability == IdentificationType.PinPad)
                            {
-                               if (peripheral.Value.Status == PeripheralStatus.Enabled)
+                               if (peripheral.Value.Status == PeripheralStatus.Connected)
                                {
                                    StartDevice(peripheral.Value.HardwareId, peripheral.Value.PeripheralId, peripheral.Value.Capability, peripheral.Value, peripheral.Value.IsMirrored, (int)peripheral.Value.CurrentMediaFormatId);
                                }
-                               else if (peripheral.Value.Status == PeripheralStatus.Disabled)
+                               else if (peripheral.Value.Status == PeripheralStatus.Disconnected)
                                {
                                    // A third-party finger reader with Disabled status is not
                                    // started in this pass. It is re-marked as Enabled on the
                                    // server, so it starts on a later pass from the server list.
-                                   if (peripheral.Value.Capability == IdentificationType.THIRDPARTYFINGER)
+                                   if (peripheral.Value.Capability == IdentificationType.ThirdPartyFpScanner)
                                    {
                                        peripheral.Value.ModifiedDate = DateTime.Now;
-                                       peripheral.Value.Status = PeripheralStatus.Enabled;
+                                       peripheral.Value.Status = PeripheralStatus.Connected;
                                        Service.PutPeripheral(peripheral.Value.PeripheralId.ToString(),
                                            StaticData.Device.DeviceId.ToString(), peripheral.Value);
                                    }
@@ -1197,7 +1197,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                                // Every face peripheral counts toward the pause, even one that was
                                // not started. The second and later cameras each add 1 s.
-                               if (peripheral.Value.Capability == IdentificationType.NFACE)
+                               if (peripheral.Value.Capability == IdentificationType.Face)
                                {
                                    if (++count > 1)
                                    {
@@ -1210,8 +1210,8 @@ namespace NCheckBioAttendance.GUI.Controls
                    }
                    catch (Exception e)
                    {
-                       NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("StartAll failed");
-                       NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                       NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("StartAll failed");
+                       NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                    }
                })
                );
@@ -1236,9 +1236,9 @@ namespace NCheckBioAttendance.GUI.Controls
                           x => ((x.DeviceType & FingerDeviceTypes) != NDeviceType.None));
                        int availableIrisCount = _deviceManager.Devices.Count(
                            x => ((x.DeviceType & NDeviceType.IrisScanner) != NDeviceType.None));
-                       int enabledAppCams = _peripherals.Values.Count(x => !x.Disabled && x.Status == PeripheralStatus.Enabled && x.Capability == IdentificationType.NFACE);
-                       int enabledFingerApps = _peripherals.Values.Count(x => !x.Disabled && x.Status == PeripheralStatus.Enabled && x.Capability == IdentificationType.NFINGER);
-                       int enabledIrisApps = _peripherals.Values.Count(x => !x.Disabled && x.Status == PeripheralStatus.Enabled && x.Capability == IdentificationType.NIRIS);
+                       int enabledAppCams = _peripherals.Values.Count(x => !x.Disabled && x.Status == PeripheralStatus.Connected && x.Capability == IdentificationType.Face);
+                       int enabledFingerApps = _peripherals.Values.Count(x => !x.Disabled && x.Status == PeripheralStatus.Connected && x.Capability == IdentificationType.Fp);
+                       int enabledIrisApps = _peripherals.Values.Count(x => !x.Disabled && x.Status == PeripheralStatus.Connected && x.Capability == IdentificationType.Iris);
                        lblCameraCount.Content = String.Format("{0} / {1}", availableFaceCamsCount, enabledAppCams);
                        // The resource strings take the enabled count first and the available count
                        // second.
@@ -1248,7 +1248,7 @@ namespace NCheckBioAttendance.GUI.Controls
                    }
                    catch (Exception e)
                    {
-                       NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                       NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                    }
                }));
         }
@@ -1286,8 +1286,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Device manager collection changed failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Device manager collection changed failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1301,14 +1301,14 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 peripheral.ModifiedDate = DateTime.Now;
-                peripheral.Status = PeripheralStatus.Disabled;
+                peripheral.Status = PeripheralStatus.Disconnected;
                 Service.PutPeripheral("-1", StaticData.Device.DeviceId.ToString(), peripheral);
                 UpdatePeripheralStatus();
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Device manager collection changed failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Device manager collection changed failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1317,14 +1317,14 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 peripheral.ModifiedDate = DateTime.Now;
-                peripheral.Status = PeripheralStatus.Enabled;
+                peripheral.Status = PeripheralStatus.Connected;
                 Service.PutPeripheral(peripheral.PeripheralId.ToString(), StaticData.Device.DeviceId.ToString(), peripheral);
                 UpdatePeripheralStatus();
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Device manager collection changed failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Device manager collection changed failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1342,8 +1342,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Remove peripheral failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Remove peripheral failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1356,15 +1356,15 @@ namespace NCheckBioAttendance.GUI.Controls
                 if (_peripherals.ContainsKey(hwId))
                 {
                     Peripheral item = _peripherals[hwId];
-                    item.Status = PeripheralStatus.Disabled;
+                    item.Status = PeripheralStatus.Disconnected;
                     item.ModifiedDate = DateTime.Now;
                     Service.PutPeripheral(item.PeripheralId.ToString(), StaticData.Device.DeviceId.ToString(), item);
                 }
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Remove peripheral failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Remove peripheral failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
         
@@ -1383,9 +1383,9 @@ namespace NCheckBioAttendance.GUI.Controls
                 bool isMultimodal = false;
                 switch (type)
                 {
-                    case IdentificationType.NFACE:
-                    case IdentificationType.NFINGER:
-                    case IdentificationType.NIRIS:
+                    case IdentificationType.Face:
+                    case IdentificationType.Fp:
+                    case IdentificationType.Iris:
                         var deviceNDevice = (NDevice)device;
                         if ((deviceNDevice.DeviceType &
                             (NDeviceType.Camera | NDeviceType.FingerScanner | NDeviceType.IrisScanner)) ==
@@ -1399,13 +1399,13 @@ namespace NCheckBioAttendance.GUI.Controls
                         displaycode = deviceNDevice.Model == string.Empty ? deviceNDevice.DisplayName : deviceNDevice.Model;
                         isMultimodal = IsMultimodalDevice(deviceNDevice);
                         break;
-                    case IdentificationType.NKEYBOARD:
+                    case IdentificationType.PinPad:
                         var deviceNKeyboard = (NKeyboard)device;
                         displayname = deviceNKeyboard.Name;
                         hardwareId = deviceNKeyboard.Id.GetBase64EncodedDeviceId();
                         displaycode = deviceNKeyboard.Model;
                         break;
-                    case IdentificationType.NRFID:
+                    case IdentificationType.RfidTag:
                         var deviceRfid = (NRfidDevice)device;
                         displayname = deviceRfid.Name;
                         hardwareId = deviceRfid.Id.GetBase64EncodedDeviceId();
@@ -1417,14 +1417,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     StaticData.Device.DeviceId.ToString(), hardwareId);
 
                 // If the server lookup fails, nothing is registered or attached for this device.
-                if (peripheralResult.Code == ReturnCode.OperationSucceeded)
+                if (peripheralResult.Code == ReturnCode.Ok)
                 {
                     Peripheral peripheral;
                     if (peripheralResult.ReturnValue != null)
                     {
                         peripheral = peripheralResult.ReturnValue;
                         peripheral.ModifiedDate = DateTime.Now;
-                        peripheral.Status = PeripheralStatus.Enabled;
+                        peripheral.Status = PeripheralStatus.Connected;
                         // A camera listed as multimodal is registered but kept disabled, so
                         // UpdateDevicesCallback never starts it as a face camera.
                         if (isMultimodal)
@@ -1435,7 +1435,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // exists is set only on this branch, where the server had no record and a
                         // new peripheral is created.
                         exists = true;
-                        NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage(string.Format("Introducing new device {0}", displayname));
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Introducing new device {0}", displayname));
                         peripheral = new Peripheral
                         {
                             Name = displayname,
@@ -1444,7 +1444,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             Code = displaycode,
                             RegisteredDate = DateTime.Now.ToLocalTime(),
                             ModifiedDate = DateTime.Now,
-                            Status = PeripheralStatus.Enabled
+                            Status = PeripheralStatus.Connected
                         };
                     }
 
@@ -1452,16 +1452,16 @@ namespace NCheckBioAttendance.GUI.Controls
                     // readers attached through the keyboard device.
                     if (isNetworkedRfidScanner)
                     {
-                        peripheral.CommInterface = CommunicationType.Tcp;
+                        peripheral.CommInterface = CommunicationType.Networked;
                     }
 
 
                     var putResult = Service.PutPeripheral("-1", StaticData.Device.DeviceId.ToString(), peripheral);
-                    if (putResult.Code == ReturnCode.OperationSucceeded)
+                    if (putResult.Code == ReturnCode.Ok)
                     {
                         // Media formats are sent only when a face device is introduced for the
                         // first time, using the id the server just assigned.
-                        if (type == IdentificationType.NFACE && exists)
+                        if (type == IdentificationType.Face && exists)
                         {
                             peripheral.PeripheralId = putResult.ReturnValue;
                             var bdevice = device as NDevice;
@@ -1481,8 +1481,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("AddOrUpdatePeripheral failed, New peripheral might not be attached to the device");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("AddOrUpdatePeripheral failed, New peripheral might not be attached to the device");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1501,7 +1501,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
 
             return false;
@@ -1535,20 +1535,20 @@ namespace NCheckBioAttendance.GUI.Controls
         {
             if ((nDeviceType & (NDeviceType.Camera | NDeviceType.MultimediaOther)) != NDeviceType.None)
             {
-                return IdentificationType.NFACE;
+                return IdentificationType.Face;
             }
 
             if ((nDeviceType & NDeviceType.IrisScanner) != NDeviceType.None)
             {
-                return IdentificationType.NIRIS;
+                return IdentificationType.Iris;
             }
 
             if ((nDeviceType & FingerDeviceTypes) != NDeviceType.None)
             {
-                return IdentificationType.NFINGER;
+                return IdentificationType.Fp;
             }
 
-            return IdentificationType.NONE;
+            return IdentificationType.NotDefined;
         }
 
         
@@ -1572,10 +1572,10 @@ namespace NCheckBioAttendance.GUI.Controls
                 return;
             }
 
-            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Stop device called");
+            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Stop device called");
             switch (type)
             {
-                case IdentificationType.NFACE:
+                case IdentificationType.Face:
 
                     lock (_faceCaptureDevices)
                     {
@@ -1592,7 +1592,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                     }
                     break;
-                case IdentificationType.NFINGER:
+                case IdentificationType.Fp:
                     lock (_fingerCaptureDevices)
                     {
                         FingerCaptureDevice fingerCapture;
@@ -1605,7 +1605,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                     }
                     break;
-                case IdentificationType.THIRDPARTYFINGER:
+                case IdentificationType.ThirdPartyFpScanner:
                     lock (_thirdPartyFingerCaptureDevices)
                     {
                         FingerCaptureDevice fingerCapture;
@@ -1618,7 +1618,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                     }
                     break;
-                case IdentificationType.NIRIS:
+                case IdentificationType.Iris:
                     lock (_irisCaptureDevices)
                     {
                         IrisCaptureDevice irisCapture;
@@ -1631,7 +1631,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                     }
                     break;
-                case IdentificationType.NKEYBOARD:
+                case IdentificationType.PinPad:
                     PasswordCaptureDevice passwordCapture;
                     // Without forceStopAll, the keyboard device keeps running and only receives
                     // the peripheral's new state. Its barcode and RFID readers therefore survive a
@@ -1651,7 +1651,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     break;
 
 
-                case IdentificationType.NRFID:
+                case IdentificationType.RfidTag:
                     lock (_mobotixRfidCaptureDevices)
                     {
                         MobotixRfidCaptureDevice mobotixRfidCapture;
@@ -1676,7 +1676,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                     }
                     break;
-                case IdentificationType.NBARCODE:
+                case IdentificationType.Barcode:
                     var keyboard1 = _passwordCaptureDevices.FirstOrDefault();
                     if (keyboard1.Value != null)
                     {
@@ -1684,7 +1684,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     break;
 
-                case IdentificationType.UNKNOWN:
+                case IdentificationType.NotDefined:
                     break;
 
             }
@@ -1711,7 +1711,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // A biometric peripheral starts only while the SDK device manager still lists its
                 // decoded id. If the device is gone, any running capture for it is stopped
                 // instead.
-                if (type == IdentificationType.NFACE || type == IdentificationType.NFINGER || type == IdentificationType.NIRIS)
+                if (type == IdentificationType.Face || type == IdentificationType.Fp || type == IdentificationType.Iris)
                 {
                     String id;
                     try
@@ -1730,18 +1730,18 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     catch (Exception e)
                     {
-                        NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
-                        NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("base64 id for device: " + peripheralId);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("base64 id for device: " + peripheralId);
                         throw;
                     }
                 }
 
                 switch (type)
                 {
-                    case IdentificationType.NFACE:
+                    case IdentificationType.Face:
                         // Each type starts only when its identification type is enabled in the
                         // configuration. Combined types such as NFACEPWD alone are not enough.
-                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFACE))
+                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face))
                         {
                             return;
                         }
@@ -1791,8 +1791,8 @@ namespace NCheckBioAttendance.GUI.Controls
                                 }
                                 catch (Exception e)
                                 {
-                                    NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
-                                    NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("base64 id for face: " + peripheralId);
+                                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
+                                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("base64 id for face: " + peripheralId);
                                     throw;
                                 }
                             }
@@ -1810,8 +1810,8 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                         }
                         break;
-                    case IdentificationType.NFINGER:
-                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFINGER))
+                    case IdentificationType.Fp:
+                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp))
                         {
                             return;
                         }
@@ -1842,8 +1842,8 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                             catch (Exception e)
                             {
-                                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
-                                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("base64 id for FP: " + peripheralId);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("base64 id for FP: " + peripheralId);
                                 throw;
                             }
                            
@@ -1851,10 +1851,10 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         
                         break;
-                    case IdentificationType.THIRDPARTYFINGER:
+                    case IdentificationType.ThirdPartyFpScanner:
                         // Third-party finger readers are gated by NFINGER; there is no separate
                         // configuration type for them.
-                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NFINGER))
+                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp))
                         {
                             return;
                         }
@@ -1883,8 +1883,8 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                             catch (Exception e)
                             {
-                                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
-                                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("base64 id for FP: " + peripheralId);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("base64 id for FP: " + peripheralId);
                                 throw;
                             }
 
@@ -1892,8 +1892,8 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
 
                         break;
-                    case IdentificationType.NIRIS:
-                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NIRIS))
+                    case IdentificationType.Iris:
+                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Iris))
                         {
                             return;
                         }
@@ -1917,8 +1917,8 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         break;
 
-                    case IdentificationType.NKEYBOARD:
-                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NKEYBOARD))
+                    case IdentificationType.PinPad:
+                        if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.PinPad))
                         {
                             return;
                         }
@@ -1926,9 +1926,9 @@ namespace NCheckBioAttendance.GUI.Controls
                         break;
 
 
-                    case IdentificationType.NRFID:
+                    case IdentificationType.RfidTag:
                         {
-                            if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NRFID))
+                            if (!ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.RfidTag))
                             {
                                 return;
                             }
@@ -1972,7 +1972,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
 
 
-                    case IdentificationType.NBARCODE:
+                    case IdentificationType.Barcode:
                         var keyboard1 = _passwordCaptureDevices.FirstOrDefault();
                         if (keyboard1.Value != null)
                         {
@@ -1980,13 +1980,13 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         break;
 
-                    case IdentificationType.UNKNOWN:
+                    case IdentificationType.NotDefined:
                         break;
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -2011,7 +2011,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -2036,7 +2036,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     // The barcode, RFID and plug events of the password device are wired only when
                     // NBARCODE is enabled. Without it, RFID input through the keyboard device
                     // never reaches this class.
-                    if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.NBARCODE))
+                    if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Barcode))
                     {
                         passwordCapture.BarcodeCaptureCompleted += PasswordDevice_BarcodeCaptureCompleted;
                         passwordCapture.BarcodeChanged += PasswordDevice_BarcodeChanged;
@@ -2065,12 +2065,12 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.NBioAttendance).LogError("Password device is null");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Password device is null");
                 }
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -2088,12 +2088,12 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var deletelog = Service.DeleteEventLog(eventLogId.ToString(CultureInfo.InvariantCulture));
-                if (deletelog.Code == ReturnCode.OperationSucceeded)
+                if (deletelog.Code == ReturnCode.Ok)
                     fail = false;
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
             finally
             {
@@ -2138,7 +2138,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             // The image is reduced to a thumbnail before encoding so the byte
                             // arrays sent and kept stay small.
                             using (NImage img = finger.GetImage())
-                            using (NImage newIm = img.ResizeImage(ImageSize.Thumbnail, true))
+                            using (NImage newIm = img.ResizeImage(ImageSize.Small, true))
                             // resize to avoid copying too big image
                             {
                                 // Both arrays are JPEG encodings of the same thumbnail.
@@ -2158,11 +2158,11 @@ namespace NCheckBioAttendance.GUI.Controls
                                             var identifiedDataForHistory = new List<IdentificationTypeValuePair>();
                                             if (Settings.Default.LogStatistics)
                                             {
-                                                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage(string.Format("Extracted finger template with size: {0} bytes", bytes.Length));
+                                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Extracted finger template with size: {0} bytes", bytes.Length));
                                             }
                                             var typeValue = new IdentificationTypeValuePair
                                             {
-                                                IdType = IdentificationType.NFINGER,
+                                                IdType = IdentificationType.Fp,
                                                 IdentificationValue = bytes,
                                                 PeripheralId = capture.DbId
                                             };
@@ -2171,7 +2171,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                                             var typeValueForHistory = new IdentificationTypeValuePair
                                             {
-                                                IdType = IdentificationType.NFINGER,
+                                                IdType = IdentificationType.Fp,
                                                 IdentificationValue = bytes,
                                                 ImageValue = originalImage,
                                                 PeripheralId = capture.DbId
@@ -2186,26 +2186,26 @@ namespace NCheckBioAttendance.GUI.Controls
 
                                                     if (removed != null)
                                                     {
-                                                        var idType = IdentificationType.NONE;
+                                                        var idType = IdentificationType.NotDefined;
                                                         var itemOk = true;
                                                         // Same mapping as the face handler, with
                                                         // finger-specific combined types for keyboard and
                                                         // RFID input.
                                                         switch (removed.IdType)
                                                         {
-                                                            case IdentificationType.NKEYBOARD:
-                                                                idType = IdentificationType.NFINGERPWD;
+                                                            case IdentificationType.PinPad:
+                                                                idType = IdentificationType.LoginNameThenFinger;
                                                                 if (removed.KnownUserData == null ||
                                                                     string.IsNullOrEmpty(removed.KnownUserData.LoginName))
                                                                     itemOk = false;
                                                                 break;
-                                                            case IdentificationType.NRFID:
-                                                                idType = IdentificationType.NFINGERRFID;
+                                                            case IdentificationType.RfidTag:
+                                                                idType = IdentificationType.RfidThenFinger;
                                                                 if (removed.IdentificationValue == null)
                                                                     itemOk = false;
                                                                 break;
-                                                            case IdentificationType.NBARCODE:
-                                                                idType = IdentificationType.NFACEBAR;
+                                                            case IdentificationType.Barcode:
+                                                                idType = IdentificationType.BarcodeThenFace;
                                                                 if (removed.IdentificationValue == null)
                                                                     itemOk = false;
                                                                 break;
@@ -2238,7 +2238,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                                 // submitted.
                                                 capture.SetResults(new TaskEnrollEventData
                         {
-                            Status = TaskEnrollmentStatusCode.FailedNoOnlineUserSession
+                            Status = TaskEnrollmentStatusCode.Error
                         });
                                                 return;
                                             }
@@ -2247,7 +2247,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                                 identifiedData.Add(typeValue);
                                                 identifiedDataForHistory.Add(typeValueForHistory);
                                                 Task.Factory.StartNew(
-                                               () => OnTemplateCaptured(sender, IdentificationType.NFINGER, identifiedData, identifiedDataForHistory, null, _ctx.IsOfflineMode));
+                                               () => OnTemplateCaptured(sender, IdentificationType.Fp, identifiedData, identifiedDataForHistory, null, _ctx.IsOfflineMode));
                                                 return;
                                             }
                                            
@@ -2258,21 +2258,21 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         catch (Exception exc)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("fingerDevice_CaptureCompleted failed");
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("fingerDevice_CaptureCompleted failed");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                         }
 
                         capture.SetResults(new TaskEnrollEventData
                         {
-                            Status = TaskEnrollmentStatusCode.InternalFailure
+                            Status = TaskEnrollmentStatusCode.Error
                         });
                     }
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("fingerDevice_CaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("fingerDevice_CaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -2296,7 +2296,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         {
                             NSubject subject = eventArg.Subject;
                             using (NImage img = subject.Irises[0].GetImage())
-                            using (NImage newIm = img.ResizeImage(ImageSize.Thumbnail, true))
+                            using (NImage newIm = img.ResizeImage(ImageSize.Small, true))
                             {
                                 byte[] originalImage = GetOriginalByteBuffer(newIm);
                                 using (NBuffer buffer = newIm.Save(NImageFormat.Jpeg))
@@ -2312,11 +2312,11 @@ namespace NCheckBioAttendance.GUI.Controls
                                             var identifiedDataForHistory = new List<IdentificationTypeValuePair>();
                                             if (Settings.Default.LogStatistics)
                                             {
-                                                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage(string.Format("Extracted iris template with size: {0} bytes", bytes.Length));
+                                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Extracted iris template with size: {0} bytes", bytes.Length));
                                             }
                                             var typeValue = new IdentificationTypeValuePair
                                             {
-                                                IdType = IdentificationType.NIRIS,
+                                                IdType = IdentificationType.Iris,
                                                 IdentificationValue = bytes,
                                                 PeripheralId = capture.DbId
                                             };
@@ -2325,7 +2325,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                                             var typeValueForHistory = new IdentificationTypeValuePair
                                             {
-                                                IdType = IdentificationType.NIRIS,
+                                                IdType = IdentificationType.Iris,
                                                 IdentificationValue = bytes,
                                                 ImageValue = originalImage,
                                                 PeripheralId = capture.DbId
@@ -2342,26 +2342,26 @@ namespace NCheckBioAttendance.GUI.Controls
 
                                                     if (removed != null)
                                                     {
-                                                        var idType = IdentificationType.NONE;
+                                                        var idType = IdentificationType.NotDefined;
                                                         var itemOk = true;
                                                         // Same mapping as the face handler, with
                                                         // iris-specific combined types for keyboard and RFID
                                                         // input.
                                                         switch (removed.IdType)
                                                         {
-                                                            case IdentificationType.NKEYBOARD:
-                                                                idType = IdentificationType.NIRISPWD;
+                                                            case IdentificationType.PinPad:
+                                                                idType = IdentificationType.LoginNameThenIris;
                                                                 if (removed.KnownUserData == null ||
                                                                     string.IsNullOrEmpty(removed.KnownUserData.LoginName))
                                                                     itemOk = false;
                                                                 break;
-                                                            case IdentificationType.NRFID:
-                                                                idType = IdentificationType.NIRISRFID;
+                                                            case IdentificationType.RfidTag:
+                                                                idType = IdentificationType.RfidThenIris;
                                                                 if (removed.IdentificationValue == null)
                                                                     itemOk = false;
                                                                 break;
-                                                            case IdentificationType.NBARCODE:
-                                                                idType = IdentificationType.NFACEBAR;
+                                                            case IdentificationType.Barcode:
+                                                                idType = IdentificationType.BarcodeThenFace;
                                                                 if (removed.IdentificationValue == null)
                                                                     itemOk = false;
                                                                 break;
@@ -2395,7 +2395,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                                 // factor is pending. Nothing is submitted.
                                                 capture.SetResults(new TaskEnrollEventData
                         {
-                            Status = TaskEnrollmentStatusCode.FailedNoOnlineUserSession
+                            Status = TaskEnrollmentStatusCode.Error
                         });
                                                 return;
                                             }
@@ -2404,7 +2404,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                                 identifiedData.Add(typeValue);
                                                 identifiedDataForHistory.Add(typeValueForHistory);
                                                 Task.Factory.StartNew(
-                                               () => OnTemplateCaptured(sender, IdentificationType.NIRIS, identifiedData, identifiedDataForHistory, null, _ctx.IsOfflineMode));
+                                               () => OnTemplateCaptured(sender, IdentificationType.Iris, identifiedData, identifiedDataForHistory, null, _ctx.IsOfflineMode));
                                                 return;
                                             }
 
@@ -2416,44 +2416,44 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         catch (Exception exc)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("irisDevice_CaptureCompleted failed");
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("irisDevice_CaptureCompleted failed");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                         }
                         capture.SetResults(new TaskEnrollEventData
                         {
-                            Status = TaskEnrollmentStatusCode.InternalFailure
+                            Status = TaskEnrollmentStatusCode.Error
                         });
                     }
                     else
                     {
                         if (capture == null)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("iris device Null");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("iris device Null");
                         }
                         else if (eventArg == null)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("iris subject Null");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("iris subject Null");
                         }
                         else if (eventArg.Subject.Irises == null)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("iris subject irises Null");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("iris subject irises Null");
                         }
                         else if (eventArg.Subject.Irises.Count < 1)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("iris subject irises count 0");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("iris subject irises count 0");
                         }
                         else if (eventArg.Subject.GetTemplate() == null)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("iris template Null");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("iris template Null");
                         }
                         else if (eventArg.Subject.GetTemplate().Irises.Records.Count < 1)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("iris template records 0");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("iris template records 0");
                         }
 
                         capture.SetResults(new TaskEnrollEventData
                         {
-                            Status = TaskEnrollmentStatusCode.InternalFailure
+                            Status = TaskEnrollmentStatusCode.Error
                         });
                     }
 
@@ -2461,8 +2461,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("irisDevice_CaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("irisDevice_CaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -2494,11 +2494,11 @@ namespace NCheckBioAttendance.GUI.Controls
                                         var identifiedDataForHistory = new List<IdentificationTypeValuePair>();
                                         if (Settings.Default.LogStatistics)
                                         {
-                                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage(string.Format("Extracted face template with size: {0} bytes", bytes.Length));
+                                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("Extracted face template with size: {0} bytes", bytes.Length));
                                         }
                                         var typeValue = new IdentificationTypeValuePair
                                         {
-                                            IdType = IdentificationType.NFACE,
+                                            IdType = IdentificationType.Face,
                                             IdentificationValue = bytes,
                                             PeripheralId = capture.DbId
                                         };
@@ -2507,7 +2507,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                                         var typeValueForHistory = new IdentificationTypeValuePair
                                         {
-                                            IdType = IdentificationType.NFACE,
+                                            IdType = IdentificationType.Face,
                                             IdentificationValue = bytes,
                                             ImageValue = originalImage,
                                             HardwareId = capture.DeviceId.GetBase64EncodedDeviceId(),
@@ -2528,7 +2528,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                                 _keyboardInputForPairedDevices.TryGetValue(id, out removed);
                                                 if (removed != null)
                                                 {
-                                                    var idType = IdentificationType.NONE;
+                                                    var idType = IdentificationType.NotDefined;
                                                     var itemOk = true;
                                                     // The type of the stored first factor picks the
                                                     // combined check-in type. Keyboard input needs a
@@ -2537,19 +2537,19 @@ namespace NCheckBioAttendance.GUI.Controls
                                                     // moves on to the next paired device.
                                                     switch (removed.IdType)
                                                     {
-                                                        case IdentificationType.NKEYBOARD:
-                                                            idType = IdentificationType.NFACEPWD;
+                                                        case IdentificationType.PinPad:
+                                                            idType = IdentificationType.LoginNameThenFace;
                                                             if (removed.KnownUserData == null ||
                                                                 string.IsNullOrEmpty(removed.KnownUserData.LoginName))
                                                                 itemOk = false;
                                                             break;
-                                                        case IdentificationType.NRFID:
-                                                            idType = IdentificationType.NFACERFID;
+                                                        case IdentificationType.RfidTag:
+                                                            idType = IdentificationType.RfidThenFace;
                                                             if (removed.IdentificationValue == null)
                                                                 itemOk = false;
                                                             break;
-                                                        case IdentificationType.NBARCODE:
-                                                            idType = IdentificationType.NFACEBAR;
+                                                        case IdentificationType.Barcode:
+                                                            idType = IdentificationType.BarcodeThenFace;
                                                             if (removed.IdentificationValue == null)
                                                                 itemOk = false;
                                                             break;
@@ -2601,7 +2601,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                             // FailedNoOnlineUserSession.
                                             capture.SetResults(new TaskEnrollEventData
                         {
-                            Status = TaskEnrollmentStatusCode.FailedNoOnlineUserSession
+                            Status = TaskEnrollmentStatusCode.Error
                         });
                                             return;
                                         }
@@ -2610,7 +2610,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                             identifiedData.Add(typeValue);
                                             identifiedDataForHistory.Add(typeValueForHistory);
                                             Task.Factory.StartNew(
-                                           () => OnTemplateCaptured(sender, IdentificationType.NFACE, identifiedData, identifiedDataForHistory, null, _ctx.IsOfflineMode));
+                                           () => OnTemplateCaptured(sender, IdentificationType.Face, identifiedData, identifiedDataForHistory, null, _ctx.IsOfflineMode));
 
                                             eventArg.Image?.Dispose();
                                             eventArg.Template?.Dispose();
@@ -2624,20 +2624,20 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         catch (Exception exc)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("fingerDevice_CaptureCompleted failed");
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("fingerDevice_CaptureCompleted failed");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
                         }
                         capture.SetResults(new TaskEnrollEventData
                         {
-                            Status = TaskEnrollmentStatusCode.InternalFailure
+                            Status = TaskEnrollmentStatusCode.Error
                         });
                     }
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("faceDevice_CaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("faceDevice_CaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -2675,7 +2675,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         {
                             capture.SetResults(new TaskEnrollEventData
                             {
-                                Status = TaskEnrollmentStatusCode.FailedPasswordReadyToReadMode
+                                Status = TaskEnrollmentStatusCode.VerificationFailed
                             });
                             return;
                         }
@@ -2690,7 +2690,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         var loginPass = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.NKEYBOARD,
+                            IdType = IdentificationType.PinPad,
                             IdentificationValue = pass,
                             ImageValue = null,
                             HardwareId = capture.DeviceId.GetBase64EncodedDeviceId(),
@@ -2702,7 +2702,7 @@ namespace NCheckBioAttendance.GUI.Controls
                        
                         var identifiedData = new List<IdentificationTypeValuePair>() { loginPass };
                         Task.Factory.StartNew(
-                                       () => OnTemplateCaptured(sender, IdentificationType.NKEYBOARD, identifiedData, identifiedData, new User() { LoginName = args.KeyboardLogin.LoginName}, _ctx.IsOfflineMode));
+                                       () => OnTemplateCaptured(sender, IdentificationType.PinPad, identifiedData, identifiedData, new User() { LoginName = args.KeyboardLogin.LoginName}, _ctx.IsOfflineMode));
                         return;
                     }
                     catch (Exception)
@@ -2711,14 +2711,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     capture.SetResults(new TaskEnrollEventData
                     {
-                        Status = TaskEnrollmentStatusCode.InternalFailure
+                        Status = TaskEnrollmentStatusCode.Error
                     });
                 }
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("passwordDevice_CaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("passwordDevice_CaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -2740,14 +2740,14 @@ namespace NCheckBioAttendance.GUI.Controls
                         {
                             capture.SetResults(new TaskEnrollEventData
                             {
-                                Status = TaskEnrollmentStatusCode.FailedPasswordReadyToReadMode
+                                Status = TaskEnrollmentStatusCode.VerificationFailed
                             });
                             return;
                         }
 
                         var loginPass = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.NBARCODE,
+                            IdType = IdentificationType.Barcode,
                             IdentificationValue = Encoding.UTF8.GetBytes(args.BarcodeLogin.Id.GetEncodedPassword()),
                             ImageValue = null,
                             HardwareId = args.BarcodeLogin.HardwareId,
@@ -2758,7 +2758,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         var identifiedData = new List<IdentificationTypeValuePair>() { loginPass };
                         Task.Factory.StartNew(
-                                       () => OnTemplateCaptured(sender, IdentificationType.NBARCODE, identifiedData, identifiedData, null, _ctx.IsOfflineMode));
+                                       () => OnTemplateCaptured(sender, IdentificationType.Barcode, identifiedData, identifiedData, null, _ctx.IsOfflineMode));
                         return;
                     }
                     catch (Exception)
@@ -2767,14 +2767,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     capture.SetResults(new TaskEnrollEventData
                     {
-                        Status = TaskEnrollmentStatusCode.InternalFailure
+                        Status = TaskEnrollmentStatusCode.Error
                     });
                 }
             }
             catch (Exception e2)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("faceDevice_CaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e2);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("faceDevice_CaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e2);
             }
         }
 
@@ -2795,14 +2795,14 @@ namespace NCheckBioAttendance.GUI.Controls
                         {
                             capture.SetResults(new TaskEnrollEventData
                             {
-                                Status = TaskEnrollmentStatusCode.FailedPasswordReadyToReadMode
+                                Status = TaskEnrollmentStatusCode.VerificationFailed
                             });
                             return;
                         }
 
                         var loginPass = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.NRFID,
+                            IdType = IdentificationType.RfidTag,
                             IdentificationValue = Encoding.UTF8.GetBytes(args.RfidLogin.Id.GetEncodedPassword()),
                             RawValue = args.RfidLogin.Id,
                             ImageValue = null,
@@ -2814,7 +2814,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         var identifiedData = new List<IdentificationTypeValuePair>() { loginPass };
                         Task.Factory.StartNew(
-                                       () => OnTemplateCaptured(sender, IdentificationType.NRFID, identifiedData, identifiedData, null, _ctx.IsOfflineMode));
+                                       () => OnTemplateCaptured(sender, IdentificationType.RfidTag, identifiedData, identifiedData, null, _ctx.IsOfflineMode));
                         return;
                     }
                     catch (Exception)
@@ -2823,14 +2823,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     capture.SetResults(new TaskEnrollEventData
                     {
-                        Status = TaskEnrollmentStatusCode.InternalFailure
+                        Status = TaskEnrollmentStatusCode.Error
                     });
                 }
             }
             catch (Exception e2)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("PasswordDevice_RfidCaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e2);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("PasswordDevice_RfidCaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e2);
             }
         }
 
@@ -2851,14 +2851,14 @@ namespace NCheckBioAttendance.GUI.Controls
                         {
                             capture.SetResults(new TaskEnrollEventData
                             {
-                                Status = TaskEnrollmentStatusCode.FailedPasswordReadyToReadMode
+                                Status = TaskEnrollmentStatusCode.VerificationFailed
                             });
                             return;
                         }
 
                         var loginPass = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.NRFID,
+                            IdType = IdentificationType.RfidTag,
                             IdentificationValue = Encoding.UTF8.GetBytes(args.RfidLogin.Id.GetEncodedPassword()),
                             ImageValue = null,
                             HardwareId = capture.DeviceId.GetBase64EncodedDeviceId(),
@@ -2869,7 +2869,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         var identifiedData = new List<IdentificationTypeValuePair>() { loginPass };
                         Task.Factory.StartNew(
-                                       () => OnTemplateCaptured(sender, IdentificationType.NRFID, identifiedData, identifiedData, null, _ctx.IsOfflineMode));
+                                       () => OnTemplateCaptured(sender, IdentificationType.RfidTag, identifiedData, identifiedData, null, _ctx.IsOfflineMode));
                         return;
                     }
                     catch (Exception)
@@ -2878,14 +2878,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     capture.SetResults(new TaskEnrollEventData
                     {
-                        Status = TaskEnrollmentStatusCode.InternalFailure
+                        Status = TaskEnrollmentStatusCode.Error
                     });
                 }
             }
             catch (Exception e2)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("mobotixRfiddevice_CaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e2);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("mobotixRfiddevice_CaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e2);
             }
         }
 
@@ -2943,7 +2943,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     {
                         var typeValue = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.NKEYBOARD,
+                            IdType = IdentificationType.PinPad,
                             IdentificationValue = string.IsNullOrEmpty(args.KeyboardLogin.Password)
                                 ? null
                                 : Encoding.UTF8.GetBytes(args.KeyboardLogin.Password.GetEncodedPassword()),
@@ -2992,8 +2992,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("faceDevice_CaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("faceDevice_CaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -3033,7 +3033,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     {
                         var typeValue = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.NBARCODE,
+                            IdType = IdentificationType.Barcode,
                             IdentificationValue = Encoding.UTF8.GetBytes(args.BarcodeLogin.Id.GetEncodedPassword()),
                             ImageValue = null,
                             HardwareId = args.BarcodeLogin.HardwareId,
@@ -3076,8 +3076,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("PasswordDevice_BarcodeChanged failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("PasswordDevice_BarcodeChanged failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -3118,7 +3118,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     {
                         var typeValue = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.NRFID,
+                            IdType = IdentificationType.RfidTag,
                             IdentificationValue = Encoding.UTF8.GetBytes(args.RfidLogin.Id.GetEncodedPassword()),
                             ImageValue = null,
                             RawValue = args.RfidLogin.Id,
@@ -3159,8 +3159,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("PasswordDevice_RfidChanged failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("PasswordDevice_RfidChanged failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -3205,7 +3205,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         var typeValue = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.NRFID,
+                            IdType = IdentificationType.RfidTag,
                             IdentificationValue = string.IsNullOrEmpty(args.RfidLogin.Id)
                                 ? null
                                 : Encoding.UTF8.GetBytes(args.RfidLogin.Id.GetEncodedPassword()),
@@ -3248,8 +3248,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("faceDevice_CaptureCompleted failed");
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("faceDevice_CaptureCompleted failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -3303,29 +3303,29 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 if (retVal == null)
                 {
-                    NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Null check-in response");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Null check-in response");
                 }
                 else if (retVal.ReturnValue == null)
                 {
-                    NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Null check-in retval");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Null check-in retval");
                 }
-                else if (retVal.Code != ReturnCode.OperationSucceeded)
+                else if (retVal.Code != ReturnCode.Ok)
                 {
-                    NLogger.GetLogger(ModuleName.NBioAttendance)
+                    NLogger.GetLogger(ModuleName.ControlPanel)
                         .LogInfoMessage("Error response code:" + retVal.Code);
                 }
                 else if (String.IsNullOrEmpty(retVal.ReturnValue.Status.ToString()))
                 {
-                    NLogger.GetLogger(ModuleName.NBioAttendance)
+                    NLogger.GetLogger(ModuleName.ControlPanel)
                         .LogInfoMessage("Error response return value status");
                 }
 
                 if (retVal != null && retVal.ReturnValue != null)
                 {
-                    if (retVal.Code == ReturnCode.OperationSucceeded ||
+                    if (retVal.Code == ReturnCode.Ok ||
                         !String.IsNullOrEmpty(retVal.ReturnValue.Status.ToString()))
                     {
-                        if (retVal.ReturnValue.Status == TaskEnrollmentStatusCode.SuccessCheckIn)
+                        if (retVal.ReturnValue.Status == TaskEnrollmentStatusCode.Success)
                         {
                             var userStatus = new UserOnlineStatus();
                             userStatus.UserId = retVal.ReturnValue.UserId;
@@ -3337,12 +3337,12 @@ namespace NCheckBioAttendance.GUI.Controls
                         // Only biometric captures are reported as unknown persons, and only when
                         // SendUnidentifiedTemplates is on. identifiedDataForHistory[0] is always
                         // the biometric record in paired mode, so the report uses that record.
-                        if (retVal.ReturnValue.Status == TaskEnrollmentStatusCode.FailedUnknownPerson && Settings.Default.SendUnidentifiedTemplates &&
+                        if (retVal.ReturnValue.Status == TaskEnrollmentStatusCode.UserNotFound && Settings.Default.SendUnidentifiedTemplates &&
                             identifiedDataForHistory.Count > 0)
                         {
-                            if (identifiedDataForHistory[0].IdType == IdentificationType.NFACE ||
-                                identifiedDataForHistory[0].IdType == IdentificationType.NFINGER ||
-                                identifiedDataForHistory[0].IdType == IdentificationType.NIRIS)
+                            if (identifiedDataForHistory[0].IdType == IdentificationType.Face ||
+                                identifiedDataForHistory[0].IdType == IdentificationType.Fp ||
+                                identifiedDataForHistory[0].IdType == IdentificationType.Iris)
                             {
                                 try
                                 {
@@ -3362,15 +3362,15 @@ namespace NCheckBioAttendance.GUI.Controls
                                     // general template's Irises.
                                     switch (identifiedDataForHistory[0].IdType)
                                     {
-                                        case IdentificationType.NFACE:
+                                        case IdentificationType.Face:
                                             var faceTemplate = new NLTemplate(identifiedDataForHistory[0].IdentificationValue);
                                             error.Data = faceTemplate.Records[0].Save().ToArray();
                                             break;
-                                        case IdentificationType.NFINGER:
+                                        case IdentificationType.Fp:
                                             var fingerTemplate = new NFTemplate(identifiedDataForHistory[0].IdentificationValue);
                                             error.Data = fingerTemplate.Records[0].Save().ToArray();
                                             break;
-                                        case IdentificationType.NIRIS:
+                                        case IdentificationType.Iris:
                                             var irisTemplate = new NTemplate(identifiedDataForHistory[0].IdentificationValue);
                                             error.Data = irisTemplate.Irises.Records[0].Save().ToArray();
                                             break;
@@ -3381,7 +3381,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                 }
                                 catch (Exception e)
                                 {
-                                    NLogger.GetLogger(ModuleName.NBioAttendance).LogException(e);
+                                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                                 }
                             }
                         }
@@ -3397,10 +3397,10 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
             SetResult(identifiedData[0], device, -1,
-                new TaskEnrollEventData() { Status = TaskEnrollmentStatusCode.InternalFailure });
+                new TaskEnrollEventData() { Status = TaskEnrollmentStatusCode.Error });
         }
 
         /// <summary>
@@ -3430,7 +3430,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 IdentificationTypeValuePair tmp = null;
                 switch (idType.IdType)
                 {
-                    case IdentificationType.NFACE:
+                    case IdentificationType.Face:
                         var faceCapture = device as FaceCaptureDevice;
                         faceCapture.SetResults(eventInfo);
 
@@ -3444,7 +3444,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // consumed and the camera waits again. With
                         // ActivateFaceDetectionOnDeviceEvent on, the camera is set waiting after
                         // every result.
-                        if (((eventInfo != null && eventInfo.Status == TaskEnrollmentStatusCode.SuccessCheckIn) &&
+                        if (((eventInfo != null && eventInfo.Status == TaskEnrollmentStatusCode.Success) &&
                              VerificatationMode(faceCapture.DbId, out ids)) ||
                             Settings.Default.ActivateFaceDetectionOnDeviceEvent)
                         {
@@ -3456,7 +3456,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                         }
                         break;
-                    case IdentificationType.NFINGER:
+                    case IdentificationType.Fp:
                         var fingerCapture = device as FingerCaptureDevice;
                         fingerCapture.SetResults(eventInfo);
 
@@ -3466,7 +3466,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // Finger and iris consume the pending first factor only after a successful
                         // check-in. A failed attempt leaves it in place until expiry, so the user
                         // can retry within the window.
-                        if ((eventInfo != null && eventInfo.Status == TaskEnrollmentStatusCode.SuccessCheckIn) &&
+                        if ((eventInfo != null && eventInfo.Status == TaskEnrollmentStatusCode.Success) &&
                             VerificatationMode(fingerCapture.DbId, out ids))
                         {
                             foreach (var id in ids)
@@ -3475,14 +3475,14 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                         }
                         break;
-                    case IdentificationType.NIRIS:
+                    case IdentificationType.Iris:
                         var irisCapture = device as IrisCaptureDevice;
                         irisCapture.SetResults(eventInfo);
 
                         ExecuteExternalApp(peripheralId, eventInfo, idType);
                         
 
-                        if ((eventInfo != null && eventInfo.Status == TaskEnrollmentStatusCode.SuccessCheckIn) &&
+                        if ((eventInfo != null && eventInfo.Status == TaskEnrollmentStatusCode.Success) &&
                             VerificatationMode(irisCapture.DbId, out ids))
                         {
                             foreach (var id in ids)
@@ -3491,9 +3491,9 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                         }
                         break;
-                    case IdentificationType.NKEYBOARD:
-                    case IdentificationType.NRFID:
-                    case IdentificationType.NBARCODE:
+                    case IdentificationType.PinPad:
+                    case IdentificationType.RfidTag:
+                    case IdentificationType.Barcode:
                         // Keyboard, RFID and barcode results all go to the password device that
                         // raised the event. Any other sender is ignored.
                         var passwordCapture = device as PasswordCaptureDevice;
@@ -3504,7 +3504,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         }
                         break;
-                    case IdentificationType.UNKNOWN:
+                    case IdentificationType.NotDefined:
                         break;
                 }
             }
@@ -3524,14 +3524,14 @@ namespace NCheckBioAttendance.GUI.Controls
         {
             try
             {
-                if (eventInfo.Status != TaskEnrollmentStatusCode.SuccessCheckIn &&
-                  eventInfo.Status != TaskEnrollmentStatusCode.FailedUnknownPerson &&
-                  eventInfo.Status != TaskEnrollmentStatusCode.SuccessCheckOut)
+                if (eventInfo.Status != TaskEnrollmentStatusCode.Success &&
+                  eventInfo.Status != TaskEnrollmentStatusCode.UserNotFound &&
+                  eventInfo.Status != TaskEnrollmentStatusCode.Success)
                     return;
 
                 var eventId = -1;
                 var loginName = "-1";
-                if (eventInfo.Status == TaskEnrollmentStatusCode.SuccessCheckIn)
+                if (eventInfo.Status == TaskEnrollmentStatusCode.Success)
                 {
                     eventId = (int)eventInfo.Events[0].EventId;
                     loginName = eventInfo.LoginName;
@@ -3562,8 +3562,8 @@ namespace NCheckBioAttendance.GUI.Controls
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.UtilityShared).LogInfoMessage("Serverside external executables execution error");
-                            NLogger.GetLogger(ModuleName.UtilityShared).LogException(exception);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Serverside external executables execution error");
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                         }
                     }
                     else if (IsValidUri(exe.RawExecutablePath))
@@ -3597,7 +3597,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                     // usrstatus is 0 only for a check-out. Check-in and unknown
                                     // person both send 1.
                                     argString += string.Format("{0}{1}={2}", "&", "usrstatus",
-                                        eventInfo.Status == TaskEnrollmentStatusCode.SuccessCheckOut ? 0 : 1);
+                                        eventInfo.Status == TaskEnrollmentStatusCode.Success ? 0 : 1);
 
                                 }
 
@@ -3706,13 +3706,13 @@ namespace NCheckBioAttendance.GUI.Controls
                             // response body is ignored.
                             using (var client = System.Net.WebRequest.Create(uri).GetResponse())
                             {
-                                NLogger.GetLogger(ModuleName.NBioAttendance).LogInfoMessage("Web API called");
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Web API called");
                             }
                         }
                         catch (Exception exception)
                         {
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogError(string.Format("Calling web api {0} failed", uri));
-                            NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogError(string.Format("Calling web api {0} failed", uri));
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                         }
 
 
@@ -3722,7 +3722,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -3758,7 +3758,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -3776,7 +3776,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NBioAttendance).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
         #endregion

@@ -115,7 +115,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             
         }
@@ -180,7 +180,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // Only fingerprint and card readers are kept. _deviceList is the lookup
                         // used by edit, double-click and the Active checkbox, so a device of any
                         // other type has no row and can't be found there.
-                        _deviceList = templist.Where(x => x.DeviceType == NCheck.Core.Model.DeviceType.Fingerprint || x.DeviceType == NCheck.Core.Model.DeviceType.Card).ToList();
+                        _deviceList = templist.Where(x => x.DeviceType == NCheck.Core.Model.DeviceType.Client || x.DeviceType == NCheck.Core.Model.DeviceType.Client).ToList();
                         int connectedCount = 0;
                         int notConnectedCount = 0;
 
@@ -216,14 +216,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.General).LogException(ex);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                     }
                 });
 
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -280,7 +280,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -439,7 +439,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             // switched on or off from its own row.
                             if (NCheckBioAttendance.Util.StaticData.Device.DeviceId != device.DeviceId)
                             {
-                                device.Status = state ? NCheck.Core.Model.DeviceStatus.NotActive : NCheck.Core.Model.DeviceStatus.Active;
+                                device.Status = state ? NCheck.Core.Model.DeviceStatus.Blocked : NCheck.Core.Model.DeviceStatus.Active;
                                 device.ModifiedDate = DateTime.Now;
                                 UpdateDeviceStatus(device);
                             }
@@ -450,7 +450,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -493,7 +493,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // this is the selected row.
                 if (CurrentDevice == null)
                 {
-                    NLogger.GetLogger(ModuleName.General).LogInfoMessage("Trying to delete null device from control panel");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Trying to delete null device from control panel");
                     return;
                 }
 
@@ -513,7 +513,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     var response = NCheck.Infastructure.Util.ServiceManager.AdministratorService.DeleteDevice(CurrentDevice.DeviceId.ToString(CultureInfo.InvariantCulture));
                     // A null response and any code other than SUCCESS both show the error. The
                     // list is reloaded either way so the grid matches the server.
-                    if (response == null || response.Code != NCheck.Core.Model.ReturnCode.SUCCESS)
+                    if (response == null || response.Code != NCheck.Core.Model.ReturnCode.Ok)
                     {
                         await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
                     }
@@ -522,7 +522,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
     }

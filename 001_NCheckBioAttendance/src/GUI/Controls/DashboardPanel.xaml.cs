@@ -447,12 +447,12 @@ namespace NCheckBioAttendance.GUI.Controls
 			Task.Factory.StartNew(RefreshData);
             
             // Device rows are shown only for identification types enabled in the configuration.
-            if (Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Camera) || Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FaceOnly))
+            if (Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face) || Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face))
               CameraDevicePanel.Visibility = Visibility.Visible;
             else
               CameraDevicePanel.Visibility = Visibility.Collapsed;
 
-            if (Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp1to1) || Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FingerprintOnly))
+            if (Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp) || Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp))
               FpDevicePanel.Visibility = Visibility.Visible;
             else
               FpDevicePanel.Visibility = Visibility.Collapsed;
@@ -469,7 +469,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception e)
 			{
-				NLogger.GetLogger(ModuleName.Utility).LogException(e);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
 			}
 		}
 
@@ -522,7 +522,7 @@ namespace NCheckBioAttendance.GUI.Controls
 					 -1, -1, "Name", DateTime.MinValue, false, false);
 
 				// On failure the list stays empty, and OnRefreshFinished then clears the grid.
-				if (userListResult.Code == ReturnCode.Success)
+				if (userListResult.Code == ReturnCode.Ok)
 					userListResult.ReturnValue.ToList().ForEach(item => userList.Add(item));
 
 				var request = new StatusRequest
@@ -538,17 +538,17 @@ namespace NCheckBioAttendance.GUI.Controls
 				IList<UserStatusFlagCountpair> userStatList = null;
 				// A null list makes the matching Process method return early, leaving the previous
 				// counts on screen.
-				if (userStats.Code == ReturnCode.Success && userStats.ReturnValue.UserStats != null)
+				if (userStats.Code == ReturnCode.Ok && userStats.ReturnValue.UserStats != null)
 					userStatList = userStats.ReturnValue.UserStats;
 
 				var devStats = ServiceManager.AdministratorService.GetDeviceStats();
 				IList<ConnectionTypeCountpair> devStatList = null;
-				if (devStats.Code == ReturnCode.Success && devStats.ReturnValue.DeviceStats != null)
+				if (devStats.Code == ReturnCode.Ok && devStats.ReturnValue.DeviceStats != null)
 					devStatList = devStats.ReturnValue.DeviceStats;
 
 				var periStats = ServiceManager.AdministratorService.GetPeripheralStats();
 				IList<ConnectionTypeCountpair> periStatList = null;
-				if (periStats.Code == ReturnCode.Success && periStats.ReturnValue.PeripheralStats != null)
+				if (periStats.Code == ReturnCode.Ok && periStats.ReturnValue.PeripheralStats != null)
 					periStatList = periStats.ReturnValue.PeripheralStats;
 
 				// Update Members
@@ -558,7 +558,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception e)
 			{
-				NLogger.GetLogger(ModuleName.Utility).LogException(e);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
 			}
 			finally
 			{
@@ -589,7 +589,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception e)
 			{
-				NLogger.GetLogger(ModuleName.Utility).LogException(e);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
 			} 
 		}
 
@@ -626,9 +626,9 @@ namespace NCheckBioAttendance.GUI.Controls
 
 				foreach (var item in list)
 				{
-					if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalEnabled)
+					if (item.ClientConnectionType == DeviceConnectionStatEnum.Enabled)
 						TotalEnabledClients = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalConnected)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAndConnected)
 						TotalConnectedClients = item.Count;
 				}
 
@@ -638,7 +638,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception ex)
 			{ 
-				NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(ex.ToString());
+				NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(ex.ToString());
 			}
 		}
 
@@ -651,31 +651,31 @@ namespace NCheckBioAttendance.GUI.Controls
 
 				foreach (var item in list)
 				{
-					if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalEnabled)
+					if (item.ClientConnectionType == DeviceConnectionStatEnum.Enabled)
 						TotalEnabledPeripherals = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalConnected)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAndConnected)
 						TotalConnectedPeripherals = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalKeypadEnabled)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAllKeyboard)
 						TotalEnabledKeyboards = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalKeypadEnabledHealthy)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedKeyboard)
 						TotalEnabledConnectedKeyboards = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalFingerprintEnabled)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAllFp)
 						TotalEnabledFp = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalFingerprintEnabledHealthy)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedFp)
 						TotalEnabledConnectedFp = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalFaceEnabled)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAllFace)
 						TotalEnabledFace = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalFaceEnabledHealthy)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedFace)
 						TotalEnabledConnectedFace = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalRfidEnabled)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledAllRfid)
 						TotalEnabledRfid = item.Count;
-					else if (item.ClientConnectionType == DeviceConnectionStatEnum.TotalRfidEnabledHealthy)
+					else if (item.ClientConnectionType == DeviceConnectionStatEnum.EnabledConnectedRfid)
 						TotalEnabledConnectedRfid = item.Count;
 				}
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.Utility).LogInfoMessage(ex.ToString());
+				NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(ex.ToString());
 			}
 		}
 
@@ -690,7 +690,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				{
                     if (item.UserStatus == UserStatusFlag.Enabled)
                         TotalEnabledUsers = item.Count;
-                    else if (item.UserStatus == UserStatusFlag.CheckedIn)
+                    else if (item.UserStatus == UserStatusFlag.EnabledAndCheckedIn)
                         CheckedInCount = item.Count;
 
                     // Recomputed after every list entry, so the final value uses whichever enabled
@@ -720,7 +720,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 		}
 
@@ -779,8 +779,8 @@ namespace NCheckBioAttendance.GUI.Controls
 						// other stored status is replaced by the later entry for the same day.
 						if (dayEventsStatus.ContainsKey(item.Key))
 						{
-							if (dayEventsStatus[item.Key] == TaskStatus.Missed)
-								dayEventsStatus[item.Key] = TaskStatus.Missed;
+							if (dayEventsStatus[item.Key] == TaskStatus.Error)
+								dayEventsStatus[item.Key] = TaskStatus.Error;
 							else if (dayEventsStatus[item.Key] == TaskStatus.Error)
 								dayEventsStatus[item.Key] = TaskStatus.Error;
 							else
@@ -802,7 +802,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception e)
 			{
-				NLogger.GetLogger(ModuleName.Utility).LogException(e);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
 			}
 		}
 
@@ -905,7 +905,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 		}
 

@@ -180,7 +180,7 @@ namespace NCheckBioAttendance.GUI.Controls
             _type = type;
            
             // Punches and Report lists never show the paging bar.
-            if (_type == ListViewType.Punches || _type == ListViewType.Report)
+            if (_type == ListViewType.Logs || _type == ListViewType.RawEventReportForAll)
             {
                 PagingCanvas.Visibility = Visibility.Hidden;
             }
@@ -300,7 +300,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 // Header-click sorting only applies to Punches and Report lists. Other types
                 // ignore the click.
-                if (_type == ListViewType.Punches || _type == ListViewType.Report)
+                if (_type == ListViewType.Logs || _type == ListViewType.RawEventReportForAll)
                 {
 
                     var headerClicked = e.OriginalSource as GridViewColumnHeader;
@@ -370,7 +370,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -398,7 +398,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -494,13 +494,13 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 switch (_type)
                 {
-                    case ListViewType.UserRoles:
+                    case ListViewType.UserGroups:
                         IList<UserGroupWithTasks> userGroupList = new List<UserGroupWithTasks>();
                         var cultureInfo = CultureInfo.InvariantCulture;
                         // If the service does not return Success, the list stays empty and the
                         // grid shows no rows.
-                        var data = ServiceManager.AdministratorService.GetUserGroupByRole(Settings.Default.CustomerId.ToString(cultureInfo), UserGroupRole.Admin.ToString());
-                        if (data.Code == ReturnCode.Success)
+                        var data = ServiceManager.AdministratorService.GetUserGroupByRole(Settings.Default.CustomerId.ToString(cultureInfo), UserGroupRole.ClientAdmin.ToString());
+                        if (data.Code == ReturnCode.Ok)
                         {
                             userGroupList = data.ReturnValue.ToList();
                         }
@@ -514,9 +514,9 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         break;
 
-                    case ListViewType.PayCodeRule:
-                    case ListViewType.Punches:
-                    case ListViewType.Report:
+                    case ListViewType.Policies:
+                    case ListViewType.Logs:
+                    case ListViewType.RawEventReportForAll:
                         break;
                 }
                
@@ -524,7 +524,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 // The paging bar appears only when the rows don't fit on one page. Punches and
                 // Report keep it hidden as set in the constructor.
-                if (_type != ListViewType.Punches && _type != ListViewType.Report)
+                if (_type != ListViewType.Logs && _type != ListViewType.RawEventReportForAll)
                     PagingCanvas.Visibility = _totCount <= _pageSize
                         ? Visibility.Collapsed
                         : Visibility.Visible;
@@ -533,7 +533,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -548,21 +548,21 @@ namespace NCheckBioAttendance.GUI.Controls
                         // count becomes 0.
                         throw new Exception("Not implemented");
 
-                    case ListViewType.UserRoles:
+                    case ListViewType.UserGroups:
                         var cultureInfo = CultureInfo.InvariantCulture;
-                        var data = ServiceManager.AdministratorService.GetUserGroupByRole(Settings.Default.CustomerId.ToString(cultureInfo), UserGroupRole.Admin.ToString());
-                        if (data.Code == ReturnCode.Success)
+                        var data = ServiceManager.AdministratorService.GetUserGroupByRole(Settings.Default.CustomerId.ToString(cultureInfo), UserGroupRole.ClientAdmin.ToString());
+                        if (data.Code == ReturnCode.Ok)
                         {
                             return data.ReturnValue.ToList().Count;
                         }
                         break;
-                    case ListViewType.PayCodeRule:
+                    case ListViewType.Policies:
                         break;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
             // Also reached when the service call fails or the type has no count, so callers see 0
@@ -646,7 +646,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -726,7 +726,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -759,7 +759,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Utility).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

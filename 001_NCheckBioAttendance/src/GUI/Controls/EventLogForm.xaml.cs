@@ -125,7 +125,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
             var user = cboUser.SelectedItem as User;
             log.UserId = user.UserId;
-            log.LogType = EventLogType.Boarding;
+            log.LogType = EventLogType.Admin;
 
             var task = cboShift.SelectedItem as TaskWithGroups;
             log.TaskId = task.TaskId;
@@ -344,11 +344,11 @@ namespace NCheckBioAttendance.GUI.Controls
                 bool skip = false;
 
 
-                var code = TaskEnrollmentStatusCode.None;
+                var code = TaskEnrollmentStatusCode.Undefined;
 
                 // A successful call whose status says an event already exists for the range counts
                 // as done. The dialog reports the update and shows no message.
-                if (result.Code == ReturnCode.OperationSuccessful && result.ReturnValue.Status == TaskEnrollmentStatusCode.EventForRangeExists)
+                if (result.Code == ReturnCode.Ok && result.ReturnValue.Status == TaskEnrollmentStatusCode.DuplicateRecord)
                 {
                     skip = true;
                 }
@@ -369,19 +369,19 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 switch (code)
                 {
-                    case TaskEnrollmentStatusCode.OutOfOrder:
+                    case TaskEnrollmentStatusCode.EventOrderMismatch:
                         await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.EventOrderMismatch);
                         break;
-                    case TaskEnrollmentStatusCode.OverlappingTimeInterval:
+                    case TaskEnrollmentStatusCode.TaskIterationsOverlapping:
                         await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.OverlappingTimeInterval);
                         break;
                     case TaskEnrollmentStatusCode.Error:
                         await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
                         break;
-                    case TaskEnrollmentStatusCode.NotInShiftRange:
+                    case TaskEnrollmentStatusCode.RestrictedTimestamp:
                         await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.InvalidTimeForShift);
                         break;
-                    case TaskEnrollmentStatusCode.StartEndNotInSameShift:
+                    case TaskEnrollmentStatusCode.StartEndInDifferentShifts:
                         await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.StartEndNotInSameShift);
 
                         break;

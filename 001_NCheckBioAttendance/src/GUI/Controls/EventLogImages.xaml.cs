@@ -182,7 +182,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception ex)
             {
                 ErrorText = Module.Utility.Resources.Resources.ErrLoadingImages;
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 _isRefreshing = false;
                 LoadingImages = false;
             }
@@ -203,7 +203,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -324,7 +324,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckBioAttendance).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
                 // This text is fixed and not taken from the resources, unlike the other messages.
                 ErrorText = "Error generating print preview";
             }

@@ -95,7 +95,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch(Exception ex)
             {
-              NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+              NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         
@@ -246,8 +246,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Device manager collection changed failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Device manager collection changed failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -276,7 +276,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -344,8 +344,8 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.GUI).LogError("Error displaying status message");
-                        NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error displaying status message");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                     }
                 }
             });

@@ -165,8 +165,8 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogInfoMessage("Device manager collection changed failed");
-				NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Device manager collection changed failed");
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 		}
 
@@ -214,9 +214,9 @@ namespace NCheckBioAttendance.GUI.Controls
 			{
 				// The record carries the BL3-resized image. ExecutePhotoSave below gets the
 				// full-size original instead.
-				using (var resizedImage = CoreHelper.ResizeImage(image, ImageSize.BL3, true))
+				using (var resizedImage = CoreHelper.ResizeImage(image, ImageSize.Medium, true))
 				{
-					var record = new IdentificationRecord(-1, IdentificationType.FaceImage, Helper.GetImgBytes(resizedImage), templateBytes, ++_unidentifiedId);
+					var record = new IdentificationRecord(-1, IdentificationType.FaceFromImage, Helper.GetImgBytes(resizedImage), templateBytes, ++_unidentifiedId);
 					if (ExecuteMethod != null) ExecuteMethod(record, EventArgs.Empty);
 				}
 				// Capture is cancelled only after the record handler returns, so listeners see the
@@ -227,8 +227,8 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogError("Error while canceling capture");
-				NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error while canceling capture");
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 				await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
 			}
 		}
@@ -259,19 +259,19 @@ namespace NCheckBioAttendance.GUI.Controls
 					}
 					catch (Exception ex)
 					{
-						NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogInfoMessage("faceDevice_CaptureCompleted failed");
-						NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogException(ex);
+						NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("faceDevice_CaptureCompleted failed");
+						NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 					}
 				}
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogInfoMessage("faceDevice_CaptureCompleted failed");
-				NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("faceDevice_CaptureCompleted failed");
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 			// This always runs, even when no template was captured or saving failed. It reports
 			// UserAbort back to the device, whatever the outcome.
-			if (device != null) device.SetResults(new TaskEnrollEventData { Status = TaskEnrollmentStatusCode.UserAbort });
+			if (device != null) device.SetResults(new TaskEnrollEventData { Status = TaskEnrollmentStatusCode.EnrollmentFailed });
 		}
 
 		private void UpdateCameraList()
@@ -296,7 +296,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 		}
 
@@ -353,8 +353,8 @@ namespace NCheckBioAttendance.GUI.Controls
 					}
 					catch (Exception e1)
 					{
-						NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogError("Error displaying status message");
-						NLogger.GetLogger(ModuleName.NCheckDeviceHosts).LogException(e1);
+						NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error displaying status message");
+						NLogger.GetLogger(ModuleName.ControlPanel).LogException(e1);
                     }
 				}));
 		}

@@ -101,11 +101,11 @@ namespace NCheckBioAttendance.GUI.Controls
                 // leaves only the local scanners in the list.
                 var peripheral =
                     ServiceManager.AdministratorService.GetAttachedPeripheralToDevice(StaticData.Device.DeviceId.ToString());
-                if (peripheral != null && peripheral.Code == ReturnCode.Success && peripheral.ReturnValue != null)
+                if (peripheral != null && peripheral.Code == ReturnCode.Ok && peripheral.ReturnValue != null)
                 {
                     foreach (Peripheral device in peripheral.ReturnValue)
                     {
-                        if (device.Capability == IdentificationType.FingerPeripheral)
+                        if (device.Capability == IdentificationType.Fp)
                         {
                             _ = DeviceComboBox.Items.Add(device);
                         }
@@ -272,7 +272,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             // and is disposed once its bytes are copied into the record.
                             using (var img = finger.GetImage(false).ResizeImage(ImageSize.Medium, true))
                             {
-                                var template = new IdentificationRecord(-1, IdentificationType.Finger,
+                                var template = new IdentificationRecord(-1, IdentificationType.Fp,
                                     Shared.Helper.GetImgBytes(img), enrolledBtyes, ++_unidentifiedId);
 
                                 // Subscribers receive the record as the sender argument, not
@@ -304,7 +304,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 reader.SetResults(new TaskEnrollEventData()
                 {
-                    Status = TaskEnrollmentStatusCode.Cancelled
+                    Status = TaskEnrollmentStatusCode.EnrollmentFailed
                 });
 
             }

@@ -425,7 +425,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception error)
             {
                 //Ncheck log error
-                NLogger.GetLogger(ModuleName.Ncheck).LogException(error);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(error);
             }
             finally
             {
@@ -468,7 +468,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception error)
             {
-                NLogger.GetLogger(ModuleName.Ncheck).LogException(error);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(error);
             }
         }
 
@@ -505,7 +505,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception error)
             {
-                NLogger.GetLogger(ModuleName.Ncheck).LogException(error);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(error);
             }
         }
 
@@ -564,8 +564,8 @@ namespace NCheckBioAttendance.GUI.Controls
                     this.ExistingDevice = true;
 
                     CurrentDeviceDescription = 
-                        (CurrentPeripheral.Capability == IdentificationType.CARD ? AppResources.txtRfidScanner
-                        : CurrentPeripheral.Capability == IdentificationType.BAR_CODE ? AppResources.BarcodeScanner : string.Empty)
+                        (CurrentPeripheral.Capability == IdentificationType.RfidTag ? AppResources.txtRfidScanner
+                        : CurrentPeripheral.Capability == IdentificationType.Barcode ? AppResources.BarcodeScanner : string.Empty)
                         + CurrentPeripheral.Name;
 
                     this.CaptureFinished = true;
@@ -576,7 +576,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception error)
             {
-                NLogger.GetLogger(ModuleName.Ncheck).LogException(error);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(error);
             }
         }
 
@@ -638,10 +638,10 @@ namespace NCheckBioAttendance.GUI.Controls
                         // the device name. The hardware id below is then derived from that name,
                         // so two serial devices given the same name map to the same id and the
                         // second is reported as already registered.
-                        _detectedDevice = new RawKeyboardDevice(this.NameTextBox.Text, RawDeviceType.SerialPort, IntPtr.Zero, string.Empty);
+                        _detectedDevice = new RawKeyboardDevice(this.NameTextBox.Text, RawDeviceType.Serial, IntPtr.Zero, string.Empty);
                         //If new device, check in duplicate in serial
                         var result = ServiceManager.AdministratorService.GetDeviceBySerialPort(StaticData.Device.DeviceId.ToString(), (this.comPortCombobox.SelectedIndex + 1).ToString());
-                        if (result == null || result.Code != ReturnCode.Success)
+                        if (result == null || result.Code != ReturnCode.Ok)
                         {
                             this.ErrorMessage = AppResources.OperationFailed;
                             this.HasError = true;
@@ -661,7 +661,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     // Get device
                     var nCheckPeripheralResult = ServiceManager.AdministratorService.GetPeripheralByDeviceAndHardwareId(StaticData.Device.DeviceId.ToString(), deviceHardwareId);
 
-                    if (nCheckPeripheralResult == null || nCheckPeripheralResult.Code != ReturnCode.Success)
+                    if (nCheckPeripheralResult == null || nCheckPeripheralResult.Code != ReturnCode.Ok)
                     {
                         this.ErrorMessage = AppResources.OperationFailed;
                         this.HasError = true;
@@ -684,7 +684,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     device.Name = this.NameTextBox.Text;
 
                     // Get type
-                    device.Capability = IdentificationType.CARD;
+                    device.Capability = IdentificationType.RfidTag;
 
                     // The indexes follow the order of DeviceTypes built in the constructor (RFID
                     // first, barcode second); reordering that list changes what gets saved. Any
@@ -692,12 +692,12 @@ namespace NCheckBioAttendance.GUI.Controls
                     switch (this.deviceTypeCombobox.SelectedIndex)
                     {
                         case 0:
-                            device.Capability = IdentificationType.CARD;
+                            device.Capability = IdentificationType.RfidTag;
 
                             break;
 
                         case 1:
-                            device.Capability = IdentificationType.BAR_CODE;
+                            device.Capability = IdentificationType.Barcode;
 
                             break;
                     }
@@ -729,21 +729,21 @@ namespace NCheckBioAttendance.GUI.Controls
 
                     device.RegisteredDate = DateTime.Now.ToLocalTime();
                     device.ModifiedDate = DateTime.Now;
-                    device.Status = PeripheralStatus.Active;
+                    device.Status = PeripheralStatus.Connected;
                     device.CommInterface =
-                        SerialMode ? CommunicationType.Serial : CommunicationType.Hid;
+                        SerialMode ? CommunicationType.Serial : CommunicationType.Usb;
                     // In serial mode this field holds the COM number parsed from the port name;
                     // HID devices get -1.
                     device.CurrentMediaFormatId = SerialMode ? this.GetComPortIndex() : -1;
 
                     var putPeriResult = ServiceManager.AdministratorService.PutPeripheral("-1", StaticData.Device.DeviceId.ToString(), device);
-                    if (putPeriResult.Code == ReturnCode.Success)
+                    if (putPeriResult.Code == ReturnCode.Ok)
                     {
                         // The value returned by PutPeripheral is used as the new peripheral's id
                         // when attaching it to this terminal. A null put result is not checked
                         // here and would end in the catch block.
                         var attachResult = ServiceManager.AdministratorService.AttachPeripheralToDevice(StaticData.Device.DeviceId.ToString(), putPeriResult.ReturnValue.ToString());
-                        if(attachResult != null && attachResult.Code == ReturnCode.Success)
+                        if(attachResult != null && attachResult.Code == ReturnCode.Ok)
                         {
                             this.NewDevice = false;
 
@@ -767,7 +767,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception error)
             {
-                NLogger.GetLogger(ModuleName.Ncheck).LogException(error);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(error);
             }
         }
 
@@ -836,7 +836,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception error)
             {
-                NLogger.GetLogger(ModuleName.Ncheck).LogException(error);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(error);
             }
         }
 

@@ -327,7 +327,7 @@ namespace NCheckBioAttendance.GUI.Controls
             if (device != null)
                 device.SetResults(new TaskEnrollEventData
                 {
-                    Status = TaskEnrollmentStatusCode.Failure
+                    Status = TaskEnrollmentStatusCode.Error
                 });
         }
 

@@ -100,7 +100,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 // A success code with a null list counts as a failure. A successful load does not
                 // clear ErrorLabel, so an earlier error message stays on screen.
-                if (result.Code == ReturnCode.SUCCESS && result.ReturnValue != null)
+                if (result.Code == ReturnCode.Ok && result.ReturnValue != null)
                 {
                     this.Dispatcher.Invoke(new Action<List<GeoLocation>>(LoadLocationsImpl), result.ReturnValue);
                 }
@@ -115,7 +115,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 this.Dispatcher.Invoke(new Action<string>(SetErrorText), Module.Utility.Resources.Resources.ErrLoadingLoc);
 
-                NLogger.GetLogger(ModuleName.ConfigEditor).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
             finally
             {
@@ -146,7 +146,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 this.Dispatcher.Invoke(new Action<string>(SetErrorText), Module.Utility.Resources.Resources.ErrLoadingLoc);
 
-                NLogger.GetLogger(ModuleName.ConfigEditor).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
         }
 
@@ -181,7 +181,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 this.Dispatcher.Invoke(new Action<string>(SetErrorText), Module.Utility.Resources.Resources.ErrLoadingLoc);
 
-                NLogger.GetLogger(ModuleName.ConfigEditor).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
         }
 
@@ -211,7 +211,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 this.Dispatcher.Invoke(new Action<string>(SetErrorText), Module.Utility.Resources.Resources.ErrLoadingLocFromHistory);
 
-                NLogger.GetLogger(ModuleName.ConfigEditor).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
         }
 
@@ -233,7 +233,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exp)
             {
-                NLogger.GetLogger(ModuleName.ConfigEditor).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
         }
 
@@ -257,7 +257,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exp)
             {
-                NLogger.GetLogger(ModuleName.ConfigEditor).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
         }
 
@@ -279,7 +279,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exp)
             {
-                NLogger.GetLogger(ModuleName.ConfigEditor).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
         }
 
@@ -320,7 +320,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exp)
             {
-                NLogger.GetLogger(ModuleName.ConfigEditor).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
         }
     }

@@ -220,7 +220,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     if (pair.UserStatus == UserStatusFlag.Enabled)
                         TotalEnabledUsers = pair.Count;
-                    else if (pair.UserStatus == UserStatusFlag.CheckedIn)
+                    else if (pair.UserStatus == UserStatusFlag.EnabledAndCheckedIn)
                         CheckedInCount = pair.Count;
 
                     // The out count is recomputed after every pair, so the final value holds
@@ -243,20 +243,20 @@ namespace NCheckBioAttendance.GUI.Controls
 
             // Columns 9, 10 and 11 are the Fingerprints, Faces and Irises columns in the XAML, in
             // that order. Reordering or inserting columns there shifts these indices.
-            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FACE) ||
-                ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.MorphoFace))
+            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face) ||
+                ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face))
                 ActiveUsersDataGrid.Columns[10].Visibility = Visibility.Visible;
             else
                 ActiveUsersDataGrid.Columns[10].Visibility = Visibility.Collapsed;
 
-            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FP) ||
-                ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.MorphoFP))
+            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp) ||
+                ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp))
                 ActiveUsersDataGrid.Columns[9].Visibility = Visibility.Visible;
             else
                 ActiveUsersDataGrid.Columns[9].Visibility = Visibility.Collapsed;
 
-            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.IRIS) ||
-                ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.MorphoIris))
+            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Iris) ||
+                ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Iris))
                 ActiveUsersDataGrid.Columns[11].Visibility = Visibility.Visible;
             else
                 ActiveUsersDataGrid.Columns[11].Visibility = Visibility.Collapsed;
@@ -278,7 +278,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -300,32 +300,32 @@ namespace NCheckBioAttendance.GUI.Controls
                 NCheckServiceReturnValue<IList<ActiveUserView>> userTask =
                     ServiceManager.AdministratorService.GetAttachedUsersToUserGroups(Settings.Default.CustomerId.ToString(), 5.ToString(CultureInfo.InvariantCulture), -1, -1,
                         "Name", DateTime.MinValue);
-                if (userTask.Code == ReturnCode.Success)
+                if (userTask.Code == ReturnCode.Ok)
                 {
                     userTask.ReturnValue.ToList().ForEach(item => userList.Add(item));
                 }
                 List<UserGroupWithTasks> groupList = new List<UserGroupWithTasks>();
                 NCheckServiceReturnValue<IList<UserGroupWithTasks>> userGroupTask =
                     ServiceManager.AdministratorService.GetUserGroupRangeByCustomerId(Settings.Default.CustomerId.ToString(), -1, -1);
-                if (userGroupTask.Code == ReturnCode.Success)
+                if (userGroupTask.Code == ReturnCode.Ok)
                 {
                     userGroupTask.ReturnValue.ToList().ForEach(item => groupList.Add(item));
                 }
 
                 NCheckServiceReturnValue<StatusReply> userStat = ServiceManager.AdministratorService.GetUserStats();
                 IList<UserStatusFlagCountpair> userStatList = null;
-                if ((userStat.Code == ReturnCode.Success) &&
+                if ((userStat.Code == ReturnCode.Ok) &&
                     (userStat.ReturnValue.UserStats != null))
                 {
                     userStatList = userStat.ReturnValue.UserStats;
                 }
 
                 // Only groups with the User role are offered in the group filter.
-                OnRefreshFinishedLoaded(userList, groupList.Where(x => x.Role == UserGroupRole.User).ToList(), userStatList);
+                OnRefreshFinishedLoaded(userList, groupList.Where(x => x.Role == UserGroupRole.Common).ToList(), userStatList);
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
             finally
             {
@@ -365,7 +365,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -410,7 +410,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -518,7 +518,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 catch (Exception exception)
                 {
-                    NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                     isFilterTret = false;
                 }
             }
@@ -569,7 +569,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -593,7 +593,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     // The Block/Activate caption set here is what ButtonDisable_Click reads to
                     // decide the new status. Blocked and System users both get Activate.
                     User user = ActiveUsersDataGrid.SelectedItem as User;
-                    if (user != null && user.Status == UserStatus.Enabled)
+                    if (user != null && user.Status == UserStatus.Active)
                     {
                         // selected user is enabled -> button must be "Block".
                         BtnEmployeeDisable.IsEnabled = true;
@@ -634,7 +634,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -682,7 +682,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 await ShowMessageBox(Res.Error, Res.ErrorOccurred);
             }
 
@@ -720,12 +720,12 @@ namespace NCheckBioAttendance.GUI.Controls
                             return;
 
                         List<long> uids = new List<long>();
-                        NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("Deleting user control panel. ID: " + user.UserId);
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Deleting user control panel. ID: " + user.UserId);
 
                         NCheckServiceReturnValueInt ret = ServiceManager.AdministratorService
                             .CustomDeleteUser(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), user.UserId.ToString(CultureInfo.InvariantCulture));
 
-                        if (ret.Code == ReturnCode.Success) //Delete done success.
+                        if (ret.Code == ReturnCode.Ok) //Delete done success.
                         {
                             var mdsBtn2 = new MetroDialogSettings()
                             {
@@ -760,7 +760,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                 RequestUserLoad(DateTime.Now);
                             }
                         }
-                        else if (ret.Code == ReturnCode.ServerDidNotReply)
+                        else if (ret.Code == ReturnCode.EndpointNotFound)
                         {
                             await ShowMessageBox(Res.Error, Res.ServerNotConnected);
                         }
@@ -790,7 +790,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 await ShowMessageBox(Res.Error, Res.ErrorOccurred);
             }
 
@@ -809,7 +809,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 if (ActiveUsersDataGrid.SelectedItems.Count > 0)
                 {
-                    UserStatus status = UserStatus.Enabled;
+                    UserStatus status = UserStatus.Active;
                     // The caption is compared with the resource string, so the caption set in the
                     // selection handler and this comparison must use the same Res entry.
                     if ((string)BtnEmployeeDisable.Content == Res.Block)
@@ -837,7 +837,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         };
 
                         var result = ServiceManager.AdministratorService.ChangeUserBlockedStatus(user.UserId.ToString(CultureInfo.InvariantCulture), sUser);
-                        if (result == null || result.Code == ReturnCode.ServerDidNotReply)
+                        if (result == null || result.Code == ReturnCode.EndpointNotFound)
                         {
                             freezed = true;
                         }
@@ -860,7 +860,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception exception)
             {
                 failed = true;
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
 
             // Dialogs are shown after the try block so that both failure messages can appear, one
@@ -903,7 +903,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -974,7 +974,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (ArgumentNullException exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1007,7 +1007,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     {
                         using (File.Create(filePath))
                         {
-                            NLogger.GetLogger(ModuleName.NCheck).LogInfoMessage(string.Format(" Created file at :{0} for user data export", filePath));
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format(" Created file at :{0} for user data export", filePath));
                         }
                     }
                     using (StreamWriter file = new StreamWriter(filePath, false, Encoding.UTF8))
@@ -1034,7 +1034,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         // This query is deferred. It is enumerated again for the location section,
                         // filtering UserList anew each time.
-                        var users = UserList.Where(u => u.Status == UserStatus.Enabled).OrderBy(x => x.FirstName);
+                        var users = UserList.Where(u => u.Status == UserStatus.Active).OrderBy(x => x.FirstName);
 
 
                         foreach (var user in users)
@@ -1044,9 +1044,9 @@ namespace NCheckBioAttendance.GUI.Controls
                             string profileImagePath = Path.Combine(Path.Combine(new[] { Path.GetDirectoryName(sDialog.FileName) }),
                                 $"{user.LoginName}.jpg");
                             NCheckServiceReturnValue<User> ret = ServiceManager.AdministratorService.GetUser(user.UserId.ToString(CultureInfo.InvariantCulture));
-                            if (ret == null || ret.Code == ReturnCode.ServerDidNotReply || ret.ReturnValue == null)
+                            if (ret == null || ret.Code == ReturnCode.EndpointNotFound || ret.ReturnValue == null)
                             {
-                                NLogger.GetLogger(ModuleName.NCheck).LogError($"Downloading user to export profile image failed. Login name: [{user.LoginName}]");
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogError($"Downloading user to export profile image failed. Login name: [{user.LoginName}]");
                             }
                             else
                             {
@@ -1067,7 +1067,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                 }
                                 catch (Exception)
                                 {
-                                    NLogger.GetLogger(ModuleName.NCheck).LogError($"Export profile image failed. Login name: [{user.LoginName}]");
+                                    NLogger.GetLogger(ModuleName.ControlPanel).LogError($"Export profile image failed. Login name: [{user.LoginName}]");
                                     profileImagePath = string.Empty;
                                 }
 
@@ -1094,7 +1094,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                 NCheckServiceReturnValue<List<GeoLocation>> locationRet = ServiceManager.AdministratorService
                                     .LoadRestrictedLocations(Settings.Default.CustomerId, -1, user.UserId);
 
-                                if (locationRet != null && locationRet.Code == ReturnCode.Success && locationRet.ReturnValue != null)
+                                if (locationRet != null && locationRet.Code == ReturnCode.Ok && locationRet.ReturnValue != null)
                                 {
                                     foreach (GeoLocation locData in locationRet.ReturnValue)
                                     {
@@ -1120,7 +1120,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 isComplete = true;
                 // Shows the failure message here and sets isComplete, so the finally block does
                 // not add a success message.
@@ -1165,7 +1165,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
         
@@ -1177,7 +1177,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (ArgumentNullException exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 

@@ -56,7 +56,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				_task = CboShift.SelectedItem as TaskWithGroups;
 				// Zero unless one of the range radio buttons is checked; IsChecked is a nullable
 				// bool, so null counts as unchecked.
-				_rptRange = ReportRange.Zero;
+				_rptRange = ReportRange.Daily;
 
 				if (WeeklyRadioButton.IsChecked != null && WeeklyRadioButton.IsChecked.Value)
 				{
@@ -68,7 +68,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				}
 				else if (RangeRadioButton.IsChecked != null && RangeRadioButton.IsChecked.Value)
 				{
-					_rptRange = ReportRange.DateRange;
+					_rptRange = ReportRange.Custom;
 				}
 
 				if (_task == null)
@@ -93,7 +93,7 @@ namespace NCheckBioAttendance.GUI.Controls
 							UserId = -1
 						};
 
-						_reportHandeler = new ReportUserDetailHandler(NCheck.Core.Model.ReportType.UserDetail,
+						_reportHandeler = new ReportUserDetailHandler(NCheck.Core.Model.ReportType.EmployeeDetail,
 																_user == null ? -1 : _user.UserId, _userGroup.UserGroupId, _pageSize);
 						break;
 					case 3:
@@ -103,7 +103,7 @@ namespace NCheckBioAttendance.GUI.Controls
 						_firstDate = FromDatePicker.SelectedDate ?? DateTime.Now;
 						_endDate = ToDatePicker.SelectedDate ?? DateTime.Now;
 
-						_reportHandeler = new ReportLogDetailWithAddressHandler(NCheck.Core.Model.ReportType.LogDetail, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
+						_reportHandeler = new ReportLogDetailWithAddressHandler(NCheck.Core.Model.ReportType.LogDetailsWithLocation, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 														_task, _firstDate, _endDate, _pageSize, true);
 
 						break;
@@ -114,7 +114,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
 						var groupBy = GetWorkDetailsGroupBy();
 
-						_reportHandeler = new ReportWorkingDetailHandler(NCheck.Core.Model.ReportType.WorkingDetail, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
+						_reportHandeler = new ReportWorkingDetailHandler(NCheck.Core.Model.ReportType.EmployeeWorkingDetails, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 														_task, _rptRange, _firstDate, _endDate, _pageSize, groupBy);
 
 						break;
@@ -123,7 +123,7 @@ namespace NCheckBioAttendance.GUI.Controls
 						_firstDate = FromDatePicker.SelectedDate ?? DateTime.Now;
 						_endDate = ToDatePicker.SelectedDate ?? DateTime.Now;
 
-						_reportHandeler = new ReportProductivityDetailHandler(NCheck.Core.Model.ReportType.ProductivityDetail, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
+						_reportHandeler = new ReportProductivityDetailHandler(NCheck.Core.Model.ReportType.ProductivityDetails, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 														_task, _rptRange, _firstDate, _endDate, _pageSize,
                                                         MaxIn.Value.HasValue ? (MaxIn.Value.Value * 60) : 0, MaxOut.Value.HasValue ? (MaxOut.Value.Value * 60) : 0, IsFlexibleHourReportCheckBox.IsChecked ?? false);
 
@@ -132,7 +132,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
 						// The monthly summary always uses its own month, whatever range radio
 						// button is checked.
-						_rptRange = ReportRange.Zero;
+						_rptRange = ReportRange.Daily;
 
 						// Throws InvalidCastException when no year or month is selected; the catch
 						// block then clears the loading flag.
@@ -143,7 +143,7 @@ namespace NCheckBioAttendance.GUI.Controls
 						// derive the first and last day.
 						var currentMonthMidDate = new DateTime(month.Value, mnth.Key, 15);
 
-						NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("Monthly report mid:" + currentMonthMidDate);
+						NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Monthly report mid:" + currentMonthMidDate);
 
 						_firstDate = FirstDayOfMonth(currentMonthMidDate);
 						_endDate = LastDayOfMonth(currentMonthMidDate);
@@ -152,11 +152,11 @@ namespace NCheckBioAttendance.GUI.Controls
 						// checkbox is inverted. Value throws if IsChecked is null.
 						var hideWorkingDateWithZeroHourse = !(cbShowonlyWorkingDetails.IsChecked.Value);
 
-						_reportHandeler = new ReportMonthlySummaryDetailHandler(NCheck.Core.Model.ReportType.MonthlySummaryDetail, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
+						_reportHandeler = new ReportMonthlySummaryDetailHandler(NCheck.Core.Model.ReportType.MonthlySummary, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 																_task, _rptRange, _firstDate, _endDate, _pageSize, hideWorkingDateWithZeroHourse);
 						break;
 					case 6:
-						_rptRange = ReportRange.Zero;
+						_rptRange = ReportRange.Daily;
 
 						_firstDate = SummaryFromDatePicker.SelectedDate ?? DateTime.Now;
 						_endDate = SummaryToDatePicker.SelectedDate ?? DateTime.Now;
@@ -164,7 +164,7 @@ namespace NCheckBioAttendance.GUI.Controls
 						// The checkbox value is inverted before it is passed as the include-OT
 						// flag.
 						var includeOtInSummaryRangeReport = !(cbCalculateSummaryOt.IsChecked.Value);
-						_reportHandeler = new ReportSummaryOverRangeHandler(NCheck.Core.Model.ReportType.SummaryRange, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
+						_reportHandeler = new ReportSummaryOverRangeHandler(NCheck.Core.Model.ReportType.DailySummaryForRange, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 																_task, _rptRange, _firstDate, _endDate, _pageSize, includeOtInSummaryRangeReport);
 
 						break;
@@ -175,7 +175,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
 						var groupBy1 = GetWorkDetailsGroupBy();
 
-						_reportHandeler = new ReportAbsenteeHandler(NCheck.Core.Model.ReportType.AbsenteeDetail, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
+						_reportHandeler = new ReportAbsenteeHandler(NCheck.Core.Model.ReportType.AbsenteeDetails, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 													   _task, _firstDate, _endDate, _pageSize, groupBy1);
 
 						break;
@@ -186,7 +186,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
 						var groupBy2 = GetWorkDetailsGroupBy();
 
-						_reportHandeler = new ReportLateCheckoutHandler(NCheck.Core.Model.ReportType.LateCheckoutDetail, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
+						_reportHandeler = new ReportLateCheckoutHandler(NCheck.Core.Model.ReportType.LateCheckout, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 													   _task, _firstDate, _endDate, _pageSize, groupBy2);
 
 						break;
@@ -197,7 +197,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
 						var groupBy3 = GetWorkDetailsGroupBy();
 
-						_reportHandeler = new ReportLateCheckinHandler(NCheck.Core.Model.ReportType.LateCheckinDetail, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
+						_reportHandeler = new ReportLateCheckinHandler(NCheck.Core.Model.ReportType.LateCheckin, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 													   _task, _firstDate, _endDate, _pageSize, groupBy3);
 
 						break;
@@ -208,7 +208,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         _endDate = ToDatePicker.SelectedDate ?? DateTime.Now;
 
                         _reportHandeler = new ReportUserWorkSheetHandler(NCheck.Core.Model.ReportType.UserWorkSheet, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
-                                                        _task, _firstDate, _endDate, _pageSize, WorkingDetailsGroupBy.Zero);
+                                                        _task, _firstDate, _endDate, _pageSize, WorkingDetailsGroupBy.User);
 
                         break;
 				}
@@ -232,7 +232,7 @@ namespace NCheckBioAttendance.GUI.Controls
 		/// </summary>
 		private WorkingDetailsGroupBy GetWorkDetailsGroupBy()
 		{
-			var groupBy = WorkingDetailsGroupBy.Zero;
+			var groupBy = WorkingDetailsGroupBy.User;
 
 			if (CboGroupby.SelectedItem != null)
 			{

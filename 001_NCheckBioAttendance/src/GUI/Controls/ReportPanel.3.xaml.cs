@@ -87,7 +87,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.DailySummary)
+                else if (_reportHandeler.ReportType == ReportType.DailySummaryForRange)
                 {
                     // Same layout rules as the monthly summary: the first employee defines the
                     // dated columns for every row.
@@ -123,7 +123,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.UserDetails)
+                else if (_reportHandeler.ReportType == ReportType.EmployeeDetail)
                 {
                     // For the flat reports below, each record becomes one row. The row.Add order
                     // must match the Columns.Add order in the same branch.
@@ -157,7 +157,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.LogView)
+                else if (_reportHandeler.ReportType == ReportType.LogDetailsWithLocation)
                 {
                     foreach (ReportLogDetailWithLocation data in (List<ReportLogDetailWithLocation>)result)
                     {
@@ -208,7 +208,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.WorkingHours)
+                else if (_reportHandeler.ReportType == ReportType.EmployeeWorkingDetails)
                 {
                     foreach (ReportWorkingDetail data in (List<ReportWorkingDetail>)result)
                     {
@@ -251,7 +251,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.Absentee)
+                else if (_reportHandeler.ReportType == ReportType.AbsenteeDetails)
                 {
                     foreach (ReportAbsenteeView data in (List<ReportAbsenteeView>)result)
                     {
@@ -280,7 +280,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.LateByCheckOut)
+                else if (_reportHandeler.ReportType == ReportType.LateCheckout)
                 {
                     foreach (ReportLateCheckoutView data in (List<ReportLateCheckoutView>)result)
                     {
@@ -317,7 +317,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.LateByCheckIn)
+                else if (_reportHandeler.ReportType == ReportType.LateCheckin)
                 {
                     foreach (ReportLateCheckinView data in (List<ReportLateCheckinView>)result)
                     {
@@ -354,7 +354,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.Productivity)
+                else if (_reportHandeler.ReportType == ReportType.ProductivityDetails)
                 {
                     foreach (ReportProductivityDetail data in (List<ReportProductivityDetail>)result)
                     {
@@ -411,7 +411,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         bRoutine = false;
                     }
                 }
-                else if (_reportHandeler.ReportType == ReportType.UserWorkSheetView)
+                else if (_reportHandeler.ReportType == ReportType.UserWorkSheet)
                 {
                     foreach (ReportUserWorkSheetDetail data in (List<ReportUserWorkSheetDetail>)result)
                     {
@@ -460,7 +460,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceGUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -475,11 +475,11 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 SupportTimespanColumn(sender, e);
             }
-            else if (_reportHandeler.ReportType == ReportType.DailySummary)
+            else if (_reportHandeler.ReportType == ReportType.DailySummaryForRange)
             {
                 SupportTimespanColumn(sender, e);
             }
-            else if (_reportHandeler.ReportType == ReportType.WorkingHours)
+            else if (_reportHandeler.ReportType == ReportType.EmployeeWorkingDetails)
             {
                 SupportTimespanColumn(sender, e);
                 // In WorkingHours the DateTime columns are StartDate and EndDate, and the double
@@ -487,19 +487,19 @@ namespace NCheckBioAttendance.GUI.Controls
                 SupportShortDateTime(sender, e);
                 SupportDecimalWorkedHourColumn(sender, e);
             }
-            else if (_reportHandeler.ReportType == ReportType.LateByCheckOut)
+            else if (_reportHandeler.ReportType == ReportType.LateCheckout)
             {
                 SupportTimespanColumn(sender, e);
                 SupportCheckOutColumn(sender, e);
             }
-            else if (_reportHandeler.ReportType == ReportType.LateByCheckIn)
+            else if (_reportHandeler.ReportType == ReportType.LateCheckin)
             {
                 SupportTimespanColumn(sender, e);
                 // Every DateTime column in this report, including Date and Shift Start, gets the
                 // check-in converter, not just CheckinTime.
                 SupportCheckInColumn(sender, e);
             }
-            else if (_reportHandeler.ReportType == ReportType.Productivity)
+            else if (_reportHandeler.ReportType == ReportType.ProductivityDetails)
             {
                 SupportTimespanColumn(sender, e);
                 SupportEfficiencyColumn(sender, e);
@@ -507,7 +507,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // DateTime), so neither overrides the other here.
                 SupportShortDateTime(sender, e);
             }
-            else if (_reportHandeler.ReportType == ReportType.UserWorkSheetView)
+            else if (_reportHandeler.ReportType == ReportType.UserWorkSheet)
             {
                 SupportTimespanColumn(sender, e);
                 SupportShortDateTime(sender, e);
@@ -552,7 +552,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceGUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -586,7 +586,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceGUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -620,7 +620,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceGUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -654,7 +654,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceGUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -687,7 +687,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAttendanceGUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
     }

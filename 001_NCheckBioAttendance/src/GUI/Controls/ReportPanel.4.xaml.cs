@@ -120,7 +120,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // Only report types inside this enum range get bound. Anything outside it
                         // leaves the grid as it was, though the progress bar is still stopped in
                         // finally.
-                        if (type < ReportType.EmployeeDetailsRptType || type > ReportType.DeviceLogWithAddressRptType) {
+                        if (type < ReportType.EmployeeDetail || type > ReportType.LogDetailsWithLocation) {
                             break;
                         }
 
@@ -146,7 +146,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         break;
                     // The device log with address report gets its own branch because it also hides
                     // the first two generated columns after binding.
-                    case ReportType.DeviceLogWithAddressRptType:
+                    case ReportType.LogDetailsWithLocation:
                         if (data == null || data.Rows.Count == 0) {
                             MessageGrid.Visibility = Visibility.Visible;
                             ProgressMessage.Text = AppResources.sEmptyTable;
@@ -186,7 +186,7 @@ namespace NCheckBioAttendance.GUI.Controls
         {
             try {
                 switch (rptType) {
-                    case ReportType.WorkingDetailsRptType:
+                    case ReportType.EmployeeWorkingDetails:
                         // Read on every load, so changing the group-by choice takes effect on the
                         // next report.
                         var groupby = GetWorkDetailsGroupBy();
@@ -224,7 +224,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                         }
                         break;
-                    case ReportType.DeviceLogWithAddressRptType:
+                    case ReportType.LogDetailsWithLocation:
                         var defaultView3 = CollectionViewSource.GetDefaultView(view);
                         if (defaultView3 != null) {
                             if (defaultView3.CanGroup) {
@@ -239,9 +239,9 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                         }
                         break;
-                    case ReportType.EmployeeDetailsRptType:
+                    case ReportType.EmployeeDetail:
                         break;
-                    case ReportType.MonthlySummaryRptType:
+                    case ReportType.MonthlySummary:
                         break;
                 }
             }
@@ -249,7 +249,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // Any failure is logged with the report type, and the grid is still shown without
                 // grouping.
                 NLogger.GetLogger().LogError("Missing report type:" + rptType.ToString());
-                NLogger.GetLogger(ModuleName.Devices).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
             }
         }
 

@@ -165,7 +165,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     BackgroundWorker worker = new BackgroundWorker();
                     // The export runs on a worker thread, and WorkerRunWorkerCompleted clears the
                     // progress message afterwards.
-                    worker.DoWork += delegate { WorkerDoWork(ExcelExporter.ExportFormat.XLS, fileName, null, selectedItem); };
+                    worker.DoWork += delegate { WorkerDoWork(ExcelExporter.ExportFormat.ExcelFormat, fileName, null, selectedItem); };
                     worker.RunWorkerCompleted += WorkerRunWorkerCompleted;
                     worker.RunWorkerAsync();
                     stream.Close();
@@ -192,7 +192,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 List<string> reportHeaderRows = GetReportParameters(_reportHandeler.ReportType, reportParams);// To be added header data from UI
                 List<double> colWidths = new List<double>();
                 List<string> colHeaders = new List<string>();
-            if (_reportHandeler.ReportType == ReportType.AttendanceDetailView)
+            if (_reportHandeler.ReportType == ReportType.EmployeeWorkingDetails)
             {
                 // The detail view leaves out its first two grid columns. Widths and headers both
                 // start at index 2 so the two lists stay the same length.
@@ -265,7 +265,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     // The worksheet view produces one section per top-level group, each with its
                     // own header, table and totals. Every other report type is written as a single
                     // page set.
-                    if (reportType == (int) ReportType.UserWorkSheetView)
+                    if (reportType == (int) ReportType.UserWorkSheet)
                     {
                         foreach (var grp in source.Groups)
                         {
@@ -295,8 +295,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("ExportPdf failed");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("ExportPdf failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -526,7 +526,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     BackgroundWorker worker = new BackgroundWorker();
                     // The combo box item is read here on the UI thread and passed to the worker,
                     // which uses it to produce the CSV bytes.
-                    worker.DoWork += delegate { WorkerDoWork(ExcelExporter.ExportFormat.CSV, fileName, null, selectedItem); };
+                    worker.DoWork += delegate { WorkerDoWork(ExcelExporter.ExportFormat.CsvFormat, fileName, null, selectedItem); };
                     worker.RunWorkerCompleted += WorkerRunWorkerCompleted;
                     worker.RunWorkerAsync();
                 }
@@ -534,8 +534,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("ReportExportCSV_Click failed");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("ReportExportCSV_Click failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -564,8 +564,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("ReportExportCSV_Click failed");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("ReportExportCSV_Click failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         
@@ -622,8 +622,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage(("Export quickbooks thread failed"));
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(("Export quickbooks thread failed"));
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         
@@ -653,7 +653,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
             // An empty string means the dialog was cancelled or failed. Every caller checks for it
@@ -675,11 +675,11 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                
 
-                if (format == ExcelExporter.ExportFormat.XLS)
+                if (format == ExcelExporter.ExportFormat.ExcelFormat)
                 {
                     ExportDataExcel(format, fileName, reportTable);
                 }
-                else if (format == ExcelExporter.ExportFormat.CSV)
+                else if (format == ExcelExporter.ExportFormat.CsvFormat)
                 {
                     // When null is returned no file is written. The worker still completes
                     // normally.
@@ -701,8 +701,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("Export CSV thread failed");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Export CSV thread failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
 
@@ -804,7 +804,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             // rows follow it.
                             excelExporter.SetGridCell(iRow++, 0, val);
                             if (_reportHandeler.ReportType ==
-                                NCheck.Core.Model.ReportType.AttendanceDetailView)
+                                NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
                             {
                                 // The detail view nests groups two levels deep. Only the inner
                                 // groups contain DataRowView items.
@@ -875,8 +875,8 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogInfoMessage("Exception while export data");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Exception while export data");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -897,7 +897,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
             // The overtime views format only TimeSpan values. Everything else is written using
             // ToString.
-            if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.OverTimeWithApprovalView)
+            if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.OvertimeView)
             {
                 if (val is TimeSpan)
                 {
@@ -915,15 +915,15 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.AttendanceView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
             {
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.DepartmentAttendanceView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
             {
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.TimeKeepingView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
             {
                 if (val is TimeSpan)
                 {
@@ -939,7 +939,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.SupportCheckOutView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.LateCheckout)
             {
                 // The support check-in and check-out views use their own DateTime formatters, not
                 // FormatDateTimeColumn.
@@ -954,7 +954,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 return val.ToString();
             }
 
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.SupportCheckInView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.LateCheckin)
             {
                 if (val is TimeSpan)
                 {
@@ -968,7 +968,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 return val.ToString();
             }
 
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.WorkingDetailView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
             {
                 if (val is TimeSpan)
                 {
@@ -985,7 +985,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 return val.ToString();
             }
 
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.AttendanceDetailView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
             {
                 if (val is TimeSpan)
                 {

@@ -270,7 +270,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 // This report type leaves out the first two data columns. Table cell j shows row
                 // value j + 2, and Columns.Count - 2 cells are filled.
-                if (reportType == ReportType.DailyReportV2)
+                if (reportType == ReportType.DailySummaryForRange)
                 {
                     for (int j = 0; j < (this.ReportViewer.Columns.Count - 2); j++)
                     {
@@ -353,13 +353,13 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 switch (rptType)
                 {
-                    case ReportType.Tasks:
+                    case ReportType.UserWorkSheet:
                     {
                         string userGroupName = this.GetUserGroupName();
                         list.Add(Module.Utility.Resources.Resources.UserGroup + " - " + userGroupName);
                         break;
                     }
-                    case ReportType.DailyReport:
+                    case ReportType.DailySummaryForRange:
                     {
                         list.Add(this.GetDateRange(false));
                         string userName = this.GetUserName();
@@ -370,7 +370,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         list.Add(Module.Utility.Resources.Resources.Shift + " - " + taskName);
                         break;
                     }
-                    case ReportType.WorkingDetails:
+                    case ReportType.EmployeeWorkingDetails:
                     {
                         list.Add(this.GetDateRange(false));
                         list.Add(this.GetCurrentWorkingDetailsReportName());
@@ -385,7 +385,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         list.Add(grpBy);
                         break;
                     }
-                    case ReportType.MissedPunchDetailsReport:
+                    case ReportType.AbsenteeDetails:
                     {
                         list.Add(this.GetDateRange(false));
                         list.Add(this.GetAbsenteeReportName());
@@ -398,7 +398,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         list.Add(grpBy);
                         break;
                     }
-                    case ReportType.LateCheckoutReport:
+                    case ReportType.LateCheckout:
                     {
                         list.Add(this.GetDateRange(false));
                         list.Add(this.GetLateCheckoutReportName());
@@ -411,7 +411,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         list.Add(grpBy);
                         break;
                     }
-                    case ReportType.LateCheckinReport:
+                    case ReportType.LateCheckin:
                     {
                         list.Add(this.GetDateRange(false));
                         list.Add(this.GetLateCheckinReportName());
@@ -424,7 +424,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         list.Add(grpBy);
                         break;
                     }
-                    case ReportType.AttendanceSummary:
+                    case ReportType.MonthlySummary:
                     {
                         // The summary report passes true to GetDateRange, while every other type
                         // passes false.
@@ -438,7 +438,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         list.Add(Module.Utility.Resources.Resources.Shift + " - " + taskName);
                         break;
                     }
-                    case ReportType.Selections:
+                    case ReportType.EmployeeDetail:
                     {
                         list.Add(this.GetDateRange(false));
                         list.Add(Module.Utility.Resources.Resources.SummaryReport);
@@ -450,7 +450,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         list.Add(Module.Utility.Resources.Resources.Shift + " - " + taskName);
                         break;
                     }
-                    case ReportType.Locations:
+                    case ReportType.LogDetailsWithLocation:
                     {
                         list.Add(this.GetDateRange(false));
                         list.Add(this.GetCurrentWorkingDetailsReportName());

@@ -73,7 +73,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// </summary>
         void CreateAttendanceGroupList(List<UserGroupWithTasks> groupList)
         {
-            var grpList = groupList.Where(x => x.Role == UserGroupRole.Attendance).ToList();
+            var grpList = groupList.Where(x => x.Role == UserGroupRole.Common).ToList();
             grpList.ForEach(item => AttendanceGroupList.Add(item));
         }
 
@@ -120,7 +120,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     List<UserGroupWithTasks> groupList = userGroupBusinessAdaptor.SelectGroupWithTasksList();
                     // Only groups with the Attendance role are offered; groups with other roles
                     // never appear in the group picker.
-                    var grpList = groupList.Where(x => x.Role == UserGroupRole.Attendance).ToList();
+                    var grpList = groupList.Where(x => x.Role == UserGroupRole.Common).ToList();
                     grpList.ForEach(item => AttendanceGroupList.Add(item));
                 }
             }

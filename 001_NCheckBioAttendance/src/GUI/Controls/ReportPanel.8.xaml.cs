@@ -139,7 +139,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Pkg).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -153,7 +153,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Pkg).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -171,7 +171,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var worker = new BackgroundWorker();
                 // The worker receives a reference to _currentDataTable captured when the lambda
                 // runs, so a report refresh during the export can change what gets written.
-                worker.DoWork += (obj, ex) => WorkerDoWork(ExcelExporter.ExportFormat.Excel, fileName,
+                worker.DoWork += (obj, ex) => WorkerDoWork(ExcelExporter.ExportFormat.ExcelFormat, fileName,
                     _currentDataTable, selectedItem);
 
                 worker.RunWorkerAsync();
@@ -199,7 +199,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         worker.DoWork +=
                             (obj, ex) =>
                                 WorkerDoWork(
-                                    ExcelExporter.ExportFormat.Pdf,
+                                    ExcelExporter.ExportFormat.PdfFormat,
                                     fileName,
                                     null,
                                     selectedItem);

@@ -70,17 +70,17 @@ namespace NCheckBioAttendance.GUI.Controls
                         return new CsvExport<ReportProductivityDetail>(((ReportProductivityDetailHandler)_reportHandeler).ReportData).ExportToBytes();
                     case (int)ReportProperties.CsvColInt.Absentee:
                         var rep = ((ReportAbsenteeHandler)_reportHandeler);
-                        if (rep.GroupBy == WorkingDetailsGroupBy.Detail)
+                        if (rep.GroupBy == WorkingDetailsGroupBy.User)
                             return new CsvExport<ReportAbsenteeView>(rep.ReportData.OrderBy(x => x.UserId).ToList()).ExportToBytes();
                         return new CsvExport<ReportAbsenteeView>(rep.ReportData).ExportToBytes();
                     case (int)ReportProperties.CsvColInt.LateCheckout:
                         var rep2 = ((ReportLateCheckoutHandler)_reportHandeler);
-                        if (rep2.GroupBy == WorkingDetailsGroupBy.Detail)
+                        if (rep2.GroupBy == WorkingDetailsGroupBy.User)
                             return new CsvExport<ReportLateCheckoutView>(rep2.ReportData.OrderBy(x => x.UserId).ToList()).ExportToBytes();
                         return new CsvExport<ReportLateCheckoutView>(rep2.ReportData).ExportToBytes();
                     case (int)ReportProperties.CsvColInt.LateCheckin:
                         var rep3 = ((ReportLateCheckinHandler)_reportHandeler);
-                        if (rep3.GroupBy == WorkingDetailsGroupBy.Detail)
+                        if (rep3.GroupBy == WorkingDetailsGroupBy.User)
                             return new CsvExport<ReportLateCheckinView>(rep3.ReportData.OrderBy(x => x.UserId).ToList()).ExportToBytes();
                         return new CsvExport<ReportLateCheckinView>(rep3.ReportData).ExportToBytes();
                     case (int)ReportProperties.CsvColInt.WorkSheet:
@@ -168,7 +168,7 @@ namespace NCheckBioAttendance.GUI.Controls
             else if (MonthlyRadioButton.IsChecked != null && MonthlyRadioButton.IsChecked.Value)
                 reportRange = ReportRange.Monthly;
             else if (RangeRadioButton.IsChecked != null && RangeRadioButton.IsChecked.Value)
-                reportRange = ReportRange.Range;
+                reportRange = ReportRange.Custom;
 
             reportSchedule.UserId = user.UserId;
             reportSchedule.UserLoginName = user.LoginName;
@@ -180,15 +180,15 @@ namespace NCheckBioAttendance.GUI.Controls
             switch (reportTemp.Key)
             {
                 case (int)ReportProperties.CsvColInt.UserDetail:
-                    reportSchedule.ReportType = ReportType.UserDetail.ToString(); break;
+                    reportSchedule.ReportType = ReportType.EmployeeDetail.ToString(); break;
                 case (int)ReportProperties.CsvColInt.LogDetailWithAddress:
                     reportSchedule.FromDate = fromDate;
                     reportSchedule.ToDate = toDate;
-                    reportSchedule.ReportType = ReportType.LogDetailWithAddress.ToString(); break;
+                    reportSchedule.ReportType = ReportType.LogDetailsWithLocation.ToString(); break;
                 case (int)ReportProperties.CsvColInt.WorkingDetail:
                     reportSchedule.FromDate = fromDate;
                     reportSchedule.ToDate = toDate;
-                    reportSchedule.ReportType = ReportType.WorkingDetail.ToString();
+                    reportSchedule.ReportType = ReportType.EmployeeWorkingDetails.ToString();
                     var groupedReport = GetWorkDetailsGroupBy();
                     reportSchedule.CalcBy = reportRange;
                     reportSchedule.GroupBy = groupedReport;
@@ -196,7 +196,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 case (int)ReportProperties.CsvColInt.Productivity:
                     reportSchedule.FromDate = fromDate;
                     reportSchedule.ToDate = toDate;
-                    reportSchedule.ReportType = ReportType.Productivity.ToString();
+                    reportSchedule.ReportType = ReportType.ProductivityDetails.ToString();
                     reportSchedule.MaxIn = MaxIn.Value.HasValue ? MaxIn.Value.Value * 60 : 0;
                     reportSchedule.MaxOut = MaxOut.Value.HasValue ? MaxOut.Value.Value * 60 : 0;
                     reportSchedule.FlexibleWorkHours = IsFlexibleHourReportCheckBox.IsChecked ?? false;
@@ -215,14 +215,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     reportSchedule.IsWorkOnly = !cbShowonlyWorkingDetails.IsChecked.Value;
                     break;
                 case (int)ReportProperties.CsvColInt.SummaryDetailOverRange:
-                    reportSchedule.ReportType = ReportType.SummaryDetailOverRange.ToString();
+                    reportSchedule.ReportType = ReportType.DailySummaryForRange.ToString();
                     reportSchedule.CalcBy = ReportRange.Daily;
                     reportSchedule.FromDate = SummaryFromDatePicker.SelectedDate ?? DateTime.Now;
                     reportSchedule.ToDate = SummaryToDatePicker.SelectedDate ?? DateTime.Now;
                     reportSchedule.IsWorkOnly = !cbCalculateSummaryOt.IsChecked.Value;
                     break;
                 case (int)ReportProperties.CsvColInt.Absentee:
-                    reportSchedule.ReportType = ReportType.Absentee.ToString();
+                    reportSchedule.ReportType = ReportType.AbsenteeDetails.ToString();
                     reportSchedule.FromDate = fromDate;
                     reportSchedule.ToDate = toDate;
 
@@ -246,7 +246,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     reportSchedule.GroupBy = latecheckinGroup;
                     break;
                 case (int)ReportProperties.CsvColInt.WorkSheet:
-                    reportSchedule.ReportType = ReportType.WorkSheet.ToString();
+                    reportSchedule.ReportType = ReportType.UserWorkSheet.ToString();
                     reportSchedule.FromDate = fromDate;
                     reportSchedule.ToDate = toDate;
                     break;

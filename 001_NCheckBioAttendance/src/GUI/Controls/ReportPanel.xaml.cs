@@ -347,7 +347,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var attachedTaskListReturn =
                     ServiceManager.AdministratorService.GetAttachedTasksFromCustomer(
                         Settings.Default.CustomerId.ToString());
-                if (attachedTaskListReturn.Code == ReturnCode.Success)
+                if (attachedTaskListReturn.Code == ReturnCode.Ok)
                 {
                     attachedTaskListReturn.ReturnValue.ToList().ForEach(taskList.Add);
                 }
@@ -362,7 +362,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 //Load Users
                 var userList = new List<NCheck.Core.Model.User>();
                 var userListReturn = ServiceManager.AdministratorService.GetUserRangeWithParams(Settings.Default.CustomerId.ToString(),-1,-1,false,false,true,false);
-                if (userListReturn.Code == ReturnCode.Success)
+                if (userListReturn.Code == ReturnCode.Ok)
                 {
                     userListReturn.ReturnValue.ToList().ForEach(userList.Add);
                 }
@@ -377,7 +377,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var groupList = new List<UserGroupWithTasks>();
                 var returnValueOfUserGroup = ServiceManager.AdministratorService.GetUserGroupRangeByCustomerId
                     (Settings.Default.CustomerId.ToString(),-1,-1);
-                if (returnValueOfUserGroup.Code == ReturnCode.Success)
+                if (returnValueOfUserGroup.Code == ReturnCode.Ok)
                 {
                     returnValueOfUserGroup.ReturnValue.ToList().ForEach(groupList.Add);
                 }
@@ -401,7 +401,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // Exceptions are logged and turned into the same HasError state as a failed return
                 // code, so the user sees one refresh message either way.
                 HasError = true;
-                NLogger.GetLogger(ModuleName.NCheck_BiometricUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -468,7 +468,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck_BiometricUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally
             {
@@ -504,7 +504,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck_BiometricUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

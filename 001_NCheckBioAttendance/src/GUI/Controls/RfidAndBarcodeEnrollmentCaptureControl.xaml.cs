@@ -68,7 +68,7 @@ namespace NCheckBioAttendance.GUI.Controls
             var parent = Application.Current.MainWindow;
             // Background mode hooks the main window and receives key presses even when that window
             // has no focus.
-            _rawInput = new RawPresentationInput(parent, RawInputCaptureMode.Background);
+            _rawInput = new RawPresentationInput(parent, RawInputCaptureMode.ForegroundAndBackground);
             _rawInput.KeyPressed += OnKeyPressed;
         }
 
@@ -99,7 +99,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Config).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -115,7 +115,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Config).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -129,7 +129,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 //Nedap
                 foreach (Peripheral peripheral in _hidAndSerialdevices.GetAll())
                 {
-                    if (peripheral.CommInterface == CommunicationType.Rs232)
+                    if (peripheral.CommInterface == CommunicationType.Serial)
                     {
                         // A reader that already exists for this hardware id is restarted rather
                         // than added twice, since a duplicate key would throw.
@@ -150,7 +150,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Config).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -162,7 +162,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Config).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -221,7 +221,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Config).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

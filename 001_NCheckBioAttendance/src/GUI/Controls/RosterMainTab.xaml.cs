@@ -179,11 +179,11 @@ namespace NCheckBioAttendance.GUI.Controls
                 //Update endDate                
                 if (_newSchedule != null)
                 {
-                    NLogger.GetLogger(ModuleName.NCheckAdmin).LogInfoMessage("New schedule: From-" + _newSchedule.StartDate + " To-" + _newSchedule.EndDate + " Rpt-" + _newSchedule.Repeatition);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("New schedule: From-" + _newSchedule.StartDate + " To-" + _newSchedule.EndDate + " Rpt-" + _newSchedule.Repeatition);
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.NCheckAdmin).LogInfoMessage("New schedule: NULL");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("New schedule: NULL");
                 }
 
                 // A roster that repeats forever has no end date. Clearing it here keeps the end
@@ -270,7 +270,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -291,7 +291,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // The -1 arguments are passed through unchanged to the service. ShowExpired
                 // decides whether expired rosters come back.
                 NCheckServiceReturnValue<IList<Schedule>> serviceReturn = ServiceManager.AdministratorService.GetScheduleRange(-1,-1, ShowExpired);
-                if (serviceReturn != null && serviceReturn.Code == ReturnCode.Success)
+                if (serviceReturn != null && serviceReturn.Code == ReturnCode.Ok)
                 {
                     OnLoadItemsFinished(serviceReturn.ReturnValue);
                 }
@@ -303,7 +303,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 HasError = true;
                 ErrorText = Module.Utility.Resources.Resources.RosterLoadError;
             }
@@ -337,7 +337,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -351,7 +351,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -367,7 +367,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
             string messageText = string.Empty;
             // Cancelled produces no message, so closing the save dialog stays silent.
-            if (result == ScheduleExportResult.Success)
+            if (result == ScheduleExportResult.Ok)
             {
                 messageText = Module.Utility.Resources.Resources.ExportDone;
             }
@@ -389,7 +389,7 @@ namespace NCheckBioAttendance.GUI.Controls
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ScheduleExportResult ExportRosters(Schedule schedule)
         {
-            var returnResult = ScheduleExportResult.Success;
+            var returnResult = ScheduleExportResult.Ok;
 
             try
             {
@@ -421,7 +421,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             using (FileStream fs = File.Create(fileName))
                             {
                                 NLogger.
-                                    GetLogger(ModuleName.NCheckAdmin).LogInfoMessage(String.Format(" Created file at :{0} for roster data export", fileName));
+                                    GetLogger(ModuleName.ControlPanel).LogInfoMessage(String.Format(" Created file at :{0} for roster data export", fileName));
                             }
                         }
 
@@ -482,14 +482,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                     else
                     {
-                        returnResult = ScheduleExportResult.Cancelled;
+                        returnResult = ScheduleExportResult.UserCancelled;
                     }
                 }
             }
             catch (Exception ex)
             {
                 returnResult = ScheduleExportResult.Failed;
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
             return returnResult;
@@ -502,38 +502,38 @@ namespace NCheckBioAttendance.GUI.Controls
             // cancelled, and then no message is shown.
             ScheduleImportResult result = await Task.Run(() => ImportUsers());
 
-            if (ScheduleImportResult.EmptyFile != result)
+            if (ScheduleImportResult.InvalidElements != result)
             {
                 MetroWindow parentWindow = MahApps.Metro.Controls.TreeHelper.TryFindParent<MetroWindow>(this);
 
                 string messageText = Module.Utility.Resources.Resources.OperationFailed;
                 switch (result)
                 {
-                    case ScheduleImportResult.Success:
+                    case ScheduleImportResult.Ok:
                         messageText = Module.Utility.Resources.Resources.ImportDone;
                         break;
-                    case ScheduleImportResult.InvalidFile:
+                    case ScheduleImportResult.InvalidElements:
                         messageText = Module.Utility.Resources.Resources.ImportFailure;
                         break;
-                    case ScheduleImportResult.Error:
+                    case ScheduleImportResult.Failed:
                         messageText = Module.Utility.Resources.Resources.OperationFailed;
                         break;
-                    case ScheduleImportResult.InvalidWeekStart:
+                    case ScheduleImportResult.DoesNotStartFromMonday:
                         messageText = Module.Utility.Resources.Resources.RosterShouldStartFromMonday;
                         break;
-                    case ScheduleImportResult.DuplicateScheduleName:
+                    case ScheduleImportResult.DuplicateRosterName:
                         messageText = Module.Utility.Resources.Resources.DuplicateRosterName;
                         break;
-                    case ScheduleImportResult.InvalidLoginName:
+                    case ScheduleImportResult.UserNotFound:
                         messageText = Module.Utility.Resources.Resources.InvalidLoginName;
                         break;
-                    case ScheduleImportResult.InvalidUserGroupName:
+                    case ScheduleImportResult.UserGroupNotFound:
                         messageText = Module.Utility.Resources.Resources.InvalidUserGroupName;
                         break;
-                    case ScheduleImportResult.UserOrGroupRequired:
+                    case ScheduleImportResult.UserOrGroupNotSpecified:
                         messageText = Module.Utility.Resources.Resources.UserOrGroupRequired;
                         break;
-                    case ScheduleImportResult.TaskIdNotFound:
+                    case ScheduleImportResult.TaskNotFound:
                         messageText = Module.Utility.Resources.Resources.TaskNotFound;
                         break;
                 }
@@ -543,7 +543,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     messageText,
                     MessageDialogStyle.Affirmative);
 
-                if (result == ScheduleImportResult.Success)
+                if (result == ScheduleImportResult.Ok)
                 {
                     Task.Factory.StartNew(LoadRosters);
                 }
@@ -553,7 +553,7 @@ namespace NCheckBioAttendance.GUI.Controls
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ScheduleImportResult ImportUsers()
         {
-            var returnResult = ScheduleImportResult.Success;
+            var returnResult = ScheduleImportResult.Ok;
 
             try
             {
@@ -572,7 +572,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // Each selected file is imported on its own, so earlier files stay
                         // imported when a later one fails.
                         returnResult = ImportFiles(fileName);
-                        if (returnResult != ScheduleImportResult.Success)
+                        if (returnResult != ScheduleImportResult.Ok)
                         {
                             isChanged = true;
                         }
@@ -582,18 +582,18 @@ namespace NCheckBioAttendance.GUI.Controls
                     // specific reason is reported only in the log.
                     if (isChanged)
                     {
-                        returnResult = ScheduleImportResult.Error;
+                        returnResult = ScheduleImportResult.Failed;
                     }
                 }
                 else
                 {
-                    returnResult = ScheduleImportResult.EmptyFile;
+                    returnResult = ScheduleImportResult.InvalidElements;
                 }
 
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return returnResult;
         }
@@ -601,7 +601,7 @@ namespace NCheckBioAttendance.GUI.Controls
         [MethodImpl(MethodImplOptions.NoInlining)]
         private ScheduleImportResult ImportFiles(string fileName)
         {
-            var returnResult = ScheduleImportResult.Success;
+            var returnResult = ScheduleImportResult.Ok;
 
             var schedule = new Schedule();
 
@@ -635,7 +635,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         {
                             if (rowItems.Length < 5)
                             {
-                                returnResult = ScheduleImportResult.InvalidFile;
+                                returnResult = ScheduleImportResult.InvalidElements;
                                 break;
                             }
                             schedule.ScheduleName = rowItems[0];
@@ -671,8 +671,8 @@ namespace NCheckBioAttendance.GUI.Controls
                             }
                             else
                             {
-                                returnResult = ScheduleImportResult.InvalidFile;
-                                NLogger.GetLogger(ModuleName.NCheckAdmin).LogError("Invalid schedule length. Expecting integer. File name:" + fileName);
+                                returnResult = ScheduleImportResult.InvalidElements;
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Invalid schedule length. Expecting integer. File name:" + fileName);
                                 break;
                             }
                             continue;
@@ -680,8 +680,8 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         if (rowItems.Length < 2)
                         {
-                            returnResult = ScheduleImportResult.InvalidFile;
-                            NLogger.GetLogger(ModuleName.NCheckAdmin).LogError("Missing madatory fields. File name:" + fileName);
+                            returnResult = ScheduleImportResult.InvalidElements;
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogError("Missing madatory fields. File name:" + fileName);
                             break;
                         }
 
@@ -715,7 +715,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     }                    
                 }
 
-                if (returnResult == ScheduleImportResult.Success)
+                if (returnResult == ScheduleImportResult.Ok)
                 {
                     // Sends the file only if parsing succeeded. A non-success value returned by
                     // the server is cast directly into ScheduleImportResult, so the two numbering
@@ -723,25 +723,25 @@ namespace NCheckBioAttendance.GUI.Controls
                     var serverResult = ServiceManager.AdministratorService.ImportRosterItems(schedule.ScheduleName, schedule, csvRowItems);
                     if (serverResult != null)
                     {
-                        if (serverResult.Code == ReturnCode.Success)
+                        if (serverResult.Code == ReturnCode.Ok)
                         {
-                            if (serverResult.ReturnValue != (int)ScheduleImportResult.Success)
+                            if (serverResult.ReturnValue != (int)ScheduleImportResult.Ok)
                             {
                                 returnResult = (ScheduleImportResult)serverResult.ReturnValue;
-                                NLogger.GetLogger(ModuleName.NCheckAdmin).LogError("Import roster failed. Server returned error. File name:" + fileName + " Error:" + serverResult.ReturnValue);
+                                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Import roster failed. Server returned error. File name:" + fileName + " Error:" + serverResult.ReturnValue);
                                 return returnResult;
                             }
                         }
                         else
                         {
-                            returnResult = ScheduleImportResult.Error;
-                            NLogger.GetLogger(ModuleName.NCheckAdmin).LogError("Import roster failed. Server connection failed. File name:" + fileName);
+                            returnResult = ScheduleImportResult.Failed;
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogError("Import roster failed. Server connection failed. File name:" + fileName);
                             return returnResult;
                         }
                     }
                     else
                     {
-                        returnResult = ScheduleImportResult.Error;
+                        returnResult = ScheduleImportResult.Failed;
                     }
                 }
             }
@@ -761,7 +761,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -791,7 +791,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                     // This service call runs on the UI thread after the await.
                     var returnValue = ServiceManager.AdministratorService.DeleteSchedule(Settings.Default.CustomerId.ToString(), schedule.ScheduleId.ToString());
-                    if (returnValue.Code == ReturnCode.Success)
+                    if (returnValue.Code == ReturnCode.Ok)
                     {
                         // Removes the row locally instead of reloading the list.
                         Schedules.Remove(schedule);
@@ -805,7 +805,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 HasError = true;
                 ErrorText = Module.Utility.Resources.Resources.ErrorOccurred;
             }
@@ -873,7 +873,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 HasNewRosterError = true;
                 NewRosterErrorText = Module.Utility.Resources.Resources.OperationFailed;
                 ClosePopup();
@@ -897,10 +897,10 @@ namespace NCheckBioAttendance.GUI.Controls
                 // "-1" is passed as the id for a new schedule. On success, the returned value is
                 // used as the new id to fetch the stored schedule before opening it for editing.
                 NCheckServiceReturnValueLong serverResult = ServiceManager.AdministratorService.PutSchedule(Settings.Default.CustomerId.ToString(), "-1", NewSchedule);
-                if (serverResult != null && serverResult.Code == ReturnCode.Success)
+                if (serverResult != null && serverResult.Code == ReturnCode.Ok)
                 {
                     NCheckServiceReturnValue<Schedule> scheduleFetchResult = ServiceManager.AdministratorService.GetSchedule(serverResult.ReturnValue.ToString());
-                    if (scheduleFetchResult != null && scheduleFetchResult.Code == ReturnCode.Success)
+                    if (scheduleFetchResult != null && scheduleFetchResult.Code == ReturnCode.Ok)
                     {
                         // The popup must be closed, clearing IsBusy, before the edit page opens,
                         // or later loads would be skipped.
@@ -919,7 +919,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     HasNewRosterError = true;
                     // This branch is reached on a failure code and also when serverResult is null.
                     // A null result throws here and is handled by the catch below.
-                    if (serverResult.Code == ReturnCode.DuplicateScheduleName)
+                    if (serverResult.Code == ReturnCode.DuplicateRecord)
                     {
                         NewRosterErrorText = Module.Utility.Resources.Resources.DuplicateRosterName;
                     }
@@ -931,7 +931,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 HasNewRosterError = true;
                 NewRosterErrorText = Module.Utility.Resources.Resources.OperationFailed;
                 ClosePopup();
@@ -991,7 +991,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1017,7 +1017,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckAdmin).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
     }

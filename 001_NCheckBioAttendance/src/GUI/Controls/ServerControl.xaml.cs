@@ -38,7 +38,7 @@ namespace NCheckBioAttendance.GUI.Controls
         #region Private Fields
 
         private static ServerStatusHostProxy _statusProxy = null;
-        private StatusEnum _serverStatus = StatusEnum.PendingAction;
+        private StatusEnum _serverStatus = StatusEnum.NotDefined;
         private BackgroundWorker _worker;
         private bool _canContniue = true;
         private UpgradingWindows _upgradingWindow;
@@ -255,7 +255,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -313,7 +313,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             // instead of stale values.
                             if (currentStatus != NCheckServiceStatus.Running)
                             {
-                                _serverStatus = StatusEnum.PendingAction;
+                                _serverStatus = StatusEnum.NotDefined;
                                 OriginalConfigInfo = null;
                                 ConfigInfo = null;
                                 LoadingConfig = true;
@@ -375,16 +375,16 @@ namespace NCheckBioAttendance.GUI.Controls
                             // leaves IsSeverInstalled alone, since UpdateServiceStatus is not
                             // called here.
                             CurrentServerServiceStatus = NCheckServiceStatus.NotInstalled;
-                            _serverStatus = StatusEnum.PendingAction;
+                            _serverStatus = StatusEnum.NotDefined;
                             Thread.Sleep(1000);
                         }
                     }
                 }
                 catch (Exception exception)
                 {
-                    NLogger.GetLogger(ModuleName.GUI).LogInfoMessage(
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                         "StatusTimer_Tick failed");
-                    NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 }
             }
         }
@@ -455,32 +455,32 @@ namespace NCheckBioAttendance.GUI.Controls
             var str = string.Empty;
             switch (_serverStatus)
             {
-                case StatusEnum.ObtainLicenseFailed:
+                case StatusEnum.LicenseNotObtained:
                     str = Strings.ObtainLicenseFailed;
                     hasAnError = true;
                     break;
 
-                case StatusEnum.ServerIpOrPortInvalid:
+                case StatusEnum.ServerInvalidPortOrHostName:
                     str = Strings.ServerIpOrPortInvalid;
                     hasAnError = true;
                     break;
 
-                case StatusEnum.ConfiguringNetworkFailed:
+                case StatusEnum.NetworkConfigurationFailed:
                     str = Strings.ConfiguringNetworkFailed;
                     hasAnError = true;
                     break;
 
                 // NetworkPreviouslyConfigured is shown with the same port-in-use text.
-                case StatusEnum.PortAlreadyInUse:
-                case StatusEnum.NetworkPreviouslyConfigured:
+                case StatusEnum.ServerPortAlreadyInUse:
+                case StatusEnum.NetworkConfigured:
                     str = Strings.PortAlreadyInUse;
                     hasAnError = true;
                     break;
 
                 // All three web-side failures share one message.
                 case StatusEnum.WebPortAlreadyInUse:
-                case StatusEnum.WebNetworkPreviouslyConfigured:
-                case StatusEnum.WebNetworkError:
+                case StatusEnum.WebAddressAlreadyInUse:
+                case StatusEnum.WebInvalidPortOrHostName:
                     str = Strings.WebPortAlreadyInUse;
                     hasAnError = true;
                     break;
@@ -495,52 +495,52 @@ namespace NCheckBioAttendance.GUI.Controls
                     hasAnError = true;
                     break;
 
-                case StatusEnum.LoadingServerConfigFailed:
+                case StatusEnum.ConfigurationNotLoaded:
                     str = Strings.LoadingServerConfigFailed;
                     hasAnError = true;
                     break;
 
-                case StatusEnum.DbConnectionFailed:
+                case StatusEnum.DbError:
                     str = Strings.ErrorConnectingDb;
                     hasDbError = true;
                     break;
 
-                case StatusEnum.DbNotConfigured:
+                case StatusEnum.NoDatabase:
                     str = Strings.ConfigureDb;
                     hasDbError = true;
                     break;
 
-                case StatusEnum.DbPasswordChangedFailed:
+                case StatusEnum.DbPasswordError:
                     str = Strings.DbPassChanged;
                     hasDbError = true;
                     break;
 
-                case StatusEnum.DbIncompatibleWithSoftware:
+                case StatusEnum.IncompatibleDb:
                     str = Strings.IncompatibleDb;
                     hasDbError = true;
                     break;
 
-                case StatusEnum.UpgradingDdToNcheck4_7:
-                case StatusEnum.ServerRestartRequired:
+                case StatusEnum.Upgrading:
+                case StatusEnum.UpgradeRequired:
                     ShowUpgradingWindows();
                     break;
 
-                case StatusEnum.StartSeverFailed:
+                case StatusEnum.SverviceStartUndefinedException:
                     str = Strings.ErrorContactSupport;
                     hasDbError = true;
                     break;
 
-                case StatusEnum.PendingAction:
+                case StatusEnum.NotDefined:
                     break;
 
-                case StatusEnum.Ok:
+                case StatusEnum.ServerUp:
                     break;
             }
 
             // The upgrade window stays up only while the server reports an upgrade or a pending
             // restart; every other status closes it.
-            if (_serverStatus != StatusEnum.ServerRestartRequired &&
-                _serverStatus != StatusEnum.UpgradingDdToNcheck4_7)
+            if (_serverStatus != StatusEnum.UpgradeRequired &&
+                _serverStatus != StatusEnum.Upgrading)
             {
                 CloseUpgradingWindows();
             }
@@ -618,9 +618,9 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage(
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                     "CloseUpgradingWindows failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -646,9 +646,9 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage(
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                     "ShowUpgradingWindows failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -670,9 +670,9 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage(
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                     "GetServiceErrors failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1046,13 +1046,13 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var echo = ExecutionUtil.ExecuteService(System.Windows.Forms.Application.StartupPath,
-                    ExecutionFlag.StartSever, true, true);
+                    ExecutionFlag.StartServer, true, true);
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage(
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                     "call to server start failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1061,13 +1061,13 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var echo = ExecutionUtil.ExecuteService(System.Windows.Forms.Application.StartupPath,
-                    ExecutionFlag.StopSever, false, true);
+                    ExecutionFlag.StopServer, false, true);
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage(
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                     "call to server stop failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1076,13 +1076,13 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var echo = ExecutionUtil.ExecuteService(System.Windows.Forms.Application.StartupPath,
-                    ExecutionFlag.RestartServer, false, true);
+                    ExecutionFlag.RestartService, false, true);
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage(
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(
                     "call to server restart failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1095,7 +1095,7 @@ namespace NCheckBioAttendance.GUI.Controls
             PopupRemoteClient.StaysOpen = true;
             var result = ExecutionUtil.ExecuteService(System.Windows.Forms.Application.StartupPath,
                 ExecutionFlag.ResetNetwork, true, true);
-            if (result == ExecutionResultFlag.Ok)
+            if (result == ExecutionResultFlag.Success)
             {
                 PopupRemoteClient.StaysOpen = false;
                 try
@@ -1112,7 +1112,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 catch (Exception exception)
                 {
-                    NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 }
             }
             else
@@ -1237,7 +1237,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1375,13 +1375,13 @@ namespace NCheckBioAttendance.GUI.Controls
                             // The password box is usually still empty here, so a protected file
                             // reports DbPasswordRequired rather than failing.
                             var dbSelect = _statusProxy.CanOpenDatabase(save.FileName, DatabasePasswordText.Password.Trim());
-                            if (dbSelect == DatabaseConnectionStatus.Ok ||
-                                dbSelect == DatabaseConnectionStatus.Version1Database ||
-                                dbSelect == DatabaseConnectionStatus.Version2Database ||
-                                dbSelect == DatabaseConnectionStatus.DbPasswordRequired)
+                            if (dbSelect == DatabaseConnectionStatus.CanConnect ||
+                                dbSelect == DatabaseConnectionStatus.UpgradeRequired ||
+                                dbSelect == DatabaseConnectionStatus.UpgradeRequired ||
+                                dbSelect == DatabaseConnectionStatus.InvalidDatabasePassword)
                             {
                                 ConfigInfo.DbLocation = save.FileName;
-                                if (dbSelect == DatabaseConnectionStatus.DbPasswordRequired)
+                                if (dbSelect == DatabaseConnectionStatus.InvalidDatabasePassword)
                                 {
                                     DatabasePasswordRequired = true;
                                     KeyboardNavigationEx.Focus(DatabasePasswordText);
@@ -1421,7 +1421,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1490,18 +1490,18 @@ namespace NCheckBioAttendance.GUI.Controls
                         {
                             var result = ExecutionUtil.ExecuteService(System.Windows.Forms.Application.StartupPath,
                                 ExecutionFlag.ResetNetwork, true, true);
-                            if (result == ExecutionResultFlag.Ok)
+                            if (result == ExecutionResultFlag.Success)
                             {
                                 if (_statusProxy == null)
                                     _statusProxy = new ServerStatusHostProxy("localhost", 80, ExecutionMode.Standalone);
                                 // The SQL Server path always creates first, then connects; a
                                 // failed create ends in the generic message.
                                 var createDb = _statusProxy.CreateNewDatabase(dbConnectString, string.Empty, "SQLSERVER");
-                                if (createDb == DatabaseConnectionStatus.Ok)
+                                if (createDb == DatabaseConnectionStatus.CanConnect)
                                 {
                                     var dbStatus = _statusProxy.ConnectDb(dbConnectString, string.Empty, false, string.Empty, "SQLSERVER");
 
-                                    if (dbStatus != DatabaseConnectionStatus.Ok)
+                                    if (dbStatus != DatabaseConnectionStatus.CanConnect)
                                     {
                                         DatabaseError = true;
                                         DatabaseErrorString = Strings.CantConnectError;
@@ -1534,7 +1534,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             // A failed service reset returns silently with no error shown.
                             return;
                         }
-                        NLogger.GetLogger(ModuleName.GUI).LogError("Trying to connect empty SqlServer connection string");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogError("Trying to connect empty SqlServer connection string");
                         return;
                     }
                 }
@@ -1543,7 +1543,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1555,16 +1555,16 @@ namespace NCheckBioAttendance.GUI.Controls
                 if (CheckDatbasePassword())
                 {
                     if (ExecutionUtil.ExecuteService(System.Windows.Forms.Application.StartupPath,
-                            ExecutionFlag.ResetNetwork, true, true) == ExecutionResultFlag.Ok)
+                            ExecutionFlag.ResetNetwork, true, true) == ExecutionResultFlag.Success)
                     {
                         if (_statusProxy == null)
                             _statusProxy = new ServerStatusHostProxy("localhost", 80, ExecutionMode.Standalone);
                         var createDb = _statusProxy.CreateNewDatabase(ConfigInfo.DbLocation, DatabasePasswordText.Password.Trim(), "SQLITE");
-                        if (createDb == DatabaseConnectionStatus.Ok)
+                        if (createDb == DatabaseConnectionStatus.CanConnect)
                         {
                             var dbStatus =
                                 _statusProxy.ConnectDb(ConfigInfo.DbLocation, DatabasePasswordText.Password.Trim(), false, string.Empty, "SQLITE");
-                            if (dbStatus != DatabaseConnectionStatus.Ok)
+                            if (dbStatus != DatabaseConnectionStatus.CanConnect)
                             {
                                 DatabaseError = true;
                                 DatabaseErrorString = Strings.CantConnectError;
@@ -1593,7 +1593,7 @@ namespace NCheckBioAttendance.GUI.Controls
             else
             {
                 if (ExecutionUtil.ExecuteService(System.Windows.Forms.Application.StartupPath,
-                        ExecutionFlag.ResetNetwork, true, true) == ExecutionResultFlag.Ok)
+                        ExecutionFlag.ResetNetwork, true, true) == ExecutionResultFlag.Success)
                 {
                     // An .mdb file is an older database: it is imported into a .db beside it and
                     // the error text stays shown until the import finishes.
@@ -1619,36 +1619,36 @@ namespace NCheckBioAttendance.GUI.Controls
                             DatabasePasswordText.Password.Trim(), true,
                             AdminPasswordText.Password.Trim(), "SQLITE");
 
-                        if (dbStatus != DatabaseConnectionStatus.Ok)
+                        if (dbStatus != DatabaseConnectionStatus.CanConnect)
                         {
                             DatabaseError = true;
 
-                            if (dbStatus == DatabaseConnectionStatus.IncorrectVersion)
+                            if (dbStatus == DatabaseConnectionStatus.IncompatibleDb)
                             {
                                 DatabaseErrorString = String.Format(Strings.SelectedVerionCantImport,
                                     (object) CoreVersion.GetVersion());
                             }
 
-                            else if (dbStatus == DatabaseConnectionStatus.WrongDbpassword)
+                            else if (dbStatus == DatabaseConnectionStatus.InvalidDatabasePassword)
                             {
                                 DatabaseErrorString = Strings.CantConnectDbPassWrong;
                                 KeyboardNavigationEx.Focus(DatabasePasswordText);
                                 DatabasePasswordText.SelectAll();
                             }
 
-                            else if (dbStatus == DatabaseConnectionStatus.AdminNotFound)
+                            else if (dbStatus == DatabaseConnectionStatus.UserNotFound)
                             {
                                 DatabaseErrorString = Strings.CantConnectAdminNotFound;
                             }
 
-                            else if (dbStatus == DatabaseConnectionStatus.AdminUsernameNotFoundForPassword)
+                            else if (dbStatus == DatabaseConnectionStatus.UserNotFound)
                             {
                                 DatabaseErrorString = Strings.CantConnectAdminDataWrong;
                                 KeyboardNavigationEx.Focus(AdminPasswordText);
                                 AdminPasswordText.SelectAll();
                             }
-                            else if (dbStatus == DatabaseConnectionStatus.DbArchitectureVersionMiss 
-                                     || dbStatus == DatabaseConnectionStatus.DbArchitectureVersionIlegal)
+                            else if (dbStatus == DatabaseConnectionStatus.IncompatibleDb 
+                                     || dbStatus == DatabaseConnectionStatus.IncompatibleDb)
                             {
                                 DatabaseErrorString = string.Format(Strings.ErrorConnectingDb, CoreVersion.GetVersion());
                             }
@@ -1696,7 +1696,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 ImportingData = false;
             }
         }
@@ -1719,18 +1719,18 @@ namespace NCheckBioAttendance.GUI.Controls
                     _statusProxy = new ServerStatusHostProxy("localhost", 80,
                         ExecutionMode.Standalone);
                 var createResult = _statusProxy.ConnectAccessdDb(args[0], args[1], args[2], args[3]);
-                if (createResult == DatabaseConnectionStatus.Ok)
+                if (createResult == DatabaseConnectionStatus.CanConnect)
                 {
                     importOldDbSuccess = true;
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.GUI).LogError("Creating new database to import mdb file failed");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Creating new database to import mdb file failed");
                 }
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -1831,7 +1831,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     {
                         var result =
                             ServiceManager.AdministratorService.GetUseEmptyAdminPassword(Properties.Settings.Default.CustomerId.ToString());
-                        if (result?.Code == ReturnCode.Success && result.ReturnValue)
+                        if (result?.Code == ReturnCode.Ok && result.ReturnValue)
                             SetEmptyAdminPassWarnning(true);
 
                         else
@@ -1851,7 +1851,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 // Any failure shows the warning, erring toward prompting for a password.
                 SetEmptyAdminPassWarnning(true);
             }
@@ -1880,7 +1880,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 // Retries with true; if setting the warning itself keeps failing this recursion
                 // does not end.
                 SetEmptyAdminPassWarnning(true);

@@ -62,7 +62,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     Properties.Settings.Default.GuiLanguage=LanguagesComboBox.SelectedValue.ToString();
                     Properties.Settings.Default.Save();
                     Properties.Settings.Default.Reload();
-                    NLogger.GetLogger(ModuleName.SettingsPanel).LogInfoMessage("Application language changed to "+LanguagesComboBox.SelectedValue );
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Application language changed to "+LanguagesComboBox.SelectedValue );
                     
                     MetroDialogSettings settings = new MetroDialogSettings()
                     {
@@ -82,13 +82,13 @@ namespace NCheckBioAttendance.GUI.Controls
                         System.Windows.Application.Current.Shutdown();
                         // Shutdown is requested asynchronously through the dispatcher, so this log
                         // line still runs before the process exits.
-                        NLogger.GetLogger(ModuleName.SettingsPanel).LogInfoMessage("Application restarted ");
+                        NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Application restarted ");
                     }
                 }
             }
             catch (Exception ee)
             {
-                NLogger.GetLogger(ModuleName.SettingsPanel).LogException(ee);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ee);
                 await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
             }
         }
@@ -102,7 +102,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var IdentificationDevicesAlwaysOn=new DbSetting
                 {
                     CustomerId=Properties.Settings.Default.CustomerId,
-                    SettingsKey=SettingsEnum.IdentificationDevicesAlwaysOn.ToString(),
+                    SettingsKey=SettingsEnum.DEVICESALWAYSON.ToString(),
                     SettingsValue=(DevicesAlwaysOnRadioButton.IsChecked==true).ToString(),
                     LastUpdatedDate=DateTime.Now
                 };
@@ -114,7 +114,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     var IdentificationSignalTimeOut=new DbSetting
                     {
                         CustomerId=Properties.Settings.Default.CustomerId,
-                        SettingsKey=SettingsEnum.IdentificationSignalTimeOut.ToString(),
+                        SettingsKey=SettingsEnum.DEVICESSUTDOWNTIME.ToString(),
                         SettingsValue=TimeOutNumericControl.Value.ToString(),
                         LastUpdatedDate=DateTime.Now
                     };
@@ -122,7 +122,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     var IdentificationDevicesOnByPeriod=new DbSetting
                     {
                         CustomerId=Properties.Settings.Default.CustomerId,
-                        SettingsKey=SettingsEnum.IdentificationDevicesOnByPeriod.ToString(),
+                        SettingsKey=SettingsEnum.DEVICESONFORPERIOD.ToString(),
                         SettingsValue=(DeivesOnPeriodCheckBox.IsChecked==true).ToString(),
                         LastUpdatedDate=DateTime.Now
                     };
@@ -135,7 +135,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         var IdentificationDevicesOnPeriodFrom=new DbSetting
                         {
                             CustomerId=Properties.Settings.Default.CustomerId,
-                            SettingsKey=SettingsEnum.IdentificationDevicesOnPeriodFrom.ToString(),
+                            SettingsKey=SettingsEnum.DEVICESONFROMPERIOD.ToString(),
                             SettingsValue=DevicesOnFromTimeCtrl.Value.ToString(),
                             LastUpdatedDate=DateTime.Now
                         };
@@ -143,7 +143,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         var IdentificationDevicesOnPeriodTo=new DbSetting
                         {
                             CustomerId=Properties.Settings.Default.CustomerId,
-                            SettingsKey=SettingsEnum.IdentificationDevicesOnPeriodTo.ToString(),
+                            SettingsKey=SettingsEnum.DEVICESONTOPERIOD.ToString(),
                             SettingsValue=DevicesOnToTimeCtrl.Value.ToString(),
                             LastUpdatedDate=DateTime.Now
                         };
@@ -153,7 +153,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var ClientAutoConnection=new DbSetting
                     {
                         CustomerId=Properties.Settings.Default.CustomerId,
-                        SettingsKey=SettingsEnum.DeviceAutoConnect.ToString(),
+                        SettingsKey=SettingsEnum.DEVICEAUTOCONNECT.ToString(),
                         SettingsValue=(AutoConnectClientCheckBox.IsChecked==true).ToString(),
                         LastUpdatedDate=DateTime.Now
                     };
@@ -173,14 +173,14 @@ namespace NCheckBioAttendance.GUI.Controls
                 var FingerAutoConnect=new DbSetting
                 {
                     CustomerId=Properties.Settings.Default.CustomerId,
-                    SettingsKey=String.Format("DEVICEAUTOCONNECT{0}",IdentificationType.Finger.ToString()),
+                    SettingsKey=String.Format("DEVICEAUTOCONNECT{0}",IdentificationType.Fp.ToString()),
                     SettingsValue=(EnableFingerCheckBox.IsChecked??false).ToString(),
                     LastUpdatedDate=DateTime.Now
                 };
                 settings.Add(FingerAutoConnect);
                 var SiteNews=new DbSetting
                 { CustomerId =Properties.Settings.Default.CustomerId,
-                    SettingsKey=SettingsEnum.DeviceNewsEnable.ToString(),
+                    SettingsKey=SettingsEnum.SHOWDEVICENEWS.ToString(),
                     LastUpdatedDate=DateTime.Now
                 };
                 // DeviceNewsEnable is always sent, but the URL is sent only when news is enabled,
@@ -192,7 +192,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     var SiteNewsUrlSetting=new DbSetting
                     {
                         CustomerId=Properties.Settings.Default.CustomerId,
-                        SettingsKey=SettingsEnum.DeviceNewsUrl.ToString(),
+                        SettingsKey=SettingsEnum.DEVICENEWS.ToString(),
                         SettingsValue=DeviceNewsTextBox.Text,
                         LastUpdatedDate=DateTime.Now
                     };
@@ -205,58 +205,58 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                // AllowFirstIn takes precedence over AllowLastIn; with neither checked, "None" is
                // stored for ChoiceFirstIn.
-               InOutActionEnum inOutAction=InOutActionEnum.None;
+               InOutActionEnum inOutAction=InOutActionEnum.AllowMultiple;
                 String allowFirstIn=inOutAction.ToString();
                 if (AllowFirstIn.IsChecked==true)
                 {
-                    inOutAction=InOutActionEnum.IN;
+                    inOutAction=InOutActionEnum.AllowfirstIn;
                     allowFirstIn=inOutAction.ToString();
                 }
                 else if (AllowLastIn.IsChecked==true)
                 {
-                    inOutAction= InOutActionEnum.OUT;
+                    inOutAction= InOutActionEnum.AllowLastIn;
                     allowFirstIn=inOutAction.ToString();
                 }
                 var AllowFistIn=new DbSetting()
                 {
                     CustomerId=Properties.Settings.Default.CustomerId,
-                    SettingsKey=SettingsEnum.ChoiceFirstIn.ToString(),
+                    SettingsKey=SettingsEnum.CHECKINONLYACTION.ToString(),
                     SettingsValue=allowFirstIn.ToString(),
                     LastUpdatedDate=DateTime.Now
                 };
                 settings.Add(AllowFistIn);
                 // The same local is reused for the out choice, so it is reset to None first;
                 // without the reset, an IN or OUT from the block above would carry over.
-                inOutAction=InOutActionEnum.None;
+                inOutAction=InOutActionEnum.AllowMultiple;
                 String allowFirstOut=inOutAction.ToString();
                 if (AllowFirstOut.IsChecked==true)
                 {
-                    inOutAction=InOutActionEnum.FirstOut;
+                    inOutAction=InOutActionEnum.AllowfirstOut;
                     allowFirstOut=inOutAction.ToString();
                 }
                 else if (AllowLastOut.IsChecked==true)
                 {
-                    inOutAction=InOutActionEnum.LastOut;
+                    inOutAction=InOutActionEnum.AllowLastOut;
                     allowFirstOut=inOutAction.ToString();
                 }
                 var AllowFistOut=new DbSetting()
                 {
                     CustomerId=Properties.Settings.Default.CustomerId,
-                    SettingsKey=SettingsEnum.ChoiceFirstOut.ToString(),
+                    SettingsKey=SettingsEnum.CHECKOUTONLYACTION.ToString(),
                     SettingsValue=allowFirstOut.ToString(),
                     LastUpdatedDate=DateTime.Now
                 };
                 settings.Add(AllowFistOut);
                 // Any state other than StrictShiftRadioButton checked is saved as ByTime.
-                var ShiftSelctionType=ShiftSelectionEnum.ByTime.ToString();
+                var ShiftSelctionType=ShiftSelectionEnum.Current.ToString();
                     if(StrictShiftRadioButton.IsChecked==true)
                 {
-                    ShiftSelctionType=ShiftSelectionEnum.StrictShift.ToString();
+                    ShiftSelctionType=ShiftSelectionEnum.Strict.ToString();
                 }
                 var ShiftSelctionSettingType=new DbSetting()
                 {
                     CustomerId=Properties.Settings.Default.CustomerId,
-                    SettingsKey=SettingsEnum.ShiftSelctionType.ToString(),
+                    SettingsKey=SettingsEnum.SHIFTSELECTION.ToString(),
                     SettingsValue=ShiftSelctionType.ToString(),
                     LastUpdatedDate=DateTime.Now
                 };
@@ -267,7 +267,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     // The call runs on the UI thread and blocks it until the service replies; a
                     // fault thrown by the call is logged below without any message to the user.
-                    if ( ServiceManager.AdministratorService.SetSettings(settings).Code == ReturnCode.Success)
+                    if ( ServiceManager.AdministratorService.SetSettings(settings).Code == ReturnCode.Ok)
                     {
                         await ShowMessageBox(Resources.NCheckBioAttendance, Resources.SuccessfullySaved);
                     }
@@ -283,7 +283,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ee)
             {
-                NLogger.GetLogger(ModuleName.SettingsPanel).LogException(ee);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ee);
             }
 
 
@@ -305,7 +305,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ee)
             {
-                NLogger.GetLogger(ModuleName.SettingsPanel).LogException(ee);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ee);
             }
         }
         private async void CloseUsbDetectorDialog(object sender, EventArgs e)
@@ -318,7 +318,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ee)
             {
-                NLogger.GetLogger(ModuleName.SettingsPanel).LogException(ee);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ee);
             }
         }
 
@@ -413,7 +413,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ee)
             {
-                NLogger.GetLogger(ModuleName.SettingsPanel).LogException(ee);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ee);
             }
         }
 

@@ -55,15 +55,15 @@ namespace NCheckBioAttendance.GUI.Controls
               // ShiftEndTime is the fallback when no setting row exists or the stored text does
               // not parse. Enum.TryParse writes the default enum value on failure, not this
               // initial value.
-              MissingWorkedEndTimeCalculationMehtod missingWorkedEndTimeCalculationMehtod = MissingWorkedEndTimeCalculationMehtod.ShiftEndTime;
+              MissingWorkedEndTimeCalculationMehtod missingWorkedEndTimeCalculationMehtod = MissingWorkedEndTimeCalculationMehtod.UseShiftEnd;
 
               // "-1" and the empty string are passed as the other two keys of the lookup. The
               // setting is read under the AutoCheckOutMissedUsers key, not under a name tied to
               // the calculation method.
-              var returnValue = ServiceManager.AdministratorService.GetSettingByKeys(Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty, SettingsEnum.AutoCheckOutMissedUsers.ToString());
+              var returnValue = ServiceManager.AdministratorService.GetSettingByKeys(Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty, SettingsEnum.AUTOCHECKOUTUSERS.ToString());
               // An empty or failed result leaves the ShiftEndTime default in place. Only the first
               // row is used when several come back.
-              if (returnValue.Code == ReturnCode.Success && returnValue.ReturnValue != null && returnValue.ReturnValue.Count > 0)
+              if (returnValue.Code == ReturnCode.Ok && returnValue.ReturnValue != null && returnValue.ReturnValue.Count > 0)
               {
                   Enum.TryParse(returnValue.ReturnValue[0].SettingsValue, out missingWorkedEndTimeCalculationMehtod);
               }
@@ -89,7 +89,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -139,7 +139,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -335,7 +335,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -366,7 +366,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -390,7 +390,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -407,14 +407,14 @@ namespace NCheckBioAttendance.GUI.Controls
                 var emptyAdminPasswordRv = ServiceManager.AdministratorService.GetUseEmptyAdminPassword(Properties.Settings.Default.CustomerId.ToString());
                 // A null result, a failed call, or a false value all mean the admin password is
                 // not empty.
-                useEmptyAdminPass = emptyAdminPasswordRv != null && emptyAdminPasswordRv.Code == ReturnCode.Success && emptyAdminPasswordRv.ReturnValue;
+                useEmptyAdminPass = emptyAdminPasswordRv != null && emptyAdminPasswordRv.Code == ReturnCode.Ok && emptyAdminPasswordRv.ReturnValue;
                 checkEmptyPass.IsChecked = useEmptyAdminPass;
 
                 NCheckServiceReturnValueBool useEmptyWebAdminPasswordRv = ServiceManager.AdministratorService.GetUseSeperatePasswordForWebUi(Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                if (useEmptyWebAdminPasswordRv.Code == ReturnCode.Success)
+                if (useEmptyWebAdminPasswordRv.Code == ReturnCode.Ok)
                 {
                     var hasSeperatePass = ServiceManager.AdministratorService.GetHasSeperatePasswordForWebUi(Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                    if (hasSeperatePass.Code == ReturnCode.Success)
+                    if (hasSeperatePass.Code == ReturnCode.Ok)
                     {
                         hasExistingWebPass = hasSeperatePass.ReturnValue;
                     }
@@ -458,7 +458,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -509,13 +509,13 @@ namespace NCheckBioAttendance.GUI.Controls
                     (int)DeviceStatus.Active, (int)DeviceDefaultFunctionType.AttendanceCapture,
                     string.Empty, string.Empty, 0, 0, null);
                 // On an empty or failed result, any earlier ItemsSource is kept.
-                if (rv.Code == ReturnCode.Success && rv.ReturnValue != null && rv.ReturnValue.Count > 0)
+                if (rv.Code == ReturnCode.Ok && rv.ReturnValue != null && rv.ReturnValue.Count > 0)
                 {
                     DevicesListView.ItemsSource = rv.ReturnValue;
                 }
 
                 DeviceTimeoutValue = (await ServiceManager.AdministratorService.GetSettingValue(
-                    SettingsEnum.DeviceTimeout.ToString(),
+                    SettingsEnum.IDLETIMEOUT.ToString(),
                     Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture),
                     Constants.DefaultSettingsId,
                     string.Empty)).ReturnValue.ToUInt32();
@@ -544,7 +544,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

@@ -75,7 +75,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
 
 
@@ -197,7 +197,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 

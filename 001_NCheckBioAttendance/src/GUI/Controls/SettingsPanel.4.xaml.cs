@@ -45,17 +45,17 @@ namespace NCheckBioAttendance.GUI.Controls
                 // Shift end time is the default; it is replaced only when the ignore option is
                 // explicitly checked, so a null IsChecked also falls back to it.
                 MissingWorkedEndTimeCalculationMehtod workedCalculationMehtod =
-                    MissingWorkedEndTimeCalculationMehtod.UseShiftEndTime;
+                    MissingWorkedEndTimeCalculationMehtod.UseShiftEnd;
 
                 if ( rdbIgnoreNotCheckedOut.IsChecked != null && rdbIgnoreNotCheckedOut.IsChecked.Value )
                 {
-                    workedCalculationMehtod = MissingWorkedEndTimeCalculationMehtod.IgnoreNotCheckedOut;
+                    workedCalculationMehtod = MissingWorkedEndTimeCalculationMehtod.Ignore;
                 }
 
                 var setting = new DbSetting
                 {
                     CustomerId = Properties.Settings.Default.CustomerId,
-                    SettingsKey = SettingsEnum.MissingWorkedEndTimeCalculationMehtod.ToString( ),
+                    SettingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString( ),
                     SettingsValue = workedCalculationMehtod.ToString( ),
                     LastUpdatedDate = DateTime.Now
                 };
@@ -69,7 +69,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     var setting1 = new DbSetting
                     {
                         CustomerId = NCheckBioAttendance.Properties.Settings.Default.CustomerId,
-                        SettingsKey = SettingsEnum.MonthStart.ToString( ),
+                        SettingsKey = SettingsEnum.STARTDAYOFMONTH.ToString( ),
                         SettingsValue = selectedMonth.Value.ToString( ),
                         LastUpdatedDate = DateTime.Now
                     };
@@ -84,7 +84,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     var setting2 = new DbSetting
                     {
                         CustomerId = NCheckBioAttendance.Properties.Settings.Default.CustomerId,
-                        SettingsKey = SettingsEnum.WeekStart.ToString( ),
+                        SettingsKey = SettingsEnum.STARTDAYOFWEEK.ToString( ),
                         SettingsValue = selectedWeek.Key.ToString( ),
                         LastUpdatedDate = DateTime.Now
                     };
@@ -97,7 +97,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     var setting4 = new DbSetting
                     {
                         CustomerId = NCheckBioAttendance.Properties.Settings.Default.CustomerId,
-                        SettingsKey = SettingsEnum.TaskTime.ToString( ),
+                        SettingsKey = SettingsEnum.STARTTIMEOFDAY.ToString( ),
                         SettingsValue = value.ToString( CultureInfo.InvariantCulture ),
                         LastUpdatedDate = DateTime.Now
                     };
@@ -124,7 +124,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch ( Exception e )
             {
-                NLogger.GetLogger( ModuleName.GuiLogger ).LogException( e );
+                NLogger.GetLogger( ModuleName.ControlPanel ).LogException( e );
             }
         }
     }

@@ -35,7 +35,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             EmailFromText.Text.Trim(), AdminEmailText.Text.Trim(), EnableSslMail);
                     // A success code alone is not enough, because the service must also return
                     // true for the mail to count as sent.
-                    if (returnValue.Code == ReturnCode.SuccessfulOperation && returnValue.ReturnValue)
+                    if (returnValue.Code == ReturnCode.Ok && returnValue.ReturnValue)
                         await ShowMessageBox(Properties.Resources.NCheckBioAttendance,
                             Properties.Resources.TestEmailSentSuccessfully);
                     else
@@ -44,7 +44,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
             }
             catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.Web).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Properties.Resources.Error, Properties.Resources.ErrorOccurred);
             }
 
@@ -61,7 +61,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 NCheckServiceReturnValue<EmailNotification> result = ServiceManager.AdministratorService.GetEmailConfigurations(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
                 // A failed call or a null configuration leaves the fields unchanged. The routine
                 // job lookup below still runs.
-                if (result.Code == ReturnCode.SuccessfulOperation) {
+                if (result.Code == ReturnCode.Ok) {
                     if (result.ReturnValue != null) {
                         ServerAddress = result.ReturnValue.SmtpServerAddress;
                         ServerLoginName = result.ReturnValue.SmtpServerLoginName;
@@ -89,7 +89,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                 }
 
-                NCheckServiceReturnValue<IList<RoutineJob>> routineJobsResult = ServiceManager.AdministratorService.GetRoutineJobsByWork(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), RoutineWork.SendEmail.ToString());
+                NCheckServiceReturnValue<IList<RoutineJob>> routineJobsResult = ServiceManager.AdministratorService.GetRoutineJobsByWork(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), RoutineWork.NotificationEmail.ToString());
                 // A null result or null job list leaves the checkbox and the panel exactly as they
                 // were.
                 if (routineJobsResult != null && routineJobsResult.ReturnValue != null) {
@@ -112,7 +112,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
             }
             catch (Exception e) {
-                NLogger.GetLogger(ModuleName.Web).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                 await ShowMessageBox(Properties.Resources.Error, Properties.Resources.ErrorOccurred);
             }
         }
@@ -142,7 +142,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     // the other call works.
                     if ((ServiceManager.AdministratorService.SetEmailConfigurations(
                          Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture),
-                         notification).Code == ReturnCode.SuccessfulOperation))
+                         notification).Code == ReturnCode.Ok))
                         isSuccess = true;
                     // The daily job is only sent when the box is checked. Saving the mail
                     // configuration alone still counts as success, so the message box can report
@@ -151,8 +151,8 @@ namespace NCheckBioAttendance.GUI.Controls
                         // _routineJobId comes from the first job that GetServerEmailSettings
                         // found. If the time picker is empty, the job time falls back to the
                         // current moment, so the mail goes out daily at the time of saving.
-                        RoutineJob routineJob = new RoutineJob { Work = RoutineWork.SendEmail, Occurrence = RoutineOccurrence.Everyday, CustomTime = this.EmailNoficationTimeControl.Value ?? DateTime.Now, CustomerId = Settings.Default.CustomerId, RoutineJobId = _routineJobId };
-                        if (ServiceManager.AdministratorService.PutRoutineJob(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), routineJob).Code == ReturnCode.SuccessfulOperation)
+                        RoutineJob routineJob = new RoutineJob { Work = RoutineWork.NotificationEmail, Occurrence = RoutineOccurrence.CustomeDaily, CustomTime = this.EmailNoficationTimeControl.Value ?? DateTime.Now, CustomerId = Settings.Default.CustomerId, RoutineJobId = _routineJobId };
+                        if (ServiceManager.AdministratorService.PutRoutineJob(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), routineJob).Code == ReturnCode.Ok)
                             isSuccess = true;
                     }
                     if (isSuccess) {
@@ -169,11 +169,11 @@ namespace NCheckBioAttendance.GUI.Controls
                 // The job to delete is looked up again from the service rather than taken from
                 // _routineJobId. Only the first SendEmail job is removed, and an empty list
                 // deletes nothing and shows no message.
-                NCheckServiceReturnValue<IList<RoutineJob>> routineJobsResult = ServiceManager.AdministratorService.GetRoutineJobsByWork(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), RoutineWork.SendEmail.ToString());
+                NCheckServiceReturnValue<IList<RoutineJob>> routineJobsResult = ServiceManager.AdministratorService.GetRoutineJobsByWork(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), RoutineWork.NotificationEmail.ToString());
                 if (routineJobsResult != null && routineJobsResult.ReturnValue != null) {
                     IList<RoutineJob> routineJobList = routineJobsResult.ReturnValue;
                     if (routineJobList != null && routineJobList.Count > 0 && routineJobList[0] != null)
-                        if (ServiceManager.AdministratorService.DeleteRoutineJob(routineJobList[0].RoutineJobId.ToString(CultureInfo.InvariantCulture)).Code == ReturnCode.SuccessfulOperation)
+                        if (ServiceManager.AdministratorService.DeleteRoutineJob(routineJobList[0].RoutineJobId.ToString(CultureInfo.InvariantCulture)).Code == ReturnCode.Ok)
                             NotificationValueChanged = false;
                         else
                             await ShowMessageBox(Properties.Resources.Error,
@@ -195,14 +195,14 @@ namespace NCheckBioAttendance.GUI.Controls
                 List<DbSetting> settings = new List<DbSetting>();
                 DbSetting settingInterval = new DbSetting {
                     CustomerId = Settings.Default.CustomerId,
-                    SettingsKey = SettingsEnum.SynchronizationInterval.ToString(),
+                    SettingsKey = SettingsEnum.INOUTINTERVAL.ToString(),
                     SettingsValue = this.IntervalUpDown.Value.ToString(),
                     LastUpdatedDate = DateTime.Now
                 };
                 settings.Add(settingInterval);
                 DbSetting settingAutoCheckout = new DbSetting {
                     CustomerId = Settings.Default.CustomerId,
-                    SettingsKey = SettingsEnum.AutomaticCheckoutUsers.ToString()
+                    SettingsKey = SettingsEnum.AUTOCHECKOUTUSERS.ToString()
 
                 };
 
@@ -212,7 +212,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 settings.Add(settingAutoCheckout);
                 DbSetting settingCalculateWorkedHours = new DbSetting {
                     CustomerId = Settings.Default.CustomerId,
-                    SettingsKey = SettingsEnum.CalculateWorkedHours.ToString()
+                    SettingsKey = SettingsEnum.CALCULATEWORKEDHOURS.ToString()
 
                 };
 
@@ -223,7 +223,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // Error-sample retention, profile image size and log-image settings are only sent
                 // after the three DbSetting values are stored successfully.
                 if (ServiceManager.AdministratorService.SetSettings(settings).Code ==
-                    ReturnCode.SuccessfulOperation) {
+                    ReturnCode.Ok) {
                     ErrorModalitiesDetails details = new ErrorModalitiesDetails();
                     // An empty retention field is saved as 1 day. An empty count leaves MaxCount
                     // at the default of ErrorModalitiesDetails.
@@ -248,7 +248,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     bool saveLogImages = this.KeepLogImagesCheckBox.IsChecked != null && this.KeepLogImagesCheckBox.IsChecked.Value;
                     NCheckServiceReturnValue returnValue =
                         ServiceManager.AdministratorService.SetSaveEventLogImages(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), saveLogImages);
-                    if (returnValue.Code == ReturnCode.SuccessfulOperation) {
+                    if (returnValue.Code == ReturnCode.Ok) {
                         if (saveLogImages) {
                             // When log images are kept and no timeout is entered, 1 is sent. When
                             // images are off, no timeout is sent at all.
@@ -259,7 +259,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             ServiceManager.AdministratorService.SetEventLogImagesTimeout(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), time);
                         }
                     }
-                    if (returnValue.Code == ReturnCode.SuccessfulOperation) {
+                    if (returnValue.Code == ReturnCode.Ok) {
                         MiscValueChanged = false;
                         await ShowMessageBox(Properties.Resources.NCheckBioAttendance,
                             Properties.Resources.SuccessfullySaved);
@@ -275,7 +275,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exception) {
                 // Exceptions here are only logged, with no message box, unlike the other handlers.
-                NLogger.GetLogger(ModuleName.Web).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
     }

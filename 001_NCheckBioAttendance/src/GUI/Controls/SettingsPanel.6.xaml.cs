@@ -33,7 +33,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
 
                 var response = ServiceManager.AdministratorService.GetErrorModaltiyDetails(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                if (response.Code == ReturnCode.Success)
+                if (response.Code == ReturnCode.Ok)
                 {
                     SaveErrorModalitesCheckBox.IsChecked = response.ReturnValue.SaveErrorModalities;
 
@@ -59,8 +59,8 @@ namespace NCheckBioAttendance.GUI.Controls
                 // lookups, and the setting name comes from the enum member's name.
                 var autoCHeckoutValue = ServiceManager.AdministratorService.
                     GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
-                    string.Empty, SettingsEnum.AutoCheckOutUsers.ToString());
-                if (autoCHeckoutValue.Code == ReturnCode.Success && autoCHeckoutValue.ReturnValue != null && autoCHeckoutValue.ReturnValue.Count > 0)
+                    string.Empty, SettingsEnum.AUTOCHECKOUTUSERS.ToString());
+                if (autoCHeckoutValue.Code == ReturnCode.Ok && autoCHeckoutValue.ReturnValue != null && autoCHeckoutValue.ReturnValue.Count > 0)
                 {
                     if (bool.TryParse(autoCHeckoutValue.ReturnValue[0].SettingsValue, out bool value))
                     {
@@ -74,8 +74,8 @@ namespace NCheckBioAttendance.GUI.Controls
                     AutoCheckOutUsersCheckBox.IsChecked = true;
                 }
                 var calculateWorkedHoursValue = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
-                  string.Empty, SettingsEnum.CalculateWorkedHours.ToString());
-                if (calculateWorkedHoursValue.Code == ReturnCode.Success && calculateWorkedHoursValue.ReturnValue != null && calculateWorkedHoursValue.ReturnValue.Count > 0)
+                  string.Empty, SettingsEnum.CALCULATEWORKEDHOURS.ToString());
+                if (calculateWorkedHoursValue.Code == ReturnCode.Ok && calculateWorkedHoursValue.ReturnValue != null && calculateWorkedHoursValue.ReturnValue.Count > 0)
                 {
                     if (bool.TryParse(calculateWorkedHoursValue.ReturnValue[0].SettingsValue, out bool value))
                     {
@@ -99,7 +99,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 CalculateWorkedHoursCheckBox.Click += CalculateWorkedHoursCheckBox_Click;
 
                 var val = ServiceManager.AdministratorService.GetSaveEventLogImages(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                if (val.Code == ReturnCode.Success)
+                if (val.Code == ReturnCode.Ok)
                 {
                     KeepLogImagesCheckBox.IsChecked = val.ReturnValue;
                     // The retention time control can be edited only while log images are kept.
@@ -111,12 +111,12 @@ namespace NCheckBioAttendance.GUI.Controls
                 KeepLogImagesCheckBox.Click += KeepLogImagesCheckBox_OnChecked;
 
                 var timeValue = ServiceManager.AdministratorService.GetEventLogImagesTimeout(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                if (timeValue.Code == ReturnCode.Success)
+                if (timeValue.Code == ReturnCode.Ok)
                 {
                     LogImagesTimeControl.Value = timeValue.ReturnValue;
                 }
                 var psValue = ServiceManager.AdministratorService.GetProfileImageSize(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                if (psValue.Code == ReturnCode.Success)
+                if (psValue.Code == ReturnCode.Ok)
                 {
                     // The stored value is used directly as a list position. It therefore has to
                     // match the order of the combo box items.
@@ -129,7 +129,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
 
                 var intervalValue = ServiceManager.AdministratorService.GetPermittedMinTimeDistanceForInOut(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                if (intervalValue.Code == ReturnCode.Success)
+                if (intervalValue.Code == ReturnCode.Ok)
                 {
                     IntervalUpDown.Value = intervalValue.ReturnValue;
                 }
@@ -145,7 +145,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Settings).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
             }
         }
@@ -155,8 +155,8 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var settingValue = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
-                      string.Empty, SettingsEnum.FaceConfidence.ToString());
-                if (settingValue.Code == ReturnCode.Success && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
+                      string.Empty, SettingsEnum.FACECONFIDENCE.ToString());
+                if (settingValue.Code == ReturnCode.Ok && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
                 {
                     // int.Parse throws on a non-numeric stored value, which ends up in the catch
                     // below. A number outside 40, 50 and 60 leaves no radio button checked.
@@ -185,7 +185,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Settings).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
             }
         }
@@ -196,8 +196,8 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var settingValue = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
-              string.Empty, SettingsEnum.FingerQuality.ToString());
-                if (settingValue.Code == ReturnCode.Success && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
+              string.Empty, SettingsEnum.FINGERTHRESHOULD.ToString());
+                if (settingValue.Code == ReturnCode.Ok && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
                 {
                     // Fingerprint quality has four levels: 30, 40, 50 and 60. Any other number
                     // selects nothing, and non-numeric text throws.
@@ -226,7 +226,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Settings).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
             }
         }
@@ -240,8 +240,8 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var settingValue = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
-         string.Empty, SettingsEnum.FingerPositions.ToString());
-                if (settingValue.Code == ReturnCode.Success && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
+         string.Empty, SettingsEnum.FINGERTHRESHOULD.ToString());
+                if (settingValue.Code == ReturnCode.Ok && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
                 {
                     // A stored number other than 50, 70 or 80 leaves all three buttons unchecked.
                     switch (int.Parse(settingValue.ReturnValue[0].SettingsValue))
@@ -266,7 +266,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Settings).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
             }
         }
@@ -276,8 +276,8 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var settingValue = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
-                                    string.Empty, SettingsEnum.Iris.ToString());
-                if (settingValue.Code == ReturnCode.Success && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
+                                    string.Empty, SettingsEnum.IRISTHRESHOULD.ToString());
+                if (settingValue.Code == ReturnCode.Ok && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
                 {
                     // The levels match the finger position thresholds. A missing setting selects
                     // the default button, and an unknown number selects none.
@@ -303,7 +303,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Settings).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
             }
         }
@@ -323,7 +323,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Settings).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
             }
         }
@@ -344,7 +344,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Settings).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
             }
         }

@@ -44,7 +44,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			catch (Exception ex)
 			{
 				hasError = true;
-				NLogger.GetLogger(ModuleName.BioAttendance).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 			if (hasError)
 			{
@@ -60,8 +60,8 @@ namespace NCheckBioAttendance.GUI.Controls
 				string customerId = Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture);
 				// The "-1" and empty arguments are passed the same way in every settings lookup on
 				// this page; only the key changes.
-				NCheckServiceReturnValue<IList<DbSetting>> result = service.GetSettingByKeys(customerId, "-1", string.Empty, SettingsEnum.FaceTemplateSize.ToString());
-				if (result.Code == ReturnCode.Success && result.ReturnValue != null && result.ReturnValue.Count > 0)
+				NCheckServiceReturnValue<IList<DbSetting>> result = service.GetSettingByKeys(customerId, "-1", string.Empty, SettingsEnum.FACETEMPLATESIZE.ToString());
+				if (result.Code == ReturnCode.Ok && result.ReturnValue != null && result.ReturnValue.Count > 0)
 				{
 					NTemplateSize templateSize = NTemplateSize.Medium;
 					// Any stored value other than "Large", in any letter case, is treated as
@@ -90,7 +90,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				// On failure Medium is checked as well, so one size option is always selected.
 				MediumFaceTemplateSizeRadioButton.IsChecked = true;
 				hasError = true;
-				NLogger.GetLogger(ModuleName.BioAttendance).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 			if (hasError)
 			{
@@ -105,7 +105,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.LivenessMode.ToString(),
+					SettingsKey = SettingsEnum.LIVENESSMODE.ToString(),
 					SettingsValue = ComboBoxLivenessMode.SelectedIndex.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
@@ -115,7 +115,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.LivenessThreshold.ToString(),
+					SettingsKey = SettingsEnum.LIVENESSTHRESHOULD.ToString(),
 					SettingsValue = livenessThreshold.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
@@ -129,7 +129,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.FaceTemplateSize.ToString(),
+					SettingsKey = SettingsEnum.FACETEMPLATESIZE.ToString(),
 					SettingsValue = templateSize.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
@@ -154,7 +154,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.MatchingThreshold.ToString(),
+					SettingsKey = SettingsEnum.FAR.ToString(),
 					SettingsValue = recognitionFar.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
@@ -180,7 +180,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.EnrollmentThreshold.ToString(),
+					SettingsKey = SettingsEnum.ENROLLMENTFAR.ToString(),
 					SettingsValue = enrollmentFar.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
@@ -201,7 +201,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.FaceQualityThreshold.ToString(),
+					SettingsKey = SettingsEnum.FACETHRESHOULD.ToString(),
 					SettingsValue = faceQuality.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
@@ -219,7 +219,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.FaceConfidenceThreshold.ToString(),
+					SettingsKey = SettingsEnum.FACECONFIDENCE.ToString(),
 					SettingsValue = faceConfidence.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
@@ -235,7 +235,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.FingerprintQualityThreshold.ToString(),
+					SettingsKey = SettingsEnum.FINGERTHRESHOULD.ToString(),
 					SettingsValue = fingerQuality.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
@@ -251,13 +251,13 @@ namespace NCheckBioAttendance.GUI.Controls
 				settings.Add(new DbSetting
 				{
 					CustomerId = Settings.Default.CustomerId,
-					SettingsKey = SettingsEnum.IrisQualityThreshold.ToString(),
+					SettingsKey = SettingsEnum.IRISTHRESHOULD.ToString(),
 					SettingsValue = irisQuality.ToString(),
 					LastUpdatedDate = DateTime.Now
 				});
 				// All settings are sent in one call; a failure shows a single error dialog for the
 				// whole list.
-				if (ServiceManager.AdministratorService.SetSettings(settings).Code == ReturnCode.Success)
+				if (ServiceManager.AdministratorService.SetSettings(settings).Code == ReturnCode.Ok)
 				{
 					AdvacnedValueChanged = false;
 					await ShowMessageBox(UtilityResources.NCheckBioAttendance, UtilityResources.SuccessfullySaved);
@@ -271,7 +271,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.BioAttendance).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 		}
 		private async void LoadFarSetting()
@@ -281,9 +281,9 @@ namespace NCheckBioAttendance.GUI.Controls
 			{
 				IAdministratorService service = ServiceManager.AdministratorService;
 				string customerId = Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture);
-				NCheckServiceReturnValue<IList<DbSetting>> result = service.GetSettingByKeys(customerId, "-1", string.Empty, SettingsEnum.MatchingThreshold.ToString());
+				NCheckServiceReturnValue<IList<DbSetting>> result = service.GetSettingByKeys(customerId, "-1", string.Empty, SettingsEnum.FAR.ToString());
 				int far = 48;
-				if (result.Code == ReturnCode.Success && result.ReturnValue != null && result.ReturnValue.Count > 0)
+				if (result.Code == ReturnCode.Ok && result.ReturnValue != null && result.ReturnValue.Count > 0)
 				{
 					// A stored value that is not an integer throws here; the catch then shows the
 					// error dialog and no radio button is checked.
@@ -312,7 +312,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			catch (Exception ex)
 			{
 				hasError = true;
-				NLogger.GetLogger(ModuleName.BioAttendance).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 			if (hasError)
 			{
@@ -327,8 +327,8 @@ namespace NCheckBioAttendance.GUI.Controls
 			{
 				IAdministratorService service = ServiceManager.AdministratorService;
 				string customerId = Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture);
-				NCheckServiceReturnValue<IList<DbSetting>> modeResult = service.GetSettingByKeys(customerId, "-1", string.Empty, SettingsEnum.LivenessMode.ToString());
-				if (modeResult.Code == ReturnCode.Success && modeResult.ReturnValue != null && modeResult.ReturnValue.Count > 0)
+				NCheckServiceReturnValue<IList<DbSetting>> modeResult = service.GetSettingByKeys(customerId, "-1", string.Empty, SettingsEnum.LIVENESSMODE.ToString());
+				if (modeResult.Code == ReturnCode.Ok && modeResult.ReturnValue != null && modeResult.ReturnValue.Count > 0)
 				{
 					// The stored value is parsed by enum name or number, and the combo box index
 					// is taken as the same number at line 320, so the combo items must stay in
@@ -341,8 +341,8 @@ namespace NCheckBioAttendance.GUI.Controls
 					{
 						IAdministratorService thresholdService = ServiceManager.AdministratorService;
 						string thresholdCustomerId = Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture);
-						NCheckServiceReturnValue<IList<DbSetting>> thresholdResult = thresholdService.GetSettingByKeys(thresholdCustomerId, "-1", string.Empty, SettingsEnum.LivenessThreshold.ToString());
-						if (thresholdResult.Code == ReturnCode.Success && thresholdResult.ReturnValue != null && thresholdResult.ReturnValue.Count > 0)
+						NCheckServiceReturnValue<IList<DbSetting>> thresholdResult = thresholdService.GetSettingByKeys(thresholdCustomerId, "-1", string.Empty, SettingsEnum.LIVENESSTHRESHOULD.ToString());
+						if (thresholdResult.Code == ReturnCode.Ok && thresholdResult.ReturnValue != null && thresholdResult.ReturnValue.Count > 0)
 						{
 							LivenessThershold.Value = int.Parse(thresholdResult.ReturnValue[0].SettingsValue);
 						}
@@ -360,7 +360,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			catch (Exception ex)
 			{
 				hasError = true;
-				NLogger.GetLogger(ModuleName.BioAttendance).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 			if (hasError)
 			{

@@ -30,11 +30,11 @@ namespace NCheckBioAttendance.GUI.Controls
                 // customer id and the setting name.
                 var enrollFarResult = NCheck.Infastructure.Util.ServiceManager.AdministratorService.GetSettingByKeys(
                     Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture),
-                    "-1", string.Empty, SettingsEnum.Enroll_Far.ToString());
+                    "-1", string.Empty, SettingsEnum.ENROLLMENTFAR.ToString());
 
                 // A failed lookup or an empty result falls back to 60, the value that selects the
                 // middle option.
-                if (enrollFarResult.Code == ReturnCode.Success && enrollFarResult.ReturnValue != null && enrollFarResult.ReturnValue.Count > 0)
+                if (enrollFarResult.Code == ReturnCode.Ok && enrollFarResult.ReturnValue != null && enrollFarResult.ReturnValue.Count > 0)
                 {
                     // int.Parse throws on a non-numeric stored value. The catch below then logs it
                     // and shows the error box, and no radio button is set.
@@ -93,7 +93,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     var setEmptyPassResult = NCheck.Infastructure.Util.ServiceManager.AdministratorService.SetUseEmptyAdminPassword(
                         Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), true, identityRecord);
 
-                    if (setEmptyPassResult != null && setEmptyPassResult.Code == ReturnCode.Success)
+                    if (setEmptyPassResult != null && setEmptyPassResult.Code == ReturnCode.Ok)
                     {
                         await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance, Module.Utility.Resources.Resources.SuccessfullySaved);
                         // Reloading shows the new stored state. The password boxes are not cleared
@@ -160,7 +160,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // new non-empty password record.
                         var attachIdentityResult = NCheck.Infastructure.Util.ServiceManager.AdministratorService.SetUseEmptyAdminPassword(
                             Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), false, paramIdentityRecord);
-                        if (attachIdentityResult != null && attachIdentityResult.Code == ReturnCode.Success)
+                        if (attachIdentityResult != null && attachIdentityResult.Code == ReturnCode.Ok)
                         {
                             await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance, Module.Utility.Resources.Resources.SuccessfullySaved);
                             LoadAdminDetails();
@@ -208,7 +208,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 var useAdminPassResult = NCheck.Infastructure.Util.ServiceManager.AdministratorService.SetUseSeperatePasswordForWebUi(
                     Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), false);
-                if (useAdminPassResult.Code == ReturnCode.Success)
+                if (useAdminPassResult.Code == ReturnCode.Ok)
                 {
                     // The separate web password is detached only after the flag is cleared
                     // successfully, and the detach result is ignored. If the flag call fails, both
@@ -228,7 +228,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var identityRecord = new IdentificationRecord
                 {
                     UserId = StaticData.AdminUser.UserId,
-                    IdType = IdentificationType.WebUiPassword,
+                    IdType = IdentificationType.WebUiAdminPassword,
                     IdentificationValue = System.Text.Encoding.Default.GetBytes(Module.Utility.Shared.Helper.GetEncodedPassword(SeperatePasswordBox.Password.Trim()))
                 };
                 identityList.Add(identityRecord);
@@ -236,7 +236,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var attachReturn = NCheck.Infastructure.Util.ServiceManager.AdministratorService.AttachIdentificationRecordsToUser(
                     StaticData.AdminUser.UserId.ToString(CultureInfo.InvariantCulture), identityList);
 
-                if (attachReturn.Code == ReturnCode.Success)
+                if (attachReturn.Code == ReturnCode.Ok)
                 {
                     // The flag is switched on only after the record has been attached, and its own
                     // result is not checked. If it fails, the stored web password stays unused

@@ -41,8 +41,8 @@ namespace NCheckBioAttendance.GUI.Controls
                 // Each read uses the customer id formatted with the invariant culture, together
                 // with "-1" and an empty string as the fixed middle keys.
                 var settingResult = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
-                    SettingsEnum.DevicesAlwaysOn.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
+                    SettingsEnum.DEVICESALWAYSON.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
                 {
                     // bool.Parse accepts only "True" or "False" (any case, with surrounding
                     // whitespace). Other text throws and aborts the whole load through the catch
@@ -64,16 +64,16 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
                     string.Empty,
-                    SettingsEnum.DevicesTimeout.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
+                    SettingsEnum.DEVICESSUTDOWNTIME.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
                 {
                     // int.Parse throws on empty or non-numeric text, and on values outside the
                     // Int32 range.
                     TimeOutNumericControl.Value = int.Parse(settingResult.ReturnValue[0].SettingsValue);
                 }
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
-                    SettingsEnum.DevicesTimeoutByPeriod.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
+                    SettingsEnum.DEVICESONFORPERIOD.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
                 {
                     var isOnPeriod = bool.Parse(settingResult.ReturnValue[0].SettingsValue);
                     DeivesOnPeriodCheckBox.IsChecked = isOnPeriod;
@@ -81,8 +81,8 @@ namespace NCheckBioAttendance.GUI.Controls
                     PeriodSetCanvas.IsEnabled = DeivesOnPeriodCheckBox.IsChecked.Value;
                 }
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
-                    SettingsEnum.DevicesTimeoutFromTime.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
+                    SettingsEnum.DEVICESONFROMPERIOD.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
                 {
                     // DateTime.Parse uses the current culture, so a time string saved under
                     // another culture may parse differently or throw.
@@ -90,8 +90,8 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
 
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
-                    SettingsEnum.AutoConnectClient.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
+                    SettingsEnum.DEVICEAUTOCONNECT.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
                 {
                     // With no stored row, the checkbox is explicitly unchecked rather than left at
                     // its XAML default.
@@ -103,8 +103,8 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
 
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
-                    SettingsEnum.DevicesTimeoutToTime.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
+                    SettingsEnum.DEVICESONTOPERIOD.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
                 {
                     DevicesOnToTimeCtrl.Value = DateTime.Parse(settingResult.ReturnValue[0].SettingsValue);
                 }
@@ -118,7 +118,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 resultValue =
                     ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
                         valueString);
-                if (resultValue.Code == ReturnCode.OK && resultValue.ReturnValue != null && resultValue.ReturnValue.Count > 0)
+                if (resultValue.Code == ReturnCode.Ok && resultValue.ReturnValue != null && resultValue.ReturnValue.Count > 0)
                 {
                     var autoConnect = bool.Parse(resultValue.ReturnValue[0].SettingsValue);
                     _devicesAutoConnectList.Add(IdentificationType.Face, autoConnect);
@@ -129,24 +129,24 @@ namespace NCheckBioAttendance.GUI.Controls
                     // This differs from AutoConnectClient, which defaults to false.
                     _devicesAutoConnectList.Add(IdentificationType.Face, true);
                 }
-                valueString = string.Format("DEVICEAUTOCONNECT{0}", IdentificationType.Fingerprint.ToString());
+                valueString = string.Format("DEVICEAUTOCONNECT{0}", IdentificationType.Fp.ToString());
                 resultValue =
                     ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
                         valueString);
-                if (resultValue.Code == ReturnCode.OK && resultValue.ReturnValue != null && resultValue.ReturnValue.Count > 0)
+                if (resultValue.Code == ReturnCode.Ok && resultValue.ReturnValue != null && resultValue.ReturnValue.Count > 0)
                 {
                     var autoConnect = bool.Parse(resultValue.ReturnValue[0].SettingsValue);
-                    _devicesAutoConnectList.Add(IdentificationType.Fingerprint, autoConnect);
+                    _devicesAutoConnectList.Add(IdentificationType.Fp, autoConnect);
                 }
                 else
                 {
-                    _devicesAutoConnectList.Add(IdentificationType.Fingerprint, true);
+                    _devicesAutoConnectList.Add(IdentificationType.Fp, true);
                 }
 
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
                     string.Empty,
-                    SettingsEnum.ShowDeviceNews.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
+                    SettingsEnum.SHOWDEVICENEWS.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
                 {
                     var isShowNews = bool.Parse(settingResult.ReturnValue[0].SettingsValue);
                     ShowDeviceNewsCheckBox.IsChecked = isShowNews;
@@ -154,8 +154,8 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
                     string.Empty,
-                    SettingsEnum.UserDefine.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
+                    SettingsEnum.DEVICENEWS.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null && settingResult.ReturnValue.Count > 0)
                 {
                     // Text is shown as stored, including an empty string. Without a row, the
                     // textbox keeps its existing text.
@@ -164,18 +164,18 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(
                     Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
-                    SettingsEnum.ManuallySelectedRecordActionType.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null &&
+                    SettingsEnum.CHECKINONLYACTION.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null &&
                     settingResult.ReturnValue.Count > 0)
                 {
                     // The stored value is compared to enum names ignoring case. "In" selects
                     // AllowFirstIn and "ConsecutiveIn" selects AllowLastIn. Any other non-empty
                     // value selects AllowConsecutiveIn, and a null value throws.
-                    if (settingResult.ReturnValue[0].SettingsValue.Equals(InOutActionEnum.In.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (settingResult.ReturnValue[0].SettingsValue.Equals(InOutActionEnum.AllowfirstIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         AllowFirstIn.IsChecked = true;
                     }
-                    else if (settingResult.ReturnValue[0].SettingsValue.Equals(InOutActionEnum.ConsecutiveIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    else if (settingResult.ReturnValue[0].SettingsValue.Equals(InOutActionEnum.AllowLastIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         AllowLastIn.IsChecked = true;
                     }
@@ -186,8 +186,8 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(
                     Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
-                    SettingsEnum.ManuallySelectedShiftProcessType.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null &&
+                    SettingsEnum.SHIFTSELECTION.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null &&
                     settingResult.ReturnValue.Count > 0)
                 {
                     // Only "Current" (case-insensitive) selects the current-shift option. Every
@@ -203,17 +203,17 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 settingResult = ServiceManager.AdministratorService.GetSettingByKeys(
                     Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty,
-                    SettingsEnum.ManuallySelectedRecordActionType_OUT.ToString());
-                if (settingResult.Code == ReturnCode.OK && settingResult.ReturnValue != null &&
+                    SettingsEnum.CHECKOUTONLYACTION.ToString());
+                if (settingResult.Code == ReturnCode.Ok && settingResult.ReturnValue != null &&
                     settingResult.ReturnValue.Count > 0)
                 {
                     // This mirrors the In mapping. "Out" selects AllowFirstOut, "ConsecutiveOut"
                     // selects AllowLastOut, and anything else selects AllowConsecutiveOut.
-                    if (settingResult.ReturnValue[0].SettingsValue.Equals(InOutActionEnum.Out.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (settingResult.ReturnValue[0].SettingsValue.Equals(InOutActionEnum.AllowfirstOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         AllowFirstOut.IsChecked = true;
                     }
-                    else if (settingResult.ReturnValue[0].SettingsValue.Equals(InOutActionEnum.ConsecutiveOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    else if (settingResult.ReturnValue[0].SettingsValue.Equals(InOutActionEnum.AllowLastOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         AllowLastOut.IsChecked = true;
                     }
@@ -227,9 +227,9 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     switch (de.Key)
                     {
-                        case IdentificationType.Fingerprint:
+                        case IdentificationType.Fp:
                             {
-                                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fingerprint))
+                                if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp))
                                 {
                                     EnableFingerCheckBox.Visibility = Visibility.Visible;
                                     EnableFingerCheckBox.IsChecked = de.Value;
@@ -264,7 +264,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // The error is only recorded here. The message box is shown after the catch block,
                 // so the await never runs inside the handler.
                 isError = true;
-                NLogger.GetLogger(ModuleName.Config).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             if (!isError)
             {

@@ -261,7 +261,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
 
 
-            if (Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Finger))
+            if (Module.Utility.ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Fp))
             {
                 FingerQualityPanel.Visibility = Visibility.Visible;
             }
@@ -334,7 +334,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         
@@ -351,7 +351,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         private void SetStartDayOfmonth()
@@ -387,7 +387,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         private void SetStartDayOfWeek()
@@ -417,7 +417,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         /// <summary>

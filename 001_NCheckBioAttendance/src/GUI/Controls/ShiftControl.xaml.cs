@@ -208,11 +208,11 @@ namespace NCheckBioAttendance.GUI.Controls
 				// reply.
 				var result = ServiceManager.AdministratorService.DeleteTask(customerId, taskId);
 
-				if (result.Code == ReturnCode.SUCCESS)
+				if (result.Code == ReturnCode.Ok)
 				{
 					Task.Factory.StartNew(this.LoadData);
 				}
-				else if (result.Code == ReturnCode.CANNOT_CONNECT_TO_SERVER)
+				else if (result.Code == ReturnCode.EndpointNotFound)
 				{
 					await this.ShowMessageBox(UtilityResources.NCheckBioAttendance, UtilityResources.CannotConnectToServer);
 				}
@@ -383,7 +383,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				this.ErrorMessage = string.Empty;
 
 				var results = ServiceManager.AdministratorService.GetAttachedTasksFromCustomer(Settings.Default.CustomerId.ToString());
-				if (results != null && results.Code == ReturnCode.SUCCESS)
+				if (results != null && results.Code == ReturnCode.Ok)
 				{
 					// Called from a background task, so OnLoadDataFinished marshals itself onto
 					// the UI thread before it touches the collection.

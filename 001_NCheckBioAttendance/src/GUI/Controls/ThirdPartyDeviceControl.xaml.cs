@@ -159,7 +159,7 @@ namespace NCheckBioAttendance.GUI.Controls
             // or a non-success code is reported as a generic failure. A successful response that
             // carries a value means the id is already in use on this terminal.
             var isDeviceIdIn = ServiceManager.AdministratorService.GetPeripheralByDeviceAndHardwareId(StaticData.Device.DeviceId.ToString(), DeviceId);
-            if (isDeviceIdIn == null || isDeviceIdIn.Code != ReturnCode.Success)
+            if (isDeviceIdIn == null || isDeviceIdIn.Code != ReturnCode.Ok)
             {
                 ErrorMessage = Module.Utility.Resources.Resources.OperationFailed;
                 HasError = true;
@@ -186,7 +186,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 Code = DeviceCode,
                 RegisteredDate = DateTime.Now.ToLocalTime(),
                 ModifiedDate = DateTime.Now,
-                Status = PeripheralStatus.Enable,
+                Status = PeripheralStatus.Connected,
                 CommInterface = CommunicationType.Usb,
                 CurrentMediaFormatId = -1
             };
@@ -196,23 +196,23 @@ namespace NCheckBioAttendance.GUI.Controls
             // Capability.
             if (SelectedDeviceType.Equals(Module.Utility.Resources.Resources.FingerPrint))
             {
-                newPeripheral.Capability = IdentificationType.FingerPrint;
+                newPeripheral.Capability = IdentificationType.Fp;
             }
             else
             {
                 ErrorMessage = Module.Utility.Resources.Resources.OperationFailed;
                 HasError = true;
-                NLogger.GetLogger(ModuleName.NCHECK_ATTENDANCE).LogInfoMessage("Registering unknwon third party device type");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Registering unknwon third party device type");
                 return;
             }
 
             var tmp = ServiceManager.AdministratorService.PutPeripheral("-1", StaticData.Device.DeviceId.ToString(), newPeripheral);
-            if (tmp.Code == ReturnCode.Success)
+            if (tmp.Code == ReturnCode.Ok)
             {
                 // Attaching runs only after registration succeeded. It uses the identifier
                 // returned by PutPeripheral, not the hardware id typed by the user.
                 var attachDeviceTmp = ServiceManager.AdministratorService.AttachPeripheralToDevice(StaticData.Device.DeviceId.ToString(), tmp.ReturnValue.ToString());
-                if (attachDeviceTmp != null && attachDeviceTmp.Code == ReturnCode.Success)
+                if (attachDeviceTmp != null && attachDeviceTmp.Code == ReturnCode.Ok)
                 {
                     // After a successful attach the fields are cleared and OK is swapped for
                     // Retry. Browse is also disabled, so the same entry cannot be submitted twice.
@@ -293,7 +293,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception exp)
             {
-                NLogger.GetLogger(ModuleName.NCHECK_ATTENDANCE).LogException(exp);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exp);
                 ErrorMessage = Module.Utility.Resources.Resources.OperationFailed;
                 HasError = true;
                 RequireDeviceCode = false;

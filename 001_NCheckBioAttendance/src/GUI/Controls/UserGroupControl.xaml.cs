@@ -172,7 +172,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // OnUpdateUserGroupsFinished passes a real timestamp instead to fetch only recent
                 // changes.
                 var userReturnValue = ServiceManager.AdministratorService.GetAttachedUsersToUserGroups(Settings.Default.CustomerId.ToString(), "5", -1, -1, SortField.Name, DateTime.MinValue, false, false);
-                if (userReturnValue.Code == ReturnCode.Success)
+                if (userReturnValue.Code == ReturnCode.Ok)
                 {
                     userReturnValue.ReturnValue.ToList().ForEach(item => userList.Add(item));
                 }
@@ -182,14 +182,14 @@ namespace NCheckBioAttendance.GUI.Controls
                     return;
                 }                
                 var returnValue = ServiceManager.AdministratorService.GetUserGroupRangeByCustomerId(Settings.Default.CustomerId.ToString(), -1, -1);
-                if (returnValue.Code != ReturnCode.Success)
+                if (returnValue.Code != ReturnCode.Ok)
                 {
                     HasError = true;
                     return;
                 }
                 var taskList = new List<TaskWithGroups>();
                 var taskReturnValue = ServiceManager.AdministratorService.GetAttachedTasksFromCustomer(Settings.Default.CustomerId.ToString());
-                if (taskReturnValue.Code == ReturnCode.Success)
+                if (taskReturnValue.Code == ReturnCode.Ok)
                 {
                     taskReturnValue.ReturnValue.ToList().ForEach(item => taskList.Add(item));
                 }
@@ -201,8 +201,8 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 // A missing, empty or unparsable setting leaves _IsGroupAssignmentRestricted at
                 // its previous value, which is false on first load.
-                var settingReturn = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", String.Empty, SettingsEnum.IsGroupAssignmentRestricted.ToString());
-                if (settingReturn.Code == ReturnCode.Success && settingReturn.ReturnValue != null && settingReturn.ReturnValue.Count > 0)
+                var settingReturn = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", String.Empty, SettingsEnum.RESTRICTUSERGROUPSTOONE.ToString());
+                if (settingReturn.Code == ReturnCode.Ok && settingReturn.ReturnValue != null && settingReturn.ReturnValue.Count > 0)
                 {
                     Boolean.TryParse(settingReturn.ReturnValue[0].SettingsValue, out _IsGroupAssignmentRestricted);
                 }
@@ -242,7 +242,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 AttendanceGroupList.Clear();
                 // Only groups with the UserGroup role appear in the left grid. GroupList keeps
                 // every role returned by the service.
-                GroupList.Where(a => (a.Role == UserGroupRole.UserGroup)).ToList().ForEach(item => AttendanceGroupList.Add(item));
+                GroupList.Where(a => (a.Role == UserGroupRole.Common)).ToList().ForEach(item => AttendanceGroupList.Add(item));
                 TaskList.Clear();
                 taskList.ForEach(item => TaskList.Add(item));
                 RefreshButtons();
@@ -252,7 +252,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (System.Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogError("Error", ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error", ex);
             }
         }
 
@@ -264,7 +264,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (System.Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -459,9 +459,9 @@ namespace NCheckBioAttendance.GUI.Controls
                 // request follow whether the delete succeeded or not.
                 var deleteVal = ServiceManager.AdministratorService.DeleteUserGroup(selectedUserGroup.UserGroupId.ToString());
 
-                if (deleteVal.Code == ReturnCode.ServerConnectionReturn)
+                if (deleteVal.Code == ReturnCode.EndpointNotFound)
                     await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance, Module.Utility.Resources.Resources.CannotConnectToServer);
-                else if (deleteVal.Code != ReturnCode.Success)
+                else if (deleteVal.Code != ReturnCode.Ok)
                     await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance, Module.Utility.Resources.Resources.FailedToDeleteUserGroup);
                 Task.Factory.StartNew(() => OnRetriveUserGroups());
                 // This throws NullReferenceException if nobody subscribed. The surrounding catch
@@ -471,7 +471,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogError("Error", ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error", ex);
             }
             
         }
@@ -485,7 +485,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch(Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -500,7 +500,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -633,7 +633,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var attachVal = ServiceManager.AdministratorService.AttachUsersToUserGroupFlagged(item.GroupId.ToString(), _IsGroupAssignmentRestricted.ToString(), item.AttachUserIds);
                 var detachVal = ServiceManager.AdministratorService.DetachUsersFromUserGroup(item.GroupId.ToString(), item.DettachUserIds);
 
-                if (attachVal.Code != ReturnCode.Success || detachVal.Code != ReturnCode.Success)
+                if (attachVal.Code != ReturnCode.Ok || detachVal.Code != ReturnCode.Ok)
                 {
                     updateFailed = true;
                 }
@@ -670,7 +670,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // The service call here runs synchronously on the UI thread after the dispatcher
                 // hop.
                 var userReturnValue = ServiceManager.AdministratorService.GetAttachedUsersToUserGroups(Settings.Default.CustomerId.ToString(), "5", -1, -1, SortField.Name, lastUpdated, false, false);
-                if (userReturnValue.Code == ReturnCode.Success)
+                if (userReturnValue.Code == ReturnCode.Ok)
                 {
                     foreach(var user in userReturnValue.ReturnValue)
                     {
@@ -732,7 +732,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (System.Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogError("Error", ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error", ex);
             }
         }
 
@@ -812,7 +812,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }            
             catch (System.Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogError("Error", ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error", ex);
             }
 
             if (e != null)
@@ -871,7 +871,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch(System.Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogError("Error", ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error", ex);
             }
         }
         
@@ -911,7 +911,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var setting = new DbSetting
                 {
                     CustomerId = Settings.Default.CustomerId,
-                    SettingsKey = SettingsEnum.IsGroupAssignmentRestricted.ToString(),
+                    SettingsKey = SettingsEnum.RESTRICTUSERGROUPSTOONE.ToString(),
                     SettingsValue = _IsGroupAssignmentRestricted.ToString(),
                     LastUpdatedDate = DateTime.Now
                 };
@@ -920,14 +920,14 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 var update = ServiceManager.AdministratorService.SetSettings(dbSettingsList);
 
-                if (update.Code != ReturnCode.Success)
+                if (update.Code != ReturnCode.Ok)
                 {
                     await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance, Module.Utility.Resources.Resources.SaveSettingsFailed);
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -956,7 +956,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     {
                         using (File.Create(filename))
                         {
-                            NLogger.GetLogger(ModuleName.Management).LogInfoMessage(String.Format(" Created file at :{0} for user group data export", filename));
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(String.Format(" Created file at :{0} for user group data export", filename));
                         }
                     }
 
@@ -1000,7 +1000,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             // left out of the section without notice.
                             var attachVal = ServiceManager.AdministratorService.GetAttachedUsersToUserGroups(Settings.Default.CustomerId.ToString(), group.UserGroupId.ToString(), -1, -1, SortField.Name, DateTime.MinValue, false, false);
 
-                            if (attachVal != null && attachVal.Code == ReturnCode.Success && attachVal.ReturnValue != null)
+                            if (attachVal != null && attachVal.Code == ReturnCode.Ok && attachVal.ReturnValue != null)
                             {
                                 string usernamelist = string.Empty;
                                 foreach (var user in attachVal.ReturnValue)
@@ -1032,7 +1032,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         {
                             var detachedVal = ServiceManager.AdministratorService.LoadRestrictedLocations(Settings.Default.CustomerId, group.UserGroupId, -1L);
 
-                            if (detachedVal != null && detachedVal.Code == ReturnCode.Success && detachedVal.ReturnValue != null)
+                            if (detachedVal != null && detachedVal.Code == ReturnCode.Ok && detachedVal.ReturnValue != null)
                             {
                                 foreach (var floc in detachedVal.ReturnValue)
                                 {
@@ -1064,7 +1064,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
             finally
@@ -1086,7 +1086,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (ArgumentNullException ex)
             {
-                NLogger.GetLogger(ModuleName.Management).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

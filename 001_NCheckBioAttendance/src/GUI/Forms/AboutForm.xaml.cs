@@ -174,7 +174,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 e.Handled = true;
             }
             catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.UI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -197,7 +197,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 e.Handled = true;
             }
             catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.UI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -212,13 +212,13 @@ namespace NCheckBioAttendance.GUI.Forms
                     urlBuilder.Start();
                 }
                 catch (Exception ex) {
-                    NLogger.GetLogger(ModuleName.UI).LogException(ex);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 
                     Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
                 }
             }
             catch (Exception ex) {
-                NLogger.GetLogger(ModuleName.UI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             finally {
                 // Marked handled in every case so that WPF does not also try to navigate the

@@ -271,8 +271,8 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.BioDeviceManager).LogInfoMessage("Error saving database backup settings");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.BioDeviceManager).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogInfoMessage("Error saving database backup settings");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
                 ShowMessage(Module.Utility.Resources.Resources.CheckPreviledges);
             }
         }
@@ -299,7 +299,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Application).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -407,7 +407,7 @@ namespace NCheckBioAttendance.GUI.Forms
                     // The response is read to the end so that reaching the target is really
                     // exercised, not only the request being created.
                     ftpstream.ReadToEnd();
-                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.BioDeviceManager).LogInfoMessage(string.Format("CanLoginToFtp, status {0}", response.ToString()));
+                    Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogInfoMessage(string.Format("CanLoginToFtp, status {0}", response.ToString()));
                     ftpstream.Close();  
                     response.Close();
                     return true;
@@ -423,7 +423,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 FtpWebResponse response1 = (FtpWebResponse)request.GetResponse();
                 StreamReader ftpStream = new StreamReader(response1.GetResponseStream());
                 ftpStream.ReadToEnd();
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.BioDeviceManager).LogInfoMessage(string.Format("CanLoginToFtp, status {0}", response1.StatusDescription));
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogInfoMessage(string.Format("CanLoginToFtp, status {0}", response1.StatusDescription));
                 ftpStream.Close();
                 response1.Close();
                 return true;
@@ -431,8 +431,8 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.BioDeviceManager).LogInfoMessage("Can login to ftp failed");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.BioDeviceManager).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogInfoMessage("Can login to ftp failed");
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
 
             }
             return false;

@@ -58,7 +58,7 @@ namespace NCheckBioAttendance.GUI.Forms
             {
                 switch (_windowType)
                 {
-                    case WindowType.DeviceList:
+                    case WindowType.Device:
                         var colDevice = GridColumnsSetting.GetDeviceListColumns();
                         _grid = new DataGridBase(colDevice, null, ListViewType.Device);
                         _grid.LoadData();
@@ -66,7 +66,7 @@ namespace NCheckBioAttendance.GUI.Forms
                         AddMenu.Visibility = Visibility.Collapsed;
                         break;
                     
-                    case WindowType.UserList:
+                    case WindowType.User:
                         var colUser = GridColumnsSetting.GetUserListColumns();
                         _grid = new DataGridBase(colUser, null);
                         _grid.LoadData();
@@ -74,18 +74,18 @@ namespace NCheckBioAttendance.GUI.Forms
 
                         break;
                     
-                    case WindowType.PolicyList:
+                    case WindowType.Policy:
                         var colPolicy = GridColumnsSetting.GetPolicyListColumns();
-                        _grid = new DataGridBase(colPolicy, null, ListViewType.Policy);
+                        _grid = new DataGridBase(colPolicy, null, ListViewType.Policies);
                         _grid.LoadData();
                         AddMenu.Visibility = Visibility.Collapsed;
                         EditMenu.Visibility = Visibility.Collapsed;
                         Title = Module.Utility.Resources.Resources.Policies;
                         break;
 
-                    case WindowType.GroupList:
+                    case WindowType.UserGroup:
                         var colGroup = GridColumnsSetting.GetUserGroupColumns();
-                        _grid = new DataGridBase(colGroup, null, ListViewType.UserGroup);
+                        _grid = new DataGridBase(colGroup, null, ListViewType.UserGroups);
                         AddMenu.Visibility = Visibility.Collapsed;
                         _grid.LoadData();
                         Title = Module.Utility.Resources.Resources.Groups;
@@ -104,7 +104,7 @@ namespace NCheckBioAttendance.GUI.Forms
             catch (Exception ex)
             {
                 // Setup errors are only logged, so the window can still open with no grid.
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }            
         }
 
@@ -155,7 +155,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
             }
         }
@@ -171,7 +171,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         private async void MenuEdit_Click(object sender, RoutedEventArgs e)
@@ -180,7 +180,7 @@ namespace NCheckBioAttendance.GUI.Forms
             {
                 switch (_windowType)
                 {
-                    case WindowType.DeviceList:
+                    case WindowType.Device:
                         // With no row selected, Edit does nothing.
                         if (_grid.BaseListView.SelectedItem != null)
                         {
@@ -202,7 +202,7 @@ namespace NCheckBioAttendance.GUI.Forms
                         }
                         break;
                         
-                    case WindowType.UserList:
+                    case WindowType.User:
                         if (_grid.BaseListView.SelectedItem != null)
                         {
                             var user = (User)_grid.BaseListView.SelectedItem;
@@ -215,7 +215,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
             }  
         }
@@ -226,7 +226,7 @@ namespace NCheckBioAttendance.GUI.Forms
             {
                 switch (_windowType)
                 {
-                    case WindowType.DeviceList:
+                    case WindowType.Device:
                         var deviceForm = new DeviceForm();
                         deviceForm.CloseDialog += CloseCustomDialog;
 
@@ -240,14 +240,14 @@ namespace NCheckBioAttendance.GUI.Forms
                         _grid.LoadData();
                         break;
 
-                    case WindowType.UserList:
+                    case WindowType.User:
                         _grid.LoadData();
                         break;
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Client).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
             }
         }

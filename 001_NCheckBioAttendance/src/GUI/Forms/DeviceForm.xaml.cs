@@ -183,7 +183,7 @@ namespace NCheckBioAttendance.GUI.Forms {
                     ExternalExecutable externalExecutable = ExecutablesDataGrid.SelectedItems[i] as ExternalExecutable;
                     // An item leaves the local list only if the service reports Successful for it.
                     // Failed deletes stay visible until the reload below.
-                    if (ServiceManager.AdministratorService.DeleteExternalExecutable(externalExecutable.Id.ToString(CultureInfo.InvariantCulture)).Code == ReturnCode.Successful)
+                    if (ServiceManager.AdministratorService.DeleteExternalExecutable(externalExecutable.Id.ToString(CultureInfo.InvariantCulture)).Code == ReturnCode.Ok)
                     {
                         isChanged = true;
                         ExternalExecutablesList.Remove(externalExecutable);
@@ -250,7 +250,7 @@ namespace NCheckBioAttendance.GUI.Forms {
                 for (var i = 0; i < totalItems; i++)
                 {
                     PeripheralPair pair = PairedDevicesDataGrid.SelectedItems[i] as PeripheralPair;
-                    if (ServiceManager.AdministratorService.RemovePairedPeripheral(pair.PeripheralPairId.ToString(CultureInfo.InvariantCulture)).Code == ReturnCode.Successful)
+                    if (ServiceManager.AdministratorService.RemovePairedPeripheral(pair.PeripheralPairId.ToString(CultureInfo.InvariantCulture)).Code == ReturnCode.Ok)
                     {
                         isChanged = true;
                         PairedPeripheralList.Remove(pair);
@@ -457,17 +457,17 @@ namespace NCheckBioAttendance.GUI.Forms {
 
                 //Load UserGroup
                 var userGroupsServiceReturnValue = ServiceManager.AdministratorService.GetUserGroupRangeWithRole(
-                    Settings.Default.CustomerId.ToString(), -1, -1, UserGroupRole.ADMIN.ToString());
+                    Settings.Default.CustomerId.ToString(), -1, -1, UserGroupRole.ClientAdmin.ToString());
                 // User groups require a Successful code. The other lookups below abort only on
                 // ServerError and read ReturnValue for any other code.
-                if (userGroupsServiceReturnValue.Code != ReturnCode.Successful)
+                if (userGroupsServiceReturnValue.Code != ReturnCode.Ok)
                 {
                     return false;
                 }
                 userGroupsServiceReturnValue.ReturnValue.ToList().ForEach(item => UserGroups.Add(item));
 
                 var assignedGroupsReturnValue = ServiceManager.AdministratorService.GetAttachedUserGroupsToDevice(device.DeviceId.ToString(CultureInfo.InvariantCulture));
-                if (assignedGroupsReturnValue.Code == ReturnCode.ServerError)
+                if (assignedGroupsReturnValue.Code == ReturnCode.Error)
                 {
                     return false;
                 }
@@ -494,7 +494,7 @@ namespace NCheckBioAttendance.GUI.Forms {
 
                 var eventList = new List<Event>();
                 var eventsReturnValue = ServiceManager.AdministratorService.GetAttachedEventsFromCustomer(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                if (eventsReturnValue.Code == ReturnCode.ServerError)
+                if (eventsReturnValue.Code == ReturnCode.Error)
                 {
                     return false;
                 }
@@ -515,7 +515,7 @@ namespace NCheckBioAttendance.GUI.Forms {
 
                 // Load attached event
                 var attachedEventsReturnValue = ServiceManager.AdministratorService.GetAttachedEventsForDevice(device.DeviceId.ToString(CultureInfo.InvariantCulture));
-                if (attachedEventsReturnValue.Code == ReturnCode.ServerError)
+                if (attachedEventsReturnValue.Code == ReturnCode.Error)
                 {
                     return false;
                 }
@@ -556,7 +556,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             var result = ServiceManager.AdministratorService.GetAttachedPeripheralToDevice(deviceId);
             // On null or ServerError the existing list is left untouched and false is returned.
             // Other codes proceed as if data came back.
-            if (result == null || result.Code == ReturnCode.ServerError) {
+            if (result == null || result.Code == ReturnCode.Error) {
                 return false;
             }
             Peripherals.Clear();
@@ -574,7 +574,7 @@ namespace NCheckBioAttendance.GUI.Forms {
         private Boolean LoadExecutables(string deviceCode) {
             // -1, -1 is passed the same way as in the user group lookup.
             var result = ServiceManager.AdministratorService.GetExternalExecutables(deviceCode, -1, -1);
-            if (result == null || result.Code == ReturnCode.ServerError) {
+            if (result == null || result.Code == ReturnCode.Error) {
                 return false;
             }
             ExternalExecutablesList.Clear();
@@ -589,7 +589,7 @@ namespace NCheckBioAttendance.GUI.Forms {
         /// </summary>
         private Boolean LoadPairs(string deviceCode) {
             var result = ServiceManager.AdministratorService.GetPairedPeripherals(deviceCode);
-            if (result == null || result.Code == ReturnCode.ServerError) {
+            if (result == null || result.Code == ReturnCode.Error) {
                 return false;
             }
             PairedPeripheralList.Clear();
@@ -873,7 +873,7 @@ namespace NCheckBioAttendance.GUI.Forms {
                 newDevice.DeviceCode = TxtCode.Text.Trim();
                 // Only an explicit check means Active. Unchecked and indeterminate both save as
                 // Inactive.
-                newDevice.Status = StatusCheckBox.IsChecked == true ? DeviceStatus.Active : DeviceStatus.Inactive;
+                newDevice.Status = StatusCheckBox.IsChecked == true ? DeviceStatus.Active : DeviceStatus.Blocked;
                 newDevice.CustomerId = Settings.Default.CustomerId;
                 var success = true;
 
@@ -887,7 +887,7 @@ namespace NCheckBioAttendance.GUI.Forms {
                     // Update and insert both go through PutDevice. The edit path passes the real
                     // id, and the insert path below passes "-1".
                     var result = ServiceManager.AdministratorService.PutDevice(newDevice.DeviceId.ToString(CultureInfo.InvariantCulture), newDevice);
-                    if (result.Code != ReturnCode.Successful)
+                    if (result.Code != ReturnCode.Ok)
                     {
                         success = false;
                     }
@@ -910,7 +910,7 @@ namespace NCheckBioAttendance.GUI.Forms {
                         // Failures only clear success. The loop continues so the remaining events
                         // are still attempted.
                         var result1 = ServiceManager.AdministratorService.DetachDevicesFromEvent(eventId.ToString(CultureInfo.InvariantCulture), new List<Int64> { newDevice.DeviceId });
-                        if (result1.Code != ReturnCode.Successful)
+                        if (result1.Code != ReturnCode.Ok)
                             success = false;
                     }
                 }
@@ -918,7 +918,7 @@ namespace NCheckBioAttendance.GUI.Forms {
                     // Insert device
                     newDevice.CreatedDate = DateTime.Now;
                     var result = ServiceManager.AdministratorService.PutDevice("-1", newDevice);
-                    if (result.Code != ReturnCode.Successful)
+                    if (result.Code != ReturnCode.Ok)
                     {
                         success = false;
                     }
@@ -943,21 +943,21 @@ namespace NCheckBioAttendance.GUI.Forms {
                     // _deviceId is used here because in the insert path it is the id just returned
                     // by the service.
                     var result1 = ServiceManager.AdministratorService.AttachDevicesToEvent(eventId.ToString(CultureInfo.InvariantCulture), new List<Int64> { _deviceId });
-                    if (result1.Code != ReturnCode.Successful)
+                    if (result1.Code != ReturnCode.Ok)
                         success = false;
                 }
 
                 // Add device to user group
                 if (this.AssignedToUserGroup)
                 {
-                    if (ServiceManager.AdministratorService.AttachDevicesToUserGroup(Settings.Default.CustomerId.ToString(), this.SelectedUserGroup.UserGroupId.ToString(), new List<Int64> { this._device.DeviceId }).Code != ReturnCode.Successful)
+                    if (ServiceManager.AdministratorService.AttachDevicesToUserGroup(Settings.Default.CustomerId.ToString(), this.SelectedUserGroup.UserGroupId.ToString(), new List<Int64> { this._device.DeviceId }).Code != ReturnCode.Ok)
                     {
                         success = false;
                     }
                 }
                 else if (this.SelectedUserGroup != null)
                 {
-                    if (ServiceManager.AdministratorService.DettachDevicesFromUserGroup(this.SelectedUserGroup.UserGroupId.ToString(), new List<Int64> { this._device.DeviceId }).Code != ReturnCode.Successful)
+                    if (ServiceManager.AdministratorService.DettachDevicesFromUserGroup(this.SelectedUserGroup.UserGroupId.ToString(), new List<Int64> { this._device.DeviceId }).Code != ReturnCode.Ok)
                     {
                         success = false;
                     }

@@ -55,7 +55,7 @@ namespace NCheckBioAttendance.GUI.Forms
 			}
 			catch (Exception exception)
 			{
-				NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(exception);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
 			}
 		}
 
@@ -77,7 +77,7 @@ namespace NCheckBioAttendance.GUI.Forms
 			}
 			catch (Exception ex)
 			{
-				NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 			}
 		}
 
@@ -122,7 +122,7 @@ namespace NCheckBioAttendance.GUI.Forms
 			}
 			catch (Exception exception)
 			{
-				NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(exception);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
 			}
 		}
 
@@ -147,7 +147,7 @@ namespace NCheckBioAttendance.GUI.Forms
 			}
 			catch (Exception exception)
 			{
-				NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(exception);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
 			}
 		}
 
@@ -188,7 +188,7 @@ namespace NCheckBioAttendance.GUI.Forms
 			}
 			catch (Exception exception)
 			{
-				NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(exception);
+				NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
 			}
 		}
 

@@ -216,7 +216,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.ExternalExeFormModule).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
 
                 ErrorLabel.Content = UtilityResources.InvalidExec;
                 PathTextBox.Focus();
@@ -330,7 +330,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 // The service is called synchronously, so the dialog waits for the reply. It
                 // closes only on SUCCESS and stays open with an error message otherwise.
                 var retValue = (NCheckServiceReturnValue)ServiceManager.AdministratorService.PutExternalExecutable(extExec);
-                if (retValue.Code == ReturnCode.SUCCESS)
+                if (retValue.Code == ReturnCode.Ok)
                 {
                     CloseDialog?.Invoke(this, null);
                 }

@@ -90,7 +90,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 NCheckServiceReturnValue<List<GeoLocationHistoryImpl>> serverResponse = ServiceManager.AdministratorService.LoadLocationsFromHistory(Settings.Default.CustomerId.ToString());
                 // A success code with a null list counts as a failure and shows the same error
                 // text as an exception would.
-                if (serverResponse.Code == ReturnCode.Success && serverResponse.ReturnValue != null)
+                if (serverResponse.Code == ReturnCode.Ok && serverResponse.ReturnValue != null)
                 {
                     Dispatcher.Invoke(new Action<List<GeoLocationHistoryImpl>>(LoadLocations), serverResponse.ReturnValue);
                 }
@@ -102,7 +102,7 @@ namespace NCheckBioAttendance.GUI.Forms
             catch (Exception ex)
             {
                 Dispatcher.Invoke(new Action<string>(SetErrorText), Module.Utility.Resources.Resources.ErrLoadingLocFromHistory);
-                NLogger.GetLogger(ModuleName.BioAdminWindow).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -134,7 +134,7 @@ namespace NCheckBioAttendance.GUI.Forms
             catch (Exception ex)
             {
                 Dispatcher.Invoke(new Action<string>(SetErrorText), Module.Utility.Resources.Resources.ErrLoadingLocFromHistory);
-                NLogger.GetLogger(ModuleName.BioAdminWindow).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             
         }
@@ -173,7 +173,7 @@ namespace NCheckBioAttendance.GUI.Forms
             catch (Exception ex)
             {
                 Dispatcher.Invoke(new Action<string>(SetErrorText), Module.Utility.Resources.Resources.OperationFailed);
-                NLogger.GetLogger(ModuleName.BioAdminWindow).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

@@ -64,7 +64,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAdminWindow).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -110,33 +110,31 @@ namespace NCheckBioAttendance.GUI.Forms
                     pair.IdentificationValue = System.Text.Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(PasswordBox.Password.Trim()));
                     idList.Add(pair);
 
-                    NotifyMessage(Module.Utility.Resources.Resources.Connecting, MessageType.Information);
+                    NotifyMessage(Module.Utility.Resources.Resources.Connecting, MessageType.Indefinite);
                     NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData>
                         servResult = ServiceManager.AdministratorService.UserGroupRoleBasedLogin(Settings.Default.CustomerId.ToString(),
-                            Settings.Default.HardwareId, UserGroupRole.Administrator, DateTime.Now.ToLocalTime(), user, idList.ToArray());
+                            Settings.Default.HardwareId, UserGroupRole.ClientAdmin, DateTime.Now.ToLocalTime(), user, idList.ToArray());
                     // An enum's ToString is never empty, so any non-null ReturnValue enters the
                     // status switch whatever the return code.
-                    if (servResult.ReturnValue != null && (servResult.Code == ReturnCode.Success ||
+                    if (servResult.ReturnValue != null && (servResult.Code == ReturnCode.Ok ||
                         !string.IsNullOrEmpty(servResult.ReturnValue.Status.ToString())))
                     {
                         switch (servResult.ReturnValue.Status)
                         {
-                            case UserGroupRoleBasedLoginStatusCode.Success:
-                                NotifyMessage("", MessageType.Success);
+                            case UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess:
+                                NotifyMessage("", MessageType.Info);
                                 _dialogResult = true;
                                 CloseLoginDialog(this, new LoginFormEventArgs(null, _dialogResult));
                                 break;
-                            case UserGroupRoleBasedLoginStatusCode.MulitpleUserFound:
+                            case UserGroupRoleBasedLoginStatusCode.MultipleUsersFound:
                                 // The resource text holds a literal backslash-n that is turned
                                 // into a real line break here.
                                 NotifyMessage(Module.Utility.Resources.Resources.MulitpleUsersFound.Replace("\\n", "\n"), MessageType.Error);
                                 break;
-                            case UserGroupRoleBasedLoginStatusCode.ServerException:
-                            case UserGroupRoleBasedLoginStatusCode.PrivilegeError:
-                            case UserGroupRoleBasedLoginStatusCode.StatusCodeMaxValue:
+                            case UserGroupRoleBasedLoginStatusCode.Error:
                                 NotifyMessage(Module.Utility.Resources.Resources.ErrorOccurred, MessageType.Error);
                                 break;
-                            case UserGroupRoleBasedLoginStatusCode.AuthenticationFailed:
+                            case UserGroupRoleBasedLoginStatusCode.UserNotFound:
                                 NotifyMessage(Module.Utility.Resources.Resources.AuthenticationFailed, MessageType.Error);
                                 break;
                             default:
@@ -160,7 +158,7 @@ namespace NCheckBioAttendance.GUI.Forms
                             // SequenceEqual requires the same length and the same bytes in order.
                             if (pair.IdentificationValue.SequenceEqual(StaticData.AdminPassword))
                             {
-                                NotifyMessage("", MessageType.Success);
+                                NotifyMessage("", MessageType.Info);
                                 _dialogResult = true;
                                 CloseLoginDialog(this, new LoginFormEventArgs(null, _dialogResult));
                             }
@@ -177,7 +175,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 }
                 catch (Exception exception)
                 {
-                    NLogger.GetLogger(ModuleName.BioAdminWindow).LogException(exception);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
                 }
             }
         }
@@ -203,11 +201,11 @@ namespace NCheckBioAttendance.GUI.Forms
                             statusIcon.Visibility = Visibility.Visible;
                             reconnectingProgress.Visibility = Visibility.Collapsed;
                             break;
-                        case MessageType.Information:
+                        case MessageType.Indefinite:
                             statusIcon.Visibility = Visibility.Collapsed;
                             reconnectingProgress.Visibility = Visibility.Visible;
                             break;
-                        case MessageType.Success:
+                        case MessageType.Info:
                         default:
                             statusIcon.Visibility = Visibility.Collapsed;
                             reconnectingProgress.Visibility = Visibility.Collapsed;
@@ -218,7 +216,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAdminWindow).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -255,7 +253,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.BioAdminWindow).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         } 
         #endregion

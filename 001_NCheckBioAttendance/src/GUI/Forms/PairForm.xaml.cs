@@ -64,14 +64,14 @@ namespace NCheckBioAttendance.GUI.Forms
                         CreatedDate = DateTime.Now,
                         ModifiedDate = DateTime.Now,
                         DeviceId = _deviceId,
-                        Direction = NCheck.Core.Model.PairDirection.CameraToDevice,
+                        Direction = NCheck.Core.Model.PairDirection.FromThenTo,
                         FromDeviceId = device.PeripheralId,
                         ToDeviceId = camera.PeripheralId,
                     };
                     // Runs synchronously on the UI thread. The dialog closes only on an OK code
                     // and stays open otherwise.
                     var ret = NCheck.Infastructure.Util.ServiceManager.AdministratorService.PutPairedPeripheral(this._deviceId.ToString(), pair);
-                    if (ret.Code == NCheck.Core.Model.ReturnCode.OK)
+                    if (ret.Code == NCheck.Core.Model.ReturnCode.Ok)
                     {
                         CloseDialog(this, null);
                     }
@@ -84,7 +84,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                var logger = NLogger.GetLogger(ModuleName.Utility);
+                var logger = NLogger.GetLogger(ModuleName.ControlPanel);
                 logger.LogException(ex);
 
                 hasErrors = true;
@@ -116,7 +116,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 // The input list takes enabled, connected peripherals with Device, QR or
                 // FingerDevice capability. Each entry reads "id - name [modified date]".
                 foreach (var item in _peripherals.Where(x =>
-                    (x.Capability == NCheck.Core.Model.IdentificationType.Device || x.Capability == NCheck.Core.Model.IdentificationType.QR || x.Capability == NCheck.Core.Model.IdentificationType.FingerDevice) && !x.Disabled  
+                    (x.Capability == NCheck.Core.Model.IdentificationType.PinPad || x.Capability == NCheck.Core.Model.IdentificationType.Barcode || x.Capability == NCheck.Core.Model.IdentificationType.Fp) && !x.Disabled  
                     && x.Status == NCheck.Core.Model.PeripheralStatus.Connected))
                 {
                     var cbi = new ComboBoxItem()
@@ -131,7 +131,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 // The camera list uses the same enabled and connected filter with Facet, Off or On
                 // capability.
                 foreach (var item in _peripherals.Where(x =>
-                    (x.Capability == NCheck.Core.Model.IdentificationType.Facet || x.Capability == NCheck.Core.Model.IdentificationType.Off || x.Capability == NCheck.Core.Model.IdentificationType.On) && !x.Disabled 
+                    (x.Capability == NCheck.Core.Model.IdentificationType.Face || x.Capability == NCheck.Core.Model.IdentificationType.Face || x.Capability == NCheck.Core.Model.IdentificationType.Face) && !x.Disabled 
                     && x.Status == NCheck.Core.Model.PeripheralStatus.Connected))
                 {
                     var cbi = new ComboBoxItem()
@@ -156,7 +156,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception e)
             {
-                var logger = NLogger.GetLogger(ModuleName.Utility);
+                var logger = NLogger.GetLogger(ModuleName.ControlPanel);
                 logger.LogException(e);
             }
         }

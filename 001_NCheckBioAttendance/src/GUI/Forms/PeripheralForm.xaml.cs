@@ -76,7 +76,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.Peripheral).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
             }
         }
 
@@ -94,7 +94,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 // _valueChanged is reset at the end.
                 StatusComboBox.SelectedItem = peripheral.Status.ToString();
                 TypeComboBox.SelectedItem = peripheral.Capability.ToString();
-                if (peripheral.Capability == IdentificationType.Fingerprint)
+                if (peripheral.Capability == IdentificationType.Fp)
                 {
                     var mediaFormats = ServiceManager.AdministratorService.GetMediaFormats(peripheral.PeripheralId.ToString(CultureInfo.InvariantCulture)).ReturnValue;
                     foreach (var mediaFormat in mediaFormats)
@@ -121,7 +121,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 _defaultEvents = new List<Event>();
                 var allEvents = new List<Event>();
                 var serviceReturnValue = ServiceManager.AdministratorService.GetAttachedEventsFromCustomer(Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture));
-                if (serviceReturnValue.Code == ReturnCode.Success)
+                if (serviceReturnValue.Code == ReturnCode.Ok)
                 {
                     var cloneEvents = serviceReturnValue.ReturnValue.ToList();
                     if (cloneEvents.Count > 0)
@@ -139,7 +139,7 @@ namespace NCheckBioAttendance.GUI.Forms
                     // In add mode this method is not called, so the baseline stays null. Saving
                     // then throws inside SaveAttachedEvents, and that exception is swallowed.
                     var attachedEventsServiceReturnValue = ServiceManager.AdministratorService.GetAttachedEventsForPeripheral(_peripheralId.ToString(CultureInfo.InvariantCulture));
-                    if (attachedEventsServiceReturnValue.Code == ReturnCode.Success)
+                    if (attachedEventsServiceReturnValue.Code == ReturnCode.Ok)
                     {
                         var cloneAttachedEvents = attachedEventsServiceReturnValue.ReturnValue.ToList();
                         if (cloneAttachedEvents.Count > 0)
@@ -178,7 +178,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.Peripheral).LogException(e);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
                 await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
             }
         }
@@ -190,7 +190,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Peripheral).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
             }
 
@@ -205,7 +205,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Peripheral).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
             }
         }
@@ -219,7 +219,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.Peripheral).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
 
         }
@@ -233,7 +233,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.Peripheral).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
         }
 
@@ -269,7 +269,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 // MediaFormatIndex; this matches the loaded selection only when each format's
                 // index equals its list position. With nothing selected SelectedIndex is -1 and -1
                 // is saved.
-                peripheral.CurrentMediaFormatId = peripheral.Capability == IdentificationType.Fingerprint ? SettingComboBox.SelectedIndex : peripheral.CurrentMediaFormatId;
+                peripheral.CurrentMediaFormatId = peripheral.Capability == IdentificationType.Fp ? SettingComboBox.SelectedIndex : peripheral.CurrentMediaFormatId;
                 peripheral.IsMirrored = MirroredCheckBox.IsChecked ?? false;
                 peripheral.Status = _status;
                 peripheral.Capability = _type;
@@ -292,13 +292,13 @@ namespace NCheckBioAttendance.GUI.Forms
                 // Both calls otherwise send the same device id and peripheral.
                 var flag = (!_editMode) ?
                     ServiceManager.AdministratorService.PutPeripheral("-1", _device.DeviceId.ToString(), peripheral).Code ==
-                              ReturnCode.Success
+                              ReturnCode.Ok
                               :
                               ServiceManager.AdministratorService
                                             .PutPeripheral(_peripheralId.ToString(CultureInfo.InvariantCulture),
                                                         _device.DeviceId.ToString(),
                                                         peripheral)
-                                            .Code == ReturnCode.Success;
+                                            .Code == ReturnCode.Ok;
                 if (flag)
                 {
                     SaveAttachedEvents();
@@ -311,7 +311,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Peripheral).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
             }
         }

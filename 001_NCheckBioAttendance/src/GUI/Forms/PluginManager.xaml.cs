@@ -165,7 +165,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Gui).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -179,7 +179,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Gui).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -197,7 +197,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Gui).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -215,7 +215,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Gui).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
 
@@ -246,7 +246,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Gui).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
         }
         #endregion
@@ -289,7 +289,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception exc)
             {
-                NLogger.GetLogger(ModuleName.Gui).LogException(exc);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exc);
             }
             
         }

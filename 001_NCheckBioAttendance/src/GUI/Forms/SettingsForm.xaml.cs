@@ -182,8 +182,8 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Select curent offline mode failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Select curent offline mode failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -233,8 +233,8 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Select curent rotation failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Select curent rotation failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -279,8 +279,8 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Select curent language  failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Select curent language  failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -301,8 +301,8 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Apply language  failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Apply language  failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -324,8 +324,8 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Apply language  failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Apply language  failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -349,8 +349,8 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogInfoMessage("Apply language  failed");
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Apply language  failed");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -359,7 +359,7 @@ namespace NCheckBioAttendance.GUI.Forms
         /// </summary>
         private void LoadNetworkSettings()
         {
-            if (Properties.Settings.Default.ApplicationMode.Equals(ExecutionMode.Local.ToString()))
+            if (Properties.Settings.Default.ApplicationMode.Equals(ExecutionMode.Standalone.ToString()))
             {
                 RadioButtonLocal.IsChecked = true;
             }
@@ -384,7 +384,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 HostPortLabel.Visibility = Visibility.Hidden;
                 if (NCheckWindowsServiceUtility.IsServiceAvailable())
                 {
-                    ExecutionMode mode = ExecutionMode.Local;
+                    ExecutionMode mode = ExecutionMode.Standalone;
                     string hostName = null;
                     int port = 0;
                     bool encryptionEnabled = false;
@@ -395,7 +395,7 @@ namespace NCheckBioAttendance.GUI.Forms
                     // text.
                     ServerConfig.GetNetworkSettings(ref mode, ref hostName, ref port, ref encryptionEnabled,
                         ref httpsPort, ref httpsEnabled);
-                    if (mode == ExecutionMode.Local)
+                    if (mode == ExecutionMode.Standalone)
                     {
                         LabelConnectionInfo.Text = Module.Utility.Resources.Resources.LocalServerFound;
                     }
@@ -455,11 +455,11 @@ namespace NCheckBioAttendance.GUI.Forms
                 // Reset on every attempt so a failed earlier attempt cannot send this login
                 // through the temporary proxy.
                 connectionChanged = false;
-                NotifyMessage("", MessageType.MsgTypeNone);
+                NotifyMessage("", MessageType.None);
 
                 if (UsernameTextBox.Text.Trim().Equals(string.Empty))
                 {
-                    NotifyMessage(Module.Utility.Resources.Resources.PleaseEnterLoginName, MessageType.MsgTypeError);
+                    NotifyMessage(Module.Utility.Resources.Resources.PleaseEnterLoginName, MessageType.Error);
                     UsernameTextBox.Focus();
 
                     return;
@@ -471,7 +471,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 {
                     if (_imgString == null)
                     {
-                        NotifyMessage(Module.Utility.Resources.Resources.ProvideBanner, MessageType.MsgTypeError);
+                        NotifyMessage(Module.Utility.Resources.Resources.ProvideBanner, MessageType.Error);
                         BtnBrowse.Focus();
                         return;
                     }
@@ -498,7 +498,7 @@ namespace NCheckBioAttendance.GUI.Forms
 
                         if (NCheckWindowsServiceUtility.IsServiceAvailable())
                         {
-                            ExecutionMode mode = ExecutionMode.Local;
+                            ExecutionMode mode = ExecutionMode.Standalone;
                             string hostName = null;
                             int port = 0;
                             bool encryptionEnabled = false;
@@ -511,7 +511,7 @@ namespace NCheckBioAttendance.GUI.Forms
                         }
                         else
                         {
-                            NotifyMessage(Module.Utility.Resources.Resources.LocalServerNotFound, MessageType.MsgTypeError);
+                            NotifyMessage(Module.Utility.Resources.Resources.LocalServerNotFound, MessageType.Error);
                             return;
                         }
                     }
@@ -521,18 +521,18 @@ namespace NCheckBioAttendance.GUI.Forms
                         // a string that IsValidPortNumber accepted.
                         if (string.IsNullOrEmpty(HostNameTextBox.Text) || !NetworkUtil.IsValidIpAddressOrHostName(HostNameTextBox.Text))
                         {
-                            NotifyMessage(Module.Utility.Resources.Resources.InvalidServerIP, MessageType.MsgTypeError);
+                            NotifyMessage(Module.Utility.Resources.Resources.InvalidServerIP, MessageType.Error);
                             HostNameTextBox.Focus();
                             return;
                         }
 
                         if (string.IsNullOrEmpty(HostPortTextBox.Text) || !NetworkUtil.IsValidPortNumber(HostPortTextBox.Text))
                         {
-                            NotifyMessage(Module.Utility.Resources.Resources.InvallidHttpsPort, MessageType.MsgTypeError);
+                            NotifyMessage(Module.Utility.Resources.Resources.InvallidHttpsPort, MessageType.Error);
                             HostPortTextBox.Focus();
                             return;
                         }
-                        ServiceManager.InitializeServicesTempProxy(HostNameTextBox.Text, int.Parse(HostPortTextBox.Text), ExecutionMode.Client);
+                        ServiceManager.InitializeServicesTempProxy(HostNameTextBox.Text, int.Parse(HostPortTextBox.Text), ExecutionMode.Networked);
                         connectionChanged = true;
                     }
 
@@ -546,22 +546,22 @@ namespace NCheckBioAttendance.GUI.Forms
                 // UTF-8 bytes.
                 User user = new User { LoginName = "admin" };
                 idType = new IdentificationTypeValuePair();
-                idType.IdType = IdentificationType.AdministratorPassword;
+                idType.IdType = IdentificationType.WebUiAdminPassword;
                 idType.IdentificationValue = Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(PasswordBox.Password.Trim()));
                 var identities = new List<IdentificationTypeValuePair> { idType };
-                NotifyMessage(Module.Utility.Resources.Resources.Connecting, MessageType.MsgTypeWaiting);
+                NotifyMessage(Module.Utility.Resources.Resources.Connecting, MessageType.Indefinite);
                 // Runs the blocking service call off the UI thread. RoleBasedLogin returns to the
                 // dispatcher for all UI and settings work. connectionChanged is captured when the
                 // task starts.
                 System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
                     RoleBasedLogin(connectionChanged, Properties.Settings.Default.CustomerId.ToString(), Properties.Settings.Default.HardwareId,
-                        UserGroupRole.Administrator, DateTime.Now.ToLocalTime(), user, identities.ToArray());
+                        UserGroupRole.ClientAdmin, DateTime.Now.ToLocalTime(), user, identities.ToArray());
                 });
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -596,22 +596,22 @@ namespace NCheckBioAttendance.GUI.Forms
                                 // Any role other than Visitor is reported as an authentication
                                 // failure. The settings are written only when the status is
                                 // Success.
-                                if (response.Code != ReturnCode.Success && string.IsNullOrEmpty((response.ReturnValue.Status).ToString()))
+                                if (response.Code != ReturnCode.Ok && string.IsNullOrEmpty((response.ReturnValue.Status).ToString()))
                                 {
-                                    NotifyMessage(Module.Utility.Resources.Resources.CannotConnectToServer, MessageType.MsgTypeError);
+                                    NotifyMessage(Module.Utility.Resources.Resources.CannotConnectToServer, MessageType.Error);
                                     KeyboardNavigationEx.Focus(PasswordBox);
                                 }
-                                else if (response.ReturnValue.Role != UserGroupRole.Visitor)
+                                else if (response.ReturnValue.Role != UserGroupRole.Common)
                                 {
-                                    NotifyMessage(Module.Utility.Resources.Resources.AuthenticationFailed, MessageType.MsgTypeError);
+                                    NotifyMessage(Module.Utility.Resources.Resources.AuthenticationFailed, MessageType.Error);
                                     KeyboardNavigationEx.Focus(PasswordBox);
                                 }
                                 else
                                 {
                                     switch (response.ReturnValue.Status)
                                     {
-                                        case UserGroupRoleBasedLoginStatusCode.Success:
-                                            NotifyMessage("", MessageType.MsgTypeNone);
+                                        case UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess:
+                                            NotifyMessage("", MessageType.None);
                                             // The new connection is made permanent only after the
                                             // login through the temporary proxy has succeeded.
                                             if (connectionChanged)
@@ -722,25 +722,23 @@ namespace NCheckBioAttendance.GUI.Forms
 
                                             CloseDialog(this, null);
                                             break;
-                                        case UserGroupRoleBasedLoginStatusCode.UserIsNotAssignedInGivenRoldId:
+                                        case UserGroupRoleBasedLoginStatusCode.MultipleUsersFound:
                                             // The resource stores newline as the literal
                                             // characters backslash and n. They are turned into a
                                             // real line break for display.
-                                            NotifyMessage(Module.Utility.Resources.Resources.MulitpleUsersFound.Replace("\\n", "\n"), MessageType.MsgTypeError);
+                                            NotifyMessage(Module.Utility.Resources.Resources.MulitpleUsersFound.Replace("\\n", "\n"), MessageType.Error);
                                             KeyboardNavigationEx.Focus(PasswordBox);
                                             break;
                                         case UserGroupRoleBasedLoginStatusCode.Error:
-                                        case UserGroupRoleBasedLoginStatusCode.NotUniqueUser:
-                                        case UserGroupRoleBasedLoginStatusCode.SessionError:
-                                            NotifyMessage(Module.Utility.Resources.Resources.ErrorOccurred, MessageType.MsgTypeError);
+                                            NotifyMessage(Module.Utility.Resources.Resources.ErrorOccurred, MessageType.Error);
                                             KeyboardNavigationEx.Focus(PasswordBox);
                                             break;
-                                        case UserGroupRoleBasedLoginStatusCode.AuthFailed:
-                                            NotifyMessage(Module.Utility.Resources.Resources.AuthenticationFailed, MessageType.MsgTypeError);
+                                        case UserGroupRoleBasedLoginStatusCode.UserNotFound:
+                                            NotifyMessage(Module.Utility.Resources.Resources.AuthenticationFailed, MessageType.Error);
                                             KeyboardNavigationEx.Focus(PasswordBox);
                                             break;
                                         default:
-                                            NotifyMessage(response.ReturnValue.Status.ToString(), MessageType.MsgTypeError);
+                                            NotifyMessage(response.ReturnValue.Status.ToString(), MessageType.Error);
                                             KeyboardNavigationEx.Focus(PasswordBox);
                                             break;
                                     }
@@ -748,20 +746,20 @@ namespace NCheckBioAttendance.GUI.Forms
                             }
                             else
                             {
-                                NotifyMessage(Module.Utility.Resources.Resources.CannotConnectToServer, MessageType.MsgTypeError);
+                                NotifyMessage(Module.Utility.Resources.Resources.CannotConnectToServer, MessageType.Error);
                                 KeyboardNavigationEx.Focus(PasswordBox);
                             }
                         }
                         catch (Exception ex)
                         {
-                            NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                            NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                             KeyboardNavigationEx.Focus(PasswordBox);
                         }
                     }));
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -788,13 +786,13 @@ namespace NCheckBioAttendance.GUI.Forms
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.GUI).LogError("Error setting client as startup");
-                    NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogError("Error setting client as startup");
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 }
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
 
         }
@@ -810,10 +808,10 @@ namespace NCheckBioAttendance.GUI.Forms
             try
             {
 
-                ExecutionMode executionMode = ExecutionMode.Client;
+                ExecutionMode executionMode = ExecutionMode.Networked;
                 if (RadioButtonLocal.IsChecked.HasValue && RadioButtonLocal.IsChecked.Value)
                 {
-                    executionMode = ExecutionMode.Local;
+                    executionMode = ExecutionMode.Standalone;
                 }
 
                 if (!Properties.Settings.Default.ApplicationMode.Equals(executionMode.ToString())
@@ -825,7 +823,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                 return true;
             }
             return false;
@@ -838,13 +836,13 @@ namespace NCheckBioAttendance.GUI.Forms
         /// </summary>
         private void SaveConnectionSettings()
         {
-            ExecutionMode mode = ExecutionMode.Client;
+            ExecutionMode mode = ExecutionMode.Networked;
             string ipAddress = HostNameTextBox.Text;
             int.TryParse(HostPortTextBox.Text, out int port);
 
             if (RadioButtonLocal.IsChecked.HasValue && RadioButtonLocal.IsChecked.Value)
             {
-                mode = ExecutionMode.Local;
+                mode = ExecutionMode.Standalone;
                 if (NCheckWindowsServiceUtility.IsServiceAvailable())
                 {
                     int httpsPort = 0;
@@ -855,12 +853,12 @@ namespace NCheckBioAttendance.GUI.Forms
                 }
 
 
-                Properties.Settings.Default.ApplicationMode = ExecutionMode.Local.ToString();
+                Properties.Settings.Default.ApplicationMode = ExecutionMode.Standalone.ToString();
                 Properties.Settings.Default.ActualServerMode = mode.ToString();
             }
             else
             {
-                Properties.Settings.Default.ApplicationMode = ExecutionMode.Client.ToString();
+                Properties.Settings.Default.ApplicationMode = ExecutionMode.Networked.ToString();
             }
 
             Properties.Settings.Default.ServerIpAddress = ipAddress;
@@ -885,11 +883,11 @@ namespace NCheckBioAttendance.GUI.Forms
                 {
                     switch (msgType)
                     {
-                        case MessageType.MsgTypeError:
+                        case MessageType.Error:
                             StatusIcon.Visibility = System.Windows.Visibility.Visible;
                             ReconnectingProgress.Visibility = System.Windows.Visibility.Hidden;
                             break;
-                        case MessageType.MsgTypeWaiting:
+                        case MessageType.Indefinite:
                             StatusIcon.Visibility = System.Windows.Visibility.Hidden;
                             ReconnectingProgress.Visibility = System.Windows.Visibility.Visible;
                             break;
@@ -904,7 +902,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         private void ButtonClose_Click(object sender, RoutedEventArgs e)
@@ -1008,7 +1006,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1056,12 +1054,12 @@ namespace NCheckBioAttendance.GUI.Forms
             catch (Exception exception)
             {
                 errorOccured = true;
-                NLogger.GetLogger(ModuleName.GUI).LogException(exception);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
 
             if (errorOccured)
             {
-                NotifyMessage(Module.Utility.Resources.Resources.ErrorOccurred, MessageType.MsgTypeError);
+                NotifyMessage(Module.Utility.Resources.Resources.ErrorOccurred, MessageType.Error);
             }
         }
 
@@ -1100,7 +1098,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return false;
         }
@@ -1140,7 +1138,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -1158,7 +1156,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.GUI).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 

@@ -198,10 +198,10 @@ namespace NCheckBioAttendance.GUI.Forms
         {
           TaskId = -1,
           CreatedDate = DateTime.Now,
-          EventPolicy = EventExecutionPolicy.SkipEvent,
+          EventPolicy = EventExecutionPolicy.RandomAccess,
           IsAttanedantEnabled = false,
           ModifiedDate = DateTime.Now,
-          Occurrence = OccurenceType.EveryDay,
+          Occurrence = OccurenceType.Daily,
 
         };
       }
@@ -304,7 +304,7 @@ namespace NCheckBioAttendance.GUI.Forms
       var response = ServiceManager.AdministratorService.
         PutTask(Settings.Default.CustomerId.ToString(), shiftId.ToString(), shift);
 
-      if (response.Code == NCheck.Core.Model.ReturnCode.Success)
+      if (response.Code == NCheck.Core.Model.ReturnCode.Ok)
       {
         value = true;
 
@@ -331,7 +331,7 @@ namespace NCheckBioAttendance.GUI.Forms
 
 
       }
-      else if (response.Code == ReturnCode.DuplicateValueExists)
+      else if (response.Code == ReturnCode.DuplicateRecord)
       {
         await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance,
           Module.Utility.Resources.Resources.DuplicateValueExists);

@@ -77,7 +77,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex.InnerException);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex.InnerException);
             }
         }
 
@@ -127,7 +127,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex.InnerException);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex.InnerException);
             }
 
         }
@@ -152,7 +152,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
 
@@ -230,7 +230,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.General).LogException(ex.InnerException);
+                    NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex.InnerException);
                 }
             });
 
@@ -250,7 +250,7 @@ namespace NCheckBioAttendance.GUI.Forms
                         _irisCtrl.ExecuteMethod += Event_AddTemplateToList;
                         dockScanner.Children.Add(_irisCtrl);
                         break;
-                    case IdentificationType.FingerPrint:
+                    case IdentificationType.Fp:
                         _fpCtrl = new FingerPrintCntrl();
                         _fpCtrl.ExecuteMethod += Event_AddTemplateToList;
                         dockScanner.Children.Add(_fpCtrl);
@@ -264,7 +264,7 @@ namespace NCheckBioAttendance.GUI.Forms
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.General).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
     }

@@ -83,7 +83,7 @@ namespace NCheckBioAttendance.GUI.Forms
 			IAdministratorService systemService = ServiceManager.AdministratorService;
 			NCheckServiceReturnValueLong result = systemService.PutUserGroup(_userGroup.UserGroupId.ToString(), _userGroup);
 
-			if (result.Code == ReturnCode.OperationCompleted)
+			if (result.Code == ReturnCode.Ok)
 			{
 				NewOrUpdatedID = result.ReturnValue;
 
@@ -95,11 +95,11 @@ namespace NCheckBioAttendance.GUI.Forms
 				// form is used.
 				UpdateAndCloseDialog(this, null);
 			}
-			else if (result.Code == ReturnCode.ClientFailed)
+			else if (result.Code == ReturnCode.OperationFailed)
 			{
 				await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance, Module.Utility.Resources.Resources.CannotConnectToServer);
 			}
-			else if (result.Code == ReturnCode.DuplicateValue)
+			else if (result.Code == ReturnCode.DuplicateRecord)
 			{
 				await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance, Module.Utility.Resources.Resources.DuplicateValueExists);
 			}

@@ -133,8 +133,8 @@ namespace NCheckBioAttendance.GUI.Navigation
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogError("Exception in Wizard");
-                NLogger.GetLogger(ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(ModuleName.ControlPanel).LogError("Exception in Wizard");
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
         #endregion 
@@ -153,7 +153,7 @@ namespace NCheckBioAttendance.GUI.Navigation
 
                             this.reconnectingProgress.Visibility = Visibility.Collapsed;
                             break;
-                        case MessageType.Progress:
+                        case MessageType.Indefinite:
                             this.statusIcon.Visibility = Visibility.Collapsed;
                             this.reconnectingProgress.Visibility = Visibility.Visible;
 
@@ -172,7 +172,7 @@ namespace NCheckBioAttendance.GUI.Navigation
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckBioAttendance).LogException(ex);
+                NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogException(ex);
             }
         }
     }

@@ -103,7 +103,7 @@ namespace LicenseManager.Panels
                 this.activationSucceeded = false;
                 this.SetProgress(Module.Utility.Resources.Resources.ActivationFailed);
                 this.SetError(exception.Message);
-                NLogger.GetLogger(ModuleName.Panels).LogError("method_6", exception);
+                NLogger.GetLogger(ModuleName.License).LogError("method_6", exception);
 
             }
             finally
@@ -124,7 +124,7 @@ namespace LicenseManager.Panels
                 this.activationSucceeded = false;
                 this.SetProgress(Module.Utility.Resources.Resources.ActivationFailed);
                 this.SetError(exception.Message);
-                NLogger.GetLogger(ModuleName.Panels).LogError("method_6", exception);
+                NLogger.GetLogger(ModuleName.License).LogError("method_6", exception);
             }
             finally
             {
@@ -210,7 +210,7 @@ namespace LicenseManager.Panels
                 LicenseSessionState.SetLastError(ex.ToString());
                 this.SetProgress(Module.Utility.Resources.Resources.ActivationFailed);
                 this.SetError(ex.Message);
-                NLogger.GetLogger(ModuleName.Panels).LogError("method_6", ex);
+                NLogger.GetLogger(ModuleName.License).LogError("method_6", ex);
             }
             finally
             {
@@ -229,7 +229,7 @@ namespace LicenseManager.Panels
             int num = 2147483647;
             // Passes 1 to the native call when face identification is enabled and 0 otherwise.
             int num2 = 0;
-            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.FACE))
+            if (ConfigurationMetaData.EnabledTypes.Contains(IdentificationType.Face))
             {
                 num2 = 1;
             }

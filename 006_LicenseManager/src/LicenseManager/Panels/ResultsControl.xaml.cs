@@ -1,4 +1,3 @@
-using LicenseManager.Config;
 using LicenseSession;
 using Microsoft.Win32;
 using Module.Utility;
@@ -98,9 +97,9 @@ namespace LicenseManager.Panels
                     string trialTime = string.Empty;
                     rtxResult.AppendText("- " + Module.Utility.Resources.Resources.Trial);
                     rtxResult.AppendText(Environment.NewLine);
-                    // The trial time is filled in through the ref argument; if the call leaves it
-                    // unchanged, an empty indented line is written.
-                    LicenseUtil.GetTrialTime(ref trialTime);
+                    // The trial time is filled in through the out argument; when the server gives
+                    // none, an empty indented line is written.
+                    LicenseUtil.GetTrialTime(out trialTime);
                     rtxResult.AppendText("  " + trialTime);
                     rtxResult.AppendText(Environment.NewLine);
                 }

@@ -23,12 +23,12 @@ namespace LicenseManager.Panels
 			{
 				this.btnSerialActivation.Visibility = Visibility.Collapsed;
 				this.btnDongleActivation.Visibility = Visibility.Collapsed;
-				Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.LicenseManager).LogInfoMessage(UtilityResources.TiralModeEnabled);
+				Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.License).LogInfoMessage(UtilityResources.TiralModeEnabled);
 			}
 			else
 			{
 				this.btnTrialActivation.Visibility = Visibility.Collapsed;
-				Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.LicenseManager).LogInfoMessage(UtilityResources.NonTiralModeEnabled);
+				Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.License).LogInfoMessage(UtilityResources.NonTiralModeEnabled);
 			}
 		}
 

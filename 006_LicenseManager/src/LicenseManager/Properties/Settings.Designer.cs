@@ -13,5 +13,23 @@ namespace LicenseManager.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("Briradex")]
+        public string CompanyName {
+            get {
+                return ((string)(this["CompanyName"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("NCheck")]
+        public string ProductName {
+            get {
+                return ((string)(this["ProductName"]));
+            }
+        }
     }
 }

@@ -16,11 +16,11 @@ namespace NCheckBioAttendance.GUI.Controls.Help
             // The unboxing cast throws if the binding passes anything other than a TaskStatus.
             TaskStatus taskStatus = (TaskStatus)value;
 
-            if (taskStatus == TaskStatus.None)
+            if (taskStatus == TaskStatus.NoError)
             {
                 return new LinearGradientBrush(Color.FromRgb(220, 74, 56), Color.FromRgb(198, 56, 40), new Point(0.5, 0), new Point(0.5, 1));
             }
-            else if (taskStatus == TaskStatus.Completed)
+            else if (taskStatus == TaskStatus.HasTask)
             {
                 return new LinearGradientBrush(Colors.Green, Colors.DarkGreen, new Point(0.5, 0), new Point(0.5, 1));
             }

@@ -4,7 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using AutoMapper;
 using NCheck.Core.Model;
-using NCheck.Core.Model.Event;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Util;
 using Module.Utility.Util;
@@ -208,7 +207,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 							var dltLog = new DeleteLog {
 								CustomerId = device.CustomerId,
 								EntityId = id,
-								EntityType = (long)DeletedEntityTypeEnum.Device,
+								EntityType = (int)EntityTypeEnum.Device,
 								DeletedDate = DateTime.Now,
 							};
 
@@ -221,8 +220,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 							return true;
 						}
 					} catch (Exception ex) {
-						NLogger.GetLogger (ModuleName.Data).LogError ("Device delete fail on server.");
-						NLogger.GetLogger (ModuleName.Data).LogException (ex);
+						NLogger.GetLogger (ModuleName.Service).LogError ("Device delete fail on server.");
+						NLogger.GetLogger (ModuleName.Service).LogException (ex);
 						isOk = false;
 					} finally {
 						if (isOk) {
@@ -262,7 +261,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 							var dltLog = new DeleteLog {
 								CustomerId = 1,
 								EntityId = peripheralId,
-								EntityType = (long)DeletedEntityTypeEnum.Peripheral,
+								EntityType = (int)EntityTypeEnum.Peripheral,
 								Description = peripheral.HardwareId,
 								DeletedDate = DateTime.Now,
 							};
@@ -274,8 +273,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 							isOk = false;
 						}
 					} catch (Exception ex) {
-						NLogger.GetLogger (ModuleName.Data).LogError ("Peripheral delete fail on server.");
-						NLogger.GetLogger (ModuleName.Data).LogException (ex);
+						NLogger.GetLogger (ModuleName.Service).LogError ("Peripheral delete fail on server.");
+						NLogger.GetLogger (ModuleName.Service).LogException (ex);
 						isOk = false;
 					} finally {
 						// The changes are written only here, so a failure in any removal leaves
@@ -428,15 +427,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 				context.Configuration.AutoDetectChangesEnabled = false;
 
 				switch (deviceConnectionStatEnum) {
-					case DeviceConnectionStatEnum.Online:
+					case DeviceConnectionStatEnum.Enabled:
 						// Status 2 means online. Running additionally requires the device to be
 						// connected.
 						return context.Devices.Count (p => p.Status == 2);
-					case DeviceConnectionStatEnum.Running:
+					case DeviceConnectionStatEnum.EnabledAndConnected:
 						return context.Devices.Count (p => p.Status == 2 && p.IsConnected == true);
 					// Any other state is logged and counted as 0.
 					default:
-						NLogger.GetLogger (ModuleName.Data).LogError ("Device status is not Supported by Server side." + deviceConnectionStatEnum);
+						NLogger.GetLogger (ModuleName.Service).LogError ("Device status is not Supported by Server side." + deviceConnectionStatEnum);
 						break;
 				}
 			}
@@ -451,14 +450,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 				context.Configuration.AutoDetectChangesEnabled = false;
 
 				switch (deviceConnectionStatEnum) {
-					case DeviceConnectionStatEnum.Online:
+					case DeviceConnectionStatEnum.Enabled:
 						// Online here means not disabled. Running additionally requires the
 						// Enabled status.
 						return context.Peripherals.Count (p => p.Disabled == false);
-					case DeviceConnectionStatEnum.Running:
-						return context.Peripherals.Count (p => p.Disabled == false && p.Status == ((long)DeviceStatusEnum.Enabled));
+					case DeviceConnectionStatEnum.EnabledAndConnected:
+						return context.Peripherals.Count (p => p.Disabled == false && p.Status == ((long)DeviceStatus.Active));
 					default:
-						NLogger.GetLogger (ModuleName.Data).LogError ("Device status is not Supported by Server side." + deviceConnectionStatEnum);
+						NLogger.GetLogger (ModuleName.Service).LogError ("Device status is not Supported by Server side." + deviceConnectionStatEnum);
 						break;
 				}
 			}
@@ -533,13 +532,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 		[MethodImpl (MethodImplOptions.NoInlining)]
 		public bool AttachPeripheral (long deviceId, long peripheralId)
 		{
-			NLogger.GetLogger (ModuleName.Data).LogInfoMessage (string.Format (@"AttachPeripheral DeviceId {0}, PeripheralId {1}" , deviceId, peripheralId));
+			NLogger.GetLogger (ModuleName.Service).LogInfoMessage (string.Format (@"AttachPeripheral DeviceId {0}, PeripheralId {1}" , deviceId, peripheralId));
 			using (var context = CreateContext()) {
 				var dbObject = new DeviceToPeripheral { DeviceId = deviceId, PeripheralId = peripheralId };
 
 				// A pair that already exists is left as is and still reports success.
 				if (context.DeviceToPeripherals.Where (p => (p.DeviceId == deviceId) && (p.PeripheralId == peripheralId)).FirstOrDefault () == null) {
-					NLogger.GetLogger (ModuleName.Data).LogInfoMessage (string.Format (@"Add PeripheralDevice DeviceId {0}, PeripheralId {1}", deviceId, peripheralId));
+					NLogger.GetLogger (ModuleName.Service).LogInfoMessage (string.Format (@"Add PeripheralDevice DeviceId {0}, PeripheralId {1}", deviceId, peripheralId));
 					context.DeviceToPeripherals.Add (dbObject);
 					var dbDevice = context.Devices.Where (d => d.DeviceId == deviceId).FirstOrDefault ();
 					// The device's modified date is bumped, so a change in its peripherals also
@@ -906,7 +905,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 					// Every attached peripheral is set to Suspended whether the device is being
 					// connected or disconnected.
 					foreach (var dbDeviceToPeripheral in dbDevPeripheralList) {
-						dbDeviceToPeripheral.Peripheral.Status = (long)DeviceStatusEnum.Suspended;
+						dbDeviceToPeripheral.Peripheral.Status = (long)DeviceStatus.Blocked;
 						dbDeviceToPeripheral.Peripheral.ModifiedDate = DateTime.Now;
 					}
 					context.SaveChanges ();
@@ -925,7 +924,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 				}
 
 				foreach (var p in context.Peripherals) {
-					p.Status = ((long)DeviceStatusEnum.Suspended);
+					p.Status = ((long)DeviceStatus.Blocked);
 				}
 
 				context.SaveChanges ();
@@ -1054,7 +1053,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 					var dltLog = new DeleteLog {
 						CustomerId = dbObj.Device.CustomerId,
 						EntityId = dbObj.MappingId,
-						EntityType = (long)DeletedEntityTypeEnum.PeripheralPair,
+						EntityType = (int)EntityTypeEnum.PeripheralMapping,
 						DeletedDate = DateTime.Now,
 					};
 

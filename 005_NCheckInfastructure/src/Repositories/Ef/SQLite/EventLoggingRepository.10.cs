@@ -3,18 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using NCheck.Core.Data;
-using NCheck.Core.Helper;
 using NCheck.Core.Model;
-using NCheck.Core.Model.Base;
-using NCheck.Core.Model.Config;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Util;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Interfaces.Service;
-using NCheck.Infastructure.Interfaces.Util;
 using NCheck.Infastructure.Repositories.Ef.SQLite;
-using NCheck.Infastructure.Services;
 using NCheck.Infastructure.Util;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite

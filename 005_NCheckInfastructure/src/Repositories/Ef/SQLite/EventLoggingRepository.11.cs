@@ -6,15 +6,8 @@ using NCheck.Core.Util;
 using NCheck.Infastructure.Util;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Core.Security;
-using NCheck.Infastructure.Services.Client;
-using NCheck.Core.Model.Entities;
 using System.Data;
 using System.Data.Entity;
-using NCheck.Core.Interfaces;
-using NCheck.Infastructure.Util.Abstract;
-using NCheck.Core.Interfaces.Model;
-using NCheck.Infastructure.Util.Model;
 
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
@@ -31,7 +24,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         private List<UserProductivityDetailsView> calcualteUserProductivityDetails(Int64 customerId, Int64 currentUserId, Int64 userId, Int64 managerId, Int64 maxEarlyArrivalSeconds, Int64 maxLateDepartureSeconds, DateTime from, DateTime to, bool isHiddenWorkingTime, Int32 groupBy)
         {
-            List<CheckInCheckOutHelperView> eventLogs = CheckInCheckOutQry.ExecuteSelect(fHHxs8Pm1i, 1L, 2L, userId, managerId, customerId, currentUserId, from, to, -1, -1);
+            List<CheckInCheckOutHelperView> eventLogs = CheckInCheckOutQry.ExecuteSelect(_connectionString, 1L, 2L, userId, managerId, customerId, currentUserId, from, to, -1, -1);
 
             List<UserProductivityDetailsView> checkInOutStatsPerUser = new List<UserProductivityDetailsView>();
             // Casting to int limits these settings to about 68 years of seconds. Larger values
@@ -47,13 +40,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
 
 
-            using (var ctx = NewDataContext())
+            using (var ctx = GetDbContext())
             {
                 ctx.Configuration.AutoDetectChangesEnabled = false;
                 // The settings lookup and the task list are loaded once, so the per-day loop below
                 // does not query the database again.
                 reportingUsers = GetAllReportingUserForRegularList(managerId, userId);
-                var settingsKey = SettingsEnum.DefaultMissingWorkedEndTimeCalculationMehtod.ToString();
+                var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 Setting settings = ctx.Settings.FirstOrDefault(sett => sett.CustomerId == customerId && sett.SettingsKey.Equals(settingsKey));
                 if (settings != null)
                 {
@@ -142,7 +135,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 {
                                     if (checkInCheckOutView.CheckInTS == null || checkInCheckOutView.CheckInTS == DateTime.MinValue)
                                     {
-                                        if (missingWorkedEndTimeCalculationMehtod == MissingWorkedEndTimeCalculationMehtod.StartEndSpanSubtractFromStart)
+                                        if (missingWorkedEndTimeCalculationMehtod == MissingWorkedEndTimeCalculationMehtod.TaskTimeSpan)
                                         {
                                             // A check-out with no check-in only gets a filled-in
                                             // check-in when this log is the first in-shift log of
@@ -252,7 +245,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                         {
                                             // this is same as start stop span time
                                             // in here will just mare the checkout time same as the task span
-                                            if (missingWorkedEndTimeCalculationMehtod == MissingWorkedEndTimeCalculationMehtod.StartEndSpanSubtractFromStart)
+                                            if (missingWorkedEndTimeCalculationMehtod == MissingWorkedEndTimeCalculationMehtod.TaskTimeSpan)
                                             {
                                                 // For finished shifts the shift end time is used
                                                 // only under this setting. Otherwise CheckOutTS

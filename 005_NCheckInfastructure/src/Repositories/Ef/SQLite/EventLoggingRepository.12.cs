@@ -4,14 +4,10 @@ using System.Linq;
 using System.Data.Entity;
 using System.Runtime.CompilerServices;
 using NCheck.Core.Model;
-using NCheck.Core.Model.ViewModels.Prints;
 using NCheck.Infastructure.Util;
 using System.Data;
 using System.Data.SqlClient;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Core.Model.ViewModels.Tasks;
-using NCheck.Infastructure.Common.Workflow;
-using NCheck.Core.Model.Enums;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
@@ -22,10 +18,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public IList<ReportAbsenteeView> GetAbsenteeReport(long customerId, long userId, long userGroupId, long taskId, DateTime start, DateTime end, int startIndex, int count)
 		{
-			string connectionString = fHHxs8Pm1i;
+			string connectionString = _connectionString;
 			var result = new List<ReportAbsenteeView>();
 
-			using (var ctx = NewDataContext())
+			using (var ctx = GetDbContext())
 			{
 				var tasks = ctx.Tasks.ToList();
 
@@ -117,7 +113,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 			var users = GetUsers(userGroupId, userId);
 			var tasks = GetTasks();
 
-			string connectionString = fHHxs8Pm1i;
+			string connectionString = _connectionString;
 			// assume all customer has checkout workflow
 
 			if (start != end)

@@ -7,8 +7,7 @@ using AutoMapper;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Util;
-using User = NCheck.Infastructure.Model.User;
-using UserAction = NCheck.Infastructure.Model.UserAction;
+using User = NCheck.Infastructure.Repositories.Ef.SQLite.User;
 using System.Runtime.CompilerServices;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
@@ -42,7 +41,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 // Check-ins are fetched once per user for the whole range and then split by day in
                 // memory, so the query count grows with users rather than with users times days.
-                List<NCheck.Infastructure.Util.CheckInCheckOutHelperView> CheckInsForDay = NCheck.Infastructure.Util.CheckInCheckOutQry.ExecuteSelect( fHHxs8Pm1i, 1, 2, user.UserId, userGroupId, customerId, taskId, start, end, -1, -1 );
+                List<NCheck.Infastructure.Util.CheckInCheckOutHelperView> CheckInsForDay = NCheck.Infastructure.Util.CheckInCheckOutQry.ExecuteSelect( _connectionString, 1, 2, user.UserId, userGroupId, customerId, taskId, start, end, -1, -1 );
 
                 while( ( beginDay <= end ) )
                 {
@@ -119,7 +118,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             var res = new List<User>();
 
-            using( var db = grrxvHFDGF() )
+            using( var db = GetDbContext() )
             {
 
                 IQueryable<UserToUserGroup> userGroups;
@@ -156,7 +155,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             var res = new List<long>();
 
-            using( var db = grrxvHFDGF() )
+            using( var db = GetDbContext() )
             {
 
                 IQueryable<UserToUserGroup> userGroups;
@@ -195,7 +194,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             if (loc == null || loc.Lat <= 0 || loc.Lon <= 0)
                 return;
 
-            using (var db = grrxvHFDGF())
+            using (var db = GetDbContext())
             {
                 db.Configuration.AutoDetectChangesEnabled = false;
 
@@ -239,17 +238,17 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// Returns an empty list when the group has no restricted locations.
         /// </summary>
         [MethodImpl( MethodImplOptions.NoInlining )]
-        public List<GeoLocation> GetRestrictedLocationsForUserGroup(long userGroupId)
+        public List<Core.Model.GeoLocation> GetRestrictedLocationsForUserGroup(long userGroupId)
         {
-            using (var db = grrxvHFDGF())
+            using (var db = GetDbContext())
             {
-                var res = new List<GeoLocation>();
+                var res = new List<Core.Model.GeoLocation>();
                     
                 var rLocs = db.GeoLocationToUserGroups.Include(i => i.GeoLocation).Where(r=>r.UserGroupId == userGroupId).ToList();
 
                 foreach (var rLoc in rLocs)
                 {
-                    res.Add(Mapper.Map<GeoLocation>(rLoc.GeoLocation));
+                    res.Add(Mapper.Map<Core.Model.GeoLocation>(rLoc.GeoLocation));
                 }
 
                 return res;

@@ -16,7 +16,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<NCheck.Core.Model.GeoLocation> GetRestrictedLocationsForUser(long userId)
         {
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 List<NCheck.Core.Model.GeoLocation> result = new List<NCheck.Core.Model.GeoLocation>();
                 // Include loads the linked GeoLocation in the same query so it is available after
@@ -33,7 +33,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public List<GeoLocationHistoryImpl> GetLocationHistory()
         {
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 List<GeoLocationHistoryImpl> result = new List<GeoLocationHistoryImpl>();
                 // Newest first by Id, on the assumption that a higher Id means a later record.
@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AttachLocationRestrictionForUserGroup(long userGroupId, IList<NCheck.Core.Model.GeoLocation> locations)
         {
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 bool toComplete = true;
                 using (var transaction = dbContext.Database.BeginTransaction())
@@ -97,7 +97,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void AttachLocationRestrictionForUser(long userId, IList<NCheck.Core.Model.GeoLocation> locations)
         {
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 bool toComplete = true;
                 using (var transaction = dbContext.Database.BeginTransaction())
@@ -144,7 +144,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DetachLocationRestrictionForUserGroup(long userGroupId, long locationId)
         {
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 try
                 {
@@ -164,7 +164,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 }
                 catch (Exception e)
                 {
-                    NLogger.GetLogger(ModuleName.Module_NCheck_Business).LogException(e);
+                    NLogger.GetLogger(ModuleName.Service).LogException(e);
                 }
             }
         }
@@ -172,7 +172,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void DetachLocationRestrictionForUser(long userId, long locationId)
         {
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 try
                 {
@@ -191,7 +191,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 }
                 catch (Exception e)
                 {
-                    NLogger.GetLogger(ModuleName.Module_NCheck_Business).LogException(e);
+                    NLogger.GetLogger(ModuleName.Service).LogException(e);
                 }
             }
         }
@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<EventLogImage> GetEventLogImages(long userId, long shiftId, DateTime from, DateTime to, int startIndex, int count)
         {
             List<EventLogImage> result = new List<EventLogImage>();
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 try
                 {
@@ -259,7 +259,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     // Any failure is logged and whatever was collected so far is returned, so
                     // callers cannot tell an error from an empty result.
-                    NLogger.GetLogger(ModuleName.Module_NCheck_Business).LogException(ex);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
                 return result;
             }

@@ -21,12 +21,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// This method gets the last record from each user's event log, and returns it as a list of event logs
         /// </summary>
         /// <returns></returns>
-        public IList<EventLog> GetLatestEventLogForUsers()
+        public IList<Core.Model.EventLog> GetLatestEventLogForUsers()
         {
-            var result = new List<EventLog>();
+            var result = new List<Core.Model.EventLog>();
             // The context is disposed only after the return value is taken; result already holds
             // mapped copies, so nothing returned depends on the open context.
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 try
                 {
@@ -38,7 +38,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         var eventLog = dbContext.EventLogs.Where(x => x.UserId == user.UserId).OrderByDescending(x => x.TimeStamp).FirstOrDefault();
                         if (eventLog != null)
                         {
-                            result.Add(Mapper.Map<EventLog>(eventLog));
+                            result.Add(Mapper.Map<Core.Model.EventLog>(eventLog));
                         }
 
                     }
@@ -56,7 +56,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public IList<EventLogView> GetEventLogsByLogType(DateTime addedAfter, EventLogType logType)
         {
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 // Safe to turn off here because the entities are loaded with AsNoTracking and
                 // never saved.
@@ -73,9 +73,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                     foreach (var eventLog in result)
                     {
-                        var eventView = new EventLogView(Mapper.Map<EventLog>(eventLog))
+                        var eventView = new EventLogView(Mapper.Map<Core.Model.EventLog>(eventLog))
                         {
-                            TaskInstanceStatus = TaskInstanceStatus.Active,
+                            TaskInstanceStatus = TaskInstanceStatus.CheckedIn,
                             UserName = String.Format("{0} {1}", eventLog.User.FirstName, eventLog.User.LastName),
                             EmployeeId = eventLog.User.StringField1,
                             LoginName = eventLog.User.LoginName

@@ -14,9 +14,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
     public partial class EventLoggingRepository : IEventLoggingRepository
     {
-        public IList<ErrorModality> GetErrorModalityLogRangeByCustomerId(long customerId, IdentificationType idType, int startIndex, int count)
+        public IList<Core.Model.ErrorModality> GetErrorModalityLogRangeByCustomerId(long customerId, IdentificationType idType, int startIndex, int count)
         {
-            List<ErrorModality> results = new List<ErrorModality>();           
+            List<Core.Model.ErrorModality> results = new List<Core.Model.ErrorModality>();           
             using (var context = new  NCheckDbContext())
             {
                 if (startIndex < 0) startIndex = 0;
@@ -28,31 +28,31 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
 
                     // Newest first, so startIndex 0 is the most recent entry for the customer.
-                    IQueryable<Database.Repositories.ErrorModality> queryableErrormodalities = context.ErrorModalities.OrderByDescending(p => p.TimeStamp).Where(p => p.CustomerId == customerId); 
+                    IQueryable<ErrorModality> queryableErrormodalities = context.ErrorModalities.OrderByDescending(p => p.TimeStamp).Where(p => p.CustomerId == customerId); 
 
                     // ALL skips the type filter; any other value matches Type by its integer
                     // value.
-                    if(idType != IdentificationType.ALL)
+                    if(idType != IdentificationType.NotDefined)
                         queryableErrormodalities = queryableErrormodalities.Where(p => p.Type == (long)(int)idType);
 
-                    results = Mapper.Map<List<Database.Repositories.ErrorModality>, List<ErrorModality>>(queryableErrormodalities.Skip(startIndex).Take(count).ToList());                  
+                    results = Mapper.Map<List<ErrorModality>, List<Core.Model.ErrorModality>>(queryableErrormodalities.Skip(startIndex).Take(count).ToList());                  
                     
                 }            
             }
             return results;
         }        
 
-        public IList<ErrorModality> GetErrorModalityLogAllByCustomerId(long customerId, IdentificationType idType)
+        public IList<Core.Model.ErrorModality> GetErrorModalityLogAllByCustomerId(long customerId, IdentificationType idType)
         {
-            List<ErrorModality> results = new List<ErrorModality>();
-            using (var context = new NCheckDbContext())
+            List<Core.Model.ErrorModality> results = new List<Core.Model.ErrorModality>();
+            using (var context = GetDbContext())
             {
 
-                DbSet<Database.Repositories.ErrorModality> queryableErrormodalities = context.ErrorModalities;
+                DbSet<ErrorModality> queryableErrormodalities = context.ErrorModalities;
 
                 // The type is always matched here, so no ALL case is handled, unlike the paged
                 // query.
-                results = Mapper.Map<List<Database.Repositories.ErrorModality>, List<ErrorModality>>(queryableErrormodalities.Where(p => p.CustomerId == customerId  && p.Type == (long)idType ).ToList());
+                results = Mapper.Map<List<ErrorModality>, List<Core.Model.ErrorModality>>(queryableErrormodalities.Where(p => p.CustomerId == customerId  && p.Type == (long)idType ).ToList());
                 
             }
             return results;
@@ -60,7 +60,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public long GetFirstDeviceLogId()
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 // Loads every device log and takes the first in the order the store returns; an
                 // empty table throws.
@@ -70,7 +70,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public long GetLastDeviceLogId()
         {            
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 // Loads every device log to take the last one; an empty table throws.
                 return context.DeviceLogs.ToList().Last().DeviceLogId;
@@ -79,7 +79,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public long GetFirstDeviceLogIdByCustomer(long customerId)
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 // Throws when the customer has no device logs.
                 return context.DeviceLogs.Where(p => p.CustomerId == customerId).ToList().First().DeviceLogId;
@@ -88,7 +88,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public long GetLastDeviceLogIdByCustomer(long customerId)
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 return context.DeviceLogs.Where(p => p.CustomerId == customerId).ToList().Last().DeviceLogId;
             }
@@ -96,9 +96,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool AddDeviceLog(NCheck.Core.Model.DeviceLog log, out long inertedId)
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
-                var logRepo = Mapper.Map<Database.Repositories.DeviceLog>(log);
+                var logRepo = Mapper.Map<DeviceLog>(log);
                 context.DeviceLogs.Add(logRepo);
                 context.SaveChanges();
                 // The generated key is only filled in after SaveChanges, so it is read after the
@@ -110,9 +110,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         
         public bool UpdateDeviceLog(NCheck.Core.Model.DeviceLog deviceLog)
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
-                var logRepo = Mapper.Map<Database.Repositories.DeviceLog>(deviceLog);                
+                var logRepo = Mapper.Map<DeviceLog>(deviceLog);                
 
                 // Attaching and marking Modified writes every mapped column, so fields left unset
                 // on the model overwrite the stored values.
@@ -126,7 +126,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool RemovedDeviceLog(long id)
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {                
                 // Find returns null for an unknown id, which is reported as false with nothing
                 // removed.
@@ -144,7 +144,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public NCheck.Core.Model.DeviceLog GetDeviceLog(long id)
         {
             NCheck.Core.Model.DeviceLog entry;
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {                
                 // An unknown id gives Find null, which is passed on to the mapper.
                 entry = Mapper.Map<NCheck.Core.Model.DeviceLog>(context.DeviceLogs.Find(id));
@@ -154,7 +154,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public int GetDeviceLogCount()
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             { 
                 return context.DeviceLogs.Count();                
             }
@@ -162,7 +162,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public int GetDeviceLogCountByCustomerId(long customerId)
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 return context.DeviceLogs.Count(p=>p.CustomerId == customerId);                
             }
@@ -171,7 +171,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<NCheck.Core.Model.DeviceLog> GetDeviceLogRangeById(int startIndex, int count)
         {
             List<NCheck.Core.Model.DeviceLog> results = new List<DeviceLog>();
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 // A negative start is treated as 0.
                 if (startIndex < 0) startIndex = 0;
@@ -181,7 +181,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     // Ordering by id keeps pages stable, e.g. startIndex 20 and count 10 give the
                     // 21st to 30th logs.
-                    results = Mapper.Map<List<Database.Repositories.DeviceLog>, List<NCheck.Core.Model.DeviceLog>>(context.DeviceLogs.OrderBy(p => p.DeviceLogId).Skip(startIndex).Take(count).ToList());                  
+                    results = Mapper.Map<List<DeviceLog>, List<NCheck.Core.Model.DeviceLog>>(context.DeviceLogs.OrderBy(p => p.DeviceLogId).Skip(startIndex).Take(count).ToList());                  
                 }
             }
             return results;
@@ -190,7 +190,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<NCheck.Core.Model.DeviceLog> GetDeviceLogRangeByCustomerId(long customerId, int startIndex, int count)
         {
             List<NCheck.Core.Model.DeviceLog> results = new List<DeviceLog>();
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 if (startIndex < 0) startIndex = 0;
 
@@ -199,14 +199,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 int totalCount = context.DeviceLogs.Count();
                 if (totalCount > startIndex)
                 {                    
-                    results = Mapper.Map<List<Database.Repositories.DeviceLog>, List<NCheck.Core.Model.DeviceLog>>(context.DeviceLogs.OrderBy(p => p.DeviceLogId).Where(p=>p.CustomerId == customerId).Skip(startIndex).Take(count).ToList());
+                    results = Mapper.Map<List<DeviceLog>, List<NCheck.Core.Model.DeviceLog>>(context.DeviceLogs.OrderBy(p => p.DeviceLogId).Where(p=>p.CustomerId == customerId).Skip(startIndex).Take(count).ToList());
                 }
             }
             return results;
         }
         public void ClearLogImages()
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 if (context.ErrorModalities != null)
                 {          
@@ -248,7 +248,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public long GetOfflineId(long customerId, long deviceId, string dbGuid, EntityEnum entityType)
         {
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {
                 // Looks up one row per device and entity type; customerId is not used in the
                 // lookup.
@@ -278,7 +278,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     ClientId = deviceId,
                     DbGuid = dbGuid,
                     LastUpdatedTime = DateTime.Now,
-                    EntityType = (int) EntityEnum.DEVICE_LOG,
+                    EntityType = (int) EntityEnum.EventLog,
                     OfflineId = 1
                 };
 
@@ -292,7 +292,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public long SetOfflineId(long customerId, long deviceId, string dbGuid, EntityEnum entityType)
         {
 
-            using (var context = new NCheckDbContext())
+            using (var context = GetDbContext())
             {               
                 // A new row is always added, even if one already exists for this device and type.
                 var offlineEntry = new OfflineDataTable()
@@ -300,7 +300,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     ClientId = deviceId,
                     DbGuid = dbGuid,
                     LastUpdatedTime = DateTime.Now,
-                    EntityType = (int)EntityEnum.DEVICE_LOG,
+                    EntityType = (int)EntityEnum.EventLog,
                     OfflineId = 1
                 };
 

@@ -35,7 +35,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             #region Get Shift
             if (validate)
             {
-                var shiftinfo = CheckInCheckOutQry.ExecuteSelectInShift(fHHxs8Pm1i, log.UserId, log.TimeStamp);
+                var shiftinfo = CheckInCheckOutQry.ExecuteSelectInShift(_connectionString, log.UserId, log.TimeStamp);
                 // A shift starting exactly at the event time wins; otherwise the first returned
                 // shift that started earlier is taken, so the order of the query's results decides
                 // between several earlier shifts.
@@ -106,7 +106,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         foreach (var id in idData)
                         {
                             #region Store Images
-                            if (id.IdType == IdentificationType.Face || id.IdType == IdentificationType.Finger)
+                            if (id.IdType == IdentificationType.Face || id.IdType == IdentificationType.Fp)
                             {
                                 this.EboxcfmIah.Enqueue(new ImageToSave()
                                 {
@@ -128,8 +128,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 catch (Exception ex)
                 {
                     success = false;
-                    NLogger.GetLogger(ModuleName.IoT).LogInfoMessage("#--------------Error When storing time log event-------------");
-                    NLogger.GetLogger(ModuleName.IoT).LogException(ex);
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage("#--------------Error When storing time log event-------------");
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
                 finally
                 {
@@ -178,7 +178,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // Adding 86399 seconds moves the range end to 23:59:59 of the To day, so that whole
             // day is included; log.To is changed on the caller's object.
             log.To = log.To.AddSeconds(86399);
-            var errorEvents = CheckInCheckOutQry.ExecuteGetErrorEvents(fHHxs8Pm1i,
+            var errorEvents = CheckInCheckOutQry.ExecuteGetErrorEvents(_connectionString,
                     userGoupId: log.UserGroupId,
                     userId: log.UserId, customerId: customerId, shiftId: log.ShiftId,
                     shiftStart: shiftStart, rangeStartTime: log.From, rangeEndTime: log.To,
@@ -192,17 +192,17 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // arrive.
                 if (DateTime.Now < endtime)
                 {
-                    NLogger.GetLogger(ModuleName.IoT).LogInfoMessage(String.Format("Auto Fix Did not happen as it is still open click {0} endtime {1}", DateTime.Now, endtime));
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(String.Format("Auto Fix Did not happen as it is still open click {0} endtime {1}", DateTime.Now, endtime));
                     continue;
                 }
                 // A missing check-in is fixed first; a record missing both only gets a check-in in
                 // this pass.
                 if ((ErrorEvent.CheckInTS == null || ErrorEvent.CheckInTS == DateTime.MinValue))
                 {
-                    if (log.InFixOption == EventFixOption.NoChange || log.InFixOption == EventFixOption.None)
+                    if (log.InFixOption == EventFixOption.Ignore || log.InFixOption == EventFixOption.Ignore)
                         continue;
                     var dateTime = log.InFixCustomDate;
-                    if (log.InFixOption == EventFixOption.TaskStart)
+                    if (log.InFixOption == EventFixOption.ShiftStart)
                         dateTime = ErrorEvent.TaskStartSeconds;
                     timeLog = this.GenerateTimeLog(customerId, dateTime, string.Empty, string.Empty, string.Empty, ErrorEvent.UserId,
                                         -1, ErrorEvent.TaskId, ErrorEvent.MinWorkTimeSeconds, ErrorEvent.TaskSpanSeconds,
@@ -214,10 +214,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 }
                 else if ((ErrorEvent.CheckOutTS == null || ErrorEvent.CheckOutTS == DateTime.MinValue))
                 {
-                    if (log.OutFixOption == EventFixOption.NoChange || log.OutFixOption == EventFixOption.None)
+                    if (log.OutFixOption == EventFixOption.Ignore || log.OutFixOption == EventFixOption.Ignore)
                         continue;
                     var dateTime = log.OutFixCustomDate;
-                    if (log.OutFixOption == EventFixOption.TaskEnd)
+                    if (log.OutFixOption == EventFixOption.ShiftEnd)
                     {
                         endtime = ErrorEvent.TaskStartSeconds.AddSeconds(
                                                                     ErrorEvent.TaskSpanSeconds);
@@ -260,7 +260,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         catch (Exception ex)
                         {
                             transactionSuccess = false;
-                            NLogger.GetLogger(ModuleName.IoT).LogException(ex);
+                            NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         }
                         finally
                         {

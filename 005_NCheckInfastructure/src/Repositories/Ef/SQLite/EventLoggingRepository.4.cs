@@ -26,7 +26,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns></returns>
         private List<TaskToUserGroup> FindLockedUserTaskUserGroup(long taskId, long userId, DateTime applicableTime)
         {
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 // Kept as an unexecuted query so Contains below is translated into a subquery
                 // instead of loading the group ids into memory.
@@ -50,7 +50,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             var taskToUserGroupsList = new List<TaskToUserGroup>();
 
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 // Only the first matching row is taken, so the list holds zero or one entry before
                 // the fallback below.
@@ -90,7 +90,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             eventLogId = -1;
             bool retVal = true;
 
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 using (var transaction = dbContext.Database.BeginTransaction())
                 {
@@ -106,7 +106,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             {
                                 foreach (var idPair in identTypeValuePair)
                                 {
-                                    if (idPair.IdType == IdentificationType.ImageTemplate || idPair.IdType == IdentificationType.IrisTemplate || idPair.IdType == IdentificationType.FingerTemplate)
+                                    if (idPair.IdType == IdentificationType.Face || idPair.IdType == IdentificationType.Iris || idPair.IdType == IdentificationType.Fp)
                                     {
                                         // Images are only queued here and are shrunk and stored
                                         // later by SaveImageOnThread, which keeps the resize and
@@ -146,8 +146,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     catch (Exception ex)
                     {
                         retVal = false;
-                        NLogger.GetLogger(ModuleName.NCheckServices).LogInfoMessage("Exception in LogEvent");
-                        NLogger.GetLogger(ModuleName.NCheckServices).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception in LogEvent");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -186,7 +186,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             var retVal = false;
             userId = -1;
 
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 using (var transaction = dbContext.Database.BeginTransaction())
                 {
@@ -212,8 +212,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     catch (Exception ex)
                     {
                         transaction.Rollback();
-                        NLogger.GetLogger(ModuleName.NCheckServices).LogInfoMessage("Exception in RemoveEventLog");
-                        NLogger.GetLogger(ModuleName.NCheckServices).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception in RemoveEventLog");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                 }
             }
@@ -230,7 +230,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             var retVal = false;
 
-            using (var dbContext = CreateDbContext())
+            using (var dbContext = GetDbContext())
             {
                 using (var transaction = dbContext.Database.BeginTransaction())
                 {
@@ -251,8 +251,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     catch (Exception ex)
                     {
                         transaction.Rollback();
-                        NLogger.GetLogger(ModuleName.NCheckServices).LogInfoMessage("Exception in RemoveEventLog");
-                        NLogger.GetLogger(ModuleName.NCheckServices).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception in RemoveEventLog");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                 }
             }
@@ -298,7 +298,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // catch, leaving later items queued for the next call.
                 while (eventLogImageOut && eventLogImage != null)
                 {
-                    using (var dbContext = CreateDbContext())
+                    using (var dbContext = GetDbContext())
                     {
                         using (var nimage = NImage.FromMemory(eventLogImage.Image))
                         {
@@ -339,8 +339,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckServices).LogInfoMessage("Exception in SaveImageOnThread");
-                NLogger.GetLogger(ModuleName.NCheckServices).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Exception in SaveImageOnThread");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return false;
@@ -367,7 +367,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheckServices).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
     }

@@ -1,8 +1,5 @@
 using AutoMapper;
-using NCheck.Core.Interfaces.Custom;
-using NCheck.Core.Interfaces.Tasking;
 using NCheck.Core.Model;
-using NCheck.Core.Model.Exceptions;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces;
 using NCheck.Infastructure.Interfaces.Repositories;
@@ -327,7 +324,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             evtToUse = preferedTask.First();
 
-            var selections = CheckInCheckOutQry.ExecuteSelectInShift(fHHxs8Pm1i, user.UserId, timeStamp);
+            var selections = CheckInCheckOutQry.ExecuteSelectInShift(_connectionString, user.UserId, timeStamp);
             ShiftSelectionQryResult selected = null;
 
             // Selections that satisfy the filter are preferred; otherwise the first returned shift
@@ -390,13 +387,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             using (var innerContext = StructureMap.ObjectFactory.GetInstance<NCheckDbContext>())
             {
                 innerContext.Configuration.AutoDetectChangesEnabled = false;
-                var startDayString = SettingsEnum.ShiftSelection.ToString();
+                var startDayString = SettingsEnum.SHIFTSELECTION.ToString();
                 // This setting is read only for customer 1, whatever tenant the caller works with.
                 Setting setting = innerContext.Settings.FirstOrDefault(a => a.CustomerId == 1 && a.SettingsKey == startDayString);
 
                 if (setting != null)
                 {
-                    if (setting.SettingsValue.Equals(ShiftSelectionEnum.WorkTimePrecedence.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                    if (setting.SettingsValue.Equals(ShiftSelectionEnum.Current.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     {
                         return true;
                     }

@@ -9,7 +9,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Util;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Repositories.Ef.MSSQL;
 using EventLog = NCheck.Core.Model.EventLog;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
@@ -18,7 +17,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
     {
         private IList<TaskToUserGroup> GetTaskList(long userId, DateTime applicableTime)
         {
-            using (NCheckDbContext context = CreateDbContext())
+            using (NCheckDbContext context = GetDbContext())
             {
                 // Change tracking is turned off because these queries only read.
                 context.Configuration.AutoDetectChangesEnabled = false;
@@ -34,7 +33,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             try
             {
-                using (NCheckDbContext context = CreateDbContext())
+                using (NCheckDbContext context = GetDbContext())
                 {
                     context.Configuration.AutoDetectChangesEnabled = false;
                     var queryUserGroup = from taskUserGroups in context.TaskToUserGroups where taskUserGroups.TaskId == taskId select taskUserGroups.UserGroupId;
@@ -46,14 +45,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WCF).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 return null;
             }
         }
 
         private Task GetTask(long taskId)
         {
-            using (NCheckDbContext context = CreateDbContext())
+            using (NCheckDbContext context = GetDbContext())
             {
                 // Returns null when no task has this id.
                 var query = from tasks in context.Tasks where tasks.TaskId == taskId select tasks;
@@ -68,9 +67,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // Today's date is the fallback day boundary when no StartDay setting exists or it
                 // fails to parse.
                 DateTime startDate = DateTime.Now.Date;
-                using (NCheckDbContext context = CreateDbContext())
+                using (NCheckDbContext context = GetDbContext())
                 {
-                    String settingsKey = SettingsEnum.DailyWorkingHours.ToString();
+                    String settingsKey = SettingsEnum.CALCULATEWORKEDHOURS.ToString();
                     bool enabled = true;
                     var dailySettingsEnabled = context.Settings.FirstOrDefault(i => i.CustomerId == customerId && i.SettingsKey.Equals(settingsKey));
                     if (dailySettingsEnabled != null)
@@ -83,7 +82,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     if (!enabled)
                         return;
 
-                    String startDayString = SettingsEnum.StartDay.ToString();
+                    String startDayString = SettingsEnum.STARTTIMEOFDAY.ToString();
                     var minDateSetting = context.Settings.FirstOrDefault(i => i.CustomerId == customerId && i.SettingsKey == startDayString);
                     if (minDateSetting != null && minDateSetting.SettingsValue != null)
                         DateTime.TryParse(minDateSetting.SettingsValue, out startDate);
@@ -115,27 +114,27 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.WCF).LogInfoMessage("Failed to generate working hours information for Task Event");
-                NLogger.GetLogger(ModuleName.WCF).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Failed to generate working hours information for Task Event");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
-        public EventLog GetPreviousLogForUser(Int64 customerId, Int64 userId, DateTime timeStamp)
+        public Core.Model.EventLog GetPreviousLogForUser(Int64 customerId, Int64 userId, DateTime timeStamp)
         {
-            EventLog eventLogResult = null;
+            Core.Model.EventLog eventLogResult = null;
             var query = GetPreviousLogForEmpl(customerId, userId, timeStamp);
             if (query != null)
             {
                 // Maps the stored entity to the core EventLog; null is returned when no earlier
                 // log exists.
-                eventLogResult = Mapper.Map<EventLog>(query);
+                eventLogResult = Mapper.Map<Core.Model.EventLog>(query);
             }
             return eventLogResult;
         }
 
-        private MSSQL.EventLog GetPreviousLogForEmpl(long customerId, long userId, DateTime timeStamp)
+        private EventLog GetPreviousLogForEmpl(long customerId, long userId, DateTime timeStamp)
         {
-            using (NCheckDbContext context = CreateDbContext())
+            using (NCheckDbContext context = GetDbContext())
             {
                 // Ties on TimeStamp are broken by the highest EventLogId, so among logs sharing
                 // the latest time the newest row wins. The bound is inclusive, so a log stamped
@@ -145,16 +144,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
-        public EventLog GetEventLog(long customerId, long logId)
+        public Core.Model.EventLog GetEventLog(long customerId, long logId)
         {
-            using (NCheckDbContext context = CreateDbContext())
+            using (NCheckDbContext context = GetDbContext())
             {
                 // Filtering by customerId too means an id from another customer yields null.
                 var query = from logs in context.EventLogs where logs.CustomerId == customerId && logs.EventLogId == logId select logs;
-                var log = query.FirstOrDefault<MSSQL.EventLog>();
+                var log = query.FirstOrDefault<EventLog>();
                 if (log != null)
                 {
-                    return Mapper.Map<EventLog>(log);
+                    return Mapper.Map<Core.Model.EventLog>(log);
                 }
             }
             return null;

@@ -1,8 +1,6 @@
 using NCheck.Core;
-using NCheck.Core.Exceptions;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
-using NCheck.Core.ViewModel;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Util;
 using System;
@@ -19,16 +17,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         private List<UserWorkingDetailsView> CalculateUsersWorkingDetails(long customerId, long userId, long locationId, 
             long roleID, DateTime startTime, DateTime endTime)
         {
-            var allCheckIn = CheckInCheckOutQry.ExecuteSelect(EventLoggingRepository.fHHxs8Pm1i, (long)Core.Model.EventType.CheckIn, (long)Core.Model.EventType.CheckOut, locationId, roleID, customerId, userId, startTime, endTime, -1, -1);
+            var allCheckIn = CheckInCheckOutQry.ExecuteSelect(EventLoggingRepository._connectionString, (long)Core.Model.EventType.CheckIn, (long)Core.Model.EventType.CheckOut, locationId, roleID, customerId, userId, startTime, endTime, -1, -1);
             var usersWorkingDetails = new List<UserWorkingDetailsView>();
             // UseTaskEndTime is the default when the customer has no setting or its value fails to
             // parse.
-            MissingWorkedEndTimeCalculationMehtod missingWorkedEndTimeCalculationMethod = Core.Model.MissingWorkedEndTimeCalculationMehtod.UseTaskEndTime;
+            MissingWorkedEndTimeCalculationMehtod missingWorkedEndTimeCalculationMethod = Core.Model.MissingWorkedEndTimeCalculationMehtod.UseShiftEnd;
             List<User> users = new List<User>();
-            using (var dbCtx = CreateDbContext())
+            using (var dbCtx = GetDbContext())
             {
                 users = this.GetUsers(roleID, locationId);
-                var settingsKey = SettingsEnum.MissingWorkedEndTime.ToString();
+                var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 var setting = dbCtx.Settings.FirstOrDefault(f => f.CustomerId == customerId && f.SettingsKey.Equals(settingsKey));
                 if (setting != null)
                     Enum.TryParse(setting.SettingsValue, true, out missingWorkedEndTimeCalculationMethod);
@@ -63,7 +61,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 // A lone check-out gets a check-in at the task start time on the
                                 // check-out's date. This only happens when the setting is
                                 // UseTaskEndTime and no row of the shift has an earlier check-in.
-                                if (cci.CheckOutTS != null && cci.CheckOutTS != DateTime.MinValue && missingWorkedEndTimeCalculationMethod == MissingWorkedEndTimeCalculationMehtod.UseTaskEndTime)
+                                if (cci.CheckOutTS != null && cci.CheckOutTS != DateTime.MinValue && missingWorkedEndTimeCalculationMethod == MissingWorkedEndTimeCalculationMehtod.UseShiftEnd)
                                 {
                                     var prevCheckIn = shift.Where(s => s.CheckInTS != null && s.CheckInTS != DateTime.MinValue).OrderBy(s => s.CheckInTS).ThenBy(s => s.LastEventLogId).FirstOrDefault();
                                     var nextCheckIn = shift.Where(s => s.CheckInTS != null && s.CheckInTS != DateTime.MinValue).OrderBy(s => s.CheckInTS).FirstOrDefault();
@@ -101,7 +99,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                     else
                                         cci.CheckOutTS = checkOut;
                                 }
-                                else if (missingWorkedEndTimeCalculationMethod == MissingWorkedEndTimeCalculationMehtod.UseTaskEndTime)
+                                else if (missingWorkedEndTimeCalculationMethod == MissingWorkedEndTimeCalculationMehtod.UseShiftEnd)
                                     cci.CheckOutTS = cci.TaskStartSeconds.AddSeconds(cci.TaskSpanSeconds);
                             }
                         }

@@ -2,7 +2,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Util;
-using NCheck.Infastructure.util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,17 +14,17 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // The 1L, 2L and trailing -1, -1 arguments are passed through unchanged. A userId or
             // taskId of -1 is used by the group overloads to mean "all".
-            List<CheckInCheckOutHelperView> checkInCheckOutViews = CheckInCheckOutQry.ExecuteSelect(fHHxs8Pm1i, 1L, 2L, userId, userGroupId, customerId, taskId, start, end, -1, -1);
+            List<CheckInCheckOutHelperView> checkInCheckOutViews = CheckInCheckOutQry.ExecuteSelect(_connectionString, 1L, 2L, userId, userGroupId, customerId, taskId, start, end, -1, -1);
             // This is the default when the customer has no stored setting or the stored value does
             // not parse. Enum.TryParse is case-insensitive here.
-            MissingWorkedEndTimeCalculationMehtod missingCaculationMethodSetting = MissingWorkedEndTimeCalculationMehtod.CALCULATE_WITH_TASKSPAN_AND_TASKSTART;
+            MissingWorkedEndTimeCalculationMehtod missingCaculationMethodSetting = MissingWorkedEndTimeCalculationMehtod.TaskTimeSpan;
 
             List<User> users = new List<User>();
             using (NCheckDbContext dbContext = AppDbContextInitilizer.DbContext())
             {
                 users = GetAllUsers(userGroupId, userId);
 
-                string settingsKey = SettingsEnum.MissingWorkedEndTimeCalculationMehtod.ToString();
+                string settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 Setting setting = dbContext.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey.Equals(settingsKey));
                 if (setting != null)
                 {
@@ -57,7 +56,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // (TaskId). A row whose CheckInTS is null would throw on .Value here.
                     IEnumerable<IGrouping<long, CheckInCheckOutHelperView>> shifts = shiftGroups.Where(x => x.CheckInTS.Value.Date.Equals(currentStart.Date)).GroupBy(x => x.TaskId);
                     UserWorkSheetDetailsView userWorkSheetDetailsView = new UserWorkSheetDetailsView();
-                    var shiftList = CheckInCheckOutQry.ExecuteSelectInShift(fHHxs8Pm1i, user1.UserId, currentStart);
+                    var shiftList = CheckInCheckOutQry.ExecuteSelectInShift(_connectionString, user1.UserId, currentStart);
                     // Scheduled shifts for the day are copied without nulls. Shifts that have
                     // events are removed from the copy, and the ones left become empty rows
                     // further down.
@@ -81,7 +80,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         {
                             if (checkInCheckOutView.CheckInTS == null || checkInCheckOutView.CheckInTS == DateTime.MinValue)
                             {
-                                if ((checkInCheckOutView.CheckOutTS != null && checkInCheckOutView.CheckOutTS != DateTime.MinValue) && missingCaculationMethodSetting == MissingWorkedEndTimeCalculationMehtod.CALCULATE_WITH_TASKSPAN_AND_TASKSTART)
+                                if ((checkInCheckOutView.CheckOutTS != null && checkInCheckOutView.CheckOutTS != DateTime.MinValue) && missingCaculationMethodSetting == MissingWorkedEndTimeCalculationMehtod.TaskTimeSpan)
                                 {
                                     CheckInCheckOutHelperView views = shiftGrp.Where(x => x.CheckOutTS != null).OrderBy(x => x.CheckOutTS).ThenBy(x => x.LastEventLogId).FirstOrDefault();
                                     CheckInCheckOutHelperView views1 = shiftGrp.OrderBy(x => x.CheckInTS).FirstOrDefault();
@@ -144,7 +143,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                         // For a finished instance the scheduled end is used only
                                         // under this setting. Otherwise CheckOutTS stays empty,
                                         // and the checkOut below is built from it.
-                                        if (missingCaculationMethodSetting == MissingWorkedEndTimeCalculationMehtod.CALCULATE_WITH_TASKSPAN_AND_TASKSTART)
+                                        if (missingCaculationMethodSetting == MissingWorkedEndTimeCalculationMehtod.TaskTimeSpan)
                                         {
                                             checkInCheckOutView.CheckOutTS = checkInCheckOutView.TaskStartSeconds.AddSeconds(checkInCheckOutView.TaskSpanSeconds);
                                         }

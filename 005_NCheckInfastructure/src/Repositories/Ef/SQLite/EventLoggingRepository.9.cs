@@ -6,7 +6,6 @@ using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Model;
 using NCheck.Infastructure.Util;
 using System;
 using System.Runtime.CompilerServices;

@@ -8,8 +8,8 @@ using AutoMapper;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Util;
-using EventLog = NCheck.Entities.Model.EventLog;
-using Setting = NCheck.Entities.Model.Setting;
+using EventLog = NCheck.Infastructure.Repositories.Ef.SQLite.EventLog;
+using Setting = NCheck.Infastructure.Repositories.Ef.SQLite.Setting;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
 
 
-        #region ErrorTaskLog
+        #region Core.Model.ErrorTaskLog
         [MethodImpl(MethodImplOptions.NoInlining)]
         public long GetFirstErrorTaskLogId()
         {
@@ -92,11 +92,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool AddErrorTaskLog(ErrorTaskLog log, out long inertedId)
+        public bool AddErrorTaskLog(Core.Model.ErrorTaskLog log, out long inertedId)
         {
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
-                var target = Mapper.Map<Entities.Model.ErrorTaskLog>(log);
+                var target = Mapper.Map<ErrorTaskLog>(log);
                 ncheckDb.ErrorTaskLogs.Add(target);
                 ncheckDb.SaveChanges();
                 // The generated key is only available after SaveChanges has written the row.
@@ -107,11 +107,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool UpdateErrorTaskLog(ErrorTaskLog taskLog)
+        public bool UpdateErrorTaskLog(Core.Model.ErrorTaskLog taskLog)
         {
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
-                var target = Mapper.Map<Entities.Model.ErrorTaskLog>(taskLog);
+                var target = Mapper.Map<ErrorTaskLog>(taskLog);
                 // Attaching and marking Modified writes every mapped column, so fields left unset
                 // in taskLog overwrite stored values. An id that does not exist makes SaveChanges
                 // throw a concurrency exception.
@@ -145,13 +145,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ErrorTaskLog GetErrorTaskLog(long id)
+        public Core.Model.ErrorTaskLog GetErrorTaskLog(long id)
         {
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
                 var target = ncheckDb.ErrorTaskLogs.Find(id);
                 // A missing id passes null to the mapper.
-                ErrorTaskLog result = Mapper.Map<ErrorTaskLog>(target);
+                Core.Model.ErrorTaskLog result = Mapper.Map<Core.Model.ErrorTaskLog>(target);
                 return result;
             }
         }
@@ -176,9 +176,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IList<ErrorTaskLog> GetErrorTaskLogRangeById(int startIndex, int count)
+        public IList<Core.Model.ErrorTaskLog> GetErrorTaskLogRangeById(int startIndex, int count)
         {
-            var result = new List<ErrorTaskLog>();
+            var result = new List<Core.Model.ErrorTaskLog>();
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
                 if (startIndex < 0)
@@ -191,7 +191,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 if (ncheckDb.ErrorTaskLogs.Count() > startIndex)
                 {
                     result =
-                        Mapper.Map<List<Entities.Model.ErrorTaskLog>, List<ErrorTaskLog>>(
+                        Mapper.Map<List<ErrorTaskLog>, List<Core.Model.ErrorTaskLog>>(
                             ncheckDb.ErrorTaskLogs.OrderBy(x => x.ErrorTaskLogId)
                                 .Skip(startIndex)
                                 .Take(count)
@@ -202,9 +202,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IList<ErrorTaskLog> GetErrorTaskLogRangeByCustomerId(long customerId, int startIndex, int count)
+        public IList<Core.Model.ErrorTaskLog> GetErrorTaskLogRangeByCustomerId(long customerId, int startIndex, int count)
         {
-            var result = new List<ErrorTaskLog>();
+            var result = new List<Core.Model.ErrorTaskLog>();
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
                 if (startIndex < 0)
@@ -217,7 +217,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 if (ncheckDb.ErrorTaskLogs.Count() > startIndex)
                 {
                     result =
-                        Mapper.Map<List<Entities.Model.ErrorTaskLog>, List<ErrorTaskLog>>(
+                        Mapper.Map<List<ErrorTaskLog>, List<Core.Model.ErrorTaskLog>>(
                             ncheckDb.ErrorTaskLogs.OrderBy(x => x.ErrorTaskLogId)
                                 .Where(x=>x.CustomerId==customerId)
                                 .Skip(startIndex)
@@ -266,13 +266,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool AddErrorModalitiesLog(ErrorModality log, out long inertedId)
+        public bool AddErrorModalitiesLog(Core.Model.ErrorModality log, out long inertedId)
         {
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
                 // Applies only to commands issued through this context, in seconds.
                 ncheckDb.Database.CommandTimeout = 25;
-                var target = Mapper.Map<Entities.Model.ErrorModality>(log);
+                var target = Mapper.Map<ErrorModality>(log);
                 ncheckDb.ErrorModalities.Add(target);
                 ncheckDb.SaveChanges();
                 inertedId = target.ErrorModalityId;
@@ -281,11 +281,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool UpdateErrorModalitiesLog(ErrorModality modalityLog)
+        public bool UpdateErrorModalitiesLog(Core.Model.ErrorModality modalityLog)
         {
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
-                var target = Mapper.Map<Entities.Model.ErrorModality>(modalityLog);
+                var target = Mapper.Map<ErrorModality>(modalityLog);
                 // Same full-row overwrite as UpdateErrorTaskLog.
                 ncheckDb.ErrorModalities.Attach(target);
                 ncheckDb.Entry(target).State = System.Data.Entity.EntityState.Modified;
@@ -368,12 +368,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public ErrorModality GetErrorModalitiesLog(long id)
+        public Core.Model.ErrorModality GetErrorModalitiesLog(long id)
         {
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
                 var target = ncheckDb.ErrorModalities.Find(id);
-                ErrorModality result = Mapper.Map<ErrorModality>(target);
+                Core.Model.ErrorModality result = Mapper.Map<Core.Model.ErrorModality>(target);
                 return result;
             }
         }
@@ -397,9 +397,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IList<ErrorModality> GetErrorModalityLogRangeById(int startIndex, int count)
+        public IList<Core.Model.ErrorModality> GetErrorModalityLogRangeById(int startIndex, int count)
         {
-            var result = new List<ErrorModality>();
+            var result = new List<Core.Model.ErrorModality>();
             using (NCheckDbContext ncheckDb = GetDbContext())
             {
                 // Both checks test the same value, so count plays no part here: any startIndex
@@ -408,7 +408,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 if (startIndex != -1 && startIndex != -1)
                 {
                     result =
-                        Mapper.Map<List<Entities.Model.ErrorModality>, List<ErrorModality>>(
+                        Mapper.Map<List<ErrorModality>, List<Core.Model.ErrorModality>>(
                             ncheckDb.ErrorModalities.OrderByDescending(x => x.TimeStamp)
                                 .Skip(startIndex)
                                 .Take(count)
@@ -418,7 +418,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
 
                     result =
-                        Mapper.Map<List<Entities.Model.ErrorModality>, List<ErrorModality>>(
+                        Mapper.Map<List<ErrorModality>, List<Core.Model.ErrorModality>>(
                             ncheckDb.ErrorModalities.OrderByDescending(x => x.TimeStamp)
                                 .ToList());
                 }

@@ -74,11 +74,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="evt"></param>
         /// <param name="inertedId"></param>
         /// <returns></returns>
-        public bool AddEvent(Event evt, out long inertedId)
+        public bool AddEvent(Core.Model.Event evt, out long inertedId)
         {
             using (var context = GetContext())
             {
-                var dbEvent = Mapper.Map<Model.Event>(evt);
+                var dbEvent = Mapper.Map<Event>(evt);
                 context.Events.Add(dbEvent);
                 context.SaveChanges();
                 // EventId is read only after SaveChanges, because that is when the
@@ -93,11 +93,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         /// <param name="evt"></param>
         /// <returns></returns>
-        public bool UpdateEvent(Event evt)
+        public bool UpdateEvent(Core.Model.Event evt)
         {
             using (var context = GetContext())
             {
-                var dbEvent = Mapper.Map<Model.Event>(evt);
+                var dbEvent = Mapper.Map<Event>(evt);
                 // The mapped object is attached and marked Modified, so every column is written
                 // from evt without reading the row first. Fields that evt leaves unset overwrite
                 // the stored values.
@@ -135,14 +135,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         /// <param name="id"></param>
         /// <returns></returns>
-        public Event GetEvent(long id)
+        public Core.Model.Event GetEvent(long id)
         {
             using (var context = GetContext())
             {
                 var @event = context.Events.Where(ee => ee.EventId == id).FirstOrDefault();
                 if (@event != null)
                 {
-                    return Mapper.Map<Event>(@event);
+                    return Mapper.Map<Core.Model.Event>(@event);
                 }
                 return null;
             }
@@ -154,9 +154,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="startIndex"></param>
         /// <param name="count">If -1 get all records from index <paramref name="startIndex"/></param>
         /// <returns></returns>
-        public IList<Event> GetRangeById(int startIndex, int count)
+        public IList<Core.Model.Event> GetRangeById(int startIndex, int count)
         {
-            var eventList = new List<Event>();
+            var eventList = new List<Core.Model.Event>();
 
             using (var context = GetContext())
             {
@@ -179,7 +179,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     // Ordering by EventId is needed for Skip and Take to page in a stable order.
                     // For example, start 20 with count 10 returns the 21st to 30th events by id.
-                    eventList = Mapper.Map<List<Model.Event>, List<Event>>(context.Events.OrderBy(ee => ee.EventId).Skip(startIndex).Take(count).ToList());
+                    eventList = Mapper.Map<List<Event>, List<Core.Model.Event>>(context.Events.OrderBy(ee => ee.EventId).Skip(startIndex).Take(count).ToList());
                 }
             }
             return eventList;
@@ -210,7 +210,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // a second link row. All rows are saved in one SaveChanges call.
                 foreach (var idPolicyName in idPolicyNames)
                 {
-                    var eventToIdPolicy = new Model.EventToIdPolicy { EventId = eventId, IdPolicyName = idPolicyName };
+                    var eventToIdPolicy = new EventToIdPolicy { EventId = eventId, IdPolicyName = idPolicyName };
                     context.EventToIdPolicies.Add(eventToIdPolicy);
                 }
                 context.SaveChanges();
@@ -245,9 +245,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         /// <param name="eventId">id of <see cref="Event"/> to get <see cref="IdPolicy"/> </param>
         /// <returns></returns>
-        public IList<IdPolicy> GetIdPolicies(long eventId)
+        public IList<Core.Model.IdPolicy> GetIdPolicies(long eventId)
         {
-            var policyList = new List<IdPolicy>();
+            var policyList = new List<Core.Model.IdPolicy>();
 
             using (var context = GetContext())
             {
@@ -263,7 +263,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // A linked policy name with no policy rows is left out of the result.
                     if (policyList1.Count > 0)
                     {
-                        var policy = new IdPolicy {Name = policyList1.First().Name};
+                        var policy = new Core.Model.IdPolicy {Name = policyList1.First().Name};
                         var idTypeList = new List<IdentificationType>(policyList1.Count);
                         foreach (var policyDb in policyList1)
                         {
@@ -296,7 +296,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     if (context.EventToDevices.FirstOrDefault(ee => ee.EventId == eventId && ee.DeviceId == deviceId) ==
                         null)
                     {
-                        context.EventToDevices.Add(new Model.EventToDevice { EventId = eventId, DeviceId = deviceId });
+                        context.EventToDevices.Add(new EventToDevice { EventId = eventId, DeviceId = deviceId });
                     }
                 }
                 context.SaveChanges();
@@ -330,9 +330,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         /// <param name="eventId">Id of <see cref="Model.Event"/> which <see cref="Model.Device"/>s to get</param>
         /// <returns></returns>
-        public IList<Device> GetAttachedDevices(long eventId)
+        public IList<Core.Model.Device> GetAttachedDevices(long eventId)
         {
-            IList<Device> deviceList = new List<Device>();
+            IList<Core.Model.Device> deviceList = new List<Core.Model.Device>();
             using (var context = GetContext())
             {
                 var eventsToModuleDevice = context.EventToDevices.Where(ee => ee.EventId == eventId);
@@ -343,7 +343,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // Find returns null when a linked device row no longer exists, and that null
                     // is what gets mapped.
                     var device = context.Devices.Find(copy.DeviceId);
-                    Device deviceObj = Mapper.Map<Device>(device);
+                    Core.Model.Device deviceObj = Mapper.Map<Core.Model.Device>(device);
                     deviceList.Add(deviceObj);
                 }
             }
@@ -355,7 +355,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         /// <param name="deviceId">Id of <see cref="Device"/></param>
         /// <returns></returns>
-        public IList<Event> GetAttachedEventsForDevices(long deviceId)
+        public IList<Core.Model.Event> GetAttachedEventsForDevices(long deviceId)
         {
             using (var context = GetContext())
             {
@@ -363,7 +363,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // filled in by the same query.
                 var eventsToDevices = context.EventToDevices.Include("Event").Where(ee => ee.DeviceId == deviceId);
 
-                return Mapper.Map<List<Event>>(eventsToDevices.Select(ee => ee.Event).ToList());
+                return Mapper.Map<List<Core.Model.Event>>(eventsToDevices.Select(ee => ee.Event).ToList());
             }
         }
 
@@ -380,7 +380,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     // There is no duplicate check here, unlike devices and peripherals, so
                     // repeated ids add repeated link rows.
-                    context.EventToUserGroups.Add(new Model.EventToUserGroup { EventId = eventId, UserGroupId = id });
+                    context.EventToUserGroups.Add(new EventToUserGroup { EventId = eventId, UserGroupId = id });
                 }
                 context.SaveChanges();
                 return true;
@@ -415,16 +415,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         /// <param name="eventId">Id of <see cref="Model.Event"/> which <see cref="Model.UserGroup"/>s to get</param>
         /// <returns></returns>
-        public IList<UserGroup> GetAttachedUserGroups(long eventId)
+        public IList<Core.Model.UserGroup> GetAttachedUserGroups(long eventId)
         {
-            IList<UserGroup> userGroupList = new List<UserGroup>();
+            IList<Core.Model.UserGroup> userGroupList = new List<Core.Model.UserGroup>();
             using (var context = GetContext())
             {
                 // Each link row is resolved through context.Events using the link's EventId.
                 var eventsToUserGroup = context.EventToUserGroups.Where(ee => ee.EventId == eventId);
                 foreach (var eventToUserGroup in eventsToUserGroup)
                 {
-                    var userGroup = Mapper.Map<UserGroup>(context.Events.Find(eventToUserGroup.EventId));
+                    var userGroup = Mapper.Map<Core.Model.UserGroup>(context.UserGroups.Find(eventToUserGroup.UserGroupId));
                     userGroupList.Add(userGroup);
                 }
                 return userGroupList;
@@ -443,7 +443,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 foreach (var id in userGroupIds)
                 {
                     // There is no duplicate check, so repeated ids add repeated attendant links.
-                    context.EventToAttendantGroups.Add(new Model.EventToAttendantGroup { EventId = eventId, UserGroupId = id });
+                    context.EventToAttendantGroups.Add(new EventToAttendantGroup { EventId = eventId, UserGroupId = id });
 
                 }
                 context.SaveChanges();
@@ -480,9 +480,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         /// <param name="eventId">Id of <see cref="Model.Event"/> which <see cref="Model.UserGroup"/>s to get</param>
         /// <returns></returns>
-        public IList<UserGroup> GetAttachedAttendantGroups(long eventId)
+        public IList<Core.Model.UserGroup> GetAttachedAttendantGroups(long eventId)
         {
-            IList<UserGroup> userGroupList = new List<UserGroup>();
+            IList<Core.Model.UserGroup> userGroupList = new List<Core.Model.UserGroup>();
             using (var context = GetContext())
             {
                 // The attendant links for the event are resolved through context.Events, one Find
@@ -490,7 +490,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 var eventsToUserGroup = context.EventToAttendantGroups.Where(ee => ee.EventId == eventId);
                 foreach (var eventToAtentantGroup in eventsToUserGroup)
                 {
-                    var userGroup = Mapper.Map<UserGroup>(context.Events.Find(eventToAtentantGroup.EventId));
+                    var userGroup = Mapper.Map<Core.Model.UserGroup>(context.UserGroups.Find(eventToAtentantGroup.UserGroupId));
                     userGroupList.Add(userGroup);
                 }
                 return userGroupList;
@@ -501,33 +501,33 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// Returns every custom event field row for the customer, or an empty list if the customer
         /// has none.
         /// </summary>
-        public IList<CustomerToEventCustom> GetCustomerToEventCustomFields(long customerId)
+        public IList<Core.Model.CustomerToEventCustom> GetCustomerToEventCustomFields(long customerId)
         {
             using (var context = GetContext())
             {
-                return Mapper.Map<List<Model.CustomerToEventCustom>, List<CustomerToEventCustom>>(
+                return Mapper.Map<List<CustomerToEventCustom>, List<Core.Model.CustomerToEventCustom>>(
                     context.CustomerToEventCustoms.Where(ee => ee.CustomerId == customerId).ToList());
             }
         }
         #endregion
 
-        public List<Event> GetAllEvents()
+        public List<Core.Model.Event> GetAllEvents()
         {
             using (var context = GetContext())
             {
                 // All events are returned, ordered by EventId.
-                return Mapper.Map<List<Event>>(context.Events.OrderBy(event1 => event1.EventId).ToList());
+                return Mapper.Map<List<Core.Model.Event>>(context.Events.OrderBy(event1 => event1.EventId).ToList());
             }
         }
 
-        public IList<Event> GetAttachedEventsForPeripheral(long peripheralId)
+        public IList<Core.Model.Event> GetAttachedEventsForPeripheral(long peripheralId)
         {
             using (var context = GetContext())
             {
                 // Include brings back the Event with each peripheral link, so one query is enough.
                 var eventsToPeripherals = context.EventToPeripherals.Include("Event").Where(ee => ee.PeripheralId == peripheralId); 
 
-                return Mapper.Map<List<Event>>(eventsToPeripherals.Select(ee => ee.Event).ToList());
+                return Mapper.Map<List<Core.Model.Event>>(eventsToPeripherals.Select(ee => ee.Event).ToList());
             }
         }
 
@@ -543,7 +543,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         context.EventToPeripherals.FirstOrDefault(
                             ee => ee.EventId == eventId && ee.PeripheralId == peripheralId) == null)
                     {
-                        context.EventToPeripherals.Add(new Model.EventToPeripheral { EventId = eventId, PeripheralId = peripheralId }); 
+                        context.EventToPeripherals.Add(new EventToPeripheral { EventId = eventId, PeripheralId = peripheralId }); 
                     }
                 }
                 context.SaveChanges();

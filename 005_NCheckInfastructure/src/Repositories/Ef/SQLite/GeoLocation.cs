@@ -1,4 +1,3 @@
-using NCheck.Infastructure.Repositories.Ef.Models;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations.Schema;
 

@@ -1,12 +1,10 @@
 using NCheck.Core.Model;
-using Util.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using NCheck.Infastructure.Util;
 using NCheck.Infastructure.Interfaces.Repositories;
 using AutoMapper;
-using NCheck.Core.Wrapper;
 
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite

@@ -1,4 +1,3 @@
-using NCheck.Infastructure.Repositories.Ef.Models;
 using System.ComponentModel.DataAnnotations.Schema;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite

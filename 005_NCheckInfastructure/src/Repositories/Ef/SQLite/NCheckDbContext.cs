@@ -1,8 +1,6 @@
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.ModelConfiguration.Conventions;
-using NCheck.Core.Entities;
-using NCheck.Infastructure.Config;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
@@ -14,6 +12,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
     /// </summary>
     public class NCheckDbContext : DbContext
     {
+        /// <summary>
+        /// Reads the "NCheckDbContext" entry of the application config (an EntityClient string whose
+        /// metadata names the NCheckModel.csdl/.ssdl/.msl resources of this assembly).
+        /// </summary>
+        public NCheckDbContext() : base("name=NCheckDbContext")
+        {
+        }
+
         /// <summary>
         /// The string is handed straight to DbContext, which accepts either a full connection
         /// string or a "name=..." entry from the application config. A plain SQLite path alone is

@@ -141,12 +141,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             _usersNotSeenInUserGroup.TryGetValue(-1, out unAssociatedUserGroupsUsers);
             statusReply.UserStats.Add(new UserStatusFlagCountpair
             {
-                UserStatus = UserStatusFlag.Associated,
+                UserStatus = UserStatusFlag.Enabled,
                 Count = unAssociatedUserGroupsUsers
             });
             statusReply.UserStats.Add(new UserStatusFlagCountpair
             {
-                UserStatus = UserStatusFlag.Unassociated,
+                UserStatus = UserStatusFlag.EnabledAndCheckedIn,
                 Count = unAssociatedUserIn
             });
 
@@ -156,8 +156,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public StatusReply GetDeviceStats()
         {
             var statusReply = new StatusReply { DeviceStats = new List<ConnectionTypeCountpair>() };
-            statusReply.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Inactive, Count = _registeredDeviceCount });
-            statusReply.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Active, Count = _connectedDeviceCount });
+            statusReply.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Enabled, Count = _registeredDeviceCount });
+            statusReply.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAndConnected, Count = _connectedDeviceCount });
 
             return statusReply;
         }
@@ -165,16 +165,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public StatusReply GetPeripheralStats()
         {
             var statusReply = new StatusReply { PeripheralStats = new List<ConnectionTypeCountpair>() };
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Inactive, Count = _enabledPeripheralCount });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Active, Count = _activePeripheralCount });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.FingerprintSensor, Count = _capability5Count });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.FingerprintSensorActive, Count = _capability5ActiveCount });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.FingerprintSensorInactive, Count = _capability2Count });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Camera, Count = _capability2ActiveCount });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.CameraActive, Count = _capability1Count });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.CameraInactive, Count = _capability1ActiveCount });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Camera4, Count = _capability6Count });
-            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Camera3, Count = _capability6ActiveCount });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Enabled, Count = _enabledPeripheralCount });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAndConnected, Count = _activePeripheralCount });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllKeyboard, Count = _capability5Count });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedKeyboard, Count = _capability5ActiveCount });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllFace, Count = _capability2Count });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedFace, Count = _capability2ActiveCount });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllFp, Count = _capability1Count });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedFp, Count = _capability1ActiveCount });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllRfid, Count = _capability6Count });
+            statusReply.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedRfid, Count = _capability6ActiveCount });
 
             return statusReply;
         }
@@ -187,19 +187,19 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             try
             {
-                status.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Inactive, Count = _registeredDeviceCount });
-                status.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Active, Count = _connectedDeviceCount });
+                status.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Enabled, Count = _registeredDeviceCount });
+                status.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAndConnected, Count = _connectedDeviceCount });
             
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Inactive, Count = _enabledPeripheralCount });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Active, Count = _activePeripheralCount });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.FingerprintSensor, Count = _capability5Count });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.FingerprintSensorActive, Count = _capability5ActiveCount });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.FingerprintSensorInactive, Count = _capability2Count });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Camera, Count = _capability2ActiveCount });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.CameraActive, Count = _capability1Count });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.CameraInactive, Count = _capability1ActiveCount });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Camera4, Count = _capability6Count });
-                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Camera3, Count = _capability6ActiveCount });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Enabled, Count = _enabledPeripheralCount });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAndConnected, Count = _activePeripheralCount });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllKeyboard, Count = _capability5Count });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedKeyboard, Count = _capability5ActiveCount });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllFace, Count = _capability2Count });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedFace, Count = _capability2ActiveCount });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllFp, Count = _capability1Count });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedFp, Count = _capability1ActiveCount });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllRfid, Count = _capability6Count });
+                status.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedRfid, Count = _capability6ActiveCount });
 
                 int deviceAssociatedTagCount = 0;
                 // A ClientId that does not convert to a long throws here. The catch below then
@@ -228,8 +228,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     _activeUsersInUserGroup.TryGetValue(-1, out deviceActiveUsersForGroup);
                 }
 
-                status.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.Associated, Count = deviceAssociatedTagCount });
-                status.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.Unassociated, Count = deviceActiveUsersForGroup });
+                status.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.Enabled, Count = deviceAssociatedTagCount });
+                status.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.EnabledAndCheckedIn, Count = deviceActiveUsersForGroup });
 
                 // A device with no cached user group reports -1, sent as text in the dashboard
                 // entry's Description.
@@ -239,7 +239,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     overrideGroup = -1;
                 }
 
-                var dashboardStatusUpdate = new UpdatedEntityData { Entity = EntityEnum.DashboardStateUpdate, Description = overrideGroup.ToString() };
+                var dashboardStatusUpdate = new UpdatedEntityData { Entity = EntityEnum.DeviceUserGroup, Description = overrideGroup.ToString() };
                 status.UpdatedData.Add(dashboardStatusUpdate);
 
                 #region Add Timestamps
@@ -252,7 +252,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 if (_settingLastModified.HasValue)
                 {
-                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.Setting, TimeStamp = _settingLastModified.Value };
+                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.Settings, TimeStamp = _settingLastModified.Value };
                     status.UpdatedData.Add(updateStatus);
                 }
 
@@ -286,7 +286,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // below.
                 if (_clientConfigurable.TryGetValue(request.ClientCode, out clientTime))
                 {
-                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.ExecutableConfiguration, TimeStamp = clientTime };
+                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.ExternalExecutable, TimeStamp = clientTime };
                     status.UpdatedData.Add(updateStatus);
                 }
 
@@ -295,7 +295,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // clients whose ClientId matches a DeviceId the timer has seen.
                 if (_deviceAssociatedWithUserGroupsLastModified.TryGetValue(Convert.ToInt64(request.ClientId), out peripheralTime))
                 {
-                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.AssociatedPeripheral, TimeStamp = peripheralTime };
+                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.PeripheralMapping, TimeStamp = peripheralTime };
                     status.UpdatedData.Add(updateStatus);
                 }
 
@@ -308,14 +308,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 if (_userLastModified.HasValue)
                 {
-                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.Users, TimeStamp = _userLastModified.Value };
+                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.User, TimeStamp = _userLastModified.Value };
                     status.UpdatedData.Add(updateStatus);
                 }
 
                 // The database key is sent only once the timer has read or created it.
                 if (!string.IsNullOrEmpty(_databaseKey))
                 {
-                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.DatabaseKey, Description = _databaseKey };
+                    var updateStatus = new UpdatedEntityData { Entity = EntityEnum.DbGuid, Description = _databaseKey };
                     status.UpdatedData.Add(updateStatus);
                 }
 
@@ -323,8 +323,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.SQLiteProvider).LogError("Error getting the AssociationData to update maps based on a check in, divided by 0?");
-                NLogger.GetLogger(ModuleName.SQLiteProvider).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error getting the AssociationData to update maps based on a check in, divided by 0?");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             // A status is always returned, even when an exception left it partly filled. Entries
@@ -458,7 +458,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // test uses the currentTime argument.
                     DateTime currentCheckTime = DateTime.Now;
 
-                    NLogger.GetLogger(ModuleName.SQLiteProvider).LogInfoMessage(string.Format("Start validating sessions{0}",currentCheckTime));
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Start validating sessions{0}",currentCheckTime));
 
                     foreach (var session in context.Sessions)
                     {
@@ -501,13 +501,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
 
                     context.SaveChanges();
-                    NLogger.GetLogger(ModuleName.SQLiteProvider).LogInfoMessage(string.Format("Time {0} miliseconds.", (DateTime.Now - currentCheckTime).TotalMilliseconds));
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Time {0} miliseconds.", (DateTime.Now - currentCheckTime).TotalMilliseconds));
                 }
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.SQLiteProvider).LogError("Error saving context to disk");
-                NLogger.GetLogger(ModuleName.SQLiteProvider).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error saving context to disk");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
         }
 
@@ -614,8 +614,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         }
                         catch(Exception ex)
                         {
-                            NLogger.GetLogger(ModuleName.SQLiteProvider).LogException(ex);
-                            NLogger.GetLogger(ModuleName.SQLiteProvider).LogError("Error update UserGroup Fail on =" + association.DeviceId);
+                            NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                            NLogger.GetLogger(ModuleName.Service).LogError("Error update UserGroup Fail on =" + association.DeviceId);
                         }
 
                         // This counts one row per distinct first name, last name and modified date
@@ -853,7 +853,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     context.Configuration.AutoDetectChangesEnabled = false;
                     // User 1 and inactive users are excluded from the user change timestamp.
-                    var tempUser = context.Users.Where(x => x.CustomerId == 1 && x.UserId != 1 && x.Status != (int)UserStatusFlag.Inactive).OrderByDescending(x => x.ModifiedDate).FirstOrDefault();
+                    var tempUser = context.Users.Where(x => x.CustomerId == 1 && x.UserId != 1 && x.Status != (int)UserStatusFlag.Disabled).OrderByDescending(x => x.ModifiedDate).FirstOrDefault();
 
                     if (tempUser != null)
                     {
@@ -867,8 +867,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.SQLiteProvider).LogError("[Stats Timer Exception]");
-                NLogger.GetLogger(ModuleName.SQLiteProvider).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogError("[Stats Timer Exception]");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
             finally
             {
@@ -893,7 +893,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.SQLiteProvider).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
         }
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 
-using NCheck.Core.Models.Database;
 using NCheck.Infastructure.Interfaces.Repositories;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
@@ -19,13 +18,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetFar(long customerId, string deviceCode, int far)
         {
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
                 // The lookup matches on customer and key only; deviceCode is written on insert but
                 // never used to find a row. So one customer has a single FAR row whatever the
                 // device, and a later call with another device code overwrites it while the stored
                 // DeviceCode stays as first written.
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyFar).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyFar).FirstOrDefault();
                 // FirstOrDefault takes whichever row comes first if duplicates exist, and only
                 // that row is updated.
                 if (s != null)
@@ -37,7 +36,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     s = new Setting();
                     s.CustomerId = customerId;
                     s.DeviceCode = deviceCode;
-                    s.SettingsKey = Strings.SettingsKeyFar;
+                    s.SettingsKey = SettingsKeyName.SettingsKeyFar;
                     // The invariant culture keeps the stored text free of culture-specific
                     // formatting, so it reads back the same on any machine.
                     s.SettingsValue = far.ToString(CultureInfo.InvariantCulture);
@@ -56,11 +55,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // of 48.
             int val = Int32.MinValue;
 
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
                 // The lookup matches on customer and key only, so deviceCode has no effect on
                 // which row is read.
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEnrollmentFar).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEnrollmentFar).FirstOrDefault();
                 if (s != null)
                     val = Convert.ToInt32(s.SettingsValue);
 
@@ -81,9 +80,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetEnrollmentFar(long customerId, string deviceCode, int far)
         {
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEnrollmentFar).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEnrollmentFar).FirstOrDefault();
                 if (s != null)
                     s.SettingsValue = far.ToString(CultureInfo.InvariantCulture);
                 else
@@ -91,7 +90,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     s = new Setting();
                     s.CustomerId = customerId;
                     s.DeviceCode = deviceCode;
-                    s.SettingsKey = Strings.SettingsKeyEnrollmentFar;
+                    s.SettingsKey = SettingsKeyName.SettingsKeyEnrollmentFar;
                     s.SettingsValue = far.ToString(CultureInfo.InvariantCulture);
                     db.Settings.Add(s);
                 }
@@ -114,9 +113,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             string val = String.Empty;
 
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyTaskAdminEmailAddress).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyTaskAdminEmailAddress).FirstOrDefault();
                 if (s != null)
                     val = s.SettingsValue;
 
@@ -127,9 +126,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetTaskAdminEmailAddress(long customerId, string value)
         {
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyTaskAdminEmailAddress).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyTaskAdminEmailAddress).FirstOrDefault();
                 // The value is dereferenced here and again on insert, so a null value throws
                 // NullReferenceException before anything is saved. To clear the address, pass the
                 // empty string.
@@ -140,7 +139,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // No DeviceCode is set, so e-mail setting rows are keyed by customer alone.
                     s = new Setting();
                     s.CustomerId = customerId;
-                    s.SettingsKey = Strings.SettingsKeyTaskAdminEmailAddress;
+                    s.SettingsKey = SettingsKeyName.SettingsKeyTaskAdminEmailAddress;
                     s.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                     db.Settings.Add(s);
                 }
@@ -163,9 +162,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             string val = String.Empty;
 
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEmailNotificationFromAddress).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationFromAddress).FirstOrDefault();
                 if (s != null)
                     val = s.SettingsValue;
 
@@ -179,16 +178,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetEmailNotificationFromAddress(long customerId, string value)
         {
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEmailNotificationFromAddress).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationFromAddress).FirstOrDefault();
                 if (s != null)
                     s.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                 else
                 {
                     s = new Setting();
                     s.CustomerId = customerId;
-                    s.SettingsKey = Strings.SettingsKeyEmailNotificationFromAddress;
+                    s.SettingsKey = SettingsKeyName.SettingsKeyEmailNotificationFromAddress;
                     s.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                     db.Settings.Add(s);
                 }
@@ -206,9 +205,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             string val = String.Empty;
 
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEmailNotificationCcAddress).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationCcAddress).FirstOrDefault();
                 if (s != null)
                     val = s.SettingsValue;
 
@@ -222,16 +221,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetEmailNotificationCcAddress(long customerId, string value)
         {
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEmailNotificationCcAddress).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationCcAddress).FirstOrDefault();
                 if (s != null)
                     s.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                 else
                 {
                     s = new Setting();
                     s.CustomerId = customerId;
-                    s.SettingsKey = Strings.SettingsKeyEmailNotificationCcAddress;
+                    s.SettingsKey = SettingsKeyName.SettingsKeyEmailNotificationCcAddress;
                     s.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                     db.Settings.Add(s);
                 }
@@ -252,9 +251,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             string val = String.Empty;
 
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEmailNotificationSubjectText).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationSubjectText).FirstOrDefault();
                 if (s != null)
                     val = s.SettingsValue;
 
@@ -268,16 +267,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetEmailNotificationSubjectText(long customerId, string value)
         {
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEmailNotificationSubjectText).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationSubjectText).FirstOrDefault();
                 if (s != null)
                     s.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                 else
                 {
                     s = new Setting();
                     s.CustomerId = customerId;
-                    s.SettingsKey = Strings.SettingsKeyEmailNotificationSubjectText;
+                    s.SettingsKey = SettingsKeyName.SettingsKeyEmailNotificationSubjectText;
                     s.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                     db.Settings.Add(s);
                 }
@@ -295,9 +294,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             string val = String.Empty;
 
-            using (NCheckDbContext db = new NCheckDbContext())
+            using (NCheckDbContext db = GetNCheckContext())
             {
-                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == Strings.SettingsKeyEmailNotificationBody).FirstOrDefault();
+                Setting s = db.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationBody).FirstOrDefault();
                 if (s != null)
                     val = s.SettingsValue;
 

@@ -27,10 +27,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </returns>
         public bool SetEmailNotificationBody(long customerId, string value)
         {
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // The row is matched per customer, and one row per customer is kept for this key.
-                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == Strings.Setting_isEmailNotificationEnabled);
+                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.Setting_isEmailNotificationEnabled);
                 if (setting != null)
                 {
                     setting.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
@@ -39,7 +39,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     Setting newTask = new Setting();
                     newTask.CustomerId = customerId;
-                    newTask.SettingsKey = Strings.Setting_isEmailNotificationEnabled;
+                    newTask.SettingsKey = SettingsKeyName.Setting_isEmailNotificationEnabled;
                     newTask.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                     context.Settings.Add(newTask);
                 }
@@ -64,13 +64,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>
         /// The <see cref="bool"/>.
         /// </returns>
-        public bool AddRoutineJob(RoutineJob evt, out long inertedId)
+        public bool AddRoutineJob(Core.Model.RoutineJob evt, out long inertedId)
         {
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // The domain object is mapped to a new entity, so the caller's instance does not
                 // receive the generated id. That id comes back only through the out parameter.
-                var newJob = Mapper.Map<Entities.RoutineJob>(evt);
+                var newJob = Mapper.Map<RoutineJob>(evt);
 
                 context.RoutineJobs.Add(newJob);
 
@@ -94,7 +94,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </returns>
         public bool RemoveRoutineJob(long id)
         {
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // Find checks entities already tracked by this context before it queries the
                 // store. Here the context is new, so it always queries.
@@ -121,16 +121,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>
         /// The <see cref="RoutineJob"/>.
         /// </returns>
-        public RoutineJob GetRoutineJob(RoutineWork id)
+        public Core.Model.RoutineJob GetRoutineJob(RoutineWork id)
         {
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // The match is on the work type, not on RoutineJobId, and there is no customer
                 // filter or ordering. When several jobs share a work type, the one returned is
                 // whichever the store yields first.
                 var job = context.RoutineJobs.FirstOrDefault(x => x.RoutineWork == (long)id);
 
-                return job != null ? Mapper.Map<RoutineJob>(job) : null;
+                return job != null ? Mapper.Map<Core.Model.RoutineJob>(job) : null;
             }
         }
 
@@ -145,7 +145,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </returns>
         public int GetRoutineJobCountByCustomerId(long customerId)
         {
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // The count covers only this customer's jobs, which is what paging callers expect
                 // as the total.
@@ -169,12 +169,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>
         /// The <see cref="IList"/>.
         /// </returns>
-        public IList<RoutineJob> GetRoutineJobRangeByCustomerId(long customerId, int startIndex, int count)
+        public IList<Core.Model.RoutineJob> GetRoutineJobRangeByCustomerId(long customerId, int startIndex, int count)
         {
             // An empty list is returned, never null, when nothing is in range.
-            List<RoutineJob> result = new List<RoutineJob>();
+            List<Core.Model.RoutineJob> result = new List<Core.Model.RoutineJob>();
 
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // A negative start is clamped to 0, because Skip with a negative count would
                 // behave like 0 anyway and the count check below compares against it.
@@ -190,7 +190,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // to 30th jobs by id.
                     var jobs = context.RoutineJobs.OrderBy(y => y.RoutineJobId).Where(x => x.CustomerId == customerId).Skip(startIndex).Take(count).ToList();
 
-                    result = Mapper.Map<List<Entities.RoutineJob>, List<RoutineJob>>(jobs);
+                    result = Mapper.Map<List<RoutineJob>, List<Core.Model.RoutineJob>>(jobs);
                 }
             }
 
@@ -209,16 +209,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>
         /// The <see cref="IList"/>.
         /// </returns>
-        public IList<RoutineJob> GetRoutineJobsByWork(long customerId, RoutineWork work)
+        public IList<Core.Model.RoutineJob> GetRoutineJobsByWork(long customerId, RoutineWork work)
         {
-            List<RoutineJob> result = new List<RoutineJob>();
+            List<Core.Model.RoutineJob> result = new List<Core.Model.RoutineJob>();
 
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // Results come in id order, which matches the order used by the paged query.
                 var jobs = context.RoutineJobs.OrderBy(y => y.RoutineJobId).Where(x => x.CustomerId == customerId && x.RoutineWork == (long) work).ToList();
 
-                result = Mapper.Map<List<Entities.RoutineJob>, List<RoutineJob>>(jobs);
+                result = Mapper.Map<List<RoutineJob>, List<Core.Model.RoutineJob>>(jobs);
             }
 
             return result;
@@ -239,11 +239,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public bool GetBeginDayWithCheckIn(long customerId, long taskId)
         {
             var result = false;
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // The lookup needs customer, task and key to all match. A row saved for another
                 // task of the same customer is not found, and the method returns false.
-                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.TaskId == taskId && x.SettingsKey == Strings.Setting_beginWorkDayWithCheckIn);
+                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.TaskId == taskId && x.SettingsKey == SettingsKeyName.Setting_beginWorkDayWithCheckIn);
 
                 if (setting != null)
                 {
@@ -274,11 +274,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </returns>
         public bool SetBeginDayWithCheckIn(long customerId, long taskId, bool value)
         {
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // This uses the same three-part match as the getter, so each customer and task
                 // pair keeps at most one row for this key.
-                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.TaskId == taskId && x.SettingsKey == Strings.Setting_beginWorkDayWithCheckIn);
+                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.TaskId == taskId && x.SettingsKey == SettingsKeyName.Setting_beginWorkDayWithCheckIn);
                 if (setting != null)
                 {
                     // Writing with the invariant culture stores "True" or "False", which
@@ -289,7 +289,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     Setting newTask = new Setting();
                     newTask.CustomerId = customerId;
-                    newTask.SettingsKey = Strings.Setting_beginWorkDayWithCheckIn;
+                    newTask.SettingsKey = SettingsKeyName.Setting_beginWorkDayWithCheckIn;
                     newTask.TaskId = taskId;
                     newTask.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                     context.Settings.Add(newTask);
@@ -312,11 +312,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </returns>
         public bool SetApplicationVersion(string version)
         {
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
                 // The version row is matched on the key alone, with no customer filter, so the
                 // first row with this key is the one updated.
-                var setting = context.Settings.FirstOrDefault(x => x.SettingsKey == Strings.Setting_lastVersion);
+                var setting = context.Settings.FirstOrDefault(x => x.SettingsKey == SettingsKeyName.Setting_lastVersion);
                 if (setting != null)
                 {
                     setting.SettingsValue = version;
@@ -325,7 +325,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     Setting newTask = new Setting();
                     // CustomerId is left at its default, so this row is shared across customers.
-                    newTask.SettingsKey = Strings.Setting_lastVersion;
+                    newTask.SettingsKey = SettingsKeyName.Setting_lastVersion;
                     newTask.SettingsValue = version;
                     context.Settings.Add(newTask);
                 }
@@ -346,9 +346,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // An empty string means no version has been stored yet.
             var result = string.Empty;
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
-                var setting = context.Settings.FirstOrDefault(x => x.SettingsKey == Strings.Setting_lastVersion);
+                var setting = context.Settings.FirstOrDefault(x => x.SettingsKey == SettingsKeyName.Setting_lastVersion);
                 if (setting != null)
                 {
                     result = setting.SettingsValue;
@@ -371,9 +371,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // This is the limit returned when the customer has no row for this key.
             var result = 10;
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
-                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == Strings.Setting_ErrorModaltiesMaxCount);
+                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.Setting_ErrorModaltiesMaxCount);
 
                 if (setting != null)
                 {
@@ -398,9 +398,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public int GetErrorModaltiesExpireTime(long customerId)
         {
             var result = 1;
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
-                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == Strings.Setting_ErrorModaltiesExpireTime);
+                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.Setting_ErrorModaltiesExpireTime);
 
                 if (setting != null)
                 {
@@ -426,9 +426,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // With no row for the customer, the feature counts as switched on.
             var result = true;
-            using (var context = CreateContext())
+            using (var context = GetNCheckContext())
             {
-                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == Strings.Setting_SetErrorModaltiesOnOff);
+                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.Setting_SetErrorModaltiesOnOff);
 
                 if (setting != null)
                 {

@@ -20,7 +20,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetErrorModaltiyDetails(long customerId, ErrorModalitiesDetails errorModalitiesDetails)
         {
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 // Each setting is one row keyed by customer and key; FirstOrDefault picks one row
                 // if duplicates exist and updates only that one.
@@ -91,7 +91,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // With no stored row, event-log images are kept by default.
             bool result = true;
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.SaveEventLogImages).FirstOrDefault();
                 if (setting != null)
@@ -107,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetSaveEventLogImages(long customerId, bool saveEventLogImages)
         {
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.SaveEventLogImages).FirstOrDefault();
                 if (setting != null)
@@ -141,7 +141,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetEventLogImagesTimeout(long customerId, int days)
         {
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.EventLogImagesTimeout).FirstOrDefault();
                 if (setting != null)
@@ -171,7 +171,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // Default of 30 days is returned only when no row exists for this customer.
             int result = 30;
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.EventLogImagesTimeout).FirstOrDefault();
                 if (setting != null)
@@ -190,7 +190,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SaveProfileImageSize(long customerId, int sizeIndex)
         {
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.ProfileImageSize).FirstOrDefault();
                 if (setting != null)
@@ -219,7 +219,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // The index is 0 when no row exists or the stored text is not a number.
             int result = 0;
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.ProfileImageSize).FirstOrDefault();
                 if (setting != null)
@@ -239,7 +239,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // An empty string means no address has been stored for this customer.
             string result = string.Empty;
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.SmtpServerAddress).FirstOrDefault();
                 if (setting != null)
@@ -254,7 +254,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetSmtpServerAddress(long customerId, string value)
         {
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.SmtpServerAddress).FirstOrDefault();
                 if (setting != null)
@@ -283,7 +283,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public string GetSmtpServerPort(long customerId)
         {
             string result = string.Empty;
-            using (var db = new NCheckDbContext())
+            using (var db = GetNCheckContext())
             {
                 // The port is read under the SmtpSenderPort key and is returned as raw text, with
                 // no parsing; an empty string means no row exists.

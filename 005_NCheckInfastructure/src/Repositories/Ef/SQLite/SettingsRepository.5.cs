@@ -23,7 +23,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>True if successful</returns>
         public bool SetSmtpServerPort(long customerId, string value)
         {
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => (s.CustomerId == customerId && s.SettingsKey == "SmtpServerPort")).FirstOrDefault();
@@ -60,7 +60,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public bool GetEnableSslMail(long customerId)
         {
             bool value = false;
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => (s.CustomerId == customerId && s.SettingsKey == "EnableSslMail")).FirstOrDefault();
@@ -85,7 +85,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>True if successful</returns>
         public bool SetEnableSslMail(long customerId, bool value)
         {
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => (s.CustomerId == customerId && s.SettingsKey == "EnableSslMail")).FirstOrDefault();
@@ -124,7 +124,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // first sync therefore starts from today, not from DateTime.MinValue.
             DateTime value = DateTime.Now.Date;
 
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => s.SettingsKey == name).FirstOrDefault();
@@ -149,7 +149,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="dateTime">The date time.</param>
         public void SetApiLastSyncTime(string name, DateTime dateTime)
         {
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => s.SettingsKey == name).FirstOrDefault();
@@ -183,7 +183,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public string GetSmtpServerLoginName(long customerId)
         {
             string value = string.Empty;
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => (s.CustomerId == customerId && s.SettingsKey == "SmtpServerLoginName")).FirstOrDefault();
@@ -207,7 +207,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>True if successful</returns>
         public bool SetSmtpServerLoginName(long customerId, string value)
         {
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => (s.CustomerId == customerId && s.SettingsKey == "SmtpServerLoginName")).FirstOrDefault();
@@ -238,7 +238,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public string GetSmtpServerPassword(long customerId)
         {
             string value = string.Empty;
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => (s.CustomerId == customerId && s.SettingsKey == "SmtpServerPassword")).FirstOrDefault();
@@ -262,7 +262,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>True if successful</returns>
         public bool SetSmtpServerPassword(long customerId, string value)
         {
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 //try to find the setting from the database
                 Setting setting = context.Settings.Where(s => (s.CustomerId == customerId && s.SettingsKey == "SmtpServerPassword")).FirstOrDefault();
@@ -297,7 +297,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public bool AddExternalExecutable(NCheck.Core.Model.ExternalExecutable entity, out long id)
         {
             id = -1;
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 // A positive Id means replace. The old row is deleted in its own context and saved
                 // first, then a new row is inserted. The entry therefore gets a new id, returned
@@ -327,7 +327,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns></returns>
         public bool DeleteExternalExecutable(long exeId)
         {
-            using (NCheckDbContext context = CreateContext())
+            using (NCheckDbContext context = GetNCheckContext())
             {
                 // Find returns null for an unknown id. In that case nothing is removed and the
                 // method returns false.
@@ -351,7 +351,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns></returns>
         public bool UpdateExternalExecutables(string clientCode, DateTime lastUpdatedTime)
         {
-            using (NCheckDbContext ctx = CreateContext())
+            using (NCheckDbContext ctx = GetNCheckContext())
             {
                 // Every entry of the client gets the same timestamp, and all changes are written
                 // by one SaveChanges. If the client has no entries, nothing changes and the method
@@ -375,7 +375,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // The list starts empty, so an out-of-range start yields an empty list rather than
             // null.
             List<NCheck.Core.Model.ExternalExecutable> items = new List<NCheck.Core.Model.ExternalExecutable>();
-            using (NCheckDbContext ent = CreateContext())
+            using (NCheckDbContext ent = GetNCheckContext())
             {
                 // A negative start is clamped to 0, so paging starts from the first entry.
                 if (startIndex < 0)

@@ -15,11 +15,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public bool GetUseEmptyAdminPassword(long customerId)
         {
             var resultValue = false;
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
                 // A missing row means the flag was never stored, so empty-password mode counts as
                 // off.
-                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == UseEmptyAdminPaswordKey);
+                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == SettingsKeyName.UseEmptyAdminPaswordKey);
                 if (checkEntity != null)
                 {
                     // Convert.ToBoolean accepts only "True"/"False" in any case, as written by
@@ -36,7 +36,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // Stays true unless the catch runs, and decides in the finally block whether to save
             // and commit or to roll back.
             var result = true;
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
                 // The flag and the password change share one transaction so neither is saved
                 // without the other.
@@ -45,7 +45,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     try
                     {
                         //1. Set Flag
-                        var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == UseEmptyAdminPaswordKey);
+                        var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == SettingsKeyName.UseEmptyAdminPaswordKey);
                         if (checkEntity != null)
                         {
                             checkEntity.SettingsValue = value.ToString();
@@ -54,7 +54,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         {
                             var addEntity = new Setting
                             {
-                                SettingsKey = UseEmptyAdminPaswordKey,
+                                SettingsKey = SettingsKeyName.UseEmptyAdminPaswordKey,
                                 CustomerId = customerId,
                                 SettingsValue = value.ToString()
                             };
@@ -94,8 +94,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Data).LogError("SetUseEmptyAdminPassword failed.");
-                        NLogger.GetLogger(ModuleName.Data).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogError("SetUseEmptyAdminPassword failed.");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         // The exception is swallowed; callers learn of the failure only through
                         // the false return value.
                         result = false;
@@ -127,9 +127,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // This initial true is never returned; a missing row takes the false branch below.
             var resultValue = true;
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
-                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == AutomaticallyAcceptClientsKey);
+                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == SettingsKeyName.AutomaticallyAcceptClientsKey);
                 if (checkEntity != null)
                 {
                     resultValue = Convert.ToBoolean(checkEntity.SettingsValue);
@@ -143,10 +143,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         //Set
         public bool SetAutomaticallyAcceptClients(long customerId, bool value)
         {
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
                 //1. Set Flag
-                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == AutomaticallyAcceptClientsKey);
+                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == SettingsKeyName.AutomaticallyAcceptClientsKey);
                 if (checkEntity != null)
                 {
                     checkEntity.SettingsValue = value.ToString();
@@ -155,7 +155,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     var addEntity = new Setting
                     {
-                        SettingsKey = AutomaticallyAcceptClientsKey,
+                        SettingsKey = SettingsKeyName.AutomaticallyAcceptClientsKey,
                         CustomerId = customerId,
                         SettingsValue = value.ToString()
                     };
@@ -173,13 +173,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         //Get
         public MissingWorkedEndTimeCalculationMehtod GetMissingWorkEndCalculationMethod(long customerId)
         {
-            var resultValue = MissingWorkedEndTimeCalculationMehtod.EndOfCompanyWorkingDayEndTime; //Default
-            using (var context = GetContext())
+            var resultValue = MissingWorkedEndTimeCalculationMehtod.MarkAsMidnight; //Default
+            using (var context = GetNCheckContext())
             {
-                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == MissingWorkEndCalculationMethodKey);
+                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == SettingsKeyName.MissingWorkEndCalculationMethodKey);
                 if (checkEntity != null)
                 {
-                    MissingWorkedEndTimeCalculationMehtod value = MissingWorkedEndTimeCalculationMehtod.EndOfCompanyWorkingDayEndTime;
+                    MissingWorkedEndTimeCalculationMehtod value = MissingWorkedEndTimeCalculationMehtod.MarkAsMidnight;
                     // On a value that does not parse, TryParse sets value to the enum's default
                     // (zero), not to the value assigned above. A numeric string parses even if it
                     // names no defined member.
@@ -194,10 +194,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         //Set
         public bool SetMissingWorkEndCalculationMethod(long customerId, MissingWorkedEndTimeCalculationMehtod value)
         {
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
                 //1. Set Flag
-                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == MissingWorkEndCalculationMethodKey);
+                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == SettingsKeyName.MissingWorkEndCalculationMethodKey);
                 if (checkEntity != null)
                 {
                     // Stored as the member name, which the getter parses back with Enum.TryParse.
@@ -207,7 +207,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     var addEntity = new Setting
                     {
-                        SettingsKey = MissingWorkEndCalculationMethodKey,
+                        SettingsKey = SettingsKeyName.MissingWorkEndCalculationMethodKey,
                         CustomerId = customerId,
                         SettingsValue = value.ToString()
                     };
@@ -227,9 +227,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // Used when no row exists for this customer.
             var resultValue = 3; //Default
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
-                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == PermittedMinTimeDistanceForInOutKey);
+                var checkEntity = context.Settings.FirstOrDefault(s => s.CustomerId == customerId && s.SettingsKey == SettingsKeyName.PermittedMinTimeDistanceForInOutKey);
                 if (checkEntity != null)
                 {
                     int value = 3;
@@ -247,11 +247,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         //Get Database Version
         public string GetDatabaseVersion()
         {
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
                 // Not filtered by customer; the first row with this key is returned whichever
                 // customer it belongs to.
-                var versionSetting = context.Settings.FirstOrDefault(s => s.SettingsKey == DBVersionSettingKey);
+                var versionSetting = context.Settings.FirstOrDefault(s => s.SettingsKey == SettingsKeyName.DBVersionSettingKey);
                 if (versionSetting != null)
                 {
                     return versionSetting.SettingsValue;
@@ -265,9 +265,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         //Get Database Guid
         public string GetDatabaseGuid()
         {
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
-                var guidSetting = context.Settings.FirstOrDefault(s => s.SettingsKey == DBGuidSettingKey);
+                var guidSetting = context.Settings.FirstOrDefault(s => s.SettingsKey == SettingsKeyName.DBGuidSettingKey);
                 if (guidSetting != null)
                 {
                     return guidSetting.SettingsValue;
@@ -280,11 +280,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         //Set Database Guid
         public void SetDatabaseGuid(string value)
         {
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
                 // Looked up without a customer filter, like the getter, so an existing row is
                 // updated whatever its CustomerId.
-                var guidSetting = context.Settings.FirstOrDefault(s => s.SettingsKey == DBGuidSettingKey);
+                var guidSetting = context.Settings.FirstOrDefault(s => s.SettingsKey == SettingsKeyName.DBGuidSettingKey);
                 if (guidSetting != null)
                 {
                     guidSetting.SettingsValue = value.ToString();
@@ -293,7 +293,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     var addEntity = new Setting
                     {
-                        SettingsKey = DBGuidSettingKey,
+                        SettingsKey = SettingsKeyName.DBGuidSettingKey,
                         CustomerId = 1,
                         SettingsValue = value.ToString()
                     };
@@ -306,7 +306,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         //Delete Deleted Records Logs All
         public void ClearDeleteLogs()
         {
-            using (var context = GetContext())
+            using (var context = GetNCheckContext())
             {
                 // Runs directly against the database and removes every row, with no customer
                 // filter and no SaveChanges needed.

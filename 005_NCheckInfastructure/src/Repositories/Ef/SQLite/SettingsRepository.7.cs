@@ -4,11 +4,8 @@ using System.Linq;
 using System.ServiceModel;
 using AutoMapper;
 using NCheck.Core.Model;
-using NCheck.DbModel;
-using NCheck.InfastructureModel.Base;
-using NCheck.InfastructureModel.Exceptions;
 using NCheck.Infastructure.Interfaces.Repositories;
-using ServiceProtector;
+using static ServiceProtector.StringNames;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
@@ -18,7 +15,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             ReportSheduleView result = null;
 
-            using (var ctx = GetNcheckDbContext())
+            using (var ctx = GetNCheckContext())
             {
                 ctx.Configuration.AutoDetectChangesEnabled = false;
 
@@ -26,7 +23,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // inserted; any other value is parsed as the id of an existing schedule.
                 if (scheduleId == SN("3502"))
                 {
-                    if (entity.SendType == ReportScheduleSendType.OncePerDay || entity.SendType == ReportScheduleSendType.OncePerWeek)
+                    if (entity.SendType == ReportScheduleSendType.Fixed || entity.SendType == ReportScheduleSendType.Fixed)
                     {
                         // The entered SendTime keeps only its time of day, which is used as an
                         // offset from the selected shift (task).
@@ -35,12 +32,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         // Weekly sends are offset from the shift end. For example, start 28800 s
                         // (08:00), span 32400 s (9 h) and an entered time of 00:30 give today at
                         // 18:00.
-                        if (entity.SendType == ReportScheduleSendType.OncePerWeek)
+                        if (entity.SendType == ReportScheduleSendType.Fixed)
                             entity.SendTime = DateTime.Now.Date.AddSeconds(task.StartSeconds + task.SpanSeconds.Value).AddSeconds(entity.SendTime.TimeOfDay.TotalSeconds);
 
                         // Daily sends are offset from the shift start, so the same input gives
                         // today at 08:30.
-                        if (entity.SendType == ReportScheduleSendType.OncePerDay)
+                        if (entity.SendType == ReportScheduleSendType.Fixed)
                             entity.SendTime = DateTime.Now.Date.AddSeconds(task.StartSeconds).AddSeconds(entity.SendTime.TimeOfDay.TotalSeconds);
                     }
 
@@ -109,7 +106,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool DeleteReportSchedule(string scheduleId)
         {
-            using (var ctx = GetNcheckDbContext())
+            using (var ctx = GetNCheckContext())
             {
                 // A null id converts to 0, which finds no row, so the method returns false.
                 var id = Convert.ToInt64(scheduleId);
@@ -133,7 +130,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             List<ReportSheduleView> customerReportSchedules = new List<ReportSheduleView>();
 
-            using (var ctx = GetNcheckDbContext())
+            using (var ctx = GetNCheckContext())
             {
                 // Only the pair (-1, -1) returns data: all schedules, ordered by id. Any other
                 // paging values return an empty list.

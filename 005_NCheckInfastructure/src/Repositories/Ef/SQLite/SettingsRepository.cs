@@ -161,7 +161,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 var setting =
                     context.Settings.Where(
-                        a => a.CustomerId == customerId && a.SettingsKey == MainResources.Set_Is_Password_Configured).FirstOrDefault();
+                        a => a.CustomerId == customerId && a.SettingsKey == SettingsKeyName.Set_Is_Password_Configured).FirstOrDefault();
                 // A missing row reads as false. Convert.ToBoolean throws on a stored value other
                 // than "True" or "False" in any case, and a null value reads as false.
                 if (setting != null)
@@ -176,7 +176,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 var setting =
                     context.Settings.Where(
-                        a => a.CustomerId == customerId && a.SettingsKey == MainResources.Set_Is_Password_Configured).FirstOrDefault();
+                        a => a.CustomerId == customerId && a.SettingsKey == SettingsKeyName.Set_Is_Password_Configured).FirstOrDefault();
                 if (setting != null)
                     setting.SettingsValue = isConfigured.ToString();
                 else
@@ -185,7 +185,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     Setting dbSetting=new Setting()
                                           {
                                               CustomerId=customerId,
-                                              SettingsKey=MainResources.Set_Is_Password_Configured,
+                                              SettingsKey=SettingsKeyName.Set_Is_Password_Configured,
                                               SettingsValue=isConfigured.ToString()
                                           };
                     context.Settings.Add(dbSetting);
@@ -205,7 +205,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 var setting =
                     context.Settings.FirstOrDefault(
                         a =>
-                        a.CustomerId == customerId && a.SettingsKey == MainResources.Set_UseSeperate_Password_for_WebUI);
+                        a.CustomerId == customerId && a.SettingsKey == SettingsKeyName.Set_UseSeperate_Password_for_WebUI);
                 if (setting != null)
                     isConfigured = Convert.ToBoolean(setting.SettingsValue);
             }
@@ -219,7 +219,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 var setting =
                        context.Settings.FirstOrDefault(
                            a =>
-                           a.CustomerId == customerId && a.SettingsKey == MainResources.Set_UseSeperate_Password_for_WebUI);
+                           a.CustomerId == customerId && a.SettingsKey == SettingsKeyName.Set_UseSeperate_Password_for_WebUI);
                 if (setting != null)
                     setting.SettingsValue = value.ToString();
                 else
@@ -227,7 +227,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     Setting dbSettings = new Setting
                                             {
                                                 CustomerId = customerId,
-                                                SettingsKey = MainResources.Set_UseSeperate_Password_for_WebUI,
+                                                SettingsKey = SettingsKeyName.Set_UseSeperate_Password_for_WebUI,
                                                 SettingsValue = value.ToString()
                                             };
                     context.Settings.Add(dbSettings);
@@ -250,7 +250,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 var setting =
                     context.Settings.Where(
-                        a => a.CustomerId == customerId && a.SettingsKey == MainResources.Set_FAR).FirstOrDefault();
+                        a => a.CustomerId == customerId && a.SettingsKey == SettingsKeyName.Set_FAR).FirstOrDefault();
                 if (setting != null)
                     retValue = Convert.ToInt32(setting.SettingsValue);
                 if (retValue == Int32.MinValue)

@@ -3,7 +3,7 @@ using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
 using Core = NCheck.Core.Model;
 using System.Collections.Generic;
-using DbModels = NCheck.Data.DbModel;
+using DbModels = NCheck.Infastructure.Repositories.Ef.SQLite;
 using System.Data.Entity;
 using System.Runtime.CompilerServices;
 using System;
@@ -36,10 +36,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="userGrpId">UserGpr id.</param>
         /// <returns></returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IList<Core.ScheduleItem> GetScheduleItemsRangeById(int startIndex, int count, long scheduleId, int cycleNumber,int dayNumber, long userId, long userGrpId, long shiftId)
+        public IList<Core.Model.ScheduleItem> GetScheduleItemsRangeById(int startIndex, int count, long scheduleId, int cycleNumber,int dayNumber, long userId, long userGrpId, long shiftId)
         {
-            var coreScheduleItems = new List<Core.ScheduleItem>();
-            using (var context = GetDbContext())
+            var coreScheduleItems = new List<Core.Model.ScheduleItem>();
+            using (var context = CreateContext())
             {
                 // Negative start indexes are clamped to 0 so Skip never gets a negative value.
                 if (startIndex < 0)
@@ -82,7 +82,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                     // Mapping happens after ToList, while the context is still open, so the
                     // included Schedule, User and UserGroup are already loaded.
-                    var coreScheduleItemas = Mapper.Map<List<DbModels.ScheduleItem>, List<Core.ScheduleItem>>((scheduleItems.ToList()));
+                    var coreScheduleItemas = Mapper.Map<List<ScheduleItem>, List<Core.Model.ScheduleItem>>((scheduleItems.ToList()));
                     coreScheduleItems = coreScheduleItemas;
                 }
 
@@ -97,10 +97,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="scheduleId">The schedule identifier.</param>
         /// <returns>Returns schedule item union of all periods</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public IList<Core.ExportableScheduleItem> GetExportRosterItems(long scheduleId)
+        public IList<Core.Model.ExportableScheduleItem> GetExportRosterItems(long scheduleId)
         {
-            var schedulesExportInfo = new List<Core.ExportableScheduleItem>();
-            using (var context = GetDbContext())
+            var schedulesExportInfo = new List<Core.Model.ExportableScheduleItem>();
+            using (var context = CreateContext())
             {
                 // First throws if no schedule has this id. No empty export is produced in that
                 // case.
@@ -112,7 +112,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // 1, so the cycle number is added as a day offset.
                 switch (schedule.ScheduleType)
                 {
-                    case (int)Data.DbModel.ScheduleType.Weekly:
+                    case (int)ScheduleTypesEnum.Weekly:
                         multiplier = 7; //If weekly period then each cycle is week
                         break;
                 }

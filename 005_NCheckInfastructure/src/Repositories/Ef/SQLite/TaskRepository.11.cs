@@ -14,8 +14,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         #region ITaskRepository Members
         public ScheduleImportResult ImportRosterItems(NCheck.Core.Model.Schedule schedule, List<ExportableScheduleItem> scheduleItems)
         {
-            ScheduleImportResult result = ScheduleImportResult.Success;
-            using (NCheckDbContext context = ContextUtil.Instance.GetNewDBContext())
+            ScheduleImportResult result = ScheduleImportResult.Ok;
+            using (NCheckDbContext context = CreateContext())
             {
                 using (DbContextTransaction transaction = context.Database.BeginTransaction())
                 {
@@ -30,7 +30,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         // is added and the empty transaction is rolled back.
                         if ( dbschedule != null)
                         {
-                            result = ScheduleImportResult.Schedule_Name_Exist;
+                            result = ScheduleImportResult.DuplicateRosterName;
                         }
                         else
                         {
@@ -51,7 +51,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                     User dbUser=context.Users.FirstOrDefault(u => u.LoginName.Equals(item.UserName, StringComparison.InvariantCultureIgnoreCase));
                                     if (dbUser == null)
                                     {
-                                        result = ScheduleImportResult.User_Not_Exist;
+                                        result = ScheduleImportResult.UserNotFound;
                                         // The break leaves the whole item loop, not just this row.
                                         // Items added for earlier rows are never saved, because
                                         // result is no longer Success and the finally block rolls
@@ -66,14 +66,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                                     if (dbUserGroup == null) 
                                     {
-                                       result = ScheduleImportResult.UserGroup_Not_Exist;
+                                       result = ScheduleImportResult.UserGroupNotFound;
                                        break;
                                     }
                                     userGroupId = dbUserGroup.UserGroupId;
                                 }
                                 else
                                 {
-                                    result = ScheduleImportResult.Valid_Data_Missing;
+                                    result = ScheduleImportResult.InvalidElements;
                                     break;
                                 }
 
@@ -94,7 +94,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                         Task task = context.Tasks.FirstOrDefault(ta => ta.Description.Equals(t,StringComparison.InvariantCultureIgnoreCase));
                                         if (task == null)
                                         {
-                                            result = ScheduleImportResult.Task_Not_Exist;
+                                            result = ScheduleImportResult.TaskNotFound;
                                             // Returning here still runs the finally block, and
                                             // because result is no longer Success, the transaction
                                             // is rolled back, including the schedule row already
@@ -136,15 +136,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Logging).LogException(ex);
-                        result = ScheduleImportResult.Error;
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                        result = ScheduleImportResult.Failed;
                     }
                     finally
                     {
                         // Every non-success result, whether set by a break, a return or the catch,
                         // rolls back, so the schedule and its items are stored together or not at
                         // all.
-                        if (result == ScheduleImportResult.Success)
+                        if (result == ScheduleImportResult.Ok)
                         {
                             transaction.Commit();
                         }

@@ -7,8 +7,6 @@ using AutoMapper;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Interfaces.Repositories.Search;
-using NCheck.Infastructure.Repositories.EF;
 using NCheck.Infastructure.Util;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
@@ -24,9 +22,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         public void RearrangeNextIds()
         {
-            using (var context = CreateDbContext())
+            using (var context = CreateContext())
             {
-                var logs = context.EventLogs.Where(e => e.EventId == (long)EnumEventType.CheckOut && e.previousIndex != -1);
+                var logs = context.EventLogs.Where(e => e.EventId == (long)NCheckDefaultEvents.CheckOut && e.previousIndex != -1);
 
                 foreach (var outLog in logs)
                 {
@@ -41,7 +39,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<EventLogDataModel> GetEventLogData(long eventLogId)
         {
             var models = new List<EventLogDataModel>();
-            using (var context = CreateDbContext())
+            using (var context = CreateContext())
             {
                 // AsNoTracking suits this read, as the rows are only mapped and never saved.
                 var logs = ((System.Data.Entity.Infrastructure.DbQuery<EventLogData>)context.EventLogDatas).AsNoTracking().Where(e => e.EventLogId == eventLogId).ToList();
@@ -52,7 +50,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public NCheck.Core.Model.EventLog GetEventLog(long id)
         {
-            using (var context = CreateDbContext())
+            using (var context = CreateContext())
             {
                 // Find returns null for an unknown id; the result is mapped while the context is
                 // still open.
@@ -71,13 +69,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 long dayBeginTimeSeconds = (long)dayBeginTime.TimeOfDay.TotalSeconds;
                 // 86399, the last second of a day.
                 const long dayEndTimeSeconds = 24 * 3600 - 1;
-                result = CheckInCheckOutQry.ExecuteGetErrorEvents(wMxTmNjBX9, (long)EnumEventType.CheckIn, (long)EnumEventType.CheckOut,
+                result = CheckInCheckOutQry.ExecuteGetErrorEvents(connectionStr, (long)NCheckDefaultEvents.CheckIn, (long)NCheckDefaultEvents.CheckOut,
                     userId, usergroupId, customerId, taskId, from, to, dayBeginTimeSeconds, dayEndTimeSeconds, count,
                     startIndex);
             }
             else
             {
-                result = CheckInCheckOutQry.ExecuteSelect(wMxTmNjBX9, (long)EnumEventType.CheckIn, (long)EnumEventType.CheckOut,
+                result = CheckInCheckOutQry.ExecuteSelect(connectionStr, (long)NCheckDefaultEvents.CheckIn, (long)NCheckDefaultEvents.CheckOut,
                     userId, usergroupId, customerId, taskId, from, to, count,
                     startIndex);
             }
@@ -85,11 +83,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             DateTime now = DateTime.Now;
             foreach (var item in result)
             {
-                var status = TaskInstanceStatus.NotStarted;
+                var status = TaskInstanceStatus.NotValidated;
                 // Null and DateTime.MinValue both count as a missing check-in.
                 if (item.CheckInTS == null || item.CheckInTS == DateTime.MinValue)
                 {
-                    status = TaskInstanceStatus.Matched;
+                    status = TaskInstanceStatus.Valid;
                     // Fixed id 1 stands in for the missing check-in event.
                     item.FirstEventId = 1;
                 }
@@ -100,11 +98,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // task instance; otherwise the check-out was missed on another day.
                     if (TaskHelper.IsSameInstance(taskStartSec, item.TaskSpanSeconds, item.CheckInTS.Value, now))
                     {
-                        status = TaskInstanceStatus.CheckedInAndNoCheckOut;
+                        status = TaskInstanceStatus.CheckedIn;
                     }
                     else
                     {
-                        status = TaskInstanceStatus.CheckedInAndCheckOutMissedInAnotherDay;
+                        status = TaskInstanceStatus.SequenceNotFinished;
                     }
                     // Fixed id 2 stands in for the missing check-out event.
                     item.LastEventId = 2;
@@ -121,8 +119,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         public int GetEventLogViewRangeCount(long customerId, long taskId, long userId, long usergroupId, DateTime @from, DateTime to)
         {
-            return CheckInCheckOutQry.ExecuteSelectCount(wMxTmNjBX9, (long) EnumEventType.CheckIn,
-                (long) EnumEventType.CheckOut,
+            return CheckInCheckOutQry.ExecuteSelectCount(connectionStr, (long) NCheckDefaultEvents.CheckIn,
+                (long) NCheckDefaultEvents.CheckOut,
                 userId, usergroupId, customerId, taskId, from, to);
         }
         #endregion

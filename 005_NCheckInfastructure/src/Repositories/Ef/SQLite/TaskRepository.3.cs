@@ -20,11 +20,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             using (var ctx = CreateContext())
             {
                 ctx.Configuration.AutoDetectChangesEnabled = false;
-                IQueryable<EventLog> qryData = ctx.EventLogs.AsNoTracking().Include(ownerLoc1);
+                IQueryable<EventLog> qryData = ctx.EventLogs.AsNoTracking().Include("User");
                 qryData = qryData.Where(x => x.TimeStamp >= from && x.TimeStamp <= to);
                 // With showDeleted, deleted rows are kept except those whose status is Updated.
                 if (showDeleted)
-                    qryData = qryData.Where(x => !(x.IsDeleted == true && x.Status == (int)DataStatus.Updated));
+                    qryData = qryData.Where(x => !(x.IsDeleted == true && x.Status == (int)EventLogStatus.ReplacedByNewLog));
                 else
                     qryData = qryData.Where(x => x.IsDeleted == false);
 
@@ -34,7 +34,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // in range are then returned, not just the faulty ones. The day start is
                     // passed in seconds, e.g. 06:30 gives 23400, and 86399 is the last second of a
                     // day.
-                    var qryError = CheckInCheckOutQry.ExecuteGetErrorEvents(wMxTmNjBX9, 1, 2, userId, userGroupId, customerId, taskId, from, to, (long)dayBeginTime.TimeOfDay.TotalSeconds, 86399, -1, -1);
+                    var qryError = CheckInCheckOutQry.ExecuteGetErrorEvents(connectionStr, 1, 2, userId, userGroupId, customerId, taskId, from, to, (long)dayBeginTime.TimeOfDay.TotalSeconds, 86399, -1, -1);
                     List<long> userIds = new List<long>();
                     foreach (var item in qryError)
                     {
@@ -71,12 +71,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     NCheck.Core.Model.EventLog eventLogDB = Mapper.Map<NCheck.Core.Model.EventLog>(item);
                     EventLogView currentLogView = new EventLogView(eventLogDB);
-                    currentLogView.TaskInstanceStatus = TaskInstanceStatus.Started;
+                    currentLogView.TaskInstanceStatus = TaskInstanceStatus.CheckedIn;
                     // A TaskEnd with no linked previous event counts as Ended; every other
                     // combination not handled below keeps the default Started.
-                    if (currentLogView.EventId == (long)TaskListEventTypes.TaskEnd && currentLogView.PreviousEventLogId == -1)
-                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.Ended;
-                    else if (currentLogView.EventId == (long)TaskListEventTypes.TaskStart && currentLogView.NextEventLogId == -1)
+                    if (currentLogView.EventId == (long)NCheckDefaultEvents.CheckOut && currentLogView.PreviousEventLogId == -1)
+                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.Valid;
+                    else if (currentLogView.EventId == (long)NCheckDefaultEvents.CheckIn && currentLogView.NextEventLogId == -1)
                     {
                         // An unmatched TaskStart is only DoesntApply while its instance window
                         // still covers now and no later start exists for the same user; otherwise
@@ -90,15 +90,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             // Newest non-deleted start for this user at or after this one, with
                             // EventLogId breaking ties on equal timestamps so the choice is
                             // stable.
-                            var qryLatest = ctx.EventLogs.Where(x => x.UserId == currentLogView.UserId && x.TimeStamp >= currentLogView.TimeStamp && x.IsDeleted == false && x.EventId == (long)TaskListEventTypes.TaskStart).OrderByDescending(x => x.TimeStamp).ThenByDescending(x => x.EventLogId);
+                            var qryLatest = ctx.EventLogs.Where(x => x.UserId == currentLogView.UserId && x.TimeStamp >= currentLogView.TimeStamp && x.IsDeleted == false && x.EventId == (long)NCheckDefaultEvents.CheckIn).OrderByDescending(x => x.TimeStamp).ThenByDescending(x => x.EventLogId);
                             var latest = qryLatest.FirstOrDefault();
                             if (latest == null || latest.EventLogId == currentLogView.EventLogId) // this is the only task START event
-                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.DoesntApply; // Doesn’t apply
+                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.NotValidated; // Doesn’t apply
                             else
-                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.Missing; // Missing
+                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.SequenceNotFollowed; // Missing
                         }
                         else
-                            currentLogView.TaskInstanceStatus = TaskInstanceStatus.Missing;
+                            currentLogView.TaskInstanceStatus = TaskInstanceStatus.SequenceNotFollowed;
                     }
 
                     // Deleted overrides any status worked out above.

@@ -1,8 +1,6 @@
 using AutoMapper;
-using NCheck.Core.DataAggregatorExceptions;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
-using NCheck.Infastructure.DTO;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Util;
 using System;
@@ -26,7 +24,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             List<long> usergroups = null;
             List<EventLogViewWithData> items = new List<EventLogViewWithData>();
-            using (NCheckDbContext cxt = new NCheckDbContext())
+            using (NCheckDbContext cxt = CreateContext())
             {
                 // The context is only read, so change detection is turned off and the query uses
                 // AsNoTracking.
@@ -48,7 +46,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     List<long> userIds = new List<long>();
 
                     var errors = CheckInCheckOutQry.ExecuteGetErrorEvents(
-                        wMxTmNjBX9, 
+                        connectionStr, 
                         1L,
                         2L, 
                         userId, 
@@ -99,12 +97,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     NCheck.Core.Model.EventLog currentEventModel = Mapper.Map<NCheck.Core.Model.EventLog>(currentEvent);
                     EventLogViewWithData currentLogView = new EventLogViewWithData(currentEventModel);
 
-                    currentLogView.TaskInstanceStatus = TaskInstanceStatus.UnCompleted;
+                    currentLogView.TaskInstanceStatus = TaskInstanceStatus.SequenceNotFinished;
                     // An event 2 with no previous event counts as cancelled. Any other pairing
                     // stays UnCompleted unless the next branch applies.
                     if (currentLogView.EventId == 2 && currentLogView.PreviousEventLogId == -1)
                     {
-                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.Cancelled;
+                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.Deleted;
                     }
                     else if (currentLogView.EventId == 1 && currentLogView.NextEventLogId == -1)
                     {
@@ -123,16 +121,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             // nothing at or after this timestamp.
                             if (maxEvent == null || maxEvent.EventLogId == currentLogView.EventLogId)
                             {
-                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.Running;
+                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.CheckedIn;
                             }
                             else
                             {
-                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.Completed;
+                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.Valid;
                             }
                         }
                         else
                         {
-                            currentLogView.TaskInstanceStatus = TaskInstanceStatus.Completed;
+                            currentLogView.TaskInstanceStatus = TaskInstanceStatus.Valid;
                         }
                     }
                     // Deleted overrides every status worked out above.

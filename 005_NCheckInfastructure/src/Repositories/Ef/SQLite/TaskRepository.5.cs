@@ -24,7 +24,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns></returns>
         public int GetRawEventLogViewRangeCount(long customerId, long taskId, long userId, long userGroupId, bool loadOnlyErrors, bool showDeleted, DateTime from, DateTime to, DateTime dayBeginTime)
         {
-            using (var context = new NCheckDbContext())
+            using (var context = CreateContext())
             {
                 // The context is only read and then disposed, so change tracking is switched off.
                 context.Configuration.AutoDetectChangesEnabled = false;
@@ -33,8 +33,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // too.
                 var query = context.EventLogs
                     .AsNoTracking()
-                    .Include(x => x.User.Profile)
-                    .Where(x => x.TaskStart >= from && x.TaskStart <= to && x.CustomerId == customerId && (x.Status == null || x.Status != (int)TaskInstanceStatus.CheckedOutOnly));
+                    .Include(x => x.User)
+                    .Where(x => x.TaskStart >= from && x.TaskStart <= to && x.CustomerId == customerId && (x.Status == null || x.Status != (int)TaskInstanceStatus.DoesNotStartFromFirst));
 
                 // Filter check for deleted items
                 if (showDeleted == false)
@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // Both paging arguments are -1 here, so the error query covers the whole range
                     // instead of one page. 86399 is the last second of a day (24 * 3600 - 1), so
                     // an instance window runs from the day-begin second to the end of that day.
-                    var executedQry = CheckInCheckOutQry.ExecuteGetErrorEvents(wMxTmNjBX9, (int)EventClassification.Check, (int)EventType.Out, userId, userGroupId, customerId, taskId, from, to, (long)dayBeginTime.TimeOfDay.TotalSeconds, 86399, -1, -1);
+                    var executedQry = CheckInCheckOutQry.ExecuteGetErrorEvents(connectionStr, (int)NCheckDefaultEvents.CheckIn, (int)NCheckDefaultEvents.CheckOut, userId, userGroupId, customerId, taskId, from, to, (long)dayBeginTime.TimeOfDay.TotalSeconds, 86399, -1, -1);
 
                     // collect the userids which are related to error logs.
                     List<long> userIds = new List<long>();
@@ -114,19 +114,19 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
            
             // Unlike the count method, this passes count and startIndex so that only one page of
             // error rows is fetched.
-            var executedQry = CheckInCheckOutQry.ExecuteGetErrorEvents(wMxTmNjBX9, (int)EventClassification.Check, (int)EventType.Out, userId, userGroupId, customerId, taskId, from, to, dayBeginSeconds, 86399, count, startIndex);
+            var executedQry = CheckInCheckOutQry.ExecuteGetErrorEvents(connectionStr, (int)NCheckDefaultEvents.CheckIn, (int)NCheckDefaultEvents.CheckOut, userId, userGroupId, customerId, taskId, from, to, dayBeginSeconds, 86399, count, startIndex);
 
             // The time is read once, so every row in the page is compared against the same moment.
             DateTime currentDt = DateTime.Now;
             foreach (CheckInCheckOutHelperView logView in executedQry)
             {
                 // A row that has both a check-in and a check-out keeps the Error status.
-                TaskInstanceStatus status = TaskInstanceStatus.Error;
+                TaskInstanceStatus status = TaskInstanceStatus.SequenceNotFollowed;
                 // A missing check-in can arrive either as null or as DateTime.MinValue. The first
                 // event id is set to 1, standing in for the absent check-in.
                 if (logView.CheckInTS == null || logView.CheckInTS == DateTime.MinValue)
                 {
-                    status = TaskInstanceStatus.CheckedOutOnly;
+                    status = TaskInstanceStatus.DoesNotStartFromFirst;
                     logView.FirstEventId = 1;
                 }
                 else if (logView.CheckOutTS == null || logView.CheckOutTS == DateTime.MinValue)
@@ -143,11 +143,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // opened, the task is taken to be still running, not missing its check-out.
                     if (TaskHelper.IsSameInstance(taskBeginTime, taskSpanTime, (DateTime)(logView.CheckInTS), currentDt))
                     {
-                        status = TaskInstanceStatus.RunningInWarning;
+                        status = TaskInstanceStatus.CheckedIn;
                     }
                     else
                     {
-                        status = TaskInstanceStatus.CheckedInOnly;
+                        status = TaskInstanceStatus.CheckedIn;
                     }
 
                     // The last event id is set to 2, standing in for the absent check-out.
@@ -167,18 +167,18 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // Both public overloads pass the Check classification and the Out event type. The
             // by-user overload always passes false for errors-only.
-            return GetTaskInstancesRangeForPeriod((long)EventClassification.Check, (long)EventType.Out, userId, userGroupId, customerId, taskId, start, end, dayBeginTime, getOnlyErrors);
+            return GetTaskCalenderData((long)NCheckDefaultEvents.CheckIn, (long)NCheckDefaultEvents.CheckOut, userId, userGroupId, customerId, taskId, start, end, dayBeginTime, getOnlyErrors);
         }
 
         public IList<TaskInstanceCalenderDayView> GetTaskInstancesRangeForPeriodByUser(long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end, DateTime dayBeginTime)
         {
-            return GetTaskInstancesRangeForPeriod((long)EventClassification.Check, (long)EventType.Out, userId, userGroupId, customerId, taskId, start, end, dayBeginTime, false);
+            return GetTaskCalenderData((long)NCheckDefaultEvents.CheckIn, (long)NCheckDefaultEvents.CheckOut, userId, userGroupId, customerId, taskId, start, end, dayBeginTime, false);
         }
 
         public NCheck.Core.Model.EventLog GetLastLogForTaskUserOn(long customerId, NCheck.Core.Model.Task task, long userId, DateTime timeStamp)
         {
             NCheck.Core.Model.EventLog eventLog = null;
-            using (var context = new NCheckDbContext())
+            using (var context = CreateContext())
             {
                 // The window is the task instance that contains timeStamp, worked out from the
                 // task's start time and span.
@@ -201,7 +201,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<NCheck.Core.Model.EventLog> GetLogsForTaskInstanceOn(long customerId, NCheck.Core.Model.Task task, long userId, DateTime timeStamp)
         {
             IList<NCheck.Core.Model.EventLog> eventList = new List<NCheck.Core.Model.EventLog>();
-            using (var context = new NCheckDbContext())
+            using (var context = CreateContext())
             {
                 var beginTime = TaskHelper.GetInstanceBeginTime(task.StartTimeSeconds, timeStamp);
                 var endTime = TaskHelper.GetInstanceEndTime(task.StartTimeSeconds, task.SpanTimeSeconds, timeStamp);

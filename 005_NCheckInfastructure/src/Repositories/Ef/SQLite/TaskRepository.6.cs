@@ -27,7 +27,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // timestamp, so any timestamp inside one run selects the same window.
             var beginTime = TaskHelper.GetInstanceBeginTime(task.StartTimeSeconds, timeStamp);
             var endTime = TaskHelper.GetInstanceEndTime(task.StartTimeSeconds,task.SpanTimeSeconds, timeStamp);
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 // Rows are ordered by TimeStamp before Skip and Take, so consecutive pages stay
                 // stable across calls. Both bounds are inclusive, so a log whose TaskStart equals
@@ -60,7 +60,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             var count = 0;
             var beginTime = TaskHelper.GetInstanceBeginTime(task.StartTimeSeconds, timeStamp);
             var endTime = TaskHelper.GetInstanceEndTime(task.StartTimeSeconds, task.SpanTimeSeconds, timeStamp);
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 // Same predicate as the paged query without ordering or paging, so the count is
                 // the total number of items across all pages for this user and run.
@@ -79,7 +79,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>True if the ID policies got attached successfully.</returns>
         public bool AttachIdPolicies(long taskId, IList<string> idPolicyNames)
         {
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 foreach (var policyName in idPolicyNames)
                 {
@@ -107,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>True if the ID policies got detached successfully.</returns>
         public bool DetachIdPolicies(long taskId, IList<string> idPolicyNames)
         {
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 foreach (var policyName in idPolicyNames)
                 {
@@ -131,7 +131,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>The list of the ID policies attahced to the task.</returns>
         public IList<NCheck.Core.Model.IdPolicy> GetIdPolicies(long taskId)
         {
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 var idpolicies = new List<NCheck.Core.Model.IdPolicy>();
                 var taskToPolicyList = dbContext.TaskToIdPolicies.Where(toPolicy => toPolicy.TaskId == taskId).ToList();
@@ -169,7 +169,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>True if successfully.</returns>
         public bool AttachDevices(long taskId, IList<long> deviceIds)
         {
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 foreach (var deviceId in deviceIds)
                 {
@@ -193,7 +193,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>True if successfully.</returns>
         public bool DetachDevices(long taskId, IList<long> deviceIds)
         {
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 foreach (var deviceId in deviceIds)
                 {
@@ -214,7 +214,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns>The attached devices</returns>
         public IList<NCheck.Core.Model.Device> GetAttachedDevices(long taskId)
         {
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 IList<NCheck.Core.Model.Device> devices = new List<NCheck.Core.Model.Device>();
                 var taskToDeviceList = dbContext.TaskToDevices.Where(toDevice => toDevice.TaskId == taskId).ToList();
@@ -236,7 +236,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="modifyStartTime">The modify startTime</param>
         public IList<NCheck.Core.Model.Device> GetModifiedDevicesAttachedToTask(long taskId, DateTime modifyStartTime)
         {
-            using (var dbContext = InitializeDbContext())
+            using (var dbContext = CreateContext())
             {
                 // Devices are loaded with one query per link, so the number of database round
                 // trips grows with the number of attached devices.

@@ -17,7 +17,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             IList<NCheck.Core.Model.Task> result = new List<NCheck.Core.Model.Task>();
 
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 IList<TaskToDevice> tds = db.TaskToDevices.Include("Task").Where(x => x.DeviceId.Equals(deviceId)).ToList();
 
@@ -31,7 +31,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool AttachEvents(long taskId, IList<long> eventIds)
         {
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 foreach (long id in eventIds)
                     db.TaskToEvents.Add(new TaskToEvent { TaskId = taskId, EventId = id });
@@ -45,7 +45,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public bool DetachEvents(long taskId, IList<long> eventIds)
         {
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 foreach (long id in eventIds)
                 {
@@ -65,7 +65,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             IList<NCheck.Core.Model.Event> result = new List<NCheck.Core.Model.Event>();
 
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 IList<TaskToEvent> tes = db.TaskToEvents.Where(x => x.TaskId.Equals(taskId)).ToList();
                 foreach (TaskToEvent te in tes)
@@ -81,7 +81,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<NCheck.Core.Model.Event> GetAttachedFirstAndLastEvents(long taskId)
         {
             IList<NCheck.Core.Model.Event> result = new List<NCheck.Core.Model.Event>();
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 List<TaskToEvent> tes = db.TaskToEvents.Where(x => x.TaskId.Equals(taskId)).ToList();
                 // With fewer than two links the result is empty. First and Last follow the order
@@ -101,7 +101,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool AttachUserGroups(long taskId, IList<long> userGroupIds)
         {
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 using (var transaction = db.Database.BeginTransaction())
                 {
@@ -155,7 +155,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool DetachUserGroups(long taskId, IList<long> userGroupIds)
         {
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 using (var transaction = db.Database.BeginTransaction())
                 {
@@ -199,7 +199,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             IList<NCheck.Core.Model.UserGroup> result = new List<NCheck.Core.Model.UserGroup>();
 
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 IList<TaskToUserGroup> tugs = db.TaskToUserGroups.Where(x => x.TaskId.Equals(taskId)).ToList();
                 foreach (TaskToUserGroup tug in tugs)
@@ -215,7 +215,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             IList<NCheck.Core.Model.UserGroup> result = new List<NCheck.Core.Model.UserGroup>();
 
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 foreach (CustomerToTask customerToTask in db.CustomerToTasks.Where(x => x.CustomerId.Equals(customerId)))
                 {
@@ -239,7 +239,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool AttachAttendantGroups(long taskId, IList<long> userGroupIds)
         {
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 // No existence check is made here, unlike for user groups, and no user is stamped.
                 foreach (long id in userGroupIds)
@@ -252,7 +252,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public bool DetachAttendantGroups(long taskId, IList<long> userGroupIds)
         {
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 foreach (long userGroupId in userGroupIds)
                 {
@@ -269,7 +269,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<NCheck.Core.Model.UserGroup> GetAttachedAttendantGroups(long taskId)
         {
             IList<NCheck.Core.Model.UserGroup> result = new List<NCheck.Core.Model.UserGroup>();
-            using (NCheckDbContext db = CreateDbContext())
+            using (NCheckDbContext db = CreateContext())
             {
                 IList<TaskToAttendantGroup> tasks = db.TaskToAttendantGroups.Where(x => x.TaskId.Equals(taskId)).ToList();
                 foreach (TaskToAttendantGroup task in tasks)

@@ -10,8 +10,6 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
     using Interfaces.Repositories;
     using Util;
     using Task = Task;
-    using TaskCheckIn = Util.TaskCheckIn;
-    using TaskCheckOut = Util.TaskCheckOut;
 
     public partial class TaskRepository : ITaskRepository
     {
@@ -26,7 +24,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             var result = new List<long>();
 
-            using (var dbContext = new NCheckDbContext())
+            using (var dbContext = CreateContext())
             {
                 //Query all TaskToAttendantGroup for the given Task
                 foreach (var tmpGrp in dbContext.TaskToAttendantGroups.Where(a => a.TaskId == taskId))
@@ -49,13 +47,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             return result;
         }
 
-        public IList<CustomerToTaskCustom> GetCustomerToTaskCustomFields(long customerId)
+        public IList<Core.Model.CustomerToTaskCustom> GetCustomerToTaskCustomFields(long customerId)
         {
-            using (var dbContext = new NCheckDbContext())
+            using (var dbContext = CreateContext())
             {
                 // Maps the customer's rows into core model objects; an unknown customer gives an
                 // empty list.
-                return  Mapper.Map<List<NCheck.Infastructure.Repositories.Ef.CustomerToTaskCustom>, List<NCheck.Core.Model.CustomerToTaskCustom>>(dbContext.CustomerToTaskCustoms.Where(c => c.CustomerId == customerId).ToList());
+                return  Mapper.Map<List<CustomerToTaskCustom>, List<NCheck.Core.Model.CustomerToTaskCustom>>(dbContext.CustomerToTaskCustoms.Where(c => c.CustomerId == customerId).ToList());
             }
            
         }
@@ -64,7 +62,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             var result = new List<UserOnlineStatus>();
 
-            using (var dbContext = new NCheckDbContext())
+            using (var dbContext = CreateContext())
             {
                 UserOnlineStatus onlineStatus = new UserOnlineStatus() { Online = false };
                 // The newest event wins, and equal time stamps are settled by the higher
@@ -91,7 +89,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public int GetTaskInstanceCountForUser(long customerId, long userId)
         {
-            using (var dbContext = new NCheckDbContext())
+            using (var dbContext = CreateContext())
             {
                 // The filter already fixes UserId, so grouping by it leaves at most one group and
                 // the count is 0 or 1.
@@ -101,7 +99,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool UpdateEventLogData(long eventLogId,long newEventLogId)
         {
-            using (var dbContext = new NCheckDbContext())
+            using (var dbContext = CreateContext())
             {
 
                 // Only the first EventLogData row for the old id is moved to the new id.
@@ -139,14 +137,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // the day. For example, a daybegin of 22:00 gives 79200 to SECONDS_IN_DAY - 1.
                 long endtime = TaskHelper.SECONDS_IN_DAY - 1;
 
-                data = CheckInCheckOutQry.ExecuteGetErrorEventsForCalender(wMxTmNjBX9, customerId, userId,
+                data = CheckInCheckOutQry.ExecuteGetErrorEventsForCalender(connectionStr, customerId, userId,
                     locationId,
                     orgNodeId, deviceId, taskId,
                     calbegin, calend, starttime, endtime, -1, -1);
             }
             else
             {
-                data = CheckInCheckOutQry.ExecuteSelectForCalender(wMxTmNjBX9, customerId, userId, locationId,
+                data = CheckInCheckOutQry.ExecuteSelectForCalender(connectionStr, customerId, userId, locationId,
                     orgNodeId, deviceId, taskId,
                     calbegin, calend, -1, -1);
             }
@@ -185,16 +183,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 foreach (CheckInCheckOutHelperView evt in currDayEvts)
                 {
                     addedCompleted = true;
-                    TaskInstanceStatus status = TaskInstanceStatus.Completed;
+                    TaskInstanceStatus status = TaskInstanceStatus.Valid;
                     // A null or DateTime.MinValue time stamp both count as a missing check-in or
                     // check-out.
                     if (evt.CheckInTS == null || evt.CheckInTS == DateTime.MinValue)
-                        status = TaskInstanceStatus.MissedCheckIn;
+                        status = TaskInstanceStatus.DoesNotStartFromFirst;
                     else if (evt.CheckOutTS == null || evt.CheckOutTS == DateTime.MinValue)
-                        status = TaskInstanceStatus.MissedCheckOut;
+                        status = TaskInstanceStatus.SequenceNotFinished;
                     // Completed is never collected here. A day is marked Completed below only when
                     // none of its events has a missing part.
-                    if (status != TaskInstanceStatus.Completed) //completed has not be added with completd
+                    if (status != TaskInstanceStatus.Valid) //completed has not be added with completd
                         if (!tmpStatus.ContainsKey(status))
                             tmpStatus.Add(status, status);
                 }
@@ -204,11 +202,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // StatusList.
                 if (tmpStatus.Count == 0 && addedCompleted && dayView.StatusList.Count == 0)
                 {
-                    dayView.StatusList.Add(TaskInstanceStatus.Completed);
+                    dayView.StatusList.Add(TaskInstanceStatus.Valid);
                 }
                 foreach (var pair in tmpStatus)
                 {
-                    if (dayView.StatusList.Contains(TaskInstanceStatus.Completed))
+                    if (dayView.StatusList.Contains(TaskInstanceStatus.Valid))
                     {
                         // A missed status replaces Completed, so a day never shows Completed
                         // together with a missed status.
@@ -233,7 +231,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns></returns>
         public Core.Model.Task GetTaskByName(string description)
         {
-            using (var dbContext = new NCheckDbContext())
+            using (var dbContext = CreateContext())
             {
                 var result = dbContext.Tasks
                     .FirstOrDefault(c => c.Description == description);
@@ -257,7 +255,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns></returns>
         public bool AttachUserGroupsByName(string taskName,string userGroup, string sheduleString)
         {
-            using (var dbContext = new NCheckDbContext())
+            using (var dbContext = CreateContext())
             {
                 var task = dbContext.Tasks
                                     .FirstOrDefault(c => c.Description == taskName);
@@ -300,7 +298,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <returns></returns>
         public Core.Model.Schedule GetSchedule(long id, DateTime dayBegin, int weekStart)
         {
-            using (var dbContext = new NCheckDbContext())
+            using (var dbContext = CreateContext())
             {
                 // Read without tracking because the entity is only mapped and returned.
                 var result = dbContext.Schedules.AsNoTracking()

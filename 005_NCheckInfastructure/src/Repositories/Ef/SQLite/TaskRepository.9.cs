@@ -11,7 +11,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
     public partial class TaskRepository : ITaskRepository
     {
-        public bool UpdateSchedule(Schedule entity, out bool duplicateName)
+        public bool UpdateSchedule(Core.Model.Schedule entity, out bool duplicateName)
         {
             duplicateName = false;
             using (var context = CreateContext())
@@ -47,7 +47,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
-        public Schedule GetScheduleByName(string scheduleName, DateTime dayBegin, int weekStart)
+        public Core.Model.Schedule GetScheduleByName(string scheduleName, DateTime dayBegin, int weekStart)
         {
             using (var context = CreateContext())
             {
@@ -59,7 +59,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 if (item != null)
                 {
-                    var schedule = Mapper.Map<Schedule>(item);
+                    var schedule = Mapper.Map<Core.Model.Schedule>(item);
 
                     return schedule;
                 }
@@ -68,7 +68,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             return null;
         }
 
-        public bool AddSchedule(Schedule entity, out long inertedId, out bool duplicateName)
+        public bool AddSchedule(Core.Model.Schedule entity, out long inertedId, out bool duplicateName)
         {
             using (var context = CreateContext())
             {
@@ -85,7 +85,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     return false;
                 }
 
-                var item = Mapper.Map<DB.MsTsql.Schedule>(entity);
+                var item = Mapper.Map<Schedule>(entity);
                 context.Schedules.Add(item);
 
                 context.SaveChanges();
@@ -122,8 +122,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     catch (Exception e)
                     {
-                        NLogger.GetLogger(ModuleName.Client).LogInfoMessage("TaskRepository.RemoveSchedule");
-                        NLogger.GetLogger(ModuleName.Client).LogException(e);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("TaskRepository.RemoveSchedule");
+                        NLogger.GetLogger(ModuleName.Service).LogException(e);
 
                         result = false;
                     }
@@ -141,9 +141,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
-        public IList<Schedule> GetScheduleRangeById(int startIndex, int count, DateTime dayBegin, int weekStart, bool loadExpired)
+        public IList<Core.Model.Schedule> GetScheduleRangeById(int startIndex, int count, DateTime dayBegin, int weekStart, bool loadExpired)
         {
-            var list = new List<Schedule>();
+            var list = new List<Core.Model.Schedule>();
 
             using (var context = CreateContext())
             {
@@ -166,7 +166,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         // returned all its rows.
                         var sqlQuery = "EXEC sp_GetScheduleRangeById_05";
 
-                        list = Mapper.Map<List<DB.MsTsql.Schedule>, List<Schedule>>(context.Schedules.SqlQuery(sqlQuery).AsEnumerable().Skip(startIndex).Take(count).ToList());
+                        list = Mapper.Map<List<Schedule>, List<Core.Model.Schedule>>(context.Schedules.SqlQuery(sqlQuery).AsEnumerable().Skip(startIndex).Take(count).ToList());
                     }
                     else
                     {
@@ -174,14 +174,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         // Entities requires an ordered query.
                         var tmpList = context.Schedules.OrderBy(o => o.ScheduleId).Skip(startIndex).Take(count).ToList();
 
-                        list = Mapper.Map<List<DB.MsTsql.Schedule>, List<Schedule>>(tmpList);
+                        list = Mapper.Map<List<Schedule>, List<Core.Model.Schedule>>(tmpList);
                     }
                 }
             }
             return list;
         }
 
-        public ScheduleItem GetScheduleItem(long id)
+        public Core.Model.ScheduleItem GetScheduleItem(long id)
         {
             using (var context = CreateContext())
             {
@@ -192,18 +192,18 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     .FirstOrDefault(x => x.ScheduleItemId == id);
                 if (item != null)
                 {
-                    return Mapper.Map<ScheduleItem>(item);
+                    return Mapper.Map<Core.Model.ScheduleItem>(item);
                 }
                 return null;
             }
         }
 
-        public bool AddScheduleItem(ScheduleItem entity, out long inertedId)
+        public bool AddScheduleItem(Core.Model.ScheduleItem entity, out long inertedId)
         {
             using (var context = CreateContext())
             {
                 inertedId = -1;
-                var item = Mapper.Map<DB.MsTsql.ScheduleItem>(entity);
+                var item = Mapper.Map<ScheduleItem>(entity);
 
                 // Navigation properties are cleared so only the foreign keys link the new item,
                 // and Add does not also insert mapped copies of the related rows.
@@ -220,7 +220,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
-        public bool UpdateScheduleItem(ScheduleItem entity)
+        public bool UpdateScheduleItem(Core.Model.ScheduleItem entity)
         {
             using (var context = CreateContext())
             {
@@ -267,10 +267,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     catch (Exception e)
                     {
-                        NLogger.GetLogger(ModuleName.Client)
+                        NLogger.GetLogger(ModuleName.Service)
                             .LogInfoMessage("TaskRepository.RemoveScheduleItem");
 
-                        NLogger.GetLogger(ModuleName.Client).LogException(e);
+                        NLogger.GetLogger(ModuleName.Service).LogException(e);
 
                         result = false;
                     }

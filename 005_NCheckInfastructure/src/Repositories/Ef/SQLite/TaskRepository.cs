@@ -17,7 +17,7 @@
       /// <summary>
       /// Task repository using entity framework
       /// </summary>
-      public class TaskRepository : ITaskRepository
+      public partial class TaskRepository : ITaskRepository
       {
           #region Private members
   

@@ -193,7 +193,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             {
                                 CustomerId = userGroup.CustomerId,
                                 EntityId = userGroup.UserGroupId,
-                                EntityType = (long)EntityType.UserGroup,
+                                EntityType = (int)EntityTypeEnum.UserGroup,
                                 DeletedDate = DateTime.Now
                             };
 
@@ -306,7 +306,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                     // The Administrators role returns every group of the customer. Any other role
                     // limits the page to groups holding exactly that role.
-                    if (role != UserGroupRole.Administrators)
+                    if (role != UserGroupRole.ClientAdmin)
                     {
                         userGroupQuery = userGroupQuery.Where(u => u.UserGroupRole == (long)role);
                     }
@@ -467,7 +467,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // This lookup runs in its own context before the transaction. With restrictToOne set
             // it must find an AllUsers group, otherwise dereferencing it throws. The catch below
             // turns that into false.
-            var allUsersGroup = GetUserGroupByRole(UserGroupRole.AllUsers);
+            var allUsersGroup = GetUserGroupByRole(UserGroupRole.AllCommonUsers);
             using (NCheckDbContext context = dbContext())
             {
                 using (var transaction = context.Database.BeginTransaction())
@@ -557,7 +557,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             bool isDirty = false;
             // The AllUsers group is looked up outside the transaction. It must exist when
             // restrictToOne is true, or the member loop throws and the call returns false.
-            var allUsersGroup = GetUserGroupByRole(UserGroupRole.AllUsers);
+            var allUsersGroup = GetUserGroupByRole(UserGroupRole.AllCommonUsers);
             using (NCheckDbContext context = dbContext())
             {
                 using (var transaction = context.Database.BeginTransaction())
@@ -658,7 +658,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 DeleteLog log = new DeleteLog();
                                 log.CustomerId = user.CustomerId;
                                 log.EntityId = user.UserId;
-                                log.EntityType = (long)EntityType.User;
+                                log.EntityType = (int)EntityTypeEnum.User;
                                 log.Description = groupCopy.UserGroupId.ToString();
                                 log.DeletedDate = DateTime.Now;
                                 context.DeleteLogs.Add(log);
@@ -902,7 +902,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 context.Configuration.AutoDetectChangesEnabled = false;
                 // The lookup spans all customers and ignores customerId. A card value is unique
                 // when no record holds it, or when the only record found belongs to the same user.
-                var rfidIdentification = context.IdentificationRecords.FirstOrDefault(u => u.IdentificationType == (long)NCheckDefaultIdTypes.RFID
+                var rfidIdentification = context.IdentificationRecords.FirstOrDefault(u => u.IdentificationType == (long)IdentificationType.RfidTag
                                                         && u.IdentificationValue == password);
                 if (rfidIdentification == null)
                     return true;
@@ -918,7 +918,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 context.Configuration.AutoDetectChangesEnabled = false;
                 // Same rule as IsUniqueRfid but for barcode records. A value already owned by this
                 // user counts as unique.
-                var rfidIdentification = context.IdentificationRecords.FirstOrDefault(u => u.IdentificationType == (long)NCheckDefaultIdTypes.BarCode
+                var rfidIdentification = context.IdentificationRecords.FirstOrDefault(u => u.IdentificationType == (long)IdentificationType.Barcode
                                                         && u.IdentificationValue == password);
                 if (rfidIdentification == null)
                     return true;
@@ -1080,7 +1080,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         case TrxDbTable.Status:
                             // An unparsable status falls back to Activated, so bad input still
                             // returns the activated users.
-                            UserStatus status = UserStatus.Activated;
+                            UserStatus status = UserStatus.Active;
                             try
                             {
                                 status = (UserStatus)Enum.Parse(typeof(UserStatus), value);

@@ -1,4 +1,3 @@
-using NCheck.Core.Domain;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {

@@ -18,11 +18,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// Returns one user by id, either fully mapped including the image or as a summary without
         /// it.
         /// </summary>
-        public User GetUser(long id, bool loadImage)
+        public Core.Model.User GetUser(long id, bool loadImage)
         {
-            User user;
+            Core.Model.User user;
 
-            using (var db = CreateDbContext())
+            using (var db = GetContext())
             {
                 if (loadImage)
                 {
@@ -30,7 +30,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // callers see different behaviour for a missing id depending on loadImage.
                     var userUi = db.Users.First(u => u.UserId == id);
 
-                    user = Mapper.Map<User>(userUi);
+                    user = Mapper.Map<Core.Model.User>(userUi);
                 }
                 else
                 {
@@ -66,7 +66,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         // Only the fields read here are filled, so the image stays unset; a
                         // missing ModifiedDate becomes DateTime.MinValue, a null Status becomes
                         // Deactive, and each null LongField becomes -1.
-                        user = new User
+                        user = new Core.Model.User
                         {
                             UserId = userUi.UserId,
                             FirstName = userUi.FirstName,
@@ -76,7 +76,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             CreatedDate = userUi.CreatedDate,
                             CustomerId = userUi.CustomerId,
                             ModifiedDate = userUi.ModifiedDate == null ? DateTime.MinValue : userUi.ModifiedDate.Value,
-                            Status = userUi.Status == default(long?) ? UserStatus.Deactive : (UserStatus)userUi.Status,
+                            Status = userUi.Status == default(long?) ? UserStatus.Blocked : (UserStatus)userUi.Status,
                             SystemId = userUi.SystemId,
                             StringField1 = userUi.StringField1,
                             StringField2 = userUi.StringField2,
@@ -94,7 +94,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     else
                     {
                         // No match on the summary path yields null rather than an exception.
-                        user = default(User);
+                        user = default(Core.Model.User);
                     }
 
                 }
@@ -110,12 +110,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="count"></param>
         /// <returns></returns>
         [Obsolete("Use GetRangeWithParams")]
-        public System.Collections.Generic.IList<User> GetRangeById(int startIndex, int count)
+        public System.Collections.Generic.IList<Core.Model.User> GetRangeById(int startIndex, int count)
         {
             // Starts empty so callers always get a list, never null.
-            var users = new List<User>();
+            var users = new List<Core.Model.User>();
 
-            using (var db = CreateDbContext())
+            using (var db = GetContext())
             {
                 // A negative start is clamped to zero so Skip never receives a negative value.
                 if (startIndex < 0)
@@ -127,7 +127,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // without running the paged query.
                 if (db.Users.Count() > startIndex)
                 {
-                    users = Mapper.Map<List<Infastructure.LocalModel.User>,List<User>>(
+                    users = Mapper.Map<List<User>,List<Core.Model.User>>(
                         db.Users.OrderBy(u => u.UserId)
                             .Skip(startIndex)
                             .Take(count)
@@ -146,11 +146,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="count"></param>
         /// <returns></returns>
         [Obsolete("Use GetRangeWithParams")]
-        public System.Collections.Generic.IList<User> GetRangeByCustomerId(long customerId, int startIndex, int count)
+        public System.Collections.Generic.IList<Core.Model.User> GetRangeByCustomerId(long customerId, int startIndex, int count)
         {
-            var users = new List<User>();
+            var users = new List<Core.Model.User>();
 
-            using (var db = CreateDbContext())
+            using (var db = GetContext())
             {
                 if (startIndex < 0)
                 {
@@ -161,7 +161,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // filtered page is empty; the query then returns an empty list.
                 if (db.Users.Count() > startIndex)
                 {
-                    users = Mapper.Map<List<Infastructure.LocalModel.User>, List<User>>(
+                    users = Mapper.Map<List<User>, List<Core.Model.User>>(
                         db.Users.OrderBy(u => u.UserId)
                             .Where(u => u.CustomerId == customerId)
                             .Skip(startIndex)

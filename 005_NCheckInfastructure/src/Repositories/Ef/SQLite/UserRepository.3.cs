@@ -4,12 +4,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using AutoMapper;
 using NCheck.Core.Model;
-using NCheck.Infastructure.Interfaces.Entity;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System.Data.Entity;
-using NCheck.Core.Utility;
-using NCheck.Infastructure.Entity;
-using NCheck.Infastructure.Repositories.Vml;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
@@ -20,7 +16,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<NCheck.Core.Model.User> GetRangeWithParams(long customerId, int startIndex, int count, bool loadStatus, bool loadImage, bool loadBlocked, bool loadDeleted)
         {
             List<NCheck.Core.Model.User> users = new List<NCheck.Core.Model.User>();
-            using (NCheckDbContext dbContext = GetNewNCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 // Rows are only read and projected here, so change tracking is not needed.
                 dbContext.Configuration.AutoDetectChangesEnabled = false;

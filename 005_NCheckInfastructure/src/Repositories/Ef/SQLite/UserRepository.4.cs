@@ -3,12 +3,11 @@ using System.Data.Entity;
 using System.Linq;
 using AutoMapper;
 using NCheck.Core.Model;
-using NCheck.Infastructure.DB.SQLite;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System;
 using Module.Utility.Util;
 using IdentificationRecord = NCheck.Core.Model.IdentificationRecord;
-using DbIdentificationRecord = NCheck.Infastructure.DB.SQLite.IdentificationRecord;
+using DbIdentificationRecord = NCheck.Infastructure.Repositories.Ef.SQLite.IdentificationRecord;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
@@ -16,7 +15,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
     {
         public int GetUserCount()
         {
-            using (var db = DbContext)
+            using (var db = GetContext())
             {
                 return db.Users.Count();
             }
@@ -24,15 +23,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public int GetUserCountByCustomerId(long customerId)
         {
-            using (var db = DbContext)
+            using (var db = GetContext())
             {
                 return db.Users.Count(o => o.CustomerId == customerId);
             }
         }
 
-        public bool UpdateIdentificationRecord(IdentificationRecord record)
+        public bool UpdateIdentificationRecord(Core.Model.IdentificationRecord record)
         {
-            using (var db = DbContext)
+            using (var db = GetContext())
             {
                 // SingleOrDefault throws if more than one row has this id; no row returns false
                 // without saving.
@@ -51,9 +50,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
-        public bool AddIdentificationRecords(IList<IdentificationRecord> records)
+        public bool AddIdentificationRecords(IList<Core.Model.IdentificationRecord> records)
         {
-            using (var db = DbContext)
+            using (var db = GetContext())
             {
                 var result = true;
                 using (var trans = db.Database.BeginTransaction())
@@ -68,10 +67,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 // Face, face-clip and both fingerprint types keep one record per
                                 // user and type, so earlier records of that type are deleted
                                 // before the new one is added; other types accumulate.
-                                if (identificationRecord.IdType == IdentificationType.FACE ||
-                                    identificationRecord.IdType == IdentificationType.FACE_CLIP ||
-                                    identificationRecord.IdType == IdentificationType.WormFingerprintRolled ||
-                                    identificationRecord.IdType == IdentificationType.WormFingerprintFlat)
+                                if (identificationRecord.IdType == IdentificationType.Face ||
+                                    identificationRecord.IdType == IdentificationType.FaceFromImage ||
+                                    identificationRecord.IdType == IdentificationType.Fp ||
+                                    identificationRecord.IdType == IdentificationType.Fp)
                                 {
                                     foreach (var dbIdRecord in (db.IdentificationRecords.Where(o => o.UserId == identificationRecord.UserId &&
                                                                                                     o.IdentificationType == (int)identificationRecord.IdType)))
@@ -96,7 +95,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             }
 
                             //must set the modified date after IdentificationRecord inserted OR it will not work
-                            var dbUser = db.Users.FirstOrDefault(o => o.UserId == records[0].UserId);
+                            var firstUserId = records[0].UserId;
+                            var dbUser = db.Users.FirstOrDefault(o => o.UserId == firstUserId);
                             // The user is taken from the first record only, so every record in one
                             // call is expected to belong to the same user; if no user matches,
                             // this throws and the whole batch is rolled back.
@@ -106,8 +106,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     catch (Exception e)
                     {
-                        Module.Utility.Util.NLogger.GetLogger(ModuleName.Infrastracion).LogInfoMessage($@" CrateTime：{DateTime.Now}");
-                        Module.Utility.Util.NLogger.GetLogger(ModuleName.Infrastracion).LogException(e);
+                        Module.Utility.Util.NLogger.GetLogger(ModuleName.Service).LogInfoMessage($@" CrateTime：{DateTime.Now}");
+                        Module.Utility.Util.NLogger.GetLogger(ModuleName.Service).LogException(e);
                         result = false;
                     }
                     finally
@@ -131,14 +131,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
-        public IList<IdentificationRecord> GetIdentificationRecords(long userId, bool loadImages, IdentificationType type)
+        public IList<Core.Model.IdentificationRecord> GetIdentificationRecords(long userId, bool loadImages, IdentificationType type)
         {
-            using (var db = DbContext)
+            using (var db = GetContext())
             {
                 var dbResult = db.IdentificationRecords.Where(o => o.UserId == userId);
 
                 // UNDEFINED means no filter on type: every record of the user is returned.
-                if (type != IdentificationType.UNDEFINED)
+                if (type != IdentificationType.NotDefined)
                     dbResult = dbResult.Where(o => o.IdentificationType == (int)type);
 
                 var identificationRecords = dbResult.ToList();
@@ -150,7 +150,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     return null;
                 }
 
-                var records = Mapper.Map<List<IdentificationRecord>>(identificationRecords);
+                var records = Mapper.Map<List<Core.Model.IdentificationRecord>>(identificationRecords);
 
                 // Images are cleared after mapping, so they are still read from the database even
                 // when not wanted.
@@ -166,17 +166,17 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
-        public Dictionary<long, IList<IdentificationRecord>> GetIdentificationRecords(List<long> userIds)
+        public Dictionary<long, IList<Core.Model.IdentificationRecord>> GetIdentificationRecords(List<long> userIds)
         {
-            var result = new Dictionary<long, IList<IdentificationRecord>>();
+            var result = new Dictionary<long, IList<Core.Model.IdentificationRecord>>();
 
-            using (var db = DbContext)
+            using (var db = GetContext())
             {
                 // The projection leaves out Image, so these records never carry image data.
                 var dbResult = (from o in db.IdentificationRecords
                                 where userIds.Contains(o.UserId)
                                 select
-                                new IdentificationRecord()
+                                new Core.Model.IdentificationRecord()
                                 {
                                     UserId = o.UserId,
                                     Id = o.IdentificationRecordId,
@@ -195,11 +195,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             return result;
         }
 
-        public Dictionary<long, IList<IdentificationRecord>> GetAllIdentificationRecords()
+        public Dictionary<long, IList<Core.Model.IdentificationRecord>> GetAllIdentificationRecords()
         {
-            var result = new Dictionary<long, IList<IdentificationRecord>>();
+            var result = new Dictionary<long, IList<Core.Model.IdentificationRecord>>();
 
-            using (var db = DbContext)
+            using (var db = GetContext())
             {
                 // The query only reads, so change detection is turned off to save work on a large
                 // table.
@@ -207,7 +207,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 var dbResult = (from o in db.IdentificationRecords
                                 select
-                                new IdentificationRecord()
+                                new Core.Model.IdentificationRecord()
                                 {
                                     UserId = o.UserId,
                                     Id = o.IdentificationRecordId,
@@ -230,7 +230,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     else
                     {
-                        result.Add(userId, new List<IdentificationRecord>() { identificationRecord });
+                        result.Add(userId, new List<Core.Model.IdentificationRecord>() { identificationRecord });
                         LastUserId = userId;
                     }
                 }
@@ -240,7 +240,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool ClearIdentificationRecords(long userId)
         {
-            using (var db = DbContext)
+            using (var db = GetContext())
             {
                 // Change detection is off, but RemoveRange still marks the loaded rows as deleted,
                 // so SaveChanges removes them.

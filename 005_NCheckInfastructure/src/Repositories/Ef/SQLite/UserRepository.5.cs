@@ -17,7 +17,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
     {
         public IList<long> GetIdentificationRecordIds(long userId, IdentificationType idType)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 // Change tracking is turned off for this read-only lookup, because nothing is
                 // saved from this context.
@@ -27,7 +27,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public IList<NCheck.Core.Model.IdentificationRecord> GetIdentificationRecords(long userId, IdentificationType idType, bool loadImages)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 dbContext.Configuration.AutoDetectChangesEnabled = false;
                 List<NCheck.Core.Model.IdentificationRecord> identificationRecords = Mapper.Map<List<IdentificationRecord>, List<NCheck.Core.Model.IdentificationRecord>>(dbContext.IdentificationRecords
@@ -45,7 +45,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public bool RemoveIdentificationRecords(IList<long> identificationRecordIds)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 foreach (long identificationRecordId in identificationRecordIds)
                 {
@@ -68,7 +68,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public bool RemoveIdentificationRecordsType(long userId, int idType)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 // The matching rows are loaded first and then deleted one by one when SaveChanges
                 // runs. It returns true even when no rows match.
@@ -82,7 +82,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         public bool RemoveWebIdentificationRecords(string customerId)
         {            
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 // Only the identification type is filtered on, so customerId plays no part in
                 // choosing the record. At most one record is removed per call, and true is
@@ -101,7 +101,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             IList<NCheck.Core.Model.UserGroup> userGroups = new List<NCheck.Core.Model.UserGroup>();
 
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 foreach (UserToUserGroup userToUserGroup in dbContext.UserToUserGroups.Where(au => au.UserId == userId))
                 {
@@ -120,7 +120,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public IList<NCheck.Core.Model.CustomerToUserCustom> GetCustomerToUserCustomFields(long customerId)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 return Mapper.Map<List<CustomerToUserCustom>, List<NCheck.Core.Model.CustomerToUserCustom>>(
                     dbContext.CustomerToUserCustoms.Where(ctu => ctu.CustomerId == customerId).ToList());
@@ -128,7 +128,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public NCheck.Core.Model.User GetUserByUserName(string userName)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 // Both sides are upper-cased, so the login name match ignores case. A null
                 // userName throws before the query runs.
@@ -138,7 +138,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public NCheck.Core.Model.User GetUserByEmployeeCode(string empCode)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 return Mapper.Map<NCheck.Core.Model.User>(
                     dbContext.Users.FirstOrDefault(u => u.StringField1 == empCode));
@@ -146,7 +146,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public NCheck.Core.Model.User GetUserByIdentificationValue(IdentificationType idType, byte[] identificationValue)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 // Comparing the byte array goes into the SQL query as a value comparison, not a
                 // reference comparison. The first matching record decides the user, and null is
@@ -162,7 +162,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public byte[] GetUserPhoto(long userId)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 dbContext.Configuration.AutoDetectChangesEnabled = false;
 
@@ -178,7 +178,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             NCheck.Core.Model.IdentificationRecord rvIdentificationRecord = new NCheck.Core.Model.IdentificationRecord();
 
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 dbContext.Configuration.AutoDetectChangesEnabled = false;
 
@@ -206,7 +206,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
         public bool SetStatus(long id, long status)
         {
-            using (NCheckDbContext dbContext = new NCheckDbContext())
+            using (NCheckDbContext dbContext = GetContext())
             {
                 var user = dbContext.Users.Find(id);
 

@@ -26,7 +26,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             try
             {
-                UserGroup userGroup = GetGroupByRole(UserGroupRole.User);
+                UserGroup userGroup = GetGroupByRole(UserGroupRole.Common);
                 Task defaultTask = GetFirstTask(customerId);
 
                 using (var reader = new StreamReader(input))
@@ -112,7 +112,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NCheckSvc).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
 
             retVal.AddedUsers = addedUserCount;
@@ -129,7 +129,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     Id = user.UserId,
                     UserId = user.UserId,
-                    IdType = IdentificationType.StyliteIntroPin,
+                    IdType = IdentificationType.PinPad,
                     IdentificationValue = Encoding.UTF8.GetBytes(MD5Hash(pin))
                 });
 
@@ -137,7 +137,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception e)
             {
-                NLogger.GetLogger(ModuleName.NCheckSvc).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
                 return false;
             }
         }
@@ -152,7 +152,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public UserGroup GetFirstNonAdminUserGroup(long customerId, long taskId)
         {
-            using (var context = CreateContext())
+            using (var context = GetContext())
             {
                 var task = context.TaskToUserGroups
                     .Include(x => x.UserGroup)
@@ -168,7 +168,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         private Task GetFirstTask(long customerId)
         {
-            using (var context = CreateContext())
+            using (var context = GetContext())
             {
 
                 var customerToTask = context.CustomerToTasks
@@ -187,10 +187,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         private UserGroup GetGroupByRole(UserGroupRole role)
         {
-            using (var context = CreateContext())
+            using (var context = GetContext())
             {
                 var group = context.UserGroups
-                    .Include(x => x.UserGroupToTasks)
+                    .Include(x => x.TaskToUserGroups)
                     .FirstOrDefault(x => x.UserGroupRole == (long)role);
 
                 return group;
@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         private bool AddUsersToGroup(long userGroupId, IList<long> userIds)
         {
 
-            using (NCheckDbContext context = this.CreateContext())
+            using (NCheckDbContext context = GetContext())
             {
                 if(context.UserGroups.FirstOrDefault(x=>x.UserGroupId == userGroupId) == null)
                 {
@@ -232,9 +232,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool HasWebUiPasswrodForAdmin(long custId)
         {
-            using (var context = CreateContext())
+            using (var context = GetContext())
             {
-                var setting = context.IdentificationRecords.FirstOrDefault(x => x.IdentificationType==(long)IdentificationType.WebUiPasswordMd5);
+                var setting = context.IdentificationRecords.FirstOrDefault(x => x.IdentificationType==(long)IdentificationType.WebUiAdminPassword);
 
                 if (setting != null)
                 {
@@ -246,10 +246,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public IList<NCheck.Core.Model.IdentificationRecord> GetAdminIdentificationRecords()
         {
-            using (var context = CreateContext())
+            using (var context = GetContext())
             {
                 bool useAdminPinAsLogin = false;
-                var setting = context.Settings.Where(x => x.CustomerId == 1 && x.SettingsKey == Constants.CONFIG_KEY_USE_ADMIN_PIN_AS_LOGIN_ON_EKIOSK).FirstOrDefault();
+                var setting = context.Settings.Where(x => x.CustomerId == 1 && x.SettingsKey == SettingsKeyName.CONFIG_KEY_USE_ADMIN_PIN_AS_LOGIN_ON_EKIOSK).FirstOrDefault();
                 if (setting != null)
                 {
                     useAdminPinAsLogin = Convert.ToBoolean(setting.SettingsValue);
@@ -258,18 +258,18 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 if (useAdminPinAsLogin)
                 {
-                    return Mapper.Map<List<IdentificationRecord>, List<NCheck.Core.Model.IdentificationRecord>>(context.IdentificationRecords.Where(x => x.UserId == 1 && x.IdentificationType == (long)IdentificationType.WebUiPasswordMd5).ToList());
+                    return Mapper.Map<List<IdentificationRecord>, List<NCheck.Core.Model.IdentificationRecord>>(context.IdentificationRecords.Where(x => x.UserId == 1 && x.IdentificationType == (long)IdentificationType.WebUiAdminPassword).ToList());
                 }
                 else
                 {
-                    return Mapper.Map<List<IdentificationRecord>, List<NCheck.Core.Model.IdentificationRecord>>(context.IdentificationRecords.Where(x => x.UserId == 1 && x.IdentificationType == (long)IdentificationType.StyliteIntroPin).ToList());
+                    return Mapper.Map<List<IdentificationRecord>, List<NCheck.Core.Model.IdentificationRecord>>(context.IdentificationRecords.Where(x => x.UserId == 1 && x.IdentificationType == (long)IdentificationType.PinPad).ToList());
                 }
             }
         }
 
         public bool RemoveAll()
         {
-            using (var context = CreateContext())
+            using (var context = GetContext())
             {
                 // Release FK for users groups and devices
                 context.Database.ExecuteSqlCommand("UPDATE `tbl_users` SET `usergroup_id` = 0, `device_id` = 0 WHERE `user_id` != 1;");
@@ -286,7 +286,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public bool RemoveAllIdentificationRecords()
         {
-            using (var context = CreateContext())
+            using (var context = GetContext())
             {
                 // Remove all identification records excluding admin records
                 context.Database.ExecuteSqlCommand("DELETE FROM `tbl_identification_records` WHERE `user_id` > 1;");
@@ -298,7 +298,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<NCheck.Core.Model.GeoLocation> GetAllLocationRestrictions(long userId)
         {
             var restrictions = new List<NCheck.Core.Model.GeoLocation>();
-            using (var context = this.CreateContext())
+            using (var context = GetContext())
             {
                 context.Configuration.AutoDetectChangesEnabled = false;
                 var restrictedGroups = context.UserToUserGroups.Include(x => x.UserGroup).Include(x => x.UserGroup.GeoLocationToUserGroups).Include(x => x.UserGroup.GeoLocationToUserGroups.Select(y => y.GeoLocation)).Where(x => x.UserId == userId).ToList();
@@ -322,7 +322,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public NCheck.Core.Model.User GetUserByDeviceId(long userId, long deviceId)
         {
-            using (var context = CreateContext())
+            using (var context = GetContext())
             {
                 var userDevice = context.UserToDevices
                     .Include(x => x.User).FirstOrDefault(x => x.DeviceId == deviceId && x.UserId == userId);

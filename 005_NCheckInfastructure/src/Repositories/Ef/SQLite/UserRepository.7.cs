@@ -15,7 +15,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
     {
         public NCheck.Core.Model.User GetUserByDeviceId(string userName, long deviceId)
         {
-            using (var ctx = new NCheckDbContext())
+            using (var ctx = GetContext())
             {
                 // Include loads User in the same query, because the context is disposed before
                 // mapping; both sides are upper-cased so the login match ignores case.

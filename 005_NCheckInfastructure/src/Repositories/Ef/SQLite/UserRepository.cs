@@ -9,11 +9,10 @@ using Module.Utility.Util;
 using NCheck.Infastructure.Util;
 using Neurotec.Images;
 using NCheck.Core.Util;
-using nCheckConfiguration;
 
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
-    public class UserRepository : IUserRepository
+    public partial class UserRepository : IUserRepository
     {
         /// <summary>
         /// Static, so every instance shares the connection string of the most recently constructed
@@ -220,7 +219,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     try
                     {
-                        NLogger.GetLogger(ModuleName.DataAccess).LogInfoMessage("User id to delete is: " + id);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("User id to delete is: " + id);
                         var user = nContext.Users.FirstOrDefault(u => u.UserId == id);
 
                         if (user != null)
@@ -262,7 +261,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             // The description takes the already suffixed login name, not the name
                             // the user had before deletion.
                             dl.Description = user.LoginName;
-                            dl.EntityType = (int)DeleteLogEntityType.User;
+                            dl.EntityType = (int)EntityTypeEnum.User;
                             dl.DeletedDate = DateTime.Now;
 
                             nContext.DeleteLogs.Add(dl);
@@ -275,8 +274,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.DataAccess).LogInfoMessage("Could not delete the user. The image attributes relates to id proof table.");
-                        NLogger.GetLogger(ModuleName.DataAccess).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Could not delete the user. The image attributes relates to id proof table.");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         result = false;
                     }
                     finally
@@ -307,5 +306,37 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
 
 
+    
+        // a method returns the user owning the identification record (template) with the given id, null if none
+        public NCheck.Core.Model.User GetUserBytemplateId(int userId)
+        {
+            using (var dbContext = GetContext())
+            {
+                var record = dbContext.IdentificationRecords.AsNoTracking().FirstOrDefault(r => r.IdentificationRecordId == userId);
+                if (record == null)
+                    return null;
+                var user = dbContext.Users.AsNoTracking().FirstOrDefault(u => u.UserId == record.UserId);
+                return user == null ? null : Mapper.Map<NCheck.Core.Model.User>(user);
+            }
+        }
+
+        // a method returns the ids of the users whose password is disabled
+        public System.Collections.Generic.List<long> GetUserswithPassword()
+        {
+            using (var dbContext = GetContext())
+            {
+                return dbContext.Users.Where(u => u.DisablePassword == true).Select(u => u.UserId).ToList();
+            }
+        }
+
+        // a method returns the ids of the identification records (templates) of the user
+        public int[] GetTemplateIds(long knownUserId)
+        {
+            using (var dbContext = GetContext())
+            {
+                return dbContext.IdentificationRecords.Where(r => r.UserId == knownUserId)
+                    .Select(r => r.IdentificationRecordId).ToList().Select(id => (int)id).ToArray();
+            }
+        }
     }
 }

@@ -11,7 +11,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public long UserToDeviceId { get; set; }
 
-        public virtual Model.Device Device { get; set; }
-        public virtual Model.User User { get; set; }
+        public virtual Device Device { get; set; }
+        public virtual User User { get; set; }
     }
 }

@@ -11,7 +11,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public long UserToUserGroupId { get; set; }
 
-        public virtual Model.User User { get; set; }
+        public virtual User User { get; set; }
         public virtual UserGroup UserGroup { get; set; }
     }
 }

@@ -199,7 +199,7 @@ CTE
                     {
                         // Errors from opening, executing or reading are logged and swallowed here.
                         // The caller gets whatever rows were already added to results.
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -214,7 +214,7 @@ CTE
             {
                 // Errors from creating the context land here. results is still the empty list at
                 // that point.
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return results;
@@ -447,7 +447,7 @@ CTE
                                     }
                                     catch (SqlNullValueException ex)
                                     {
-                                        result.LogType = EventLogType.None;
+                                        result.LogType = EventLogType.NotDefined;
                                     }
 
                                     try
@@ -633,7 +633,7 @@ CTE
                     catch (Exception ex)
                     {
                         // Inner failures return the partial list through the return below.
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -648,7 +648,7 @@ CTE
             {
                 // Only failures outside the reading block reach here, and those make the method
                 // return null.
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
 
@@ -783,7 +783,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -794,7 +794,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return dic;
@@ -877,7 +877,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -888,7 +888,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return dic;
@@ -1243,7 +1243,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -1256,7 +1256,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return null;
@@ -1588,7 +1588,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -1601,7 +1601,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return null;
@@ -1828,7 +1828,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -1843,8 +1843,8 @@ CTE
             {
                 // An extra error line names the method before the exception is logged, which sets
                 // these failures apart from those of the other methods in the log.
-                NLogger.GetLogger(ModuleName.Api).LogError("Error from ExecuteGetErrorEventsForCalender");
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error from ExecuteGetErrorEventsForCalender");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return null;
@@ -1969,7 +1969,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -1982,7 +1982,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return 0;
@@ -2037,7 +2037,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -2052,7 +2052,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return 0;
@@ -2109,7 +2109,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -2122,7 +2122,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return 0;
@@ -2332,7 +2332,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -2347,8 +2347,8 @@ CTE
             {
                 // The method name is logged ahead of the exception so these failures can be found
                 // in the log.
-                NLogger.GetLogger(ModuleName.Api).LogError("Error from ExecuteGetErrorEvents");
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogError("Error from ExecuteGetErrorEvents");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return null;
@@ -2720,7 +2720,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -2733,7 +2733,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return null;
@@ -3055,7 +3055,7 @@ CTE
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                     finally
                     {
@@ -3068,7 +3068,7 @@ CTE
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.Api).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
 
             return null;

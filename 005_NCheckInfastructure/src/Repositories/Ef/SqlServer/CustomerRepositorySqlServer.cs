@@ -6,9 +6,7 @@ using System.Runtime.CompilerServices;
 using AutoMapper;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
-using NCheck.Infastructure.DbContext;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.SqlServerModel;
 using NCheck.Infastructure.Util;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer

@@ -248,7 +248,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             var deleteLog = new DeleteLogSqlServer();
                             deleteLog.CustomerId = device.CustomerId;
                             deleteLog.EntityId = id;
-                            deleteLog.EntityType = EntityTypeEnum.Device;
+                            deleteLog.EntityType = (int)EntityTypeEnum.Device;
                             deleteLog.DeletedDate = DateTime.Now;
                             context.DeleteLogSqlServers.Add(deleteLog);
 
@@ -259,8 +259,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.WebApi).LogError("error remove device with sqlserver ");
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.WebApi).LogException(ex);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("error remove device with sqlserver ");
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
                         success = false;
                     }
                     finally
@@ -348,7 +348,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             // identified.
                             deleteLog.CustomerId = 1;
                             deleteLog.EntityId = peripheralId;
-                            deleteLog.EntityType = EntityTypeEnum.Peripheral;
+                            deleteLog.EntityType = (int)EntityTypeEnum.Peripheral;
                             deleteLog.Description = peripheral.HardwareId;
                             deleteLog.DeletedDate = DateTime.Now;
                             context.DeleteLogSqlServers.Add(deleteLog);
@@ -365,8 +365,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.WebApi).LogError("error remove peripheral ");
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.WebApi).LogException(ex);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("error remove peripheral ");
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
                         success = false;
                     }
                     finally
@@ -479,7 +479,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 if (device != null)
                 {
                     device.DeviceCode = deviceCode;
-                    device.Status = (long)DeviceConnectionStatEnum.Authorized;
+                    device.Status = (long)DeviceConnectionStatEnum.Enabled;
                     context.SaveChanges();
                 }
             }
@@ -575,14 +575,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 context.Configuration.AutoDetectChangesEnabled = false;
                 switch (deviceConnectionStatEnum)
                 {
-                    case DeviceConnectionStatEnum.Authorized:
-                        return context.DeviceSqlServers.Count(d => d.Status == (long)DeviceConnectionStatEnum.Authorized);
-                    case DeviceConnectionStatEnum.Connected:
+                    case DeviceConnectionStatEnum.Enabled:
+                        return context.DeviceSqlServers.Count(d => d.Status == (long)DeviceConnectionStatEnum.Enabled);
+                    case DeviceConnectionStatEnum.EnabledAndConnected:
                         return
                             context.DeviceSqlServers.Count(
-                                d => d.Status == (long)DeviceConnectionStatEnum.Authorized && d.IsConnected == true);
+                                d => d.Status == (long)DeviceConnectionStatEnum.Enabled && d.IsConnected == true);
                     default:
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.WebApi).LogError("Unknown device connection status : " + deviceConnectionStatEnum);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("Unknown device connection status : " + deviceConnectionStatEnum);
                         break;
                 }
             }
@@ -601,14 +601,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 context.Configuration.AutoDetectChangesEnabled = false;
                 switch (deviceConnectionStatEnum)
                 {
-                    case DeviceConnectionStatEnum.Authorized:
+                    case DeviceConnectionStatEnum.Enabled:
                         return context.PeripheralSqlServers.Count(d => d.Disabled == false);
-                    case DeviceConnectionStatEnum.Connected:
+                    case DeviceConnectionStatEnum.EnabledAndConnected:
                         return
                             context.PeripheralSqlServers.Count(
-                                d => d.Disabled == false && d.Status == (long)PeripheralStatusEnum.Active);
+                                d => d.Disabled == false && d.Status == (long)PeripheralStatus.Connected);
                     default:
-                        NLogger.GetLogger(Module.Utility.Util.ModuleName.WebApi).LogError("Unknown peripheral connection status : " + deviceConnectionStatEnum);
+                        NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("Unknown peripheral connection status : " + deviceConnectionStatEnum);
                         break;
                 }
             }
@@ -717,7 +717,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool AttachPeripheral(long deviceId, long peripheralId)
         {
-            NLogger.GetLogger(ModuleName.WebApi).LogInfoMessage(string.Format("Adding peripheral deviceId={0} peripheralId={1}", deviceId, peripheralId));
+            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Adding peripheral deviceId={0} peripheralId={1}", deviceId, peripheralId));
 
 
             using (var context = CreateDbContext())
@@ -732,7 +732,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 if (context.DeviceToPeripheralSqlServers.FirstOrDefault(d => d.DeviceId == deviceId && d.PeripheralId == peripheralId)
                     == null)
                 {
-                    NLogger.GetLogger(ModuleName.WebApi).LogInfoMessage(string.Format("Adding peripheral sqlserver deviceId={0} peripheralId={1}", deviceId, peripheralId));
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Adding peripheral sqlserver deviceId={0} peripheralId={1}", deviceId, peripheralId));
                     context.DeviceToPeripheralSqlServers.Add(policy);
 
                     // update modified date
@@ -909,7 +909,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                 // On a prefix match, the stored hardware id is overwritten with the passed value
                 // and saved, except for RFideas01 peripherals, which are never matched this way.
-                if (ptp2 != null && ptp2.PeripheralSqlServer != null && ptp2.PeripheralSqlServer.CommInterface != (long)PeripheralCommInterfaceEnum.RFideas01)
+                if (ptp2 != null && ptp2.PeripheralSqlServer != null && ptp2.PeripheralSqlServer.CommInterface != 4)
                 {
                     ptp2.PeripheralSqlServer.HardwareId = hardwareId; // update passed MAC
                     context.SaveChanges();
@@ -1215,7 +1215,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var peripherals = context.DeviceToPeripheralSqlServers.Include("PeripheralSqlServer").Where(d => d.DeviceId == deviceSqlServerTmp.DeviceId);
                     foreach (DeviceToPeripheralSqlServer deviceToPeripheral in peripherals)
                     {
-                        deviceToPeripheral.PeripheralSqlServer.Status = (long)PeripheralStatusEnum.Inactive;
+                        deviceToPeripheral.PeripheralSqlServer.Status = (long)PeripheralStatus.Disconnected;
                         deviceToPeripheral.PeripheralSqlServer.ModifiedDate = DateTime.Now;
                     }
 
@@ -1240,7 +1240,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                 foreach (var peripheralSqlServer in context.PeripheralSqlServers)
                 {
-                    peripheralSqlServer.Status = (long)PeripheralStatusEnum.Inactive;
+                    peripheralSqlServer.Status = (long)PeripheralStatus.Disconnected;
                 }
 
                 context.SaveChanges();
@@ -1414,7 +1414,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var deleteLog = new DeleteLogSqlServer();
                     deleteLog.CustomerId = peripheral.DeviceSqlServer.CustomerId;
                     deleteLog.EntityId = peripheral.MappingId;
-                    deleteLog.EntityType = EntityTypeEnum.Mapping;
+                    deleteLog.EntityType = (int)EntityTypeEnum.PeripheralMapping;
                     deleteLog.DeletedDate = DateTime.Now;
                     context.DeleteLogSqlServers.Add(deleteLog);
 

@@ -17,13 +17,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<UserWorkSheetDetailsViewDataWrapper> GetHistoryData(long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end)
         {
-            List<CheckInCheckOutHelperView> ecView = CheckInCheckOutQrySqlServer.ExecuteSelect(fPa6kZAoLk, 1, 2, userId, userGroupId, customerId, taskId, start, end, -1, -1);
+            List<CheckInCheckOutHelperView> ecView = CheckInCheckOutQrySqlServer.ExecuteSelect(_connectionString, 1, 2, userId, userGroupId, customerId, taskId, start, end, -1, -1);
             MissingWorkedEndTimeCalculationMehtod missingWorkedEndTimeCalcutationMethond = MissingWorkedEndTimeCalculationMehtod.MarkAsMidnight;
             List<UserSqlServer> users = new List<UserSqlServer>();
-            using (var context = GetNCheckDbContext())
+            using (var context = CreateNcheckDbContext())
             {
                 users = GetUserListByGroup(userGroupId, userId);
-                var settingsKey = SettingsEnum.WorkedEndTimeIfMissing.ToString();
+                var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 var fromDb = context.SettingsSqlServers.FirstOrDefault(sa => sa.CustomerId == customerId && sa.SettingsKey.Equals(settingsKey));
                 if (fromDb != null)
                 {
@@ -53,7 +53,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // Events belong to the day of their check-in, using a half-open window [day,
                     // next day), so an overnight shift stays on the day it began.
                     var shiftGroup = timeStampGrouped.Where(data => data.CheckInTS >= currentStart && data.CheckInTS < nextDayStart).GroupBy(data => data.ShiftId);
-                    var shiftData = CheckInCheckOutQry.ExecuteSelectInShift(fPa6kZAoLk, userInfo.UserId, currentStart);
+                    var shiftData = CheckInCheckOutQry.ExecuteSelectInShift(_connectionString, userInfo.UserId, currentStart);
                     List<ShiftSelectionQryResult> shifts = shiftData != null ? shiftData.Where(data => data.TaskId.Equals(taskId))?.ToList() : null;
 
                     // With taskId -1 this second filter is skipped; the filter above still

@@ -6,24 +6,18 @@ using NCheck.Infastructure.Interfaces.Repositories;
 using System.ServiceModel;
 using Module.Utility;
 using NCheck.Core.Model.Custom;
-using Module.Utility.SecurityManager;
 using System.Runtime.CompilerServices;
 using Neurotec.Media;
 using Neurotec.Devices;
 using Neurotec.Biometrics;
-using NCheck.Infastructure.SDK;
 using Neurotec.Biometrics.Client;
 using NCheck.Core;
-using NCheck.Core.Model.Filters;
-using Module.Utility.Filter;
 using System.ServiceModel.Description;
 using System.IdentityModel.Selectors;
 using System.IdentityModel.Tokens;
-using NCheck.Core.Model.Response;
 using System.Security.Cryptography;
 using System.Configuration;
 using AutoMapper;
-using NCheck.Core.Model.Request;
 using StructureMap;
 using NCheck.Infastructure.Repositories.Ef.SqlServer;
 using NCheck.Infastructure.Repositories.Ef;
@@ -256,7 +250,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         List<TaskSqlServer> getAllTasks()
         {
-            using (NCheckDbContextSqlServer context = CreateDbContext())
+            using (NCheckDbContextSqlServer context = CreateNcheckDbContext())
             {
                 context.Configuration.AutoDetectChangesEnabled = false;
                 return context.TaskSqlServers.ToList();
@@ -447,7 +441,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // Used when the customer has no stored value. A stored value that is not numeric makes
             // Convert.ToInt32 throw FormatException.
             int settingValue = 1;
-            using (NCheckDbContextSqlServer context = CreateDbContext())
+            using (NCheckDbContextSqlServer context = CreateNcheckDbContext())
             {
                 var setting = context.SettingsSqlServers.Where(t => t.CustomerId == q_customerId && t.SettingsKey == Constants.Setting.SHIFT_START_PERIOD_DATE).FirstOrDefault();
                 if (setting != null)
@@ -464,7 +458,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // Defaults to 1 (Monday in DayOfWeek numbering) when the customer has no stored
             // week-start setting. The shiftId argument is not used in the lookup.
             int settingValue = 1;
-            using (NCheckDbContextSqlServer context = CreateDbContext())
+            using (NCheckDbContextSqlServer context = CreateNcheckDbContext())
             {
                 var setting = context.SettingsSqlServers.Where(t => t.CustomerId == q_customerId && t.SettingsKey == Constants.Setting.SHIFT_WEEK_FIRST).FirstOrDefault();
                 if (setting != null)

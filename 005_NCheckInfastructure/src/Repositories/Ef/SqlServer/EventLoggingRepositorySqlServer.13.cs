@@ -1,7 +1,5 @@
 using NCheck.Core.Model.Custom;
-using NCheck.Core.Model.Entities;
 using NCheck.Core.Util;
-using NCheck.Infastructure.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -25,7 +25,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // Only this one query reads check-in/check-out rows; every user and every day below
             // filters this result in memory.
-            var checkQry = CheckInCheckOutQrySqlServer.ExecuteSelect(fPa6kZAoLk, 1L, 2L, organizationGroupId,
+            var checkQry = CheckInCheckOutQrySqlServer.ExecuteSelect(_connectionString, 1L, 2L, organizationGroupId,
                 organizationEntityId, customerId, languageId, startDateTime, endDateTime, -1, -1);
             var productivityViewList = new List<UserProductivityDetailsView>();
             // The early-arrival limit caps EarlyArrivalHours per task instance. The (int) cast
@@ -37,9 +37,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // not parse, because TryParse leaves value 0 on failure.
             var missingWorkedEndTimeCalculationMehtod = (MissingWorkedEndTimeCalculationMehtod)0;
             var userList = GetUsersByOrganizationEntityIdSqlServer(organizationEntityId, organizationGroupId);
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
-                var settingsKey = SettingsEnum.Setting_MissingWorkedEndTimeCalculationMehtod.ToString();
+                var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 var setting = ctx.SettingsSqlServers.FirstOrDefault(f => f.CustomerId == customerId && f.SettingsKey.Equals(settingsKey));
                 if (setting != null)
                 {
@@ -133,7 +133,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 if (checkInCheckOutView.CheckInTS == null || checkInCheckOutView.CheckInTS == DateTime.MinValue)
                                 {
                                     if (checkInCheckOutView.CheckOutTS != null && checkInCheckOutView.CheckOutTS != DateTime.MinValue
-                                        && missingWorkedEndTimeCalculationMehtod == MissingWorkedEndTimeCalculationMehtod.OnRecurringPlanEndTime)
+                                        && missingWorkedEndTimeCalculationMehtod == MissingWorkedEndTimeCalculationMehtod.UseShiftEnd)
                                     {
                                         // A row with only a check-out gets a check-in at the
                                         // planned start time of day on its check-out date. This
@@ -181,7 +181,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                                 checkInCheckOutView.CheckOutTS = calculatedCheckOutTime;
                                             }
                                         }
-                                        else if (missingWorkedEndTimeCalculationMehtod == MissingWorkedEndTimeCalculationMehtod.OnRecurringPlanEndTime)
+                                        else if (missingWorkedEndTimeCalculationMehtod == MissingWorkedEndTimeCalculationMehtod.UseShiftEnd)
                                         {
                                             // For a past instance, the planned end is filled in
                                             // only when the setting asks for it. Otherwise the row

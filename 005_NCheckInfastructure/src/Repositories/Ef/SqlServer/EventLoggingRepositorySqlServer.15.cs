@@ -24,7 +24,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<ReportAbsenteeView> GetAbsenteeReport(long customerId, long userId, long userGroupId, long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
             List<ReportAbsenteeView> reportAbsenteeView = new List<ReportAbsenteeView>();
-            using (var ctx = CreateContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 var shiftList = ctx.TaskSqlServers.ToList();
                 ctx.Configuration.AutoDetectChangesEnabled = false;
@@ -55,7 +55,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         // The window is the day from beginDay to one second before the next day,
                         // e.g. 1.00:00:00 to 1.23:59:59.
                         var endDay = beginDay.AddDays(1).AddSeconds(-1);
-                        var qv = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(fPa6kZAoLk, user.UserId, beginDay);
+                        var qv = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(_connectionString, user.UserId, beginDay);
                         // Rows with Hour -1 are skipped. qv may be null, in which case the day
                         // adds nothing.
                         var list = qv?.Where(x => x.Hour != -1);
@@ -126,7 +126,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
             foreach (var user in userLookup)
             {
-                var query = CheckInCheckOutQrySqlServer.ExecuteSelect(fPa6kZAoLk, 1, 2, user.UserId,
+                var query = CheckInCheckOutQrySqlServer.ExecuteSelect(_connectionString, 1, 2, user.UserId,
                     userGroupId, customerId, taskId, start, end, -1, -1);
                 var beginDay = start;
                 while (beginDay <= end)

@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // memory.
                 var queryResults = CheckInCheckOutQrySqlServer.ExecuteSelect
                     (
-                        fPa6kZAoLk, 
+                        _connectionString, 
                         1, 
                         2, 
                         user.UserId,
@@ -140,7 +140,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             List<UserSqlServer> userList = new List<UserSqlServer>();
 
             // Filtered by User and Group
-            using (NCheckDbContextSqlServer dbContext = GetDbContext())
+            using (NCheckDbContextSqlServer dbContext = CreateNcheckDbContext())
             {
                 // With a group filter, only members of that group are returned. Otherwise all
                 // members of groups whose UserGroupRole is 4 are returned. In both cases userId -1
@@ -177,7 +177,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             List<long> userList = new List<long>();
 
             // Filtered by User and Group
-            using (NCheckDbContextSqlServer dbContext = GetDbContext())
+            using (NCheckDbContextSqlServer dbContext = CreateNcheckDbContext())
             {
                 if (groupId != -1)
                 {
@@ -209,7 +209,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             {
                 return;
             }
-            using (var dbContext = GetDbContext())
+            using (var dbContext = CreateNcheckDbContext())
             {
                 // Change tracking is off, so Add and Remove alone mark entries. Nothing else
                 // relies on change detection before SaveChanges.

@@ -13,7 +13,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
     {
         public List<GeoLocation> GetRestrictedLocationsForUserGroup(long userGroupId)
         {
-            using (var context = GetContext())
+            using (var context = CreateNcheckDbContext())
             {
                 var geoLocations = new List<GeoLocation>();
                 var geoLocGroupQuery = context.GeoLocationToUserGroupSqlServers.Include(t => t.GeoLocationSqlServer);
@@ -32,7 +32,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public List<GeoLocation> GetRestrictedLocationsForUser(long userId)
         {
-            using (var context = GetContext())
+            using (var context = CreateNcheckDbContext())
             {
                 var geoLocations = new List<GeoLocation>();
                 var geoLocUserQuery = context.GeoLocationToUserSqlServers.Include(t => t.GeoLocationSqlServer);
@@ -49,7 +49,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public List<GeoLocationHistoryImpl> GetLocationHistory()
         {
-            using (var context = GetContext())
+            using (var context = CreateNcheckDbContext())
             {
                 var geoLocationHistory = new List<GeoLocationHistoryImpl>();
 
@@ -67,7 +67,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public void AttachLocationRestrictionForUserGroup(long userGroupId, IList<GeoLocation> locations)
         {
-            using (var context = GetContext())
+            using (var context = CreateNcheckDbContext())
             {
                 var success = true;
 
@@ -115,7 +115,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public void AttachLocationRestrictionForUser(long userId, IList<GeoLocation> locations)
         {
-            using (var context = GetContext())
+            using (var context = CreateNcheckDbContext())
             {
                 var success = true;
 
@@ -158,7 +158,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public void DetachLocationRestrictionForUserGroup(long userGroupId, long locationId)
         {
-            using (var context = GetContext())
+            using (var context = CreateNcheckDbContext())
             {
                 try
                 {
@@ -180,14 +180,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     // Failures are logged and not rethrown, so callers never see that the removal
                     // failed.
-                    NLogger.GetLogger(ModuleName.Infastructure).LogException(e);
+                    NLogger.GetLogger(ModuleName.Service).LogException(e);
                 }
             }
         }
 
         public void DetachLocationRestrictionForUser(long userId, long locationId)
         {
-            using (var context = GetContext())
+            using (var context = CreateNcheckDbContext())
             {
                 try
                 {
@@ -207,7 +207,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 }
                 catch (Exception e)
                 {
-                    NLogger.GetLogger(ModuleName.Infastructure).LogException(e);
+                    NLogger.GetLogger(ModuleName.Service).LogException(e);
                 }
             }
         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using EventLog = NCheck.Core.Model.EventLog;
 using System.Linq;
 using System.Security;
 using AutoMapper;
@@ -10,9 +11,6 @@ using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Repositories.Ef.Queries;
-using NCheck.Infastructure.Repositories.Ef.Specifications;
-using NCheck.Infastructure.Repositories.Ef.History;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 {
@@ -21,7 +19,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<EventLogImage> GetEventLogImages(long userId, long shiftId, DateTime from, DateTime to, int startIndex, int count)
         {
             List<EventLogImage> eventLogs = new List<EventLogImage>();
-            using (var db = CreateContext())
+            using (var db = CreateNcheckDbContext())
             {
                 try
                 {
@@ -85,7 +83,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     // Failures are logged and not rethrown. The caller gets whatever was collected
                     // so far, which may be an empty list.
-                    NLogger.GetLogger(ModuleName.DataAccess).LogException(ex);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
 
                 return eventLogs;
@@ -104,7 +102,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<EventLog> GetLatestEventLogForUsers()
         {
             var eventLogs = new List<EventLog>();
-            using (var db = CreateContext())
+            using (var db = CreateNcheckDbContext())
             {
                 try
                 {
@@ -124,7 +122,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.DataAccess).LogException(ex);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
             }
             return eventLogs;
@@ -132,7 +130,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public IList<EventLogView> GetEventLogsByLogType(DateTime addedAfter, EventLogType logType)
         {
-            using (var db = CreateContext())
+            using (var db = CreateNcheckDbContext())
             {
                 // The results are only read, so change tracking is turned off to avoid its
                 // overhead on large result sets.
@@ -150,7 +148,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                         var view = new EventLogView(Mapper.Map<EventLog>(eventLog));
                         // Every returned view is marked Completed, whatever the event's own state.
-                        view.TaskInstanceStatus = TaskInstanceStatus.Completed;
+                        view.TaskInstanceStatus = TaskInstanceStatus.Valid;
                         view.UserName = string.Format("{0} {1}", eventLog.UserSqlServer.FirstName, eventLog.UserSqlServer.LastName);
                         view.EmployeeId = eventLog.UserSqlServer.StringField1;
                         view.LoginName = eventLog.UserSqlServer.LoginName;
@@ -160,7 +158,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 }
                 catch (Exception ex)
                 {
-                    NLogger.GetLogger(ModuleName.DataAccess).LogException(ex);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
                 // On failure this method returns null rather than an empty list, so callers must
                 // check for null.

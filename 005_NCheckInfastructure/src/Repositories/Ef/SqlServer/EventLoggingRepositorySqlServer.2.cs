@@ -14,7 +14,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<ErrorModality> GetErrorModalityLogRangeById(int startIndex, int count) {
             var result = new List<ErrorModality>();
-            using (var ctx = CreateDbContext()) {
+            using (var ctx = CreateNcheckDbContext()) {
                 // A startIndex of -1 returns every record, newest first, and count is ignored.
                 if (startIndex != -1 && startIndex != -1)
                 {
@@ -38,7 +38,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<ErrorModality> GetErrorModalityLogRangeByCustomerId(long customerId, IdentificationType idType, int startIndex,
             int count) {
             var result = new List<ErrorModality>();
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 // A negative start is clamped to 0, so it reads from the newest record.
                 if (startIndex< 0)
@@ -50,7 +50,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 if (ctx.ErrorModalitiesSqlServers.Count() > startIndex)
                 {
                     var error = ctx.ErrorModalitiesSqlServers.OrderByDescending(s => s.TimeStamp).Where(s => s.CustomerId == customerId);
-                    if (idType != IdentificationType.None)
+                    if (idType != IdentificationType.NotDefined)
                     {
                         // The enum is widened through int to long to match the stored Type column;
                         // None applies no type filter.
@@ -67,7 +67,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<ErrorModality> GetErrorModalityLogAllByCustomerId(long customerId, IdentificationType idType) {
             var result = new List<ErrorModality>();
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 // There is no None shortcut here, so passing None matches only rows whose stored
                 // type equals the None value.
@@ -80,7 +80,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public long GetFirstDeviceLogId() {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 // First throws when the table is empty, so callers get an exception rather than a
                 // default id.
@@ -90,7 +90,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public long GetLastDeviceLogId() {
-            using (var ctx = CreateDbContext()) {
+            using (var ctx = CreateNcheckDbContext()) {
                 // Last throws when the table is empty.
                 return ctx.DeviceLogSqlServers.ToList().Last().DeviceLogId;
             }
@@ -98,7 +98,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public long GetFirstDeviceLogIdByCustomer(long customerId) {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 // First throws when the customer has no device logs.
                 return ctx.DeviceLogSqlServers.Where(s => s.CustomerId == customerId).ToList().First().DeviceLogId;
@@ -107,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public long GetLastDeviceLogIdByCustomer(long customerId) {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 // Last throws when the customer has no device logs.
                 return ctx.DeviceLogSqlServers.Where(s=>s.CustomerId == customerId).ToList().Last().DeviceLogId;
@@ -116,7 +116,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public bool AddDeviceLog(DeviceLog log, out long inertedId) {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 var temp = Mapper.Map<DeviceLogSqlServer>(log);
                 ctx.DeviceLogSqlServers.Add(temp);
@@ -130,7 +130,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public bool UpdateDeviceLog(DeviceLog deviceLog) {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 var temp = Mapper.Map<DeviceLogSqlServer>(deviceLog);
                 // Attaching and marking the entity Modified writes every mapped column without
@@ -144,7 +144,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public bool RemovedDeviceLog(long id) {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 // Find returns null for an unknown id, and then nothing is deleted and false is
                 // returned.
@@ -160,7 +160,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public DeviceLog GetDeviceLog(long id) {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 // Find returns null when the id does not exist, and that null is passed on to the
                 // mapper.
@@ -170,7 +170,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public int GetDeviceLogCount() {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 return ctx.DeviceLogSqlServers.Count();
             }
@@ -178,7 +178,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public int GetDeviceLogCountByCustomerId(long customerId) {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 return ctx.DeviceLogSqlServers.Count(s=>s.CustomerId == customerId);
             }
@@ -187,7 +187,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public IList<DeviceLog> GetDeviceLogRangeById(int startIndex, int count) {
             var result = new List<DeviceLog>();
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 if (startIndex < 0)
                 {
@@ -209,7 +209,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public IList<DeviceLog> GetDeviceLogRangeByCustomerId(long customerId, int startIndex, int count) {
             var result = new List<DeviceLog>();
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 if (startIndex < 0)
                 {
@@ -229,13 +229,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 
         public void ClearLogImages() {
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateNcheckDbContext())
             {
                 if (ctx.ErrorModalitiesSqlServers != null)
                 {
                     // This is the retention default, used when no LOG_DAYS setting exists.
                     int days = 30;
-                    var setting = ctx.SettingsSqlServers.Where(s => s.SettingsKey == NCheckConstants.LOG_DAYS)
+                    var setting = ctx.SettingsSqlServers.Where(s => s.SettingsKey == Constants.LOG_DAYS)
                         .FirstOrDefault();
                     if (setting != null)
                     {

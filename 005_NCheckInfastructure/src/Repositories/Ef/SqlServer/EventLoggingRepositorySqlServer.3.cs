@@ -13,6 +13,7 @@ using System.Runtime.CompilerServices;
 using NCheck.Infastructure.Repositories.Ef.SqlServer;
 using System.Data.Entity.Core.Objects;
 using System.Diagnostics;
+using EventLog = NCheck.Core.Model.EventLog;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 {
@@ -21,7 +22,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public long GetOfflineId(long customerId, long deviceId, string dbGuid, EntityEnum entityType)
         {
-            using (var context = CreateContext())
+            using (var context = CreateNcheckDbContext())
             {
                 var found = context.OfflineDataTableSqlServers.FirstOrDefault(x => x.ClientId == deviceId && x.EntityType == (int)entityType);
 
@@ -58,7 +59,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public long SetOfflineId(long customerId, long deviceId, string dbGuid, EntityEnum entityType)
         {
-            using (var context = CreateContext())
+            using (var context = CreateNcheckDbContext())
             {
                 var toAdd = new OfflineDataTableSqlServer() { ClientId = deviceId, DbGuid = dbGuid, LastUpdatedTime = DateTime.Now, EntityType = 1, OfflineId = 1 };
                 context.OfflineDataTableSqlServers.Add(toAdd);
@@ -70,13 +71,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<EventLogView> GetLogReportWithLocation(long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end, int startIndex, int count)
         {
-            return CheckInCheckOutQrySqlServer.ExecuteGetEventLogs(fPa6kZAoLk, taskId, userId, userGroupId, start, end, startIndex, count);
+            return CheckInCheckOutQrySqlServer.ExecuteGetEventLogs(_connectionString, taskId, userId, userGroupId, start, end, startIndex, count);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetLogReportWithLocationCount(long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end)
         {
-            using (var context = CreateContext())
+            using (var context = CreateNcheckDbContext())
             {
                 // Equal bounds mean the whole day: start 00:00:00 widens end to 23:59:59 of that
                 // same day, inclusive.
@@ -130,7 +131,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 var evt_count = EventsCount(eventData.EventUser.UserId, eventData.TimeStamp);
                 if (evt_count)
                 {
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.DuplicateLog;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.DuplicateRecord;
                     return;
                 }
             }
@@ -140,22 +141,22 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
             if (task == null)
             {
-                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.NoTask;
-                NLogger.GetLogger(ModuleName.ServiceConsole).LogInfoMessage("----------------- No task found -------------------");
+                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.TasksNotFound;
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("----------------- No task found -------------------");
                 return;
             }
 
             if (selectedEvent == null)
             {
-                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.NoAttendanceEvent;
-                NLogger.GetLogger(ModuleName.ServiceConsole).LogInfoMessage("----------------- No attendance event found -------------------");
+                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.EventNotFound;
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("----------------- No attendance event found -------------------");
                 return;
             }
 
             // The check-in window is anchored at midnight of the schedule start day. For example,
             // RestrictedInStartSeconds 28800 and RestrictedInEndSeconds 3600 allow 08:00 to 09:00.
             // The end is an offset from the window start, not from midnight.
-            if (selectedEvent.EventId == (int)DefaultEvents.CheckIn && task.RestrictIn == true)
+            if (selectedEvent.EventId == (int)SQLite.NCheckDefaultEvents.CheckIn && task.RestrictIn == true)
             {
                 DateTime taskStart = sTime.Date;
                 DateTime restrictedInStart = taskStart.AddSeconds(task.RestrictedInStartSeconds.Value);
@@ -163,7 +164,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                 if (eventData.TimeStamp < restrictedInStart || eventData.TimeStamp > restrictedInEnd)
                 {
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.NotInAllowedCheckInTimeWindow;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.RestrictedTimestamp;
                     return;
                 }
             }
@@ -171,7 +172,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // The check-out window is anchored at midnight of the day the shift ends. For example,
             // a 22:00 start with SpanSeconds 36000 ends at 08:00 the next day, so the window is
             // measured from the next day's midnight. A null span keeps the start day.
-            if (selectedEvent.EventId == (int)DefaultEvents.CheckOut && task.RestrictOut == true)
+            if (selectedEvent.EventId == (int)SQLite.NCheckDefaultEvents.CheckOut && task.RestrictOut == true)
             {
                 DateTime taskStart = (sTime.AddSeconds(task.SpanSeconds ?? 0)).Date;
                 DateTime restrictedOutStart = taskStart.AddSeconds(task.RestrictedOutStartSeconds.Value);
@@ -179,7 +180,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                 if (eventData.TimeStamp < restrictedOutStart || eventData.TimeStamp > restrictedOutEnd)
                 {
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.NotInAllowedCheckInTimeWindow;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.RestrictedTimestamp;
                     return;
                 }
             }
@@ -200,7 +201,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     if (TryAddEventToSdcDb(eventLog, eventData.IdData, eventData.DbGuid, out logEventId, lastAttendance, isLastLogOffline, eventData.OfflineId))
                     {
-                        retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Added;
+                        retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
                     }
                     else
                     {
@@ -209,7 +210,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 }
                 else
                 {
-                    using (var dbContext = CreateContext())
+                    using (var dbContext = CreateNcheckDbContext())
                     {
                         using (var transaction = dbContext.Database.BeginTransaction())
                         {
@@ -227,9 +228,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                     {
                                         // Only biometric identification types queue an image for
                                         // the event. Other types contribute only their peripheral.
-                                        if (idTypeValue.IdType == IdentificationType.Face || idTypeValue.IdType == IdentificationType.Fingerprint || idTypeValue.IdType == IdentificationType.Palm || idTypeValue.IdType == IdentificationType.Iris)
+                                        if (idTypeValue.IdType == IdentificationType.Face || idTypeValue.IdType == IdentificationType.Fp || idTypeValue.IdType == IdentificationType.Palm || idTypeValue.IdType == IdentificationType.Iris)
                                         {
-                                            XZh6jnPhbS.Enqueue(new ParallelData { EventLogId = logEventId, Image = idTypeValue.ImageValue });
+                                            _logQueue.Enqueue(new EventLogImageData { EventLogId = logEventId, Image = idTypeValue.ImageValue });
                                         }
 
                                         // A PeripheralId of -1 means no peripheral is linked.
@@ -269,8 +270,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                         retVal.ReturnValue.ShiftGrops = shiftGroups;
                                     }
 
-                                    retVal.Code = ReturnCode.GenericSuccess;
-                                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Added;
+                                    retVal.Code = ReturnCode.Ok;
+                                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
                                 }
                                 else
                                 {
@@ -288,13 +289,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             else
             {
                 // Events other than check-in or check-out leave the status unchanged here.
-                if (selectedEvent.EventId == (int)DefaultEvents.CheckIn)
+                if (selectedEvent.EventId == (int)SQLite.NCheckDefaultEvents.CheckIn)
                 {
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.AlreadyCheckedIn;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.UserAlreadyCheckedIn;
                 }
-                if (selectedEvent.EventId == (int)DefaultEvents.CheckOut)
+                if (selectedEvent.EventId == (int)SQLite.NCheckDefaultEvents.CheckOut)
                 {
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.AlreadyCheckedOut;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.UserAlreadyCheckedOut;
                 }
             }
         }
@@ -302,7 +303,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool EventsCount(long userId, DateTime timeStamp)
         {
-            using (var context = CreateContext())
+            using (var context = CreateNcheckDbContext())
             {
                 // Deleted logs are ignored, so a soft-deleted event at the same time does not
                 // block a new one.
@@ -314,7 +315,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EventLog GetEventLogByTime(long id, DateTime ts)
         {
-            using (var context = CreateContext())
+            using (var context = CreateNcheckDbContext())
             {
                 // If several logs share the user and time, the first one the query returns is
                 // mapped. The method returns null when none match.

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Entity;
 using System.Diagnostics;
+using EventLog = NCheck.Core.Model.EventLog;
 using System.Linq;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
@@ -28,37 +29,37 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             
             //This is the first action
-            else if (user.DeviceEvents.First().EventId == (long)ActionEventEnum.Checkin)
+            else if (user.DeviceEvents.First().EventId == (long)SQLite.NCheckDefaultEvents.CheckIn)
             {
-                var settings = GetSettings(1, SettingsEnum.CheckInAction.ToString());
-                if (settings.Equals(InOutActionEnum.None.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                var settings = GetSettings(1, SettingsEnum.CHECKINONLYACTION.ToString());
+                if (settings.Equals(InOutActionEnum.AllowfirstIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     return false;
                 }
-                nextEvent.EventId = (long)ActionEventEnum.Checkin;
-                if (settings.Equals(InOutActionEnum.Open.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                nextEvent.EventId = (long)SQLite.NCheckDefaultEvents.CheckIn;
+                if (settings.Equals(InOutActionEnum.AllowMultiple.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     return true;
                 }
-                if (settings.Equals(InOutActionEnum.Paid.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (settings.Equals(InOutActionEnum.AllowLastIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     hasConflict = true;
                     return true;
                 }
             }
-            else if (user.DeviceEvents.First().EventId == (long)ActionEventEnum.Checkout)
+            else if (user.DeviceEvents.First().EventId == (long)SQLite.NCheckDefaultEvents.CheckOut)
             {
-                var settings = GetSettings(1, SettingsEnum.CheckOutAction.ToString());
-                if (settings.Equals(InOutActionEnum.Ignore.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                var settings = GetSettings(1, SettingsEnum.CHECKOUTONLYACTION.ToString());
+                if (settings.Equals(InOutActionEnum.AllowfirstOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     return false;
                 }
-                nextEvent.EventId = (long)ActionEventEnum.Checkout;
-                if (settings.Equals(InOutActionEnum.Open.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                nextEvent.EventId = (long)SQLite.NCheckDefaultEvents.CheckOut;
+                if (settings.Equals(InOutActionEnum.AllowMultiple.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     return true;
                 }
-                if (settings.Equals(InOutActionEnum.Unpaid.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (settings.Equals(InOutActionEnum.AllowLastOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     hasConflict = true;
                     return true;
@@ -75,8 +76,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         private string GetSettings(long customerId, string action)
         {
-            string defaultSetting = InOutActionEnum.Open.ToString();
-            using (var dbContext = GetDbContext() as NCheckDbContextSqlServer)
+            string defaultSetting = InOutActionEnum.AllowMultiple.ToString();
+            using (var dbContext = CreateNcheckDbContext() as NCheckDbContextSqlServer)
             {
                 var deviceSetting = (from setting in dbContext.SettingsSqlServers
                                      where setting.CustomerId == customerId && setting.SettingsKey == action
@@ -108,7 +109,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             {
                 if (validate)
                 {
-                    var results = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(fPa6kZAoLk, log.UserId, log.TimeStamp);
+                    var results = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(_connectionString, log.UserId, log.TimeStamp);
                     if (results.Count > 0)
                     {
                         // A shift that strictly contains the timestamp wins; a punch exactly on
@@ -133,7 +134,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 }
 
 
-                using (var dbContext = GetDbContext())
+                using (var dbContext = CreateNcheckDbContext())
                 {
                     using (DbContextTransaction dbContextTransaction = dbContext.Database.BeginTransaction())
                     {
@@ -198,12 +199,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 if (CheckCustomerSetting(dbContext, log.CustomerId, log.TaskId))
                                     foreach (var id in idData)
                                     {
-                                        if (id.IdType == IdentificationType.FACIAL || id.IdType == IdentificationType.FINGER)
+                                        if (id.IdType == IdentificationType.Face || id.IdType == IdentificationType.Fp)
                                         {
                                             // Images go onto a queue, not into this transaction,
                                             // so they can outlive a rollback of the event they
                                             // reference.
-                                            XZh6jnPhbS.Enqueue(new EventIdentityImageData
+                                            _logQueue.Enqueue(new EventLogImageData
                                             {
                                                 EventLogId = inertedId,
                                                 Image = id.ImageValue
@@ -217,8 +218,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         catch (System.Exception ex)
                         {
                             retVal = false;
-                            NLogger.GetLogger(ModuleName.UTILITY).LogInfoMessage("STORE DATA FAILED");
-                            NLogger.GetLogger(ModuleName.UTILITY).LogException(ex);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("STORE DATA FAILED");
+                            NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         }
                         finally
                         {
@@ -248,7 +249,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool ClearAllEvents()
         {
-            using (var dbContext = GetDbContext())
+            using (var dbContext = CreateNcheckDbContext())
             {
                 dbContext.Database.ExecuteSqlCommand("truncate table EventIdentityImageData");
                 dbContext.Database.ExecuteSqlCommand("truncate table EventLog");
@@ -269,7 +270,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // day is included.
             log.To = log.To.AddSeconds(86399);
 
-            var errorLogs = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(fPa6kZAoLk, 1, 2, log.UserId, log.UserGroupId, customerId, log.ShiftId, log.From, log.To, beginForDaySeconds, 86399, -1, -1);
+            var errorLogs = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, 1, 2, log.UserId, log.UserGroupId, customerId, log.ShiftId, log.From, log.To, beginForDaySeconds, 86399, -1, -1);
 
             foreach (var error in errorLogs)
             {
@@ -278,7 +279,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // shift still in progress is never auto-completed.
                 if (DateTime.Now < error.TaskStartSeconds.AddSeconds(error.TaskSpanSeconds))
                 {
-                    NLogger.GetLogger(ModuleName.UTILITY).LogInfoMessage($"TABLE CHK AUTO FIX ERROR {DateTime.Now} < {error.TaskStartSeconds.AddSeconds(error.TaskSpanSeconds)}");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"TABLE CHK AUTO FIX ERROR {DateTime.Now} < {error.TaskStartSeconds.AddSeconds(error.TaskSpanSeconds)}");
                     continue; //Can't be reautofixed for time being
                 }
 
@@ -287,16 +288,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 if (error.CheckInTS == null || error.CheckInTS == DateTime.MinValue)
                 {
                     //CHECK IN MISSING
-                    if (log.InFixOption != EventFixOption.NONE && log.InFixOption != EventFixOption.ERROR_LOG)
+                    if (log.InFixOption != EventFixOption.Ignore && log.InFixOption != EventFixOption.NotDefined)
                     {
                         DateTime addTime = log.InFixCustomDate;
                         // Uses the task start for TASKSTART_TIME, and the custom date for any
                         // other fixing option.
-                        if (log.InFixOption == EventFixOption.TASKSTART_TIME)
+                        if (log.InFixOption == EventFixOption.ShiftStart)
                         {
                             addTime = error.TaskStartSeconds;
                         }
-                        timeLog = GetEventLogObject(customerId, addTime, string.Empty, string.Empty, string.Empty, error.UserId, -1, error.TaskId, error.MinWorkTimeSeconds, error.TaskSpanSeconds, error.OTStartSeconds, error.OTEndSeconds, (long)ActionEventEnum.Checkin, error.TaskStartSeconds, error.Description, string.Empty);
+                        timeLog = GetEventLogObject(customerId, addTime, string.Empty, string.Empty, string.Empty, error.UserId, -1, error.TaskId, error.MinWorkTimeSeconds, error.TaskSpanSeconds, error.OTStartSeconds, error.OTEndSeconds, (long)SQLite.NCheckDefaultEvents.CheckIn, error.TaskStartSeconds, error.Description, string.Empty);
                         // The new check-in is linked in front of the first existing event of the
                         // pair.
                         timeLog.nextIndex = error.LastEventLogId;
@@ -307,10 +308,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 else if (error.CheckOutTS == null || error.CheckOutTS == DateTime.MinValue)
                 {
                     //CHECK OUT MISSING
-                    if (log.OutFixOption != EventFixOption.NONE && log.OutFixOption != EventFixOption.ERROR_LOG)
+                    if (log.OutFixOption != EventFixOption.Ignore && log.OutFixOption != EventFixOption.NotDefined)
                     {
                         DateTime addTime = log.OutFixCustomDate;
-                        if (log.OutFixOption == EventFixOption.TASKEND_TIME)
+                        if (log.OutFixOption == EventFixOption.ShiftEnd)
                         {
 
                             var date = error.TaskStartSeconds;
@@ -318,7 +319,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             // 32400 span gives 17:00.
                             addTime = date.AddSeconds(error.TaskSpanSeconds);
                         }
-                        timeLog = GetEventLogObject(customerId, addTime, string.Empty, string.Empty, string.Empty, error.UserId, -1, error.TaskId, error.MinWorkTimeSeconds, error.TaskSpanSeconds, error.OTStartSeconds, error.OTEndSeconds, (long)ActionEventEnum.Checkout, error.TaskStartSeconds, error.Description, string.Empty);
+                        timeLog = GetEventLogObject(customerId, addTime, string.Empty, string.Empty, string.Empty, error.UserId, -1, error.TaskId, error.MinWorkTimeSeconds, error.TaskSpanSeconds, error.OTStartSeconds, error.OTEndSeconds, (long)SQLite.NCheckDefaultEvents.CheckOut, error.TaskStartSeconds, error.Description, string.Empty);
                         // The new check-out is linked after the existing check-in event.
                         timeLog.previousIndex = error.FirstEventLogId;
                     }
@@ -327,7 +328,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 if (timeLog != null)
                 {
                     //Create a new event for original
-                    using (var dbContext = GetDbContext())
+                    using (var dbContext = CreateNcheckDbContext())
                     {
                         using (DbContextTransaction dbContextTransaction = dbContext.Database.BeginTransaction())
                         {
@@ -340,13 +341,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 dbContext.SaveChanges();
                                 var lastInsert = timeLog.EventLogId;
                                 
-                                if (timeLog.EventId == (long)ActionEventEnum.Checkin)
+                                if (timeLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckIn)
                                 {
                                     // First() throws if the linked row is gone, which rolls back
                                     // the inserted event too.
                                     dbContext.EventLogSqlServers.Where(x => x.EventLogId == timeLog.nextIndex).First().previousIndex = lastInsert;
                                 }
-                                else if (timeLog.EventId == (long)ActionEventEnum.Checkout)
+                                else if (timeLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckOut)
                                 {
                                     dbContext.EventLogSqlServers.Where(x => x.EventLogId == timeLog.previousIndex).First().nextIndex = lastInsert;
                                 }
@@ -356,7 +357,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             catch (System.Exception ex)
                             {
                                 retVal = false;
-                                NLogger.GetLogger(ModuleName.UTILITY).LogException(ex);
+                                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                             }
                             finally
                             {
@@ -378,7 +379,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool ReArrangeTaskStartTime(DateTime startDate, long taskStartSeconds, long shiftId)
         {
             bool retVal = true;
-            using (var dbContext = GetDbContext())
+            using (var dbContext = CreateNcheckDbContext())
             {
                 using (DbContextTransaction dbContextTransaction = dbContext.Database.BeginTransaction())
                 {
@@ -459,7 +460,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
             var tasks = GetShiftTasks(customerId);
 
-            using (var dbContext = GetDbContext())
+            using (var dbContext = CreateNcheckDbContext())
             {
                 using (DbContextTransaction dbContextTransaction = dbContext.Database.BeginTransaction())
                 {

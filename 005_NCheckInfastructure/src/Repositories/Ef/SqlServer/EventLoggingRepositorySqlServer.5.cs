@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System.Data.Entity;
-using NCheck.Infastructure.Extensions;
 using Module.Utility.Util;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
@@ -96,7 +95,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                     foreach (EventLogSqlServer shiftLog in eventList)
                     {
-                        if (shiftLog.EventId == (long)EventLogTypes.Entry)
+                        if (shiftLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckIn)
                         {
                             shiftLog.nextIndex = -1;
                             shiftLog.previousIndex = -1;
@@ -108,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 prevLog.previousIndex = -1;
                             }
                         }
-                        else if (shiftLog.EventId == (long)EventLogTypes.Exit)
+                        else if (shiftLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckOut)
                         {
                             shiftLog.nextIndex = -1;
                             EventLogSqlServer nextLog = dbcontext.EventLogSqlServers.FirstOrDefault(x => x.nextIndex ==
@@ -152,7 +151,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             bool successfull = true;
             
             List<TaskSqlServer> tasks = GetTasks(customerId);
-            using (NCheckDbContextSqlServer nDbcontext = CreateDbContext())
+            using (NCheckDbContextSqlServer nDbcontext = CreateNcheckDbContext())
             {
                 using (DbContextTransaction trans = nDbcontext.Database.BeginTransaction())
                 {
@@ -222,7 +221,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     {
                         // An entry begins a new pair: any exit still pointing back at it is
                         // detached, and its own links are reset.
-                        if (shiftLog.EventId == (long)EventLogTypes.Entry)
+                        if (shiftLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckIn)
                         {
                             EventLogSqlServer errorEvent = dbContext.EventLogSqlServers.FirstOrDefault(x => x.previousIndex ==
                                                                                           shiftLog.EventLogId);
@@ -235,7 +234,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             shiftLog.previousIndex = -1;
 
                         }
-                        else if (shiftLog.EventId == (long)EventLogTypes.Exit)
+                        else if (shiftLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckOut)
                         {
                             // An exit must be referenced by at most one entry, so a stale forward
                             // link from another event is cleared first.
@@ -248,7 +247,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                             // An exit right after another exit (or first in the list) has no entry
                             // to pair with.
-                            if (prev == null || prev.EventId == (long)EventLogTypes.Exit)
+                            if (prev == null || prev.EventId == (long)SQLite.NCheckDefaultEvents.CheckOut)
                             {
                                 shiftLog.previousIndex = -1;
                             }
@@ -270,27 +269,27 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // TaskStart, not only the earliest calendar date.
                     foreach (EventLogSqlServer shiftLog in logList)
                     {
-                        if (index == 0 && shiftLog.EventId == (long)EventLogTypes.Exit)
+                        if (index == 0 && shiftLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckOut)
                         {
-                            shiftLog.EventId = (long)EventLogTypes.Entry;
+                            shiftLog.EventId = (long)SQLite.NCheckDefaultEvents.CheckIn;
                             shiftLog.previousIndex = -1;
                             // Each type change is saved immediately, so it reaches the database
                             // inside the caller's transaction before the final save.
                             dbContext.SaveChanges();
 
-                            NLogger.GetLogger(ModuleName.NeurotechnologyLib).LogInfoMessage(string.Format("#{0}: Log Type Changed : {1}", shiftLog.EventLogId, "Entry"));
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("#{0}: Log Type Changed : {1}", shiftLog.EventLogId, "Entry"));
                         }
 
-                        if (index == 1 && shiftLog.EventId == (long)EventLogTypes.Entry)
+                        if (index == 1 && shiftLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckIn)
                         {
-                            shiftLog.EventId = (long)EventLogTypes.Exit;
+                            shiftLog.EventId = (long)SQLite.NCheckDefaultEvents.CheckOut;
                             // prev here is the entry set at the previous even index, so it is
                             // non-null whenever index is 1.
                             shiftLog.previousIndex = prev.EventLogId;
                             shiftLog.nextIndex = -1;
                             dbContext.SaveChanges();
 
-                            NLogger.GetLogger(ModuleName.NeurotechnologyLib).LogInfoMessage(string.Format("#{0}: Log type changed: {1}", shiftLog.EventLogId, "Exit"));
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("#{0}: Log type changed: {1}", shiftLog.EventLogId, "Exit"));
                         }
 
                         if (index == 0)

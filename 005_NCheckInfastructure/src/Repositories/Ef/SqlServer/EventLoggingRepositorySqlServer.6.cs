@@ -1,7 +1,6 @@
 using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
-using ServiceUtil;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,7 +14,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<TaskSqlServer> GetTasksOfCustomer(long customerId)
         {
-            using (var dbContext = LC36K5wxIn())
+            using (var dbContext = CreateNcheckDbContext())
             {
                 // Include loads the task with each link, so the returned tasks are usable after
                 // the context is disposed.
@@ -26,7 +25,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         private List<TaskToUserGroupSqlServer> GetApplicableTaskGroups(long taskId, long userId, DateTime applicableTime)
         {
-            using (var dbContext = LC36K5wxIn())
+            using (var dbContext = CreateNcheckDbContext())
             {
                 // Left as a query, not a list, so the Contains becomes a subquery run in the
                 // database.
@@ -41,7 +40,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         private List<TaskToUserGroupSqlServer> GetTaskGroups(long taskId)
         {
             List<TaskToUserGroupSqlServer> collection = new List<TaskToUserGroupSqlServer>();
-            using (var dbContext = LC36K5wxIn())
+            using (var dbContext = CreateNcheckDbContext())
             {
                 // Takes only the first group row for the task, so the result never holds more than
                 // one entry.
@@ -69,7 +68,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
                 eventLogId = -1;
                 bool res = true;
-                using (NCheckDbContextSqlServer dbContext = LC36K5wxIn())
+                using (NCheckDbContextSqlServer dbContext = CreateNcheckDbContext())
                 {
                     using (var transaction = dbContext.Database.BeginTransaction())
                     {
@@ -82,12 +81,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             {
                                 foreach (IdentificationTypeValuePair item in identificationPairs)
                                 {
-                                    if (item.IdType == IdentificationType.FACE || item.IdType == IdentificationType.FINGER || item.IdType == IdentificationType.IRIS)
+                                    if (item.IdType == IdentificationType.Face || item.IdType == IdentificationType.Fp || item.IdType == IdentificationType.Iris)
                                     {
                                         // Only face, finger and iris captures are queued, keyed by
                                         // the new event log id; other identification types are
                                         // skipped.
-                                        XZh6jnPhbS.Enqueue(new NVevoIXk1r2jVaqoAO() { EventLogId = eventLogId, Image = item.ImageValue });
+                                        _logQueue.Enqueue(new EventLogImageData() { EventLogId = eventLogId, Image = item.ImageValue });
                                         
                                         if (item.PeripheralId > 0)
                                         {
@@ -114,8 +113,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         catch (Exception ex)
                         {
                             res = false;
-                            NLogger.GetLogger(ModuleName.DataAccess).LogInfoMessage("Eventlog Cắt hình do lỗi !!!");
-                            NLogger.GetLogger(ModuleName.DataAccess).LogException(ex);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Eventlog Cắt hình do lỗi !!!");
+                            NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         }
                         finally
                         {
@@ -147,7 +146,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             bool res = false;
             // Stays -1 when the delete throws before the helper sets it.
             userId = -1;
-            using (NCheckDbContextSqlServer dbContext = LC36K5wxIn())
+            using (NCheckDbContextSqlServer dbContext = CreateNcheckDbContext())
             {
                 using (var transaction = dbContext.Database.BeginTransaction())
                 {
@@ -169,8 +168,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     catch (Exception ex)
                     {
                         transaction.Rollback();
-                        NLogger.GetLogger(ModuleName.DataAccess).LogInfoMessage("IdentifiedPersonRepositorySqlServer : Error !!!");
-                        NLogger.GetLogger(ModuleName.DataAccess).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("IdentifiedPersonRepositorySqlServer : Error !!!");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                 }
             }
@@ -181,7 +180,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool DeleteOfflineEventLog(long id)
         {
             bool res = false;
-            using (NCheckDbContextSqlServer dbContext = LC36K5wxIn())
+            using (NCheckDbContextSqlServer dbContext = CreateNcheckDbContext())
             {
                 using (var transaction = dbContext.Database.BeginTransaction())
                 {
@@ -200,8 +199,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     catch (Exception ex)
                     {
                         transaction.Rollback();
-                        NLogger.GetLogger(ModuleName.DataAccess).LogInfoMessage("IdentifiedPersonRepositorySqlServer : Error !!!");
-                        NLogger.GetLogger(ModuleName.DataAccess).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("IdentifiedPersonRepositorySqlServer : Error !!!");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                     }
                 }
             }

@@ -38,11 +38,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] private bool ProcessImageQueue() {
             try
             {
-                NVevoIXk1r2jVaqoAO item;
-                var hasItem = this.XZh6jnPhbS.TryDequeue(out item);
+                EventLogImageData item;
+                var hasItem = this._logQueue.TryDequeue(out item);
                 while (hasItem && item != null)
                 {
-                    using (NCheckDbContextSqlServer context = this.LC36K5wxIn())
+                    using (NCheckDbContextSqlServer context = this.CreateNcheckDbContext())
                     {
                         using (var image = NImage.FromMemory(item.Image))
                         {
@@ -74,13 +74,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             }
                         }
                     }
-                    hasItem = this.XZh6jnPhbS.TryDequeue(out item);
+                    hasItem = this._logQueue.TryDequeue(out item);
                 }
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheckInfrastructure).LogInfoMessage("EventLogRepository");
-                NLogger.GetLogger(ModuleName.NCheckInfrastructure).LogException(exception);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("EventLogRepository");
+                NLogger.GetLogger(ModuleName.Service).LogException(exception);
             }
             return false;
         }
@@ -100,7 +100,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             catch (Exception exception)
             {
-                NLogger.GetLogger(ModuleName.NCheckInfrastructure).LogException(exception);
+                NLogger.GetLogger(ModuleName.Service).LogException(exception);
             }
         }
 

@@ -6,7 +6,6 @@ using System.Linq;
 using NCheck.Infastructure.Interfaces.Repositories;
 using Module.Utility.Util;
 using NCheck.Infastructure.Util;
-using NCheck.Infastructure.CustomQueries.SqlServer;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 {
@@ -74,7 +73,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // Default to the first event (check-in). It is replaced by the last event only when
             // the previous log was a check-in for the same shift instance.
             evnt = eventList.First(); //if checkin not set checkin.
-            var selections = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(fPa6kZAoLk, user.UserId, timeStamp);
+            var selections = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(_connectionString, user.UserId, timeStamp);
 
             ShiftSelectionQryResult selected = null;
             if (selections.Count > 0)
@@ -135,7 +134,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             using (var db = new NCheckDbContextSqlServer())
             {
                 db.Configuration.AutoDetectChangesEnabled = false;
-                var startDayString = SettingsEnum.StartDay.ToString();
+                var startDayString = SettingsEnum.STARTTIMEOFDAY.ToString();
                 var setting = (from settings in db.SettingsSqlServers
                                  where settings.CustomerId == 1 &&
                                  settings.SettingsKey == startDayString
@@ -145,7 +144,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     // The comparison ignores case. A missing setting or any other value counts as
                     // not after check-out.
-                    if (setting.SettingsValue.Equals(ShiftSelectionEnum.Shift.ToString(), System.StringComparison.InvariantCultureIgnoreCase))
+                    if (setting.SettingsValue.Equals(ShiftSelectionEnum.Strict.ToString(), System.StringComparison.InvariantCultureIgnoreCase))
                     {
                         return true;
                     }
@@ -241,7 +240,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             catch (Exception ex)
             {
-                Module.Utility.Util.NLogger.GetLogger(ModuleName.SERVICE).LogException(ex);
+                Module.Utility.Util.NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 // Failures are logged and return null, so callers must handle null as well as an
                 // empty list.
                 return null;

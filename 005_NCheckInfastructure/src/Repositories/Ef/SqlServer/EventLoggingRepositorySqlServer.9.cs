@@ -7,7 +7,6 @@ using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Util;
-using NCheck.Infastructure.Interfaces.DAO.Ef;
 using NCheck.Infastructure.Interfaces.Repositories;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
@@ -31,7 +30,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 var settingsDate = DateTime.Now.Date;      
 
                 //check if settings feature attendance is enabled.              
-                using (var entity = CreateDbContext())
+                using (var entity = CreateNcheckDbContext())
                 {
                     // Attendance counts as enabled when no setting row exists or its value does
                     // not parse as a boolean.
@@ -40,7 +39,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         = entity.SettingsSqlServers.FirstOrDefault(
                             element =>
                                 element.CustomerId == customerId &&
-                                element.SettingsKey.Equals(SettingsEnum.IsAttendanceEnabled.ToString()));
+                                element.SettingsKey.Equals(SettingsEnum.CALCULATEWORKEDHOURS.ToString()));
 
                     if (isAttendanceEnabledSet != null)
                     {
@@ -64,7 +63,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         = entity.SettingsSqlServers.FirstOrDefault(
                             element =>
                                 element.CustomerId == customerId &&
-                                element.SettingsKey == SettingsEnum.AttendanceStart.ToString());
+                                element.SettingsKey == SettingsEnum.STARTTIMEOFDAY.ToString());
 
 
                     //parse attendance setting.
@@ -113,8 +112,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                 // Any failure is logged and swallowed, so the caller gets whichever totals were
                 // set before the error.
-                NLogger.GetLogger(ModuleName.NCheckInfrastructure).LogInfoMessage("EventLoggingRepositorySqlServer.FillTaskEnrollEvenData");
-                NLogger.GetLogger(ModuleName.NCheckInfrastructure).LogException(e);
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("EventLoggingRepositorySqlServer.FillTaskEnrollEvenData");
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
             }
         }
 
@@ -144,7 +143,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         private EventLogSqlServer GetPreviousLogForUserSqlServer(long customerId, long userId, DateTime timeStamp)
         {
-            using (var entity = CreateDbContext())
+            using (var entity = CreateNcheckDbContext())
             {                
                 return entity.EventLogSqlServers
                              .Where(
@@ -164,7 +163,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public EventLog GetEventLog(long customerId, long logId)
         {
 
-            using (var entity = CreateDbContext())
+            using (var entity = CreateNcheckDbContext())
             {
 
                 EventLogSqlServer eventLogSqlServer =

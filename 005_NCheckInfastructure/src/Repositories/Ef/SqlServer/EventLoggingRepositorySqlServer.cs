@@ -19,7 +19,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// instance in the process.
         /// </summary>
         private static string _connectionString;
-        private ConcurrentQueue<EventLogg> _logQueue;
+        private ConcurrentQueue<EventLogImageData> _logQueue;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static NCheckDbContextSqlServer CreateNcheckDbContext()
@@ -32,7 +32,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EventLoggingRepositorySqlServer(string connectionString)
         {
-            _logQueue = new ConcurrentQueue<EventLogg>();
+            _logQueue = new ConcurrentQueue<EventLogImageData>();
             _connectionString = connectionString;
             // Mapping setup runs before any Mapper.Map call in this class.
             MapperHelper.MapInit();

@@ -4,7 +4,6 @@ using System.Linq;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Core.Model;
 using AutoMapper;
-using NCheck.Core.Config;
 using System.Data.Entity.Infrastructure;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer

@@ -101,6 +101,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 	    public virtual DbSet<CustomerToUserGroupCustomSqlServer> CustomerToUserGroupCustomSqlServers { get; set; } // CustomerToUserGroupCustom
 	    
 		/// <summary>
+		/// Reads the "NCheckDbConnection" entry of the application config (the name the user-name
+		/// validator checks before it uses this context): an EntityClient string whose metadata names
+		/// the NCheckModelSqlServer.csdl/.ssdl/.msl resources of this assembly.
+		/// </summary>
+		public NCheckDbContextSqlServer() : base("name=NCheckDbConnection")
+		{
+		}
+
+		/// <summary>
 		/// The string is handed straight to the DbContext base, which accepts either a full
 		/// connection string or a "name=" entry from the configuration file. The model is only
 		/// checked when the context is first used, not here.

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NCheck.Infastructure.Repositories.Ef.Customer.Model;
-using NCheck.Infastructure.Repositories.Ef.ScheduleItemPeripheral.Model;
 using System.Runtime.CompilerServices;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer

@@ -2,7 +2,6 @@ using System;
 using System.Data.Entity;
 using System.Globalization;
 using System.Linq;
-using NCheck.Core.Domain.Entities.SqlServer;
 using NCheck.Infastructure.Interfaces.Repositories;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
@@ -21,7 +20,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // Starts as the sentinel so the default below applies when no row exists.
             int retNumber = int.MinValue;
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 // Rows are matched on customer and key only, so the device code plays no part in
                 // the lookup. If several rows share the key, FirstOrDefault has no ordering, so
@@ -57,7 +56,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// <returns>flag if the value was set succussfully</returns>
         public bool SetFar(long customerId, string deviceCode, int far)
         {
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 // This must use the same key and match as GetFar, or a later read will not see the
                 // value written here.
@@ -101,7 +100,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // The same sentinel pattern as GetFar is used here, but with the enrollment key and
             // its own default.
             int retNumber = int.MinValue;
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 var settings = ctx.SettingsSqlServers.FirstOrDefault(t => t.CustomerId == customerId && t.SettingsKey == "EnrollmentFarValue");
                 if (settings != null)
@@ -129,7 +128,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// <returns>flag if the value was set succussfully</returns>
         public bool SetEnrollmentFar(long customerId, string deviceCode, int far)
         {
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 // The key must stay identical to the one in GetEnrollmentFar.
                 var settings = ctx.SettingsSqlServers.FirstOrDefault(t => t.CustomerId == customerId && t.SettingsKey == "EnrollmentFarValue");
@@ -163,7 +162,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // With no stored row, the caller gets an empty string rather than null.
             string retVal = string.Empty;
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 var settings = ctx.SettingsSqlServers.FirstOrDefault(t => t.CustomerId == customerId && t.SettingsKey == "TaskAdminEmailAddress");
                 if (settings != null)
@@ -182,7 +181,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// <returns>bool flag indicating overall rusult</returns>
         public bool SetTaskAdminEmailAddress(long customerId, string value)
         {
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 // Only the customer and key identify the row. No device code is stored for address
                 // settings.
@@ -218,7 +217,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // The result is empty rather than null when no row exists.
             string retVal = string.Empty;
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 var settings = ctx.SettingsSqlServers.FirstOrDefault(t => t.CustomerId == customerId && t.SettingsKey == "EmailNotificationFromAddress");
                 if (settings != null)
@@ -238,7 +237,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// <returns>bool flag indicating overall result</returns>
         public bool SetEmailNotificationFromAddress(long customerId, string value)
         {
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 // The key must match the one used in GetEmailNotificationFromAddress.
                 var settings = ctx.SettingsSqlServers.FirstOrDefault(t => t.CustomerId == customerId && t.SettingsKey == "EmailNotificationFromAddress");
@@ -272,7 +271,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // The result is empty rather than null when no copy address is stored.
             string retVal = string.Empty;
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 // The key uses "CC" in capitals. Lookups compare against this exact text, so the
                 // getter and setter must spell it the same way.
@@ -293,7 +292,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// <returns>bool flag indicating overall result</returns>
         public bool SetEmailNotificationCcAddress(long customerId, string value)
         {
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 // The key must stay identical to the one in GetEmailNotificationCcAddress,
                 // including its casing.
@@ -328,7 +327,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // The result is empty rather than null when no subject is stored.
             string retVal = string.Empty;
-            using (var ctx = CreateContext())
+            using (var ctx = GetDbContext())
             {
                 // Only the first matching row for the customer is read.
                 var settings = ctx.SettingsSqlServers.FirstOrDefault(t => t.CustomerId == customerId && t.SettingsKey == "EmailNotificationSubjectText");

@@ -4,7 +4,6 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
     using System.Collections.Generic;
     using System.Linq;
     using AutoMapper;
-    using Core.Interface.Repositories;
     using Core.Model;
     using Interfaces.Repositories;
 
@@ -12,12 +11,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
     {
         public bool SetEmailNotificationSubjectText(long customerId, string value)
         {
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // This is an upsert. An existing row for the customer and key is updated in place,
                 // otherwise a new row is added. If several rows match, only the first one is
                 // changed.
-                var data = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.SettingsKey == CoreSettings.EmailNotificationSubject).FirstOrDefault();
+                var data = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationSubjectText).FirstOrDefault();
                 if (data != null)
                 {
                     // Calling ToString on a null value throws before SaveChanges, so nothing is
@@ -29,7 +28,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var setting = new SettingsSqlServer
                     {
                         CustomerId = customerId,
-                        SettingsKey = CoreSettings.EmailNotificationSubject,
+                        SettingsKey = SettingsKeyName.SettingsKeyEmailNotificationSubjectText,
                         SettingsValue = value.ToString(System.Globalization.CultureInfo.InvariantCulture)
                     };
                     context.SettingsSqlServers.Add(setting);
@@ -45,9 +44,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // A customer with no stored body gets an empty string, not null.
             var answer = string.Empty;
 
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
-                var value = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.SettingsKey == CoreSettings.EmailNotificationBody).FirstOrDefault();
+                var value = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationBody).FirstOrDefault();
                 if (value != null)
                 {
                     answer = value.SettingsValue;
@@ -59,10 +58,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool SetEmailNotificationBody(long customerId, string value)
         {
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // The same upsert as for the subject. Only the first matching row is updated.
-                var data = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.SettingsKey == CoreSettings.EmailNotificationBody).FirstOrDefault();
+                var data = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationBody).FirstOrDefault();
                 if (data != null)
                 {
                     data.SettingsValue = value.ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -72,7 +71,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var setting = new SettingsSqlServer
                     {
                         CustomerId = customerId,
-                        SettingsKey = CoreSettings.EmailNotificationBody,
+                        SettingsKey = SettingsKeyName.SettingsKeyEmailNotificationBody,
                         SettingsValue = value.ToString(System.Globalization.CultureInfo.InvariantCulture)
                     };
                     context.SettingsSqlServers.Add(setting);
@@ -85,7 +84,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool AddRoutineJob(RoutineJob evt, out long inertedId)
         {
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 var data = Mapper.Map<RoutineJobSqlServer>(evt);
                 context.RoutineJobSqlServers.Add(data);
@@ -99,7 +98,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool RemoveRoutineJob(long id)
         {
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // Find looks up the job by its primary key.
                 var data = context.RoutineJobSqlServers.Find(id);
@@ -117,7 +116,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public RoutineJob GetRoutineJob(RoutineWork id)
         {
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // Matches on the kind of work only, not on the customer, so the first job of that
                 // kind for any customer is returned. Returns null when there is none.
@@ -135,7 +134,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public int GetRoutineJobCountByCustomerId(long customerId)
         {
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // The count runs in the database and covers only this customer's jobs.
                 return context.RoutineJobSqlServers.Count(x => x.CustomerId == customerId);
@@ -146,7 +145,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var answer = new List<RoutineJob>();
 
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // A negative start index is treated as the first row instead of being passed to
                 // Skip.
@@ -177,7 +176,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var answer = new List<RoutineJob>();
 
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // Returns all of the customer's jobs of the given kind, in id order. The list is
                 // empty when none match.
@@ -195,11 +194,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var answer = false;
 
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // This setting is kept separately for each customer and task pair. A missing row
                 // reads as false.
-                var value = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.TaskId == taskId && x.SettingsKey == CoreSettings.BeginDayWithCheckIn).FirstOrDefault();
+                var value = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.TaskId == taskId && x.SettingsKey == SettingsKeyName.Setting_beginWorkDayWithCheckIn).FirstOrDefault();
                 if (value != null)
                 {
                     // Convert.ToBoolean accepts "True" or "False" in any case, which matches what
@@ -213,11 +212,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool SetBeginDayWithCheckIn(long customerId, long taskId, bool value)
         {
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // Existing rows are matched on customer, task and key. A new row is created with
                 // the TaskId set, so later reads find it.
-                var data = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.TaskId == taskId && x.SettingsKey == CoreSettings.BeginDayWithCheckIn).FirstOrDefault();
+                var data = context.SettingsSqlServers.Where(x => x.CustomerId == customerId && x.TaskId == taskId && x.SettingsKey == SettingsKeyName.Setting_beginWorkDayWithCheckIn).FirstOrDefault();
                 if (data != null)
                 {
                     // bool.ToString writes "True" or "False", which the getter reads back with
@@ -229,7 +228,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var setting = new SettingsSqlServer
                     {
                         CustomerId = customerId,
-                        SettingsKey = CoreSettings.BeginDayWithCheckIn,
+                        SettingsKey = SettingsKeyName.Setting_beginWorkDayWithCheckIn,
                         TaskId = taskId,
                         SettingsValue = value.ToString(System.Globalization.CultureInfo.InvariantCulture)
                     };
@@ -243,11 +242,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool SetApplicationVersion(string version)
         {
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // The application version is one global row, matched by key only. No customer
                 // filter applies, and the row is inserted without a CustomerId.
-                var data = context.SettingsSqlServers.Where(x => x.SettingsKey == CoreSettings.ApplicationVersion).FirstOrDefault();
+                var data = context.SettingsSqlServers.Where(x => x.SettingsKey == SettingsKeyName.Setting_lastVersion).FirstOrDefault();
                 if (data != null)
                 {
                     data.SettingsValue = version;
@@ -256,7 +255,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     var setting = new SettingsSqlServer
                     {
-                        SettingsKey = CoreSettings.ApplicationVersion,
+                        SettingsKey = SettingsKeyName.Setting_lastVersion,
                         SettingsValue = version
                     };
                     context.SettingsSqlServers.Add(setting);
@@ -271,10 +270,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var answer = string.Empty;
 
-            using (NCheckDbContextSqlServer context = CreateContext())
+            using (NCheckDbContextSqlServer context = GetDbContext())
             {
                 // Returns an empty string when no version row has been stored yet.
-                var value = context.SettingsSqlServers.Where(x => x.SettingsKey == CoreSettings.ApplicationVersion).FirstOrDefault();
+                var value = context.SettingsSqlServers.Where(x => x.SettingsKey == SettingsKeyName.Setting_lastVersion).FirstOrDefault();
                 if (value != null)
                 {
                     answer = value.SettingsValue;

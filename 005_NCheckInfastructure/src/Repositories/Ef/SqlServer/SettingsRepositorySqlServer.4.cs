@@ -6,7 +6,6 @@ using System.Linq;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Interfaces.Repositories;
-using Module.Utility.EventLog;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 {

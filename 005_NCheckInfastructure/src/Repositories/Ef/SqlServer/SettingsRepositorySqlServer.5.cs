@@ -17,7 +17,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public int GetProfileImageSize(long customerId)
         {
             int result = 0;
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 // Returns 0 when the row is missing or its value is not an integer, so callers
                 // must treat 0 as "no limit configured" and not as a real size.
@@ -39,7 +39,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public string GetSmtpServerAddress(long customerId)
         {
             string result = string.Empty;
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 var settings = dataDbContext.SettingsSqlServers.Where(s => s.CustomerId == customerId && s.SettingsKey == "smtpServerAddress").FirstOrDefault();
 
@@ -59,7 +59,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetSmtpServerAddress(long customerId, string value)
         {
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 // If the lookup finds no row, a new one is inserted. Two callers saving at the
                 // same moment can both insert, and later reads then take whichever row
@@ -93,7 +93,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public string GetSmtpServerPort(long customerId)
         {
             string result = string.Empty;
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 // The port is kept and returned as raw text. An empty string means no row exists,
                 // and nothing here checks that the text is numeric.
@@ -115,7 +115,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetSmtpServerPort(long customerId, string value)
         {
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 var settings = dataDbContext.SettingsSqlServers.Where(s => s.CustomerId == customerId && s.SettingsKey == "smtpServerPort").FirstOrDefault();
 
@@ -144,7 +144,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool GetEnableSslMail(long customerId)
         {
             bool result = false;
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 // The key here is "EnableSslMail", and key matching depends on the database
                 // collation. It must stay the same in the getter and the setter.
@@ -168,7 +168,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetEnableSslMail(long customerId, bool value)
         {
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 var settings = dataDbContext.SettingsSqlServers.Where(s => s.CustomerId == customerId && s.SettingsKey == "EnableSslMail").FirstOrDefault();
 
@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // With no row the default is today's local date at midnight, so a first sync starts
             // from the beginning of the current day.
             DateTime lastSyncTime = DateTime.Now.Date;
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 // Matches on the key alone, ignoring customer, so the first row with this name is
                 // used whichever customer owns it.
@@ -225,7 +225,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetApiLastSyncTime(string name, DateTime dateTime)
         {
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 // Looks up by key only, the same way the getter does, so a value written here is
                 // the one the getter reads back.
@@ -257,7 +257,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public string GetSmtpServerLoginName(long customerId)
         {
             string result = string.Empty;
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 // The key uses a capital "S" ("SmtpServerLoginName"), unlike "smtpServerAddress"
                 // and "smtpServerPort". Setter and getter must keep exactly the same spelling.
@@ -279,7 +279,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetSmtpServerLoginName(long customerId, string value)
         {
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 var settings = dataDbContext.SettingsSqlServers.Where(s => s.CustomerId == customerId && s.SettingsKey == "SmtpServerLoginName").FirstOrDefault();
 
@@ -308,7 +308,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public string GetSmtpServerPassword(long customerId)
         {
             string result = string.Empty;
-            using (var dataDbContext = this.GetDbContext())
+            using (var dataDbContext = GetDbContext())
             {
                 // The password is returned exactly as stored, with no transformation applied in
                 // this method. A missing row gives an empty string.

@@ -20,7 +20,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool SetSmtpServerPassword(long customerId, string value)
         {
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 var currentSetting =
                     context.SettingsSqlServers.FirstOrDefault(
@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool AddExternalExecutable(ExternalExecutable entity, out long id)
         {
             id = -1;
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 if (entity.Id > 0)
                 {
@@ -67,7 +67,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool DeleteExternalExecutable(long exeId)
         {
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 var findResult = context.ExternalExecutableSqlServers.Find(exeId);
                 if (findResult != null)
@@ -82,7 +82,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool UpdateExternalExecutables(string clientCode, DateTime lastUpdatedTime)
         {
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 var result = context.ExternalExecutableSqlServers.Where(c => c.ClientCode.Equals(clientCode));
                 foreach (var executable in result)
@@ -97,7 +97,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<ExternalExecutable> GetExecutableRangeById(string clientCode, int startIndex, int count)
         {
             var rangeRes = (new List<ExternalExecutable>());
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 if (startIndex < 0)
                 {
@@ -133,14 +133,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool GetUseEmptyAdminPassword(long customerId)
         {
             var ret = false;
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 var currentSetting =
                     context.SettingsSqlServers
                         .FirstOrDefault(
                             settings =>
                                 settings.CustomerId.Equals(customerId) &&
-                                settings.SettingsKey.Equals(Constants.UseEmptyAdminPasswordKey));
+                                settings.SettingsKey.Equals(SettingsKeyName.UseEmptyAdminPaswordKey));
                 if (currentSetting != null)
                 {
                     ret = Convert.ToBoolean(currentSetting.SettingsValue);
@@ -152,7 +152,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool SetUseEmptyAdminPassword(long customerId, bool value, IdentificationRecord newPasswordRecord)
         {
             bool result = true;
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 using (var trans = context.Database.BeginTransaction())
                 {
@@ -162,7 +162,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         var currentSetting = context.SettingsSqlServers.FirstOrDefault(
                                 settings =>
                                     settings.CustomerId.Equals(customerId) &&
-                                    settings.SettingsKey.Equals(Constants.UseEmptyAdminPasswordKey));
+                                    settings.SettingsKey.Equals(SettingsKeyName.UseEmptyAdminPaswordKey));
                         if (currentSetting != null)
                         {
                             currentSetting.SettingsValue = value.ToString();
@@ -172,7 +172,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             var newSetting = new SettingsSqlServer()
                             {
 
-                                SettingsKey = Constants.UseEmptyAdminPasswordKey,
+                                SettingsKey = SettingsKeyName.UseEmptyAdminPaswordKey,
                                 CustomerId = customerId,
                                 SettingsValue = value.ToString()
                             };
@@ -205,9 +205,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                     catch (Exception ex)
                     {
-                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCHECK_WINSERVICE)
+                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                             .LogError($"Updating settings in the database failed");
-                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCHECK_WINSERVICE)
+                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service)
                             .LogException(ex);
                         result = false;
                     }
@@ -231,14 +231,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool GetAutomaticallyAcceptClients(long customerId)
         {
             var ret = false;
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 var currentSetting =
                     context.SettingsSqlServers
                         .FirstOrDefault(
                             settings =>
                                 settings.CustomerId.Equals(customerId) &&
-                                settings.SettingsKey.Equals(Constants.AutomaticallyAcceptClientsKey));
+                                settings.SettingsKey.Equals(SettingsKeyName.AutomaticallyAcceptClientsKey));
                 if (currentSetting != null)
                 {
                     ret = Convert.ToBoolean(currentSetting.SettingsValue);
@@ -253,14 +253,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool SetAutomaticallyAcceptClients(long customerId, bool value)
         {
-            using (var context = CreateContext())
+            using (var context = GetDbContext())
             {
                 var currentSetting =
                     context.SettingsSqlServers
                         .FirstOrDefault(
                             settings => 
                                 settings.CustomerId.Equals(customerId) && 
-                                settings.SettingsKey.Equals(Constants.AutomaticallyAcceptClientsKey));
+                                settings.SettingsKey.Equals(SettingsKeyName.AutomaticallyAcceptClientsKey));
                 if (currentSetting != null)
                 {
                     currentSetting.SettingsValue = value.ToString();
@@ -269,7 +269,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     var setting = new SettingsSqlServer()
                     {
-                        SettingsKey = Constants.AutomaticallyAcceptClientsKey,
+                        SettingsKey = SettingsKeyName.AutomaticallyAcceptClientsKey,
                         CustomerId = customerId,
                         SettingsValue = value.ToString()
                     };
@@ -282,15 +282,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public MissingWorkedEndTimeCalculationMehtod GetMissingWorkEndCalculationMethod(long customerId)
         {
-            var ret = MissingWorkedEndTimeCalculationMehtod.AddEndTimeManually;
-            using (var context = CreateContext())
+            var ret = MissingWorkedEndTimeCalculationMehtod.Ignore;
+            using (var context = GetDbContext())
             {
                 var currentSetting =
                     context.SettingsSqlServers
                         .FirstOrDefault(
                             settings =>
                                 settings.CustomerId.Equals(customerId) &&
-                                settings.SettingsKey.Equals(Constants.MissingWorkedEndTimeCalculationMethod));
+                                settings.SettingsKey.Equals(SettingsKeyName.MissingWorkEndCalculationMethodKey));
                 if (currentSetting != null)
                 {
                     Enum.TryParse(currentSetting.SettingsValue, out ret);

@@ -1,4 +1,3 @@
-using NCheck.Core.IRepositories;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System;
@@ -19,7 +18,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             using (var db = new NCheckDbContextSqlServer())
             {
-                var item = db.SettingsSqlServers.FirstOrDefault(i => i.CustomerId == customerId && i.SettingsKey == Utility.StringResource.MissingWorkedEndTimeCalculationMethod);
+                var item = db.SettingsSqlServers.FirstOrDefault(i => i.CustomerId == customerId && i.SettingsKey == SettingsKeyName.MissingWorkEndCalculationMethodKey);
                 if (item != null)
                 {
                     item.SettingsValue = value.ToString();
@@ -28,7 +27,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     var setting = new SettingsSqlServer()
                     {
-                        SettingsKey = Utility.StringResource.MissingWorkedEndTimeCalculationMethod,
+                        SettingsKey = SettingsKeyName.MissingWorkEndCalculationMethodKey,
                         CustomerId = customerId,
                         SettingsValue = value.ToString()
                     };
@@ -45,7 +44,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var result = 3;
             using (var db = new NCheckDbContextSqlServer())
             {
-                var item = db.SettingsSqlServers.FirstOrDefault(i => i.CustomerId == customerId && i.SettingsKey == Utility.StringResource.PermittedDistance);
+                var item = db.SettingsSqlServers.FirstOrDefault(i => i.CustomerId == customerId && i.SettingsKey == SettingsKeyName.PermittedMinTimeDistanceForInOutKey);
                 if (item != null)
                 {
                     // An unparsable stored value leaves the result at 0, not at the default of 3.
@@ -61,7 +60,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             using (var db = new NCheckDbContextSqlServer())
             {
                 // Not filtered by customer, so the first matching row of any customer is used.
-                var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == Utility.StringResource.DatabaseVersion);
+                var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == SettingsKeyName.DBVersionSettingKey);
                 if (item != null)
                 {
                     return item.SettingsValue;
@@ -75,7 +74,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             using (var db = new NCheckDbContextSqlServer())
             {
-                var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == Utility.StringResource.ConnectableDatabaseGuid);
+                var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == SettingsKeyName.DBGuidSettingKey);
                 if (item != null)
                 {
                     return item.SettingsValue;
@@ -88,7 +87,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             using (var db = new NCheckDbContextSqlServer())
             {
-                var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == Utility.StringResource.ConnectableDatabaseGuid);
+                var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == SettingsKeyName.DBGuidSettingKey);
                 if (item != null)
                 {
                     item.SettingsValue = value.ToString();
@@ -98,7 +97,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // A newly created identifier row is always filed under customer 1.
                     var setting = new SettingsSqlServer()
                     {
-                        SettingsKey = Utility.StringResource.ConnectableDatabaseGuid,
+                        SettingsKey = SettingsKeyName.DBGuidSettingKey,
                         CustomerId = 1,
                         SettingsValue = value.ToString()
                     };
@@ -130,12 +129,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // id of an existing row, and a non-numeric id throws in Convert.ToInt64.
                 if (scheduleId == "-1")
                 {
-                    if ((entity.SendType == ReportScheduleSendType.SchedValue || entity.SendType == ReportScheduleSendType.ShiftValue))
+                    if ((entity.SendType == ReportScheduleSendType.Fixed || entity.SendType == ReportScheduleSendType.ShiftStart))
                     {
                         // Both send types need the task to exist; a missing task makes the next
                         // dereference throw.
                         var task = db.TaskSqlServers.FirstOrDefault(i => i.TaskId == entity.ShiftId);
-                        if (entity.SendType == ReportScheduleSendType.SchedValue)
+                        if (entity.SendType == ReportScheduleSendType.Fixed)
                         {
                             // For SchedValue the send time becomes today's midnight plus the
                             // task's end (start + span) plus the time of day the caller gave, e.g.
@@ -143,7 +142,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             // gives today 17:30.
                             entity.SendTime = DateTime.Now.Date.AddSeconds(task.StartSeconds + task.SpanSeconds.Value).AddSeconds(entity.SendTime.TimeOfDay.TotalSeconds);
                         }
-                        if (entity.SendType == ReportScheduleSendType.ShiftValue)
+                        if (entity.SendType == ReportScheduleSendType.ShiftStart)
                         {
                             // For ShiftValue the offset is counted from the task start instead, so
                             // the same example gives today 08:30.

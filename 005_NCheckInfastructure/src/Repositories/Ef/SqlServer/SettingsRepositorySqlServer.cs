@@ -170,7 +170,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             using (var dbContext = GetDbContext())
             {
                 // A missing row reads as false.
-                var temp = dbContext.SettingsSqlServers.Where(e => e.CustomerId == customerId && e.SettingsKey == KeyHelper.KEY_PASSWORD_CONFIGURED).FirstOrDefault();
+                var temp = dbContext.SettingsSqlServers.Where(e => e.CustomerId == customerId && e.SettingsKey == SettingsKeyName.Set_Is_Password_Configured).FirstOrDefault();
                 if (temp != null)
                 {
                     // Convert.ToBoolean accepts "True" or "False" in any case and throws
@@ -186,7 +186,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             using (var dbContext = GetDbContext())
             {
-                var temp = dbContext.SettingsSqlServers.Where(e => e.CustomerId == customerId && e.SettingsKey == KeyHelper.KEY_PASSWORD_CONFIGURED).FirstOrDefault();
+                var temp = dbContext.SettingsSqlServers.Where(e => e.CustomerId == customerId && e.SettingsKey == SettingsKeyName.Set_Is_Password_Configured).FirstOrDefault();
                 if (temp != null)
                 {
                     // bool.ToString writes "True" or "False", which the getter reads back with
@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var o = new SettingsSqlServer()
                                {
                                    CustomerId =  customerId,
-                                   SettingsKey = KeyHelper.KEY_PASSWORD_CONFIGURED,
+                                   SettingsKey = SettingsKeyName.Set_Is_Password_Configured,
                                    SettingsValue = isConfigured.ToString()
                                };
 
@@ -218,7 +218,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             {
                 // A missing row reads as false, so the web interface uses the shared password
                 // until this is set.
-                var temp = dbContext.SettingsSqlServers.Where(e => e.CustomerId == customerId && e.SettingsKey == KeyHelper.KEY_USE_SEPERATE_PASSWORD_FOR_WEBUI).FirstOrDefault();
+                var temp = dbContext.SettingsSqlServers.Where(e => e.CustomerId == customerId && e.SettingsKey == SettingsKeyName.Set_UseSeperate_Password_for_WebUI).FirstOrDefault();
                 if (temp != null)
                 {
                     ret = Convert.ToBoolean(temp.SettingsValue);
@@ -232,7 +232,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             using (var dbContext = GetDbContext())
             {
-                var temp = dbContext.SettingsSqlServers.Where(e => e.CustomerId == customerId && e.SettingsKey == KeyHelper.KEY_USE_SEPERATE_PASSWORD_FOR_WEBUI).FirstOrDefault();
+                var temp = dbContext.SettingsSqlServers.Where(e => e.CustomerId == customerId && e.SettingsKey == SettingsKeyName.Set_UseSeperate_Password_for_WebUI).FirstOrDefault();
                 if (temp != null)
                 {
                     temp.SettingsValue = value.ToString();
@@ -244,7 +244,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var o = new SettingsSqlServer()
                                {
                                    CustomerId = customerId,
-                                   SettingsKey = KeyHelper.KEY_USE_SEPERATE_PASSWORD_FOR_WEBUI,
+                                   SettingsKey = SettingsKeyName.Set_UseSeperate_Password_for_WebUI,
                                    SettingsValue = value.ToString()
                                };
                     dbContext.SettingsSqlServers.Add(o);

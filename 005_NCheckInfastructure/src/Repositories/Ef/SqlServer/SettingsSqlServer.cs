@@ -1,6 +1,4 @@
 using System;
-using NCheck.Infastructure.Repositories.Ef.Customer.Model;
-using NCheck.Infastructure.Repositories.Ef.Device.Model;
 using System.Runtime.CompilerServices;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer

@@ -46,8 +46,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Database).LogInfoMessage("Remove Schedule SQL Error");
-                        NLogger.GetLogger(ModuleName.Database).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Remove Schedule SQL Error");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         result = false;
                     }
                     finally
@@ -232,8 +232,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Database).LogInfoMessage("Remove scheduleItem SQL Error");
-                        NLogger.GetLogger(ModuleName.Database).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Remove scheduleItem SQL Error");
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         result = false;
                     }
                     finally

@@ -2,7 +2,6 @@ using AutoMapper;
 using log4net;
 using Module.Utility;
 using Module.Utility.Util;
-using NCheck.Core.Common;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System;
@@ -21,7 +20,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
 
             var returnValue = new List<ExportableScheduleItem>();
-            using (var db = CreateDbContext())
+            using (var db = CreateDBDbContext())
             {
                 // First throws if the schedule id does not exist, so a missing id surfaces as an
                 // exception, not an empty list.
@@ -31,7 +30,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 var CycleMult = 1;
                 switch (schedule.ScheduleType)
                 {
-                    case (int)ScheduleType.Weekly:
+                    case (int)ScheduleTypesEnum.Weekly:
                         CycleMult = 7;
                         break;
                     default:
@@ -108,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var returnValue = ScheduleImportResult.Ok;
             long gid = -1;
-            using (var db = CreateDbContext())
+            using (var db = CreateDBDbContext())
             {
                 using (var transaction = db.Database.BeginTransaction())
                 {
@@ -121,7 +120,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         // is added and the finally block rolls back.
                         if (db.ScheduleSqlServers.FirstOrDefault(e => e.CustomerId == schedule.CustomerId &&  e.ScheduleName == schedule.ScheduleName) != null)
                         {
-                            returnValue = ScheduleImportResult.ScheduleNameAlreadyExists;
+                            returnValue = ScheduleImportResult.DuplicateRosterName;
                         }
                         else
                         {
@@ -150,7 +149,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                     var user = db.UserSqlServers.FirstOrDefault(e => e.LoginName.Equals(item.UserName, StringComparison.InvariantCultureIgnoreCase));
                                     if (user == null)
                                     {
-                                        returnValue = ScheduleImportResult.FoundInvalidUser;
+                                        returnValue = ScheduleImportResult.UserNotFound;
                                         // break leaves only the item loop, skipping the final
                                         // SaveChanges; the non-Ok result makes the finally block
                                         // roll back the schedule insert.
@@ -163,14 +162,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                     var group = db.UserGroupSqlServers.FirstOrDefault(e => e.Name.Equals(item.UserGroupName, StringComparison.InvariantCultureIgnoreCase));
                                     if (group == null)
                                     {
-                                        returnValue = ScheduleImportResult.FoundInvalidGroup;
+                                        returnValue = ScheduleImportResult.UserGroupNotFound;
                                         break;
                                     }
                                     gidG = group.UserGroupId;
                                 }
                                 else
                                 {
-                                    returnValue = ScheduleImportResult.UserIdentificationProblem;
+                                    returnValue = ScheduleImportResult.UserNotFound;
                                     break;
                                 }
                                 var itemshiftList = item.DayItems;
@@ -190,7 +189,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                             var task = db.TaskSqlServers.FirstOrDefault(e => e.Description.Equals(rec, StringComparison.InvariantCultureIgnoreCase));
                                             if (task == null)
                                             {
-                                                returnValue = ScheduleImportResult.FoundInvalidTask;
+                                                returnValue = ScheduleImportResult.TaskNotFound;
                                                 // Returning from inside the try still runs the
                                                 // finally block, which sees FoundInvalidTask and
                                                 // rolls back, so the schedule row saved earlier is
@@ -232,8 +231,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.Infrastructure).LogException(ex);
-                        returnValue = ScheduleImportResult.UnknownError;
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
+                        returnValue = ScheduleImportResult.Failed;
                     }
                     finally
                     {

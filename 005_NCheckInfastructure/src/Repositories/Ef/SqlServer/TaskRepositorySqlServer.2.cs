@@ -22,7 +22,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public EventLog GetFirstEventLogForTask(long customerId, long taskId, long userId)
         {
             EventLog result = null;
-            using (NCheckDbContextSqlServer context = CreateDbContext())
+            using (NCheckDbContextSqlServer context = CreateDBDbContext())
             {
                 var logs = context.EventLogSqlServers.Where(e => e.CustomerId == customerId && e.TaskId == taskId).OrderBy(c => c.TimeStamp).FirstOrDefault();
                 if (logs != null)
@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             bool result = false;
             inertedId = -1;
 
-            using (NCheckDbContextSqlServer context = CreateDbContext())
+            using (NCheckDbContextSqlServer context = CreateDBDbContext())
             {
                 // Change detection is off so that adding many rows does not rescan tracked
                 // entities on each Add. This works because the only entity changed after Add is
@@ -125,7 +125,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public void RearrangeNextIds()
         {
-            using (NCheckDbContextSqlServer context = CreateDbContext())
+            using (NCheckDbContextSqlServer context = CreateDBDbContext())
             {
                 // Each event with id 2 that has a predecessor writes its own id into that
                 // predecessor's nextIndex. First throws if the row named by previousIndex does not
@@ -147,7 +147,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<EventLogDataModel> GetEventLogData(long eventLogId)
         {
             List<EventLogDataModel> result = new List<EventLogDataModel>();
-            using (NCheckDbContextSqlServer context = CreateDbContext())
+            using (NCheckDbContextSqlServer context = CreateDBDbContext())
             {
                // Read-only query, so entities are not tracked.
                var dbQuery= context.EventLogDataSqlServers.AsNoTracking();
@@ -164,7 +164,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// <returns></returns>
         public EventLog GetEventLog(long id)
         {
-            using (NCheckDbContextSqlServer context = CreateDbContext())
+            using (NCheckDbContextSqlServer context = CreateDBDbContext())
             {
                 return Mapper.Map<EventLog>(context.EventLogSqlServers.Find(id));
             }
@@ -198,11 +198,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                 // 1 and 2 are passed as the check-in and check-out event ids, the same pair used
                 // by ExecuteSelect and the count query.
-                helper = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(connectioString, 1, 2, userId, usergroupId, customerId, taskId, from, to, taskStartSeconds, taskSpanSeconds, count, startIndex);
+                helper = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, 1, 2, userId, usergroupId, customerId, taskId, from, to, taskStartSeconds, taskSpanSeconds, count, startIndex);
             }
             else
             {
-                helper = CheckInCheckOutQrySqlServer.ExecuteSelect(connectioString, 1, 2, userId, usergroupId, customerId, taskId, from, to, count, startIndex);
+                helper = CheckInCheckOutQrySqlServer.ExecuteSelect(_connectionString, 1, 2, userId, usergroupId, customerId, taskId, from, to, count, startIndex);
             }
 
             // The time is taken once so that every row in this page is compared against the same
@@ -212,7 +212,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             foreach (CheckInCheckOutHelperView item in helper)
             {
                 // Rows with both timestamps present stay Completed.
-                TaskInstanceStatus statusForCheckInRow = TaskInstanceStatus.Completed;
+                TaskInstanceStatus statusForCheckInRow = TaskInstanceStatus.Valid;
 
                 //First compute status
                 EventLogViewWithFirstAndMatchingLastEvents viewItem;
@@ -221,7 +221,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // filled in so the view row still names a check-in event.
                 if (item.CheckInTS == null || item.CheckInTS == DateTime.MinValue)
                 {
-                    statusForCheckInRow = TaskInstanceStatus.CheckOutExist;
+                    statusForCheckInRow = TaskInstanceStatus.DoesNotStartFromFirst;
                     item.FirstEventId = 1;
                 }
                 else if (item.CheckOutTS == null || item.CheckOutTS == DateTime.MinValue)
@@ -233,11 +233,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // the check-in. Otherwise it is Ignored.
                     if (TaskHelper.IsSameInstance(taskStartSeconds, taskSpanSeconds, item.CheckInTS.Value, nowTimeStamp))
                     {
-                        statusForCheckInRow = TaskInstanceStatus.Running;
+                        statusForCheckInRow = TaskInstanceStatus.CheckedIn;
                     }
                     else
                     {
-                        statusForCheckInRow = TaskInstanceStatus.Ignored;
+                        statusForCheckInRow = TaskInstanceStatus.SameEventRepeat;
                     }
                     item.LastEventId = 2;
                 }
@@ -264,7 +264,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // This count does not take loadOnlyErrors into account, so it counts all pairs in the
             // range.
-            return CheckInCheckOutQrySqlServer.ExecuteSelectCount(connectioString, 1, 2, userId, usergroupId, customerId, taskId, from, to);
+            return CheckInCheckOutQrySqlServer.ExecuteSelectCount(_connectionString, 1, 2, userId, usergroupId, customerId, taskId, from, to);
         }
     }
 }

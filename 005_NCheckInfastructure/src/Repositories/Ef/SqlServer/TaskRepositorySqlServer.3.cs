@@ -6,7 +6,6 @@ using System.Linq;
 using AutoMapper;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
-using NCheck.Core.Model.ForReports;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Util;
 using Task = NCheck.Core.Model.Task;
@@ -24,7 +23,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var result = new List<EventLogView>();
 
-            using (var ctx = CreateDbContext())
+            using (var ctx = CreateDBDbContext())
             {
                 ctx.Configuration.AutoDetectChangesEnabled = false;
                 
@@ -41,7 +40,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // The error query only yields the users who have error events; the events
                     // listed are then every event of those users in the range, not only the faulty
                     // ones.
-                    var checkInCheckOuts = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(I2HDDmPk9u, 1, 2, userId, userGroupId,
+                    var checkInCheckOuts = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, 1, 2, userId, userGroupId,
                         customerId, taskId, from, to, (long) dayBeginTime.TimeOfDay.TotalSeconds, 86399, -1, -1);
 
                     foreach (var checkInCheckOutHelperView in checkInCheckOuts)
@@ -92,11 +91,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                     var currentLogView = new EventLogView(eventLog);
                     // Default for events that are not an unpaired check-in or check-out.
-                    currentLogView.TaskInstanceStatus = TaskInstanceStatus.ProcessingSkipped;
+                    currentLogView.TaskInstanceStatus = TaskInstanceStatus.NotValidated;
                     // Event 2 with no previous event counts as a check-in.
                     if (currentLogView.EventId == 2 && currentLogView.PreviousEventLogId == -1)
                     {
-                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.CheckIn;
+                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.CheckedIn;
                     }
                     else if (currentLogView.EventId == 1 && currentLogView.NextEventLogId == -1)
                     {
@@ -114,23 +113,23 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                             if (checkout == null || checkout.EventLogId == currentLogView.EventLogId)
                             {
-                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.Processing;
+                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.NotValidated;
                             }
                             else
                             {
-                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.TaskIncomplete;
+                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.SequenceNotFinished;
                             }
                         }
                         else
                         {
-                            currentLogView.TaskInstanceStatus = TaskInstanceStatus.TaskIncomplete;
+                            currentLogView.TaskInstanceStatus = TaskInstanceStatus.SequenceNotFinished;
                         }
                     }
 
                     // Deletion overrides any status worked out above.
                     if (currentLogView.IsDeleted)
                     {
-                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.EventDeleted;
+                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.Deleted;
                     }
 
                     currentLogView.UserName = string.Format("{0}, {1}", entry.UserSqlServer.FirstName,

@@ -16,7 +16,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<EventLogViewWithData> GetRawEventLogViewWithDataRange(long customerId, long taskId, long userId, long userGroupId, bool loadOnlyErrors, bool showDeleted, DateTime from, DateTime to, DateTime dayBeginTime, int startIndex, int count)
         {
             List<EventLogViewWithData> EventLogViewsWithData = new List<EventLogViewWithData>();
-            using (var dbContext = trkDryRwLQ())
+            using (var dbContext = CreateDBDbContext())
             {
                 dbContext.Configuration.AutoDetectChangesEnabled = false;
                 #region "Query"
@@ -34,7 +34,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // With the errors-only filter, the page is limited to users who have error
                     // events in the period. The day window runs from dayBeginTime in seconds to
                     // 86399, the last second of a day. For example, 06:00 gives 21600 to 86399.
-                    var eventData = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(I2HDDmPk9u, 1, 2, userId, userGroupId, customerId, taskId, from, to, dayBeginTimeInSecond, 86399, -1, -1);
+                    var eventData = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, 1, 2, userId, userGroupId, customerId, taskId, from, to, dayBeginTimeInSecond, 86399, -1, -1);
                     var userIds = new List<long>();
                     foreach (var item in eventData)
                     {
@@ -77,11 +77,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var currentLogView = new EventLogViewWithData(currentLog);
                     // Default for anything not matched below, including check-outs that do have a
                     // check-in.
-                    currentLogView.TaskInstanceStatus = TaskInstanceStatus.NotCompleted;
+                    currentLogView.TaskInstanceStatus = TaskInstanceStatus.SequenceNotFinished;
                     // A check-out (event 2) with no previous log id has no matching check-in.
                     if (currentLogView.EventId == 2 && currentLogView.PreviousEventLogId == -1)
                     {
-                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.CheckOutWithoutCheckIn;
+                        currentLogView.TaskInstanceStatus = TaskInstanceStatus.DoesNotStartFromFirst;
                     }
                     else if (currentLogView.EventId == 1 && currentLogView.NextEventLogId == -1)
                     {
@@ -97,16 +97,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             var lastEventLogInSameInstance = dbContext.EventLogSqlServers.Where(x => x.UserId == currentLogView.UserId && x.TimeStamp >= currentLogView.TimeStamp && x.IsDeleted == false && x.EventId == 1).OrderByDescending(x => x.TimeStamp).ThenByDescending(x => x.EventLogId).FirstOrDefault();
                             if (lastEventLogInSameInstance == null || lastEventLogInSameInstance.EventLogId == currentLogView.EventLogId)
                             {
-                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.OnGoing;
+                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.CheckedIn;
                             }
                             else
                             {
-                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.Completed;
+                                currentLogView.TaskInstanceStatus = TaskInstanceStatus.Valid;
                             }
                         }
                         else
                         {
-                            currentLogView.TaskInstanceStatus = TaskInstanceStatus.Completed;
+                            currentLogView.TaskInstanceStatus = TaskInstanceStatus.Valid;
                         }
                     }
                     // Deleted overrides every status worked out above, so this check must stay

@@ -1,5 +1,4 @@
 using AutoMapper;
-using NCheck.Core.Exceptions;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces.Repositories;
@@ -54,8 +53,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // Passing -1 for both count and start index here asks for every error row
                     // rather than one page, because the full set of user ids is needed before
                     // counting.
-                    foreach (var checkInCheckOut in CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(I2HDDmPk9u, (int)EventLogCommand.Check,
-                        (int)EventLogType.Sys, userId, userGroupId, customerId, taskId, from, to, dayBeginTimeSec, DAY_EXTENTION_SEC, -1, (-1)))
+                    foreach (var checkInCheckOut in CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, (int)EventLogCommand.Check,
+                        (int)EventLogType.Dummy, userId, userGroupId, customerId, taskId, from, to, dayBeginTimeSec, DAY_EXTENTION_SEC, -1, (-1)))
                     {
                         // The error query can return several rows per user, so ids are
                         // deduplicated before they become a Contains filter in the SQL.
@@ -108,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             long dayBeginTimeSec = (long)dayBeginTime.TimeOfDay.TotalSeconds;
             const long DAY_EXTENTION_SEC = 24 * 60 * 60 - 1;
 
-            var checkInCheckOutQuery = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(I2HDDmPk9u, (int)EventLogCommand.Check, (int)EventLogType.Sys,
+            var checkInCheckOutQuery = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, (int)EventLogCommand.Check, (int)EventLogType.Dummy,
                                             userId, userGroupId, customerId, taskId, from, to, dayBeginTimeSec, DAY_EXTENTION_SEC, count, startIndex);
 
             // One timestamp is taken for the whole loop so every row is judged against the same
@@ -117,7 +116,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
             foreach (var checkInCheckOut in checkInCheckOutQuery)
             {
-                var taskInstaceStatus = TaskInstanceStatus.CHECKED_IN_ON_TIME;
+                var taskInstaceStatus = TaskInstanceStatus.Valid;
 
                 EventLogViewWithFirstAndMatchingLastEvents EventLogView;
 
@@ -125,7 +124,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // treated as a missed instance.
                 if ((checkInCheckOut.CheckInTS == null) || (checkInCheckOut.CheckInTS == DateTime.MinValue))
                 {
-                    taskInstaceStatus = TaskInstanceStatus.MISSED;
+                    taskInstaceStatus = TaskInstanceStatus.SequenceNotFollowed;
                     // FirstEventId and LastEventId are set to fixed markers only on these
                     // branches, so a view built from an error row can carry a placeholder event
                     // id.
@@ -143,11 +142,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         // reported as late.
                         if (TaskHelper.IsSameInstance(beginTime, span, (DateTime)(checkInCheckOut.CheckInTS), now))
                         {
-                            taskInstaceStatus = TaskInstanceStatus.CHECKED_IN_ON_TIME_PARTIAL_CHECKOUT;
+                            taskInstaceStatus = TaskInstanceStatus.SequenceNotFinished;
                         }
                         else
                         {
-                            taskInstaceStatus = TaskInstanceStatus.CHECKED_IN_LATE_PARTIAL_CHECKOUT;
+                            taskInstaceStatus = TaskInstanceStatus.SequenceNotFinished;
                         }
 
                         checkInCheckOut.LastEventId = 2;
@@ -180,7 +179,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // getOnlyErrors is passed through to the shared query, while the ByUser variant always
             // asks for all instances.
-            return GetTaskInstancesRangeForPeriodInternal((int)EventLogCommand.Check, (int)EventLogType.Sys, userId,
+            return GetTaskInstancesRangeForPeriodInternal((int)EventLogCommand.Check, (int)EventLogType.Dummy, userId,
                     userGroupId, customerId, taskId,
                     start, end, dayBeginTime, getOnlyErrors);
         }
@@ -201,7 +200,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                                         long userId, long userGroupId, DateTime start, DateTime end,
                                                         DateTime dayBeginTime)
         {
-            return GetTaskInstancesRangeForPeriodInternal((int)EventLogCommand.Check, (int)EventLogType.Sys, userId,
+            return GetTaskInstancesRangeForPeriodInternal((int)EventLogCommand.Check, (int)EventLogType.Dummy, userId,
                  userGroupId, customerId, taskId,
                  start, end, dayBeginTime, false);
         }

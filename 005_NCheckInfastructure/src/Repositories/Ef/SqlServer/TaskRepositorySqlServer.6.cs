@@ -21,7 +21,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 		{
 			IList<EventLog> ret = new List<EventLog>();
 
-			using (var ctx = NewDbContext())
+			using (var ctx = CreateDBDbContext())
 			{
 				// The run window is inclusive at both ends. It filters on TaskStart, not
 				// TimeStamp, so a log stays with the run it began in.
@@ -51,7 +51,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 		{
 			IList<EventLog> ret = new List<EventLog>();
 
-			using (var ctx = NewDbContext())
+			using (var ctx = CreateDBDbContext())
 			{
 				DateTime beginTime = TaskHelper.GetInstanceBeginTime(task.StartTimeSeconds, timeStamp);
 				DateTime endTime = TaskHelper.GetInstanceEndTime(task.StartTimeSeconds, task.SpanTimeSeconds, timeStamp);
@@ -79,7 +79,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 		{
 			int ret = 0;
 
-			using (var ctx = NewDbContext())
+			using (var ctx = CreateDBDbContext())
 			{
 				DateTime beginTime = TaskHelper.GetInstanceBeginTime(task.StartTimeSeconds, timeStamp);
 				DateTime endTime = TaskHelper.GetInstanceEndTime(task.StartTimeSeconds, task.SpanTimeSeconds, timeStamp);
@@ -102,7 +102,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public bool AttachIdPolicies(long taskId, IList<string> idPolicyNames)
 		{
-			using (var ctx = NewDbContext())
+			using (var ctx = CreateDBDbContext())
 			{
 				foreach (string name in idPolicyNames)
 				{
@@ -126,7 +126,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public bool DetachIdPolicies(long taskId, IList<string> idPolicyNames)
 		{
-			using (var ctx = NewDbContext())
+			using (var ctx = CreateDBDbContext())
 			{
 				foreach (string name in idPolicyNames)
 				{
@@ -145,7 +145,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public IList<IdPolicy> GetIdPolicies(long taskId)
 		{
-			using (var ctx = NewDbContext())
+			using (var ctx = CreateDBDbContext())
 			{
 				var idPolicies = new List<IdPolicy>();
 
@@ -186,7 +186,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public bool AttachDevices(long taskId, IList<long> deviceIds)
 		{
-			using (var ctx = NewDbContext())
+			using (var ctx = CreateDBDbContext())
 			{
 				foreach(long deviceId in deviceIds)
 				{

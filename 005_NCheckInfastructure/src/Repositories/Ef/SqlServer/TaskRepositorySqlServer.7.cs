@@ -4,8 +4,6 @@ using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
 using System.Linq;
 using AutoMapper;
-using Module.Utility.Extentions.ObjectExtentions;
-using Module.Utility.Extentions.TypeExtentions;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
 
@@ -19,7 +17,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool DetachDevices(long taskId, IList<long> deviceIds)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var deviceId in deviceIds)
                 {
@@ -34,7 +32,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public IList<Device> GetAttachedDevices(long taskId)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 IList<Device> devices = new List<Device>();
                 foreach (var relDevice in context.TaskToDeviceSqlServers.Where(f=>f.TaskId==taskId))
@@ -51,7 +49,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public IList<Device> GetModifiedDevicesAttachedToTask(long taskId, DateTime modifyStartTime)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 IList<Device> devices = new List<Device>();
                 foreach (var taskToDevice in context.TaskToDeviceSqlServers.Where(f => f.TaskId == taskId))
@@ -70,7 +68,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             IList<Task> tasks = new List<Task>();
 
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 // Lists one task per link row for this device. An empty list means the device has
                 // no tasks.
@@ -90,7 +88,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool AttachEvents(long taskId, IList<long> eventIds)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var eventId in eventIds)
                 {
@@ -105,7 +103,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool DetachEvents(long taskId, IList<long> eventIds)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var eventId in eventIds)
                 {
@@ -120,7 +118,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public IList<Event> GetAttachedEvents(long taskId)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 IList<Event> events = new List<Event>();
                 foreach (var relEvent in context.TaskToEventSqlServers.Where(f => f.TaskId == taskId))
@@ -143,7 +141,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public IList<Event> GetAttachedFirstAndLastEvents(long taskId)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 IList<Event> events = new List<Event>();
 
@@ -168,7 +166,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool AttachUserGroups(long taskId, IList<long> userGroupIds)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
               using(var tnx=context.Database.BeginTransaction())
               {
@@ -220,7 +218,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool DetachUserGroups(long taskId, IList<long> userGroupIds)
         {
-            using (var context = NewContext())
+            using (var context = CreateDBDbContext())
             {
                 using (var tnx = context.Database.BeginTransaction())
                 {

@@ -17,7 +17,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             IList<UserGroup> userGroups = new List<UserGroup>();
 
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var userGroupFromDb in context.TaskToUserGroupSqlServers.Where(x => x.TaskId == taskId))
                 {
@@ -38,7 +38,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             IList<UserGroup> userGroups = new List<UserGroup>();
 
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var customerToTask in context.CustomerToTaskSqlServers.Where(x => x.CustomerId == customerId))
                 {
@@ -71,7 +71,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool AttachAttendantGroups(long taskId, IList<long> userGroupIds)
         {
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var userGroupId in userGroupIds)
                 {
@@ -92,7 +92,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool DetachAttendantGroups(long taskId, IList<long> userGroupIds)
         {
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var userGroupId in userGroupIds)
                 {
@@ -120,7 +120,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             IList<UserGroup> userGroups = new List<UserGroup>();
 
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var taskToAttendantGroupSqlServer in context.TaskToAttendantGroupSqlServers.Where(x => x.TaskId == taskId))
                 {
@@ -142,7 +142,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
            
             var attendantIdsForTask = new List<long>();
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 foreach (var tmpGrp in context.TaskToAttendantGroupSqlServers.Where(x=>x.TaskId==taskId))
                 {
@@ -170,7 +170,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public IList<CustomerToTaskCustom> GetCustomerToTaskCustomFields(long customerId)
         {
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 // The rows are materialized with ToList before mapping, while the context is still
                 // open.
@@ -184,7 +184,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<UserOnlineStatus> GetUsersOnlineStatus(long customerId, long userId)
         {
             var userOnlineStatus = new List<UserOnlineStatus>();
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 // With no matching event, this entry keeps Online false and its other fields
                 // unset, UserId included. The list always holds exactly one entry.
@@ -227,7 +227,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public int GetTaskInstanceCountForUser(long customerId, long userId)
         {
-            using (var context = CreateContext())
+            using (var context = CreateDBDbContext())
             {
                 return
                     context.EventLogSqlServers.Where(x => x.CustomerId == customerId && x.UserId == userId)

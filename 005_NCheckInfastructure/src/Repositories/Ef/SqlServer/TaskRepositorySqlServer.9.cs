@@ -10,7 +10,6 @@ using NCheck.Core.Model.Custom;
 
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure;
-using NCheck.Core.Service.Common;
 using NCheck.Infastructure.Util;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
@@ -23,7 +22,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         #region  server
         public bool UpdateEventLogData(long eventLogId, long newEventLogId)
         {
-            using (var db = trkDryRwLQ())
+            using (var db = CreateDBDbContext())
             {
                 // Only the first matching row is re-pointed to the new id.
                 var oldItem = db.EventLogDataSqlServers.FirstOrDefault(l => l.EventLogId==eventLogId);
@@ -51,12 +50,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // Last second of the day, so the error query runs from dayBegin's time to the end
                 // of each day.
                 long endTime = 86399;                                    // 60*60*24 -1= 86399
-                tiCicols = CheckInCheckOutQrySqlServer.ExecuteGetErrorEventsForCalender(I2HDDmPk9u, employeeId, locationId, operationId, projectId, workPositionId, taskId, startDate, endDate, startTime, endTime, -1, -1);
+                tiCicols = CheckInCheckOutQrySqlServer.ExecuteGetErrorEventsForCalender(_connectionString, employeeId, locationId, operationId, projectId, workPositionId, taskId, startDate, endDate, startTime, endTime, -1, -1);
 
             }
             else
             {
-                tiCicols = CheckInCheckOutQrySqlServer.ExecuteSelectForCalender(I2HDDmPk9u, employeeId, locationId, operationId, projectId, workPositionId, taskId, startDate, endDate, -1, -1);
+                tiCicols = CheckInCheckOutQrySqlServer.ExecuteSelectForCalender(_connectionString, employeeId, locationId, operationId, projectId, workPositionId, taskId, startDate, endDate, -1, -1);
 
             }
 
@@ -97,19 +96,19 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 foreach (CheckInCheckOutHelperView tiCic in tiCicList1)
                 {
                     areAnyTaskIns = true;
-                    var currStatus = TaskInstanceStatus.NotStarted;
+                    var currStatus = TaskInstanceStatus.NotValidated;
 
 
                     // A missing check-in outranks a missing check-out. DateTime.MinValue counts
                     // the same as null, and a record with both stamps adds no status.
                     if (tiCic.CheckInTS == null || tiCic.CheckInTS == DateTime.MinValue)
-                        currStatus = TaskInstanceStatus.CheckedInNotVerified;
+                        currStatus = TaskInstanceStatus.DoesNotStartFromFirst;
                     else if (tiCic.CheckOutTS == null || tiCic.CheckOutTS == DateTime.MinValue)
-                        currStatus = TaskInstanceStatus.CheckoutNotVerified;
+                        currStatus = TaskInstanceStatus.SequenceNotFinished;
                     else
-                        currStatus = TaskInstanceStatus.NotStarted;
+                        currStatus = TaskInstanceStatus.NotValidated;
 
-                    if (currStatus != TaskInstanceStatus.NotStarted)
+                    if (currStatus != TaskInstanceStatus.NotValidated)
                     {
                         if (!mMap.ContainsKey(currStatus))
                             mMap.Add(currStatus, currStatus);
@@ -120,13 +119,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // A day with records but no problem status is marked NotStarted, and only while
                 // its status list is still empty.
                 if (mMap.Count == 0 && areAnyTaskIns && ti.StatusList.Count == 0)
-                    ti.StatusList.Add(TaskInstanceStatus.NotStarted);
+                    ti.StatusList.Add(TaskInstanceStatus.NotValidated);
 
                 foreach (var kv in mMap)
                 {
                     // A problem status replaces the NotStarted placeholder, so NotStarted never
                     // sits next to a real status.
-                    if (ti.StatusList.Contains(TaskInstanceStatus.NotStarted))
+                    if (ti.StatusList.Contains(TaskInstanceStatus.NotValidated))
                         ti.StatusList.Clear();
 
                     if (!ti.StatusList.Contains(kv.Value))
@@ -151,7 +150,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public Task GetTaskByName(string description)
         {
-            using (var db = trkDryRwLQ())
+            using (var db = CreateDBDbContext())
             {
                 // Description acts as the task name, and the first match wins if names repeat.
                 var ss = db.TaskSqlServers.Where(t => t.Description == description).FirstOrDefault();
@@ -164,7 +163,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool AttachUserGroupsByName(String taskName, string userGroup, string sheduleString)
         {
-            using (var db = trkDryRwLQ())
+            using (var db = CreateDBDbContext())
             {
                 // Nothing is written unless both the task and the group are found by name.
                 var fil = new { task = db.TaskSqlServers.Where(t => t.Description == taskName).FirstOrDefault() };
@@ -199,7 +198,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public Schedule GetSchedule(long id, DateTime dayBegin, int weekStart)
         {
-            using (var db = trkDryRwLQ())
+            using (var db = CreateDBDbContext())
             {
                 // Read-only fetch, so the mapped result is not tracked by the context.
                 var dd = db.ScheduleSqlServers.AsNoTracking().Where(f => f.ScheduleId == id).FirstOrDefault();
@@ -219,7 +218,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
 
 
-            using (var db = trkDryRwLQ())
+            using (var db = CreateDBDbContext())
             {
                 duplicateName = false;
 
@@ -250,7 +249,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public Schedule GetScheduleByName(string scheduleName,DateTime dayBegin, int weekStart)
         {
-            using (var db = trkDryRwLQ())
+            using (var db = CreateDBDbContext())
             {
                 // This lookup is not scoped by customer, and the first schedule with that name
                 // wins.
@@ -266,7 +265,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool AddSchedule(Schedule entity, out long inertedId, out bool duplicateName)
         {
 
-            using (var db = trkDryRwLQ())
+            using (var db = CreateDBDbContext())
             {
                 duplicateName = false;
                 inertedId = -1;

@@ -1,6 +1,5 @@
 using AutoMapper;
 using NCheck.Core.Model;
-using NCheck.Core.Repositories;
 
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 {

@@ -14,7 +14,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<UserGroup> GetRangeWithRoleById(long customerId, int startIndex, int count, UserGroupRole role)
         {
             List<UserGroup> ret = new List<UserGroup>();
-            using (var ctx = CreateContext())
+            using (var ctx = Context())
             {
                 // A negative startIndex is treated as the first row.
                 if (startIndex < 0) startIndex = 0;
@@ -26,7 +26,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 if (ctx.UserGroupSqlServers.Count() > startIndex)
                 {
                     var tmp = ctx.UserGroupSqlServers.Where(x => x.CustomerId == customerId);
-                    if (role != UserGroupRole.Any)
+                    if (role != UserGroupRole.NotDefined)
                     {
                         tmp = tmp.Where(x => x.UserGroupRole == (long)role);
                     }
@@ -42,7 +42,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<UserGroupWithTasks> GetRangeByCustomerId(long customerId, int startIndex, int count)
         {
             List<UserGroupWithTasks> ret = new List<UserGroupWithTasks>();
-            using (var ctx = CreateContext())
+            using (var ctx = Context())
             {
                 if (startIndex < 0) startIndex = 0;
                 if (count == -1) count = int.MaxValue;
@@ -65,7 +65,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetUserGroupCount()
         {
-            using (var ctx = CreateContext())
+            using (var ctx = Context())
             {
                 // Counts groups of every customer.
                 return ctx.UserGroupSqlServers.Count();
@@ -74,7 +74,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetUserGroupCountByCustomerId(long customerId)
         {
-            using (var ctx = CreateContext())
+            using (var ctx = Context())
             {
                 return ctx.UserGroupSqlServers.Count(x => x.CustomerId == customerId);
             }
@@ -83,7 +83,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool AttachIdPolicies(long userGroupId, IList<string> idPolicyNames)
         {
-            using (NCheckDbContextSqlServer ctx = CreateContext())
+            using (NCheckDbContextSqlServer ctx = Context())
             {
                 // All links are added to the context first and written by one SaveChanges, so they
                 // are stored together or, if saving fails, none are stored.
@@ -104,7 +104,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DetachIdPolicies(long userGroupId, IList<string> idPolicyNames)
         {
-            using (NCheckDbContextSqlServer ctx = CreateContext())
+            using (NCheckDbContextSqlServer ctx = Context())
             {
                 foreach (var name in idPolicyNames)
                 {
@@ -124,7 +124,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<IdPolicy> GetIdPolicies(long userGroupId)
         {
-            using (NCheckDbContextSqlServer ctx = CreateContext())
+            using (NCheckDbContextSqlServer ctx = Context())
             {
                 var idPolicies = new List<IdPolicy>();
                 var policyCopies = ctx.UserGroupToIdPolicySqlServers.Where(x => x.UserGroupId == userGroupId)
@@ -163,9 +163,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
             // The everyone group is looked up before this method's context and transaction are
             // opened.
-            var allUserGroup = GetUserGroupByRole(UserGroupRole.All);
+            var allUserGroup = GetUserGroupByRole(UserGroupRole.AllCommonUsers);
 
-            using (var ctx = CreateContext())
+            using (var ctx = Context())
             using (var transaction = ctx.Database.BeginTransaction())
             {
                 try

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using NCheck.Core.Model;
-using NCheck.Core.Model.Core;
-using NCheck.Core.Model.Criteria;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Interfaces.Repositories;
 
@@ -20,8 +18,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool AttachUsers(long userGroupId, IList<long> userIds, bool restrictToOne)
         {
             bool isSuccess = false;
-            var allUserGroup = this.GetUserGroupByRole(UserGroupRole.All);
-            using (var db = CreateDbContext())
+            var allUserGroup = this.GetUserGroupByRole(UserGroupRole.AllCommonUsers);
+            using (var db = Context())
             {
                 using (var dbTransaction = db.Database.BeginTransaction())
                 {
@@ -29,7 +27,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     {
                         // Resolved inside the transaction's context so the exclusion below
                         // compares against this context's copy of the All group.
-                        var allUsersGroup = db.UserGroupSqlServers.FirstOrDefault(x => x.UserGroupRole == (long)UserGroupRole.All);
+                        var allUsersGroup = db.UserGroupSqlServers.FirstOrDefault(x => x.UserGroupRole == (long)UserGroupRole.AllCommonUsers);
                         var fromUserGroup = db.UserGroupSqlServers.FirstOrDefault(x => x.UserGroupId == userGroupId);
                         if (fromUserGroup != null)
                         {
@@ -102,7 +100,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool DetachUsers(long userGroupId, IList<long> userIds)
         {
-            using (var db = CreateDbContext())
+            using (var db = Context())
             {
                 var fromUserGroup = db.UserGroupSqlServers.FirstOrDefault(x => x.UserGroupId == userGroupId);
                 if (fromUserGroup != null)
@@ -124,7 +122,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 DeleteLogSqlServer deleteLogSqlServer = new DeleteLogSqlServer();
                                 deleteLogSqlServer.CustomerId = user.CustomerId;
                                 deleteLogSqlServer.EntityId = user.UserId;
-                                deleteLogSqlServer.EntityType = (int)Roles.User;
+                                deleteLogSqlServer.EntityType = (int)EntityTypeEnum.User;
                                 deleteLogSqlServer.Description = userGroupId.ToString();
                                 deleteLogSqlServer.DeletedDate = DateTime.Now;
 
@@ -150,11 +148,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public IList<ActiveUserView> GetAttachedUsers(List<long> userGroupId, DateTime updatedAfter, int startIndex, int count, string sortPorperty, bool isDescending, bool loadImage, bool calculateStatus = false, bool loadBlockedUsers = true, bool isAutoCheckOutEnabled = false)
         {
-            var users = CheckInCheckOutQrySqlServer.ExecuteSelectUsersWithStatusForGroup(dLwDxlFW83, userGroupId, updatedAfter, sortPorperty, loadImage, loadBlockedUsers, count, startIndex, calculateStatus, isAutoCheckOutEnabled);
+            var users = CheckInCheckOutQrySqlServer.ExecuteSelectUsersWithStatusForGroup(ConnectionString, userGroupId, updatedAfter, sortPorperty, loadImage, loadBlockedUsers, count, startIndex, calculateStatus, isAutoCheckOutEnabled);
 
             if (users != null && users.Count > 0)
             {
-                var shifts = CheckInCheckOutQrySqlServer.LoadShifts(dLwDxlFW83);
+                var shifts = CheckInCheckOutQrySqlServer.LoadShifts(ConnectionString);
 
                 if (shifts != null)
                 {
@@ -171,7 +169,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                 }
 
-                var userGroupNameAndIds = CheckInCheckOutQrySqlServer.LoadUserGroupIdsAndName(dLwDxlFW83);
+                var userGroupNameAndIds = CheckInCheckOutQrySqlServer.LoadUserGroupIdsAndName(ConnectionString);
 
                 if (userGroupNameAndIds != null)
                 {
@@ -210,14 +208,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public IList<ActiveUserView> GetAttachedUsersByEventLogUpdates(List<long> userGroupIds, DateTime updatedAfter, int startIndex, int count, string sortPorperty, bool isDescending, bool loadImage, bool calculateStatus, bool isAutoCheckOutEnabled)
         {
-            var users = CheckInCheckOutQrySqlServer.ExecuteSelectUsersWithUpdatedEventLogForGroup(dLwDxlFW83, userGroupIds, updatedAfter, sortPorperty, loadImage, count, startIndex, calculateStatus, isAutoCheckOutEnabled, isDescending);
+            var users = CheckInCheckOutQrySqlServer.ExecuteSelectUsersWithUpdatedEventLogForGroup(ConnectionString, userGroupIds, updatedAfter, sortPorperty, loadImage, count, startIndex, calculateStatus, isAutoCheckOutEnabled, isDescending);
 
             if (users != null && users.Count > 0)
             {
                 // Taken once so every user in the page is compared against the same moment.
                 var current = DateTime.Now;
 
-                using (var db = CreateDbContext())
+                using (var db = Context())
                 {
                     foreach (var activeUserView in users)
                     {
@@ -233,7 +231,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                             if (eventLog != null)
                             {
-                                if (eventLog.EventId == (long)Events.CheckIn)
+                                if (eventLog.EventId == (long)SQLite.NCheckDefaultEvents.CheckIn)
                                 {
                                     activeUserView.IsOnline = true;
                                 }

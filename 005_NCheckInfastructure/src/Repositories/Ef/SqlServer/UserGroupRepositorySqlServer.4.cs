@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using Module.Utility.Caching;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System.Runtime.CompilerServices;

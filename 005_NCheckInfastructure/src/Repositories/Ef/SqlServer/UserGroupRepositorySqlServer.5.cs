@@ -21,7 +21,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var mappingedGroups = new List<TaskToUserGroupShedule>();
             
-            using (var ctx = DbContextSingletonSqlServer())
+            using (var ctx = Context())
             {
 
                 // Only the task id filters the rows; the id parameter is not used, so every group
@@ -52,7 +52,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool SetUserGroupToTaskShedule(IList<TaskToUserGroupShedule> shedule)
         {
             var success = true;
-            using (var ctx = DbContextSingletonSqlServer())
+            using (var ctx = Context())
             {
                 using (var transaction = ctx.Database.BeginTransaction())
                 {
@@ -128,7 +128,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             
             var devices = new List<Device>();
                 
-            using (var ctx = DbContextSingletonSqlServer())
+            using (var ctx = Context())
             {
                 var attachedDevices = ctx.DeviceToUserGroupSqlServers.Include(d => d.DeviceSqlServer).Where(x => x.UserGroupId == userGroupId).ToList();
                 foreach (var device in attachedDevices)
@@ -145,7 +145,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool AttachDevicesToUserGroup(long userGroupId, IList<long> deviceGroupIds)
         {
-            using (var ctx = DbContextSingletonSqlServer())
+            using (var ctx = Context())
             {
                 using (var transaction = ctx.Database.BeginTransaction())
                 {
@@ -182,7 +182,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool DettachDevicesFromUserGroup(long userGroupId, IList<long> deviceGroupIds)
         {
-            using (var ctx = DbContextSingletonSqlServer())
+            using (var ctx = Context())
             {
                 using (var transaction = ctx.Database.BeginTransaction())
                 {

@@ -13,7 +13,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public User GetUser(long id, bool loadImage)
         {
-            using (var context = CreateContext())
+            using (var context = NewContext())
             {
                 if (loadImage)
                 {
@@ -37,7 +37,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             CreatedDate = u.CreatedDate,
                             CustomerId = u.CustomerId,
                             ModifiedDate = u.ModifiedDate ?? DateTime.MinValue,
-                            Status = u.Status == null ? UserStatus.UnConfigured : (UserStatus)u.Status,
+                            Status = u.Status == null ? UserStatus.NotDefined : (UserStatus)u.Status,
                             SystemId = u.SystemId,
                             StringField1 = u.StringField1,
                             StringField2 = u.StringField2,
@@ -93,7 +93,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<User> GetRangeById(int startIndex, int count)
         {
             List<User> list = new List<User>();
-            using (var context = CreateContext())
+            using (var context = NewContext())
             {
 
                 // A negative startIndex is treated as 0 so Skip never gets a negative offset.
@@ -121,7 +121,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<User> GetRangeByCustomerId(long customerId, int startIndex, int count)
         {
             List<User> list = new List<User>();
-            using (var context = CreateContext())
+            using (var context = NewContext())
             {
                 if (startIndex < 0)
                 {

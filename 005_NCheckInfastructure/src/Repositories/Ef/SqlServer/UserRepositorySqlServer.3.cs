@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using AutoMapper;
 using NCheck.Core;
-using NCheck.Core.Exceptions;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
 using System.Runtime.CompilerServices;
 using Module.Utility;
-using NCheck.Core.Helpers;
 using System.Data.Entity;
 using NCheck.Infastructure.Repositories.Ef.SqlServer;
 
@@ -21,7 +19,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             IList<User> listUsers = new List<User>();
 
-            using (var ctx = CreateDbContext())
+            using (var ctx = NewContext())
             {
                 ctx.Configuration.AutoDetectChangesEnabled = false;
 

@@ -77,8 +77,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 // added. Other types are added alongside existing records.
                                 if (identificationRecord.IdType == IdentificationType.Face ||
                                     identificationRecord.IdType == IdentificationType.Iris ||
-                                    identificationRecord.IdType == IdentificationType.Voice ||
-                                    identificationRecord.IdType == IdentificationType.Finger)
+                                    identificationRecord.IdType == IdentificationType.Sound ||
+                                    identificationRecord.IdType == IdentificationType.Fp)
                                 {
                                     foreach (
                                         var recordDb in ctx.IdentificationRecordSqlServers.Where(
@@ -118,8 +118,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                     catch (Exception ex)
                     {
-                        NLogger.GetLogger(ModuleName.NCheckInfrastructure).LogInfoMessage(String.Format("Error occured on {0}", DateTime.Now));
-                        NLogger.GetLogger(ModuleName.NCheckInfrastructure).LogException(ex);
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage(String.Format("Error occured on {0}", DateTime.Now));
+                        NLogger.GetLogger(ModuleName.Service).LogException(ex);
                         ok = false;
                     }
                     finally
@@ -151,7 +151,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                 var list = ctx.IdentificationRecordSqlServers.Where(x => x.UserId == userId);
                 // None acts as "all types"; no type filter is applied.
-                if (type != IdentificationType.None)
+                if (type != IdentificationType.NotDefined)
                 {
                     list = list.Where(x => x.IdentificationType == (long)type);
                 }

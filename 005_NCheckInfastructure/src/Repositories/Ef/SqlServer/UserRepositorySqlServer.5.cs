@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using AutoMapper;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Interfaces.Repositories;
-using NCheck.Infastructure.Mappings.SqlServer;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -20,7 +20,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IdentificationRecord GetIdentificationRecord(long identificationRecordId)
         {
             IdentificationRecord result = new IdentificationRecord();
-            using (var cx = GetContext())
+            using (var cx = NewContext())
             {
                 cx.Configuration.AutoDetectChangesEnabled = false;
 
@@ -41,12 +41,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool SetStatus(long id, long status)
         {
-            using (var cx = GetContext())
+            using (var cx = NewContext())
             {
                 UserSqlServer user = cx.UserSqlServers.Find(id);
                 if (user != null)
                 {
-                    user.Status = status == 1 ? (long) UserStatus.Active : (long) UserStatus.Inactive;
+                    user.Status = status == 1 ? (long) UserStatus.Active : (long) UserStatus.Blocked;
                     user.ModifiedDate = DateTime.Now;
                     cx.Entry(user).State = System.Data.Entity.EntityState.Modified;
                     cx.SaveChanges();
@@ -63,7 +63,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             int skipped = 0;
             try
             {
-                var group = GetAdminGroup(UserGroupRole.Administrator);
+                var group = GetAdminGroup(UserGroupRole.ClientAdmin);
                 var task = GetTask(customerId);
                 using (var sr = new StreamReader(input))
                 {
@@ -77,7 +77,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         User user = new User()
                         {
                             CustomerId = customerId,
-                            Status = UserStatus.Inactive,
+                            Status = UserStatus.Blocked,
                             ModifiedDate = DateTime.Now,
                             CreatedDate = DateTime.Now,
                             FirstName = splittedLine[(int)UserImportColumns.FirstName],
@@ -128,7 +128,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
             result.AddedUsers = addedUsers;
             result.SkippedUsers = skipped;
@@ -151,7 +151,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.NCheck).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 return false;
             }
         }
@@ -168,9 +168,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public UserGroupSqlServer GetFirstNonAdminUserGroup(long customerId, long taskId)
         {
-            using (var cx = GetContext())
+            using (var cx = NewContext())
             {
-                var itm = cx.TaskToUserGroupSqlServers.Include(x => x.UserGroupSqlServer).FirstOrDefault(x => x.TaskId == taskId && x.UserGroupSqlServer.UserGroupRole == (long)UserGroupRole.User);
+                var itm = cx.TaskToUserGroupSqlServers.Include(x => x.UserGroupSqlServer).FirstOrDefault(x => x.TaskId == taskId && x.UserGroupSqlServer.UserGroupRole == (long)UserGroupRole.Common);
                 if (itm != null)
                     return itm.UserGroupSqlServer;
             }
@@ -180,7 +180,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         private TaskSqlServer GetTask(long customerId)
         {
-            using (var cx = GetContext())
+            using (var cx = NewContext())
             {
                 var customerTask = cx.CustomerToTaskSqlServers.Include(x => x.TaskSqlServer).AsNoTracking()
                     .Where(x => x.CustomerId == customerId).OrderBy(x=>x.TaskId).FirstOrDefault();
@@ -193,7 +193,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         private UserGroupSqlServer GetAdminGroup(UserGroupRole role)
         {
-            using (var cx = GetContext())
+            using (var cx = NewContext())
             {
                 return cx.UserGroupSqlServers.Include(x => x.UserRoleSqlServer)
                     .FirstOrDefault(x => x.UserGroupRole == (long)role);
@@ -204,7 +204,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         private bool SetUserToUserGroup(long userGroupId, IList<long> userIds)
         {
             bool result = false;
-            using (var cx = GetContext())
+            using (var cx = NewContext())
             {
                 if (cx.UserGroupSqlServers.FirstOrDefault(x => x.UserGroupId == userGroupId) != null)
                 {
@@ -234,9 +234,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool HasWebUiPasswrodForAdmin(long custId)
         {
-            using (var cx = GetContext())
+            using (var cx = NewContext())
             {
-                if (cx.IdentificationRecordSqlServers.FirstOrDefault(x => x.IdentificationType == (long)IdentificationType.WebUi) != null)
+                if (cx.IdentificationRecordSqlServers.FirstOrDefault(x => x.IdentificationType == (long)IdentificationType.WebUiAdminPassword) != null)
                     return true;
             }
             return false;
@@ -244,7 +244,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<IdentificationRecord> GetAdminIdentificationRecords()
         {
-            using (var cx = GetContext())
+            using (var cx = NewContext())
             {
                 bool UseSeperatePasswordForEnroll = false;
                 var s = cx.SettingsSqlServers.Where(x => x.CustomerId == 1 && x.SettingsKey == "UseSeperatePasswordForEnroll")
@@ -255,7 +255,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 if (UseSeperatePasswordForEnroll == true)
                 {
                     var webUiAdminIdRecords = (from x in cx.IdentificationRecordSqlServers
-                        where x.UserId == 1 && x.IdentificationType == (long)IdentificationType.WebUi
+                        where x.UserId == 1 && x.IdentificationType == (long)IdentificationType.WebUiAdminPassword
                         select x).ToList();
                     return Mapper.Map<List<IdentificationRecordSqlServer>, List<IdentificationRecord>>(webUiAdminIdRecords);
                 }

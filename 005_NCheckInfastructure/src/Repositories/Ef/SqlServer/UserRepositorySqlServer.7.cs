@@ -16,7 +16,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public bool RemoveAll()
         {
 
-            using (var db = DBContext())
+            using (var db = NewContext())
             {
                 // Link tables are emptied before UserSqlServers because SQL Server refuses
                 // TRUNCATE on a table referenced by a foreign key; moving the users line first
@@ -31,7 +31,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool RemoveAllIdentificationRecords()
         {
-            using (var db = DBContext())
+            using (var db = NewContext())
             {
                 db.Database.ExecuteSqlCommand(@"TRUNCATE TABLE IdentificationRecordSqlServers");
             }
@@ -46,7 +46,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var result = new List<GeoLocation>();
 
 
-            using (var db = DBContext())
+            using (var db = NewContext())
             {
                 // Read-only query, so change tracking is switched off to skip detection work on
                 // the loaded entities.
@@ -86,7 +86,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public User GetUserByDeviceId(long userId, long deviceId)
         {
-            using (var db = DBContext())
+            using (var db = NewContext())
             {
 
 
@@ -107,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public User GetUserByDeviceId(string userName, long deviceId)
         {
-            using (var db = DBContext())
+            using (var db = NewContext())
             {
 
 

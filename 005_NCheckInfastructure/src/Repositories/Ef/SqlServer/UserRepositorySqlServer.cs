@@ -313,8 +313,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     catch (System.Exception e)
                     {
                         // The exception is logged and swallowed, and callers only see false.
-                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckInfra).LogInfoMessage("Log Section: UserRepositorySqlServer.cs - RemoveUser(long id)");
-                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.NCheckInfra).LogException(e);
+                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage("Log Section: UserRepositorySqlServer.cs - RemoveUser(long id)");
+                        Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
                         saveSts = false;
                     }
                     finally
@@ -332,5 +332,37 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             return saveSts;
         }
         #endregion //RemoveUser
+
+        // a method returns the user owning the identification record (template) with the given id, null if none
+        public NCheck.Core.Model.User GetUserBytemplateId(int userId)
+        {
+            using (var context = NewContext())
+            {
+                var record = context.IdentificationRecordSqlServers.AsNoTracking().FirstOrDefault(r => r.IdentificationRecordId == userId);
+                if (record == null)
+                    return null;
+                var user = context.UserSqlServers.AsNoTracking().FirstOrDefault(u => u.UserId == record.UserId);
+                return user == null ? null : Mapper.Map<NCheck.Core.Model.User>(user);
+            }
+        }
+
+        // a method returns the ids of the users whose password is disabled
+        public System.Collections.Generic.List<long> GetUserswithPassword()
+        {
+            using (var context = NewContext())
+            {
+                return context.UserSqlServers.Where(u => u.DisablePassword == true).Select(u => u.UserId).ToList();
+            }
+        }
+
+        // a method returns the ids of the identification records (templates) of the user
+        public int[] GetTemplateIds(long knownUserId)
+        {
+            using (var context = NewContext())
+            {
+                return context.IdentificationRecordSqlServers.Where(r => r.UserId == knownUserId)
+                    .Select(r => r.IdentificationRecordId).ToList().Select(id => (int)id).ToArray();
+            }
+        }
     }
 }

@@ -3,31 +3,29 @@ using System.Collections.Generic;
 using System.Data.Entity.Spatial;
 using System.Linq;
 using System.Threading.Tasks;
-using TalreRel.Core.BM;
-using TalreRel.Core.Model;
-using TalreRel.Core.Services;
-using TalreRel.Infastructure.Interfaces.BM;
-using TalreRel.Infastructure.Interfaces.Repositories;
+using NCheck.Core.Model;
+using NCheck.Core.Services;
+using NCheck.Infastructure.Interfaces.Repositories;
 using Neurotec.Biometrics;
 using Neurotec.Images;
 using Module.Utility.Resources;
 using Module.Utility.Util;
 
-namespace TalreRel.Infastructure.Service
+namespace NCheck.Infastructure.Service
 {
     public partial class LocalAdministratorService : IAdministratorService
     {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public TalreRelServiceReturnValue<TaskEnrollEventData> VerifyUser(string customerId, string deviceId, string deviceCode, string userId, DateTime timeStamp, User knownUserData, IList<IdentificationTypeValuePair> idData, string locLat, string locLon, string address, string locAlt = "-1")
+        public NCheckServiceReturnValue<TaskEnrollEventData> VerifyUser(string customerId, string deviceId, string deviceCode, string userId, DateTime timeStamp, User knownUserData, IList<IdentificationTypeValuePair> idData, string locLat, string locLon, string address, string locAlt = "-1")
         {
             // The caller's timeStamp is replaced with server time here, so the returned data, the
             // event record and the time-difference check below all use the moment this call
             // started.
             timeStamp = DateTime.Now;
             DateTime timeStampNow = DateTime.Now;
-            var result = new TalreRelServiceReturnValue<TaskEnrollEventData>
+            var result = new NCheckServiceReturnValue<TaskEnrollEventData>
             {
-                Code = ReturnCode.Success,
+                Code = ReturnCode.Ok,
                 ReturnValue = new TaskEnrollEventData {TimeStamp = timeStamp}
             };
             bool flag_distance_limit = false;
@@ -45,17 +43,17 @@ namespace TalreRel.Infastructure.Service
                     if (device == null)
                     {
                         // device does not exists...
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.IllegalDevice;
-                        result.Code = ReturnCode.WrongData;
-                        NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogInfoMessage(string.Format(Resources.Service_VerifyUser_IDNotFound, id));
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceNotFound;
+                        result.Code = ReturnCode.DeviceNotFound;
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format(Resources.Service_VerifyUser_IDNotFound, id));
                         return result;
                     }
-                    if (device.Status == DeviceStatus.Disabled)
+                    if (device.Status == DeviceStatus.Blocked)
                     {
                         // device is disabled...
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.UnknownOrDisabled;
-                        result.Code = ReturnCode.DisabledID;
-                        NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogInfoMessage(string.Format(Resources.Service_VerifyUser_DisabledID, id));
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceNotActivated;
+                        result.Code = ReturnCode.DeviceNotActivated;
+                        NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format(Resources.Service_VerifyUser_DisabledID, id));
                         return result;
                     }
                 }
@@ -71,17 +69,17 @@ namespace TalreRel.Infastructure.Service
                         if (devFromCode == null)
                         {
                             // device does not exists...
-                            result.ReturnValue.Status = TaskEnrollmentStatusCode.IllegalDevice;
-                            result.Code = ReturnCode.WrongData;
-                            NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogInfoMessage(string.Format(Resources.Service_VerifyUser_DeviceCodeNotFound, deviceCode));
+                            result.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceNotFound;
+                            result.Code = ReturnCode.DeviceNotFound;
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format(Resources.Service_VerifyUser_DeviceCodeNotFound, deviceCode));
                             return result;
                         }
-                        if (devFromCode.Status == DeviceStatus.Disabled)
+                        if (devFromCode.Status == DeviceStatus.Blocked)
                         {
                             // device is disabled...
-                            result.ReturnValue.Status = TaskEnrollmentStatusCode.UnknownOrDisabled;
-                            result.Code = ReturnCode.DisabledID;
-                            NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogInfoMessage(string.Format(Resources.Service_VerifyUser_DeviceCodeDisabled, deviceCode));
+                            result.ReturnValue.Status = TaskEnrollmentStatusCode.DeviceNotActivated;
+                            result.Code = ReturnCode.DeviceNotActivated;
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format(Resources.Service_VerifyUser_DeviceCodeDisabled, deviceCode));
                             return result;
                         }
                         device = devFromCode;
@@ -96,25 +94,25 @@ namespace TalreRel.Infastructure.Service
                 switch (idData.First().IdType)
                 {
                     case IdentificationType.Face:
-                        VerifyFace(idData.First().IdentificationValue, ref sample);
+                        CopyFaceRecord(idData.First().IdentificationValue, ref sample);
                         break;
 
-                    case IdentificationType.Photo:
-                        VerifyPhoto(idData.First().IdentificationValue, ref sample);
+                    case IdentificationType.FaceFromImage:
+                        addFaceToTemplate(idData.First().IdentificationValue, ref sample);
                         break;
 
-                    case IdentificationType.Finger:
-                        VerifyFinger(idData.First().IdentificationValue, ref sample);
+                    case IdentificationType.Fp:
+                        CopyFingerRecord(idData.First().IdentificationValue, ref sample);
                         break;
 
                     case IdentificationType.Iris:
-                        VerifyIris(idData.First().IdentificationValue, ref sample);
+                        CopyIrisRecord(idData.First().IdentificationValue, ref sample);
                         break;
 
                     case IdentificationType.UserName:
                         // Only this branch sets success. When it comes back true for a matched
                         // user, the result is LowConfidence and no event is recorded.
-                        foundMatchingUsers = VerifyLoginName(knownUserData.LoginName, idData.First().IdentificationValue, IdentificationType.UserName, ref matchingUsers, out success);
+                        foundMatchingUsers = MatchPassword(knownUserData.LoginName, idData.First().IdentificationValue, IdentificationType.UserName, ref matchingUsers, out success);
                         break;
 
                     default:
@@ -127,13 +125,13 @@ namespace TalreRel.Infastructure.Service
                 {
                     var isSpoofModuleSuccess = false;
                     var isSpoofExpectedUser = false;
-                    foundMatchingUsers = VerifyBiometric(sample, Convert.ToInt64(customerId),deviceCode, ref matchingUsers, false, -1, out isSpoofModuleSuccess, out isSpoofExpectedUser);
+                    foundMatchingUsers = IdentifyUser(sample, Convert.ToInt64(customerId),deviceCode, ref matchingUsers, false, -1, out isSpoofModuleSuccess, out isSpoofExpectedUser);
 
                     // A spoof hit on the expected user returns at once. No image is saved and no
                     // event is recorded.
                     if (isSpoofExpectedUser)
                     {
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.ExpectedSpoofedUser;
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.VerificationFailed;
                         return result;
                     }
                 }
@@ -146,14 +144,14 @@ namespace TalreRel.Infastructure.Service
                     // No candidates gives NotRegnized. Several candidates, or one that is not the
                     // known user, gives AmbiguousMatching.
                     if (matchingUsers == null || matchingUsers.Count == 0)
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.NotRegnized;
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.UserNotFound;
                     else
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.AmbiguousMatching;
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.MultipleUsersFound;
 
                     // A failed-match image is kept only for biometric modalities and only when the
                     // customer setting allows it. Failures here are logged and do not change the
                     // result.
-                    if (sample != null && (idData.First().IdType == IdentificationType.Photo || idData.First().IdType == IdentificationType.Face || idData.First().IdType == IdentificationType.Iris || idData.First().IdType == IdentificationType.Finger))
+                    if (sample != null && (idData.First().IdType == IdentificationType.FaceFromImage || idData.First().IdType == IdentificationType.Face || idData.First().IdType == IdentificationType.Iris || idData.First().IdType == IdentificationType.Fp))
                     {
                         try
                         {
@@ -168,7 +166,7 @@ namespace TalreRel.Infastructure.Service
                                     ImageData = idData.First().ImageValue,
                                     TimeStamp = DateTime.Now,
                                     Type =
-                                        idData.First().IdType == IdentificationType.Photo
+                                        idData.First().IdType == IdentificationType.FaceFromImage
                                             ? IdentificationType.Face
                                             : idData.First().IdType,
                                     ErrorModalityId = -1,
@@ -177,11 +175,11 @@ namespace TalreRel.Infastructure.Service
                                 switch (saveImage.Type)
                                 {
                                     case IdentificationType.Face:
-                                    case IdentificationType.Photo:
+                                    case IdentificationType.FaceFromImage:
                                         if (sample.Faces.Records.Count > 0)
                                             saveImage.Data = sample.Faces.Records[0].Save().ToArray();
                                         break;
-                                    case IdentificationType.Finger:
+                                    case IdentificationType.Fp:
                                         if (sample.Fingers.Records.Count > 0)
                                         {
                                             saveImage.Data = sample.Fingers.Records[0].Save().ToArray();
@@ -199,14 +197,14 @@ namespace TalreRel.Infastructure.Service
                                 if (saveImage.Data != null)
                                 {
                                     long err;
-                                    TryAddErrorModality(saveImage, out err);
+                                    _eventLoggingRepository.AddErrorModalitiesLog(saveImage, out err);
                                 }
                             }
                         }
                         catch (Exception e)
                         {
-                            NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogInfoMessage(Resources.Service_VerifyUser_ImageSaveError);
-                            NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogException(e);
+                            NLogger.GetLogger(ModuleName.Service).LogInfoMessage(Resources.Service_VerifyUser_ImageSaveError);
+                            NLogger.GetLogger(ModuleName.Service).LogException(e);
 
                         }
                     }
@@ -215,13 +213,13 @@ namespace TalreRel.Infastructure.Service
                 {
                     if (success)
                     {
-                        result.ReturnValue.Status = TaskEnrollmentStatusCode.LowConfidence;
+                        result.ReturnValue.Status = TaskEnrollmentStatusCode.LowQualityScan;
                     }
                     else
                     {
-                        if (matchingUsers.First().Key.Status == UserStatus.Disabled)
+                        if (matchingUsers.First().Key.Status == UserStatus.Blocked)
                         {
-                            result.ReturnValue.Status = TaskEnrollmentStatusCode.UserDisabled;
+                            result.ReturnValue.Status = TaskEnrollmentStatusCode.UserBlocked;
                         }
                         else
                         {
@@ -230,9 +228,9 @@ namespace TalreRel.Infastructure.Service
                             {
                                 // The group check runs only when a device was resolved. Code-less
                                 // calls with deviceId -1 skip it.
-                                if (!RestrictToAttendanceGroups(user, device))
+                                if (!IsDeviceAllowedForUser(user, device))
                                 {
-                                    result.ReturnValue.Status = TaskEnrollmentStatusCode.UserNotPermittedOnDevice;
+                                    result.ReturnValue.Status = TaskEnrollmentStatusCode.UserBlockedFromDevice;
                                     return result;
                                 }
                             }
@@ -240,7 +238,7 @@ namespace TalreRel.Infastructure.Service
                             //LOCATION RESTRICTION CHECK
                             if (IsLocationRestricted(user, locLat, locLon, out flag_distance_limit, out flag_distance_limit_distance))
                             {
-                                result.ReturnValue.Status = TaskEnrollmentStatusCode.UserNotInRectrictedLocationRadius;
+                                result.ReturnValue.Status = TaskEnrollmentStatusCode.LocationRestricted;
                                 return result;
                             }
 
@@ -259,11 +257,11 @@ namespace TalreRel.Infastructure.Service
                                     var secondsLastMeasurment = (DateTime.Now - lastMeasurment).TotalSeconds;
                                     if (secondsLastMeasurment < _settingsRepository.GetPermittedMinTimeDistanceForInOut(Convert.ToInt64(customerId)))
                                     {
-                                        var online = _tasksRepository.GetUsersOnlineStatus(Convert.ToInt64(customerId), user.UserId);
+                                        var online = _taskRepository.GetUsersOnlineStatus(Convert.ToInt64(customerId), user.UserId);
 
                                         if (online != null && online.Count > 0 && online[0].Online)
-                                            result.ReturnValue.Status = TaskEnrollmentStatusCode.GoToSign;
-                                        else result.ReturnValue.Status = TaskEnrollmentStatusCode.GoFromSign;
+                                            result.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
+                                        else result.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
                                         return result;
                                     }
                                 }
@@ -329,8 +327,8 @@ namespace TalreRel.Infastructure.Service
                             // been resolved.
                             var userEventData = new UserEventData
                             {
-                                DeviceEvents = _eventRepository.GetAttachedEventsForDevices(device.DeviceId),
-                                AllEvents = _eventRepository.GetAllEvents(),
+                                DeviceEvents = _eventsRepository.GetAttachedEventsForDevices(device.DeviceId),
+                                AllEvents = _eventsRepository.GetAllEvents(),
                                 CustomerId = Convert.ToInt64(customerId),
                                 DbGuid = null,
                                 EventDevice = device,
@@ -358,7 +356,7 @@ namespace TalreRel.Infastructure.Service
                                 description += string.Format(Resources.ServerTimeDiff, timeDif.TotalMinutes);
                             }
                             if (!string.IsNullOrEmpty(description)) userEventData.Description = description;
-                            _eventLogRepository.TryAddUserEvent(userEventData, ref result);
+                            _eventLoggingRepository.TryAddUserEvent(userEventData, ref result, false);
                         }
                     }
                 }
@@ -383,7 +381,7 @@ namespace TalreRel.Infastructure.Service
                     };
                     // This runs on the thread pool without waiting. Its failures are logged inside
                     // AddGeoLocationHistory and never reach the caller.
-                    Task.Factory.StartNew(() => AddGeoLocationHistory(loc));
+                    System.Threading.Tasks.Task.Factory.StartNew(() => AddGeoLocationHistory(loc));
                 }
                 
 
@@ -394,7 +392,7 @@ namespace TalreRel.Infastructure.Service
                     // payload, is swallowed so it cannot change the result.
                     if (_saveDbg)
                     {
-                        if (idData.First().IdType == IdentificationType.Photo)
+                        if (idData.First().IdType == IdentificationType.FaceFromImage)
                         {
                             string prefx = "UNKNOWN";
 
@@ -406,7 +404,7 @@ namespace TalreRel.Infastructure.Service
                             }
                             using (NImage image = NImage.FromMemory((byte[])idData.First().IdentificationValue))
                             {
-                                SaveIdiDmageForDebug(image, prefx);
+                                Dump(image, prefx);
                             }
                                 
                         }
@@ -421,9 +419,9 @@ namespace TalreRel.Infastructure.Service
             {
                 // Any unhandled failure still returns the partially filled result, with Code set
                 // to ServiceError.
-                NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogError(Resources.Service_VerifyUser_AuthError);
-                NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogException(e);
-                result.Code = ReturnCode.ServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Resources.Service_VerifyUser_AuthError);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
@@ -436,11 +434,11 @@ namespace TalreRel.Infastructure.Service
         {
             try
             {
-                _eventLogRepository.AddLocationInToHistory(loc);
+                _eventLoggingRepository.AddLocationInToHistory(loc);
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
 
@@ -513,7 +511,7 @@ namespace TalreRel.Infastructure.Service
             }
             catch (Exception ex)
             {
-                NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogException(ex);
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 // The exception is rethrown, so VerifyUser's outer catch turns a bad coordinate
                 // into ServiceError.
                 throw;
@@ -534,13 +532,13 @@ namespace TalreRel.Infastructure.Service
                 switch (idRecord.IdType)
                 {
                     case IdentificationType.Face:
-                        VerifyFace(idRecord.IdentificationValue, ref buffer);
+                        CopyFaceRecord(idRecord.IdentificationValue, ref buffer);
                         break;
-                    case IdentificationType.Finger:
-                        VerifyFinger(idRecord.IdentificationValue, ref buffer);
+                    case IdentificationType.Fp:
+                        CopyFingerRecord(idRecord.IdentificationValue, ref buffer);
                         break;
                     case IdentificationType.Iris:
-                        VerifyIris(idRecord.IdentificationValue, ref buffer);
+                        CopyIrisRecord(idRecord.IdentificationValue, ref buffer);
                         break;
                     // The default case is listed before UserName, but UserName still matches its
                     // own case and is skipped. Only unknown types throw.
@@ -565,13 +563,13 @@ namespace TalreRel.Infastructure.Service
                 switch (idRecord.IdType)
                 {
                     case IdentificationType.Face:
-                        VerifyFace(idRecord.IdentificationValue, ref buffer);
+                        CopyFaceRecord(idRecord.IdentificationValue, ref buffer);
                         break;
-                    case IdentificationType.Finger:
-                        VerifyFinger(idRecord.IdentificationValue, ref buffer);
+                    case IdentificationType.Fp:
+                        CopyFingerRecord(idRecord.IdentificationValue, ref buffer);
                         break;
                     case IdentificationType.Iris:
-                        VerifyIris(idRecord.IdentificationValue, ref buffer);
+                        CopyIrisRecord(idRecord.IdentificationValue, ref buffer);
                         break;
                     default:
                         throw new NotImplementedException(String.Format(Resources.Service_VerifyUser_NotImplementedBiometricDataType_f, idRecord.IdType));
@@ -588,11 +586,11 @@ namespace TalreRel.Infastructure.Service
         /// Success with the stored role on exactly one match, and MultipleMatching on several.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public TalreRelServiceReturnValue<UserGroupRoleBasedLoginEventData> UserGroupRoleBasedLogin(
+        public NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData> UserGroupRoleBasedLogin(
             string customerId, string deviceCode, UserGroupRole role, DateTime timeStamp, User knownUserData,
             IList<IdentificationTypeValuePair> idData)
         {
-            var result = new TalreRelServiceReturnValue<UserGroupRoleBasedLoginEventData>();
+            var result = new NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData>();
             try
             {
                 result.ReturnValue = new UserGroupRoleBasedLoginEventData();
@@ -601,20 +599,20 @@ namespace TalreRel.Infastructure.Service
 
                 UserGroupRole storedUserRole;
                 // A null or empty idData passes null to FindMatch.
-                var matchingUsers = FindMatch(Convert.ToInt64(customerId),deviceCode, knownUserData,
+                var matchingUsers = SinglePersonVarificationEnteriesOut(Convert.ToInt64(customerId),deviceCode, knownUserData,
                     idData.FirstOrDefault(), out isSpoofExpectedUser, out storedUserRole);
 
                 if (matchingUsers == null || isSpoofExpectedUser)
                 {
-                    result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.Failed;
+                    result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.UserNotFound;
                     return result;
                 }
                 // With an empty, non-null match list neither branch runs, and the result is
                 // returned with the status left at its default.
                 if (matchingUsers.Count == 1)
                 {
-                    result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.Success;
-                    result.Code = ReturnCode.Success;
+                    result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess;
+                    result.Code = ReturnCode.Ok;
                     var user = matchingUsers[0];
                     result.ReturnValue.UserData = user;
                     result.ReturnValue.Role = storedUserRole;
@@ -622,7 +620,7 @@ namespace TalreRel.Infastructure.Service
                 }
                 else if (matchingUsers.Count > 1)
                 {
-                    result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.MultipleMatching;
+                    result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.MultipleUsersFound;
                     return result;
                 }
             }
@@ -630,11 +628,26 @@ namespace TalreRel.Infastructure.Service
             {
                 // Failures are logged and reported as ServiceError, and the ReturnValue created
                 // above is kept.
-                NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogError(Resources.Service_VerifyUser_AuthError);
-                NLogger.GetLogger(ModuleName.TalreRelCoreConfigurationService).LogException(e);
-                result.Code = ReturnCode.ServiceError;
+                NLogger.GetLogger(ModuleName.Service).LogError(Resources.Service_VerifyUser_AuthError);
+                NLogger.GetLogger(ModuleName.Service).LogException(e);
+                result.Code = ReturnCode.Error;
             }
             return result;
         }
+    }
+    // The resource texts VerifyUser reads that no resource file of NCheck holds; file-local, so the other
+    // service files keep reading Module.Utility.Resources.Resources.
+    file static class Resources
+    {
+        public const string Service_VerifyUser_IDNotFound = "VerifyUser: device id {0} not found";
+        public const string Service_VerifyUser_DisabledID = "VerifyUser: device id {0} is disabled";
+        public const string Service_VerifyUser_DeviceCodeNotFound = "VerifyUser: device code {0} not found";
+        public const string Service_VerifyUser_DeviceCodeDisabled = "VerifyUser: device code {0} is disabled";
+        public const string Service_VerifyUser_NotImplementedBiometricDataType_f = "VerifyUser: identification type {0} is not implemented";
+        public const string Service_VerifyUser_ImageSaveError = "VerifyUser: the unidentified image could not be saved";
+        public const string Service_VerifyUser_AuthError = "VerifyUser: error while identifying the user";
+        public const string AllowedDistanceFromReference_f = "Distance from the reference location: {0:0} m. ";
+        public const string N_A = NCheck.Infastructure.Shared.Constants.None;
+        public static string ServerTimeDiff { get { return Module.Utility.Resources.Resources.ServerTimeDiff; } }
     }
 }

@@ -13,11 +13,11 @@ using Neurotec.Images;
 using Module.Utility.Shared;
 using Module.Utility.Util;
 
-using TalreRel.Core.Model;
-using TalreRel.Core.Model.Custom;
-using TalreRel.Core.Services;
-using TalreRel.Core.Util;
-using TalreRel.Infastructure.Proxies;
+using NCheck.Core.Model;
+using NCheck.Core.Model.Custom;
+using NCheck.Core.Services;
+using NCheck.Core.Util;
+using NCheck.Infastructure.Proxies;
 
 
 namespace TalreRel.Infastructure.Service
@@ -46,7 +46,7 @@ namespace TalreRel.Infastructure.Service
 
         private bool GetBindingConfiguration(out ExecutionMode exec, out string host, out int port, out string conn)
         {
-            exec = ExecutionMode.Library;
+            exec = ExecutionMode.Standalone;
             host = string.Empty;
             port = int.MinValue;
             conn = string.Empty;
@@ -58,7 +58,7 @@ namespace TalreRel.Infastructure.Service
                 host = null;
 
                 exec = (ExecutionMode)Enum.Parse(typeof(ExecutionMode), ConfigurationManager.AppSettings["ExecutionMode"]);
-                if (exec == ExecutionMode.Service)
+                if (exec == ExecutionMode.Networked)
                 {
                     ServicesSection servicesSection =
                         ConfigurationManager.GetSection("system.serviceModel/services") as ServicesSection;
@@ -96,7 +96,7 @@ namespace TalreRel.Infastructure.Service
             }
         }
 
-        public ManageUserResult PutUser(string code, string refField, TalreRelUser entity)
+        public ManageUserResult PutUser(string code, string refField, NCheckUser entity)
         {
             administratorHostProxy.ResetCredentials("service", "service");
 
@@ -105,23 +105,23 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             if (!convertionSuccessful)
             {
-                result.Status = ManageUserStatus.InvalidReferenceField;
+                result.Status = ManageUserStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageUserStatus.InvalidInput;
+                result.Status = ManageUserStatus.InvalidCode;
                 return result;
             }
 
 
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageUserStatus.ServiceError;
+                result.Status = ManageUserStatus.SystemError;
                 return result;
             }
 
@@ -137,27 +137,27 @@ namespace TalreRel.Infastructure.Service
 
             if (string.IsNullOrEmpty(entity.EmployeeCode))
             {
-                result.Status = ManageUserStatus.MissingRequiredField;
+                result.Status = ManageUserStatus.InvalidData;
                 return result;
             }
             if (string.IsNullOrEmpty(entity.LoginName))
             {
-                result.Status = ManageUserStatus.MissingRequiredField;
+                result.Status = ManageUserStatus.InvalidData;
                 return result;
             }
             if (string.IsNullOrEmpty(entity.FirstName))
             {
-                result.Status = ManageUserStatus.MissingRequiredField;
+                result.Status = ManageUserStatus.InvalidData;
                 return result;
             }
             if (string.IsNullOrEmpty(entity.LastName))
             {
-                result.Status = ManageUserStatus.MissingRequiredField;
+                result.Status = ManageUserStatus.InvalidData;
                 return result;
             }
-            if (entity.Status == UserStatus.TempPending || entity.Status == UserStatus.PermPending)
+            if (entity.Status == UserStatus.NotDefined || entity.Status == UserStatus.NotDefined)
             {
-                result.Status = ManageUserStatus.MissingRequiredField;
+                result.Status = ManageUserStatus.InvalidData;
                 return result;
             }
 
@@ -171,25 +171,25 @@ namespace TalreRel.Infastructure.Service
 
             ConvertEntityToModel(entity, user);
 
-            TalreRelServiceReturnValueLong putResult = administratorHostProxy.PutUser(user.UserId.ToString(), user);
+            NCheckServiceReturnValueLong putResult = administratorHostProxy.PutUser(user.UserId.ToString(), user);
             if (putResult == null)
             {
-                result.Status = ManageUserStatus.ServiceError;
+                result.Status = ManageUserStatus.SystemError;
             }
-            else if(putResult.Code != ReturnCode.Success)
+            else if(putResult.Code != ReturnCode.Ok)
             {
                 if (putResult.Code == ReturnCode.DuplicateLoginName)
                 {
                     result.Status = ManageUserStatus.DuplicateLoginName;
                 }
-                else if (putResult.Code == ReturnCode.DuplicateEmployeeCode)
+                else if (putResult.Code == ReturnCode.DuplicateEmployeCode)
                 {
-                    result.Status = ManageUserStatus.DuplicateEmployeeId;
+                    result.Status = ManageUserStatus.DuplicateEmployeeCode;
                 }
                 else
                 {
                     NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Service replied an error code " + putResult.Code + " when putting user");
-                    result.Status = ManageUserStatus.ServiceError;
+                    result.Status = ManageUserStatus.SystemError;
                 }
             }
             else
@@ -199,7 +199,7 @@ namespace TalreRel.Infastructure.Service
             return result;
         }
 
-        private static void ConvertEntityToModel(TalreRelUser entity, User user)
+        private static void ConvertEntityToModel(NCheckUser entity, User user)
         {
             user.FirstName = entity.FirstName;
             user.LastName = entity.LastName;
@@ -219,38 +219,38 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             if (!convertionSuccessful)
             {
-                result.Status = ManageUserStatus.InvalidReferenceField;
+                result.Status = ManageUserStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageUserStatus.InvalidInput;
+                result.Status = ManageUserStatus.InvalidCode;
                 return result;
             }
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageUserStatus.ServiceError;
+                result.Status = ManageUserStatus.SystemError;
                 return result;
             }
 
             if (userResult.ReturnValue == null)
             {
-                result.Status = ManageUserStatus.InvalidUser;
+                result.Status = ManageUserStatus.UserNotFound;
                 return result;
             }
 
-            TalreRelServiceReturnValue deleteResult = administratorHostProxy.DeleteUser(userResult.ReturnValue.UserId.ToString());
-            if (deleteResult != null && deleteResult.Code == ReturnCode.Success)
+            NCheckServiceReturnValue deleteResult = administratorHostProxy.DeleteUser(userResult.ReturnValue.UserId.ToString());
+            if (deleteResult != null && deleteResult.Code == ReturnCode.Ok)
             {
                 result.Status = ManageUserStatus.Success;
                 return result;
             }
 
-            result.Status = ManageUserStatus.ServiceError;
+            result.Status = ManageUserStatus.SystemError;
             return result;
         }
 
@@ -263,31 +263,31 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             if (!convertionSuccessful)
             {
-                result.Status = ManageUserStatus.InvalidReferenceField;
+                result.Status = ManageUserStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageUserStatus.InvalidInput;
+                result.Status = ManageUserStatus.InvalidCode;
                 return result;
             }
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageUserStatus.ServiceError;
+                result.Status = ManageUserStatus.SystemError;
                 return result;
             }
 
             if(userResult.ReturnValue == null)
             {
-                result.Status = ManageUserStatus.InvalidUser;
+                result.Status = ManageUserStatus.UserNotFound;
                 return result;
             }
 
-            TalreRelUser user = new TalreRelUser();
+            NCheckUser user = new NCheckUser();
             user.FirstName = userResult.ReturnValue.FirstName;
             user.LastName = userResult.ReturnValue.LastName;
             user.Email = userResult.ReturnValue.EmailAddress;
@@ -302,7 +302,7 @@ namespace TalreRel.Infastructure.Service
             return result;
         }
 
-        public ManageEventResult PutEvent(string code, string refField, string timestamp, TalreRelEvent entity)
+        public ManageEventResult PutEvent(string code, string refField, string timestamp, NCheckEvent entity)
         {
             administratorHostProxy.ResetCredentials("service", "service");
 
@@ -311,49 +311,49 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             if (!convertionSuccessful)
             {
-                result.Status = ManageEventStatus.InvalidReferenceField;
+                result.Status = ManageEventStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageEventStatus.InvalidInput;
+                result.Status = ManageEventStatus.InvalidCode;
                 return result;
             }
 
 
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageEventStatus.ServiceError;
+                result.Status = ManageEventStatus.SystemError;
                 return result;
             }
 
             if(userResult.ReturnValue == null)
             {
-                result.Status = ManageEventStatus.InvalidUser;
+                result.Status = ManageEventStatus.UserNotFound;
                 return result;
             }
 
 
             if (entity == null)
             {
-                result.Status = ManageEventStatus.InvalidEvent;
+                result.Status = ManageEventStatus.InvalidEventType;
                 return result;
             }
 
             if (timestamp == null)
             {
-                result.Status = ManageEventStatus.InvalidTimestamp;
+                result.Status = ManageEventStatus.InvalidTimeStamp;
                 return result;
             }
 
             DateTime eventTime = DateTime.Now;
             if (!DateTime.TryParse(timestamp, out eventTime))
             {
-                result.Status = ManageEventStatus.InvalidTimestamp;
+                result.Status = ManageEventStatus.InvalidTimeStamp;
                 return result;
             }
 
@@ -375,11 +375,11 @@ namespace TalreRel.Infastructure.Service
                 offlineEvent.TimeStamp = eventTime;
                 offlineEvent.Address = entity.Address;   
 
-                TalreRelServiceReturnValue<SyncEventData> offlneEventResult = administratorHostProxy.SyncAPIEventLogs(offlineEvent);
+                NCheckServiceReturnValue<SyncEventData> offlneEventResult = administratorHostProxy.SyncAPIEventLogs(offlineEvent);
 
-                if(offlneEventResult == null || offlneEventResult.Code != ReturnCode.Success)
+                if(offlneEventResult == null || offlneEventResult.Code != ReturnCode.Ok)
                 {
-                    result.Status = ManageEventStatus.ServiceError;
+                    result.Status = ManageEventStatus.SystemError;
                     return result;
                 }
 
@@ -390,19 +390,19 @@ namespace TalreRel.Infastructure.Service
 
                 if (String.IsNullOrEmpty(entity.Shift))
                 {
-                    result.Status = ManageEventStatus.InvalidTask;
+                    result.Status = ManageEventStatus.ShiftNotFound;
                     return result;
                 }
-                TalreRelServiceReturnValue<Task> taskResult = administratorHostProxy.GetTaskByName(entity.Shift);
-                if (taskResult == null || taskResult.Code != ReturnCode.Success)
+                NCheckServiceReturnValue<Task> taskResult = administratorHostProxy.GetTaskByName(entity.Shift);
+                if (taskResult == null || taskResult.Code != ReturnCode.Ok)
                 {
-                    result.Status = ManageEventStatus.ServiceError;
+                    result.Status = ManageEventStatus.SystemError;
                     return result;
                 }
 
                 if (taskResult.ReturnValue == null)
                 {
-                    result.Status = ManageEventStatus.InvalidTask;
+                    result.Status = ManageEventStatus.ShiftNotFound;
                     return result;
                 }
 
@@ -418,10 +418,10 @@ namespace TalreRel.Infastructure.Service
                 eventLog.ModifiedDate = DateTime.Now;
                 eventLog.Address = entity.Address;
 
-                TalreRelServiceReturnValue<TaskEnrollEventData> taskEventResult = administratorHostProxy.UpdateEventLog(eventLog, false, true);
-                if (taskEventResult == null || taskEventResult.Code != ReturnCode.Success)
+                NCheckServiceReturnValue<TaskEnrollEventData> taskEventResult = administratorHostProxy.UpdateEventLog(eventLog, false, true);
+                if (taskEventResult == null || taskEventResult.Code != ReturnCode.Ok)
                 {
-                    result.Status = ManageEventStatus.ServiceError;
+                    result.Status = ManageEventStatus.SystemError;
                     return result;
                 }
 
@@ -433,44 +433,44 @@ namespace TalreRel.Infastructure.Service
 
         private ManageEventStatus ConvertEventStatus(TaskEnrollmentStatusCode status)
         {
-            ManageEventStatus result = ManageEventStatus.ServiceError;
+            ManageEventStatus result = ManageEventStatus.SystemError;
             switch (status)
             {
-                case TaskEnrollmentStatusCode.NewOK:
+                case TaskEnrollmentStatusCode.Success:
                     result = ManageEventStatus.Success;
                     break;
-                case TaskEnrollmentStatusCode.AlreadyClosed:
-                    result = ManageEventStatus.AlreadyClosed;
+                case TaskEnrollmentStatusCode.UserAlreadyCheckedOut:
+                    result = ManageEventStatus.CheckOutRestricted;
                     break;
-                case TaskEnrollmentStatusCode.ErrorInvalidTask:
-                    result = ManageEventStatus.InvalidTask;
+                case TaskEnrollmentStatusCode.TasksNotFound:
+                    result = ManageEventStatus.ShiftNotFound;
                     break;
-                case TaskEnrollmentStatusCode.AlreadyOpen:
-                    result = ManageEventStatus.AlreadyOpen;
+                case TaskEnrollmentStatusCode.UserAlreadyCheckedIn:
+                    result = ManageEventStatus.CheckInRestricted;
                     break;
-                case TaskEnrollmentStatusCode.WarnedAfterDue:
-                    result = ManageEventStatus.WarnedAfterDue;
+                case TaskEnrollmentStatusCode.RestrictedTimestamp:
+                    result = ManageEventStatus.RestrictedTimestamp;
                     break;
-                case TaskEnrollmentStatusCode.ErrorServiceFailure:
-                    result = ManageEventStatus.ServiceError;
+                case TaskEnrollmentStatusCode.Error:
+                    result = ManageEventStatus.SystemError;
                     break;
-                case TaskEnrollmentStatusCode.WarnedNotInLocation:
-                    result = ManageEventStatus.WarnedNotInLocation;
+                case TaskEnrollmentStatusCode.LocationRestricted:
+                    result = ManageEventStatus.CheckInCheckOutRestricted;
                     break;
-                case TaskEnrollmentStatusCode.ErrorNoOpenLog:
-                    result = ManageEventStatus.NoOpenLog;
+                case TaskEnrollmentStatusCode.EventNotFound:
+                    result = ManageEventStatus.RecordNotFound;
                     break;
                 default:
-                    result = ManageEventStatus.ServiceError;
+                    result = ManageEventStatus.SystemError;
                     break;
             }
 
             return result;
         }
 
-        private TalreRelServiceReturnValue<User> GetUserByUserFilter(string filterData, string refField, out bool validateSuccessull , out bool convertionSuccessful)
+        private NCheckServiceReturnValue<User> GetUserByUserFilter(string filterData, string refField, out bool validateSuccessull , out bool convertionSuccessful)
         {
-            TalreRelServiceReturnValue<User> userResult = null;
+            NCheckServiceReturnValue<User> userResult = null;
             convertionSuccessful = true;
             validateSuccessull = true;
 
@@ -510,60 +510,60 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             if (!convertionSuccessful)
             {
-                result.Status = ManageEventStatus.InvalidReferenceField;
+                result.Status = ManageEventStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageEventStatus.InvalidInput;
+                result.Status = ManageEventStatus.InvalidCode;
                 return result;
             }
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageEventStatus.ServiceError;
+                result.Status = ManageEventStatus.SystemError;
                 return result;
             }
 
             if (userResult.ReturnValue == null)
             {
-                result.Status = ManageEventStatus.InvalidUser;
+                result.Status = ManageEventStatus.UserNotFound;
                 return result;
             }
 
             DateTime fromTime = DateTime.Now;
             if (!DateTime.TryParse(from, out fromTime))
             {
-                result.Status = ManageEventStatus.InvalidTimestamp;
+                result.Status = ManageEventStatus.InvalidTimeStamp;
                 return result;
             }
 
             DateTime toTime = DateTime.Now;
             if (!DateTime.TryParse(to, out toTime))
             {
-                result.Status = ManageEventStatus.InvalidTimestamp;
+                result.Status = ManageEventStatus.InvalidTimeStamp;
                 return result;
             }
 
-            TalreRelServiceReturnValue<IList<EventLogView>> eventResult = administratorHostProxy.GetRawEventLogViewRange(1, -1, userResult.ReturnValue.UserId, -1, false, false, fromTime, toTime, -1, -1);
-            if (eventResult == null || eventResult.Code != ReturnCode.Success)
+            NCheckServiceReturnValue<IList<EventLogView>> eventResult = administratorHostProxy.GetRawEventLogViewRange(1, -1, userResult.ReturnValue.UserId, -1, false, false, fromTime, toTime, -1, -1);
+            if (eventResult == null || eventResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageEventStatus.ServiceError;
+                result.Status = ManageEventStatus.SystemError;
                 return result;
             }
 
             if (eventResult.ReturnValue != null)
             {
                 // Getting shift names
-                TalreRelServiceReturnValue<IList<Task>> taskResult = administratorHostProxy.GetTaskRange(-1, -1);
+                NCheckServiceReturnValue<IList<Task>> taskResult = administratorHostProxy.GetTaskRange(-1, -1);
                 foreach (var evt in eventResult.ReturnValue)
                 {
-                    TalreRelEvent e = new TalreRelEvent();
+                    NCheckEvent e = new NCheckEvent();
                     e.TimeStamp = evt.TimeStamp.ToString("o", System.Globalization.CultureInfo.CurrentCulture);
-                    if (taskResult!= null && taskResult.Code == ReturnCode.Success && taskResult.ReturnValue != null)
+                    if (taskResult!= null && taskResult.Code == ReturnCode.Ok && taskResult.ReturnValue != null)
                     {
                         Task task = taskResult.ReturnValue.Where(x => x.TaskId == evt.TaskId).FirstOrDefault();
                         if (task != null)
@@ -592,47 +592,47 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             if (!convertionSuccessful)
             {
-                result.Status = ManageEventStatus.InvalidReferenceField;
+                result.Status = ManageEventStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageEventStatus.InvalidInput;
+                result.Status = ManageEventStatus.InvalidCode;
                 return result;
             }
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageEventStatus.ServiceError;
+                result.Status = ManageEventStatus.SystemError;
                 return result;
             }
 
             if (userResult.ReturnValue == null)
             {
-                result.Status = ManageEventStatus.InvalidUser;
+                result.Status = ManageEventStatus.UserNotFound;
                 return result;
             }
 
             DateTime eventTime = DateTime.Now;
             if (!DateTime.TryParse(timestamp, out eventTime))
             {
-                result.Status = ManageEventStatus.InvalidTimestamp;
+                result.Status = ManageEventStatus.InvalidTimeStamp;
                 return result;
             }
 
-            TalreRelServiceReturnValueBool eventResult = administratorHostProxy.DeleteEventLogByTime(userResult.ReturnValue.UserId.ToString(), eventTime.ToString("o", System.Globalization.CultureInfo.CurrentCulture));
-            if (eventResult == null || eventResult.Code != ReturnCode.Success)
+            NCheckServiceReturnValueBool eventResult = administratorHostProxy.DeleteEventLogByTime(userResult.ReturnValue.UserId.ToString(), eventTime.ToString("o", System.Globalization.CultureInfo.CurrentCulture));
+            if (eventResult == null || eventResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageEventStatus.ServiceError;
+                result.Status = ManageEventStatus.SystemError;
                 return result;
             }
 
             if (eventResult.ReturnValue == false)
             {
-                result.Status = ManageEventStatus.EventNotFound;
+                result.Status = ManageEventStatus.RecordNotFound;
                 return result;
             }
 
@@ -649,34 +649,34 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             if (!convertionSuccessful)
             {
-                result.Status = ManageBiometricStatus.InvalidReferenceField;
+                result.Status = ManageBiometricStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageBiometricStatus.InvalidInput;
+                result.Status = ManageBiometricStatus.InvalidCode;
                 return result;
             }
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageBiometricStatus.ServiceError;
+                result.Status = ManageBiometricStatus.SystemError;
                 return result;
             }
 
             if (userResult.ReturnValue == null)
             {
-                result.Status = ManageBiometricStatus.InvalidUser;
+                result.Status = ManageBiometricStatus.UserNotFound;
                 return result;
             }
 
-            TalreRelServiceReturnValue<IList<IdentificationRecord>> recordsResult = administratorHostProxy.GetAttachedIdentificationRecordsToUser(userResult.ReturnValue.UserId.ToString(), false);
-            if (recordsResult == null || recordsResult.Code != ReturnCode.Success)
+            NCheckServiceReturnValue<IList<IdentificationRecord>> recordsResult = administratorHostProxy.GetAttachedIdentificationRecordsToUser(userResult.ReturnValue.UserId.ToString(), false);
+            if (recordsResult == null || recordsResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageBiometricStatus.ServiceError;
+                result.Status = ManageBiometricStatus.SystemError;
                 return result;
             }           
 
@@ -700,38 +700,38 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             // Validation
             if (!convertionSuccessful)
             {
-                result.Status = ManageBiometricStatus.InvalidReferenceField;
+                result.Status = ManageBiometricStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageBiometricStatus.InvalidInput;
+                result.Status = ManageBiometricStatus.InvalidCode;
                 return result;
             }
 
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageBiometricStatus.ServiceError;
+                result.Status = ManageBiometricStatus.SystemError;
                 return result;
             }
 
             if (userResult.ReturnValue == null)
             {
-                result.Status = ManageBiometricStatus.InvalidUser;
+                result.Status = ManageBiometricStatus.UserNotFound;
                 return result;
             }
 
             // At the moment we only detach the face identities.
             administratorHostProxy.DetachIdentificationTypeFromUser(userResult.ReturnValue.UserId.ToString(), (int)IdentificationType.Face);
 
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageBiometricStatus.ServiceError;
+                result.Status = ManageBiometricStatus.SystemError;
                 return result;
             }
 
@@ -748,28 +748,28 @@ namespace TalreRel.Infastructure.Service
             bool convertionSuccessful = true;
             bool validateSuccessull = true;
 
-            TalreRelServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
+            NCheckServiceReturnValue<User> userResult = GetUserByUserFilter(code, refField, out validateSuccessull, out convertionSuccessful);
             // Validation
             if (!convertionSuccessful)
             {
-                result.Status = ManageBiometricStatus.InvalidReferenceField;
+                result.Status = ManageBiometricStatus.InvalidRefrenceField;
                 return result;
             }
 
             if (!validateSuccessull)
             {
-                result.Status = ManageBiometricStatus.InvalidInput;
+                result.Status = ManageBiometricStatus.InvalidCode;
                 return result;
             }
-            if (userResult == null || userResult.Code != ReturnCode.Success)
+            if (userResult == null || userResult.Code != ReturnCode.Ok)
             {
-                result.Status = ManageBiometricStatus.ServiceError;
+                result.Status = ManageBiometricStatus.SystemError;
                 return result;
             }
 
             if (userResult.ReturnValue == null)
             {
-                result.Status = ManageBiometricStatus.InvalidUser;
+                result.Status = ManageBiometricStatus.UserNotFound;
                 return result;
             }
 
@@ -783,14 +783,14 @@ namespace TalreRel.Infastructure.Service
                 {
                     if (record.IdType != IdentificationType.Face)
                     {
-                        result.RecordResults.Add(new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.InvalidIdType });
+                        result.RecordResults.Add(new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.TypeNotSupported });
                         continue;
                     }
 
                     if (String.IsNullOrEmpty(record.Template) &&
                         String.IsNullOrEmpty(record.Image))
                     {
-                        result.RecordResults.Add(new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.MissingInput });
+                        result.RecordResults.Add(new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.NullImageAndTemplate });
                         continue;
                     }
 
@@ -840,7 +840,7 @@ namespace TalreRel.Infastructure.Service
                                         {
                                             using (var face1 = template.Records[0].Save())
                                             {
-                                                using (NImage resized = TalreRel.Core.Util.CoreHelper.ResizeImage(face.Image, ImageSize.Thumbnail, true))
+                                                using (NImage resized = NCheck.Core.Util.CoreHelper.ResizeImage(face.Image, ImageSize.Small, true))
                                                 {
                                                     var templateBuffer = face1.ToArray();
                                                     faceImageData = Module.Utility.Shared.Helper.GetImgBytes(resized);
@@ -852,7 +852,7 @@ namespace TalreRel.Infastructure.Service
                                     }
                                     else
                                     {
-                                        result.RecordResults.Add(new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.ExtractTempError });
+                                        result.RecordResults.Add(new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.ExtractionFailed });
                                     }
                                 }
                             }
@@ -863,7 +863,7 @@ namespace TalreRel.Infastructure.Service
                 }
                 catch (Exception)
                 {
-                    result.RecordResults.Add(new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.ServiceError });
+                    result.RecordResults.Add(new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.OperationFailed });
                 }
 
                 i++;
@@ -891,32 +891,32 @@ namespace TalreRel.Infastructure.Service
                 ImageValue = image
             };
 
-            TalreRelServiceReturnValueBool dupResult = administratorHostProxy.IsDuplicateModality(Common.CURRENT_APP_SETTINGS,
+            NCheckServiceReturnValueBool dupResult = administratorHostProxy.IsDuplicateModality(Common.CURRENT_APP_SETTINGS,
                                                                                                 Common.DUMMY_LOC,
                                                                                                 userResult.UserId.ToString(),
                                                                                                 new List<IdentificationTypeValuePair>() { idp }, false);
 
             if (dupResult == null)
             {
-                resultVal = new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.ServiceError };
+                resultVal = new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.OperationFailed };
             }
             else if (dupResult.ReturnValue == true)
             {
-                resultVal = new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.DuplicateFace };
+                resultVal = new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.DuplicatesFound };
             }
             else
             {
-                TalreRelServiceReturnValue attachResult = administratorHostProxy.AttachIdentificationRecordsToUser(
+                NCheckServiceReturnValue attachResult = administratorHostProxy.AttachIdentificationRecordsToUser(
                                                                                     userResult.UserId.ToString(),
                                                                                     new List<IdentificationRecord>() { r }
                                                                                 );
                 if (attachResult == null)
                 {
-                    resultVal = new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.ServiceError };
+                    resultVal = new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.OperationFailed };
                 }
-                else if (attachResult.Code != ReturnCode.Success)
+                else if (attachResult.Code != ReturnCode.Ok)
                 {
-                    resultVal = new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.ServiceError };
+                    resultVal = new UserIdentificationRecordResult() { Status = UserIdentificationRecordStatus.OperationFailed };
                 }
                 else
                 {
@@ -933,5 +933,15 @@ namespace TalreRel.Infastructure.Service
             client.FacesMinimalInterOcularDistance = 70;
             client.BiometricTypes = NBiometricType.Face;
         }
+    }
+    // The placeholders this API fills in for values a request leaves out; file-local, as a namespace named
+    // Common is in scope here.
+    file static class Common
+    {
+        public const string EMPTY_STRING = "";
+        // "No location" (latitude, longitude, altitude, device code), as the admin service writes it.
+        public const string DUMMY_LOC = "-1";
+        // The customer of this installation.
+        public const string CURRENT_APP_SETTINGS = "1";
     }
 }

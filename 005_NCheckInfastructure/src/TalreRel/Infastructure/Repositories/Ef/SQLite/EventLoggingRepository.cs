@@ -231,7 +231,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                                 // Each conversion is saved at once, inside the caller's
                                 // transaction, so it is still undone on rollback.
                                 dbContext.SaveChanges();
-                                NLogger.GetLogger(ModuleName.Core)
+                                NLogger.GetLogger(ModuleName.Service)
                                     .LogInfoMessage($"Event Id {evt.EventLogId} is converted to Start shift");
                             }
                             pre = evt;
@@ -245,7 +245,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                                 evt.previousIndex = pre.EventLogId;
                                 evt.nextIndex = -1;
                                 dbContext.SaveChanges();
-                                NLogger.GetLogger(ModuleName.Core)
+                                NLogger.GetLogger(ModuleName.Service)
                                     .LogInfoMessage($"Event Id {evt.EventLogId} is converted to End shift");
                             }
                             // The end at an odd position is linked to the start just before it,

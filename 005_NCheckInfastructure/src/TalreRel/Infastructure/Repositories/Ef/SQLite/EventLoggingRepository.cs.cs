@@ -63,7 +63,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
             // second apart is not filtered here.
             if (filterDuplicates && DoTimespanExists(eventData.EventUser.UserId, eventData.TimeStamp))
             {
-                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.AlreadyRegisterdInTimeSpan;
+                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.DuplicateRecord;
                 return;
             }
 
@@ -73,8 +73,8 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
 
             if (task == null)
             {
-                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.NoEventsRegisterd;
-                NLogger.GetLogger(ModuleName.Supervisor).LogInfoMessage("No task found for owner");
+                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.EventNotFound;
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("No task found for owner");
                 return;
             }
 
@@ -82,8 +82,8 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
             // nothing is stored.
             if (nextEvent == null)
             {
-                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.EventRegistered;
-                NLogger.GetLogger(ModuleName.Supervisor).LogInfoMessage("No next event found");
+                retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("No next event found");
                 return; 
             }
 
@@ -96,7 +96,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                     eventData.TimeStamp > tstampvalue.Date.AddSeconds((long) task.RestrictedInStartSeconds)
                         .AddSeconds((long) task.RestrictedInEndSeconds))
                 {
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.OutOfTimeSpan;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.RestrictedTimestamp;
                     return;
                 }
             }
@@ -111,7 +111,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                         .AddSeconds((long) task.RestrictedOutStartSeconds)
                         .AddSeconds((long) task.RestrictedOutEndSeconds))
                 {
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.OutOfTimeSpan;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.RestrictedTimestamp;
                     return;
                 }
             }
@@ -132,9 +132,9 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                 if (!string.IsNullOrEmpty(eventData.DbGuid))
                 {
                     if (AddEvent(eventLog, eventData.IdData, eventData.DbGuid, out eventid, lastEventLog, isFake, eventData.OfflineId))
-                        retVal.ReturnValue.Status = TaskEnrollmentStatusCode.EventRegisterd;
+                        retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
                     else
-                        retVal.ReturnValue.Status = TaskEnrollmentStatusCode.ErrorRegisterd;
+                        retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Error;
                 }
                 else
                 {
@@ -154,9 +154,9 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                                         foreach (var idData in eventData.IdData)
                                         {
                                             if (idData.IdType == IdentificationType.Face ||
-                                                idData.IdType == IdentificationType.Finger ||
+                                                idData.IdType == IdentificationType.Fp ||
                                                 idData.IdType == IdentificationType.Iris ||
-                                                idData.IdType == IdentificationType.Palmprint)
+                                                idData.IdType == IdentificationType.Palm)
                                             {
                                                 // Only biometric identification images are queued,
                                                 // keyed by the new event log id. They are queued
@@ -209,13 +209,13 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                                     if (newGroups != null && newGroups.Count > 0)
                                         retVal.ReturnValue.ShiftGrops = newGroups;
 
-                                    retVal.Code = ReturnCode.OK;
-                                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.EventRegisterd;
+                                    retVal.Code = ReturnCode.Ok;
+                                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
                                 }
                                 else
                                 {
                                     transaction.Rollback();
-                                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.ErrorRegisterd;
+                                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Error;
                                 }
 
                                 // This runs after both commit and rollback.
@@ -233,9 +233,9 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                 // A rejected event reports the direction that was already taken. If the EventId is
                 // neither 1 nor 2, the status is left unchanged.
                 if(nextEvent.EventId == 1)
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.EventRegisteredAllreadyIn;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.UserAlreadyCheckedIn;
                 if (nextEvent.EventId == 2)
-                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.EventRegisteredAllreadyOut;
+                    retVal.ReturnValue.Status = TaskEnrollmentStatusCode.UserAlreadyCheckedOut;
             }
         }
 
@@ -274,9 +274,9 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
             {
                 // The fallback setting is always read for customer id 1, whatever
                 // eventData.CustomerId is.
-                string settingAction = GetSettingsValue(1, SettingsEnum.Way2CheckInMethode.ToString());
+                string settingAction = GetSettingsValue(1, SettingsEnum.CHECKINONLYACTION.ToString());
                 
-                if (settingAction.Equals(InOutActionEnum.NeverIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (settingAction.Equals(InOutActionEnum.AllowfirstIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     return false;
 
                 // This changes the EventId of the nextEvent passed in. CreateDbEventLog runs after
@@ -284,10 +284,10 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
                 // one FindTaskAndNextEvent chose.
                 nextEvent.EventId = 1; 
 
-                if (settingAction.Equals(InOutActionEnum.Always.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (settingAction.Equals(InOutActionEnum.AllowMultiple.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     return true;
 
-                if (settingAction.Equals(InOutActionEnum.SamplingIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (settingAction.Equals(InOutActionEnum.AllowLastIn.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     isFake = true;
                     return true;
@@ -295,16 +295,16 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
             }
             else if (eventdata.DeviceEvents.First().EventId == 2)
             {
-                string settingAction = GetSettingsValue(1, SettingsEnum.Way2CheckOutMethode.ToString());
-                if (settingAction.Equals(InOutActionEnum.NeverOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                string settingAction = GetSettingsValue(1, SettingsEnum.CHECKOUTONLYACTION.ToString());
+                if (settingAction.Equals(InOutActionEnum.AllowfirstOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     return false;
 
                 nextEvent.EventId = 2;
 
-                if (settingAction.Equals(InOutActionEnum.Always.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (settingAction.Equals(InOutActionEnum.AllowMultiple.ToString(), StringComparison.InvariantCultureIgnoreCase))
                     return true;
 
-                if (settingAction.Equals(InOutActionEnum.SamplingOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
+                if (settingAction.Equals(InOutActionEnum.AllowLastOut.ToString(), StringComparison.InvariantCultureIgnoreCase))
                 {
                     isFake = true;
                     return true;
@@ -320,7 +320,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SQLite
             using (var context = CreateContext())
             {
                 // A missing setting counts as Always, so the fallback then accepts the event.
-                string returnstring = InOutActionEnum.Always.ToString();
+                string returnstring = InOutActionEnum.AllowMultiple.ToString();
                 var setting =
                     context.Settings.FirstOrDefault(x => x.CustomerId == id && x.SettingsKey == action);
                 if (setting != null)

@@ -294,8 +294,8 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
             int totalPinCount = 0;
             this.cacheDeviceQueryCache.TryGetValue(-1, out totalPinCount);
 
-            retVal.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.USER_STATUS_USER, Count = totalUserCount });
-            retVal.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.USER_STATUS_PIN, Count = totalPinCount });
+            retVal.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.Enabled, Count = totalUserCount });
+            retVal.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.EnabledAndCheckedIn, Count = totalPinCount });
             return retVal;
         }
 
@@ -308,8 +308,8 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
         {
             var retVal = new StatusReply();
             retVal.DeviceStats = new List<ConnectionTypeCountpair>();
-            retVal.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_CONNECTED_DEVICE, Count = this.cacheAnyDeviceCount });
-            retVal.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_CONNECTED_DEVICE, Count = this.cacheAcceptDeviceCount });
+            retVal.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Enabled, Count = this.cacheAnyDeviceCount });
+            retVal.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAndConnected, Count = this.cacheAcceptDeviceCount });
             return retVal;
         }
 
@@ -322,16 +322,16 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
         {
             var retVal = new StatusReply();
             retVal.PeripheralStats = new List<ConnectionTypeCountpair>();
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_CONNECTED_DEVICE, Count = this.cacheAnyPeripheralCount });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_CONNECTED_DEVICE, Count = this.cacheAcceptedPeripheralCount });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_MSR100, Count = this.cacheAnyMSR100DeviceCount });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_MSR100, Count = this.cacheAcceptedMSR100Count });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_MSR205, Count = this.cacheAnyMSR205DeviceCount });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_MSR205, Count = this.cacheAcceptedMSR205Count });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_FP, Count = this.cacheAnyFingerCount });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_FP, Count = this.cacheAcceptedFingerCount });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_RFID, Count = this.cacheAnyRfidCount });
-            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPT_RFID, Count = this.cacheAcceptedRfidCount });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Enabled, Count = this.cacheAnyPeripheralCount });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAndConnected, Count = this.cacheAcceptedPeripheralCount });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllKeyboard, Count = this.cacheAnyMSR100DeviceCount });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedKeyboard, Count = this.cacheAcceptedMSR100Count });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllFace, Count = this.cacheAnyMSR205DeviceCount });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedFace, Count = this.cacheAcceptedMSR205Count });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllFp, Count = this.cacheAnyFingerCount });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedFp, Count = this.cacheAcceptedFingerCount });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllRfid, Count = this.cacheAnyRfidCount });
+            retVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedRfid, Count = this.cacheAcceptedRfidCount });
             return retVal;
         }
 
@@ -356,19 +356,19 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
             
             try
             {
-                returnVal.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_CONNECTED_DEVICE, Count = this.cacheAnyDeviceCount });
-                returnVal.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_CONNECTED_DEVICE, Count = this.cacheAcceptDeviceCount });
+                returnVal.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Enabled, Count = this.cacheAnyDeviceCount });
+                returnVal.DeviceStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAndConnected, Count = this.cacheAcceptDeviceCount });
 
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_CONNECTED_DEVICE, Count = this.cacheAnyPeripheralCount });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_CONNECTED_DEVICE, Count = this.cacheAcceptedPeripheralCount });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_MSR100, Count = this.cacheAnyMSR100DeviceCount });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_MSR100, Count = this.cacheAcceptedMSR100Count });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_MSR205, Count = this.cacheAnyMSR205DeviceCount });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_MSR205, Count = this.cacheAcceptedMSR205Count });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_FP, Count = this.cacheAnyFingerCount });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPTED_FP, Count = this.cacheAcceptedFingerCount });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ANY_RFID, Count = this.cacheAnyRfidCount });
-                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.ACCEPT_RFID, Count = this.cacheAcceptedRfidCount });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.Enabled, Count = this.cacheAnyPeripheralCount });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAndConnected, Count = this.cacheAcceptedPeripheralCount });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllKeyboard, Count = this.cacheAnyMSR100DeviceCount });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedKeyboard, Count = this.cacheAcceptedMSR100Count });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllFace, Count = this.cacheAnyMSR205DeviceCount });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedFace, Count = this.cacheAcceptedMSR205Count });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllFp, Count = this.cacheAnyFingerCount });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedFp, Count = this.cacheAcceptedFingerCount });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledAllRfid, Count = this.cacheAnyRfidCount });
+                returnVal.PeripheralStats.Add(new ConnectionTypeCountpair { ClientConnectionType = DeviceConnectionStatEnum.EnabledConnectedRfid, Count = this.cacheAcceptedRfidCount });
 
                 int totalUserCount = 0;
                 // A ClientId that cannot be converted throws here. The catch below then logs it
@@ -395,8 +395,8 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                     this.cacheDeviceQueryCache.TryGetValue(-1, out totalPinCount);
                 }
 
-                returnVal.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.USER_STATUS_USER, Count = totalUserCount });
-                returnVal.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.USER_STATUS_PIN, Count = totalPinCount });
+                returnVal.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.Enabled, Count = totalUserCount });
+                returnVal.UserStats.Add(new UserStatusFlagCountpair { UserStatus = UserStatusFlag.EnabledAndCheckedIn, Count = totalPinCount });
 
                 // -1 means the device has no cached user group. Unlike the timestamp entries
                 // below, this entry is always added, so clients always receive a group id.
@@ -408,7 +408,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
 
                 var updatedEntityItem = new UpdatedEntityData
                                             {
-                                                Entity = EntityEnum.ENTITY_USER_GROUP_ID, 
+                                                Entity = EntityEnum.DeviceUserGroup, 
                                                 Description = userGroupId.ToString()
                                             };
                 returnVal.UpdatedData.Add(updatedEntityItem);
@@ -419,7 +419,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_DEVICE,
+                            Entity = EntityEnum.Device,
                             TimeStamp = this.deviceLastestModifiedTimeStamp.Value
                         };
 
@@ -430,7 +430,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_SETTINGS,
+                            Entity = EntityEnum.Settings,
                             TimeStamp = this.cacheModifiedSettingsBasedOnCustomer.Value
                         };
 
@@ -441,7 +441,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_USER_GROUP,
+                            Entity = EntityEnum.UserGroup,
                             TimeStamp = this.cacheModifiedUserGroupBasedOnCustomer.Value
                         };
 
@@ -452,7 +452,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                     {
-                        Entity = EntityEnum.ENTITY_TASK,
+                        Entity = EntityEnum.Task,
                         TimeStamp = this.cacheModifiedTasksBasedOnCustomer.Value
                     };
 
@@ -463,7 +463,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_EVENT_LOG,
+                            Entity = EntityEnum.EventLog,
                             TimeStamp = this.eventLogsTimeStamp.Value
                         };
 
@@ -474,7 +474,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_DELETE_LOG,
+                            Entity = EntityEnum.DeleteLog,
                             TimeStamp = this.deleteLogTimeStamp.Value
                         };
 
@@ -488,7 +488,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_EXTERNAL_APPLICATION,
+                            Entity = EntityEnum.ExternalExecutable,
                             TimeStamp = currentExternalTime
                         };
 
@@ -500,7 +500,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                     {
-                        Entity = EntityEnum.ENTITY_PERIPHERAL,
+                        Entity = EntityEnum.Peripheral,
                         TimeStamp = time
                     };
 
@@ -512,7 +512,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_PERIPHERAL_MAPPING,
+                            Entity = EntityEnum.PeripheralMapping,
                             TimeStamp = internalTime
                         };
 
@@ -523,7 +523,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_USER,
+                            Entity = EntityEnum.User,
                             TimeStamp = this.cacheModifiedUsersBasedOnCustomer.Value
                         };
 
@@ -536,7 +536,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                 {
                     var item = new UpdatedEntityData
                         {
-                            Entity = EntityEnum.ENTITY_DATABASE,
+                            Entity = EntityEnum.DbGuid,
                             Description = this.cacheDatabaseGuid
                         };
 
@@ -547,7 +547,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
             {
                 // Failures are logged but not rethrown. The caller receives whatever part of the
                 // reply was built before the exception.
-                var logger = NLogger.GetLogger(ModuleName.Util);
+                var logger = NLogger.GetLogger(ModuleName.Service);
                 logger.LogError("SessionRepositorySqlServer::UpdateSession");
                 logger.LogException(ex);
             }
@@ -733,7 +733,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                     context.Configuration.AutoDetectChangesEnabled = false;
                     var changed = new List<SessionSqlServer>();
                     var startTime = DateTime.Now;
-                    var logger = NLogger.GetLogger(ModuleName.Util);
+                    var logger = NLogger.GetLogger(ModuleName.Service);
                     logger.LogInfoMessage(string.Format("Starting time {0} .", startTime));
                     foreach (var session in context.SessionSqlServers)
                     {
@@ -787,7 +787,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
             {
                 // Errors are logged and swallowed, so callers cannot tell whether the pass was
                 // saved.
-                var logger = NLogger.GetLogger(ModuleName.Util);
+                var logger = NLogger.GetLogger(ModuleName.Service);
                 logger.LogError("SessionRepositorySqlServer::ValidateSessions");
                 logger.LogException(ex);
             }
@@ -918,7 +918,7 @@ namespace TalreRel.Infastructure.Repositories.Ef.SqlServer
                         }
                         catch (Exception ex)
                         {
-                            var logger = NLogger.GetLogger(ModuleName.Util);
+                            var logger = NLogger.GetLogger(ModuleName.Service);
                             logger.LogException(ex);
                             logger.LogError("TARGETING(1) USERGROUP CAUSED UPDATE ERROR!!!! STATS WILL BE INVALID CACHE INVALID!!!! " + singleEntry.DeviceId);
                         }
@@ -1170,7 +1170,7 @@ group by usergroupID)
                     context.Configuration.AutoDetectChangesEnabled = false;
                     // The newest user change skips user id 1 and users with PIN status, so only
                     // changes to the other users move this timestamp.
-                    var lastModifedUser = context.UserSqlServers.Where(x => x.CustomerId == 1 && x.UserId != 1 && x.Status != (long?)UserStatusFlag.USER_STATUS_PIN).OrderByDescending(x => x.ModifiedDate).FirstOrDefault();
+                    var lastModifedUser = context.UserSqlServers.Where(x => x.CustomerId == 1 && x.UserId != 1 && x.Status != (long?)UserStatusFlag.EnabledAndCheckedIn).OrderByDescending(x => x.ModifiedDate).FirstOrDefault();
                     if (lastModifedUser != null && lastModifedUser.ModifiedDate.HasValue)
                     {
                         this.cacheModifiedUsersBasedOnCustomer = lastModifedUser.ModifiedDate.Value;
@@ -1181,7 +1181,7 @@ group by usergroupID)
             }
             catch (Exception ex)
             {
-                var logger = NLogger.GetLogger(ModuleName.Util);
+                var logger = NLogger.GetLogger(ModuleName.Service);
                 // Any failure ends the current tick early. Caches already updated keep their new
                 // values, and the rest keep the values from the previous tick.
                 logger.LogError("SessionRepositorySqlServer::PrepareDeviceStats");
@@ -1218,7 +1218,7 @@ group by usergroupID)
             {
                 // Exceptions in the finalizer are logged instead of being allowed to escape from
                 // the finalizer thread.
-                var logger = NLogger.GetLogger(ModuleName.Util);
+                var logger = NLogger.GetLogger(ModuleName.Service);
                 logger.LogException(ex);
             }            
         }

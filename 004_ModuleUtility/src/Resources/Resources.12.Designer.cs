@@ -1,0 +1,385 @@
+namespace Module.Utility.Resources {
+    // The properties between IP (end of Resources.5) and Mode (start of Resources.6) that callers
+    // in the other parts and XAML use but no file of the first commit declares. Keys are the
+    // property names, as in the files beside this one; the text is in Resources.resx.
+    public partial class Resources {
+        
+        /// <summary>
+        ///   Looks up a localized string similar to IP Address.
+        /// </summary>
+        public static string IPAddress {
+            get {
+                return ResourceManager.GetString("IPAddress", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Is Trial.
+        /// </summary>
+        public static string IsTrialPg {
+            get {
+                return ResourceManager.GetString("IsTrialPg", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Keep rotating your head.
+        /// </summary>
+        public static string KeepRotatingYaw {
+            get {
+                return ResourceManager.GetString("KeepRotatingYaw", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Keep still.
+        /// </summary>
+        public static string KeepStill {
+            get {
+                return ResourceManager.GetString("KeepStill", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Keyboard.
+        /// </summary>
+        public static string Keyboard {
+            get {
+                return ResourceManager.GetString("Keyboard", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Large.
+        /// </summary>
+        public static string Large {
+            get {
+                return ResourceManager.GetString("Large", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Last Name.
+        /// </summary>
+        public static string LastName {
+            get {
+                return ResourceManager.GetString("LastName", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Lat.
+        /// </summary>
+        public static string Lat {
+            get {
+                return ResourceManager.GetString("Lat", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Late Arrival.
+        /// </summary>
+        public static string LateArrival {
+            get {
+                return ResourceManager.GetString("LateArrival", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Late Check-In Report.
+        /// </summary>
+        public static string LateCheckInReport {
+            get {
+                return ResourceManager.GetString("LateCheckInReport", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Late Check-Out Report.
+        /// </summary>
+        public static string LateCheckOutReport {
+            get {
+                return ResourceManager.GetString("LateCheckOutReport", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Late Departure.
+        /// </summary>
+        public static string LateDeptarture {
+            get {
+                return ResourceManager.GetString("LateDeptarture", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Late Hours.
+        /// </summary>
+        public static string LateHours {
+            get {
+                return ResourceManager.GetString("LateHours", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Length.
+        /// </summary>
+        public static string Length {
+            get {
+                return ResourceManager.GetString("Length", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to License activation with the dongle failed..
+        /// </summary>
+        public static string LicenseFailedDongle {
+            get {
+                return ResourceManager.GetString("LicenseFailedDongle", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to License activation with the serial number or license file failed..
+        /// </summary>
+        public static string LicenseFailedSerialOrLic {
+            get {
+                return ResourceManager.GetString("LicenseFailedSerialOrLic", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Licensing Status.
+        /// </summary>
+        public static string LicensingStatus {
+            get {
+                return ResourceManager.GetString("LicensingStatus", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The licensing service is not installed..
+        /// </summary>
+        public static string LicServiceNotInstalled {
+            get {
+                return ResourceManager.GetString("LicServiceNotInstalled", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading....
+        /// </summary>
+        public static string Loading {
+            get {
+                return ResourceManager.GetString("Loading", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading the device failed..
+        /// </summary>
+        public static string LoadingDeviceFail {
+            get {
+                return ResourceManager.GetString("LoadingDeviceFail", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading the server configuration failed..
+        /// </summary>
+        public static string LoadingServerConfigFailed {
+            get {
+                return ResourceManager.GetString("LoadingServerConfigFailed", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to .resources.dll.
+        /// </summary>
+        public static string LocalizationResourseFileNameExt {
+            get {
+                return ResourceManager.GetString("LocalizationResourseFileNameExt", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Local server found..
+        /// </summary>
+        public static string LocalServerFound {
+            get {
+                return ResourceManager.GetString("LocalServerFound", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Local server not found..
+        /// </summary>
+        public static string LocalServerNotFound {
+            get {
+                return ResourceManager.GetString("LocalServerNotFound", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Location access.
+        /// </summary>
+        public static string LocationAccess {
+            get {
+                return ResourceManager.GetString("LocationAccess", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Location Code.
+        /// </summary>
+        public static string LocationCode {
+            get {
+                return ResourceManager.GetString("LocationCode", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Location is {0} m away from the expected place..
+        /// </summary>
+        public static string LocationDescription {
+            get {
+                return ResourceManager.GetString("LocationDescription", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Location restricted..
+        /// </summary>
+        public static string LocRestricted {
+            get {
+                return ResourceManager.GetString("LocRestricted", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Log Details.
+        /// </summary>
+        public static string LogDetails {
+            get {
+                return ResourceManager.GetString("LogDetails", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Log Details With Location.
+        /// </summary>
+        public static string LogDetailsWithLocation {
+            get {
+                return ResourceManager.GetString("LogDetailsWithLocation", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Log File.
+        /// </summary>
+        public static string LogFile {
+            get {
+                return ResourceManager.GetString("LogFile", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Login.
+        /// </summary>
+        public static string Login {
+            get {
+                return ResourceManager.GetString("Login", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Login Name.
+        /// </summary>
+        public static string LoginName {
+            get {
+                return ResourceManager.GetString("LoginName", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Lon.
+        /// </summary>
+        public static string Lon {
+            get {
+                return ResourceManager.GetString("Lon", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Look at the camera.
+        /// </summary>
+        public static string LookAtCamera {
+            get {
+                return ResourceManager.GetString("LookAtCamera", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Low quality scan, please try again..
+        /// </summary>
+        public static string LowQualityScan {
+            get {
+                return ResourceManager.GetString("LowQualityScan", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Max In.
+        /// </summary>
+        public static string MaxIn {
+            get {
+                return ResourceManager.GetString("MaxIn", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Max Out.
+        /// </summary>
+        public static string MaxOut {
+            get {
+                return ResourceManager.GetString("MaxOut", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Medium.
+        /// </summary>
+        public static string Medium {
+            get {
+                return ResourceManager.GetString("Medium", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Message.
+        /// </summary>
+        public static string Message {
+            get {
+                return ResourceManager.GetString("Message", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The password must have at least 3 characters..
+        /// </summary>
+        public static string MinDbPassCharCount {
+            get {
+                return ResourceManager.GetString("MinDbPassCharCount", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The database password must have at least 3 characters..
+        /// </summary>
+        public static string MinDbPasswordCharLen {
+            get {
+                return ResourceManager.GetString("MinDbPasswordCharLen", HcVJ1CyYGs);
+            }
+        }
+    }
+}

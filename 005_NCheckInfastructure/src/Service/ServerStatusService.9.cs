@@ -1,0 +1,97 @@
+namespace NCheck.Infastructure.Service
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Configuration;
+    using System.IO;
+    using NCheck.Infastructure.Interfaces.Repositories;
+    using NCheck.Infastructure.Repositories.Ef.SQLite;
+    using StructureMap;
+
+    /// <summary>
+    /// The state and helpers the other parts of ServerStatusService use and no part declares, written from
+    /// their callers.
+    /// </summary>
+    public partial class ServerStatusService
+    {
+        // CheckServerStatus: a run in progress, the hour and minute of the last run, the forced auto-complete
+        // flag and the customers whose notification mail went out this minute.
+        private bool yLpuE7qov7;
+        private int JVluPB1uis = -1;
+        private int PDSuvRowMG = -1;
+        private bool SyLurcL5oM;
+        private readonly List<long> BxLuYsVn33 = new List<long>();
+        // CustomerTimerTickHandler: the hour of the last clean-up.
+        private int GSlu4CbyMp = -1;
+        // ConnectAccessdDb: the day begin time and the number of imported logs.
+        private DateTime i3yug0W2yu;
+        private int u6ouDAVYvk;
+
+        /// <summary>
+        /// The SQLite repositories, each built with the connection string of the service's database: its own
+        /// "EdgeDb" entry in independent mode, the service's database entry otherwise.
+        /// </summary>
+        private static void RegisterTypesFromAssembly(ConfigurationExpression x, bool serviceDatabase)
+        {
+            string name = serviceDatabase ? Module.Utility.Constants.ConnectionStringName : "EdgeDb";
+            ConnectionStringSettings entry = ConfigurationManager.ConnectionStrings[name];
+            string connectionString = entry != null ? entry.ConnectionString : "name=" + name;
+
+            x.For<ICustomerRepository>().Use<CustomerRepository>().Ctor<string>("connectionString").Is(connectionString);
+            x.For<IDeviceRepository>().Use<DeviceRepository>().Ctor<string>("connectionString").Is(connectionString);
+            x.For<IEventLoggingRepository>().Use<EventLoggingRepository>().Ctor<string>("connectionString").Is(connectionString);
+            x.For<ISettingsRepository>().Use<SettingsRepository>().Ctor<string>("connectionString").Is(connectionString);
+            x.For<ITaskRepository>().Use<TaskRepository>().Ctor<string>("connectionString").Is(connectionString);
+            x.For<IUserGroupRepository>().Use<UserGroupRepository>().Ctor<string>("connectionString").Is(connectionString);
+            x.For<IUserRepository>().Use<UserRepository>().Ctor<string>("connectionString").Is(connectionString);
+        }
+
+        /// <summary>The work of the 50-second timer: the payroll sync, routine jobs and scheduled reports.</summary>
+        private System.Threading.Tasks.Task RunEqAsync()
+        {
+            return System.Threading.Tasks.Task.Run(() => this.CheckServerStatus(null));
+        }
+
+        private void CreateLocalFolderStructure(string filePath)
+        {
+            Directory.CreateDirectory(new FileInfo(filePath).Directory.FullName);
+        }
+    }
+
+    /// <summary>The report text pieces the scheduled reports read (shared with the web hosting service).</summary>
+    internal static partial class Constants
+    {
+        public const string ColonSeparator = ":";
+        public const string ColonWithSpaces = " : ";
+        public const string SingleSpace = " ";
+        public const string ToDateTimeFormat = "yyyy-MM-dd";
+        public const string StartWorkDaytimeStr = "00:00:00";
+        public const string ScheduleReportEmailSingleQuote = ",";
+        public const string ScheduleReportEmailDoubleQuote = ";";
+        public const string ScheduleReportMIMEContentType = "text/csv";
+        public const string ScheduleReportFileName = "{0}.csv";
+        public const string ScheduleReportExportFilenameFormat = "{0}{1}";
+        public const string CSVExtension = ".csv";
+        public const string ProductivityReportFileName = "ProductivityReport_";
+    }
+
+    internal static class StatusMasters
+    {
+        public const string ActiveStatus = "Status";
+    }
+
+    /// <summary>Marks a step of the report schedule with a description; read by nothing at run time.</summary>
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
+    internal sealed class CodeAttribute : Attribute
+    {
+        public CodeAttribute(string name, string rule)
+        {
+            Name = name;
+            Rule = rule;
+        }
+
+        public string Name { get; private set; }
+
+        public string Rule { get; private set; }
+    }
+}

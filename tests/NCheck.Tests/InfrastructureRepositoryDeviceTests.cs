@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NCheck.Core.Model;
+using Sqlite = NCheck.Infastructure.Repositories.Ef.SQLite;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    public class InfrastructureRepositoryDeviceTests
+    {
+        [Fact]
+        public void DevicesAreFoundByCodeAndKeepTheirPeripheralsAttachedOnce()
+        {
+            var repository = new Sqlite.DeviceRepository(InfrastructureRepositoryTestDb.NewConnectionString());
+            var now = new DateTime(2026, 3, 2, 8, 0, 0);
+            long gate, office, reader, camera;
+
+            Assert.True(repository.AddDevice(new Device { CustomerId = 1, DeviceCode = "GATE", Description = "Gate", CreatedDate = now, ModifiedDate = now }, out gate));
+            Assert.True(repository.AddDevice(new Device { CustomerId = 1, DeviceCode = "OFFICE", Description = "Office", CreatedDate = now, ModifiedDate = now }, out office));
+            Assert.True(repository.AddPeripheral(new Peripheral { HardwareId = "HW-1", Name = "Card reader", Capability = IdentificationType.RfidTag, ConnectedDate = now }, out reader));
+            Assert.True(repository.AddPeripheral(new Peripheral { HardwareId = "HW-2", Name = "Camera", Capability = IdentificationType.Face, ConnectedDate = now }, out camera));
+
+            Assert.True(repository.AttachPeripheral(gate, reader));
+            Assert.True(repository.AttachPeripheral(gate, camera));
+            Assert.True(repository.AttachPeripheral(gate, camera));
+
+            Assert.Equal(office, repository.GetDeviceByCode(1, "OFFICE").DeviceId);
+            Assert.Equal(new List<string> { "Card reader", "Camera" }, repository.GetAttachedPeripherals(gate).Select(p => p.Name).ToList());
+            Assert.Empty(repository.GetAttachedPeripherals(office));
+            Assert.Equal("HW-2", repository.GetPeripheralByHardwareId("HW-2").HardwareId);
+            Assert.False(repository.HasPeripheral(camera + 100));
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using System.IO;
+
+namespace NCheck.Tests
+{
+    /// <summary>
+    /// A fresh SQLite file copied from the template database that part 005 ships
+    /// (ServiceTechnology.EngineProp.Task.db beside the assemblies), and the EntityClient connection
+    /// string the repositories are constructed with.
+    /// </summary>
+    internal static class InfrastructureRepositoryTestDb
+    {
+        internal static string NewConnectionString()
+        {
+            var template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceTechnology.EngineProp.Task.db");
+            var path = Path.Combine(Path.GetTempPath(), "ncheck-" + Guid.NewGuid().ToString("N") + ".db");
+            File.Copy(template, path);
+            return "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;" +
+                   "provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using System.Linq;
+using NCheck.Core.Model;
+using Sqlite = NCheck.Infastructure.Repositories.Ef.SQLite;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    public class InfrastructureRepositoryUserGroupTests
+    {
+        [Fact]
+        public void UsersMoveIntoOneGroupAndAttachingThemAgainChangesNothing()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+            var groups = new Sqlite.UserGroupRepository(connectionString);
+            var users = new Sqlite.UserRepository(connectionString);
+            long everyone, day, night, anna, ben;
+            bool duplicateLogin, duplicateCode;
+            users.AddUser(new User { CustomerId = 1, LoginName = "anna", StringField1 = "E1" }, out anna, out duplicateLogin, out duplicateCode);
+            users.AddUser(new User { CustomerId = 1, LoginName = "ben", StringField1 = "E2" }, out ben, out duplicateLogin, out duplicateCode);
+
+            Assert.True(groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Everyone", Role = UserGroupRole.AllCommonUsers }, out everyone));
+            Assert.True(groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Day" }, out day));
+            Assert.True(groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Night" }, out night));
+            Assert.True(groups.AttachUsers(everyone, new List<long> { anna, ben }, false));
+            Assert.True(groups.AttachUsers(day, new List<long> { anna, ben }, false));
+
+            Assert.True(groups.AttachUsers(night, new List<long> { anna, ben }, true));
+
+            Assert.Equal("Everyone", groups.GetUserGroupByRole(UserGroupRole.AllCommonUsers).Name);
+            Assert.Equal(new List<long> { anna, ben }, groups.GetUserGroupUserIds(new List<long> { night }).OrderBy(id => id).ToList());
+            Assert.Empty(groups.GetUserGroupUserIds(new List<long> { day }));
+            Assert.Equal(2, groups.GetUserGroupUserIds(new List<long> { everyone }).Count);
+            Assert.False(groups.AttachUsers(night, new List<long> { anna, ben }, false));
+        }
+    }
+}
