@@ -1,0 +1,14 @@
+// Stand-in for the class that hides part 005's web-hosting service strings (StringUtil.GetString, called by
+// NCheck.Infastructure.Service.LocalWebHostingService: its resource base name, exception-message keys, logger
+// name, connection-string names, app-setting key, configuration section name and base-address marker). It decodes
+// nothing, by the owner's rule: the getter returns an empty string, so the text it hides stays hidden.
+namespace NCheck.Infastructure.Service
+{
+    public static class StringUtil
+    {
+        public static string GetString(int index)
+        {
+            return string.Empty;
+        }
+    }
+}
