@@ -55,7 +55,7 @@ namespace NCheck.Infastructure.Service
             if (CheckIfSqlConnectionStringPresent())
             {
                 NLogger.GetLogger().LogInfoMessage("Connection with SQL");
-                try { SessionHandler.Init(ConfigurationManager.ConnectionStrings["NCheck.Connection"].ToString()); ConfigureSqlLiteRepository(ConfigurationManager.ConnectionStrings["NCheck.Connection"].ToString()); ServicesBoot(_Container); }
+                try { SessionHandler.Init(ConfigurationManager.ConnectionStrings[Module.Utility.Constants.ConnectionStringName].ToString()); ConfigureSqlLiteRepository(ConfigurationManager.ConnectionStrings[Module.Utility.Constants.ConnectionStringName].ToString()); ServicesBoot(_Container); }
                 catch (Exception ex)
                 {
                     NLogger.GetLogger().LogError("Services aren't initialized correctly");
@@ -162,7 +162,7 @@ namespace NCheck.Infastructure.Service
             var returnVal = false;
             try
             {
-                var connString = ConfigurationManager.ConnectionStrings["NCheck.Connection"].ToString();
+                var connString = ConfigurationManager.ConnectionStrings[Module.Utility.Constants.ConnectionStringName].ToString();
                 if (!string.IsNullOrEmpty(connString))
                 {
                     returnVal = true;

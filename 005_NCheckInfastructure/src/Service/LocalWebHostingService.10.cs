@@ -24,7 +24,6 @@ namespace NCheck.Infastructure.Service
 
     using NCheck.Core.Model;
     using NCheck.Core.Model.Custom;
-    using NCheck.Core.Security.Util;
     using NCheck.Core.Services;
     using NCheck.Core.Util;
 
@@ -37,37 +36,12 @@ namespace NCheck.Infastructure.Service
     /// Class which contains the methods used in the implementation of IWebHostingService
     /// </summary>
 #pragma warning disable SA1201 // Elements must appear in the correct order
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
     public partial class LocalWebHostingService : IWebHostingService
 #pragma warning restore SA1201 // Elements must appear in the correct order
     {
         #region Constants and Fields
 
-        /// <summary>
-        /// EventLoggingRepository
-        /// </summary>
-        private readonly IEventLoggingRepository eventLoggingRepository;
-
-        /// <summary>
-        /// TaskRepository
-        /// </summary>
-        private readonly ITaskRepository taskRepository;
-
-        /// <summary>
-        /// UserGroupRepository
-        /// </summary>
-        private readonly IUserGroupRepository userGroupRepository;
-
-        /// <summary>
-        /// UserRepository
-        /// </summary>
-        private readonly IUserRepository userRepository;
-
-        /// <summary>
-        /// CustomerRepository
-        /// </summary>
-        private readonly ICustomerRepository customerRepository;
+        // The repository fields are declared once, in LocalWebHostingService.cs.
 
         #endregion
 
@@ -377,7 +351,7 @@ namespace NCheck.Infastructure.Service
 
                 foreach (var item in errorModalIds)
                 {
-                    ErrorModality errModal = this.eventLoggingRepository.GetErrorModalitiesLog(Convert.ToInt64(item));
+                    ErrorModality errModal = this.eventLogRepository.GetErrorModalitiesLog(Convert.ToInt64(item));
                     if (errModal != null)
                     {
                         IdentificationRecord record = new IdentificationRecord()
@@ -439,7 +413,7 @@ namespace NCheck.Infastructure.Service
         {
             try
             {
-                ErrorModality errModal = this.eventLoggingRepository.GetErrorModalitiesLog(Convert.ToInt64(identifiedImageId));
+                ErrorModality errModal = this.eventLogRepository.GetErrorModalitiesLog(Convert.ToInt64(identifiedImageId));
                 if (errModal != null)
                 {
                     User user = this.userRepository.GetUser(userId, false);

@@ -63,7 +63,7 @@ namespace NCheck.Infastructure.Service
                         // is never deleted, and the client is told to block the user instead. The
                         // id is converted a second time here, and the result is the same as
                         // user_id_num.
-                        if (lJ1JawBVjD.GetTaskInstanceCountForUser(1L,
+                        if (taskRepository.GetTaskInstanceCountForUser(1L,
                                                                                 Convert.ToInt64(user_id)) > 0)
                         {
                             var error = doc.CreateElement("Error");
@@ -81,7 +81,7 @@ namespace NCheck.Infastructure.Service
                             NLogger.GetLogger(ModuleName.Service)
                                 .LogInfoMessage(NCheckConstants.USER_ID_LABEL + user_id_num);
 
-                            if (jvHJSpLsSv.RemoveUser(user_id_num))
+                            if (userRepository.RemoveUser(user_id_num))
                             {
                                 var error = doc.CreateElement("Error");
                                 var att = doc.CreateAttribute("code");

@@ -62,7 +62,7 @@ namespace NCheck.Infastructure.Service
                     var userDuty = Convert.ToInt64(status);
                     if (userId != -1L)
                     {
-                        if (this.jvHJSpLsSv.SetStatus(userId, userDuty))
+                        if (this.userRepository.SetStatus(userId, userDuty))
                         {
                             XmlElement node = doc.CreateElement("result_code");
                             XmlAttribute atr1 = doc.CreateAttribute("type");

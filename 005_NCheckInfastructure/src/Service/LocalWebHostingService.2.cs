@@ -351,7 +351,7 @@ namespace NCheck.Infastructure.Service
 			// Convert.ToInt64 throws on a non-numeric id and Convert.ToInt64 also throws on an
 			// out-of-range id. That exception reaches the catch in UserPhoto, which returns null.
 			// A null id converts to 0.
-			var imageData = jvHJSpLsSv.GetUserPhoto(Convert.ToInt64(id));
+			var imageData = userRepository.GetUserPhoto(Convert.ToInt64(id));
 			// Both null and zero-length photo data take the placeholder branch below.
 			if (imageData != null && imageData.Length > 0)
 			{
@@ -413,7 +413,7 @@ namespace NCheck.Infastructure.Service
 		{
 			MemoryStream stream = new MemoryStream();
 			// A non-numeric id throws here and is caught in UnidentifiedImages.
-			var errors = XPAYzuGpg1.GetErrorModalitiesLog(Convert.ToInt64(id));
+			var errors = eventLogRepository.GetErrorModalitiesLog(Convert.ToInt64(id));
 			// When there is no image data, an empty stream of length 0 is returned rather than
 			// null. The content type still says image/png.
 			if (errors.ImageData != null)
@@ -448,7 +448,7 @@ namespace NCheck.Infastructure.Service
 			MemoryStream stream = new MemoryStream();
 			// The id is converted the same way as for user photos. A conversion failure is caught
 			// in AttachedFaceImages.
-			var recordErrorRate = jvHJSpLsSv.GetIdentificationRecord(Convert.ToInt64(id));
+			var recordErrorRate = userRepository.GetIdentificationRecord(Convert.ToInt64(id));
 			// A record with no image also yields an empty stream, not null.
 			if (recordErrorRate.Image != null)
 			{

@@ -47,15 +47,15 @@ namespace NCheck.Infastructure.Service
                     var identifier = values["Identifier"];
                     CheckIdentifier(identifier);
 
-                    var group = ChKJlaF4X5.GetUserGroupByRole(UserGroupRole.Common);
+                    var group = userGroupRepository.GetUserGroupByRole(UserGroupRole.Common);
                     var hasVerificationRights = false;
-                    var attachedSetting = VTaJ7RHyFV.GetSettingByKeys(1, -1, String.Empty,
+                    var attachedSetting = settingsRepository.GetSettingByKeys(1, -1, String.Empty,
                         SettingsEnum.AttachVerifyRights.ToString());
                     if ((attachedSetting != null) && (attachedSetting.Count > 0))
                         bool.TryParse(attachedSetting[0].SettingsValue, out hasVerificationRights);
                     var groupIds = new List<long>();
                     groupIds.Add(group.UserGroupId);
-                    var users = ChKJlaF4X5.GetAttachedUsers(groupIds, DateTime.MinValue, -1, -1, Constants.SortExpressionUserId, false, false, true, true,hasVerificationRights).ToList();
+                    var users = userGroupRepository.GetAttachedUsers(groupIds, DateTime.MinValue, -1, -1, Constants.SortExpressionUserId, false, false, true, true,hasVerificationRights).ToList();
                     XmlElement xmlTaskCount = xmlDocument.CreateElement("UserCount");
                      xmlTaskCount.InnerText = users.Count.ToString(CultureInfo.CurrentCulture);
                     xmlRootElement.AppendChild(xmlTaskCount);
@@ -148,11 +148,11 @@ namespace NCheck.Infastructure.Service
 
                 if (odEYGIW5qB == -1)
                 {
-                    var task = lJ1JawBVjD.GetRangeById(0, 1).ToList();
+                    var task = taskRepository.GetRangeById(0, 1).ToList();
                     odEYGIW5qB = task[0].TaskId;
                 }
 
-                var userGroups = lJ1JawBVjD.GetAttachedUserGroups(odEYGIW5qB).ToList();
+                var userGroups = taskRepository.GetAttachedUserGroups(odEYGIW5qB).ToList();
                 if (userGroups.Count > 0)
                 {
                     var groupFilter = userGroups.Where(usergroup => usergroup.Role == UserGroupRole.Common).ToList();
@@ -162,11 +162,11 @@ namespace NCheck.Infastructure.Service
                     }
                     var groupIds = new List<long>();
                     groupFilter.ForEach(usergroup => groupIds.Add(usergroup.UserGroupId));
-                    var count = ChKJlaF4X5.GetAttachedUsersCount(groupIds, false);
-                    users = ChKJlaF4X5.GetAttachedUsers(groupIds, DateTime.MinValue, -1, -1, Constants.SortExpressionUserId, false, false, false, true, false).ToList();
+                    var count = userGroupRepository.GetAttachedUsersCount(groupIds, false);
+                    users = userGroupRepository.GetAttachedUsers(groupIds, DateTime.MinValue, -1, -1, Constants.SortExpressionUserId, false, false, false, true, false).ToList();
                 }
 
-                jvHJSpLsSv.GetUserByUserName(Constants.AdminUserName);
+                userRepository.GetUserByUserName(Constants.AdminUserName);
 
                 XmlElement xmlLogins = xmlDocument.CreateElement("Logins");
                 xmlRootElement.AppendChild(xmlLogins);
@@ -247,10 +247,10 @@ namespace NCheck.Infastructure.Service
                 xmlRootElement.AppendChild(xmlHours);
                 try
                 {
-                    long userId = jvHJSpLsSv.GetUserByUserName(login).UserId; ;
+                    long userId = userRepository.GetUserByUserName(login).UserId; ;
                     var unassignedusers = new List<string>();
                     var assignedusers = new List<string>();
-                    var reportResult = XPAYzuGpg1.GetDailyAttendanceReportForUser(1, -1, userId, -1, date
+                    var reportResult = eventLogRepository.GetDailyAttendanceReportForUser(1, -1, userId, -1, date
                         , date.AddDays(1)
                         , -1
                         , -1);
@@ -361,7 +361,7 @@ namespace NCheck.Infastructure.Service
                         {
                             if (login != "anonymous")
                             {
-                                userId = jvHJSpLsSv.GetUserByUserName(login).UserId;
+                                userId = userRepository.GetUserByUserName(login).UserId;
                                 ;
                             }
                         }

@@ -74,7 +74,7 @@ namespace NCheck.Infastructure.Service
           {
             if (odEYGIW5qB == -1)
             {
-              List<Core.Model.Task> taskList = lJ1JawBVjD.GetRangeById(0, 1).ToList();
+              List<Core.Model.Task> taskList = taskRepository.GetRangeById(0, 1).ToList();
               this.odEYGIW5qB = taskList[0].TaskId;
             }
             DateTime date = new DateTime(Convert.ToInt32(year), Convert.ToInt32(month), Convert.ToInt32(day));
@@ -87,11 +87,11 @@ namespace NCheck.Infastructure.Service
             if (!isUserId)
             {
               if (id != "-1")
-                userId = jvHJSpLsSv.GetUserByUserName(id).UserId;
+                userId = userRepository.GetUserByUserName(id).UserId;
             }
             else
               userId = Convert.ToInt64(id);
-            var eventLogs = lJ1JawBVjD.GetRawEventLogViewRange(1, numevents, userId, taskId, uiOrder, isBySeq, rangeStart, rangeStop, stopTime, -1, -1).ToList();
+            var eventLogs = taskRepository.GetRawEventLogViewRange(1, numevents, userId, taskId, uiOrder, isBySeq, rangeStart, rangeStop, stopTime, -1, -1).ToList();
 
             XmlElement numEventsXML = xmlDoc.CreateElement("numEvents");
             numEventsXML.InnerText = eventLogs.Count.ToString();
@@ -100,7 +100,7 @@ namespace NCheck.Infastructure.Service
             XmlElement dayStartTimeXML = xmlDoc.CreateElement("day_start_time");
             if (odEYGIW5qB == -1)
             {
-              List<Core.Model.Task> taskList = lJ1JawBVjD.GetRangeById(0, 1).ToList();
+              List<Core.Model.Task> taskList = taskRepository.GetRangeById(0, 1).ToList();
               this.odEYGIW5qB = taskList[0].TaskId;
             }
             TimeSpan ts = GetDayStartTime(odEYGIW5qB).TimeOfDay;
@@ -124,7 +124,7 @@ namespace NCheck.Infastructure.Service
 
 
               XmlElement TaskInstanceXML = xmlDoc.CreateElement("TaskDescription");
-              Core.Model.Task task = lJ1JawBVjD.GetTask(ev.TaskId);
+              Core.Model.Task task = taskRepository.GetTask(ev.TaskId);
               if (task != null && task.Description != null)
               {
                 TaskInstanceXML.InnerText = task.Description;
@@ -252,7 +252,7 @@ namespace NCheck.Infastructure.Service
             if (!string.IsNullOrEmpty(eventLogId) && Convert.ToInt64(eventLogId) != -1)
             {
               long currentCheckId = -1;
-              XPAYzuGpg1.RemoveEventLog(Convert.ToInt64(eventLogId),
+              eventLogRepository.RemoveEventLog(Convert.ToInt64(eventLogId),
                                                      out currentCheckId);
             }
             XmlElement statusText = xmlDoc.CreateElement("status-text");

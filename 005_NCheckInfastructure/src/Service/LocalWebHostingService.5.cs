@@ -5,13 +5,10 @@ using System.ServiceModel.Web;
 using System.Text;
 using System.Web;
 using System.Xml;
-using NCheck.Core.Interfaces;
-using NCheck.Core.Interfaces.OperationResult;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using Module.Utility;
 using Module.Utility.Resources;
-using Module.Utility.Services;
 using Module.Utility.Util;
 using Task = NCheck.Core.Model.Task;
 
@@ -58,7 +55,7 @@ namespace NCheck.Infastructure.Service
                     {
                         if (!string.IsNullOrEmpty(logId) && Convert.ToInt64(logId) != -1)
                         {
-                            var eventLog = lJ1JawBVjD.GetEventLog(Convert.ToInt64(logId));
+                            var eventLog = taskRepository.GetEventLog(Convert.ToInt64(logId));
                             eventLog.Description = description;
                             eventLog.TimeStamp = Convert.ToDateTime(date + " " + time);
                             if (action.Equals("SI"))
@@ -74,7 +71,7 @@ namespace NCheck.Infastructure.Service
                             eventLog.LogType = EventLogType.Self;
                             var evt = false;
 
-                            if (XPAYzuGpg1.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
+                            if (eventLogRepository.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
                             {
                                 var resultElement = doc.CreateElement("Result");
                                 var attr1 = doc.CreateAttribute("Code");
@@ -109,7 +106,7 @@ namespace NCheck.Infastructure.Service
                             eventLog.Description = description;
                             eventLog.TimeStamp = Convert.ToDateTime(date + " " + time);
                             eventLog.TaskId = Convert.ToInt64(taskId);
-                            var task = lJ1JawBVjD.GetTask(eventLog.TaskId);
+                            var task = taskRepository.GetTask(eventLog.TaskId);
                             eventLog.TaskStart = eventLog.TimeStamp.Date.AddSeconds(task.StartTimeSeconds);
                             if (action.Equals("SI"))
                             {
@@ -124,7 +121,7 @@ namespace NCheck.Infastructure.Service
                             eventLog.LogType = EventLogType.Self;
                             var evt = false;
 
-                            if (XPAYzuGpg1.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
+                            if (eventLogRepository.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
                             {
                                 var resultElement = doc.CreateElement("Result");
                                 var attr1 = doc.CreateAttribute("Code");
@@ -242,7 +239,7 @@ namespace NCheck.Infastructure.Service
                     {
                         if (!string.IsNullOrEmpty(eventLogId) && Convert.ToInt64(eventLogId) != -1)
                         {
-                            var eventLog = lJ1JawBVjD.GetEventLog(Convert.ToInt64(eventLogId));
+                            var eventLog = taskRepository.GetEventLog(Convert.ToInt64(eventLogId));
                             eventLog.Description = description;
                             var serverTimeStamp = DateTime.Parse(time);
                             eventLog.TimeStamp = (eventLog.TimeStamp.Date + serverTimeStamp.TimeOfDay);
@@ -261,7 +258,7 @@ namespace NCheck.Infastructure.Service
                             eventLog.LogType = EventLogType.Self;
                             var evt = false;
 
-                            if (XPAYzuGpg1.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
+                            if (eventLogRepository.PutEventLog(eventLog, null, out facilityClosed, out number, out evt, true, false))
                             {
                                 var resultElement = doc.CreateElement("Result");
                                 var attr1 = doc.CreateAttribute("Code");

@@ -16,10 +16,7 @@ using System.Web;
 using System.Xml;
 
 using NCheck.Core.Model;
-using NCheck.Core.Model.Backup;
 using NCheck.Core.Model.Custom;
-using NCheck.Core.Model.Report;
-using NCheck.Core.Model.Synchronization;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Utility;
 
@@ -32,9 +29,6 @@ using Module.Utility.Util;
 
 namespace NCheck.Infastructure.Service
 {
-    [AspNetCompatibilityRequirements(RequirementsMode = AspNetCompatibilityRequirementsMode.Allowed)]
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession,
-                     ConcurrencyMode = ConcurrencyMode.Multiple, UseSynchronizationContext = false)]
     public partial class LocalWebHostingService : IWebHostingService
     {
         #region Auto Fix

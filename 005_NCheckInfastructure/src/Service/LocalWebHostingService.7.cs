@@ -4,7 +4,6 @@ namespace NCheck.Infastructure.Service
 
     using Module.Utility.Util;
     using NCheck.Core.Services;
-    using NCheck.Entities;
     using System;
     using System.Collections.Specialized;
     using System.Data.Entity;

@@ -1,19 +1,11 @@
-using NCheck.Core.Interfaces.RepositoryInterfaces;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
-using NCheck.Core.Model.SearchModel;
 using NCheck.Core.Services;
 using NCheck.Core.Util;
-using NCheck.DataContracts;
-using NCheck.DataContracts.RequestResponse;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Service;
 using NCheck.Infastructure.Util;
 using Module.Utility.Util;
-using ServiceUtil.Attributes;
-using ServiceUtil.Behavior;
-using ServiceUtil.ServiceBuilder;
-using ServiceUtil.WebHttpBehavior;
 using Task = NCheck.Core.Model.Task;
 using System;
 using System.Collections.Concurrent;
@@ -104,7 +96,7 @@ namespace NCheck.Infastructure.Service
             {
                 // The lookup must yield exactly one DayStartTime setting; none or several fall
                 // through to DateTime.MinValue.
-                var settingList = _settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.STARTTIMEOFDAY.ToString());
+                var settingList = settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.STARTTIMEOFDAY.ToString());
 
                 // DateTime.Parse uses the current culture. A value it cannot read throws, and the
                 // catch below supplies the default.
@@ -131,11 +123,11 @@ namespace NCheck.Infastructure.Service
             // given user.
             if (adminEnginar)
             {
-                userList = _eventLoggingRepository.GetDailyAttendanceReportForAllUsers(Convert.ToInt64(1), -1, Convert.ToInt64(strDepartmentId), strStartDate, strEndDate, -1, -1).ToList();
+                userList = eventLogRepository.GetDailyAttendanceReportForAllUsers(Convert.ToInt64(1), -1, Convert.ToInt64(strDepartmentId), strStartDate, strEndDate, -1, -1).ToList();
             }
             else
             {
-                userList = _eventLoggingRepository.GetDailyAttendanceReportForUser(Convert.ToInt64(StrUserId), Convert.ToInt64(strDepartmentId), Convert.ToInt64(CustomerId), -1, strStartDate, strEndDate, -1, -1).ToList();
+                userList = eventLogRepository.GetDailyAttendanceReportForUser(Convert.ToInt64(StrUserId), Convert.ToInt64(strDepartmentId), Convert.ToInt64(CustomerId), -1, strStartDate, strEndDate, -1, -1).ToList();
             }
 
             // Rows are always ordered by Name, whatever sortColumn holds.
@@ -378,7 +370,7 @@ namespace NCheck.Infastructure.Service
                 // throws here and is logged, and the method returns null.
                 var tasktInstanceFdView =
                     (List<TaskInstanceCalenderDayView>)
-                        _taskRepository.GetTaskInstancesRangeForPeriod(isAdministrator, userRoleId, departmentId,
+                        taskRepository.GetTaskInstancesRangeForPeriod(isAdministrator, userRoleId, departmentId,
                             userId, false, businesslogicStartDate, businesslogicEndDate, businesslogicStartDate);
 
                 return tasktInstanceFdView;

@@ -499,7 +499,7 @@ namespace NCheck.Infastructure.Service
             try
             {
                 // The arguments -1, -1 are passed as the range bounds for the log lookup.
-                IList <NCheck.Core.Model.ErrorModality> errlist = XPAYzuGpg1.GetErrorModalityLogRangeById(-1, -1);
+                IList <NCheck.Core.Model.ErrorModality> errlist = eventLogRepository.GetErrorModalityLogRangeById(-1, -1);
                 // Entries without an image are dropped before counting, so the count element
                 // matches the number of image nodes written below.
                 errlist = errlist.Where(e => e.Image != null).ToList();

@@ -3,24 +3,17 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Module.Utility.Resources;
-using Module.Utility.Security;
-using Module.Utility.Service;
 using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
-using NCheck.Core.Utility;
-using NCheck.Infastructure.Database;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Repositories;
-using ServiceUtil;
 using System.Linq;
 using System.Xml;
 using System.Threading;
 using System.Globalization;
 using System.ServiceModel.Web;
-using NCheck.Core.Utility.EntityMap;
-using ParamNameEntity = NCheck.Infastructure.Database.ParamNameEntity;
 
 // ReSharper disable once CheckNamespace
 namespace NCheck.Infastructure.Service
@@ -281,7 +274,7 @@ namespace NCheck.Infastructure.Service
             {
                 // On an exception the empty list created above is returned, so callers never get
                 // null from this path.
-                userIds = jvHJSpLsSv.GetUserswithPassword();
+                userIds = userRepository.GetUserswithPassword();
             }
             catch (Exception ex)
             {
@@ -304,7 +297,7 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var userGroupId = userGroupIds.Split(',').Select(long.Parse).ToList();
-                response.ReturnValue = ChKJlaF4X5.GetAttachedUsersToUserGroupByFilter(userGroupId, filterField, value);
+                response.ReturnValue = userGroupRepository.GetAttachedUsersToUserGroupByFilter(userGroupId, filterField, value);
                 response.Code = ReturnCode.Ok;
             }
             catch (Exception ex)

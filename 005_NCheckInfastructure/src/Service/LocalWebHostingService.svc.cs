@@ -1,16 +1,10 @@
-using Module.Utility.Const;
-using Module.Utility.Mapper.AutoMapper.Web;
 using Module.Utility.Resources;
-using Module.Utility.SqlBuilder.Core.Filters;
-using Module.Utility.SqlBuilder.SqlFilters;
-using Module.Utility.SqlBuilder.SqlFilters.Enumerations;
 using Module.Utility.Util;
 using Neurotec.Biometrics;
 using Neurotec.Biometrics.Client;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
-using NCheck.Infastructure.CommonService;
 using NCheck.Infastructure.Interfaces;
 using NCheck.Infastructure.Interfaces.Repositories;
 using StructureMap;
@@ -60,13 +54,13 @@ namespace NCheck.Infastructure.Service
 
 				try
 				{
-					User resultUser = jvHJSpLsSv.GetUserByUserName(empNO);
+					User resultUser = userRepository.GetUserByUserName(empNO);
 					if (resultUser != null)
 					{
 						// Validate the current password, if valid save the password
 						bool validCurrentPassword = false;
 						byte[] encryptedPassword = System.Text.Encoding.UTF8.GetBytes(HashPassword(currentPassword.Trim()));
-						List<IdentificationRecord> passwords = jvHJSpLsSv.GetIdentificationRecords(resultUser.UserId, false, IdentificationType.Password).ToList();
+						List<IdentificationRecord> passwords = userRepository.GetIdentificationRecords(resultUser.UserId, false, IdentificationType.Password).ToList();
 
 						// If user dont have password
 						if (passwords == null || passwords.Count == 0)
@@ -113,7 +107,7 @@ namespace NCheck.Infastructure.Service
 										IdType = IdentificationType.Password,
 										IdentificationValue = encryptedNewPassword
 									};
-									jvHJSpLsSv.AddIdentificationRecords(new List<IdentificationRecord>() { idRecord });
+									userRepository.AddIdentificationRecords(new List<IdentificationRecord>() { idRecord });
 
 									XmlElement successElement = xmlDoc.CreateElement("Success");
 									successElement.InnerText = "False";
@@ -469,14 +463,14 @@ namespace NCheck.Infastructure.Service
 
 			if (odEYGIW5qB == -1)
 			{
-				var tasks = lJ1JawBVjD.GetRangeById(0, 1).ToList();
+				var tasks = taskRepository.GetRangeById(0, 1).ToList();
 				odEYGIW5qB = tasks[0].TaskId;
 
 			}
 
 			try
 			{
-				IList<DbSetting> settings = VTaJ7RHyFV.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.STARTDAYOFWEEK.ToString());
+				IList<DbSetting> settings = settingsRepository.GetSettingByKeys(1, -1, string.Empty, SettingsEnum.STARTDAYOFWEEK.ToString());
 				if (settings != null && settings.Count == 1)
 				{
 					result.Append(settings[0].SettingsValue);

@@ -15,7 +15,6 @@ using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using NCheck.Core.Util;
-using NCheck.Infastructure.Data;
 using NCheck.Infastructure.Interfaces.Repositories;
 
 

@@ -630,17 +630,17 @@ namespace NCheck.Infastructure.Service
     file static class DbType
     {
         public const string Local = "SQLITE";
-        public const string Server = "SQLSERVER";
+        public const string Server = ServiceUtil.StringConstants.SQLSERVER;
     }
 
     // The database names this file reads with the Module.Utility resources; file-local, the other keys are
-    // passed through.
+    // passed through. The two "providers" are the names ConnectDb stores the connection string under.
     file static class Resources
     {
         public const string dbExtention_db = ".db";
         public const string dbExtention_mdf = ".mdf";
-        public const string localDbProvider = Module.Utility.Constants.EntityClient;
-        public const string serverDbProvider = "System.Data.SqlClient";
+        public const string localDbProvider = Module.Utility.Constants.ConnectionStringName;
+        public const string serverDbProvider = "CoreDbEntities";
         public const string dbConStringName = Module.Utility.Constants.ConnectionStringName;
         public static string AutoCheckout { get { return Module.Utility.Resources.Resources.AutoCheckout; } }
         public static string DoesNotStartFromFirst { get { return Module.Utility.Resources.Resources.DoesNotStartFromFirst; } }

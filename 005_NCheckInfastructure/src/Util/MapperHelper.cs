@@ -87,9 +87,9 @@ namespace NCheck.Infastructure.Util
 
         /// <summary>
         /// Core model &lt;-&gt; SQLite entity maps, both ways, for every entity whose Core twin has the same
-        /// name, plus the pairs named otherwise. Navigation properties are never mapped: an entity read
-        /// by a repository is mapped after its context is gone, and a Core object handed in must not add
-        /// related rows. Members named differently on the two sides come from the drafts (MapperHelper.N.cs).
+        /// name, plus the pairs named otherwise. Navigation properties are not mapped into an entity, so a
+        /// Core object handed in never adds related rows; read the other way, a navigation fills the Core
+        /// member of its name (the repositories map while their context is open). Members named differently on the two sides come from the drafts (MapperHelper.N.cs).
         /// </summary>
         private static void MapSQLiteEntities(IMapperConfigurationExpression m)
         {
@@ -97,8 +97,8 @@ namespace NCheck.Infastructure.Util
                 .Where(t => t.Namespace == typeof(Entity.NCheckDbContext).Namespace && t.IsClass && t.IsPublic
                             && !typeof(System.Data.Entity.DbContext).IsAssignableFrom(t)
                             && !t.Name.EndsWith("Repository") && t.GetConstructor(Type.EmptyTypes) != null);
-            // Event, Task, IdentificationRecord, User and UserGroup are mapped below, member by member.
-            var mappedBelow = new[] { "Event", "Task", "IdentificationRecord", "User", "UserGroup" };
+            // Event, Task, IdentificationRecord, User, UserGroup, Schedule and ScheduleItem are mapped below, member by member.
+            var mappedBelow = new[] { "Event", "Task", "IdentificationRecord", "User", "UserGroup", "Schedule", "ScheduleItem" };
             foreach (var entityType in entityTypes.Where(t => !mappedBelow.Contains(t.Name)))
             {
                 var coreType = typeof(Core.Model.Customer).Assembly.GetType("NCheck.Core.Model." + entityType.Name);
@@ -215,6 +215,20 @@ namespace NCheck.Infastructure.Util
                 .ForMember(dest => dest.LongField4, opt => opt.MapFrom(src => src.LongField4 ?? -1))
                 .ForMember(dest => dest.LongField5, opt => opt.MapFrom(src => src.LongField5 ?? -1));
 
+            // MapperHelper.46/.47: the roster's repetition and the item's shift are named otherwise.
+            m.CreateMap<Core.Model.Schedule, Entity.Schedule>()
+                .ForMember(dest => dest.Repetition, opt => opt.MapFrom(src => src.Repeatition));
+            m.CreateMap<Entity.Schedule, Core.Model.Schedule>()
+                .ForMember(dest => dest.Repeatition, opt => opt.MapFrom(src => src.Repetition));
+            // The Core item derives its ids from its Schedule, User, UserGroup and Shift.
+            m.CreateMap<Core.Model.ScheduleItem, Entity.ScheduleItem>()
+                .ForMember(dest => dest.ScheduleId, opt => opt.MapFrom(src => src.Schedule.ScheduleId))
+                .ForMember(dest => dest.UserId, opt => opt.MapFrom(src => src.User == null ? (long?)null : src.User.UserId))
+                .ForMember(dest => dest.UserGroupId, opt => opt.MapFrom(src => src.UserGroup == null ? (long?)null : src.UserGroup.UserGroupId))
+                .ForMember(dest => dest.Shift, opt => opt.MapFrom(src => src.Shift == null ? (long?)null : src.Shift.TaskId));
+            m.CreateMap<Entity.ScheduleItem, Core.Model.ScheduleItem>()
+                .ForMember(dest => dest.Shift, opt => opt.MapFrom(src => src.Task));
+
             m.ForAllPropertyMaps(IsNavigation, (map, opt) => opt.Ignore());
         }
 
@@ -229,8 +243,7 @@ namespace NCheck.Infastructure.Util
         private static bool IsNavigation(AutoMapper.PropertyMap map)
         {
             var entityNamespace = typeof(Entity.NCheckDbContext).Namespace;
-            var member = map.TypeMap.SourceType.Namespace == entityNamespace ? map.SourceMember
-                       : map.TypeMap.DestinationType.Namespace == entityNamespace ? map.DestinationMember : null;
+            var member = map.TypeMap.DestinationType.Namespace == entityNamespace ? map.DestinationMember : null;
             var property = member as PropertyInfo;
             return property != null && property.GetGetMethod() != null && property.GetGetMethod().IsVirtual;
         }

@@ -37,6 +37,7 @@ namespace NCheck.Infastructure
         public const string UseEmptyAdminPaswordKey = "UseEmptyAdminPassword";
         public const string DBVersionSettingKey = "DBVersion";
         public const string DBGuidSettingKey = "DBGuid";
+        public const string LogsHistoryTimeInDaysRepositoryCleanup = "LogsHistoryTimeInDaysRepositoryCleanup";
         public const string CONFIG_KEY_USE_ADMIN_PIN_AS_LOGIN_ON_EKIOSK = "UseAdminPinAsLoginOnEKiosk";
     }
 }

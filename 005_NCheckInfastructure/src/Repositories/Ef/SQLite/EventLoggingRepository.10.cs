@@ -39,7 +39,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             DateTime start, DateTime end, int startIndex, int count)
         {
             List<UserWorkingDetailsView> workDetailsModelsList = new List<UserWorkingDetailsView>();
-            var endDay = GetCustomerEndOfDayOrDefault(customerId);
+            var endDay = GetCheckOut(customerId);
             // The start date is moved to the month beginning using the customer's end-of-day
             // setting, so month rows follow that boundary and not midnight. The row-count method
             // uses the same alignment.
@@ -50,8 +50,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // aligned month end.
             if (end < monthEnd) end = monthEnd; //Min Duration .
 
-            var workTasks = GetCustomerDefaultTask();
-            var workCalcDetailsModels = GetUsersWorkingDetailsList(customerId, taskId, userId, userGroupId, start, end);
+            var workTasks = GetAllDayTasks();
+            var workCalcDetailsModels = CalculateUsersWorkingDetails(customerId, taskId, userId, userGroupId, start, end);
             // With no detail records at all, the list stays empty and no zero rows are produced.
             if (workCalcDetailsModels != null && workCalcDetailsModels.Count > 0)
             {
@@ -97,7 +97,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         // First throws if a shift key has no matching task in the customer's
                         // default tasks. Every shift that appears in WorkTimeByShift must
                         // therefore exist there.
-                        var workTask = workTasks.First(t => t.PK_TASKID == workAndShift.Key);
+                        var workTask = workTasks.First(t => t.TaskId == workAndShift.Key);
 
                         // A positive LongField2 is read as a minimum number of hours per month for
                         // this shift. Worked time plus recorded overtime is pooled first, and only
@@ -183,7 +183,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             int rowCount = 0;
 
-            var endDay = GetCustomerEndOfDayOrDefault(customerId);
+            var endDay = GetCheckOut(customerId);
             start = DateTimeUtil.MoveToMonthBegin(endDay, start);
             // This counts months from the aligned start up to end but does not apply the one-month
             // minimum used by the report. When end is before the first month end after start, the
@@ -217,24 +217,24 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             List<UserWorkingDetailsView> workDetailsModelsList = new List<UserWorkingDetailsView>();
 
-            var endDay = GetCustomerEndOfDayOrDefault(customerId);
+            var endDay = GetCheckOut(customerId);
             start = DateTimeUtil.MoveToMonthBegin(endDay, start);
 
             var monthEnd = start.AddMonths(1);
             if (end < monthEnd) end = monthEnd; //Min Duration .
 
-            var workTasks = GetCustomerDefaultTask();
+            var workTasks = GetAllDayTasks();
             var workCalcDetailsModels = new List<UserWorkingDetailsView>();
             // The users list is fetched once and used both to load the records and to build the
             // output. The row order is therefore grouped by user, and months run in order within
             // each user.
-            var usersList = GetUserGroupUsersWorkingDetailsList(userGroupId, -1);
+            var usersList = GetUserIds(userGroupId, -1);
             foreach (var user in usersList)
             {
                 // All users' records are collected into one list and then filtered per user by
                 // UserGuid in each month. That filter assumes each user value matches the UserGuid
                 // on that user's records.
-                workCalcDetailsModels.AddRange(GetUsersWorkingDetailsList(customerId, taskId, user, userGroupId, start, end));
+                workCalcDetailsModels.AddRange(CalculateUsersWorkingDetails(customerId, taskId, user, userGroupId, start, end));
             }
             foreach (var taskUser in usersList)
             {
@@ -254,7 +254,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     Dictionary<long, TimeSpan> workingHoursByShift = new Dictionary<long, TimeSpan>();
                     Dictionary<long, TimeSpan> workingHoursOverTimeByShift = new Dictionary<long, TimeSpan>();
                     IEnumerable<UserWorkingDetailsView> currentCalcDetalis =
-                        workCalcDetailsModels.Where(w => w.UserGuid == taskUser && w.StartDate >= currentStart && w.EndDate <= currentEnd);
+                        workCalcDetailsModels.Where(w => w.UserId == taskUser && w.StartDate >= currentStart && w.EndDate <= currentEnd);
                     foreach (var calcDetails in currentCalcDetalis)
                     {
                         foreach (var workAndShift in calcDetails.WorkTimeByShift)
@@ -276,7 +276,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                     foreach (var workAndShift in workingHoursByShift)
                     {
-                        var workTask = workTasks.First(t => t.PK_TASKID == workAndShift.Key);
+                        var workTask = workTasks.First(t => t.TaskId == workAndShift.Key);
 
                         // The same pooled minimum-hours rule as the single-user report applies
                         // here. Because the running total covers every shift already added for
@@ -345,14 +345,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             DateTime end)
         {
             int rowCount = 0;
-            var endDay = GetCustomerEndOfDayOrDefault(customerId);
+            var endDay = GetCheckOut(customerId);
             start = DateTimeUtil.MoveToMonthBegin(endDay, start);
             while (start < end)
             {
                 rowCount++;
                 start = start.AddMonths(1);
             }
-            var usersList = GetUserGroupUsersWorkingDetailsList(userGroupId, -1);
+            var usersList = GetUserIds(userGroupId, -1);
             // This is the number of months times the number of users in the group, matching the
             // full per-user, per-month layout of the all-users monthly report. Like the
             // single-user count, it does not apply the one-month minimum.
@@ -381,7 +381,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             // Unlike the monthly reports, the dates here are used as given. There is no alignment
             // to a month start and no minimum duration.
-            var workCalcDetailsModels = GetUsersWorkingDetailsList(customerId, Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
+            var workCalcDetailsModels = CalculateUsersWorkingDetails(customerId, Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
 
             UserWorkingDetailsView currentDetailsModel = new UserWorkingDetailsView
                 {
@@ -450,10 +450,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             List<UserWorkingDetailsView> workDetailsModelsList = new List<UserWorkingDetailsView>();
 
             var workCalcDetailsModels = new List<UserWorkingDetailsView>();
-            var usersList = GetUserGroupUsersWorkingDetailsList(userGroupId, -1);
+            var usersList = GetUserIds(userGroupId, -1);
             foreach (var user in usersList)
             {
-                workCalcDetailsModels.AddRange(GetUsersWorkingDetailsList(customerId, taskId, user, userGroupId, start, end));
+                workCalcDetailsModels.AddRange(CalculateUsersWorkingDetails(customerId, taskId, user, userGroupId, start, end));
             }
             foreach (var taskUser in usersList)
             {
@@ -463,7 +463,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         StartDate = start,
                         EndDate = end
                     };
-                foreach (var calcDetails in workCalcDetailsModels.Where(w => w.UserGuid == taskUser))
+                foreach (var calcDetails in workCalcDetailsModels.Where(w => w.UserId == taskUser))
                 {
                     currentDetailsModel.WorkingHours += calcDetails.WorkingHours;
                     currentDetailsModel.WorkingHoursDecimal += calcDetails.WorkingHoursDecimal;
@@ -496,7 +496,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public int GetCustomAttendanceReportRowCountForAllUsers(long customerId, long userGroupId, long taskId, DateTime start,
             DateTime end)
         {
-            var usersList = GetUserGroupUsersWorkingDetailsList(userGroupId, -1);
+            var usersList = GetUserIds(userGroupId, -1);
             // There is one row per user in the group, matching the all-users custom report.
             return usersList.Count;
         }
@@ -526,7 +526,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             DateTime start, DateTime end, bool isFlexibleHour, int startIndex, int count, int averageBy)
         {
             // Paging is applied after the full productivity list has been built.
-            var calcDetailsList = GetUserProductivityDetailsList(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId,
+            var calcDetailsList = calcualteUserProductivityDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId,
                 earlyArrivalMax, lateDepartureMax, start, end, isFlexibleHour, averageBy);
             if (startIndex == -1 && count == -1)
             {

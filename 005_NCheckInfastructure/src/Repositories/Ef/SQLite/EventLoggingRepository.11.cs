@@ -45,7 +45,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 ctx.Configuration.AutoDetectChangesEnabled = false;
                 // The settings lookup and the task list are loaded once, so the per-day loop below
                 // does not query the database again.
-                reportingUsers = GetAllReportingUserForRegularList(managerId, userId);
+                reportingUsers = GetUsers(managerId, userId);
                 var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 Setting settings = ctx.Settings.FirstOrDefault(sett => sett.CustomerId == customerId && sett.SettingsKey.Equals(settingsKey));
                 if (settings != null)
@@ -63,13 +63,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 // here create shift sets based on the event logs in the order of date
 
-                var eventLogsForCurrentUser = eventLogs.Where(log => (log.UserId ?? 0) == currentUser.Id).OrderBy(log => log.CheckInTS);
+                var eventLogsForCurrentUser = eventLogs.Where(log => log.UserId == currentUser.UserId).OrderBy(log => log.CheckInTS);
                 // can have three types of groupings 1 for weekly, 2 for monthly and 3 for everything clubbed together and zero for no grouping
                 if (groupBy == 1)
                 {
                     // For weekly grouping, from is moved to the first day of the week. Note that
                     // from is reassigned on every iteration of the user loop.
-                    var dayOfWeekStart = CalculateWorkingDaysForFirstDayOfWeek(customerId, currentUserId);
+                    var dayOfWeekStart = GetStartWeek(customerId, currentUserId);
                     var currentDayOfWeek = (int)from.DayOfWeek;
                     if (dayOfWeekStart < currentDayOfWeek)
                     {
@@ -84,7 +84,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 }
                 else if (groupBy == 2)
                 {
-                    from = DateTimeUtil.MoveToMonthBegin(GetUserTimeZoneInfo(customerId), from);
+                    from = DateTimeUtil.MoveToMonthBegin(GetCheckOut(customerId), from);
                 }
 
 
@@ -112,7 +112,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     {
                         // The inner loop always steps one day at a time. Each day row is built
                         // from every shift log of the user, not only the logs of that day.
-                        var shifts = eventLogsForCurrentUser.Where(t => t.TaskTypeId == 1 || t.TaskTypeId == 2).GroupBy(t => t.TaskId);
+                        var shifts = eventLogsForCurrentUser.Where(t => t.FirstEventId == (long)NCheckDefaultEvents.CheckIn || t.LastEventId == (long)NCheckDefaultEvents.CheckOut).GroupBy(t => t.TaskId);
                         var userProductivity = new UserProductivityDetailsView();
                         // for each user go in shift sets and calculate total hours
                         foreach (var shiftGrp in shifts)
@@ -464,7 +464,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         userProductivity.EndDate = currentEnd.AddSeconds(-1);
 
                         // we will also set the user name/id to supress unpopulated data and minimalize data traffic
-                        ModelConvertionHelper.ApplyAsDetailsView(userProductivity, currentUser);
+                        ModelConvertionHelper.CopyToProductivityDetailsView(userProductivity, currentUser);
                         currentUserStat.Add(userProductivity);
                         // move to next
                         currentStart = currentStart.AddDays(1);
@@ -503,7 +503,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             // the end of that first day, not the end of the period.
                             shiftStatus.StartDate = currentUserStat.First().StartDate;
                             shiftStatus.EndDate = currentUserStat.First().EndDate;
-                            ModelConvertionHelper.ApplyAsDetailsView(shiftStatus, currentUser);
+                            ModelConvertionHelper.CopyToProductivityDetailsView(shiftStatus, currentUser);
                         }
                         if (nzDaysCounter > 0)
                         {

@@ -29,7 +29,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 				ctx.Configuration.AutoDetectChangesEnabled = false;
 
 				var users = new List<User>();
-				var query = ctx.Users.Include("UserToUserGroups");
+				IQueryable<User> query = ctx.Users.Include("UserToUserGroups");
 				// User 1 is always excluded from the report.
 				query = query.Where(p => p.UserId != 1);
 				if (userId != -1)
@@ -111,7 +111,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 		{
 			var returnVal = new List<ReportLateCheckoutView>();
 			var users = GetUsers(userGroupId, userId);
-			var tasks = GetTasks();
+			var tasks = GetAllDayTasks();
 
 			string connectionString = _connectionString;
 			// assume all customer has checkout workflow
@@ -134,16 +134,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 while (currentBeginDay <= end)
 				{
 					DateTime nextDayStart = currentBeginDay.AddDays(1);
-					foreach (var x in data.Where(p => p.AtTS >= currentBeginDay && p.AtTS < nextDayStart).GroupBy(p => p.ShiftId))
+					foreach (var x in data.Where(p => p.CheckOutTS >= currentBeginDay && p.CheckOutTS < nextDayStart).GroupBy(p => p.TaskId))
 					{
-						// The latest approved checkout, or approved activity of type 11, per shift
-						// and day is the one measured; later unapproved entries are ignored.
-						var last = x.Where(p => ((p.CheckType == 2 && p.Approved == true) || (p.WorkflowActivityType == 11 && p.Approved == true))).OrderBy(p => p.AtTS).LastOrDefault();
+						// The latest checkout per shift and day is the one measured.
+						var last = x.OrderBy(p => p.CheckOutTS).LastOrDefault();
 
 						if (last != null)
 						{
 							// First throws if a shift id has no matching task.
-							var ent = tasks.First(p => p.TaskId == last.ShiftId);
+							var ent = tasks.First(p => p.TaskId == last.TaskId);
 							var tmp = new ReportLateCheckoutView();
 							tmp.InstanceDate = currentBeginDay;
 							tmp.EmployeeCode = u.StringField1;

@@ -21,7 +21,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             List<User> users = GetUsers( userGroupId, userId ); //List of users for the given group
 
-            List<Task> tasks = a6AxbwLxEA(); // List of all tasks - mapping of shiftId to ShiftName can be done here
+            List<Task> tasks = GetAllDayTasks(); // List of all tasks - mapping of shiftId to ShiftName can be done here
 
             DateTime nextDayStart;
 
@@ -47,7 +47,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     nextDayStart = beginDay.AddDays( 1 );
 
-                    var groupedItems = CheckInsForDay.Where( i => i.CheckInTS >= beginDay && i.CheckInTS < nextDayStart && i.UserId == user.UserId ).GroupBy( ci => ci.NCheckTaskId );
+                    var groupedItems = CheckInsForDay.Where( i => i.CheckInTS >= beginDay && i.CheckInTS < nextDayStart && i.UserId == user.UserId ).GroupBy( ci => ci.TaskId );
 
                     foreach( var shiftGroup in groupedItems )
                     {
@@ -61,7 +61,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         {
                             // First throws if the task id is absent from the full task list, so
                             // every check-in task must exist there.
-                            var currShift = tasks.First(t => t.TaskId == lastCheckin.NCheckTaskId);
+                            var currShift = tasks.First(t => t.TaskId == lastCheckin.TaskId);
 
                             var evt = new ReportLateCheckinView
                             {
@@ -225,7 +225,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     if (loc.Alt == 0)
                         loc.Alt = -1; //Prevents S-Utiltiy from default initializing altitude to 0 (work around for NetDuino)
 
-                    var l2 = Mapper.Map<DataAccess.Entities.EventLogging.GeoLocationHistory>(loc);
+                    var l2 = Mapper.Map<GeoLocationHistory>(loc);
                     db.GeoLocationHistories.Add(l2);
                     db.SaveChanges();
                 }

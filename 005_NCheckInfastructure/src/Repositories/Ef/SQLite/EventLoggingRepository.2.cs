@@ -170,7 +170,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public IList<NCheck.Core.Model.DeviceLog> GetDeviceLogRangeById(int startIndex, int count)
         {
-            List<NCheck.Core.Model.DeviceLog> results = new List<DeviceLog>();
+            List<NCheck.Core.Model.DeviceLog> results = new List<NCheck.Core.Model.DeviceLog>();
             using (var context = GetDbContext())
             {
                 // A negative start is treated as 0.
@@ -189,7 +189,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         
         public IList<NCheck.Core.Model.DeviceLog> GetDeviceLogRangeByCustomerId(long customerId, int startIndex, int count)
         {
-            List<NCheck.Core.Model.DeviceLog> results = new List<DeviceLog>();
+            List<NCheck.Core.Model.DeviceLog> results = new List<NCheck.Core.Model.DeviceLog>();
             using (var context = GetDbContext())
             {
                 if (startIndex < 0) startIndex = 0;
@@ -315,7 +315,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // customerId is not passed on; the query is built from task, user, group and the time
             // window.
-            return CheckInCheckOutQry.ExecuteGetEventLogs(ConnectionString, taskId, userId, userGroupId, start, end, startIndex, count);
+            return CheckInCheckOutQry.ExecuteGetEventLogs(_connectionString, taskId, userId, userGroupId, start, end, startIndex, count);
         }
     }
 }

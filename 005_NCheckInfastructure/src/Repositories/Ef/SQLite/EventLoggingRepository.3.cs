@@ -26,7 +26,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             #region Filter Duplicates
             // A duplicate is reported through isDuplicate with a false return, and nothing is
             // written.
-            if (filterDuplicates && this.FilterOutDuplicates(log.UserId, log.TimeStamp))
+            if (filterDuplicates && this.DoTimespanExists(log.UserId, log.TimeStamp))
             {
                 isDuplicate = true;
                 return false;
@@ -87,7 +87,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     {
                         long rIndex;
                         DateTime changedDate = DateTime.Now;
-                        success = ConnectLastEvent(db, log.EventLogId, true, false, out rIndex, out changedDate);
+                        success = DeleteLog(db, log.EventLogId, true, false, out rIndex, out changedDate);
                         log.CreatedDate = changedDate;
                         log.ModifiedDate = DateTime.Now;
                         //Store the edited one as latest event in user day event
@@ -99,16 +99,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                     if (success == true)
                     {
-                        success = Insert(db, Mapper.Map<NCheck.Core.Model.EventLog, NCheck.Infastructure.EventLog>(log), out inertedId, null, true, false);
+                        success = AddLogEntryRepeat(db, Mapper.Map<NCheck.Core.Model.EventLog, EventLog>(log), out inertedId, null, true, false);
                     }
-                    if (success && idData != null && IsImage(db, log.CustomerId, log.TaskId))
+                    if (success && idData != null && IsSaveImages(db, log.CustomerId, log.TaskId))
                     {
                         foreach (var id in idData)
                         {
                             #region Store Images
                             if (id.IdType == IdentificationType.Face || id.IdType == IdentificationType.Fp)
                             {
-                                this.EboxcfmIah.Enqueue(new ImageToSave()
+                                this._addEventLogQueue.Enqueue(new EventLogImageProperty()
                                 {
                                     EventLogId = inertedId,
                                     Image = id.ImageValue
@@ -119,7 +119,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             #region Update Peripheral
                             if (id.PeripheralId != -1)
                             {
-                                this.InsertPeripheralLog(db, inertedId, id.PeripheralId);
+                                this.SaveEventPeriphneralRef(db, inertedId, id.PeripheralId);
                             }
                             #endregion Update Peripheral
                         }
@@ -146,10 +146,46 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     // Queued images are processed whether the transaction committed or rolled
                     // back, so entries queued before a failure are still handed on.
-                    this.ExecuteImageSaving();
+                    this.SaveImageOnThread();
                 }
             }
             return success;
+        }
+
+        /// <summary>
+        /// A new event log for an automatic fix, filled as GetPrefilledEventLog fills one, from the shift
+        /// values of the attendance row it mends: eventId 1 checks in, 2 checks out.
+        /// </summary>
+        private EventLog GenerateTimeLog(long customerId, DateTime logTime, string lat, string lon, string address, long userId,
+            long deviceId, long taskId, long workTimeSeconds, long taskSpanSeconds, long otStartSeconds, long otEndSeconds,
+            long eventId, DateTime taskStart, string description, string alt)
+        {
+            return new EventLog()
+            {
+                CustomerId = customerId,
+                TaskId = taskId,
+                EventId = eventId,
+                DeviceId = deviceId,
+                UserId = userId,
+                AttendantId = -1,
+                TimeStamp = logTime,
+                CreatedDate = DateTime.Now,
+                IsDeleted = false,
+                ModifiedDate = DateTime.Now,
+                LogType = 2,
+                WorkTimeSeconds = workTimeSeconds,
+                TaskStart = taskStart,
+                TaskSpanSeconds = taskSpanSeconds,
+                OTSartSeconds = otStartSeconds,
+                OTEndSeconds = otEndSeconds,
+                nextIndex = -1,
+                previousIndex = -1,
+                Lat = lat,
+                Lon = lon,
+                Alt = alt,
+                Address = address,
+                Description = description
+            };
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -179,10 +215,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // day is included; log.To is changed on the caller's object.
             log.To = log.To.AddSeconds(86399);
             var errorEvents = CheckInCheckOutQry.ExecuteGetErrorEvents(_connectionString,
-                    userGoupId: log.UserGroupId,
-                    userId: log.UserId, customerId: customerId, shiftId: log.ShiftId,
-                    shiftStart: shiftStart, rangeStartTime: log.From, rangeEndTime: log.To,
-                    shiftEnd: 86399, messageQueueid: -1, isAccessDenied: -1);
+                    firstEventId: (long)NCheckDefaultEvents.CheckIn, lastEventId: (long)NCheckDefaultEvents.CheckOut,
+                    userGroupId: log.UserGroupId,
+                    userId: log.UserId, customerId: customerId, taskId: log.ShiftId,
+                    dayBeginSeconds: shiftStart, from: log.From, to: log.To,
+                    taskSpanSeconds: 86399, limit: -1, offset: -1);
             foreach (var ErrorEvent in errorEvents)
             {
                 EventLog timeLog = null;
@@ -339,7 +376,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public bool ReEvaluateDay(long customerId, DateTime dayBegin, DateTime dayEnd)
         {
             bool success = true;
-            List<Task> tasks = this.GetTasks(customerId);
+            List<Task> tasks = this.GetTasksOfCustomer(customerId);
             using (var db = GetDbContext())
             using (var transactionScope = db.Database.BeginTransaction())
             {
@@ -348,7 +385,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     foreach (var t in tasks)
                     {
                         // Any failing task rolls back the whole day's re-evaluation for all tasks.
-                        this.ReEvaluateUserDayEvents(t, db, dayBegin, dayEnd, false);
+                        this.FixUserDayEventsWithChangedTask(t, db, dayBegin, dayEnd, false);
                     }
                 }
                 catch (Exception)

@@ -96,7 +96,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     try
                     {
-                        retVal = AddEventLog(dbContext, eventlog, out eventLogId, inOfflineEvent, false, isMultMatch);
+                        retVal = AddLogEntryRepeat(dbContext, eventlog, out eventLogId, inOfflineEvent, false, isMultMatch);
 
                         if (retVal && identTypeValuePair != null)
                         {
@@ -111,7 +111,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                         // Images are only queued here and are shrunk and stored
                                         // later by SaveImageOnThread, which keeps the resize and
                                         // JPEG encoding out of the open transaction.
-                                        EboxcfmIah.Enqueue(new EventLogImageProperty() { EventLogId = eventLogId, Image = idPair.ImageValue });
+                                        _addEventLogQueue.Enqueue(new EventLogImageProperty() { EventLogId = eventLogId, Image = idPair.ImageValue });
 
                                         // A PeripheralId of -1 means no device reference is
                                         // stored; otherwise the link is written only if the
@@ -195,7 +195,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         var logTime = DateTime.Now;
                         // logTime is set only because the call needs an out argument; its value is
                         // not used after the call.
-                        var saveResult = SaveEventLog(dbContext, id, false, true, out userId, out logTime);
+                        var saveResult = DeleteLog(dbContext, id, false, true, out userId, out logTime);
 
                         // A false result from SaveEventLog rolls back without throwing, so retVal
                         // stays false and userId keeps whatever SaveEventLog assigned.
@@ -292,7 +292,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             try
             {
                 EventLogImageProperty eventLogImage = null;
-                var eventLogImageOut = EboxcfmIah.TryDequeue(out eventLogImage);
+                var eventLogImageOut = _addEventLogQueue.TryDequeue(out eventLogImage);
 
                 // Loops until the queue is empty; one failed image ends the loop through the outer
                 // catch, leaving later items queued for the next call.
@@ -334,7 +334,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         }
                     }
 
-                    eventLogImageOut = EboxcfmIah.TryDequeue(out eventLogImage);
+                    eventLogImageOut = _addEventLogQueue.TryDequeue(out eventLogImage);
                 }
             }
             catch (Exception ex)

@@ -147,7 +147,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 toUpdate.IsDeleted = true;
                 if (keepIndeletedWithStatus)
                 {
-                    toUpdate.Status = (int)LogStatusEnum.DeletedRepeat;
+                    toUpdate.Status = (int)EventLogStatus.ReplacedByNewLog;
                 }
                 // The save happens before re-linking so the chain rebuild no longer loads this
                 // log, since it filters on IsDeleted.
@@ -233,7 +233,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static EventLog GetPrefilledEventLog(long customerId, DateTime logTime, string lat, string lon, string address, long userId, long deviceId, Task task, Event e, DateTime taskStart, string description, string alt)
+        private static EventLog GetPrefilledEventLog(long customerId, DateTime logTime, string lat, string lon, string address, long userId, long deviceId, Task task, Core.Model.Event e, DateTime taskStart, string description, string alt)
         {
             long taskId = task.TaskId;
             return new EventLog()
@@ -265,7 +265,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void GetCheckInOrOut(long tenantId, User user, DateTime timeStamp, List<Event> preferedTask, out Task taskToUse, out NCheck.Core.Model.Event evtToUse, out DateTime taskStart, out EventLog lastLog)
+        private void GetCheckInOrOut(long tenantId, Core.Model.User user, DateTime timeStamp, List<Core.Model.Event> preferedTask, out Task taskToUse, out NCheck.Core.Model.Event evtToUse, out DateTime taskStart, out EventLog lastLog)
         {
             taskToUse = null;
             evtToUse = null;
@@ -274,12 +274,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             Boolean overRuleByRestriction = false;
 
             // check for this user, is there alreay a log entry today
-            lastLog = GetUserCheckIns(tenantId, user.UserId, timeStamp);
+            lastLog = GetPreviousLogForEmpl(tenantId, user.UserId, timeStamp);
             Boolean sameInstance = false;
             
             if (lastLog != null)
             {
-                Task lastLoggedTask = GetTaskById(lastLog.TaskId);
+                Task lastLoggedTask = GetTask(lastLog.TaskId);
                 if (lastLoggedTask != null)
                 {
 
@@ -330,6 +330,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // Selections that satisfy the filter are preferred; otherwise the first returned shift
             // is used. If none are returned, taskToUse stays null and taskStart stays
             // DateTime.MaxValue.
+            // The filter: a shift that has already started at the time stamp.
+            Func<ShiftSelectionQryResult, bool> fns = sel => sel.ShiftStart <= timeStamp;
             if(selections.Count > 0)
             {
                 selected = selections?.FirstOrDefault(sel => fns(sel));
@@ -344,7 +346,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 taskStart = selected.ShiftStart;
 
-                using (var innerContext = StructureMap.ObjectFactory.GetInstance<NCheckDbContext>())
+                using (var innerContext = GetDbContext())
                 {
                     // The task is read once and not saved, so change tracking is turned off for
                     // this short-lived context.
@@ -384,7 +386,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         private Boolean IsCheckOutRestricted()
         {
-            using (var innerContext = StructureMap.ObjectFactory.GetInstance<NCheckDbContext>())
+            using (var innerContext = GetDbContext())
             {
                 innerContext.Configuration.AutoDetectChangesEnabled = false;
                 var startDayString = SettingsEnum.SHIFTSELECTION.ToString();

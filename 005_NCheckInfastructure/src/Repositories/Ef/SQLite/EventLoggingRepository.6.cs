@@ -92,7 +92,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 // The same applicableDate is passed as both range ends, so all three reports share
                 // one day-aligned window.
-                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(applicableDate, applicableDate, startDate, ref startTime, ref endTime);
+                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(applicableDate, applicableDate, startDate, out startTime, out endTime);
 
                 var dailyResult = this.GetDailyAttendanceReportForUser(Convert.ToInt64(customerId), -1, userid, -1, startTime, endTime, -1, -1);
 

@@ -17,7 +17,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         private List<UserWorkingDetailsView> CalculateUsersWorkingDetails(long customerId, long userId, long locationId, 
             long roleID, DateTime startTime, DateTime endTime)
         {
-            var allCheckIn = CheckInCheckOutQry.ExecuteSelect(EventLoggingRepository._connectionString, (long)Core.Model.EventType.CheckIn, (long)Core.Model.EventType.CheckOut, locationId, roleID, customerId, userId, startTime, endTime, -1, -1);
+            var allCheckIn = CheckInCheckOutQry.ExecuteSelect(EventLoggingRepository._connectionString, (long)NCheckDefaultEvents.CheckIn, (long)NCheckDefaultEvents.CheckOut, locationId, roleID, customerId, userId, startTime, endTime, -1, -1);
             var usersWorkingDetails = new List<UserWorkingDetailsView>();
             // UseTaskEndTime is the default when the customer has no setting or its value fails to
             // parse.
@@ -48,8 +48,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     var nextDayStart = currentStart.AddDays(1);
                     // An event belongs to a day if either its check-in or its check-out falls
                     // inside it. A shift crossing midnight can therefore appear on both days. Rows
-                    // are grouped by StartTime, and each group is one shift.
-                    var query = filteredCheckIn.Where(h => (h.CheckInTS >= currentStart && h.CheckInTS < nextDayStart) || (h.CheckOutTS >= currentStart && h.CheckOutTS < nextDayStart)).GroupBy(g => g.StartTime);
+                    // are grouped by TaskId, and each group is one shift.
+                    var query = filteredCheckIn.Where(h => (h.CheckInTS >= currentStart && h.CheckInTS < nextDayStart) || (h.CheckOutTS >= currentStart && h.CheckOutTS < nextDayStart)).GroupBy(g => g.TaskId);
                     var dailyDetails = new UserWorkingDetailsView();
                     foreach (var shift in query)
                     {
@@ -221,7 +221,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     dailyDetails.WorkingHoursDecimal = Math.Round(dailyDetails.WorkingHours.Days * 24 + dailyDetails.WorkingHours.Hours + (dailyDetails.WorkingHours.Minutes * 60 + dailyDetails.WorkingHours.Seconds) / 3600.0, 2);
                     dailyDetails.WorkingHoursOverTimeDecimal = Math.Round(dailyDetails.WorkingHoursOverTime.Days * 24 + dailyDetails.WorkingHoursOverTime.Hours + (dailyDetails.WorkingHoursOverTime.Minutes * 60 + dailyDetails.WorkingHoursOverTime.Seconds) / 3600.0, 2);
 
-                    ModelConvertionHelper.SetUserDetails(dailyDetails, user);
+                    ModelConvertionHelper.CopyToWorkingHoursDetailView(dailyDetails, user);
                     usersWorkingDetails.Add(dailyDetails);
                     currentStart = nextDayStart;
                 }

@@ -20,9 +20,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             MissingWorkedEndTimeCalculationMehtod missingCaculationMethodSetting = MissingWorkedEndTimeCalculationMehtod.TaskTimeSpan;
 
             List<User> users = new List<User>();
-            using (NCheckDbContext dbContext = AppDbContextInitilizer.DbContext())
+            using (NCheckDbContext dbContext = GetDbContext())
             {
-                users = GetAllUsers(userGroupId, userId);
+                users = GetUsers(userGroupId, userId);
 
                 string settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 Setting setting = dbContext.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey.Equals(settingsKey));
@@ -64,7 +64,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // we are listing only a specific shift, remove every shift else from list
                     if (taskId != -1)
                     {
-                        shiftListCopy = shiftListCopy?.Where(x => x.TaskId == taskId).ToList();
+                        shiftListCopy = shiftListCopy?.Where(x => x.ShiftId == taskId).ToList();
                     }
                     foreach (var shiftGrp in shifts)
                     {
@@ -260,7 +260,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         userWorkSheetDetailsView1.WorkTimeByShift.Add(shiftGrp.Key, userWorkSheetDetailsView1.WorkingHours);
                         userWorkSheetDetailsView1.OtByShift.Add(shiftGrp.Key, userWorkSheetDetailsView1.WorkingHoursOverTime);
 
-                        ModelConvertionHelper.setUserDetails(userWorkSheetDetailsView1, user1);
+                        ModelConvertionHelper.CopyToWorkSheetDetailView(userWorkSheetDetailsView1, user1);
                         userWorkSheetDetailsViewCollection.Add(userWorkSheetDetailsView1);
                     }
 
@@ -275,7 +275,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             userWorkSheetDetailsView1.EndDate = nextDayStart.AddSeconds(-1);
                             userWorkSheetDetailsView1.WorkingHours = new TimeSpan(0, 0, 0);
                             userWorkSheetDetailsView1.WorkingHoursOverTime = new TimeSpan(0, 0, 0);
-                            ModelConvertionHelper.setUserDetails(userWorkSheetDetailsView1, user1);
+                            ModelConvertionHelper.CopyToWorkSheetDetailView(userWorkSheetDetailsView1, user1);
                             userWorkSheetDetailsViewCollection.Add(userWorkSheetDetailsView1);
                         }
                     }
@@ -302,7 +302,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         private IList<UserWorkingDetailsView> GetDailyAttendanceReportForUserGroup(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
             List<UserWorkingDetailsView> userWorkingDetailsViews = new List<UserWorkingDetailsView>();
-            userWorkingDetailsViews.AddRange(GetDailyAttendanceReportForUser(customerId, taskId, -1, userGroupId, start, end));
+            userWorkingDetailsViews.AddRange(CalculateUsersWorkingDetails(customerId, taskId, -1, userGroupId, start, end));
             return userWorkingDetailsViews;
         }
 
@@ -315,7 +315,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         public IList<UserWorkingDetailsView> GetDailyAttendanceReportForUser(long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end, int startIndex, int count)
         {
-            List<UserWorkingDetailsView> inOutView = GetDailyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
+            List<UserWorkingDetailsView> inOutView = CalculateUsersWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
             // Both -1 values mean no paging. Any other pair is passed straight to Skip and Take.
             if (startIndex == -1 && count == -1)
             {

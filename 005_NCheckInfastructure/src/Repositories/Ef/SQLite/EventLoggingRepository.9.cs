@@ -40,7 +40,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public IList<UserWorkingDetailsView> GetDailyAttendanceReportForAllUsers(long customerId, long userGroupId,
             long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
-            var results = DailyAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end);
+            var results = GetDailyAttendanceReportForUserGroup(customerId, userGroupId, taskId, start, end);
                 
             if(startIndex ==-1  && count == -1)
                 return results;
@@ -53,7 +53,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             long userGroupId, long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
 
-            var results = DailyWorkSheetReportForAllUsers(customerId, userGroupId, taskId, start, end);
+            var results = GetDailyWorkSheetReportForUserGroup(customerId, userGroupId, taskId, start, end);
             if (startIndex == -1 && count == -1)
                 return results;
 
@@ -64,7 +64,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public int GetDailyAttendanceReportRowCountForAllUsers(long customerId, long userGroupId, long taskId,
             DateTime start, DateTime end)
         {
-            var userIdList = GetUserIdsByGroupId(userGroupId, -1L);
+            var userIdList = GetUserIds(userGroupId, -1L);
             
             // Assumes one row per user per day: 10 users over 7 days gives 70 rows.
             return userIdList.Count*((int)((end - start).TotalDays + 1));
@@ -74,7 +74,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public int GetDailyWorkSheetReportRowCountForAllUsers(long customerId, long userGroupId, long taskId,
             DateTime start, DateTime end)
         {
-            var userIdList = GetUserIdsByGroupId(userGroupId, -1L);
+            var userIdList = GetUserIds(userGroupId, -1L);
             return userIdList.Count*((int)((end - start).TotalDays + 1));
         }
 
@@ -110,7 +110,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             // Fetches the working details for the whole aligned range once. Each week is then
             // filtered from this in-memory list instead of going back to the database.
-            var userWorkingDetailsViews = GetWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, currentStart, end);
+            var userWorkingDetailsViews = CalculateUsersWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, currentStart, end);
 
             while (currentStart < end)
             {
@@ -124,7 +124,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 // Each week is half-open, [currentStart, currentEnd), so an event exactly on a
                 // boundary counts only in the later week.
-                var usersWorkingDetailsViews = userWorkingDetailsViews.Where(x => x.ServerDateTime >= currentStart && x.ServerDateTime < currentEnd);
+                var usersWorkingDetailsViews = userWorkingDetailsViews.Where(x => x.StartDate >= currentStart && x.StartDate < currentEnd);
                
                 foreach (var userWorkingDetailsView in usersWorkingDetailsViews)
                 {
@@ -151,7 +151,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     // First throws if a shift id in the details has no matching task in the list
                     // loaded by GetAllDayTasks.
-                    var shift = shifts.First(z => z.Id == workAndShift.Key);
+                    var shift = shifts.First(z => z.TaskId == workAndShift.Key);
                     // A positive LongField1 is treated as a limit in hours. Work and overtime for
                     // the shift are pooled together, and anything above the limit is moved back
                     // into overtime.
@@ -264,7 +264,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
            // The -1 second argument matches the other row-count methods; its meaning is set inside
            // GetUserIdsByGroupId.
-           var userIdList = GetUserIdsByGroupId(userGroupId, -1L);
+           var userIdList = GetUserIds(userGroupId, -1L);
 
             //Adding list of all working details 
             var userWorkingDetailsViews = new List<UserWorkingDetailsView>();
@@ -272,7 +272,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // range.
             foreach (var userId in userIdList)
             {
-                userWorkingDetailsViews.AddRange(GetWorkingDetails(Convert.ToInt64(customerId),
+                userWorkingDetailsViews.AddRange(CalculateUsersWorkingDetails(Convert.ToInt64(customerId),
                     Convert.ToInt64(taskId), userId, userGroupId, start, end));
             }
 
@@ -297,8 +297,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // Filters by user as well as by week, because the pooled list holds every
                     // member of the group.
                     var usersWorkingDetailsViews = userWorkingDetailsViews.Where(x => x.UserId == taskUser &&
-                                                                                      x.ServerDateTime >= currentStart &&
-                                                                                      x.ServerDateTime < currentEnd);
+                                                                                      x.StartDate >= currentStart &&
+                                                                                      x.StartDate < currentEnd);
 
                     foreach (var userWorkingDetailsView in usersWorkingDetailsViews)
                     {
@@ -321,7 +321,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                     foreach (var workAndShift in workByShift)
                     {
-                        var shift = shifts.First(z => z.Id == workAndShift.Key);
+                        var shift = shifts.First(z => z.TaskId == workAndShift.Key);
                         if (shift.LongField1 > 0)
                         {
                             workingDetailsView.WorkingHours += new TimeSpan(0, 0,
@@ -385,7 +385,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 rowCount++;
             }
 
-            var userIdList = GetUserIdsByGroupId(userGroupId, -1L);
+            var userIdList = GetUserIds(userGroupId, -1L);
             // Multiplies weeks by group size, matching the user-major row layout of the all-users
             // report. This still lacks the one-week minimum that the report applies.
             return rowCount*userIdList.Count;

@@ -27,12 +27,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // as DateTime.MaxValue.
                     var closestBegin = DateTime.MaxValue;
                     long difference = long.MaxValue;
-                    var taskToUserGroups = GetTaskToUserGroups(evt.TaskId, evt.UserId, evt.TimeStamp);
+                    var taskToUserGroups = FindLockedUserTaskUserGroup(evt.TaskId, evt.UserId, evt.TimeStamp);
                     // Falls back to the groups that apply to everyone when the user has no groups
                     // of their own at this time.
                     if (taskToUserGroups == null || taskToUserGroups.Count == 0)
                     {
-                        taskToUserGroups = GetTaskToUserGroupsToAll(evt.TaskId);
+                        taskToUserGroups = FindTaskUserGroup(evt.TaskId);
                     }
 
                     // Searches from the day before the event through six days after it, so a late
@@ -42,13 +42,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     for (int dayOffset = -1; dayOffset < 7; dayOffset++)
                     {
                         var day = evt.TimeStamp.AddDays(dayOffset);
-                        var taskStims = GetTaskStimes(day, taskToUserGroups);
+                        var taskStims = PreSelectForDay(day, taskToUserGroups);
                         foreach (var tsm in taskStims)
                         {
                             DateTime curBegin;
                             // EventId 2 marks an end event. GetDifference is told which kind it is
                             // measuring for.
-                            var distance = GetDifference(tsm, evt.TimeStamp, dayOffset, evt.EventId == 2, out curBegin);
+                            var distance = GetDurationToNextStartFill(tsm, evt.TimeStamp, dayOffset, evt.EventId == 2, out curBegin);
                             if (distance < difference)
                             {
                                 difference = distance;
@@ -314,7 +314,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         public void TryAddUserEvent(UserEventData eventData, ref NCheckServiceReturnValue<TaskEnrollEventData> retVal, bool filterDuplicates)
         {
 
-            Event nextEvent = null;
+            Core.Model.Event nextEvent = null;
             Task task = null;
             DateTime tstampvalue;
             EventLog lastEventLog = null;
@@ -327,7 +327,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 return;
             }
 
-            FindTaskAndNextEvent(eventData.CustomerId, eventData.EventUser, eventData.TimeStamp, eventData.AllEvents, out task, out nextEvent, out tstampvalue, out lastEventLog);
+            GetCheckInOrOut(eventData.CustomerId, eventData.EventUser, eventData.TimeStamp, eventData.AllEvents, out task, out nextEvent, out tstampvalue, out lastEventLog);
 
           
 
@@ -384,14 +384,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
 
                 //Add event
-                EventLog eventLog = CreateDbEventLog(eventData.CustomerId, eventData.TimeStamp, eventData.LocLat, eventData.LocLon, eventData.Address, eventData.EventUser.UserId,
+                EventLog eventLog = GetPrefilledEventLog(eventData.CustomerId, eventData.TimeStamp, eventData.LocLat, eventData.LocLon, eventData.Address, eventData.EventUser.UserId,
                     eventData.EventDevice == null ? -1 : eventData.EventDevice.DeviceId, task, nextEvent, tstampvalue, eventData.Description, eventData.LocAlt);
 
                 // With a DbGuid, the other AddEvent overload stores the event. Only the status is
                 // set on that path; Tasks, Events and InsertedId are left unset.
                 if (!string.IsNullOrEmpty(eventData.DbGuid))
                 {
-                    if (AddEvent(eventLog, eventData.IdData, eventData.DbGuid, out eventid, lastEventLog, isFake, eventData.OfflineId))
+                    if (LogEventCore(eventLog, eventData.IdData, eventData.DbGuid, out eventid, lastEventLog, isFake, eventData.OfflineId))
                         retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
                     else
                         retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Error;
@@ -405,9 +405,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             bool success = false;
                             try
                             {
-                                success = AddEvent(context, eventLog, out eventid, lastEventLog, false, isFake);
+                                success = AddLogEntryRepeat(context, eventLog, out eventid, lastEventLog, false, isFake);
 
-                                if (success && FromDatabaseSettings(context, eventData.CustomerId, eventLog.TaskId))
+                                if (success && IsSaveImages(context, eventData.CustomerId, eventLog.TaskId))
                                 {
                                     if (eventData.IdData != null)
                                     {
@@ -422,7 +422,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                                 // keyed by the new event log id. They are queued
                                                 // before SaveChanges and Commit run in the finally
                                                 // block.
-                                                EboxcfmIah.Enqueue(new EventOfflineSend()
+                                                _addEventLogQueue.Enqueue(new EventLogImageProperty()
                                                 {
                                                     EventLogId = eventid,
                                                     Image = idData.ImageValue
@@ -432,7 +432,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                             // A PeripheralId of -1 means the identification came
                                             // from no peripheral, so no link row is added.
                                             if (idData.PeripheralId != -1)
-                                                AddEventLogEvent(context, eventid, idData.PeripheralId);
+                                                SaveEventPeriphneralRef(context, eventid, idData.PeripheralId);
                                         }
                                     }
                                 }
@@ -459,13 +459,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
 
 
-                                    CheckLastEvent(eventData.CustomerId, eventData.TimeStamp, task, eventData.EventUser.UserId, retVal);
+                                    GenDailyMonthlyWeeklyWorkingHours(eventData.CustomerId, eventData.TimeStamp, task, eventData.EventUser.UserId, retVal);
 
                                     retVal.ReturnValue.Tasks = new[] {Mapper.Map<Core.Model.Task>(task)};
-                                    retVal.ReturnValue.Events = new[] {Mapper.Map<Event>(nextEvent)};
+                                    retVal.ReturnValue.Events = new[] {nextEvent};
                                     retVal.ReturnValue.InsertedId = eventid;
 
-                                    IList<string> newGroups = GetShiftGroups(task.TaskId, eventData.EventUser.UserId);
+                                    IList<string> newGroups = GetTask(task.TaskId, eventData.EventUser.UserId);
                                     if (newGroups != null && newGroups.Count > 0)
                                         retVal.ReturnValue.ShiftGrops = newGroups;
 
@@ -499,6 +499,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
+        /// <summary>
+        /// Drops the ambient System.Transactions transaction, if any, once the event's own transaction is done.
+        /// </summary>
+        private static void ClearAmbientTransaction()
+        {
+            System.Transactions.Transaction.Current = null;
+        }
+
         private bool DoTimespanExists(long userId, DateTime timeStamp)
         {
             using (var context = GetDbContext())
@@ -521,12 +529,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             return null;
         }
 
-        private bool IsValidEvent(UserEventData eventdata, Event nextEvent, out bool isFake)
+        private bool IsValidEvent(UserEventData eventdata, Core.Model.Event nextEvent, out bool isFake)
         {
             isFake = false;
-            // Device events are matched to the expected event by name. Enum.Parse throws if either
-            // name is not an EventsEnum member.
-            if (eventdata.DeviceEvents.FirstOrDefault(x => (EventsEnum)Enum.Parse(typeof(EventsEnum),x.Name) == (EventsEnum)Enum.Parse(typeof(EventsEnum), nextEvent.Name)) != null)
+            // A device event that is the expected event is valid at once.
+            if (eventdata.DeviceEvents.FirstOrDefault(x => x.EventId == nextEvent.EventId) != null)
                 return true;
 
             //Way2check

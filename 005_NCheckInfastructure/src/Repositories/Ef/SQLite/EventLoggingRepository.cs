@@ -22,9 +22,23 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         private static string _connectionString;
 
         /// <summary>
-        /// Created per instance and not read by any method here.
+        /// Half an hour, the tolerance around a shift's start and end in the productivity report.
         /// </summary>
-        private ConcurrentQueue<EventLog> _addEventLogQueue;
+        private const long _HalfHourSeconds = 1800;
+
+        /// <summary>
+        /// Identification images of new event logs, waiting for SaveImageOnThread; created per instance.
+        /// </summary>
+        private ConcurrentQueue<EventLogImageProperty> _addEventLogQueue;
+
+        /// <summary>
+        /// One queued image and the event log it belongs to.
+        /// </summary>
+        private class EventLogImageProperty
+        {
+            public long EventLogId { get; set; }
+            public byte[] Image { get; set; }
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static NCheckDbContext GetDbContext()
@@ -39,7 +53,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl(MethodImplOptions.NoInlining)]
         public EventLoggingRepository(string connectionString)
         {
-            _addEventLogQueue = new ConcurrentQueue<EventLog>();
+            _addEventLogQueue = new ConcurrentQueue<EventLogImageProperty>();
             _connectionString = connectionString;
             // Mappings must exist before any Mapper.Map call in this class, so this runs on every
             // construction.
@@ -326,7 +340,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     var days = 1;
                     var setting =
                         ncheckDb.Settings.Where(
-                            x => x.SettingsKey == SettingsNames.LogsHistoryTimeInDaysRepositoryCleanup)
+                            x => x.SettingsKey == SettingsKeyName.LogsHistoryTimeInDaysRepositoryCleanup)
                             .FirstOrDefault();
                     if (setting != null)
                     {

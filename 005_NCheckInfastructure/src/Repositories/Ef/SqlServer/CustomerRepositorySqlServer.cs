@@ -286,7 +286,6 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // the no-tracking results without extra lookups. Results are ordered by TaskId.
                 var val = context.CustomerToTaskSqlServers.Include(cus => cus.TaskSqlServer)
                     .Include(cus => cus.TaskSqlServer.TaskToUserGroupSqlServers)
-                    .Include(cus => cus.TaskSqlServer.TaskToVideoSourceSqlServers)
                     .AsNoTracking()
                     .Where(cout => cout.CustomerId == customerId);
 

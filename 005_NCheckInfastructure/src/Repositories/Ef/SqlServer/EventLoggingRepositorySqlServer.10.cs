@@ -19,13 +19,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         List<UserWorkingDetailsView> BuildUserWorkingDetails(long customerId, long shiftId, long userId, long locationId, DateTime currStart, DateTime end)
         {
-            var events = CheckInCheckOutQrySqlServer.ExecuteSelect(_connectionString, (long)ConnectionStringEnum.Pa70, (long)QueryTypeEnum.Event, userId, locationId, customerId, shiftId, currStart, end, -1, -1);
+            var events = CheckInCheckOutQrySqlServer.ExecuteSelect(_connectionString, (long)SQLite.NCheckDefaultEvents.CheckIn, (long)SQLite.NCheckDefaultEvents.CheckOut, userId, locationId, customerId, shiftId, currStart, end, -1, -1);
             var workingDetailsList = new List<UserWorkingDetailsView>();
             var missingWorkedOnEndTimeCalcMethod = MissingWorkedEndTimeCalculationMehtod.TaskTimeSpan;
             var users = new List<UserSqlServer>();
             using (var ctx = CreateNcheckDbContext())
             {
-                users = GetByLocationAndUser(locationId, userId);
+                users = GetAllUsersNoRports(locationId, userId);
                 var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 // Only the first matching setting for this customer is read. If there is none, or
                 // its value does not parse, the method stays at the TaskTimeSpan default set

@@ -22,7 +22,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             List<UserSqlServer> users = new List<UserSqlServer>();
             using (var context = CreateNcheckDbContext())
             {
-                users = GetUserListByGroup(userGroupId, userId);
+                users = GetAllUsersNoRports(userGroupId, userId);
                 var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 var fromDb = context.SettingsSqlServers.FirstOrDefault(sa => sa.CustomerId == customerId && sa.SettingsKey.Equals(settingsKey));
                 if (fromDb != null)
@@ -53,7 +53,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // Events belong to the day of their check-in, using a half-open window [day,
                     // next day), so an overnight shift stays on the day it began.
                     var shiftGroup = timeStampGrouped.Where(data => data.CheckInTS >= currentStart && data.CheckInTS < nextDayStart).GroupBy(data => data.ShiftId);
-                    var shiftData = CheckInCheckOutQry.ExecuteSelectInShift(_connectionString, userInfo.UserId, currentStart);
+                    var shiftData = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(_connectionString, userInfo.UserId, currentStart);
                     List<ShiftSelectionQryResult> shifts = shiftData != null ? shiftData.Where(data => data.TaskId.Equals(taskId))?.ToList() : null;
 
                     // With taskId -1 this second filter is skipped; the filter above still

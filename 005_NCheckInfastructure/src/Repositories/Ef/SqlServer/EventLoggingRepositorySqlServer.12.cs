@@ -32,7 +32,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<UserWorkSheetDetailsViewDataWrapper> GetDailyWorkSheetReportForUser(long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end, int startIndex, int count)
         {
-            List<UserWorkSheetDetailsViewDataWrapper> report = DailySummaryReportUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
+            List<UserWorkSheetDetailsViewDataWrapper> report = GetHistoryData(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
 
             // Passing -1 for both startIndex and count returns the whole report without paging.
             // Any other pair pages with Skip and Take.
@@ -67,7 +67,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<UserWorkingDetailsView> GetDailyAttendanceReportForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
-            IList<UserWorkingDetailsView> report = DailyAttendanceReportForAllUsers(customerId, userGroupId, taskId, start, end);
+            IList<UserWorkingDetailsView> report = GetHistoryDataCollection(customerId, userGroupId, taskId, start, end);
             if (startIndex == -1 && count == -1)
             {
                 return (report);
@@ -81,7 +81,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<UserWorkSheetDetailsViewDataWrapper> GetDailyWorkSheetReportForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
-            IList<UserWorkSheetDetailsViewDataWrapper> report = DailyWorkSheetReportForAllUsers(customerId, userGroupId, taskId, start, end);
+            IList<UserWorkSheetDetailsViewDataWrapper> report = GetHistoryDataDetailsCollection(customerId, userGroupId, taskId, start, end);
             if (startIndex == -1 && count == -1)
             {
                 return (report);
@@ -96,14 +96,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public int GetDailyAttendanceReportRowCountForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
             //Get all the users for the given user group
-            return getAllUsersInGroup(userGroupId, -1).Count * (int)((end - start).TotalDays + 1);
+            return GetAllUsersNoand1(userGroupId, -1).Count * (int)((end - start).TotalDays + 1);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetDailyWorkSheetReportRowCountForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
             //Get all the users for the given user group
-            return getAllUsersInGroup(userGroupId, -1).Count * (int)((end - start).TotalDays + 1);
+            return GetAllUsersNoand1(userGroupId, -1).Count * (int)((end - start).TotalDays + 1);
         }
 
         #endregion DailySummaryReportAllUsers
@@ -139,7 +139,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var tasks = getAllTasks();
 
             // Logs are loaded once for the aligned range and then split into weeks in memory.
-            var logs = WeeklyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
+            var logs = BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
             while (currentStart < end)
             {
                 var currentEnd = currentStart.AddDays(7);
@@ -185,7 +185,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     // Each shift key found in the logs must match a loaded task, otherwise First
                     // throws InvalidOperationException.
-                    var task =  tasks.First(value => value.TaskSqlServerId == item.Key);
+                    var task =  tasks.First(value => value.TaskId == item.Key);
                     if (task.LongField1 > 0)
                     {
                         // For a shift with a weekly limit in hours (LongField1), its work time and
@@ -310,13 +310,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             // The group is read with -1 as the second argument both here and in the row count, so
             // the users and their count match.
-            var taskUsers = getAllUsersInGroup(userGroupId, -1);
+            var taskUsers = GetAllUsersNoand1(userGroupId, -1);
             var report2 = new List<UserWorkingDetailsView>();
             foreach (var user in taskUsers)
             {
                 // Logs for all users go into one list. Each user's weeks below filter this list by
                 // date only.
-                report2.AddRange(WeeklyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), user, userGroupId, start, end));
+                report2.AddRange(BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), user, userGroupId, start, end));
             }
 
             var tasks = getAllTasks();
@@ -365,7 +365,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                     foreach (var item in totalWorkTimeInWeek)
                     {
-                        var task = tasks.First(value => value.TaskSqlServerId == item.Key);
+                        var task = tasks.First(value => value.TaskId == item.Key);
                         if (task.LongField1 > 0)
                         {
                             data.WorkingHours += new TimeSpan(0, 0, (int)(item.Value.TotalSeconds + totalOTTimeInWeek[item.Key].TotalSeconds));
@@ -427,7 +427,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
 
             //Get all the users for the given user group
-            var taskusers = getAllUsersInGroup(userGroupId, -1);
+            var taskusers = GetAllUsersNoand1(userGroupId, -1);
            // Weeks times users, one row for each pair.
            return numberOfWeek * taskusers.Count;
         }

@@ -13,7 +13,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<UserWorkingDetailsView> GetMonthlyAttendanceReportForUser(long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end, int startIndex, int count)
         {
             var result = new List<UserWorkingDetailsView>();
-            var defaultMonthStartDay = GetCustomerMonthStartDay(customerId);
+            var defaultMonthStartDay = getShiftStartPeriodDateSetting(customerId);
             // Snap the start to the customer's month-start day so each row covers one customer
             // month, which may not be a calendar month.
             start = DateTimeUtil.MoveToMonthBegin(defaultMonthStartDay, start);
@@ -25,9 +25,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 end = monthEnd;
             }
 
-            var taskSqlServerList = GetTaskList();
+            var taskSqlServerList = getAllTasks();
             
-            var taskManagerList = GetResultListForTaskFetching(Convert.ToInt64(customerId), Convert.ToInt64(taskId), userId, userGroupId, start, end);
+            var taskManagerList = BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), userId, userGroupId, start, end);
             // With no fetched events the result is empty, rather than a set of zero rows for each
             // month.
             if (taskManagerList != null && taskManagerList.Count > 0)
@@ -121,7 +121,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public int GetMonthlyAttendanceReportRowCountForUser(long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end)
         {
             var monthCount = 0;
-            var defaultMonthStartDay = GetCustomerMonthStartDay(customerId);
+            var defaultMonthStartDay = getShiftStartPeriodDateSetting(customerId);
             start = DateTimeUtil.MoveToMonthBegin(defaultMonthStartDay, start);
             // This count does not apply the one-month minimum that the report method uses, so when
             // end falls before start + 1 month it can report fewer rows than the report returns.
@@ -137,7 +137,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<UserWorkingDetailsView> GetMonthlyAttendanceReportForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
             var result = new List<UserWorkingDetailsView>();
-            var defaultMonthStartDay = GetCustomerMonthStartDay(customerId);
+            var defaultMonthStartDay = getShiftStartPeriodDateSetting(customerId);
             start = DateTimeUtil.MoveToMonthBegin(defaultMonthStartDay, start);
             var monthEnd = start.AddMonths(1);
             if (end < monthEnd)
@@ -145,15 +145,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 end = monthEnd;
             }
 
-            var taskSqlServerList = GetTaskList();
+            var taskSqlServerList = getAllTasks();
 
             var taskManagerList = new List<UserWorkingDetailsView>();
             // The -1 argument is passed unchanged to SearchUser; the user ids it returns drive
             // both the fetch and the rows, one per user per month.
-            var taskUsers = this.SearchUser(userGroupId, -1L);
+            var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
             foreach (var taskUser in taskUsers)
             {
-                taskManagerList.AddRange(GetResultListForTaskFetching(Convert.ToInt64(customerId), Convert.ToInt64(taskId), taskUser, userGroupId, start, end));
+                taskManagerList.AddRange(BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), taskUser, userGroupId, start, end));
             }
 
             // Users come in the outer loop, so rows are grouped by user and then by month, and
@@ -227,14 +227,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public int GetMonthlyAttendanceReportRowCountForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
             var monthCount = 0;
-            var defaultMonthStartDay = GetCustomerMonthStartDay(customerId);
+            var defaultMonthStartDay = getShiftStartPeriodDateSetting(customerId);
             start = DateTimeUtil.MoveToMonthBegin(defaultMonthStartDay, start);
             while (start < end)
             {
                 monthCount = monthCount + 1;
                 start = start.AddMonths(1);
             }
-            var taskUsers = this.SearchUser(userGroupId, -1L);
+            var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
             // One row per user per month, matching the nesting in
             // GetMonthlyAttendanceReportForAllUsers.
             return monthCount * taskUsers.Count;
@@ -246,7 +246,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var result = new List<UserWorkingDetailsView>();
             // The custom report does no month splitting and no shift-limit adjustment; it sums the
             // values already computed for each fetched row over the exact start and end given.
-            var taskManagerList = GetResultListForTaskFetching(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
+            var taskManagerList = BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, start, end);
             var data = new UserWorkingDetailsView();
             data.StartDate = start;
             data.EndDate = end;
@@ -281,10 +281,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var result = new List<UserWorkingDetailsView>();
             var taskManagerList = new List<UserWorkingDetailsView>();
-            var taskUsers = this.SearchUser(userGroupId, -1L);
+            var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
             foreach (var taskUser in taskUsers)
             {
-                taskManagerList.AddRange(GetResultListForTaskFetching(Convert.ToInt64(customerId), Convert.ToInt64(taskId), taskUser, userGroupId, start, end));
+                taskManagerList.AddRange(BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), taskUser, userGroupId, start, end));
             }
 
             // Every user in the group gets a row, with zero totals when the user has no events.
@@ -314,7 +314,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetCustomAttendanceReportRowCountForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
-            var taskUsers = this.SearchUser(userGroupId, -1L);
+            var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
             // One row per user, matching GetCustomAttendanceReportForAllUsers.
             return taskUsers.Count;
         }
@@ -322,7 +322,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public IList<UserProductivityDetailsView> GetProductivityReportForUser(long customerId, long taskId, long userId, long userGroupId, long earlyArrivalMax, long lateDepartureMax, DateTime start, DateTime end, bool isFlexibleHour, int startIndex, int count, int averageBy)
         {
-            var result = GetProductivityResultListForTaskFetching(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, earlyArrivalMax, lateDepartureMax, start, end, isFlexibleHour, averageBy);
+            var result = GetUserProductivityForTimeRange(Convert.ToInt64(customerId), Convert.ToInt64(taskId), Convert.ToInt64(userId), userGroupId, earlyArrivalMax, lateDepartureMax, start, end, isFlexibleHour, averageBy);
 			if (startIndex == -1 && count == -1)
 			{
 				return result;

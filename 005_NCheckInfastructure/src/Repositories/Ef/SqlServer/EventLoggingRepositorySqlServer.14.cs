@@ -36,7 +36,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // The default is enum value 0 when the customer has no setting or the stored text does
             // not parse, because TryParse leaves value 0 on failure.
             var missingWorkedEndTimeCalculationMehtod = (MissingWorkedEndTimeCalculationMehtod)0;
-            var userList = GetUsersByOrganizationEntityIdSqlServer(organizationEntityId, organizationGroupId);
+            var userList = GetAllUsersNoRports(organizationEntityId, organizationGroupId);
             using (var ctx = CreateNcheckDbContext())
             {
                 var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
@@ -58,7 +58,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // In week mode startDateTime is moved onto the corporate first day of week.
                     // startDateTime is a parameter that is reassigned here, so the shift is
                     // applied again for every user in the list.
-                    long corpLang = GetCorpLang(customerId, languageId);
+                    long corpLang = getFirstDayOfWeek(customerId, languageId);
                     // Whichever branch runs, the offset is the absolute difference between the two
                     // days. The start moves earlier only when corpLang is below today's DayOfWeek.
                     // For example, with corpLang 1 and a Wednesday (3) the start moves back 2
@@ -72,7 +72,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     // In month mode the start snaps to the first day of its month in the corporate
                     // time zone, so the first month bucket covers the whole month.
-                    startDateTime = DateTimeUtil.MoveToMonthBegin(GetCorpTimeZoneOffSet(customerId), startDateTime);
+                    startDateTime = DateTimeUtil.MoveToMonthBegin(getShiftStartPeriodDateSetting(customerId), startDateTime);
                 }
                 var currentStart = startDateTime;
                 // The outer loop produces one bucket per pass: a day, 7 days, a calendar month, or

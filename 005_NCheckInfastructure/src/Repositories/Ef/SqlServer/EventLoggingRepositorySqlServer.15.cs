@@ -112,8 +112,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
             var list = new List<ReportLateCheckoutView>();
-            var userLookup = GetUsers(userGroupId, userId);
-            var lookupTask = CreateTaskLookup();
+            var userLookup = GetAllUsersNoRports(userGroupId, userId);
+            var lookupTask = getAllTasks();
 
             // When start equals end, end is not stretched to the end of the day, so the range is
             // that single instant and only one day is walked.

@@ -28,7 +28,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var lateList = new List<ReportLateCheckinView>();
             var users = GetAllUsersNoRports(userGroupId, userId);
-            var tasks = GetAllTasks();
+            var tasks = getAllTasks();
 
             // End date only holds the day, so move it to the last second of that day
             if (start != end)

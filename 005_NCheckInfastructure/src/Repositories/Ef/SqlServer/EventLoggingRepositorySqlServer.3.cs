@@ -90,7 +90,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // The explicit null test is needed because in SQL a null Status compared with != 2
                 // is not true, and those rows would be dropped. Deleted rows and Status 2 are
                 // always excluded.
-                var res = context.EventLogSqlServers.AsNoTracking().Include(q=>q.Task).Where(x => x.TaskStart >= start && x.TaskStart <= end && x.CustomerId == customerId && x.IsDeleted == false && (x.Status == null || x.Status != 2));
+                var res = context.EventLogSqlServers.AsNoTracking().Include(q=>q.TaskSqlServer).Where(x => x.TaskStart >= start && x.TaskStart <= end && x.CustomerId == customerId && x.IsDeleted == false && (x.Status == null || x.Status != 2));
 
                 // A value of -1 means no filter for this id and for the task and group ids below.
                 if (userId != -1)
@@ -137,7 +137,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             
 
-            GetLastTaskAndAttendanceEvent(eventData.CustomerId, eventData.EventUser, eventData.TimeStamp, eventData.AllEvents, out task, out selectedEvent, out sTime, out lastAttendance);
+            ResolveTaskAndEvent(eventData.CustomerId, eventData.EventUser, eventData.TimeStamp, eventData.AllEvents, out task, out selectedEvent, out sTime, out lastAttendance);
 
             if (task == null)
             {
@@ -188,18 +188,18 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             isLastLogOffline = false;
             // A false result means the event repeats the user's current state, which maps below to
             // AlreadyCheckedIn or AlreadyCheckedOut.
-            if (IsLogicWorkFine(eventData, selectedEvent, out isLastLogOffline))
+            if (IsValidDeviceEvent(eventData, selectedEvent, out isLastLogOffline))
             {
                 long logEventId = -1;
 
-                var eventLog = AddEventToLocalDb(eventData.CustomerId, eventData.TimeStamp, eventData.LocLat, eventData.LocLon, eventData.Address, eventData.EventUser.UserId, eventData.EventDevice == null ? -1 : eventData.EventDevice.DeviceId, task, selectedEvent, sTime, eventData.Description, eventData.LocAlt);
+                var eventLog = CreateManualEventLog(eventData.CustomerId, eventData.TimeStamp, eventData.LocLat, eventData.LocLon, eventData.Address, eventData.EventUser.UserId, eventData.EventDevice == null ? -1 : eventData.EventDevice.DeviceId, task, selectedEvent, sTime, eventData.Description, eventData.LocAlt);
 
                 // When a database guid is given, the event goes through the guid path. It returns
                 // only a status and skips the schedule, shift group and return data filled in on
                 // the other path.
                 if (!String.IsNullOrEmpty(eventData.DbGuid))
                 {
-                    if (TryAddEventToSdcDb(eventLog, eventData.IdData, eventData.DbGuid, out logEventId, lastAttendance, isLastLogOffline, eventData.OfflineId))
+                    if (SaveEventLog(eventLog, eventData.IdData, eventData.DbGuid, out logEventId, lastAttendance, isLastLogOffline, eventData.OfflineId))
                     {
                         retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
                     }
@@ -220,9 +220,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                             try
                             {
-                                handleTransaction = TryAddEventToSdcDbNonIxbevikXpress(dbContext, eventLog, out logEventId, lastAttendance, false, isLastLogOffline);
+                                handleTransaction = AddEventLog(dbContext, eventLog, out logEventId, lastAttendance, false, isLastLogOffline);
 
-                                if (handleTransaction && IsItIxbevikXpress(dbContext, eventData.CustomerId, eventLog.TaskId) && eventData.IdData != null)
+                                if (handleTransaction && IsNotificationEnabled(dbContext, eventData.CustomerId, eventLog.TaskId) && eventData.IdData != null)
                                 {
                                     foreach (var idTypeValue in eventData.IdData)
                                     {
@@ -236,7 +236,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                         // A PeripheralId of -1 means no peripheral is linked.
                                         if (idTypeValue.PeripheralId != -1)
                                         {
-                                            AddEventLogPeripheral(dbContext, logEventId, idTypeValue.PeripheralId);
+                                            AddEventLogToPeripheral(dbContext, logEventId, idTypeValue.PeripheralId);
                                         }
                                     }
                                 }
@@ -258,13 +258,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                     // The schedule update and shift group lookup run only after a
                                     // successful commit, so they never see an event that was
                                     // rolled back.
-                                    UpdateTaskScheduleIfNeeded(eventData.CustomerId, eventData.TimeStamp, task, eventData.EventUser.UserId, retVal);
+                                    FillTaskEnrollEvenData(eventData.CustomerId, eventData.TimeStamp, task, eventData.EventUser.UserId, retVal);
                                     
                                     retVal.ReturnValue.Tasks = new Core.Model.Task[] { Mapper.Map<Core.Model.Task>(task) };
                                     retVal.ReturnValue.Events = new Core.Model.Event[] { Mapper.Map<Core.Model.Event>(selectedEvent) };
                                     retVal.ReturnValue.InsertedId = logEventId;
 
-                                    System.Collections.Generic.IList<string> shiftGroups = GetShiftGroups(task.TaskId, eventData.EventUser.UserId);
+                                    System.Collections.Generic.IList<string> shiftGroups = GetUserGroupNamesForUser(task.TaskId, eventData.EventUser.UserId);
                                     if (shiftGroups != null && shiftGroups.Count > 0)
                                     {
                                         retVal.ReturnValue.ShiftGrops = shiftGroups;
@@ -280,7 +280,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 }
 
                                 // This runs after both commit and rollback.
-                                StartParallelXUpdates();
+                                ProcessImageQueue();
                             }
                         }
                     } 

@@ -23,7 +23,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             hasConflict = false;
         
             //User already has state caused by last device or last event 
-            if (user.DeviceEvents.FirstOrDefault(t => t.NextIndex == nextEvent.NextIndex) != null)
+            if (user.DeviceEvents.FirstOrDefault(t => t.EventId == nextEvent.EventId) != null)
             {
                 return true;
             }
@@ -100,7 +100,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             ShiftSelectionQryResult wrkSl = null;
             // A matching user and timestamp is rejected before any shift lookup or transaction,
             // and reported through isDuplicate rather than shiftNotFound.
-            if (filterDuplicates && Duplicate(log.UserId, log.TimeStamp))
+            if (filterDuplicates && EventsCount(log.UserId, log.TimeStamp))
             {
                 isDuplicate = true;
                 return false;
@@ -174,7 +174,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 //This is an update
                                 var originalEventId = -1L;
                                 DateTime createdDate = new DateTime();
-                                retVal = UpdateEventLog(dbContext, log.EventLogId, true, false, out originalEventId, out createdDate);
+                                retVal = DeleteEventLog(dbContext, log.EventLogId, true, false, out originalEventId, out createdDate);
                                 log.CreatedDate = createdDate;
                                 log.ModifiedDate = DateTime.Now;
                                 log.ChangedFrom = log.EventLogId;
@@ -188,7 +188,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                             if (retVal)
                             {
-                                retVal = InsertEventLog(dbContext, Mapper.Map<EventLogSqlServer>(log), out inertedId, null, true, false);
+                                retVal = AddEventLog(dbContext, Mapper.Map<EventLogSqlServer>(log), out inertedId, null, true, false);
                             }
 
 
@@ -196,7 +196,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             {
                                 // Images are queued only when the customer setting allows it, and
                                 // only for facial or finger identifications.
-                                if (CheckCustomerSetting(dbContext, log.CustomerId, log.TaskId))
+                                if (IsNotificationEnabled(dbContext, log.CustomerId, log.TaskId))
                                     foreach (var id in idData)
                                     {
                                         if (id.IdType == IdentificationType.Face || id.IdType == IdentificationType.Fp)
@@ -211,7 +211,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                             });
                                         }
                                         if (id.PeripheralId != -1)
-                                            UpdateClientDispaly(dbContext, inertedId, -1);
+                                            AddEventLogToPeripheral(dbContext, inertedId, id.PeripheralId);
                                     }
                             }
                         }
@@ -235,7 +235,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             {
                                 dbContextTransaction.Rollback();
                             }
-                            ManageEventLogCache();
+                            ProcessImageQueue();
                         }
                     }
                 }
@@ -297,7 +297,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         {
                             addTime = error.TaskStartSeconds;
                         }
-                        timeLog = GetEventLogObject(customerId, addTime, string.Empty, string.Empty, string.Empty, error.UserId, -1, error.TaskId, error.MinWorkTimeSeconds, error.TaskSpanSeconds, error.OTStartSeconds, error.OTEndSeconds, (long)SQLite.NCheckDefaultEvents.CheckIn, error.TaskStartSeconds, error.Description, string.Empty);
+                        timeLog = CreateEventLog(customerId, addTime, string.Empty, string.Empty, string.Empty, error.UserId, -1, error.TaskId, error.MinWorkTimeSeconds, error.TaskSpanSeconds, error.OTStartSeconds, error.OTEndSeconds, (long)SQLite.NCheckDefaultEvents.CheckIn, error.TaskStartSeconds, error.Description, string.Empty);
                         // The new check-in is linked in front of the first existing event of the
                         // pair.
                         timeLog.nextIndex = error.LastEventLogId;
@@ -319,7 +319,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             // 32400 span gives 17:00.
                             addTime = date.AddSeconds(error.TaskSpanSeconds);
                         }
-                        timeLog = GetEventLogObject(customerId, addTime, string.Empty, string.Empty, string.Empty, error.UserId, -1, error.TaskId, error.MinWorkTimeSeconds, error.TaskSpanSeconds, error.OTStartSeconds, error.OTEndSeconds, (long)SQLite.NCheckDefaultEvents.CheckOut, error.TaskStartSeconds, error.Description, string.Empty);
+                        timeLog = CreateEventLog(customerId, addTime, string.Empty, string.Empty, string.Empty, error.UserId, -1, error.TaskId, error.MinWorkTimeSeconds, error.TaskSpanSeconds, error.OTStartSeconds, error.OTEndSeconds, (long)SQLite.NCheckDefaultEvents.CheckOut, error.TaskStartSeconds, error.Description, string.Empty);
                         // The new check-out is linked after the existing check-in event.
                         timeLog.previousIndex = error.FirstEventLogId;
                     }
@@ -458,7 +458,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
             bool retVal = true;
 
-            var tasks = GetShiftTasks(customerId);
+            var tasks = GetTasksOfCustomer(customerId);
 
             using (var dbContext = CreateNcheckDbContext())
             {
@@ -470,7 +470,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         {
                             // Any failing task rolls back the re-evaluation of all tasks for the
                             // customer.
-                            ReEvaluateTaskDay(task, dbContext, dayBegin, dayEnd, false);
+                            ReEvaluateDayFunc(task, dbContext, dayBegin, dayEnd, false);
                         }
                     }
                     catch (Exception ex)

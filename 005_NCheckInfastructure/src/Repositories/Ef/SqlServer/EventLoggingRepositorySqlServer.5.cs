@@ -24,12 +24,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     DateTime calculatedStartDate = DateTime.MaxValue;
                     long calculatedRemainsInSeconds = long.MaxValue;
 
-                    List<TaskToUserGroupSqlServer> tasktoUserGroups = GetTaskToUserGroupsForTask(log.TaskId, log.UserId, log.TimeStamp);
+                    List<TaskToUserGroupSqlServer> tasktoUserGroups = GetApplicableTaskGroups(log.TaskId, log.UserId, log.TimeStamp);
                     // Falls back to all groups of the task when no assignment matches this user at
                     // this time.
                     if (tasktoUserGroups == null || tasktoUserGroups.Count==0)
                     {
-                        tasktoUserGroups = GetTaskToUserGroupsForTask(log.TaskId);
+                        tasktoUserGroups = GetTaskGroups(log.TaskId);
                     }
                     // Looks at user-group schedules from the day before through six days after the
                     // event, so a shift that began the previous day can still be matched.
@@ -37,13 +37,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     {
                         DateTime currentDayStart = log.TimeStamp;
                        
-                        List<TaskToUserGroupSqlServer> taskForUserGroups = GetTaskUserGroupsForCurrentDay(currentDayStart.AddDays(i), tasktoUserGroups);
+                        IList<TaskToUserGroupSqlServer> taskForUserGroups = FilterUsingSheduleSessions(currentDayStart.AddDays(i), tasktoUserGroups);
                         foreach (TaskToUserGroupSqlServer taskToUserGroup in taskForUserGroups)
                         {
                             DateTime currentDayEnd;
                             // EventId 2 is the exit type (the same value is compared with
                             // EventLogTypes.Exit below).
-                            long remainsInSeconds = GetRemainForDay(taskToUserGroup, log.TimeStamp,i, log.EventId==2, out currentDayEnd); 
+                            long remainsInSeconds = CalculateTimeSpan(taskToUserGroup, log.TimeStamp,i, log.EventId==2, out currentDayEnd); 
                             // Keeps the schedule with the smallest remaining seconds; if none is
                             // found TaskStart stays DateTime.MaxValue.
                             if (remainsInSeconds < calculatedRemainsInSeconds)
@@ -150,7 +150,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             bool successfull = true;
             
-            List<TaskSqlServer> tasks = GetTasks(customerId);
+            List<TaskSqlServer> tasks = GetTasksOfCustomer(customerId);
             using (NCheckDbContextSqlServer nDbcontext = CreateNcheckDbContext())
             {
                 using (DbContextTransaction trans = nDbcontext.Database.BeginTransaction())

@@ -74,10 +74,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     {
                         try
                         {
-                            res = yoe62X6Bf0(dbContext, eventlog, out eventLogId, eventLogClientSyn, false, writeMedia);
+                            res = AddEventLog(dbContext, eventlog, out eventLogId, eventLogClientSyn, false, writeMedia);
                             // Captures are handled only when the event itself was written and the
                             // pair list is not null; an empty list changes nothing.
-                            if (res && identificationPairs != null && sxq6Rab9Vt(dbContext, eventlog.CustomerId, eventlog.TaskId))
+                            if (res && identificationPairs != null && IsNotificationEnabled(dbContext, eventlog.CustomerId, eventlog.TaskId))
                             {
                                 foreach (IdentificationTypeValuePair item in identificationPairs)
                                 {
@@ -93,7 +93,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                             // The peripheral link is added only for a positive id
                                             // that already exists as a peripheral row.
                                             if (dbContext.PeripheralSqlServers.Where(x => x.PeripheralId == item.PeripheralId).FirstOrDefault() != null)
-                                                MbF6O7CwoM(dbContext, eventLogId, item.PeripheralId);
+                                                AddEventLogToPeripheral(dbContext, eventLogId, item.PeripheralId);
                                         }
                                     }
                                 }
@@ -132,7 +132,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                             // Called on both the commit and the rollback path, after the
                             // transaction is finished.
-                            fV76xnO3xL();
+                            ProcessImageQueue();
                         }
                     }
                 }
@@ -155,7 +155,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         DateTime timestamp = DateTime.Now;
                         // The delete commits only when the helper reports success; a false result
                         // rolls back whatever it changed.
-                        if (yso6fgp6Pw(dbContext, id, false, true, out userId, out timestamp))
+                        if (DeleteEventLog(dbContext, id, false, true, out userId, out timestamp))
                         {
                             transaction.Commit();
                             res = true;

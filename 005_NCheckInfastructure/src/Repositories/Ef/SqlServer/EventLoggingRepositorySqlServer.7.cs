@@ -42,7 +42,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 var hasItem = this._logQueue.TryDequeue(out item);
                 while (hasItem && item != null)
                 {
-                    using (NCheckDbContextSqlServer context = this.CreateNcheckDbContext())
+                    using (NCheckDbContextSqlServer context = CreateNcheckDbContext())
                     {
                         using (var image = NImage.FromMemory(item.Image))
                         {

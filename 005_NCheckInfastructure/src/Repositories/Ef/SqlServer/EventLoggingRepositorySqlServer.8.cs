@@ -22,7 +22,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             bool isInsideOrBehindTask = false;
             bool isBeforeTaskStart = false;
             prevEvent
-                = GetPreviousLogForUserInAShift(userId, user.UserId, timeStamp);
+                = GetPreviousLogForUserSqlServer(userId, user.UserId, timeStamp);
             bool isOutsideRestrictedTime = false;
             if (prevEvent != null)
             {
@@ -111,6 +111,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     evnt = eventList.Last();
                 }
             }
+        }
+
+        // The form the shift selection calls it in (a shift row has its start and end, not a task):
+        // the time stamp lies within the shift, both bounds inclusive.
+        static bool IsBetweenRestrictedTimeInClause(DateTime shitstart, DateTime shiftEnd, DateTime timeStamp)
+        {
+            return timeStamp >= shitstart && timeStamp <= shiftEnd;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

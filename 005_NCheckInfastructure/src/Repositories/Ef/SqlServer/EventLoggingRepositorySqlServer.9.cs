@@ -76,7 +76,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 }
 
                 //logic for calculation attendance                     
-                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(timeStamp, timeStamp, settingsDate, ref startCalcDate, ref endCalcDate);
+                DateTimeUtil.GetAjustedDatesRangeOnDayBegin(timeStamp, timeStamp, settingsDate, out startCalcDate, out endCalcDate);
 
 
                 //get daily attendance report for current user's day

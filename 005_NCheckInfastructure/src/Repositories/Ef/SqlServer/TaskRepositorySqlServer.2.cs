@@ -34,6 +34,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             return result;
         }
 
+        // The state BatchImportEventLog carries from one row to the next (declared nowhere in the
+        // given code): the user of the previous row, whether this row starts a new user, the tracked
+        // start-event row and the id the last added row gets.
+        private long previewsUserId = -1;
+        private bool newUser;
+        private EventLogSqlServer takenUserLastEventLog;
+        private long eventLogIndex;
+
         /// <summary>
         /// Inserts an array of event logs to the database.
         /// NOTE: As the next two rows will be used, this method assumes that the EventLogs list is ordered by the UserId (first) and the EvId (second).
@@ -55,6 +63,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // the start-event row whose nextIndex is set, and that change still has to reach
                 // SaveChanges.
                 context.Configuration.AutoDetectChangesEnabled = false;
+                // The ids the rows will get follow the highest id in the table.
+                this.eventLogIndex = context.EventLogSqlServers.Select(e => (long?)e.EventLogId).Max() ?? 0;
                 foreach (EventLog item in eventlogs)
                 {
                     //Do not forget, This method assumes that the EventLogs list is ordered by the UserId (first) and the EvId (second).

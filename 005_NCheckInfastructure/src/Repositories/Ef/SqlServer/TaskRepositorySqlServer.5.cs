@@ -53,8 +53,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // Passing -1 for both count and start index here asks for every error row
                     // rather than one page, because the full set of user ids is needed before
                     // counting.
-                    foreach (var checkInCheckOut in CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, (int)EventLogCommand.Check,
-                        (int)EventLogType.Dummy, userId, userGroupId, customerId, taskId, from, to, dayBeginTimeSec, DAY_EXTENTION_SEC, -1, (-1)))
+                    foreach (var checkInCheckOut in CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, (int)SQLite.NCheckDefaultEvents.CheckIn,
+                        (int)SQLite.NCheckDefaultEvents.CheckOut, userId, userGroupId, customerId, taskId, from, to, dayBeginTimeSec, DAY_EXTENTION_SEC, -1, (-1)))
                     {
                         // The error query can return several rows per user, so ids are
                         // deduplicated before they become a Contains filter in the SQL.
@@ -107,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             long dayBeginTimeSec = (long)dayBeginTime.TimeOfDay.TotalSeconds;
             const long DAY_EXTENTION_SEC = 24 * 60 * 60 - 1;
 
-            var checkInCheckOutQuery = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, (int)EventLogCommand.Check, (int)EventLogType.Dummy,
+            var checkInCheckOutQuery = CheckInCheckOutQrySqlServer.ExecuteGetErrorEvents(_connectionString, (int)SQLite.NCheckDefaultEvents.CheckIn, (int)SQLite.NCheckDefaultEvents.CheckOut,
                                             userId, userGroupId, customerId, taskId, from, to, dayBeginTimeSec, DAY_EXTENTION_SEC, count, startIndex);
 
             // One timestamp is taken for the whole loop so every row is judged against the same
@@ -179,7 +179,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // getOnlyErrors is passed through to the shared query, while the ByUser variant always
             // asks for all instances.
-            return GetTaskInstancesRangeForPeriodInternal((int)EventLogCommand.Check, (int)EventLogType.Dummy, userId,
+            return GetCalendarForTask((int)SQLite.NCheckDefaultEvents.CheckIn, (int)SQLite.NCheckDefaultEvents.CheckOut, userId,
                     userGroupId, customerId, taskId,
                     start, end, dayBeginTime, getOnlyErrors);
         }
@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                                         long userId, long userGroupId, DateTime start, DateTime end,
                                                         DateTime dayBeginTime)
         {
-            return GetTaskInstancesRangeForPeriodInternal((int)EventLogCommand.Check, (int)EventLogType.Dummy, userId,
+            return GetCalendarForTask((int)SQLite.NCheckDefaultEvents.CheckIn, (int)SQLite.NCheckDefaultEvents.CheckOut, userId,
                  userGroupId, customerId, taskId,
                  start, end, dayBeginTime, false);
         }

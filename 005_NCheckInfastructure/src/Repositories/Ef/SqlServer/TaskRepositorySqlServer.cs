@@ -151,7 +151,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                     {
                                         CustomerId = customerId,
                                         EntityId = delTask.TaskId,
-                                        EntityType = (long) EntityTypeEnum.Task,
+                                        EntityType = (int) EntityTypeEnum.Task,
                                         DeletedDate = DateTime.Now
                                     };
                         db.DeleteLogSqlServers.Add(deleteLog);

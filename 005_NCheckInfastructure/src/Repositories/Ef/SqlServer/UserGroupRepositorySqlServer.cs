@@ -188,7 +188,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             {
                                 CustomerId = group.CustomerId,
                                 EntityId = group.UserGroupId,
-                                EntityType = (long)EntityTypeEnum.UserGroup,
+                                EntityType = (int)EntityTypeEnum.UserGroup,
                                 DeletedDate = DateTime.Now
                             };
                             context.DeleteLogSqlServers.Add(deleteLog);
