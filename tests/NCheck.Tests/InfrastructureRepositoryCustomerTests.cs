@@ -5,6 +5,7 @@ using Xunit;
 
 namespace NCheck.Tests
 {
+    [Collection("InfrastructureRepository")]
     public class InfrastructureRepositoryCustomerTests
     {
         [Fact]

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace NCheck.Tests
 {
+    [Collection("InfrastructureRepository")]
     public class InfrastructureRepositorySettingsTests
     {
         [Fact]

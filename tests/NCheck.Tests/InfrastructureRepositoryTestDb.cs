@@ -1,8 +1,16 @@
 using System;
 using System.IO;
+using Xunit;
 
 namespace NCheck.Tests
 {
+    // The repositories keep their connection string in a static field (the last one constructed wins), so the
+    // repository tests run one after another.
+    [CollectionDefinition("InfrastructureRepository")]
+    public class InfrastructureRepositoryCollection
+    {
+    }
+
     /// <summary>
     /// A fresh SQLite file copied from the template database that part 005 ships
     /// (ServiceTechnology.EngineProp.Task.db beside the assemblies), and the EntityClient connection

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace NCheck.Tests
 {
+    [Collection("InfrastructureRepository")]
     public class InfrastructureRepositoryUserGroupTests
     {
         [Fact]

@@ -59,7 +59,7 @@ namespace NCheck.Infastructure.Service
     }
 
     /// <summary>The report text pieces the scheduled reports read (shared with the web hosting service).</summary>
-    internal static partial class Constants
+    public static partial class Constants
     {
         public const string ColonSeparator = ":";
         public const string ColonWithSpaces = " : ";

@@ -45,7 +45,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             {
                 // Events are ordered by check-in, or by check-out when there is no check-in.
                 var checkInandOuts =
-                    events.Where(x => x.UserSqlServer == user.Id).OrderBy(x => x.CheckInTS ?? x.CheckOutTS);
+                    events.Where(x => x.UserId == user.UserId).OrderBy(x => x.CheckInTS ?? x.CheckOutTS);
                 var surrentStart = currStart;
 
                 // The bound is inclusive, so if end falls exactly on a day start, one more day is
@@ -333,7 +333,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 userWorkingDetails.WorkingHoursOverTime.Hours +
                                 (userWorkingDetails.WorkingHoursOverTime.Minutes * 60 + userWorkingDetails.WorkingHoursOverTime.Seconds) / 3600.0, 2);
 
-                    userWorkingDetails.User = user.ToCoreModel();
+                    ModelConvertionHelperSql.CopyUser(userWorkingDetails, user);
                     workingDetailsList.Add(userWorkingDetails);
                     surrentStart = nextDayStart;
                 }

@@ -233,7 +233,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             userWorkSheetDetailsView.OtByShift.Add(shiftGrp.Key, userWorkSheetDetailsView.WorkingHoursOverTime);
                             // A shift with zero or negative span gets no row and adds nothing to
                             // the totals.
-                            ModelConvertionHelperSql.FillUserDetails(userWorkSheetDetailsView, userInfo);
+                            ModelConvertionHelperSql.CopyUser(userWorkSheetDetailsView, userInfo);
                             userWorkSheetDetailsViewList.Add(userWorkSheetDetailsView);
                         }
                     }
@@ -250,7 +250,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             userWorkSheetDetailsView1.EndDate = nextDayStart.AddSeconds(-1);
                             userWorkSheetDetailsView1.WorkingHours = new TimeSpan(0, 0, 0); ;
                             userWorkSheetDetailsView1.WorkingHoursOverTime = new TimeSpan(0, 0, 0); ;
-                            ModelConvertionHelperSql.FillUserDetails(userWorkSheetDetailsView1, userInfo);
+                            ModelConvertionHelperSql.CopyUser(userWorkSheetDetailsView1, userInfo);
                             userWorkSheetDetailsViewList.Add(userWorkSheetDetailsView1);
                         }
                     }

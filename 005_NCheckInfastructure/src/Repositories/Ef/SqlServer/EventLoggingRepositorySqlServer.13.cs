@@ -60,7 +60,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     {
                         // First throws if a shift id from the events has no entry in the task
                         // list, so every shift seen in WorkTimeByShift must exist there.
-                        var taskSqlServer = taskSqlServerList.First(x => x.Id == workAndShift.Key);
+                        var taskSqlServer = taskSqlServerList.First(x => x.TaskId == workAndShift.Key);
                         long? LongField2 = taskSqlServer.LongField2;
                         long num3 = 0;
                         // The comparison with zero only passes when LongField2 has a value, so the
@@ -172,7 +172,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                     // Rows fetched for all users are matched back to each user through Id, which
                     // holds the user id here.
-                    var currentMonthTaskManagers = taskManagerList.Where(manager => manager.Id == taskUser && manager.StartDate >= currentStart && manager.StartDate < currentEnd);
+                    var currentMonthTaskManagers = taskManagerList.Where(manager => manager.UserId == taskUser && manager.StartDate >= currentStart && manager.StartDate < currentEnd);
                     foreach (var taskmanager in currentMonthTaskManagers)
                     {
                         foreach (var workAndShift in taskmanager.WorkTimeByShift)
@@ -189,7 +189,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                     foreach (var workAndShift in workingHoursDictionayByShiftId)
                     {
-                        var taskSqlServer = taskSqlServerList.First(x => x.Id == workAndShift.Key);
+                        var taskSqlServer = taskSqlServerList.First(x => x.TaskId == workAndShift.Key);
                         long? LongField2 = taskSqlServer.LongField2;
                         long num3 = 0;
                         if (LongField2.GetValueOrDefault() > num3 && LongField2.HasValue)
@@ -293,7 +293,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 var data = new UserWorkingDetailsView();
                 data.StartDate = start;
                 data.EndDate = end;
-                var userTaskManagerList = taskManagerList.Where(manager => manager.Id == taskUser);
+                var userTaskManagerList = taskManagerList.Where(manager => manager.UserId == taskUser);
                 foreach (var taskManager in userTaskManagerList)
                 {
                     data.WorkingHours += taskManager.WorkingHours;

@@ -52,7 +52,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var currentDateTime = DateTime.Now;
             foreach (var user in userList)
             {
-                var checkInoutOrderedData = checkQry.Where(w => w.UserId == user.Id).OrderBy(o => o.CheckInTS);
+                var checkInoutOrderedData = checkQry.Where(w => w.UserId == user.UserId).OrderBy(o => o.CheckInTS);
                 if (timeTrackingType == 1)
                 {
                     // In week mode startDateTime is moved onto the corporate first day of week.
@@ -374,7 +374,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         userProductivityView.StartDate = currentStart;
                         // The displayed end is one second before the bucket end.
                         userProductivityView.EndDate = walkEnd.AddSeconds(-1);
-                        ModelConvertionHelperSql.CopyEmployeeDetails(userProductivityView, user);
+                        ModelConvertionHelperSql.CopyUser(userProductivityView, user);
                         productivityViewListPerWeek.Add(userProductivityView);
 
                         // The day row is added even when no records matched, so the day view
@@ -414,7 +414,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             // The start and end dates come from the first day row, so a week or
                             // month parent shows only that first day's range.
                             usrproductivityParent.EndDate = productivityViewListPerWeek.First().EndDate;
-                            ModelConvertionHelperSql.CopyEmployeeDetails(usrproductivityParent, user);
+                            ModelConvertionHelperSql.CopyUser(usrproductivityParent, user);
                         }
 
                         // Efficiency is averaged over worked days. Other figures stay as sums.

@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NCheck.Core.Model;
+using Sqlite = NCheck.Infastructure.Repositories.Ef.SQLite;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    [Collection("InfrastructureRepository")]
+    public class InfrastructureRepositoryShiftTests
+    {
+        [Fact]
+        public void ShiftsArePlannedInARosterAndARosterNameIsTakenOnce()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+            var tasks = new Sqlite.TaskRepository(connectionString);
+            var groups = new Sqlite.UserGroupRepository(connectionString);
+            var monday = new DateTime(2026, 3, 2);
+            long staff, day, night, roster, copy, item;
+            bool duplicateName;
+            groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Staff" }, out staff);
+
+            Assert.True(tasks.AddTask(new Task { Description = "Day", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 8 * 3600, Editable = true, DefaultUserGroupId = staff, CreatedDate = monday }, out day));
+            Assert.True(tasks.AddTask(new Task { Description = "Night", StartTimeSeconds = 22 * 3600, SpanTimeSeconds = 8 * 3600, DefaultUserGroupId = staff, CreatedDate = monday }, out night));
+            Assert.True(tasks.AddSchedule(new Schedule { CustomerId = 1, ScheduleName = "March", StartDate = monday, ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 4 }, out roster, out duplicateName));
+            var march = tasks.GetScheduleByName("March", monday, 1);
+            var staffGroup = groups.GetUserGroup(staff);
+            Assert.True(tasks.AddScheduleItem(new ScheduleItem { CustomerId = 1, Schedule = march, UserGroup = staffGroup, Shift = tasks.GetTask(day), CycleNumber = 0, DayNumber = 1 }, out item));
+            Assert.True(tasks.AddScheduleItem(new ScheduleItem { CustomerId = 1, Schedule = march, UserGroup = staffGroup, Shift = tasks.GetTask(night), CycleNumber = 0, DayNumber = 2 }, out item));
+
+            Assert.Equal(8 * 3600, tasks.GetTask(night).SpanTimeSeconds);
+            Assert.True(tasks.GetTask(day).Editable);
+            Assert.Equal(new List<string> { "Day" }, tasks.GetScheduleItemsRangeById(0, -1, roster, 0, 1, -1, -1, -1).Select(i => i.Shift.Description).ToList());
+            Assert.Equal(new List<long> { night }, tasks.GetScheduleItemsRangeById(0, -1, roster, 0, 2, -1, staff, -1).Select(i => i.ShiftId).ToList());
+            Assert.False(tasks.AddSchedule(new Schedule { CustomerId = 1, ScheduleName = "March", StartDate = monday }, out copy, out duplicateName));
+            Assert.True(duplicateName);
+        }
+    }
+}
