@@ -97,8 +97,8 @@ namespace NCheck.Infastructure.Util
                 .Where(t => t.Namespace == typeof(Entity.NCheckDbContext).Namespace && t.IsClass && t.IsPublic
                             && !typeof(System.Data.Entity.DbContext).IsAssignableFrom(t)
                             && !t.Name.EndsWith("Repository") && t.GetConstructor(Type.EmptyTypes) != null);
-            // Event, Task, IdentificationRecord, User, UserGroup, Schedule and ScheduleItem are mapped below, member by member.
-            var mappedBelow = new[] { "Event", "Task", "IdentificationRecord", "User", "UserGroup", "Schedule", "ScheduleItem" };
+            // Event, Task, IdentificationRecord, User, UserGroup, Schedule, ScheduleItem and EventLog are mapped below, member by member.
+            var mappedBelow = new[] { "Event", "Task", "IdentificationRecord", "User", "UserGroup", "Schedule", "ScheduleItem", "EventLog" };
             foreach (var entityType in entityTypes.Where(t => !mappedBelow.Contains(t.Name)))
             {
                 var coreType = typeof(Core.Model.Customer).Assembly.GetType("NCheck.Core.Model." + entityType.Name);
@@ -228,6 +228,25 @@ namespace NCheck.Infastructure.Util
                 .ForMember(dest => dest.Shift, opt => opt.MapFrom(src => src.Shift == null ? (long?)null : src.Shift.TaskId));
             m.CreateMap<Entity.ScheduleItem, Core.Model.ScheduleItem>()
                 .ForMember(dest => dest.Shift, opt => opt.MapFrom(src => src.Task));
+
+            // MapperHelper.13/.38: the chain links and the shift's times are named otherwise.
+            m.CreateMap<Core.Model.EventLog, Entity.EventLog>()
+                .ForMember(dest => dest.previousIndex, opt => opt.MapFrom(src => src.PreviousEventLogId))
+                .ForMember(dest => dest.nextIndex, opt => opt.MapFrom(src => src.NextEventLogId))
+                .ForMember(dest => dest.WorkTimeSeconds, opt => opt.MapFrom(src => src.WorkTimeInSeconds))
+                .ForMember(dest => dest.TaskSpanSeconds, opt => opt.MapFrom(src => src.TaskEndInSeconds))
+                .ForMember(dest => dest.OTSartSeconds, opt => opt.MapFrom(src => src.OTStartInSeconds))
+                .ForMember(dest => dest.OTEndSeconds, opt => opt.MapFrom(src => src.OTEndInSeconds))
+                .ForMember(dest => dest.LogType, opt => opt.MapFrom(src => (long)src.LogType));
+            m.CreateMap<Entity.EventLog, Core.Model.EventLog>()
+                .ForMember(dest => dest.PreviousEventLogId, opt => opt.MapFrom(src => src.previousIndex))
+                .ForMember(dest => dest.NextEventLogId, opt => opt.MapFrom(src => src.nextIndex))
+                .ForMember(dest => dest.WorkTimeInSeconds, opt => opt.MapFrom(src => src.WorkTimeSeconds ?? -1))
+                .ForMember(dest => dest.TaskEndInSeconds, opt => opt.MapFrom(src => src.TaskSpanSeconds ?? -1))
+                .ForMember(dest => dest.OTStartInSeconds, opt => opt.MapFrom(src => src.OTSartSeconds ?? -1))
+                .ForMember(dest => dest.OTEndInSeconds, opt => opt.MapFrom(src => src.OTEndSeconds ?? -1))
+                .ForMember(dest => dest.ModifiedDate, opt => opt.MapFrom(src => src.ModifiedDate ?? DateTime.MinValue))
+                .ForMember(dest => dest.LogType, opt => opt.MapFrom(src => (Core.Model.EventLogType)src.LogType));
 
             m.ForAllPropertyMaps(IsNavigation, (map, opt) => opt.Ignore());
         }

@@ -315,7 +315,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             // customerId is not passed on; the query is built from task, user, group and the time
             // window.
-            return CheckInCheckOutQry.ExecuteGetEventLogs(_connectionString, taskId, userId, userGroupId, start, end, startIndex, count);
+            return CheckInCheckOutQry.ExecuteGetEventLogs(_connectionString, taskId, userId, userGroupId, start, end, count, startIndex);
         }
     }
 }

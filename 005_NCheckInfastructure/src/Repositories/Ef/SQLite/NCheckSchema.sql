@@ -85,16 +85,16 @@ CREATE TABLE [EventLog] (
     [IsDeleted] bit NOT NULL,
     [ChangedFrom] integer,
     [Status] int,
-    [previousIndex] integer NOT NULL,
-    [WorkTimeSeconds] integer,
+    [PreviousEventLogId] integer NOT NULL,
+    [WorkTimeInSeconds] integer,
     [TaskStart] datetime NOT NULL,
-    [TaskSpanSeconds] integer,
-    [OTSartSeconds] integer,
-    [OTEndSeconds] integer,
+    [TaskEndInSeconds] integer,
+    [OTStartInSeconds] integer,
+    [OTEndInSeconds] integer,
     [Lat] nvarchar,
     [Lon] nvarchar,
     [Alt] nvarchar,
-    [nextIndex] integer NOT NULL,
+    [NextEventLogId] integer NOT NULL,
     [Address] nvarchar,
     FOREIGN KEY ([CustomerId]) REFERENCES [Customer] ([CustomerId]),
     FOREIGN KEY ([EventId]) REFERENCES [Event] ([EventId]),
@@ -697,3 +697,11 @@ CREATE TABLE [IdPolicy] (
     [IdentificationType] integer NOT NULL,
     [Name] nvarchar
 );
+-- The group membership under the name the raw attendance queries (Util/CheckInCheckOutQry) read it.
+CREATE VIEW [UserGroupMapper] AS SELECT [UserId], [UserGroupId] FROM [UserToUserGroup];
+
+-- The schema version that DataBaseManager (part 003) reads when it opens a database and writes when it upgrades one.
+CREATE TABLE [tblSchemaVersion] (
+    [version] nvarchar NOT NULL
+);
+INSERT INTO [tblSchemaVersion] ([version]) VALUES ('1.0.0.0');
