@@ -1,7 +1,8 @@
 namespace Module.Utility.Resources {
     // The properties between IP (end of Resources.5) and Mode (start of Resources.6) that callers
-    // in the other parts and XAML use but no file of the first commit declares. Keys are the
-    // property names, as in the files beside this one; the text is in Resources.resx.
+    // in the other parts and XAML use but no file of the first commit declares, and after them the
+    // five others the tray application (008) names that no file declares. Keys are the property
+    // names, as in the files beside this one; the text is in Resources.resx.
     public partial class Resources {
         
         /// <summary>
@@ -379,6 +380,51 @@ namespace Module.Utility.Resources {
         public static string MinDbPasswordCharLen {
             get {
                 return ResourceManager.GetString("MinDbPasswordCharLen", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please enter the backup folder path..
+        /// </summary>
+        public static string BackupPath {
+            get {
+                return ResourceManager.GetString("BackupPath", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please enter the full FTP backup path..
+        /// </summary>
+        public static string FtpBackupFullPath {
+            get {
+                return ResourceManager.GetString("FtpBackupFullPath", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please select the backup day..
+        /// </summary>
+        public static string SelectBackupPeriod {
+            get {
+                return ResourceManager.GetString("SelectBackupPeriod", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please set the backup time..
+        /// </summary>
+        public static string SetTime {
+            get {
+                return ResourceManager.GetString("SetTime", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Update NCheck Database.
+        /// </summary>
+        public static string UpdateNCheckDatabase {
+            get {
+                return ResourceManager.GetString("UpdateNCheckDatabase", HcVJ1CyYGs);
             }
         }
     }
