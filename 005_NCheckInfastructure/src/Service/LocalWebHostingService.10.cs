@@ -116,7 +116,7 @@ namespace NCheck.Infastructure.Service
 
             c = c.Append(sw);
 
-            return this.GenerateStreamFromString(c.ToString());
+            return PrepareResponse(c.ToString());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -149,7 +149,7 @@ namespace NCheck.Infastructure.Service
 
                 try
                 {
-                    if (this.CheckCookie("Login" + mycookie, mycookie))
+                    if (IsSessionAuthenticated("Login" + mycookie, mycookie))
                     {
                         long gId = Convert.ToInt64(id);
                         bool duplicateLogin = false;
@@ -324,7 +324,7 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
             }
 
-            return this.GenerateStreamFromString(c.ToString());
+            return PrepareResponse(c.ToString());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -380,7 +380,7 @@ namespace NCheck.Infastructure.Service
                         };
 
                         bioData.Add(pair);
-                        AdministratorHostProxy proxy = this.GetAdminProxy();
+                        AdministratorHostProxy proxy = HostProxy;
                         long id = 1;
                         NCheckServiceReturnValueBool match = proxy.IsDuplicateModality(id.ToString(CultureInfo.InvariantCulture), AllConstants.UNATTACHED_USER_ID, userId.ToString(), bioData, false);
 
@@ -391,7 +391,7 @@ namespace NCheck.Infastructure.Service
                     }
                 }
 
-                NCheckServiceReturnValue value = this.GetAdminProxy().AttachIdentificationRecordsToUser(userId.ToString(), imageRecords.Except(notAttachedImageRecords).ToList());
+                NCheckServiceReturnValue value = HostProxy.AttachIdentificationRecordsToUser(userId.ToString(), imageRecords.Except(notAttachedImageRecords).ToList());
                 bool isAttached = value.Code == ReturnCode.Ok || value.Code == ReturnCode.UserNotFound;
 
                 if (notAttachedImageRecords.Count > 0)
@@ -419,7 +419,7 @@ namespace NCheck.Infastructure.Service
                     User user = this.userRepository.GetUser(userId, false);
                     user.Photo = errModal.ImageData;
                     user.ModifiedDate = DateTime.Now;
-                    this.GetAdminProxy().PutUser(userId.ToString(CultureInfo.InvariantCulture), user);
+                    HostProxy.PutUser(userId.ToString(CultureInfo.InvariantCulture), user);
                 }
 
                 return true;

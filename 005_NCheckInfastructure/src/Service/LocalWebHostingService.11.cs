@@ -47,7 +47,7 @@ namespace NCheck.Infastructure.Service
 
                 // Only requests with a valid session reach the repositories. Otherwise the
                 // response carries the session-expired code and the current session id.
-                if (IsSessionValid("Session: " + sessid, sessid))
+                if (IsSessionAuthenticated("Session: " + sessid, sessid))
                 {
                     // A missing user_id converts to 0 rather than throwing. Text that is not a
                     // number throws FormatException, which the catch below turns into an
@@ -154,7 +154,7 @@ namespace NCheck.Infastructure.Service
             {
                 WebOperationContext.Current.OutgoingResponse.ContentType = NCheckConstants.XML_CONTENT_TYPE;
             }
-            return ProduceResultsStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace NCheck.Infastructure.Service
                 // parsing the body.
                 try
                 {
-                    if (IsSessionValid("Session: " + sessid, sessid))
+                    if (IsSessionAuthenticated("Session: " + sessid, sessid))
                     {
                         var user_id_num = Convert.ToInt64(user_id);
 
@@ -199,7 +199,7 @@ namespace NCheck.Infastructure.Service
                             // success message, and any other value gives
                             // AlreadyAssignedTemplatesRemovedEditMode.
                             var i = 0;
-                            if (RemoveAndAssignTemplates(user_id_num, templates, ref i))
+                            if (AttachUnidentifiedImageAsModality(user_id_num, templates, ref i))
                             {
                                 var error = doc.CreateElement("Error");
                                 var att = doc.CreateAttribute("code");
@@ -281,7 +281,7 @@ namespace NCheck.Infastructure.Service
             {
                 WebOperationContext.Current.OutgoingResponse.ContentType = NCheckConstants.XML_CONTENT_TYPE;
             }
-            return ProduceResultsStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace NCheck.Infastructure.Service
                 // message.
                 try
                 {
-                    if (IsSessionValid("Session: " + sessid, sessid))
+                    if (IsSessionAuthenticated("Session: " + sessid, sessid))
                     {
                         var user_id_num = Convert.ToInt64(user_id);
 
@@ -321,7 +321,7 @@ namespace NCheck.Infastructure.Service
                         // SUCCESS_MESSAGE and assigns nothing.
                         if (user_id_num != -1 && !string.IsNullOrEmpty(photo))
                         {
-                            if (AssignPhotoRecForUser(user_id_num, photo))
+                            if (UpdatePhotoAsUser(user_id_num, photo))
                             {
                                 var error = doc.CreateElement("Error");
                                 var att = doc.CreateAttribute("code");
@@ -403,7 +403,7 @@ namespace NCheck.Infastructure.Service
             {
                 WebOperationContext.Current.OutgoingResponse.ContentType = NCheckConstants.XML_CONTENT_TYPE;
             }
-            return ProduceResultsStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
 
         /// <summary>
@@ -438,7 +438,7 @@ namespace NCheck.Infastructure.Service
                 // as a false result, not as an exception.
                 try
                 {
-                    if (IsSessionValid("Session: " + sessid, sessid))
+                    if (IsSessionAuthenticated("Session: " + sessid, sessid))
                     {
                         var user_id_num = Convert.ToInt64(user_id);
 
@@ -529,7 +529,7 @@ namespace NCheck.Infastructure.Service
             {
                 WebOperationContext.Current.OutgoingResponse.ContentType = NCheckConstants.XML_CONTENT_TYPE;
             }
-            return ProduceResultsStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
 
         #endregion
@@ -562,7 +562,7 @@ namespace NCheck.Infastructure.Service
                 }
                 // This passes the user id in its original string form. The caller parsed it only
                 // to check for -1 and to reject text that is not a number.
-                GetUserRepository().DetachIdentificationRecordsFromUser(user_id, recordList);
+                HostProxy.DetachIdentificationRecordsFromUser(user_id, recordList);
 
                 return true;
             }

@@ -56,7 +56,7 @@ namespace NCheck.Infastructure.Service
                 string status = parameters["status"];
                 string key = parameters["key"];
 
-                if ((OvLYj6YRpE + key).Equals(key))
+                if (IsSessionAuthenticated(Constants.SessionName + key, key))
                 {
                     var userId = Convert.ToInt64(uid);
                     var userDuty = Convert.ToInt64(status);
@@ -126,7 +126,7 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
             }
 
-            return ServiceUtil.StringToStream(sba.ToString());
+            return PrepareResponse(sba.ToString());
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace NCheck.Infastructure.Service
                     int userCnt = 0;
                     int skipCnt = 0;
 
-                    var service = Container.For<ServiceRegistry>().GetInstance<ImportUsers>();
+                    var service = HostProxy;
 
                     var ret = service.UploadUserList(input);
 
@@ -215,7 +215,7 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "application/xml";
             }
 
-            return ServiceUtil.StringToStream(sba.ToString());
+            return PrepareResponse(sba.ToString());
         }
     }
 }

@@ -40,127 +40,127 @@ namespace NCheck.Infastructure.Service
 					// has passed.
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["index.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("live.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["live.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("quality.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["quality.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("list-users.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["list-users.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("new-user.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["new-user.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("edit-user.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["edit-user.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("event-logs.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["event-logs.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("identify-log.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["identify-log.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("add-person-log.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["add-person-log.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("settings.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["settings.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("user-group.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["user-group.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("access-types.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["access-types.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("time-sets.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["time-sets.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("recorders.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["recorders.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("new-recorder.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["new-recorder.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("edit-recorder.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["edit-recorder.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("new-time-sets.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["new-time-sets.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("edit-time-sets.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["edit-time-sets.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("general-report.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["general-report.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("screening-person-log.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["screening-person-log.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("cabin-summary.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["cabin-summary.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("cabin-cell.html", StringComparison.InvariantCultureIgnoreCase))
 				{
@@ -168,62 +168,62 @@ namespace NCheck.Infastructure.Service
 					// it again far more often. Keep it short if you copy the pattern.
 					SetupCache("text/html", 30);
 					var page = KN4JJHXD9X["cabin-cell.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("overview.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["overview.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("event-summary.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["event-summary.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("far-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["far-detail.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("fte-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["fte-detail.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("ftm-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["ftm-detail.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("ftv-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["ftv-detail.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("ftw-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["ftw-detail.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				if (filename.Equals("ftx-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
 					var page = KN4JJHXD9X["ftx-detail.html"];
-					return getdatastream(page);
+					return PrepareResponse(page);
 				}
 				// An unmatched name ends up here. It sets only the content type and adds no
 				// Cache-Control header, unlike the named pages above.
 				WebOperationContext.Current.OutgoingResponse.ContentType = "text/html";
 				// The fallback body is built from the chosen language code rather than looked up
 				// by file name.
-				return getdatastream(PurgeHtmlContent(cile));
+				return PrepareResponse(PurgeHtmlContent(cile));
 			}
 			catch (Exception ex)
 			{
@@ -281,7 +281,7 @@ namespace NCheck.Infastructure.Service
 				WebOperationContext.Current.OutgoingResponse.ContentType = "image/png";
 				// The content type is set before the stream is built. If building it throws, the
 				// type stays set while the body returned is null.
-				return getImageDataStream(id);
+				return GetFile(id);
 			}
 			catch (Exception ex)
 			{
@@ -383,7 +383,7 @@ namespace NCheck.Infastructure.Service
 			{
 				// With no stored photo, the "noimageIcon" resource is scaled to the same 30 x 30
 				// size, so the client always receives an image.
-				using (var resized = CoreHelper.ResizeImage((System.Drawing.Bitmap)z9DYcFkUSR.GetObject("noimageIcon"), 30, 30, true, false))
+				using (var resized = CoreHelper.ResizeImage((System.Drawing.Bitmap)resourceManager.GetObject("noimageIcon"), 30, 30, true, false))
 				{
 					resized.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
 					stream.Position = 0;
@@ -478,7 +478,7 @@ namespace NCheck.Infastructure.Service
 			{
 				// No content type or cache header is set here. Any headers come only from
 				// getFontStream.
-				return getFontStream(fileName);
+				return GetFile(fileName);
 			}
 			catch (Exception ex)
 			{

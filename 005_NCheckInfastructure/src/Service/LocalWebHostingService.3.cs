@@ -45,7 +45,7 @@ namespace NCheck.Infastructure.Service
                     NameValueCollection values = HttpUtility.ParseQueryString(response);
 
                     var identifier = values["Identifier"];
-                    CheckIdentifier(identifier);
+                    if (!IsSessionAuthenticated(identifier, identifier)) throw new UnauthorizedAccessException(Resources.SessionExpired);
 
                     var group = userGroupRepository.GetUserGroupByRole(UserGroupRole.Common);
                     var hasVerificationRights = false;
@@ -92,7 +92,7 @@ namespace NCheck.Infastructure.Service
                 }
                 sb = sb.Append(strReturnStr);
 
-                return GenerateStream(sb.ToString());
+                return PrepareResponse(sb.ToString());
             }
             catch (Exception faultEx)
             {
@@ -119,7 +119,7 @@ namespace NCheck.Infastructure.Service
             {
                 WebOperationContext.Current.OutgoingResponse.ContentType = "application/xml";
             }
-            return GenerateStream(sb.ToString());
+            return PrepareResponse(sb.ToString());
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace NCheck.Infastructure.Service
                 NameValueCollection values = HttpUtility.ParseQueryString(response);
 
                 var identifier = values["Identifier"];
-                CheckIdentifier(identifier);
+                if (!IsSessionAuthenticated(identifier, identifier)) throw new UnauthorizedAccessException(Resources.SessionExpired);
 
                 var users = new List<ActiveUserView>();
 
@@ -205,7 +205,7 @@ namespace NCheck.Infastructure.Service
             {
                 WebOperationContext.Current.OutgoingResponse.ContentType = "application/xml";
             }
-            return GenerateStream(sb.ToString());
+            return PrepareResponse(sb.ToString());
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace NCheck.Infastructure.Service
                 var strYear = values["Year"];
                 var strFilterType = values["FilterType"];
                 var identifier = values["Identifier"];
-                CheckIdentifier(identifier);
+                if (!IsSessionAuthenticated(identifier, identifier)) throw new UnauthorizedAccessException(Resources.SessionExpired);
                 if (WebOperationContext.Current != null)
                 {
                     WebOperationContext.Current.OutgoingResponse.ContentType = "application/xml";
@@ -258,7 +258,7 @@ namespace NCheck.Infastructure.Service
                     {
                         XmlElement xmlTime = xmlDocument.CreateElement("Time");
                         xmlStatus.AppendChild(xmlTime);
-                        xmlTime.InnerText = GetWorkingHours(reportResult[0].WorkingHours);
+                        xmlTime.InnerText = FormatTimeSpan(reportResult[0].WorkingHours);
                     }
                 }
                 catch (Exception faultEx)
@@ -296,7 +296,7 @@ namespace NCheck.Infastructure.Service
                 }
                 sb.Append(stringWriter);
             }
-            return GenerateStream(sb.ToString());
+            return PrepareResponse(sb.ToString());
         }
 
         /// <summary>
@@ -328,7 +328,7 @@ namespace NCheck.Infastructure.Service
                 var tagName = values["TagName"];
                 var strFilterType = values["FilterType"];
                 var identifier = values["Identifier"];
-                CheckIdentifier(identifier);
+                if (!IsSessionAuthenticated(identifier, identifier)) throw new UnauthorizedAccessException(Resources.SessionExpired);
                 var initialTaskUserId = Convert.ToInt64(values["TaskUserId"]);
                 if (initialTaskUserId == 0) initialTaskUserId = -1;
                 if (WebOperationContext.Current != null)
@@ -336,7 +336,7 @@ namespace NCheck.Infastructure.Service
                     WebOperationContext.Current.OutgoingResponse.ContentType = "application/xml";
                 }
                 var date = new DateTime(Convert.ToInt32(strYear), Convert.ToInt32(strMonth), Convert.ToInt32(strDay));
-                if (isUniqueIdPresent && !CheckIfLokingNameExist("e-ssentials#" + tagName,tagName))
+                if (isUniqueIdPresent && !IsSessionAuthenticated("e-ssentials#" + tagName,tagName))
                 {
                     XmlElement xmlStatus = xmlDocument.CreateElement("Status");
                     XmlAttribute xmlstat = xmlDocument.CreateAttribute("Err");
@@ -373,7 +373,7 @@ namespace NCheck.Infastructure.Service
                         var unassignedusers = new List<string>();
                         var assignedusers = new List<string>();
 
-                        foreach (var taskEvent in GetTaskStatus("1", Convert.ToInt64(strFilterType), userId,
+                        foreach (var taskEvent in GetTaskColourStatusForMonth("1", Convert.ToInt64(strFilterType), userId,
                             initialTaskUserId,
                             new DateTime(Convert.ToInt32(strYear), Convert.ToInt32(strMonth), 1)))
                         {
@@ -452,7 +452,7 @@ namespace NCheck.Infastructure.Service
                 }
                 sb.Append(stringWriter);
             }
-            return GenerateStream(sb.ToString());
+            return PrepareResponse(sb.ToString());
         }
         #endregion
     }

@@ -47,7 +47,7 @@ namespace NCheck.Infastructure.Service
         var cult = new System.Globalization.CultureInfo(taskIdString);
         if (cult == null)
         {
-          cult = GetCurrentCulture();
+          cult = GetUserPreferredCulture();
         }
         long taskId = Convert.ToInt64(queryCol["taskIdint"]);
         if (taskId == 0)
@@ -58,7 +58,7 @@ namespace NCheck.Infastructure.Service
         Thread.CurrentThread.CurrentCulture = cult;
         try
         {
-          if (!IsActive("SessionLogInUser" + URLLastPart, URLLastPart))
+          if (!IsSessionAuthenticated("SessionLogInUser" + URLLastPart, URLLastPart))
           {
             XmlElement statusText = xmlDoc.CreateElement("status-text");
             XmlAttribute expired = xmlDoc.CreateAttribute("expired");
@@ -82,7 +82,7 @@ namespace NCheck.Infastructure.Service
             DateTime stopTime = GetDayStartTime(1.ToString());
             DateTime rangeStart = new DateTime();
             DateTime rangeStop = new DateTime();
-            DateTimeUtil.GetAjustedDatesRangeOnDayBegin(date, startTime, stopTime, ref rangeStart, ref rangeStop);
+            DateTimeUtil.GetAjustedDatesRangeOnDayBegin(date, startTime, stopTime, out rangeStart, out rangeStop);
             long userId = -1;
             if (!isUserId)
             {
@@ -103,7 +103,7 @@ namespace NCheck.Infastructure.Service
               List<Core.Model.Task> taskList = taskRepository.GetRangeById(0, 1).ToList();
               this.odEYGIW5qB = taskList[0].TaskId;
             }
-            TimeSpan ts = GetDayStartTime(odEYGIW5qB).TimeOfDay;
+            TimeSpan ts = GetDayStartTime(odEYGIW5qB.ToString()).TimeOfDay;
             dayStartTimeXML.InnerText = String.Format("({0}-{1}-{2})", ts.Hours, ts.Minutes, Math.Floor((decimal)(ts.Seconds)));
             root.AppendChild(dayStartTimeXML);
             XmlElement events = xmlDoc.CreateElement("events");
@@ -194,7 +194,7 @@ namespace NCheck.Infastructure.Service
         }
         sb.Append(sw);
       }
-      return CreateStream(sb.ToString());
+      return PrepareResponse(sb.ToString());
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -247,7 +247,7 @@ namespace NCheck.Infastructure.Service
 
         try
         {
-          if (IsActive("SessionLogInUser" + thisURLLastPart, thisURLLastPart))
+          if (IsSessionAuthenticated("SessionLogInUser" + thisURLLastPart, thisURLLastPart))
           {
             if (!string.IsNullOrEmpty(eventLogId) && Convert.ToInt64(eventLogId) != -1)
             {
@@ -316,7 +316,7 @@ namespace NCheck.Infastructure.Service
         WebOperationContext.Current.OutgoingResponse.ContentType =
             "text/xml; charset=utf-8";
       }
-      return CreateStream(sb.ToString());
+      return PrepareResponse(sb.ToString());
     }
   }
 }

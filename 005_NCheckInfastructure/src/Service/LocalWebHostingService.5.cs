@@ -48,10 +48,10 @@ namespace NCheck.Infastructure.Service
                 var sessionId = inputCollections["SessionId"];
                 var userSessionId = inputCollections["UserSessionId"];
 
-                ValidateSession(userSessionId);
+                if (!IsSessionAuthenticated(userSessionId, userSessionId)) throw new UnauthorizedAccessException(Resources.SessionExpired);
                 try
                 {
-                    if (Login("User_" + sessionId, sessionId))
+                    if (IsSessionAuthenticated("User_" + sessionId, sessionId))
                     {
                         if (!string.IsNullOrEmpty(logId) && Convert.ToInt64(logId) != -1)
                         {
@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
             }
 
-            return GenerateStreamFromString(sb.ToString());
+            return PrepareResponse(sb.ToString());
         }
 
         /// <summary>
@@ -232,10 +232,10 @@ namespace NCheck.Infastructure.Service
                 var userSessionId = inputCollections["UserSessionId"];
                 var sessionId = inputCollections["SessionId"];
                 var taskId = inputCollections["TaskId"];
-                ValidateSession(userSessionId);
+                if (!IsSessionAuthenticated(userSessionId, userSessionId)) throw new UnauthorizedAccessException(Resources.SessionExpired);
                 try
                 {
-                    if (Login("User_" + sessionId, sessionId))
+                    if (IsSessionAuthenticated("User_" + sessionId, sessionId))
                     {
                         if (!string.IsNullOrEmpty(eventLogId) && Convert.ToInt64(eventLogId) != -1)
                         {
@@ -337,7 +337,7 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
             }
 
-            return GenerateStreamFromString(sb.ToString());
+            return PrepareResponse(sb.ToString());
         }
     }
 }

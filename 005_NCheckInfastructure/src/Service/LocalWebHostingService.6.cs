@@ -64,7 +64,7 @@ namespace NCheck.Infastructure.Service
                 HandleSystemId(systemId);
                 try
                 {
-                    if (IsSessionValid(Constants.SessionName + sessionId, sessionId))
+                    if (IsSessionAuthenticated(Constants.SessionName + sessionId, sessionId))
                     {
                         AutoFixOptions options = new AutoFixOptions();
                         // Convert.ToInt64 turns a missing (null) value into 0, but a non-numeric
@@ -132,7 +132,7 @@ namespace NCheck.Infastructure.Service
                         }
 
                         // The first argument is always the string "1", whatever the caller sent.
-                        NCheckServiceReturnValueBool result = GetOperationService().AutoFixEventLog(1.ToString(), options);
+                        NCheckServiceReturnValueBool result = HostProxy.AutoFixEventLog(1.ToString(), options);
                         // A null result is treated the same as a non-success code.
                         if (result != null && result.Code == ReturnCode.Ok)
                         {
@@ -214,7 +214,7 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
             }
 
-            return GenerateStream(returnvalue.ToString());
+            return PrepareResponse(returnvalue.ToString());
         }
 
         #endregion
@@ -242,7 +242,7 @@ namespace NCheck.Infastructure.Service
                 HandleSystemId(systemId);
                 try
                 {
-                    if (IsSessionValid(Constants.SessionName + sessionId, sessionId))
+                    if (IsSessionAuthenticated(Constants.SessionName + sessionId, sessionId))
                     {
                         DateTime fromDate = DateTime.Now;
                         // The date is expected as "year:month:day". Any other shape silently falls
@@ -258,7 +258,7 @@ namespace NCheck.Infastructure.Service
                         }
 
                         // The first argument is always the string "1", whatever the caller sent.
-                        NCheckServiceReturnValueBool result = GetOperationService().ReEvaluateDay(1.ToString(), fromDate);
+                        NCheckServiceReturnValueBool result = HostProxy.ReEvaluateDay(1.ToString(), fromDate);
                         if (result != null && result.Code == ReturnCode.Ok)
                         {
                             XmlElement status = xmlDoc.CreateElement(nameof(status));
@@ -332,7 +332,7 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
             }
 
-            return GenerateStream(returnvalue.ToString());
+            return PrepareResponse(returnvalue.ToString());
         }
 
         #endregion
@@ -390,7 +390,7 @@ namespace NCheck.Infastructure.Service
                 // Unlike the other two endpoints, all parameters are parsed before the session
                 // check. A malformed request with an expired session therefore reports
                 // ErrorOccurred instead of SessionExpired.
-                if (!IsSessionValid(Constants.SessionName + sessionId, sessionId))
+                if (!IsSessionAuthenticated(Constants.SessionName + sessionId, sessionId))
                 {
                     XmlElement status = xmlDoc.CreateElement(nameof(status));
                     XmlAttribute statusError = xmlDoc.CreateAttribute("error");
@@ -411,7 +411,7 @@ namespace NCheck.Infastructure.Service
                     // totalCount is the number of distinct Ids in the summary data, not the number
                     // of rows returned. The value is reused, so search no longer holds the userId
                     // after this line.
-                    var groupCount = res.GroupBy(x => x.Id).Count();
+                    var groupCount = res.GroupBy(x => x.UserId).Count();
                     search = groupCount.ToString();
 
                     XmlElement status = xmlDoc.CreateElement(nameof(status));
@@ -505,7 +505,7 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
             }
 
-            return GenerateStream(returnvalue.ToString());
+            return PrepareResponse(returnvalue.ToString());
         }
 
         #endregion

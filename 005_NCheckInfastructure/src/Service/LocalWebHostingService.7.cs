@@ -78,7 +78,7 @@ namespace NCheck.Infastructure.Service
                     inputDepartment = -1;
                 }
 
-                if (isLoggedInUser && !this.ValidateSession(PageKeys.Guest + sessionid, sessionid))
+                if (isLoggedInUser && !IsSessionAuthenticated(PageKeys.Guest + sessionid, sessionid))
                 {
                     var exceptionElement = xmlOutput.CreateElement(HttpResponse.FileExtension);
                     var exceptionAttribute = xmlOutput.CreateAttribute(HttpResponse.FileType);
@@ -98,7 +98,7 @@ namespace NCheck.Infastructure.Service
                     var personId = -1L;
                     if (!isLoggedInUser)
                     {
-                        personId = this.GetUserCommunicationService().GetUserByUserName(userId, PageKeys.Employee, PageKeys.Default).ReturnValue.UserId;
+                        personId = HostProxy.GetUserByUserName(userId, PageKeys.Employee, PageKeys.Default).ReturnValue.UserId;
                     }
                     else
                     {
@@ -136,7 +136,7 @@ namespace NCheck.Infastructure.Service
             {
                 System.ServiceModel.Web.WebOperationContext.Current.OutgoingResponse.ContentType = HttpResponse.ContentType;
             }
-            return this.CreateResponseStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -191,7 +191,7 @@ namespace NCheck.Infastructure.Service
                     inputDepartment = -1;
                 }
 
-                if (isLoggedInUser && !this.ValidateSession(PageKeys.Guest + sessionid, sessionid))
+                if (isLoggedInUser && !IsSessionAuthenticated(PageKeys.Guest + sessionid, sessionid))
                 {
                     var exceptionElement = xmlOutput.CreateElement(HttpResponse.FileExtension);
                     var exceptionAttribute = xmlOutput.CreateAttribute(HttpResponse.FileType);
@@ -276,7 +276,7 @@ namespace NCheck.Infastructure.Service
             {
                 System.ServiceModel.Web.WebOperationContext.Current.OutgoingResponse.ContentType = HttpResponse.ContentType;
             }
-            return this.CreateResponseStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -288,7 +288,7 @@ namespace NCheck.Infastructure.Service
             xmlOutput.AppendChild(rootElement);
             try
             {
-                this.GetUserCommunicationService().ResetCredentials(string.Empty, string.Empty);
+                HostProxy.ResetCredentials(string.Empty, string.Empty);
                 var streamReader = new StreamReader(input);
                 var inputRequest = streamReader.ReadToEnd();
                 streamReader.Close();
@@ -303,7 +303,7 @@ namespace NCheck.Infastructure.Service
 
                 if (userId != null && !string.IsNullOrEmpty(userId))
                 {
-                    this.RemoveSession(userId, sessionid);
+                    this.CloseSession(userId, sessionid);
 
                     var childOutputStream = xmlOutput.CreateElement(HttpResponse.LogoutInfo);
                     rootElement.AppendChild(childOutputStream);
@@ -332,7 +332,7 @@ namespace NCheck.Infastructure.Service
                 output.Append(sw);
             }
 
-            return this.CreateResponseStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -400,7 +400,7 @@ namespace NCheck.Infastructure.Service
                 output.Append(sw);
             }
 
-            return this.CreateResponseStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -436,7 +436,7 @@ namespace NCheck.Infastructure.Service
                 this.AssignWebPageURL(portalURL);
 
                 var isGuestUser = slctdPage.Equals(PageKeys.Guest);
-                if (isGuestUser && this.ValidateSession(PageKeys.Guest + sessionid, sessionid) || this.ValidateSession(slctdPage, sessionid))
+                if (isGuestUser && IsSessionAuthenticated(PageKeys.Guest + sessionid, sessionid) || IsSessionAuthenticated(slctdPage, sessionid))
                 {
                     var outputStream = xmlOutput.CreateElement(HttpResponse.PageTree);
                     rootElement.AppendChild(outputStream);
@@ -488,7 +488,7 @@ namespace NCheck.Infastructure.Service
                 output.Append(sw);
             }
 
-            return this.CreateResponseStream(output.ToString());
+            return PrepareResponse(output.ToString());
         }
     }
 }

@@ -163,11 +163,11 @@ namespace NCheck.Infastructure.Service
                     case 1:
                         if (adminEnginar)
                         {
-                            tempUserList = GetReportingService().GetDailyAttendanceReportForAllUsers(strCustomerId.ToString(), strShiftId.ToString(), strDepartmentId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
+                            tempUserList = HostProxy.GetDailyAttendanceReportForAllUsers(strCustomerId.ToString(), strShiftId.ToString(), strDepartmentId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
                         }
                         else
                         {
-                            tempUserList = GetReportingService().GetDailyAttendanceReportForUser(strCustomerId.ToString(), strDepartmentId.ToString(), StrUserId.ToString(), strShiftId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
+                            tempUserList = HostProxy.GetDailyAttendanceReportForUser(strCustomerId.ToString(), strDepartmentId.ToString(), StrUserId.ToString(), strShiftId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
                         }
                         break;
 
@@ -178,11 +178,11 @@ namespace NCheck.Infastructure.Service
                     case 2:
                         if (adminEnginar)
                         {
-                            tempUserList = GetReportingService().GetWeeklyAttendanceReportForAllUsers(strCustomerId.ToString(), strShiftId.ToString(), strDepartmentId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
+                            tempUserList = HostProxy.GetWeeklyAttendanceReportForAllUsers(strCustomerId.ToString(), strShiftId.ToString(), strDepartmentId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
                         }
                         else
                         {
-                            tempUserList = GetReportingService().GetWeeklyAttendanceReportForUser(strCustomerId.ToString(), strDepartmentId.ToString(), StrUserId.ToString(), strShiftId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
+                            tempUserList = HostProxy.GetWeeklyAttendanceReportForUser(strCustomerId.ToString(), strDepartmentId.ToString(), StrUserId.ToString(), strShiftId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
                         }
                         break;
 
@@ -193,11 +193,11 @@ namespace NCheck.Infastructure.Service
                     case 3:
                         if (adminEnginar)
                         {
-                            tempUserList = GetReportingService().GetMonthlyAttendanceReportForAllUsers(strCustomerId.ToString(), strShiftId.ToString(), strDepartmentId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
+                            tempUserList = HostProxy.GetMonthlyAttendanceReportForAllUsers(strCustomerId.ToString(), strShiftId.ToString(), strDepartmentId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
                         }
                         else
                         {
-                            tempUserList = GetReportingService().GetMonthlyAttendanceReportForUser(strCustomerId.ToString(), strDepartmentId.ToString(), StrUserId.ToString(), strShiftId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
+                            tempUserList = HostProxy.GetMonthlyAttendanceReportForUser(strCustomerId.ToString(), strDepartmentId.ToString(), StrUserId.ToString(), strShiftId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
                         }
                         break;
 
@@ -208,11 +208,11 @@ namespace NCheck.Infastructure.Service
                     case 4:
                         if (adminEnginar)
                         {
-                            tempUserList = GetReportingService().GetCustomAttendanceReportForAllUsers(strCustomerId.ToString(), strShiftId.ToString(), strDepartmentId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
+                            tempUserList = HostProxy.GetCustomAttendanceReportForAllUsers(strCustomerId.ToString(), strShiftId.ToString(), strDepartmentId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
                         }
                         else
                         {
-                            tempUserList = GetReportingService().GetCustomAttendanceReportForUser(strCustomerId.ToString(), strDepartmentId.ToString(), StrUserId.ToString(), strShiftId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
+                            tempUserList = HostProxy.GetCustomAttendanceReportForUser(strCustomerId.ToString(), strDepartmentId.ToString(), StrUserId.ToString(), strShiftId.ToString(), strStartDate, strEndDate, -1, -1).ReturnValue.ToList();
                         }
                         break;
 
@@ -256,7 +256,7 @@ namespace NCheck.Infastructure.Service
                     userDetailNode.AppendChild(workingHoursNode);
                     // Each hours figure is written twice: once formatted by FormatWorkingHours and
                     // once as the raw decimal value.
-                    workingHoursNode.InnerText = FormatWorkingHours(userWorkingDetails.WorkingHours);
+                    workingHoursNode.InnerText = FormatTimeSpan(userWorkingDetails.WorkingHours);
 
                     var workingHoursDecimalNode = xmlDoc.CreateElement("DecimalWorkingHours");
                     userDetailNode.AppendChild(workingHoursDecimalNode);
@@ -264,7 +264,7 @@ namespace NCheck.Infastructure.Service
 
                     var totalTimeWorkingHoursNode = xmlDoc.CreateElement("TotalTimeWorkingHours");
                     userDetailNode.AppendChild(totalTimeWorkingHoursNode);
-                    totalTimeWorkingHoursNode.InnerText = FormatWorkingHours(userWorkingDetails.WorkingHoursOverTime);
+                    totalTimeWorkingHoursNode.InnerText = FormatTimeSpan(userWorkingDetails.WorkingHoursOverTime);
 
                     var totalTimeWorkingHoursDecimalNode = xmlDoc.CreateElement("DecimalTotalTimeWorkingHours");
                     userDetailNode.AppendChild(totalTimeWorkingHoursDecimalNode);

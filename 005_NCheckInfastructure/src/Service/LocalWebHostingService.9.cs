@@ -502,7 +502,7 @@ namespace NCheck.Infastructure.Service
                 IList <NCheck.Core.Model.ErrorModality> errlist = eventLogRepository.GetErrorModalityLogRangeById(-1, -1);
                 // Entries without an image are dropped before counting, so the count element
                 // matches the number of image nodes written below.
-                errlist = errlist.Where(e => e.Image != null).ToList();
+                errlist = errlist.Where(e => e.ImageData != null).ToList();
 
                 XmlElement count = doc.CreateElement(EncryptedStrings.Get(80078));
                 // The count is formatted with the current culture. For integers without group
@@ -604,7 +604,7 @@ namespace NCheck.Infastructure.Service
                 {
                     // Calls the three-argument overload, which writes its own reply; the code
                     // below only runs when the session check fails.
-                    return GetUserTemplates(doc, root, sUserName);
+                    return fetchModalities(doc, root, sUserName);
                 }
 
                 XmlElement error = doc.CreateElement(EncryptedStrings.Get(78714));

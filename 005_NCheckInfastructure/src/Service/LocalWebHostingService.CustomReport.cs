@@ -9,6 +9,7 @@ using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Repositories;
+using Resources = NCheck.Infastructure.Service.WebHosting.Resources;
 using System.Linq;
 using System.Xml;
 using System.Threading;
@@ -46,11 +47,11 @@ namespace NCheck.Infastructure.Service
                 // Always takes the customer with id 1 and the first group returned for the Users
                 // role. First throws when the list is empty, and that exception is handled by the
                 // catch below.
-                var userGroups = this.GetUserGroupByRole(1L.ToString(), UserGroupRole.Common.ToString());
+                var userGroups = HostProxy.GetUserGroupByRole(1L.ToString(), UserGroupRole.Common.ToString());
                 
                 // The two -1 arguments and DateTime.MinValue are passed as they are; print and
                 // userId come from the caller.
-                var users = this.GetAttachedUsersToUserGroups(1L.ToString(), userGroups.ReturnValue.First().UserGroupId.ToString(),
+                var users = HostProxy.GetAttachedUsersToUserGroups(1L.ToString(), userGroups.ReturnValue.First().UserGroupId.ToString(),
                     -1, -1, userId, DateTime.MinValue, print, false);
 
                 // Read once before the loop so each user needs only a list lookup. If the read
@@ -261,7 +262,7 @@ namespace NCheck.Infastructure.Service
             // strb starts empty, so it ends up holding the same text as value.
             strb = strb.Append(value);
 
-            return GetStreamFromString(strb.ToString());
+            return PrepareResponse(strb.ToString());
         }
 
         /// <summary> Gets the userswith password.</summary>

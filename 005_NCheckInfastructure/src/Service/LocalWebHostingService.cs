@@ -87,17 +87,17 @@ namespace NCheck.Infastructure.Service
         #region Constructor
         /// <summary>
         /// A fresh instance is built for every WCF session. Repositories come from a StructureMap
-        /// container whose logger depends on whether the network connection string is configured.
+        /// container that registers the SQLite repositories on the configured database.
         /// </summary>
         public LocalWebHostingService()
         {
             log4net.Config.XmlConfigurator.Configure();
-            // The two branches differ only in the logger registered; the repository resolution is
-            // the same in both.
+            // The two branches differ only in the log line; the repository registration and
+            // resolution are the same in both.
             if (IsRunningFromNetwork())
             {
                 var container = new Container(x =>
-                  x.For<ILog>().Add(Log.GetInstance(StringUtil.GetString(55149))));
+                  ConfigureSqlLiteRepository(x));
 
 
                 NLogger.GetLogger(ModuleName.Service).LogInfoMessage(StringUtil.GetString(55438));
@@ -111,7 +111,7 @@ namespace NCheck.Infastructure.Service
             else
             {
                 var container = new Container(x =>
-                    x.For<ILog>().Add(Log.GetInstance()));
+                    ConfigureSqlLiteRepository(x));
 
                 eventLogRepository = container.GetInstance<IEventLoggingRepository>();
                 settingsRepository = container.GetInstance<ISettingsRepository>();
@@ -191,6 +191,9 @@ namespace NCheck.Infastructure.Service
         /// </summary>
         private void Initialize_KeyExceptionMessageList()
         {
+            // The resource base name and the message keys are hidden strings; where they decode to
+            // nothing (the stand-in of this build) there is no resource to read and no message to load.
+            if (string.IsNullOrEmpty(StringUtil.GetString(2027))) return;
             ExceptionMessageList.Add(StringUtil.GetString(2046), resourceManager.GetString(StringUtil.GetString(2046)));
             ExceptionMessageList.Add(StringUtil.GetString(2252), resourceManager.GetString(StringUtil.GetString(2252)));
             ExceptionMessageList.Add(StringUtil.GetString(2094), resourceManager.GetString(StringUtil.GetString(2094)));

@@ -59,7 +59,7 @@ namespace NCheck.Infastructure.Service
 					{
 						// Validate the current password, if valid save the password
 						bool validCurrentPassword = false;
-						byte[] encryptedPassword = System.Text.Encoding.UTF8.GetBytes(HashPassword(currentPassword.Trim()));
+						byte[] encryptedPassword = System.Text.Encoding.UTF8.GetBytes(GetMd5Sum(currentPassword.Trim()));
 						List<IdentificationRecord> passwords = userRepository.GetIdentificationRecords(resultUser.UserId, false, IdentificationType.Password).ToList();
 
 						// If user dont have password
@@ -99,7 +99,7 @@ namespace NCheck.Infastructure.Service
 								if (newPassword.Equals(confirmedPassword))
 								{
 									// Save the new password.
-									byte[] encryptedNewPassword = System.Text.Encoding.UTF8.GetBytes(HashPassword(newPassword.Trim()));
+									byte[] encryptedNewPassword = System.Text.Encoding.UTF8.GetBytes(GetMd5Sum(newPassword.Trim()));
 									IdentificationRecord idRecord = new IdentificationRecord
 									{
 										Id = Int64.Parse("-1"),
@@ -191,7 +191,7 @@ namespace NCheck.Infastructure.Service
 				WebOperationContext.Current.OutgoingResponse.ContentType = "Text/xml";
 			}
 
-			return GenerateStreamFromString(result.ToString());
+			return PrepareResponse(result.ToString());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -210,9 +210,9 @@ namespace NCheck.Infastructure.Service
 				NameValueCollection nvc = HttpUtility.ParseQueryString(inputStr);
 				//Take the vaules from the Post request
 				string token = nvc["token"];
-				EnsureSession(token);
+				if (!IsSessionAuthenticated(token, token)) throw new UnauthorizedAccessException(Resources.SessionExpired);
 
-				var returnValue = this.GetService().GetAttachedTasksFromCustomer("1");
+				var returnValue = HostProxy.GetAttachedTasksFromCustomer("1");
 				var iTagsPersonValue = xmlDoc.CreateElement("TagsPerson");
 				rootElement.AppendChild(iTagsPersonValue);
 				foreach (TaskWithGroups task in returnValue.ReturnValue)
@@ -260,7 +260,7 @@ namespace NCheck.Infastructure.Service
 				WebOperationContext.Current.OutgoingResponse.ContentType = "Text/xml";
 			}
 
-			return GenerateStreamFromString(result.ToString());
+			return PrepareResponse(result.ToString());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -278,9 +278,9 @@ namespace NCheck.Infastructure.Service
 				NameValueCollection nvc = HttpUtility.ParseQueryString(inputStr);
 				//Take the vaules from the Post request
 				string token = nvc["token"];
-				EnsureSession(token);
-				var allGroups = this.GetService().GetUserGroupRangeByCustomerId("1", -1, -1);
-				var attendanceGroups = allGroups.ReturnValue.Where(g => g.TasksAttachd == false);
+				if (!IsSessionAuthenticated(token, token)) throw new UnauthorizedAccessException(Resources.SessionExpired);
+				var allGroups = HostProxy.GetUserGroupRangeByCustomerId("1", -1, -1);
+				var attendanceGroups = allGroups.ReturnValue.Where(g => g.TaskIds.Count == 0);
 
 				var iTagsGroupValue = xmlDoc.CreateElement("TagsGroup");
 				rootElement.AppendChild(iTagsGroupValue);
@@ -329,7 +329,7 @@ namespace NCheck.Infastructure.Service
 				WebOperationContext.Current.OutgoingResponse.ContentType = "Text/xml";
 			}
 
-			return GenerateStreamFromString(result.ToString());
+			return PrepareResponse(result.ToString());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -349,7 +349,7 @@ namespace NCheck.Infastructure.Service
 				{
 					LoginName = "TCM.Admin"
 				};
-				var result = this.GetService().WebAdminLogin(1.ToString(CultureInfo.InvariantCulture), APP_ID, UserGroupRole.CustomerAdmin, DateTime.Now.ToLocalTime(), user, idPairs);
+				var result = HostProxy.WebAdminLogin(1.ToString(CultureInfo.InvariantCulture), APP_ID, UserGroupRole.CustomerAdmin, DateTime.Now.ToLocalTime(), user, idPairs);
 				if (result.ReturnValue != null)
 				{
 					if (result.Code == ReturnCode.Ok || !string.IsNullOrEmpty(result.ReturnValue.Status.ToString()))
@@ -435,7 +435,7 @@ namespace NCheck.Infastructure.Service
 				result.Append("dd-MM/yyyy");
 			}
 
-			return GenerateStreamFromString(result.ToString());
+			return PrepareResponse(result.ToString());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -445,7 +445,7 @@ namespace NCheck.Infastructure.Service
 
 			try
 			{
-				string culture = GetCurrentCultureInfo().Name;
+				string culture = GetUserPreferredCulture().Name;
 				result.Append(culture);
 			}
 			catch (Exception)
@@ -453,7 +453,7 @@ namespace NCheck.Infastructure.Service
 				result.Append("en-US");
 			}
 
-			return GenerateStreamFromString(result.ToString());
+			return PrepareResponse(result.ToString());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -481,7 +481,7 @@ namespace NCheck.Infastructure.Service
 				result.Append("False");
 			}
 
-			return GenerateStreamFromString(result.ToString());
+			return PrepareResponse(result.ToString());
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -508,16 +508,16 @@ namespace NCheck.Infastructure.Service
 				string keyword = nvc["keyword"];
 				string cultureInfo = nvc["cultureInfo"];
 				string token = nvc["token"];
-				EnsureSession(token);
+				if (!IsSessionAuthenticated(token, token)) throw new UnauthorizedAccessException(Resources.SessionExpired);
 				CultureInfo culture = new CultureInfo(cultureInfo);
 				if (culture == null)
 				{
-					culture = GetCurrentCultureInfo();
+					culture = GetUserPreferredCulture();
 				}
 
-				if (ValidateUser("TCM.Admin" + adminName, adminName))
+				if (IsSessionAuthenticated("TCM.Admin" + adminName, adminName))
 				{
-					return GetallUsers(matchComparison, keyword, xmlDoc, rootElement, startPos, culture);
+					return GetUserGroupsXMLReport(matchComparison, keyword, xmlDoc, rootElement, startPos, culture);
 				}
 				else
 				{
@@ -567,7 +567,7 @@ namespace NCheck.Infastructure.Service
 				WebOperationContext.Current.OutgoingResponse.ContentType = "Text/xml";
 			}
 
-			return GenerateStreamFromString(result.ToString());
+			return PrepareResponse(result.ToString());
 		}
 	}
 }

@@ -102,3 +102,14 @@ namespace NCheck.Infastructure.Service
         public const string Design = "Page design error";
     }
 }
+
+namespace NCheck.Infastructure.Service
+{
+    /// <summary>
+    /// Device code the web pages use when they check a modality for a user not yet stored.
+    /// </summary>
+    public static class AllConstants
+    {
+        public const string UNATTACHED_USER_ID = "-1";
+    }
+}

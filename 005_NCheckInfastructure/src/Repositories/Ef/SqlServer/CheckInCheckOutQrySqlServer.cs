@@ -3074,5 +3074,61 @@ CTE
             return null;
 
         }
+            /// <summary>
+        /// Maps each user id to the comma-separated descriptions of the shifts (tasks) of the user's
+        /// groups (the twin of the SQLite CheckInCheckOutQry.GetUserShiftMapForGroup).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Dictionary<long, string> LoadShifts(string conString)
+        {
+            var map = new Dictionary<long, string>();
+            foreach (var row in ReadRows(conString, "SELECT UUG.[UserId], STRING_AGG(T.[Description], ',') FROM [UserToUserGroup] AS UUG " +
+                "INNER JOIN [TaskToUserGroup] AS TUG ON TUG.[UserGroupId] = UUG.[UserGroupId] INNER JOIN [Task] AS T ON T.[TaskId] = TUG.[TaskId] GROUP BY UUG.[UserId]"))
+                map[Convert.ToInt64(row[0])] = row[1] as string;
+            return map;
+        }
+
+        /// <summary>
+        /// Maps each user id to its groups: element 0 the comma-separated group ids, element 1 the
+        /// matching names (the twin of the SQLite CheckInCheckOutQry.ExecuteSelectUsersUserGroupFields).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Dictionary<long, List<string>> LoadUserGroupIdsAndName(string conString)
+        {
+            var map = new Dictionary<long, List<string>>();
+            foreach (var row in ReadRows(conString, "SELECT UUG.[UserId], STRING_AGG(CAST(UG.[UserGroupId] AS nvarchar(20)), ','), STRING_AGG(UG.[Name], ',') FROM [UserToUserGroup] AS UUG " +
+                "INNER JOIN [UserGroup] AS UG ON UG.[UserGroupId] = UUG.[UserGroupId] GROUP BY UUG.[UserId]"))
+                map[Convert.ToInt64(row[0])] = new List<string> { Convert.ToString(row[1]), Convert.ToString(row[2]) };
+            return map;
+        }
+
+        private static List<object[]> ReadRows(string conString, string query)
+        {
+            var rows = new List<object[]>();
+            using (var context = GetContextObject(conString))
+            {
+                DbConnection conn = ((System.Data.Entity.Core.EntityClient.EntityConnection)((System.Data.Entity.Infrastructure.IObjectContextAdapter)context).ObjectContext.Connection).StoreConnection;
+                conn.Open();
+                try
+                {
+                    using (var cmd = conn.CreateCommand())
+                    {
+                        cmd.CommandText = query;
+                        using (DbDataReader reader = cmd.ExecuteReader())
+                            while (reader.Read())
+                            {
+                                var row = new object[reader.FieldCount];
+                                reader.GetValues(row);
+                                rows.Add(row);
+                            }
+                    }
+                }
+                finally
+                {
+                    conn.Close();
+                }
+            }
+            return rows;
+        }
     }
 }

@@ -60,9 +60,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var groupedCheckInCheckOutViewsByShiftDay =
                         checkInandOuts.Where(
                                 x =>
-                                    x.TaskStartTS >= surrentStart && x.TaskStartTS <= nextDayStart &&
+                                    x.TaskStartSeconds >= surrentStart && x.TaskStartSeconds <= nextDayStart &&
                                     ((x.CheckInTS.HasValue || x.CheckOutTS.HasValue) && x.TaskSpanSeconds != 0))
-                            .GroupBy(x => x.Shift);
+                            .GroupBy(x => x.TaskId);
 
                     var userWorkingDetails = new UserWorkingDetailsView();
                     foreach (var group in groupedCheckInCheckOutViewsByShiftDay)

@@ -52,15 +52,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     DateTime nextDayStart = currentStart.AddDays(1);
                     // Events belong to the day of their check-in, using a half-open window [day,
                     // next day), so an overnight shift stays on the day it began.
-                    var shiftGroup = timeStampGrouped.Where(data => data.CheckInTS >= currentStart && data.CheckInTS < nextDayStart).GroupBy(data => data.ShiftId);
+                    var shiftGroup = timeStampGrouped.Where(data => data.CheckInTS >= currentStart && data.CheckInTS < nextDayStart).GroupBy(data => data.TaskId);
                     var shiftData = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(_connectionString, userInfo.UserId, currentStart);
-                    List<ShiftSelectionQryResult> shifts = shiftData != null ? shiftData.Where(data => data.TaskId.Equals(taskId))?.ToList() : null;
+                    List<ShiftSelectionQryResult> shifts = shiftData != null ? shiftData.Where(data => data.ShiftId.Equals(taskId))?.ToList() : null;
 
                     // With taskId -1 this second filter is skipped; the filter above still
                     // compares against taskId.
                     if (taskId != -1)
                     {
-                        shifts = shifts != null ? shifts.Where(shift => shift.TaskId == taskId).ToList() : null;
+                        shifts = shifts != null ? shifts.Where(shift => shift.ShiftId == taskId).ToList() : null;
                     }
 
                     foreach (var shiftGrp in shiftGroup)
@@ -277,7 +277,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         private IList<UserWorkingDetailsView> GetHistoryDataCollection(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
             List<UserWorkingDetailsView> resultCollection = new List<UserWorkingDetailsView>();
-            resultCollection.AddRange(GetDailyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), -1, userGroupId, start, end));
+            resultCollection.AddRange(BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), -1, userGroupId, start, end));
             return resultCollection;
         }
 
@@ -293,7 +293,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<UserWorkingDetailsView> GetDailyAttendanceReportForUser(
             long customerId, long taskId, long userId, long userGroupId, DateTime start, DateTime end, int startIndex, int count)
         {
-            var result = GetDailyAttendanceReportForUser(Convert.ToInt64(customerId), Convert.ToInt64(taskId), userId, userGroupId, start, end);
+            var result = BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), userId, userGroupId, start, end);
 
             // Paging is applied only when both values are given. -1 for both returns the full
             // list.

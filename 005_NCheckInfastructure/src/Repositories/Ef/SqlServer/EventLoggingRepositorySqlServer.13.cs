@@ -148,7 +148,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var taskSqlServerList = getAllTasks();
 
             var taskManagerList = new List<UserWorkingDetailsView>();
-            // The -1 argument is passed unchanged to SearchUser; the user ids it returns drive
+            // The -1 argument is passed unchanged to GetAllUsersNoand1; the user ids it returns drive
             // both the fetch and the rows, one per user per month.
             var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
             foreach (var taskUser in taskUsers)

@@ -93,27 +93,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // the rows are rolled up below unless the mode is the day view.
                     while (currentStart < walkEnd)
                     {
-                        // This picks the latest instance of each task that applies on this day. A
-                        // task counts only once its DateTimeFrom date is reached. Every-day tasks
-                        // also need the day to fall within the PerformAfterSeconds window. Weekday
-                        // tasks need this DayOfWeek bit in the flags, with Sunday as bit 0.
-                        // Month-day tasks need a matching DayOfTheMonth, where 0 means the last
-                        // day of the month. For example, a PerformAfterSeconds of 172800 gives a
-                        // window of 2 days after the start date. The && inside the last clause
-                        // binds tighter than ||, so the window check applies only to the
-                        // DayOfTheMonth == 0 case.
+                        // The rows of the task instances that start on this day (TaskStartSeconds holds the instance
+                        // start), one group per instance (task and start).
                         var checkInoutPerDay =
                             checkInoutOrderedData.Where(
-                                w => w.Task.NextTaskInstance == null
-                                    && w.Task.DateTimeFrom.Date <= currentStart.Date
-                                    && (w.Task.RecurringType != (long)RecurringType.EveryDay.Id || w.Task.PerformAfterSeconds == null || w.Task.DateTimeFrom.Date.AddDays((double)w.Task.PerformAfterSeconds / 86400d) >= currentStart.Date)
-                                    && (w.Task.RecurringType != (long)RecurringType.CertainDayOfTheWeek.Id || ((DaysOfTheWeekFlagEnum)w.Task.DaysOfTheWeek).HasFlag((DaysOfTheWeekFlagEnum)((Int64)1 << (int)currentStart.DayOfWeek))
-                                    && (w.Task.PerformAfterSeconds == null || w.Task.DateTimeFrom.Date.AddDays((double)w.Task.PerformAfterSeconds / 86400d) >= currentStart.Date))
-                                    && (w.Task.RecurringType != (long)RecurringType.CertainDayOfTheMonth.Id
-                                    || (w.Task.DayOfTheMonth != 0 && w.Task.DayOfTheMonth == currentStart.Day)
-                                    || (w.Task.DayOfTheMonth == 0 && (currentStart.Day == DateTime.DaysInMonth(currentStart.Date.Year, currentStart.Date.Month)))
-                                    && ((w.Task.PerformAfterSeconds == null) || (w.Task.DateTimeFrom.Date.AddDays((double)w.Task.PerformAfterSeconds / 86400d) >= currentStart.Date))))
-                                .GroupBy(g => g.TaskInstanceId);
+                                w => w.TaskStartSeconds.Date == currentStart.Date)
+                                .GroupBy(g => new { g.TaskId, g.TaskStartSeconds });
                         var userProductivityView = new UserProductivityDetailsView();
                         foreach (var checkInCheckOutGrpData in checkInoutPerDay)
                         {

@@ -56,9 +56,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         // e.g. 1.00:00:00 to 1.23:59:59.
                         var endDay = beginDay.AddDays(1).AddSeconds(-1);
                         var qv = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(_connectionString, user.UserId, beginDay);
-                        // Rows with Hour -1 are skipped. qv may be null, in which case the day
+                        // Rows with UserId -1 (no user on the schedule row) are skipped. qv may be null, in which case the day
                         // adds nothing.
-                        var list = qv?.Where(x => x.Hour != -1);
+                        var list = qv?.Where(x => x.UserId != -1);
                         if (taskId != -1)
                             list = list?.Where(x => x.ShiftId == taskId);
 
@@ -132,7 +132,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 while (beginDay <= end)
                 {
                     var nextDayStart = beginDay.AddDays(1);
-                    foreach (var userChecks in query.Where(x => x.TaskStart >= beginDay && x.TaskStart < nextDayStart)
+                    foreach (var userChecks in query.Where(x => x.TaskStartSeconds >= beginDay && x.TaskStartSeconds < nextDayStart)
                         .GroupBy(x => x.UserId))
                     {
                         // Only the latest check-out of the day is compared, so earlier check-outs
@@ -142,7 +142,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         if (last != null)
                         {
                             // First throws if the check-out's shift is not in the task lookup.
-                            var shiftView = lookupTask.First(x => x.TaskId == last.ShiftId);
+                            var shiftView = lookupTask.First(x => x.TaskId == last.TaskId);
                             var view = new ReportLateCheckoutView
                             {
                                 InstanceDate = beginDay,

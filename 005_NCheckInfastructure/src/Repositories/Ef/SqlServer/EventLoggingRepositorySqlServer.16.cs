@@ -69,11 +69,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     var nextDayStart = beginDay.AddDays(1);
 
                     // A row belongs to the day whose midnight-to-midnight window holds its
-                    // InstanceDate. Grouping by EventIdNumber1 gives one report row per task per
+                    // TaskStartSeconds (the instance start). Grouping by TaskId gives one report row per task per
                     // day.
-                    var groupedChekinCheckout = queryResults.Where(x => x.InstanceDate >= beginDay                                                             
-                                                          && x.InstanceDate < nextDayStart)
-                                               .GroupBy(c => c.EventIdNumber1);
+                    var groupedChekinCheckout = queryResults.Where(x => x.TaskStartSeconds >= beginDay                                                             
+                                                          && x.TaskStartSeconds < nextDayStart)
+                                               .GroupBy(c => c.TaskId);
 
                     foreach (var logEntriesForTask in groupedChekinCheckout)
                     {
@@ -89,8 +89,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         
                         var lastCheck = last;
                         // First throws if the task id is not among the loaded tasks. Every
-                        // EventIdNumber1 returned must therefore exist in GetAllTasks.
-                        var task = tasks.First(t => t.TaskId == lastCheck.EventIdNumber1);
+                        // TaskId returned must therefore exist in getAllTasks.
+                        var task = tasks.First(t => t.TaskId == lastCheck.TaskId);
                             
                         var report = new ReportLateCheckinView()
                         {

@@ -167,7 +167,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
 
                             // An EventLogId other than -1 means an edit: the old row is handled by
-                            // UpdateEventLog and a new row is inserted that points back to it
+                            // DeleteEventLog and a new row is inserted that points back to it
                             // through ChangedFrom.
                             if (log.EventLogId != -1)
                             {

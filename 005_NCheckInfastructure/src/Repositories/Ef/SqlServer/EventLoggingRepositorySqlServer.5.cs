@@ -42,7 +42,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         {
                             DateTime currentDayEnd;
                             // EventId 2 is the exit type (the same value is compared with
-                            // EventLogTypes.Exit below).
+                            // NCheckDefaultEvents.CheckOut below).
                             long remainsInSeconds = CalculateTimeSpan(taskToUserGroup, log.TimeStamp,i, log.EventId==2, out currentDayEnd); 
                             // Keeps the schedule with the smallest remaining seconds; if none is
                             // found TaskStart stays DateTime.MaxValue.

@@ -72,7 +72,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             {
                 // Lists one task per link row for this device. An empty list means the device has
                 // no tasks.
-                var taskToDevices = context.TaskToDeviceSqlServers.Include(f=>f.TaskSqlServer.DeviceSqlServers).Where(d => d.DeviceId == deviceId);
+                var taskToDevices = context.TaskToDeviceSqlServers.Include(f=>f.TaskSqlServer.TaskToDeviceSqlServers).Where(d => d.DeviceId == deviceId);
                 foreach (var taskToDevice in taskToDevices)
                 {
                     tasks.Add(Mapper.Map<Task>(taskToDevice.TaskSqlServer));
@@ -189,7 +189,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                               });
                           }
                           long ugid = ugId;//To avoide closure usage warning
-                          var userToUserGroups = context.UserToUserGroupSqlServers.Include(t => t.UserSqlServer.DeviceSqlServers)
+                          var userToUserGroups = context.UserToUserGroupSqlServers.Include(t => t.UserSqlServer.UserToDeviceSqlServers)
                               .Where(t => t.UserGroupId == ugid);
                           foreach (var ugr in userToUserGroups)
                           {
@@ -232,7 +232,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             var ll = userGroupId;
                             // Copied into a local before use in the query expression, as in
                             // AttachUserGroups.
-                            var userToUserGroupSqlServers = context.UserToUserGroupSqlServers.Include(t=>t.UserSqlServer.DeviceSqlServers).Where(f=>f.UserGroupId==ll);
+                            var userToUserGroupSqlServers = context.UserToUserGroupSqlServers.Include(t=>t.UserSqlServer.UserToDeviceSqlServers).Where(f=>f.UserGroupId==ll);
                             foreach (var ugum in userToUserGroupSqlServers)
 	                        {
                                 // Marks every member of the detached group as changed so their

@@ -193,7 +193,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // Events with the same TimeStamp are ordered by the higher EventLogId, so a single
                 // latest event is always picked.
                 var lastEvent =
-                    context.EventLogSqlServers.Include(x => x.EventTypeSqlServer)
+                    context.EventLogSqlServers.Include(x => x.EventSqlServer)
                         .Where(
                             x =>
                                 x.CustomerId == customerId && x.UserId == userId &&

@@ -71,7 +71,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // Error calendars match a record whose event day, check-in or check-out falls in
                 // the day window. Normal calendars match only on StartTime. Both window ends are
                 // inclusive.
-                var tiCicList1 = tiCicols.Where(i => (isErrorCaledar && ((start1 <= i.EventDayTS && i.EventDayTS <= end1) || (i.CheckInTS != null && start1<= i.CheckInTS && i.CheckInTS <= end1) || (i.CheckOutTS != null && start1<= i.CheckOutTS && i.CheckOutTS <= end1))) || (i.StartTime >= start1 && i.StartTime <= end1));
+                var tiCicList1 = tiCicols.Where(i => (isErrorCaledar && ((start1 <= i.TaskStartSeconds && i.TaskStartSeconds <= end1) || (i.CheckInTS != null && start1<= i.CheckInTS && i.CheckInTS <= end1) || (i.CheckOutTS != null && start1<= i.CheckOutTS && i.CheckOutTS <= end1))) || (i.TaskStartSeconds >= start1 && i.TaskStartSeconds <= end1));
 
 
                 TaskInstanceCalenderDayView ti = null;

@@ -20,7 +20,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // One query fetches the user ids for the given groups, and then each id costs its
                 // own round trip below. The context is disposed on return, so all filtering
                 // happens in memory on the materialised list.
-                IList<long> userIds = dbContext.GetAttachedUsersId(userGroupIds);
+                IList<long> userIds = GetUserGroupUserIds(dbContext, userGroupIds, DateTime.MinValue).ToList();
                 foreach (var id in userIds)
                 {
                     User user = null;

@@ -195,7 +195,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             using (var cx = NewContext())
             {
-                return cx.UserGroupSqlServers.Include(x => x.UserRoleSqlServer)
+                return cx.UserGroupSqlServers
                     .FirstOrDefault(x => x.UserGroupRole == (long)role);
             }
         }
