@@ -678,9 +678,9 @@ ON T3.UpdGuid = T2.UpdGuid
                         string version = string.Empty;
                         connection.Open();
 
-                        // Only the row whose FileName matches this literal is read. If no row
-                        // matches, version stays empty and the split below fails.
-                        using (SqlCommand command = new SqlCommand("SELECT FileVersion from MstVersionControls WHERE FileName = 'ESSAコンバータDB'", connection))
+                        // The version table CheckSqlServerStatus reads. If it has no row, version
+                        // stays empty and the split below fails.
+                        using (SqlCommand command = new SqlCommand("Select version from tblSchemaVersion", connection))
                         {
                             using (SqlDataReader reader = command.ExecuteReader())
                             {
@@ -764,7 +764,7 @@ ON T3.UpdGuid = T2.UpdGuid
                         using (SQLiteCommand command = new SQLiteCommand(connection))
                         {
                             // There is no filter, so the first row returned decides the version.
-                            command.CommandText = "SELECT FileVersion from MstVersionControls";
+                            command.CommandText = "Select version from tblSchemaVersion";
 
                             using (SQLiteDataReader reader = command.ExecuteReader())
                             {
@@ -837,7 +837,7 @@ ON T3.UpdGuid = T2.UpdGuid
                         // The reader and command are not in using blocks, so they are disposed by
                         // hand below. If ExecuteReader throws, the SQLiteException handler sets
                         // the status.
-                        var command = new SQLiteCommand(connection) { CommandText = "SELECT FileVersion from MstVersionControls" };
+                        var command = new SQLiteCommand(connection) { CommandText = "Select version from tblSchemaVersion" };
                         var reader = command.ExecuteReader();
                         if (reader.Read())
                             version = reader.GetString(0);

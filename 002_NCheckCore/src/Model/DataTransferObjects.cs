@@ -252,7 +252,13 @@ namespace NCheck.Core.Model
         [EnumMember]
         HDHomes,
         [EnumMember]
-        Attendance
+        Attendance,
+        [EnumMember]
+        UsernameAndPinCodeAndCard,
+        [EnumMember]
+        UsernameAndPassword,
+        [EnumMember]
+        UsernameAndPinCode
     }
 
     [DataContract(Namespace = Namespaces.DataContractUri)]

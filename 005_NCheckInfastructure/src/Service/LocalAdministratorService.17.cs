@@ -209,9 +209,9 @@ namespace NCheck.Infastructure.Service
                     bool multipleUsers = false;
 
                     //For username and password
-                    if (idType == NCheck.Core.Model.IdentificationType.Password
-                        || idType == NCheck.Core.Model.IdentificationType.PinPad
-                        || idType == NCheck.Core.Model.IdentificationType.RfidTag
+                    if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPassword
+                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCode
+                        || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndCard
                         || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
                         || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFinger
                         || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
@@ -221,9 +221,9 @@ namespace NCheck.Infastructure.Service
                     {
                         NCheck.Core.Model.User verifiedUser = null;
 
-                        if (idType == NCheck.Core.Model.IdentificationType.Password
-                            || idType == NCheck.Core.Model.IdentificationType.PinPad
-                            || idType == NCheck.Core.Model.IdentificationType.RfidTag)
+                        if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPassword
+                            || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCode
+                            || idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndCard)
                         {
                             verifiedUser = this._userRepository.GetUserByUserName(knownUserData.LoginName);
                         }
@@ -245,19 +245,19 @@ namespace NCheck.Infastructure.Service
                             else
                             {
                                 System.Collections.Generic.List<NCheck.Core.Model.IdentificationTypeValuePair> idDataList = new System.Collections.Generic.List<NCheck.Core.Model.IdentificationTypeValuePair>();
-                                if (idType == NCheck.Core.Model.IdentificationType.Password
+                                if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPassword
                                     || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
                                     || idType == NCheck.Core.Model.IdentificationType.LoginNameThenIris)
                                 {
                                     idDataList.Add(idData.First(i => i.IdType == NCheck.Core.Model.IdentificationType.Face));
                                 }
-                                else if (idType == NCheck.Core.Model.IdentificationType.PinPad
+                                else if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCode
                                     || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFinger
                                     || idType == NCheck.Core.Model.IdentificationType.Sound)
                                 {
                                     idDataList.Add(idData.First(i => i.IdType == NCheck.Core.Model.IdentificationType.Sound));
                                 }
-                                else if (idType == NCheck.Core.Model.IdentificationType.RfidTag
+                                else if (idType == NCheck.Core.Model.IdentificationType.UsernameAndPinCodeAndCard
                                     || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace
                                     || idType == NCheck.Core.Model.IdentificationType.LoginNameThenFace)
                                 {

@@ -81,22 +81,42 @@ namespace NCheck.Infastructure.Service {
 			
 		}
 		/// <summary>
-		/// No connection string is passed here, so each SQL Server repository must be constructible
-		/// without one.
+		/// An EntityClient connection string naming the provider System.Data.SqlClient selects the SQL Server
+		/// repositories; any other (the SQLite provider, a "name=" entry, an unreadable string) the SQLite ones.
 		/// </summary>
-		private void ConfigureSqlServer() {
+		internal static bool IsSqlServerConnectionString(string connectionString) {
+			try {
+				return new System.Data.Entity.Core.EntityClient.EntityConnectionStringBuilder(connectionString).Provider == "System.Data.SqlClient";
+			} catch (ArgumentException) {
+				return false;
+			}
+		}
+
+		private void ConfigureRepositories(string connectionString) {
+			if (IsSqlServerConnectionString(connectionString)) {
+				ConfigureSqlServer(connectionString);
+			} else {
+				ConfigureSqlLiteRepository(connectionString);
+			}
+		}
+
+		/// <summary>
+		/// Every SQL Server repository gets the connection string through its constructor parameter named
+		/// connectionString, as on the SQLite path.
+		/// </summary>
+		private void ConfigureSqlServer(string connectionString) {
 			try {
 				_Container = new Container(x => {
-						x.For<ICustomerRepository>().Use<CustomerRepositorySqlServer>();
-						x.For<IDeviceRepository>().Use<DeviceRepositorySqlServer>();
-						x.For<IEventLoggingRepository>().Use<EventLoggingRepositorySqlServer>();
-						x.For<IEventRepository>().Use<EventRepositorySqlServer>();
-						x.For<IIdRepository>().Use<IdRepositorySqlServer>();
-						x.For<ISettingsRepository>().Use<SettingsRepositorySqlServer>();
-						x.For<ITaskRepository>().Use<TaskRepositorySqlServer>();
-						x.For<IUserGroupRepository>().Use<UserGroupRepositorySqlServer>();
-						x.For<IUserRepository>().Use<UserRepositorySqlServer>();
-						x.For<ISessionRepository>().Use<SessionRepositorySqlServer>();
+						x.For<ICustomerRepository>().Use<CustomerRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<IDeviceRepository>().Use<DeviceRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<IEventLoggingRepository>().Use<EventLoggingRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<IEventRepository>().Use<EventRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<IIdRepository>().Use<IdRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<ISettingsRepository>().Use<SettingsRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<ITaskRepository>().Use<TaskRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<IUserGroupRepository>().Use<UserGroupRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<IUserRepository>().Use<UserRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+						x.For<ISessionRepository>().Use<SessionRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
 					} 
 				);
 

@@ -55,7 +55,7 @@ namespace NCheck.Infastructure.Service
             if (CheckIfSqlConnectionStringPresent())
             {
                 NLogger.GetLogger().LogInfoMessage("Connection with SQL");
-                try { SessionHandler.Init(ConfigurationManager.ConnectionStrings[Module.Utility.Constants.ConnectionStringName].ToString()); ConfigureSqlLiteRepository(ConfigurationManager.ConnectionStrings[Module.Utility.Constants.ConnectionStringName].ToString()); ServicesBoot(_Container); }
+                try { SessionHandler.Init(ConfigurationManager.ConnectionStrings[Module.Utility.Constants.ConnectionStringName].ToString()); ConfigureRepositories(ConfigurationManager.ConnectionStrings[Module.Utility.Constants.ConnectionStringName].ToString()); ServicesBoot(_Container); }
                 catch (Exception ex)
                 {
                     NLogger.GetLogger().LogError("Services aren't initialized correctly");
@@ -66,7 +66,7 @@ namespace NCheck.Infastructure.Service
             else
             {
                 NLogger.GetLogger().LogInfoMessage("Connection with mock repo");
-                try { ConfigureSqlLiteRepository(ConfigurationManager.ConnectionStrings["NCheckMock.Connection"]?.ToString()); ServicesBoot(_Container); }
+                try { ConfigureRepositories(ConfigurationManager.ConnectionStrings["NCheckMock.Connection"]?.ToString()); ServicesBoot(_Container); }
                 catch (Exception ex)
                 {
                     NLogger.GetLogger().LogError("Services aren't initialized correctly");
@@ -191,7 +191,7 @@ namespace NCheck.Infastructure.Service
         {
             SessionHandler.Init(connectionString);
             offline = isOfflneMode;
-            try { ConfigureSqlLiteRepository(connectionString); ServicesBoot(_Container); }
+            try { ConfigureRepositories(connectionString); ServicesBoot(_Container); }
             catch (Exception ex)
             {
                 NLogger.GetLogger().LogError("Services aren't initialized correctly");

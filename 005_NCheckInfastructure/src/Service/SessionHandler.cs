@@ -42,7 +42,10 @@ namespace NCheck.Infastructure.Service
             connectionString = conStr;
             // The repository is resolved once from its own container, and all later heartbeat
             // checks share this single instance.
-            deviceRepository = new StructureMap.Container(x => x.For<IDeviceRepository>().Use<NCheck.Infastructure.Repositories.Ef.SQLite.DeviceRepository>().Ctor<string>(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155348)).Is(connectionString)).GetInstance<IDeviceRepository>();
+            if (LocalAdministratorService.IsSqlServerConnectionString(connectionString))
+                deviceRepository = new StructureMap.Container(x => x.For<IDeviceRepository>().Use<NCheck.Infastructure.Repositories.Ef.SqlServer.DeviceRepositorySqlServer>().Ctor<string>(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155348)).Is(connectionString)).GetInstance<IDeviceRepository>();
+            else
+                deviceRepository = new StructureMap.Container(x => x.For<IDeviceRepository>().Use<NCheck.Infastructure.Repositories.Ef.SQLite.DeviceRepository>().Ctor<string>(PEcZlC823RSBllf3NM.FkgvNH9n4mdrUOCB8o.CN9VOhXqef(155348)).Is(connectionString)).GetInstance<IDeviceRepository>();
             // This replaces the lock object, so any caller still holding the old object during
             // Init is not serialized with callers using the new one.
             syncRoot = new object();

@@ -755,9 +755,10 @@ namespace NCheck.Infastructure.Util
         }
 
         /// <summary>
-        /// Pairs check-ins (EventId 2) with check-outs (EventId 1) per user and per check-out day.
-        /// It takes the latest check-in and the earliest check-out in each pair. Rows are ordered
-        /// by check-in time, newest first.
+        /// Pairs check-ins (EventId 1) with check-outs (EventId 2) per user and per check-out day.
+        /// It takes the latest check-in at or before a check-out and the earliest check-out in each
+        /// pair; the shift values come from the check-in's log row. Rows are ordered by check-in
+        /// time, newest first.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<CheckInCheckOutHelperView> ExecuteSelect(string conString, long firstEventId, long lastEventId, long userId, long userGroupId, long customerId, long taskId, DateTime from, DateTime to, int limit = -1, int offset = -1)
@@ -771,13 +772,13 @@ namespace NCheck.Infastructure.Util
                     // being stored as text starting with yyyy-MM-dd.
                     string query = "SELECT\r\n                                U.FirstName,\r\n                        " +
                         "        U.LastName,\r\n                                U.StringField1 AS EmployeeId,\r\n   " +
-                        "                             U.LongField1 AS TaskId,\r\n                              " +
-                        "  U.LongField2 AS UserId,\r\n                                U.LongField3 AS MinWorkTimeSeconds,\r\n     " +
-                        "                           U.LongField4 AS TaskStartSeconds,\r\n                        " +
-                        "        U.LongField5 AS TaskSpanSeconds,\r\n                                U.StringField2 AS OTStartSeconds,\r\n " +
-                        "                               U.StringField3 AS OTEndSeconds,\r\n                    " +
+                        "                             FirstEvent.TaskId AS TaskId,\r\n                              " +
+                        "  U.UserId AS UserId,\r\n                                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n     " +
+                        "                           FirstEvent.TaskStart AS TaskStartSeconds,\r\n                        " +
+                        "        FirstEvent.TaskEndInSeconds AS TaskSpanSeconds,\r\n                                FirstEvent.OTStartInSeconds AS OTStartSeconds,\r\n " +
+                        "                               FirstEvent.OTEndInSeconds AS OTEndSeconds,\r\n                    " +
                         "            AT.CheckInTS,\r\n                                AT.CheckOutTS,\r\n                 " +
-                        "               AT.CustomerId,\r\n                                +\r\n\r\n              " +
+                        "               AT.CustomerId,\r\n\r\n              " +
                         "                  FirstEvent.Description,\r\n                                FirstEvent.DeviceId,\r\n" +
                         "                                FirstEvent.Status,\r\n                               " +
                         " FirstEvent.CreatedDate AS FirstEventCreatedDate,\r\n\r\n                             " +
@@ -791,19 +792,19 @@ namespace NCheck.Infastructure.Util
                         "       CheckIn.UserId,\r\n                                        max(CheckIn.EventLogId) As CheckInEventLogId," +
                         "\r\n                                        min(CheckOut.EventLogId) As CheckOutEventLogId,\r\n                                        CheckIn.CustomerId\r\n            " +
                         "                                FROM\r\n                                            (\r\n                       " +
-                        "                         SELECT * FROM EventLog AS E\r\n                                                WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL)  AND E.LogType = 2 {3} {4} {5} \r\n                 " +
+                        "                         SELECT * FROM EventLog AS E\r\n                                                WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL)  AND E.LogType = 2 {1} {2} {9} \r\n                 " +
                         "                           ) AS CheckIn,\r\n                                            " +
                         "(\r\n                                                SELECT * FROM EventLog AS E\r\n                                                " +
-                        "WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL)  AND E.LogType = 2  {6} \r\n                                        " +
-                        "   ) AS CheckOut\r\n                                        WHERE CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId\r\n                 " +
+                        "WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL)  AND E.LogType = 2  {1} \r\n                                        " +
+                        "   ) AS CheckOut\r\n                                        WHERE CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate\r\n                 " +
                         "                       GROUP BY CheckIn.UserId, substr(CheckOut.CreatedDate,1,10)\r\n                                    ) AS AT\r\n" +
                         "                                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n                " +
                         "                LEFT JOIN EventLog AS LastEvent ON (CASE WHEN AT.CheckOutEventLogId IS NULL THEN CAST(AT.CheckInEventLogId AS INT)" +
                         " ELSE  CAST(AT.CheckOutEventLogId AS INT) END) = LastEvent.EventLogId\r\n\r\n                           " +
                         "     INNER JOIN [User] AS U ON AT.UserId = U.UserId\r\n                                LEFT JOIN [TaskUserMapper]" +
-                        " AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = {{7}}\r\n                                LEFT JOIN [TaskRequirement]" +
-                        " AS TR ON TR.TaskId = TUM.TaskId WHERE TUM.StringField1 = 'T'\r\n                            WHERE (AT.CheckOutTS IS NOT NULL " +
-                        " AND AT.CheckInTS <= '{8}' AND AT.CheckOutTS >= '{9}')  Order By AT.CheckInTS DESC {10} \r\n\r\n                          ";
+                        " AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId\r\n                                LEFT JOIN [TaskRequirement]" +
+                        " AS TR ON TR.TaskId = TUM.TaskId -- WHERE TUM.StringField1 = 'T'\r\n                            WHERE (AT.CheckOutTS IS NOT NULL " +
+                        " AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}') {6} {11} Order By AT.CheckInTS DESC {7} \r\n\r\n                          ";
                     string reservedFilter1 = string.Empty;
                     string reservedFilter2 = string.Empty;
                     string limitClause = string.Empty;
@@ -861,9 +862,8 @@ namespace NCheck.Infastructure.Util
                                     int firstNameOrdinal = reader.GetOrdinal("FirstName");
                                     int lastNameOrdinal = reader.GetOrdinal("LastName");
                                     int employeeIdOrdinal = reader.GetOrdinal("EmployeeId");
-                                    // AttendantId and UserId both resolve the "UserId" name.
-                                    // GetOrdinal returns the first column with that name, which is
-                                    // U.LongField2, not AT.UserId.
+                                    // AttendantId and UserId both resolve the "UserId" name,
+                                    // which is U.UserId.
                                     int attendantIdOrdinal = reader.GetOrdinal("UserId");
                                     int checkInOrdinal = reader.GetOrdinal("CheckInTS");
                                     int checkOutOrdinal = reader.GetOrdinal("CheckOutTS");

@@ -60,6 +60,11 @@ namespace NCheck.Infastructure.Interfaces.Repositories
         byte[] GetUserPhoto(long userId);
         IdentificationRecord GetIdentificationRecord(long identificationRecordId);
         bool SetStatus(long id, long status);
+        /// <summary>
+        /// Stamps the user's ModifiedDate with the time of a successful check-in (the user table has no
+        /// access-date column of its own).
+        /// </summary>
+        bool SetLatestAccessDate(long id);
         IList<long> GetIdentificationRecordIds(long userId, IdentificationType type);
         /// <summary>
         /// Reads user rows from the stream for one customer and returns counts in ImportUserStats

@@ -422,14 +422,16 @@ CREATE TABLE [ScheduleItem] (
     FOREIGN KEY ([UserGroupId]) REFERENCES [UserGroup] ([UserGroupId])
 );
 
+-- A roster. DataBaseManager (part 003) adds one as Schedule(Name, StartDate, EndDate): a weekly roster of the
+-- default customer that repeats every week, hence the defaults. The entity's ScheduleName is the Name column.
 CREATE TABLE [Schedule] (
     [ScheduleId] INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,
-    [ScheduleName] nvarchar,
+    [Name] nvarchar,
     [StartDate] datetime NOT NULL,
     [EndDate] datetime,
-    [ScheduleType] int NOT NULL,
-    [Repetition] int NOT NULL,
-    [CustomerId] integer NOT NULL,
+    [ScheduleType] int NOT NULL DEFAULT 1,
+    [Repetition] int NOT NULL DEFAULT 1,
+    [CustomerId] integer NOT NULL DEFAULT 1,
     FOREIGN KEY ([CustomerId]) REFERENCES [Customer] ([CustomerId])
 );
 
@@ -705,3 +707,31 @@ CREATE TABLE [tblSchemaVersion] (
     [version] nvarchar NOT NULL
 );
 INSERT INTO [tblSchemaVersion] ([version]) VALUES ('1.0.0.0');
+
+-- The users of each shift (task), through the user groups attached to it, under the name the raw attendance
+-- queries (Util/CheckInCheckOutQry) read it.
+CREATE VIEW [TaskUserMapper] AS SELECT DISTINCT UUG.[UserId], TUG.[TaskId] FROM [UserToUserGroup] AS UUG
+    INNER JOIN [TaskToUserGroup] AS TUG ON TUG.[UserGroupId] = UUG.[UserGroupId];
+
+-- Each shift (task) with today's start time, as the raw attendance queries read it.
+CREATE VIEW [TaskRequirement] AS SELECT [TaskId], datetime('now', 'localtime', 'start of day', '+' || [StartSeconds] || ' seconds') AS [TodayTaskStart]
+    FROM [Task];
+
+-- A roster day as DataBaseManager (part 003) writes it, INSERT INTO ScheduleMember VALUES (id, schedule, task,
+-- group, weekday): the item of the weekly roster's first cycle on that day (0 = the roster's first day).
+CREATE VIEW [ScheduleMember] AS SELECT [ScheduleItemId] AS [ScheduleMemberId], [ScheduleId], [Shift] AS [TaskId], [UserGroupId],
+    [DayNumber] AS [Weekday] FROM [ScheduleItem] WHERE [CycleNumber] = 0;
+CREATE TRIGGER [ScheduleMember_Insert] INSTEAD OF INSERT ON [ScheduleMember]
+BEGIN
+    INSERT INTO [ScheduleItem] ([ScheduleId], [Shift], [UserGroupId], [CycleNumber], [DayNumber], [CustomerId])
+    VALUES (NEW.[ScheduleId], NEW.[TaskId], NEW.[UserGroupId], 0, NEW.[Weekday], (SELECT [CustomerId] FROM [Schedule] WHERE [ScheduleId] = NEW.[ScheduleId]));
+END;
+
+-- The default rows DataBaseManager (part 003) names when it seeds a new database: shift 1 (the default shift, the
+-- whole day), shifts 2 and 3 (check-in, check-out) and user group 2 (the default group).
+INSERT INTO [UserGroup] ([UserGroupId], [CustomerId], [Name], [CreatedDate], [UserGroupRole]) VALUES (2, 1, 'Default', '2000-01-01 00:00:00', 0);
+INSERT INTO [Task] ([TaskId], [Description], [Occurrence], [StartSeconds], [SpanSeconds], [EventExecutionPolicy], [Editable], [CreatedDate],
+    [DefaultUserGroupId], [AttendantEnabled], [EnableOT], [RestrictIn], [RestrictOut])
+    VALUES (1, 'Default', 0, 0, 86399, 0, 0, '2000-01-01 00:00:00', 2, 0, 0, 0, 0),
+           (2, 'Check in', 0, 0, 86399, 0, 0, '2000-01-01 00:00:00', 2, 0, 0, 0, 0),
+           (3, 'Check out', 0, 0, 86399, 0, 0, '2000-01-01 00:00:00', 2, 0, 0, 0, 0);

@@ -229,5 +229,22 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     return false;
             }
         }
+        public bool SetLatestAccessDate(long id)
+        {
+            using (NCheckDbContext dbContext = GetContext())
+            {
+                var user = dbContext.Users.Find(id);
+
+                if (user != null)
+                {
+                    user.ModifiedDate = DateTime.Now;
+                    dbContext.SaveChanges();
+
+                    return true;
+                }
+                else
+                    return false;
+            }
+        }
     }
 }

@@ -55,6 +55,20 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 return false;
             }
         }
+        public bool SetLatestAccessDate(long id)
+        {
+            using (var cx = NewContext())
+            {
+                UserSqlServer user = cx.UserSqlServers.Find(id);
+                if (user != null)
+                {
+                    user.ModifiedDate = DateTime.Now;
+                    cx.SaveChanges();
+                    return true;
+                }
+                return false;
+            }
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public ImportUserStats ImportUsers(long customerId, Stream input)
         {

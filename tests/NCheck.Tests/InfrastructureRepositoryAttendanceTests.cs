@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using NCheck.Core.Model;
+using Sqlite = NCheck.Infastructure.Repositories.Ef.SQLite;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    [Collection("InfrastructureRepository")]
+    public class InfrastructureRepositoryAttendanceTests
+    {
+        [Fact]
+        public void ACheckInAndOutAreRecordedReadBackForTheDayAndARepeatIsRefused()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+            var users = new Sqlite.UserRepository(connectionString);
+            var tasks = new Sqlite.TaskRepository(connectionString);
+            var events = new Sqlite.EventLoggingRepository(connectionString);
+            var monday = new DateTime(2026, 3, 2);
+            long anna, day, checkIn, checkOut, repeat;
+            bool duplicateLogin, duplicateCode, shiftNotFound, isDuplicate;
+            users.AddUser(new User { CustomerId = 1, LoginName = "anna", FirstName = "Anna", StringField1 = "E1" }, out anna, out duplicateLogin, out duplicateCode);
+            tasks.AddTask(new Task { Description = "Day", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, WorkTmeInSeconds = 8 * 3600, CreatedDate = monday }, out day);
+
+            Assert.True(events.PutEventLog(NewLog(anna, day, 1, monday.AddHours(8).AddMinutes(2)), null, out shiftNotFound, out checkIn, out isDuplicate, false));
+            Assert.True(events.PutEventLog(NewLog(anna, day, 2, monday.AddHours(17)), null, out shiftNotFound, out checkOut, out isDuplicate, false));
+
+            var report = events.GetLogReportWithLocation(1, -1, anna, -1, monday, monday.AddDays(1).AddSeconds(-1), -1, -1);
+            Assert.Equal(new List<long> { checkOut, checkIn }, report.Select(r => r.EventLogId).ToList());
+            Assert.Equal(monday.AddHours(8), report.Single(r => r.EventLogId == checkIn).TaskStart);
+            Assert.Equal(2, events.GetLogReportWithLocationCount(1, day, anna, -1, monday, monday));
+            Assert.Empty(events.GetLogReportWithLocation(1, -1, anna, -1, monday.AddDays(1), monday.AddDays(2), -1, -1));
+
+            Assert.False(events.PutEventLog(NewLog(anna, day, 2, monday.AddHours(17)), null, out shiftNotFound, out repeat, out isDuplicate, false, true));
+            Assert.True(isDuplicate);
+        }
+
+        private static EventLog NewLog(long userId, long taskId, long eventId, DateTime at)
+        {
+            return new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = taskId, EventId = eventId, DeviceId = -1, AttendantId = -1,
+                                  TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
+        }
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using Module.Utility;
+using Module.Utility.Util;
+using NCheck.Core.Model;
+using ServiceUtil;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    // 003 DataBaseManager as the tray, the status service and the service call it: create a SQLite database
+    // from the embedded template, open it, back it up.
+    public class ServiceUtilDataBaseManagerTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "ServiceUtilDb_" + Guid.NewGuid().ToString("N"));
+
+        public ServiceUtilDataBaseManagerTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            SQLiteConnection.ClearAllPools();
+            Directory.Delete(dir, true);
+        }
+
+        private static object Scalar(string path, string sql)
+        {
+            using (var cnn = new SQLiteConnection("Data Source=" + path))
+            {
+                cnn.Open();
+                using (var cmd = new SQLiteCommand(sql, cnn))
+                {
+                    return cmd.ExecuteScalar();
+                }
+            }
+        }
+
+        [Fact]
+        public void NewDatabaseIsCopiedFromTheTemplateAndSeeded()
+        {
+            var path = Path.Combine(dir, "new.db");
+
+            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
+
+            Assert.Equal(path, DataBaseManager.DatabaseLocation);
+            Assert.Equal(Module.Utility.Resources.Resources.CheckIn, Scalar(path, "SELECT Description FROM Task WHERE TaskId = 2"));
+            Assert.Equal(Module.Utility.Resources.Resources.CheckOut, Scalar(path, "SELECT Description FROM Task WHERE TaskId = 3"));
+        }
+
+        [Fact]
+        public void AnExistingFileIsNeverReplaced()
+        {
+            var path = Path.Combine(dir, "existing.db");
+            File.WriteAllText(path, "keep");
+
+            Assert.False(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
+            Assert.Equal("keep", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void APasswordCannotBeSetWithoutTheEncryptionExtension()
+        {
+            // System.Data.SQLite's ChangePassword needs the SEE build; TryChangePassword logs the failure and
+            // CreateNewDatabase reports it.
+            Assert.False(DataBaseManager.CreateNewDatabase(Path.Combine(dir, "secret.db"), "secret", string.Empty));
+        }
+
+        [Fact]
+        public void OpeningReadsTheSchemaVersionOfTheDatabase()
+        {
+            var path = Path.Combine(dir, "open.db");
+            DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty);
+
+            // The target version is hidden text, so every readable version counts as newer than it.
+            Assert.Equal(DatabaseConnectionStatus.IncompatibleDb, DataBaseManager.ConnectSqliteDb(path, string.Empty, false, string.Empty, string.Empty));
+        }
+
+        [Fact]
+        public void TheServiceVersionCheckReadsTheSameVersionTable()
+        {
+            var path = Path.Combine(dir, "service.db");
+            DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty);
+
+            // Read (not Error), and compared with the hidden target version like ConnectSqliteDb does.
+            Assert.Equal(DatabaseConnectionStatus.IncompatibleDb, DataBaseManager.CanConnectToDatabaseSqLite("Data Source=" + path, string.Empty));
+        }
+
+        [Fact]
+        public void OpeningAPathThatDoesNotExistFails()
+        {
+            var path = Path.Combine(dir, "no-such-folder", "none.db");
+
+            Assert.Equal(DatabaseConnectionStatus.Error, DataBaseManager.ConnectSqliteDb(path, string.Empty, false, string.Empty, string.Empty));
+            Assert.False(File.Exists(path));
+        }
+
+        [Fact]
+        public void LocalBackupCopiesTheWholeDatabase()
+        {
+            var path = Path.Combine(dir, "source.db");
+            var backup = Path.Combine(dir, "backup.db");
+            DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty);
+
+            DataBaseManager.LocalBackup("Data Source=" + path, backup, string.Empty);
+
+            Assert.Equal(Scalar(path, "SELECT COUNT(*) FROM Task"), Scalar(backup, "SELECT COUNT(*) FROM Task"));
+            Assert.Equal(Module.Utility.Resources.Resources.CheckIn, Scalar(backup, "SELECT Description FROM Task WHERE TaskId = 2"));
+        }
+    }
+
+    // 003 ServerConfig: the backup and network settings in the service's config file
+    // (<server config folder>/NCheckWindowsService.exe.config).
+    public class ServiceUtilServerConfigTests : IDisposable
+    {
+        private readonly string file;
+
+        public ServiceUtilServerConfigTests()
+        {
+            var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
+                ConfigurationMetaData.TempFolderLocation, ConfigurationMetaData.ServerTempFolderLocation);
+            Directory.CreateDirectory(folder);
+            file = ServerConfig.GetConfigFilePath();
+            Assert.Equal(Path.Combine(folder, "NCheckWindowsService.exe.config"), file);
+            File.WriteAllText(file,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><configuration><appSettings>" +
+                "<add key=\"ExecutionMode\" value=\"Standalone\" /><add key=\"UseHttpsForWeb\" value=\"False\" />" +
+                "</appSettings><system.serviceModel><services /></system.serviceModel></configuration>");
+        }
+
+        public void Dispose()
+        {
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void BackupSettingsAreWrittenAndReadBack()
+        {
+            var settings = new BackupSettings { BackupEnabled = true, Day = 3, TimeInSeconds = 7200, BackupToFtp = false, BackupPath = "/var/backups/ncheck", Username = "u", Password = "p" };
+
+            Assert.True(ServerConfig.SetDbBackupSettings(settings));
+
+            var read = new BackupSettings();
+            Assert.True(ServerConfig.GetDbBackupSettings(ref read));
+            Assert.True(read.BackupEnabled);
+            Assert.Equal(3, read.Day);
+            Assert.Equal(7200, read.TimeInSeconds);
+            Assert.Equal("/var/backups/ncheck", read.BackupPath);
+            Assert.Equal("u", read.Username);
+        }
+
+        [Fact]
+        public void DisabledBackupReadsAsNoBackup()
+        {
+            Assert.True(ServerConfig.SetDbBackupSettings(new BackupSettings { BackupEnabled = false, Day = 3, BackupPath = string.Empty, Username = string.Empty, Password = string.Empty }));
+
+            var read = new BackupSettings { BackupEnabled = true };
+            Assert.False(ServerConfig.GetDbBackupSettings(ref read));
+            Assert.False(read.BackupEnabled);
+        }
+
+        [Fact]
+        public void NetworkSettingsAreWrittenAndReadBack()
+        {
+            Assert.True(ServerConfig.SetNetworkSettings(ExecutionMode.Networked, "127.0.0.1", 8011, true, 8001));
+
+            var mode = ExecutionMode.Standalone;
+            var host = string.Empty;
+            int port = 0, webPort = 0;
+            bool https = false, logStats = true;
+            ServerConfig.GetNetworkSettings(ref mode, ref host, ref port, ref https, ref webPort, ref logStats);
+
+            Assert.Equal(ExecutionMode.Networked, mode);
+            Assert.Equal("127.0.0.1", host);
+            Assert.Equal(8011, port);
+            Assert.True(https);
+            Assert.False(logStats);
+        }
+    }
+}
