@@ -6,6 +6,7 @@ namespace NCheck.Infastructure.Service
     using System.IO;
     using NCheck.Infastructure.Interfaces.Repositories;
     using NCheck.Infastructure.Repositories.Ef.SQLite;
+    using NCheck.Infastructure.Repositories.Ef.SqlServer;
     using StructureMap;
 
     /// <summary>
@@ -28,14 +29,27 @@ namespace NCheck.Infastructure.Service
         private int u6ouDAVYvk;
 
         /// <summary>
-        /// The SQLite repositories, each built with the connection string of the service's database: its own
-        /// "EdgeDb" entry in independent mode, the service's database entry otherwise.
+        /// The repositories, each built with the connection string of the service's database: its own
+        /// "EdgeDb" entry in independent mode, the service's database entry otherwise; the SQL Server ones when that
+        /// string names the SQL Server provider (as LocalAdministratorService chooses), the SQLite ones otherwise.
         /// </summary>
         private static void RegisterTypesFromAssembly(ConfigurationExpression x, bool serviceDatabase)
         {
             string name = serviceDatabase ? Module.Utility.Constants.ConnectionStringName : "EdgeDb";
             ConnectionStringSettings entry = ConfigurationManager.ConnectionStrings[name];
             string connectionString = entry != null ? entry.ConnectionString : "name=" + name;
+
+            if (LocalAdministratorService.IsSqlServerConnectionString(connectionString))
+            {
+                x.For<ICustomerRepository>().Use<CustomerRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+                x.For<IDeviceRepository>().Use<DeviceRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+                x.For<IEventLoggingRepository>().Use<EventLoggingRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+                x.For<ISettingsRepository>().Use<SettingsRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+                x.For<ITaskRepository>().Use<TaskRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+                x.For<IUserGroupRepository>().Use<UserGroupRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+                x.For<IUserRepository>().Use<UserRepositorySqlServer>().Ctor<string>("connectionString").Is(connectionString);
+                return;
+            }
 
             x.For<ICustomerRepository>().Use<CustomerRepository>().Ctor<string>("connectionString").Is(connectionString);
             x.For<IDeviceRepository>().Use<DeviceRepository>().Ctor<string>("connectionString").Is(connectionString);

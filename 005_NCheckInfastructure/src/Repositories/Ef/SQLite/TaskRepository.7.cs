@@ -223,7 +223,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     // each group's users and their other groups, so the mapper works on loaded
                     // data. A group linked to several of the customer's tasks is added once per
                     // task.
-                    foreach (TaskToUserGroup tug in db.TaskToUserGroups.Include("UserGroup.User.UserToUserGroups.UserGroup").Where(x => x.TaskId.Equals(customerToTask.TaskId) && x.UserGroup.UserGroupRole.Equals(0)))
+                    foreach (TaskToUserGroup tug in db.TaskToUserGroups.Include("UserGroup.UserToUserGroups.User.UserToUserGroups.UserGroup").Where(x => x.TaskId.Equals(customerToTask.TaskId) && x.UserGroup.UserGroupRole.Equals(0)))
                     {
                         if (tug != null)
                         {
