@@ -6,6 +6,7 @@ namespace NCheckTray
     using System.IO;
     using System.Linq;
     using System.Reflection;
+    using Module = global::Module;
     using System.Text;
     using System.Threading;
     using System.Windows;
@@ -18,6 +19,8 @@ namespace NCheckTray
 
     using NCheck.Core.Model;
     using NCheck.Core.Model.Custom;
+    using IdentificationRecord = NCheck.Core.Model.IdentificationRecord;
+    using User = NCheck.Core.Model.User;
     using NCheck.Infastructure.Repositories.Ef.SQLite;
     using NCheck.Infastructure.Service;
 
@@ -799,7 +802,7 @@ namespace NCheckTray
 
                                 bool saveSucceed = false, isUpdate = false;
 
-                                if (userRepository.AddUser(newUser, ref userId, ref saveSucceed, ref isUpdate))
+                                if (userRepository.AddUser(newUser, out userId, out saveSucceed, out isUpdate))
                                 {
                                     // Add user to the first user group of the customer
                                     grpRepository.AttachUsers(userGrpsList[0].UserGroupId, new List<long> { userId }, false);
@@ -859,7 +862,7 @@ namespace NCheckTray
         /// <param name="oldUser">old user account</param>
         /// <param name="userGroup">user group of the new user</param>
         /// <param name="userService">service used to match existing face templates</param>
-        private void AddBiometricTemplates(long usrId, UserRepository userRepository, OldNCheckUser oldUser, UserGroup userGroup, LocalAdministratorService userService)
+        private void AddBiometricTemplates(long usrId, UserRepository userRepository, OldNCheckUser oldUser, NCheck.Core.Model.UserGroup userGroup, LocalAdministratorService userService)
         {
             UserGroupRole matchedGroupRole = default(UserGroupRole);
 
@@ -914,9 +917,9 @@ namespace NCheckTray
                                     string.Empty, 
                                     null, 
                                     idValuePair, 
-                                    ref saveSucceed, 
-                                    ref matchedGroupRole, 
-                                    ref isUpdate,
+                                    out saveSucceed, 
+                                    out matchedGroupRole, 
+                                    out isUpdate,
                                     ref addedTemplateIndexes,
                                     false,
                                     false,
@@ -1131,7 +1134,7 @@ namespace NCheckTray
             long lastEventLogId = 0;
             try
             {
-                if (!taskRepository.BatchImportEventLog(eventLogs, eventIdFromEvents, ref lastEventLogId))
+                if (!taskRepository.BatchImportEventLog(eventLogs, eventIdFromEvents, out lastEventLogId))
                 {
                     Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.TrayApplication).LogError("FrontDesk attendance not imported for user id=" + logId);
                     return false;

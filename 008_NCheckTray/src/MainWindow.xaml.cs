@@ -97,18 +97,18 @@ namespace NCheckTray
             System.Windows.Forms.ToolStripMenuItem tsmi = new System.Windows.Forms.ToolStripMenuItem();
 
             trayMenu.SuspendLayout();
-            trayMenu.Items.Add(Resources.Settings, null, settingsMenuItem_Click);
-            trayMenu.Items.Add(Resources.Database, null, databaseMenuItem_Click);
-            trayMenu.Items.Add(Resources.Backup, null, backupMenuItem_Click);
-            trayMenu.Items.Add(Resources.Start, null, OpenMenuItemClick);
-            trayMenu.Items.Add(Resources.Stop, null, OpenMenuItemClick);
-            trayMenu.Items.Add(Resources.Restart, null, StopAndStartMenuItem_Click);
-            trayMenu.Items.Add(Resources.NCheckBioAttendance, null, OpenMenuItemClick);
+            trayMenu.Items.Add(Module.Utility.Resources.Resources.Settings, null, settingsMenuItem_Click);
+            trayMenu.Items.Add(Module.Utility.Resources.Resources.Database, null, databaseMenuItem_Click);
+            trayMenu.Items.Add(Module.Utility.Resources.Resources.Backup, null, backupMenuItem_Click);
+            trayMenu.Items.Add(Module.Utility.Resources.Resources.Start, null, OpenMenuItemClick);
+            trayMenu.Items.Add(Module.Utility.Resources.Resources.Stop, null, OpenMenuItemClick);
+            trayMenu.Items.Add(Module.Utility.Resources.Resources.Restart, null, StopAndStartMenuItem_Click);
+            trayMenu.Items.Add(Module.Utility.Resources.Resources.NCheckBioAttendance, null, OpenMenuItemClick);
             trayMenu.Items.Add(tsmi);
-            trayMenu.Name = Resources.NCheckServer;
+            trayMenu.Name = Module.Utility.Resources.Resources.NCheckServer;
 
 
-            tsmi.Text = Resources.txtExit;
+            tsmi.Text = Module.Utility.Resources.Resources.txtExit;
             tsmi.Click += OpenMenuItemClick;
 
 
@@ -120,7 +120,7 @@ namespace NCheckTray
             notifyIcon = new System.Windows.Forms.NotifyIcon();
             notifyIcon.Icon = ImageResources.appIcon16;
             notifyIcon.ContextMenuStrip = trayMenu;
-            notifyIcon.Text = Resources.NCheckServer;
+            notifyIcon.Text = Module.Utility.Resources.Resources.NCheckServer;
             notifyIcon.Visible = true;
         }
 
@@ -216,7 +216,7 @@ namespace NCheckTray
             notificationTimer.Tick += new EventHandler(NotificationTimerTick);
             notificationTimer.Interval = new TimeSpan(0, 0, 1);
 
-            notifyIcon.ShowBalloonTip(5000, Resources.NCheckServer, Resources.NCheckBioServer, System.Windows.Forms.ToolTipIcon.Info);
+            notifyIcon.ShowBalloonTip(5000, Module.Utility.Resources.Resources.NCheckServer, Module.Utility.Resources.Resources.NCheckBioServer, System.Windows.Forms.ToolTipIcon.Info);
         }
 
         /// <summary>
@@ -274,18 +274,18 @@ namespace NCheckTray
                     ServerConfig.GetNetworkSettings(ref mode, ref serverIp, ref port, ref autoPort, ref webPort, ref autoWebPort);
                     if (mode == ExecutionMode.Standalone)
                     {
-                        message += Resources.ServerConfiguerForStandalone;
+                        message += Module.Utility.Resources.Resources.ServerConfiguerForStandalone;
                     }
                     else
                     {
-                        message += Resources.ServerConfigureForNetworked;
+                        message += Module.Utility.Resources.Resources.ServerConfigureForNetworked;
                         // The IP is appended only when it parses as a valid address, while the
                         // port is always appended.
                         if (NetworkUtil.IsValidIpAddress(serverIp))
                         {
-                            message += string.Format(" {0}: {1}", Resources.IP, serverIp);
+                            message += string.Format(" {0}: {1}", Module.Utility.Resources.Resources.IP, serverIp);
                         }
-                        message += string.Format(" {0}: {1}", Resources.Port, port);
+                        message += string.Format(" {0}: {1}", Module.Utility.Resources.Resources.Port, port);
                     }
 
                     DbConnectionStringBuilder builder = new DbConnectionStringBuilder { ConnectionString = ServerConfig.GetConnectionString() };
@@ -299,7 +299,7 @@ namespace NCheckTray
                         message += string.Format(" {0}", value);
                     }
                 }
-                notifyIcon.ShowBalloonTip(5000, Resources.NCheckServer, message, System.Windows.Forms.ToolTipIcon.Info);
+                notifyIcon.ShowBalloonTip(5000, Module.Utility.Resources.Resources.NCheckServer, message, System.Windows.Forms.ToolTipIcon.Info);
             }
             catch (Exception)
             {
@@ -374,19 +374,19 @@ namespace NCheckTray
             switch (oldServiceStatusFlag)
             {
                 case ServiceState.NotInstalled:
-                    notifyIcon.Text = Resources.ServerNotInstalled;
-                    notifyIcon.ShowBalloonTip(5000, Resources.NCheckServer, Resources.ServerNotInstalled, System.Windows.Forms.ToolTipIcon.Error);
+                    notifyIcon.Text = Module.Utility.Resources.Resources.ServerNotInstalled;
+                    notifyIcon.ShowBalloonTip(5000, Module.Utility.Resources.Resources.NCheckServer, Module.Utility.Resources.Resources.ServerNotInstalled, System.Windows.Forms.ToolTipIcon.Error);
 
                     notifyIcon.Icon = ImageResources.stopped;
                     break;
                 case ServiceState.Running:
-                    notifyIcon.Text = Resources.ServerStarted;
-                    notifyIcon.ShowBalloonTip(5000, Resources.NCheckServer, Resources.ServerStarted, System.Windows.Forms.ToolTipIcon.Info);
+                    notifyIcon.Text = Module.Utility.Resources.Resources.ServerStarted;
+                    notifyIcon.ShowBalloonTip(5000, Module.Utility.Resources.Resources.NCheckServer, Module.Utility.Resources.Resources.ServerStarted, System.Windows.Forms.ToolTipIcon.Info);
                     notifyIcon.Icon = ImageResources.running;
                     break;
                 case ServiceState.Stopped:
-                    notifyIcon.Text = Resources.ServerNotRunning;
-                    notifyIcon.ShowBalloonTip(5000, Resources.NCheckServer, Resources.ServerStopped, System.Windows.Forms.ToolTipIcon.Info);
+                    notifyIcon.Text = Module.Utility.Resources.Resources.ServerNotRunning;
+                    notifyIcon.ShowBalloonTip(5000, Module.Utility.Resources.Resources.NCheckServer, Module.Utility.Resources.Resources.ServerStopped, System.Windows.Forms.ToolTipIcon.Info);
                     notifyIcon.Icon = ImageResources.stopped;
                     break;
             }
@@ -405,10 +405,10 @@ namespace NCheckTray
             // values.
             if (!String.IsNullOrEmpty(str))
             {
-                notifyIcon.Text = Resources.ServerNeedsAttention;
+                notifyIcon.Text = Module.Utility.Resources.Resources.ServerNeedsAttention;
                 notifyIcon.BalloonTipText = str;
                 notifyIcon.Icon = ImageResources.warnning;
-                notifyIcon.ShowBalloonTip(5000, Resources.NCheckServer, str, System.Windows.Forms.ToolTipIcon.Warning);
+                notifyIcon.ShowBalloonTip(5000, Module.Utility.Resources.Resources.NCheckServer, str, System.Windows.Forms.ToolTipIcon.Warning);
             }
         }
 
@@ -423,7 +423,7 @@ namespace NCheckTray
             {
                 // Shutting down is confirmed first. If the dialog itself throws, the application
                 // shuts down anyway.
-                var result = System.Windows.MessageBox.Show(this, Resources.ExitTrayConfirmation, Resources.txtExit, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Information);
+                var result = System.Windows.MessageBox.Show(this, Module.Utility.Resources.Resources.ExitTrayConfirmation, Module.Utility.Resources.Resources.txtExit, System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Information);
                 if (result == MessageBoxResult.Yes)
                 {
                     System.Windows.Application.Current.Shutdown();
@@ -455,7 +455,7 @@ namespace NCheckTray
             }
             catch (Exception)
             {
-                System.Windows.MessageBox.Show(this, Resources.FailedToStartServer, Resources.Error);
+                System.Windows.MessageBox.Show(this, Module.Utility.Resources.Resources.FailedToStartServer, Module.Utility.Resources.Resources.Error);
             }
         }
 
@@ -569,23 +569,23 @@ namespace NCheckTray
             System.Windows.Forms.ToolStripMenuItem my_tsmi = (System.Windows.Forms.ToolStripMenuItem)sender;
             // The checks are separate ifs matched on display text, so one item can trigger more
             // than one action if the resource strings are equal.
-            if (my_tsmi.Text.Equals(Resources.Start))
+            if (my_tsmi.Text.Equals(Module.Utility.Resources.Resources.Start))
             {
                 startMenuItem_Click(sender, e);
             }
-            if (my_tsmi.Text.Equals(Resources.Stop))
+            if (my_tsmi.Text.Equals(Module.Utility.Resources.Resources.Stop))
             {
                 // Stop clears the run-at-startup preference before removing the service.
                 Properties.Settings.Default.RunAtStartUp = false;
                 Properties.Settings.Default.Save();
                 stopMenuItem_Click(sender, e);
             }
-            if (my_tsmi.Text.Equals(Resources.NCheckBioAttendance))
+            if (my_tsmi.Text.Equals(Module.Utility.Resources.Resources.NCheckBioAttendance))
             {
                 METALConfigurationMenuItemClick(sender, e);
             }
 
-            if (my_tsmi.Text.Equals(Resources.txtExit))
+            if (my_tsmi.Text.Equals(Module.Utility.Resources.Resources.txtExit))
             {
                 exitMenuItem_Click(sender, e);
             }
@@ -639,46 +639,46 @@ namespace NCheckTray
             switch (status)
             {
                 case StatusEnum.LicenseNotObtained:
-                    message = Resources.ObtainLicenseFailed;
+                    message = Module.Utility.Resources.Resources.ObtainLicenseFailed;
                     break;
                 case StatusEnum.ServerAddressAlreadyInUse:
-                    message = Resources.SelectedAddressBlocked;
+                    message = Module.Utility.Resources.Resources.SelectedAddressBlocked;
                     break;
                 case StatusEnum.WebAddressAlreadyInUse:
-                    message = Resources.SelectedWebAddressBlocked;
+                    message = Module.Utility.Resources.Resources.SelectedWebAddressBlocked;
                     break;
                 case StatusEnum.ConfigurationNotLoaded:
-                    message = Resources.LoadingServerConfigFailed;
+                    message = Module.Utility.Resources.Resources.LoadingServerConfigFailed;
                     break;
                 case StatusEnum.DbError:
-                    message = Resources.ErrorConnectingDb;
+                    message = Module.Utility.Resources.Resources.ErrorConnectingDb;
                     break;
                 case StatusEnum.NoDatabase:
-                    message = Resources.ConfigureDb;
+                    message = Module.Utility.Resources.Resources.ConfigureDb;
                     break;
                 case StatusEnum.DbPasswordError:
-                    message = Resources.DbPassChanged;
+                    message = Module.Utility.Resources.Resources.DbPassChanged;
                     break;
                 case StatusEnum.IncompatibleDb:
-                    message = Resources.IncompatibleDb;
+                    message = Module.Utility.Resources.Resources.IncompatibleDb;
                     break;
                 case StatusEnum.ServerInvalidPortOrHostName:
-                    message = Resources.ServerIpOrPortInvalid;
+                    message = Module.Utility.Resources.Resources.ServerIpOrPortInvalid;
                     break;
                 case StatusEnum.NetworkConfigurationFailed:
-                    message = Resources.ConfiguringNetworkFailed;
+                    message = Module.Utility.Resources.Resources.ConfiguringNetworkFailed;
                     break;
                 case StatusEnum.ServerPortAlreadyInUse:
                 // Both port conflicts share one message, and the three web port failures below
                 // share another.
-                    message = Resources.PortAlreadyInUse;
+                    message = Module.Utility.Resources.Resources.PortAlreadyInUse;
                     break;
                 case StatusEnum.WebPortAlreadyInUse:
                 case StatusEnum.WebAdderssAccessDenied:
-                    message = Resources.WebPortAlreadyInUse;
+                    message = Module.Utility.Resources.Resources.WebPortAlreadyInUse;
                     break;
                 case StatusEnum.SverviceStartUndefinedException:
-                    message = Resources.ErrorContactSupport;
+                    message = Module.Utility.Resources.Resources.ErrorContactSupport;
                     break;
             }
             return message;

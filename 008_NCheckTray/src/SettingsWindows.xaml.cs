@@ -21,6 +21,7 @@ using NCheck.Core.Model;
 using NCheck.Core.Util;
 using NCheck.Infastructure.Service;
 using Neurotec.Biometrics;
+using Task = System.Threading.Tasks.Task;
 
 namespace NCheckTray
 {
