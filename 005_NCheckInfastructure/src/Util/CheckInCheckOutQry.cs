@@ -1067,11 +1067,11 @@ namespace NCheck.Infastructure.Util
                     List<CheckInCheckOutHelperView> checkInCheckOutHelperViews = new List<CheckInCheckOutHelperView>();
                     string query = "SELECT\r\n                                U.FirstName,\r\n                        " +
                         "        U.LastName,\r\n                                U.StringField1 AS EmployeeId,\r\n   " +
-                        "                             U.LongField1 AS TaskId,\r\n                              " +
-                        "  U.LongField2 AS UserId,\r\n                                U.LongField3 AS MinWorkTimeSeconds,\r\n     " +
-                        "                           U.LongField4 AS TaskStartSeconds,\r\n                        " +
-                        "        U.LongField5 AS TaskSpanSeconds,\r\n                                U.StringField2 AS OTStartSeconds,\r\n " +
-                        "                               U.StringField3 AS OTEndSeconds,\r\n                    " +
+                        "                             FirstEvent.TaskId AS TaskId,\r\n                              " +
+                        "  U.UserId AS UserId,\r\n                                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n     " +
+                        "                           FirstEvent.TaskStart AS TaskStartSeconds,\r\n                        " +
+                        "        FirstEvent.TaskEndInSeconds AS TaskSpanSeconds,\r\n                                FirstEvent.OTStartInSeconds AS OTStartSeconds,\r\n " +
+                        "                               FirstEvent.OTEndInSeconds AS OTEndSeconds,\r\n                    " +
                         "            AT.CheckInTS,\r\n                                AT.CheckOutTS,\r\n                 " +
                         "               AT.CustomerId,\r\n                                FirstEvent.Description,\r\n       " +
                         "                         FirstEvent.DeviceId,\r\n                                FirstEvent.Status,\r\n  " +
@@ -1084,19 +1084,19 @@ namespace NCheck.Infastructure.Util
                         "                                       CheckIn.UserId,\r\n                                        max(CheckIn.EventLogId) As CheckInEventLogId," +
                         "\r\n                                        min(CheckOut.EventLogId) As CheckOutEventLogId,\r\n                                        CheckIn.CustomerId\r\n            " +
                         "                                FROM\r\n                                            (\r\n                       " +
-                        "                         SELECT * FROM EventLog AS E\r\n                                                WHERE E.EventId = 2 AND	(E.Status = 1 OR E.Status IS NULL)  AND E.LogType = 2 {3} {4} {5} \r\n                 " +
+                        "                         SELECT * FROM EventLog AS E\r\n                                                WHERE E.EventId = 1 AND	(E.Status = 1 OR E.Status IS NULL)  AND E.LogType = 2 {1} {2} {9} \r\n                 " +
                         "                           ) AS CheckIn,\r\n                                            " +
                         "(\r\n                                                SELECT * FROM EventLog AS E\r\n                                                " +
-                        "WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  {6} -- AND CONVERT(TIME, [CreatedDate]) >= " +
-                        "@{dayBeginSeconds}\r\n                                            ) AS CheckOut\r\n                                        " +
-                        "WHERE CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId\r\n           " +
+                        "WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  {1} -- AND CONVERT(TIME, [CreatedDate]) >= " +
+                        "@{{dayBeginSeconds}}\r\n                                            ) AS CheckOut\r\n                                        " +
+                        "WHERE CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate\r\n           " +
                         "                             GROUP BY CheckIn.UserId, substr(CheckOut.CreatedDate,1,10)\r\n                                    " +
                         ") AS AT\r\n                                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n     " +
                         "                           LEFT JOIN EventLog AS LastEvent ON AT.CheckOutEventLogId = LastEvent.EventLogId\r\n                  " +
                         "          INNER JOIN [User] AS U ON AT.UserId = U.UserId\r\n                                LEFT JOIN [TaskUserMapper] AS T" +
-                        "UM ON TUM.UserId = AT.UserId AND TUM.TaskId = {{7}}\r\n                                LEFT JOIN [TaskRequirement] AS TR" +
+                        "UM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId\r\n                                LEFT JOIN [TaskRequirement] AS TR" +
                         " ON TR.TaskId = TUM.TaskId -- WHERE TUM.StringField1 = 'T'\r\n                            WHERE (AT.CheckOutTS IS NOT NULL AND AT.Ch" +
-                        "eckInTS <= '{8}' AND AT.CheckOutTS >= '{9}')  Order By AT.CheckInTS DESC {10} \r\n\r\n                          ";
+                        "eckInTS <= '{4}' AND AT.CheckOutTS >= '{3}') {6} {11} Order By AT.CheckInTS DESC {7} \r\n\r\n                          ";
                     string reservedFilter1 = string.Empty;
                     string reservedFilter2 = string.Empty;
                     string limitClause = string.Empty;
@@ -1345,10 +1345,10 @@ namespace NCheck.Infastructure.Util
                 {
                     List<CheckInCheckOutHelperView> checkInCheckOutHelperViews = new List<CheckInCheckOutHelperView>();
                     string query = "SELECT AT.*\r\n                            FROM (\r\nSELECT\r\n                U.FirstName,\r\n" +
-                        "                U.LastName,\r\n                U.StringField1 AS EmployeeId,\r\n                U.LongField" +
-                        "1 AS TaskId,\r\n                U.LongField2 AS UserId,\r\n                U.LongField3 AS MinWorkTimeSeconds,\r\n  " +
-                        "              U.LongField4 AS TaskStartSeconds,\r\n                U.LongField5 AS TaskSpanSeconds,\r\n          " +
-                        "      U.StringField2 AS OTStartSeconds,\r\n                U.StringField3 AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n          " +
+                        "                U.LastName,\r\n                U.StringField1 AS EmployeeId,\r\n                FirstEvent.TaskId AS TaskId" +
+                        ",\r\n                U.UserId AS UserId,\r\n                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n  " +
+                        "              FirstEvent.TaskStart AS TaskStartSeconds,\r\n                FirstEvent.TaskEndInSeconds AS TaskSpanSeconds,\r\n          " +
+                        "      FirstEvent.OTStartInSeconds AS OTStartSeconds,\r\n                FirstEvent.OTEndInSeconds AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n          " +
                         "      AT.CheckOutTS,\r\n                AT.CustomerId,\r\n                FirstEvent.Description,\r\n                Fir" +
                         "stEvent.DeviceId,\r\n                FirstEvent.Status,\r\n                FirstEvent.CreatedDate AS FirstEventCreatedDate,\r\n    " +
                         "            FirstEvent.EventId As FirstEventId,\r\n                FirstEvent.EventLogId As FirstEventLogId,\r\n                LastEvent.CreatedDate" +
@@ -1358,23 +1358,23 @@ namespace NCheck.Infastructure.Util
                         ",\r\n                            CheckIn.UserId,\r\n                            max(CheckIn.EventLogId) As CheckInEventLogId,\r\n             " +
                         "               min(CheckOut.EventLogId) As CheckOutEventLogId,\r\n                            CheckIn.CustomerId\r\n    " +
                         "                        FROM\r\n                                (\r\n                                    Select *\r\n                            " +
-                        "        FROM EventLog As E\r\n                                            WHERE E.EventId = 2 AND	(E.Status = 1 OR E.Status IS NULL) AND E." +
-                        "LogType = 2 {3} {4} {5} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                                        ) As C" +
+                        "        FROM EventLog As E\r\n                                            WHERE E.EventId = 1 AND	(E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2 {1} {2} {8}" +
+                        " -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                        ) As C" +
                         "heckIn,\r\n                                (\r\n                                    Select *\r\n                            " +
-                        "        From EventLog As E\r\n                                            Where E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) AND E.Lo" +
-                        "gType = 2  {6} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                                        ) As CheckOut\r\n" +
-                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId\r\n                " +
+                        "        From EventLog As E\r\n                                            Where E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  {1}" +
+                        " -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                        ) As CheckOut\r\n" +
+                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate\r\n                " +
                         "                Group BY CheckIn.UserId, Date(CheckOut.CreatedDate)\r\n                                                    ) AS" +
                         " AT\r\n                                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n              " +
                         "  LEFT JOIN EventLog AS LastEvent ON AT.CheckOutEventLogId = LastEvent.EventLogId\r\n                INNER JOIN [User] AS U ON AT" +
-                        ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = {{7}}\r\n " +
-                        "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId    -- WHERE TUM.StringField1 = 'T'\r\n    " +
-                        "                        ) AS AT\r\nWHERE {3} AND AT.CheckOutTS IS NOT NULL AND AT.CheckInTS <= '{8}' AND AT.CheckOutTS >= '{9}' {10} {11} " +
-                        "  \r\nUNION\r\nSELECT AT.*\r\n                            FROM (\r\nSELECT\r\n                U.FirstName,\r\n" +
-                        "                U.LastName,\r\n                U.StringField1 AS EmployeeId,\r\n                U.LongField" +
-                        "1 AS TaskId,\r\n                U.LongField2 AS UserId,\r\n                U.LongField3 AS MinWorkTimeSeconds,\r\n  " +
-                        "              U.LongField4 AS TaskStartSeconds,\r\n                U.LongField5 AS TaskSpanSeconds,\r\n          " +
-                        "      U.StringField2 AS OTStartSeconds,\r\n                U.StringField3 AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n          " +
+                        ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId\r\n " +
+                        "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId WHERE AT.CustomerId = {5} {6} {11}    -- WHERE TUM.StringField1 = 'T'\r\n    " +
+                        "                        ) AS AT\r\nWHERE AT.CheckOutTS IS NOT NULL AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}'   \r\nUNION" +
+                        "\r\nSELECT AT.*\r\n                            FROM (\r\nSELECT\r\n                U.FirstName,\r\n" +
+                        "                U.LastName,\r\n                U.StringField1 AS EmployeeId,\r\n                FirstEvent.TaskId AS TaskId" +
+                        ",\r\n                U.UserId AS UserId,\r\n                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n  " +
+                        "              FirstEvent.TaskStart AS TaskStartSeconds,\r\n                FirstEvent.TaskEndInSeconds AS TaskSpanSeconds,\r\n          " +
+                        "      FirstEvent.OTStartInSeconds AS OTStartSeconds,\r\n                FirstEvent.OTEndInSeconds AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n          " +
                         "      AT.CheckOutTS,\r\n                AT.CustomerId,\r\n                LastEvent.Description,\r\n               " +
                         " LastEvent.DeviceId,\r\n                LastEvent.Status,\r\n                FirstEvent.CreatedDate AS FirstEventCreatedDate,\r\n         " +
                         "       FirstEvent.EventId As FirstEventId,\r\n                FirstEvent.EventLogId As FirstEventLogId,\r\n                LastEvent.CreatedDate AS L" +
@@ -1384,23 +1384,23 @@ namespace NCheck.Infastructure.Util
                         "                         CheckIn.UserId,\r\n                            max(CheckIn.EventLogId) As CheckInEventLogId,\r\n            " +
                         "                min(CheckOut.EventLogId) As CheckOutEventLogId,\r\n                            CheckIn.CustomerId\r\n         " +
                         "               FROM\r\n                                (\r\n                                    Select *\r\n                         " +
-                        "               FROM EventLog As E\r\n                                            WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) A" +
-                        "ND E.LogType = 2 {3} {4} {5} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                                " +
+                        "               FROM EventLog As E\r\n                                            WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) A" +
+                        "ND E.LogType = 2 {1} {2} {8} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                " +
                         "        ) As CheckIn,\r\n                                (\r\n                                    Select *\r\n                           " +
-                        "         From EventLog As E\r\n                                            Where E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL)" +
-                        " AND E.LogType = 2  {6} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                                        ) As CheckOut\r\n" +
-                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId\r\n                " +
+                        "         From EventLog As E\r\n                                            Where E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL)" +
+                        " AND E.LogType = 2  {1} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                        ) As CheckOut\r\n" +
+                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate\r\n                " +
                         "                Group BY CheckIn.UserId, Date(CheckIn.CreatedDate)\r\n                                                    ) AS" +
                         " AT\r\n                                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n              " +
                         "  LEFT JOIN EventLog AS LastEvent ON AT.CheckInEventLogId = LastEvent.EventLogId\r\n                INNER JOIN [User] AS U ON AT" +
-                        ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = {{7}}\r\n " +
-                        "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId    -- WHERE TUM.StringField1 = 'A' and TUM.StringField" +
-                        "2 = 'T'\r\n                            ) AS AT\r\nWHERE {3} AND AT.CheckOutTS IS NULL AND AT.CheckInTS <= '{8}' AND AT.CheckOut" +
-                        "TS >= '{9}' {10} {11}    \r\nUNION\r\nSELECT OTL.* from (SELECT\r\n                U.FirstName,\r\n                U.LastN" +
-                        "ame,\r\n                U.StringField1 AS EmployeeId,\r\n                U.LongField1 AS TaskId,\r\n                U.LongF" +
-                        "ield2 AS UserId,\r\n                U.LongField3 AS MinWorkTimeSeconds,\r\n                U.LongField4 AS TaskStartSeconds,\r\n          " +
-                        "      U.LongField5 AS TaskSpanSeconds,\r\n                U.StringField2 AS OTStartSeconds,\r\n                U.S" +
-                        "tringField3 AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n                AT.CheckOutTS,\r\n                AT.CustomerId,\r\n          " +
+                        ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId\r\n " +
+                        "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId WHERE AT.CustomerId = {5} {6} {11}    -- WHERE TUM.StringField1 = 'A' and TUM.StringField" +
+                        "2 = 'T'\r\n                            ) AS AT\r\nWHERE AT.CheckOutTS IS NULL AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}'" +
+                        "    \r\nUNION\r\nSELECT OTL.* from (SELECT\r\n                U.FirstName,\r\n                U.LastN" +
+                        "ame,\r\n                U.StringField1 AS EmployeeId,\r\n                FirstEvent.TaskId AS TaskId,\r\n                U.UserId AS UserId" +
+                        ",\r\n                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n                FirstEvent.TaskStart AS TaskStartSeconds,\r\n          " +
+                        "      FirstEvent.TaskEndInSeconds AS TaskSpanSeconds,\r\n                FirstEvent.OTStartInSeconds AS OTStartSeconds,\r\n                FirstEvent.OTEndInSeconds AS OTEndSeconds" +
+                        ",\r\n                AT.CheckInTS,\r\n                AT.CheckOutTS,\r\n                AT.CustomerId,\r\n          " +
                         "      otEvt.Description AS Description,\r\n                otEvt.DeviceId,\r\n                FirstEvent.Status,\r\n             " +
                         "   FirstEvent.CreatedDate AS FirstEventCreatedDate,\r\n                FirstEvent.EventId As FirstEventId,\r\n                FirstEv" +
                         "ent.EventLogId As FirstEventLogId,\r\n                LastEvent.CreatedDate AS LastEventCreatedDate,\r\n                LastEvent.EventId A" +
@@ -1408,13 +1408,13 @@ namespace NCheck.Infastructure.Util
                         "(\r\n                        SELECT\r\n                            max(E.CreatedDate) AS CheckInTS ,\r\n                            min(E.CreatedDate)" +
                         " AS CheckOutTS,\r\n                            E.UserId,\r\n                            max(E.EventLogId) As CheckInEventLogId,\r\n     " +
                         "                       min(E.EventLogId) As CheckOutEventLogId,\r\n                            E.CustomerId\r\n                   " +
-                        "     FROM EventLog As E\r\n                        WHERE  E.EventId = 7 AND E.IsDeleted = 0  {3} {4} {5} -- AND CONVERT(TIME, [Creat" +
-                        "edDate]) >= @{dayBeginSeconds}\r\n                            Group BY E.UserId,  Date(E.CreatedDate)\r\n                   " +
+                        "     FROM EventLog As E\r\n                        WHERE  E.EventId = 7 AND E.IsDeleted = 0  {1} {2} {8} -- AND CONVERT(TIME, [Creat" +
+                        "edDate]) >= @{{dayBeginSeconds}}\r\n                            Group BY E.UserId,  Date(E.CreatedDate)\r\n                   " +
                         "  ) AS AT\r\n                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n                LEF" +
                         "T JOIN EventLog AS LastEvent ON AT.CheckOutEventLogId = LastEvent.EventLogId\r\n                INNER JOIN [User] AS U ON AT." +
                         "UserId = U.UserId\r\n                LEFT JOIN  EventLog otEvt ON otEvt.CreatedDate BETWEEN FirstEvent.CreatedDate AND LastEvent.CreatedDate" +
-                        " AND otEvt.LogType = 3 AND otEvt.UserId = AT.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM" +
-                        ".TaskId = {{7}}\r\n                LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId  {10} {11} \r\n--  querry f" +
+                        " AND otEvt.LogType = 3 AND otEvt.UserId = AT.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId" +
+                        "\r\n                LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId  \r\n--  querry f" +
                         "or list view error days starts from here      \r\n             Inner Join (                \r\n                SELECT\r\n                        " +
                         "    min(AT.CheckInEventLogId) As FirstEventId,\r\n                            AT.CheckInTS,\r\n                            AT.Check" +
                         "OutTS,\r\n                            AT.UserId,\r\n                            AT.CustomerId  \r\n                        FROM (\r\n    " +
@@ -1422,21 +1422,21 @@ namespace NCheck.Infastructure.Util
                         "               min(CheckOut.CreatedDate) AS CheckOutTS,\r\n                                CheckIn.UserId,\r\n                      " +
                         "          max(CheckIn.EventLogId) As CheckInEventLogId,\r\n                                min(CheckOut.EventLogId) As CheckOutEventL" +
                         "ogId,\r\n                                CheckIn.CustomerId\r\n                            FROM\r\n                                  " +
-                        "  ( Select *\r\n                                        FROM EventLog As E\r\n                                        WHERE  E.EventId = 2 AND (E.Status = 1 OR E.Status " +
-                        "IS NULL) AND E.LogType = 2 {3} {4} {5} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                              " +
+                        "  ( Select *\r\n                                        FROM EventLog As E\r\n                                        WHERE  E.EventId = 1 AND (E.Status = 1 OR E.Status " +
+                        "IS NULL) AND E.LogType = 2 {1} {2} {8} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                              " +
                         "      ) As CheckIn,\r\n                                    (\r\n                                        Select *\r\n                " +
-                        "                        From EventLog As E\r\n                                        Where E.EventId = 1 AND (E.Status = 1 OR E" +
-                        ".Status IS NULL) AND E.LogType = 2  {6} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                        " +
+                        "                        From EventLog As E\r\n                                        Where E.EventId = 2 AND (E.Status = 1 OR E" +
+                        ".Status IS NULL) AND E.LogType = 2  {1} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                        " +
                         "                        ) As CheckOut\r\n                                    Where CheckIn.UserId = CheckO" +
-                        "ut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.TaskStatus = \'T\'\r\n                                    Group BY Check" +
+                        "ut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate AND CheckIn.TaskStatus = \'T\'\r\n                                    Group BY Check" +
                         "In.UserId, Date( CheckIn.CreatedDate)\r\n                                                                        ) AS" +
                         " AT\r\n                                        GROUP By  AT.UserId,  Date( CheckInTS)\r\n                                    ) as" +
-                        " T2 ON\r\n                                    T2.UserId = AT.UserId AND T2.CustomerId = AT.CustomerId And strftime(\'%Y-%m-%d\', AT.In" +
-                        "TS) = strftime(\'%Y-%m-%d\', T2.CheckInTS)\r\n                                Left JOIN EventLog  As FirstEvent On T" +
-                        "2.FirstEventId =  FirstEvent.EventlogId  AND FirstEvent.EventID = AT.CheckInEventLogId               -- get everything for a" +
-                        " single division by date\r\n             ) AS a --  on AT.UserId = A.UserId  \r\nWHERE {3} AND AT.CheckOutTS IS NOT NULL AND AT." +
-                        "CheckInTS <= '{8}' AND AT.CheckOutTS >= '{9}' {10} {11}    -- SELECT A.* from ([extended portion]) As A -- WHERE " +
-                        "user@mail.example'  \r\n    ) AS OTL";
+                        " T2 ON\r\n                                    T2.UserId = AT.UserId AND T2.CustomerId = AT.CustomerId And strftime(\'%Y-%m-%d\', AT.CheckInTS" +
+                        ") = strftime(\'%Y-%m-%d\', T2.CheckInTS)\r\n                                Left JOIN EventLog  As T2FirstEvent On T2.FirstEventId =  T2FirstEvent.EventlogId  AND T2FirstEvent.EventID" +
+                        " = AT.CheckInEventLogId               -- get everything for a" +
+                        " single division by date\r\n             --  ) AS a on AT.UserId = A.UserId  \r\nWHERE AT.CustomerId = {5} AND AT.CheckOutTS IS NOT NULL AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}' {6} {11}    -- SELECT" +
+                        " A.* from ([extended portion]) As A -- WHERE " +
+                        "user@mail.example'  \r\n    ) AS OTL {9}";
                     string reservedFilter1 = string.Empty;
                     string userFilter = string.Empty;
                     string reservedFilter2 = string.Empty;
@@ -1568,9 +1568,8 @@ namespace NCheck.Infastructure.Util
         }
 
         /// <summary>
-        /// Counts distinct users with at least one completed check-in/check-out day in the range.
-        /// It counts rows returned by the reader, not a value read from them, and returns 0 on
-        /// failure.
+        /// Counts the rows of the event-log page (ExecuteSelect): one per user and check-out day with
+        /// a completed check-in/check-out in the range. Returns 0 on failure.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int ExecuteSelectCount(string conString, long firstEventId, long lastEventId, long userId, long userGroupId, long customerId, long taskId, DateTime from, DateTime to)
@@ -1580,7 +1579,7 @@ namespace NCheck.Infastructure.Util
                 using (NCheckDbContext context = CreateContext(conString))
                 {
                     int rowCount = 0;
-                    string query = "SELECT  Count(M.UserId) AS TotalAttendants FROM ( SELECT DISTINCT AT.UserId FROM (\r" +
+                    string query = "SELECT  Count(M.UserId) AS TotalAttendants FROM ( SELECT AT.UserId FROM (\r" +
                         "\n                                SELECT\r\n                                    max(Check" +
                         "In.CreatedDate) AS CheckInTS , min(CheckOut.CreatedDate) AS CheckOutTS,\r\n             " +
                         "                       CheckIn.UserId,\r\n                                        max" +
@@ -1588,17 +1587,17 @@ namespace NCheck.Infastructure.Util
                         "in(CheckOut.EventLogId) As CheckOutEventLogId,\r\n                                      " +
                         "  CheckIn.CustomerId\r\n                                FROM\r\n                         " +
                         "           (\r\n                                            SELECT * FROM EventLog " +
-                        "AS E\r\n                                            WHERE E.EventId = 2 AND (E.Status" +
-                        " = 1 OR E.Status IS NULL) AND E.LogType = 2 {3} {4} {5} \r\n                           " +
+                        "AS E\r\n                                            WHERE E.EventId = 1 AND (E.Status" +
+                        " = 1 OR E.Status IS NULL) AND E.LogType = 2 {1} {6} {10} \r\n                           " +
                         "             ) AS CheckIn,\r\n                                            (\r\n         " +
                         "                                       SELECT * FROM EventLog AS E\r\n                " +
-                        "                             WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS N" +
+                        "                             WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS N" +
                         "ULL) AND E.LogType = 2  {6} \r\n                                            ) AS C" +
                         "heckOut\r\n                                        WHERE CheckIn.UserId = CheckOut.Us" +
                         "erId AND CheckIn.EventLogId is not null                                 GROUP BY Check" +
                         "In.UserId, substr(CheckOut.CreatedDate,1,10)\r\n                                    ) " +
                         "AS AT\r\n                                WHERE AT.CheckOutTS IS NOT NULL AND AT.CheckInT" +
-                        "S <= '{8}' AND AT.CheckOutTS >= '{9}' Order By AT.CheckInTS DESC {10}                " +
+                        "S <= '{4}' AND AT.CheckOutTS >= '{3}' Order By AT.CheckInTS DESC                     " +
                         "      ) AS M";
                     string reservedFilter1 = string.Empty;
                     string reservedFilter2 = string.Empty;
@@ -1639,11 +1638,10 @@ namespace NCheck.Infastructure.Util
                                 command.CommandText = commandText;
                                 using (DbDataReader reader = command.ExecuteReader())
                                 {
-                                    // The outer query is a single COUNT, so this loop runs once
-                                    // per returned row, not once per user.
+                                    // The outer query is a single COUNT of the page's rows.
                                     while (reader.Read())
                                     {
-                                        rowCount++;
+                                        rowCount = reader.GetInt32(0);
                                     }
                                 }
                             }
@@ -1800,10 +1798,10 @@ namespace NCheck.Infastructure.Util
                 {
                     List<CheckInCheckOutHelperView> checkInCheckOutHelperViews = new List<CheckInCheckOutHelperView>();
                     string query = "SELECT AT.*\r\n                            FROM (\r\nSELECT\r\n                U.FirstName,\r\n" +
-                        "                U.LastName,\r\n                U.StringField1 AS EmployeeId,\r\n                U.LongField" +
-                        "1 AS TaskId,\r\n                U.LongField2 AS UserId,\r\n                U.LongField3 AS MinWorkTimeSeconds,\r\n  " +
-                        "              U.LongField4 AS TaskStartSeconds,\r\n                U.LongField5 AS TaskSpanSeconds,\r\n          " +
-                        "      U.StringField2 AS OTStartSeconds,\r\n                U.StringField3 AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n          " +
+                        "                U.LastName,\r\n                U.StringField1 AS EmployeeId,\r\n                FirstEvent.TaskId AS TaskId" +
+                        ",\r\n                U.UserId AS UserId,\r\n                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n  " +
+                        "              FirstEvent.TaskStart AS TaskStartSeconds,\r\n                FirstEvent.TaskEndInSeconds AS TaskSpanSeconds,\r\n          " +
+                        "      FirstEvent.OTStartInSeconds AS OTStartSeconds,\r\n                FirstEvent.OTEndInSeconds AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n          " +
                         "      AT.CheckOutTS,\r\n                AT.CustomerId,\r\n                FirstEvent.Description,\r\n                Fir" +
                         "stEvent.DeviceId,\r\n                FirstEvent.Status,\r\n                FirstEvent.CreatedDate AS FirstEventCreatedDate,\r\n    " +
                         "            FirstEvent.EventId As FirstEventId,\r\n                FirstEvent.EventLogId As FirstEventLogId,\r\n                LastEvent.CreatedDate" +
@@ -1813,23 +1811,23 @@ namespace NCheck.Infastructure.Util
                         ",\r\n                            CheckIn.UserId,\r\n                            max(CheckIn.EventLogId) As CheckInEventLogId,\r\n             " +
                         "               min(CheckOut.EventLogId) As CheckOutEventLogId,\r\n                            CheckIn.CustomerId\r\n    " +
                         "                        FROM\r\n                                (\r\n                                    Select *\r\n                            " +
-                        "        FROM EventLog As E\r\n                                            WHERE E.EventId = 2 AND	(E.Status = 1 OR E.Status IS NULL) AND E." +
-                        "LogType = 2 {3} {4} {5} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                                        ) As C" +
+                        "        FROM EventLog As E\r\n                                            WHERE E.EventId = 1 AND	(E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2 {1} {2} {8}" +
+                        " -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                        ) As C" +
                         "heckIn,\r\n                                (\r\n                                    Select *\r\n                            " +
-                        "        From EventLog As E\r\n                                            Where E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) AND E.Lo" +
-                        "gType = 2  {6} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                                        ) As CheckOut\r\n" +
-                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId\r\n                " +
+                        "        From EventLog As E\r\n                                            Where E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  {1}" +
+                        " -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                        ) As CheckOut\r\n" +
+                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate\r\n                " +
                         "                Group BY CheckIn.UserId, Date(CheckOut.CreatedDate)\r\n                                                    ) AS" +
                         " AT\r\n                                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n              " +
                         "  LEFT JOIN EventLog AS LastEvent ON AT.CheckOutEventLogId = LastEvent.EventLogId\r\n                INNER JOIN [User] AS U ON AT" +
-                        ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = {{7}}\r\n " +
-                        "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId    -- WHERE TUM.StringField1 = 'T'\r\n    " +
-                        "                        ) AS AT\r\nWHERE {3} AND AT.CheckOutTS IS NOT NULL AND AT.CheckInTS <= '{8}' AND AT.CheckOutTS >= '{9}' {10} {11} " +
-                        "  \r\nUNION\r\nSELECT AT.*\r\n                            FROM (\r\nSELECT\r\n                U.FirstName,\r\n" +
-                        "                U.LastName,\r\n                U.StringField1 AS EmployeeId,\r\n                U.LongField" +
-                        "1 AS TaskId,\r\n                U.LongField2 AS UserId,\r\n                U.LongField3 AS MinWorkTimeSeconds,\r\n  " +
-                        "              U.LongField4 AS TaskStartSeconds,\r\n                U.LongField5 AS TaskSpanSeconds,\r\n          " +
-                        "      U.StringField2 AS OTStartSeconds,\r\n                U.StringField3 AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n          " +
+                        ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId\r\n " +
+                        "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId WHERE AT.CustomerId = {5} {6} {11}    -- WHERE TUM.StringField1 = 'T'\r\n    " +
+                        "                        ) AS AT\r\nWHERE AT.CheckOutTS IS NOT NULL AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}'   \r\nUNION" +
+                        "\r\nSELECT AT.*\r\n                            FROM (\r\nSELECT\r\n                U.FirstName,\r\n" +
+                        "                U.LastName,\r\n                U.StringField1 AS EmployeeId,\r\n                FirstEvent.TaskId AS TaskId" +
+                        ",\r\n                U.UserId AS UserId,\r\n                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n  " +
+                        "              FirstEvent.TaskStart AS TaskStartSeconds,\r\n                FirstEvent.TaskEndInSeconds AS TaskSpanSeconds,\r\n          " +
+                        "      FirstEvent.OTStartInSeconds AS OTStartSeconds,\r\n                FirstEvent.OTEndInSeconds AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n          " +
                         "      AT.CheckOutTS,\r\n                AT.CustomerId,\r\n                LastEvent.Description,\r\n               " +
                         " LastEvent.DeviceId,\r\n                LastEvent.Status,\r\n                FirstEvent.CreatedDate AS FirstEventCreatedDate,\r\n         " +
                         "       FirstEvent.EventId As FirstEventId,\r\n                FirstEvent.EventLogId As FirstEventLogId,\r\n                LastEvent.CreatedDate AS L" +
@@ -1839,23 +1837,23 @@ namespace NCheck.Infastructure.Util
                         "                         CheckIn.UserId,\r\n                            max(CheckIn.EventLogId) As CheckInEventLogId,\r\n            " +
                         "                min(CheckOut.EventLogId) As CheckOutEventLogId,\r\n                            CheckIn.CustomerId\r\n         " +
                         "               FROM\r\n                                (\r\n                                    Select *\r\n                         " +
-                        "               FROM EventLog As E\r\n                                            WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) A" +
-                        "ND E.LogType = 2 {3} {4} {5} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                                " +
+                        "               FROM EventLog As E\r\n                                            WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) A" +
+                        "ND E.LogType = 2 {1} {2} {8} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                " +
                         "        ) As CheckIn,\r\n                                (\r\n                                    Select *\r\n                           " +
-                        "         From EventLog As E\r\n                                            Where E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL)" +
-                        " AND E.LogType = 2  {6} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                                        ) As CheckOut\r\n" +
-                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId\r\n                " +
+                        "         From EventLog As E\r\n                                            Where E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL)" +
+                        " AND E.LogType = 2  {1} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                        ) As CheckOut\r\n" +
+                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate\r\n                " +
                         "                Group BY CheckIn.UserId, Date(CheckIn.CreatedDate)\r\n                                                    ) AS" +
                         " AT\r\n                                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n              " +
                         "  LEFT JOIN EventLog AS LastEvent ON AT.CheckInEventLogId = LastEvent.EventLogId\r\n                INNER JOIN [User] AS U ON AT" +
-                        ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = {{7}}\r\n " +
-                        "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId    -- WHERE TUM.StringField1 = 'A' and TUM.StringField" +
-                        "2 = 'T'\r\n                            ) AS AT\r\nWHERE {3} AND AT.CheckOutTS IS NULL AND AT.CheckInTS <= '{8}' AND AT.CheckOut" +
-                        "TS >= '{9}' {10} {11}    \r\nUNION\r\nSELECT OTL.* from (SELECT\r\n                U.FirstName,\r\n                U.LastN" +
-                        "ame,\r\n                U.StringField1 AS EmployeeId,\r\n                U.LongField1 AS TaskId,\r\n                U.LongF" +
-                        "ield2 AS UserId,\r\n                U.LongField3 AS MinWorkTimeSeconds,\r\n                U.LongField4 AS TaskStartSeconds,\r\n          " +
-                        "      U.LongField5 AS TaskSpanSeconds,\r\n                U.StringField2 AS OTStartSeconds,\r\n                U.S" +
-                        "tringField3 AS OTEndSeconds,\r\n                AT.CheckInTS,\r\n                AT.CheckOutTS,\r\n                AT.CustomerId,\r\n          " +
+                        ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId\r\n " +
+                        "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId WHERE AT.CustomerId = {5} {6} {11}    -- WHERE TUM.StringField1 = 'A' and TUM.StringField" +
+                        "2 = 'T'\r\n                            ) AS AT\r\nWHERE AT.CheckOutTS IS NULL AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}'" +
+                        "    \r\nUNION\r\nSELECT OTL.* from (SELECT\r\n                U.FirstName,\r\n                U.LastN" +
+                        "ame,\r\n                U.StringField1 AS EmployeeId,\r\n                FirstEvent.TaskId AS TaskId,\r\n                U.UserId AS UserId" +
+                        ",\r\n                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n                FirstEvent.TaskStart AS TaskStartSeconds,\r\n          " +
+                        "      FirstEvent.TaskEndInSeconds AS TaskSpanSeconds,\r\n                FirstEvent.OTStartInSeconds AS OTStartSeconds,\r\n                FirstEvent.OTEndInSeconds AS OTEndSeconds" +
+                        ",\r\n                AT.CheckInTS,\r\n                AT.CheckOutTS,\r\n                AT.CustomerId,\r\n          " +
                         "      otEvt.Description AS Description,\r\n                otEvt.DeviceId,\r\n                FirstEvent.Status,\r\n             " +
                         "   FirstEvent.CreatedDate AS FirstEventCreatedDate,\r\n                FirstEvent.EventId As FirstEventId,\r\n                FirstEv" +
                         "ent.EventLogId As FirstEventLogId,\r\n                LastEvent.CreatedDate AS LastEventCreatedDate,\r\n                LastEvent.EventId A" +
@@ -1863,13 +1861,13 @@ namespace NCheck.Infastructure.Util
                         "(\r\n                        SELECT\r\n                            max(E.CreatedDate) AS CheckInTS ,\r\n                            min(E.CreatedDate)" +
                         " AS CheckOutTS,\r\n                            E.UserId,\r\n                            max(E.EventLogId) As CheckInEventLogId,\r\n     " +
                         "                       min(E.EventLogId) As CheckOutEventLogId,\r\n                            E.CustomerId\r\n                   " +
-                        "     FROM EventLog As E\r\n                        WHERE  E.EventId = 7 AND E.IsDeleted = 0  {3} {4} {5} -- AND CONVERT(TIME, [Creat" +
-                        "edDate]) >= @{dayBeginSeconds}\r\n                            Group BY E.UserId,  Date(E.CreatedDate)\r\n                   " +
+                        "     FROM EventLog As E\r\n                        WHERE  E.EventId = 7 AND E.IsDeleted = 0  {1} {2} {8} -- AND CONVERT(TIME, [Creat" +
+                        "edDate]) >= @{{dayBeginSeconds}}\r\n                            Group BY E.UserId,  Date(E.CreatedDate)\r\n                   " +
                         "  ) AS AT\r\n                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n                LEF" +
                         "T JOIN EventLog AS LastEvent ON AT.CheckOutEventLogId = LastEvent.EventLogId\r\n                INNER JOIN [User] AS U ON AT." +
                         "UserId = U.UserId\r\n                LEFT JOIN  EventLog otEvt ON otEvt.CreatedDate BETWEEN FirstEvent.CreatedDate AND LastEvent.CreatedDate" +
-                        " AND otEvt.LogType = 3 AND otEvt.UserId = AT.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM" +
-                        ".TaskId = {{7}}\r\n                LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId  {10} {11} \r\n--  querry f" +
+                        " AND otEvt.LogType = 3 AND otEvt.UserId = AT.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId" +
+                        "\r\n                LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId  \r\n--  querry f" +
                         "or list view error days starts from here      \r\n             Inner Join (                \r\n                SELECT\r\n                        " +
                         "    min(AT.CheckInEventLogId) As FirstEventId,\r\n                            AT.CheckInTS,\r\n                            AT.Check" +
                         "OutTS,\r\n                            AT.UserId,\r\n                            AT.CustomerId  \r\n                        FROM (\r\n    " +
@@ -1877,21 +1875,21 @@ namespace NCheck.Infastructure.Util
                         "               min(CheckOut.CreatedDate) AS CheckOutTS,\r\n                                CheckIn.UserId,\r\n                      " +
                         "          max(CheckIn.EventLogId) As CheckInEventLogId,\r\n                                min(CheckOut.EventLogId) As CheckOutEventL" +
                         "ogId,\r\n                                CheckIn.CustomerId\r\n                            FROM\r\n                                  " +
-                        "  ( Select *\r\n                                        FROM EventLog As E\r\n                                        WHERE  E.EventId = 2 AND (E.Status = 1 OR E.Status " +
-                        "IS NULL) AND E.LogType = 2 {3} {4} {5} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                              " +
+                        "  ( Select *\r\n                                        FROM EventLog As E\r\n                                        WHERE  E.EventId = 1 AND (E.Status = 1 OR E.Status " +
+                        "IS NULL) AND E.LogType = 2 {1} {2} {8} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                              " +
                         "      ) As CheckIn,\r\n                                    (\r\n                                        Select *\r\n                " +
-                        "                        From EventLog As E\r\n                                        Where E.EventId = 1 AND (E.Status = 1 OR E" +
-                        ".Status IS NULL) AND E.LogType = 2  {6} -- AND CONVERT(TIME, [CreatedDate]) >= @{dayBeginSeconds}\r\n                        " +
+                        "                        From EventLog As E\r\n                                        Where E.EventId = 2 AND (E.Status = 1 OR E" +
+                        ".Status IS NULL) AND E.LogType = 2  {1} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                        " +
                         "                        ) As CheckOut\r\n                                    Where CheckIn.UserId = CheckO" +
-                        "ut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.TaskStatus = \'T\'\r\n                                    Group BY Check" +
+                        "ut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate AND CheckIn.TaskStatus = \'T\'\r\n                                    Group BY Check" +
                         "In.UserId, Date( CheckIn.CreatedDate)\r\n                                                                        ) AS" +
                         " AT\r\n                                        GROUP By  AT.UserId,  Date( CheckInTS)\r\n                                    ) as" +
-                        " T2 ON\r\n                                    T2.UserId = AT.UserId AND T2.CustomerId = AT.CustomerId And strftime(\'%Y-%m-%d\', AT.In" +
-                        "TS) = strftime(\'%Y-%m-%d\', T2.CheckInTS)\r\n                                Left JOIN EventLog  As FirstEvent On T" +
-                        "2.FirstEventId =  FirstEvent.EventlogId  AND FirstEvent.EventID = AT.CheckInEventLogId               -- get everything for a" +
-                        " single division by date\r\n             ) AS a --  on AT.UserId = A.UserId  \r\nWHERE {3} AND AT.CheckOutTS IS NOT NULL AND AT." +
-                        "CheckInTS <= '{8}' AND AT.CheckOutTS >= '{9}' {10} {11}    -- SELECT A.* from ([extended portion]) As A -- WHERE " +
-                        "user@mail.example'  \r\n    ) AS OTL";
+                        " T2 ON\r\n                                    T2.UserId = AT.UserId AND T2.CustomerId = AT.CustomerId And strftime(\'%Y-%m-%d\', AT.CheckInTS" +
+                        ") = strftime(\'%Y-%m-%d\', T2.CheckInTS)\r\n                                Left JOIN EventLog  As T2FirstEvent On T2.FirstEventId =  T2FirstEvent.EventlogId  AND T2FirstEvent.EventID" +
+                        " = AT.CheckInEventLogId               -- get everything for a" +
+                        " single division by date\r\n             --  ) AS a on AT.UserId = A.UserId  \r\nWHERE AT.CustomerId = {5} AND AT.CheckOutTS IS NOT NULL AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}' {6} {11}    -- SELECT" +
+                        " A.* from ([extended portion]) As A -- WHERE " +
+                        "user@mail.example'  \r\n    ) AS OTL {9}";
                     string reservedFilter1 = string.Empty;
                     string userFilter = string.Empty;
                     string reservedFilter2 = string.Empty;
@@ -2061,11 +2059,11 @@ namespace NCheck.Infastructure.Util
                 using (NCheckDbContext context = CreateContext(conString))
                 {
                     List<ActiveUserView> activeUserViews = new List<ActiveUserView>();
-                    string query = "SELECT * FROM (\r\nSELECT M.LastEventId, M.TaskId, M.CheckInTS, M.UserId,\r\n     " +
+                    string query = "SELECT * FROM (\r\nSELECT M.LastEventId, M.TaskId, M.CheckInTS, U.UserId,\r\n     " +
                         "          U.CustomerId , U.Platform, U.SystemId, U.LoginName, U.FirstName, U.LastName, U.EmailAddress, U.Photo,\r\n         " +
-                        "       U.Status, U.CreatedDate, U.ModifiedDate, EL.EventLogId as LastLogTime, U.StringField1, U.StringField2, \r\n       " +
-                        "        U.StringField3, U.StringField4, U.StringField5, U.LongField1, U.LongField2, U.LongField3, U.LongField4, U.LongField5 \r\n" +
-                        "                        FROM (SELECT AT.LastEventId, AT.TaskId, AT.CheckInTS, " +
+                        "       U.Status, U.CreatedDate, U.ModifiedDate, EL.TimeStamp as LastLogTime, EL.EventLogId as LastLogId, U.StringField1, U.StringField2, \r\n       " +
+                        "        U.StringField3, U.StringField4, U.StringField5, U.LongField1, U.LongField2, U.LongField3, U.LongField4, U.LongField5, U.DisablePassword, (SELECT COUNT(*) FROM IdentificationRecord AS IR WHERE IR.UserId = U.UserId AND IR.IdentificationType = 1) AS FingerCount, (SELECT COUNT(*) FROM IdentificationRecord AS IR WHERE IR.UserId = U.UserId AND IR.IdentificationType = 2) AS FaceCount, (SELECT COUNT(*) FROM IdentificationRecord AS IR WHERE IR.UserId = U.UserId AND IR.IdentificationType = 3) AS IrisCount \r\n" +
+                        "                        FROM [User] AS U LEFT JOIN (SELECT AT.LastEventId, AT.TaskId, AT.CheckInTS, " +
                         "AT.UserId FROM (\r\n                                                SELECT\r\n      " +
                         "                                              max(CheckIn.CreatedDate) AS CheckInTS,\r\n     " +
                         "                                               min(CheckOut.CreatedDate) AS CheckOutTS,\r\n                                 " +
@@ -2073,19 +2071,19 @@ namespace NCheck.Infastructure.Util
                         "EventLogId) As CheckInEventLogId, min(CheckOut.EventLogId) As CheckOutEventLogId, CheckIn.CustomerId,\r\n                    " +
                         "                            max(CheckIn.EventId) as LastEventId, max(CheckIn.TaskId) as TaskId \r\n                            " +
                         "                FROM\r\n                                                    (\r\n                                 " +
-                        "                       SELECT * FROM EventLog AS E \r\n                                                    Where E.EventId = 2 AND (E.S" +
-                        "tatus = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                                                {0}) As CheckIn,\r\n  " +
+                        "                       SELECT * FROM EventLog AS E \r\n                                                    Where E.EventId = 1 AND (E.S" +
+                        "tatus = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                                                ) As CheckIn,\r\n  " +
                         "                                              (SELECT * FROM EventLog AS E \r\n                                         " +
-                        "                   WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) AND E.Lo" +
+                        "                   WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) AND E.Lo" +
                         "gType = 2  \r\n                                                    ) As CheckOut\r\n                                 " +
                         "               WHERE CheckIn.UserId = CheckOut.UserId AND CheckOut.CreatedDate IS NOT NULL \r\n                                 " +
-                        "               GROUP BY CheckIn.UserId  {2} {3}) as AT\r\n                                WHERE AT.CheckInTS <= '{4" +
-                        "}' AND (AT.CheckOutTS IS NULL) IS NOT NULL {5}) As M \r\n                        INNER JOIN [User] AS U ON M.UserId = U.UserId" +
-                        "  \r\n                        LEFT JOIN (SELECT MAX(EventLogId) as EventLogId, UserId FROM EventLog WHERE TimeStamp IS NOT NULL GROUP By UserId ) AS EL ON EL.UserId = U.UserId " +
+                        "               GROUP BY CheckIn.UserId) as AT\r\n                                WHERE AT.CheckInTS <= datetime('now', 'localtime'" +
+                        ") AND (AT.CheckOutTS IS NULL) IS NOT NULL) As M ON M.UserId = U.UserId" +
+                        "  \r\n                        LEFT JOIN (SELECT MAX(EventLogId) as EventLogId, MAX(TimeStamp) as TimeStamp, UserId FROM EventLog WHERE TimeStamp IS NOT NULL GROUP By UserId ) AS EL ON EL.UserId = U.UserId WHERE U.UserId IN (SELECT UserId FROM UserGroupMapper WHERE UserGroupId IN ({0})) AND U.ModifiedDate >= '{2}' {5}" +
                         "\r\n UNION\r\n                         SELECT M.LastEventId, M.TaskId, M.CheckInTS,\r\n                               " +
                         " M.UserId,\r\n                                U.CustomerId , U.Platform, U.SystemId, U.LoginName, U.FirstName, U.LastName, U.EmailAddress, U.Photo,\r\n     " +
-                        "                           U.Status, U.CreatedDate, U.ModifiedDate, EL.EventLogId as LastLogTime, U.StringField1, U.Str" +
-                        "ingField2, U.StringField3, U.StringField4, U.StringField5, U.LongField1, U.LongField2, U.LongField3, U.LongField4, U.LongField5 " +
+                        "                           U.Status, U.CreatedDate, U.ModifiedDate, EL.TimeStamp as LastLogTime, EL.EventLogId as LastLogId, U.StringField1, U.Str" +
+                        "ingField2, U.StringField3, U.StringField4, U.StringField5, U.LongField1, U.LongField2, U.LongField3, U.LongField4, U.LongField5, U.DisablePassword, (SELECT COUNT(*) FROM IdentificationRecord AS IR WHERE IR.UserId = U.UserId AND IR.IdentificationType = 1) AS FingerCount, (SELECT COUNT(*) FROM IdentificationRecord AS IR WHERE IR.UserId = U.UserId AND IR.IdentificationType = 2) AS FaceCount, (SELECT COUNT(*) FROM IdentificationRecord AS IR WHERE IR.UserId = U.UserId AND IR.IdentificationType = 3) AS IrisCount " +
                         "\r\n                                FROM  \r\n                                   (SELECT AT.LastEventId, AT.TaskId, AT.CheckInTS" +
                         ", AT.UserId FROM (\r\n                                                SELECT\r\n                                                " +
                         "                                max(CheckIn.CreatedDate) AS CheckInTS ,\r\n                                        " +
@@ -2095,21 +2093,21 @@ namespace NCheck.Infastructure.Util
                         "                                CheckIn.CustomerId,\r\n                                                    max(CheckIn.EventId) as LastEventId" +
                         ", max(CheckIn.TaskId) as TaskId \r\n                                                FROM\r\n                              " +
                         "                     (\r\n                                                        SELECT * FROM EventLog AS E \r\n                 " +
-                        "                                                           Where E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) AND" +
-                        " E.LogType = 2  \r\n                                                        {1}) As CheckIn,\r\n                     " +
+                        "                                                           Where E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) AND" +
+                        " E.LogType = 2  \r\n                                                        AND E.UserId IN (SELECT UserId FROM UserGroupMapper WHERE UserGroupId IN ({0}))) As CheckIn,\r\n                     " +
                         "                               (SELECT * FROM EventLog AS E\r\n                                                    WHERE E.Event" +
-                        "Id = 1 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                                                        ) As CheckOut\r\n  " +
+                        "Id = 2 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                                                        ) As CheckOut\r\n  " +
                         "                                              WHERE CheckIn.UserId = CheckOut.UserId \r\n                                     " +
-                        "                       GROUP BY CheckIn.UserId {2}) as AT\r\n                        WHERE AT.CheckInTS <= '{4}') As M \r\n              " +
+                        "                       GROUP BY CheckIn.UserId) as AT\r\n                        WHERE AT.CheckInTS <= datetime('now', 'localtime')) As M \r\n              " +
                         "          INNER JOIN [User] AS U ON M.UserId = U.UserId  \r\n                        Left JOIN (SELECT MAX(EventLogId) as EventL" +
-                        "ogId, UserId FROM EventLog WHERE TimeStamp IS NOT NULL GROUP By UserId) AS EL ON EL.UserId = U.UserId  WHERE (AT.CheckInTS IS N" +
-                        "OT NULL) AND (AT.CheckOutTS IS NULL ) IS NULL {5}\r\n             ) Order By {6} {7} {8}";
+                        "ogId, MAX(TimeStamp) as TimeStamp, UserId FROM EventLog WHERE TimeStamp IS NOT NULL GROUP By UserId) AS EL ON EL.UserId = U.UserId  WHERE (M.CheckInTS IS N" +
+                        "OT NULL) AND U.ModifiedDate >= '{2}' {5}\r\n             ) Order By {3} {1}";
                     string limitClause = string.Empty;
                     string statusFilter = string.Empty;
-                    // Blocked users (Status 0) are excluded only when loadBlockedUsers is false.
+                    // Blocked users (Status 1) are excluded only when loadBlockedUsers is false.
                     if (!loadBlockedUsers)
                     {
-                        statusFilter = "AND U.Status != 0";
+                        statusFilter = "AND U.Status != 1";
                     }
                     else
                     {
@@ -2174,9 +2172,9 @@ namespace NCheck.Infastructure.Util
                                         if (calculateStatus && reader["CheckInTS"] != DBNull.Value)
                                         {
                                             checkInTime = reader.GetDateTime(reader.GetOrdinal("CheckInTS"));
-                                            if ((reader["LastLogTime"] as long?).HasValue)
+                                            if ((reader["LastLogId"] as long?).HasValue)
                                             {
-                                                lastLogId = reader.GetInt64(reader.GetOrdinal("LastLogTime"));
+                                                lastLogId = reader.GetInt64(reader.GetOrdinal("LastLogId"));
                                             }
                                         }
                                         activeUserView.CustomerId = reader.GetInt64(reader.GetOrdinal("CustomerId"));
@@ -2427,10 +2425,10 @@ namespace NCheck.Infastructure.Util
                 using (NCheckDbContext context = CreateContext(conString))
                 {
                     List<ActiveUserView> activeUserViews = new List<ActiveUserView>();
-                    string query = "SELECT M.LastEventId, M.TaskId, M.CheckInTS, M.UserId,\r\n                   " +
+                    string query = "SELECT * FROM (\r\nSELECT M.LastEventId, M.TaskId, M.CheckInTS, M.UserId,\r\n                   " +
                         "         U.CustomerId , U.Platform, U.SystemId, U.LoginName, U.FirstName, U.LastName, U.EmailAddress, U.Photo,\r\n           " +
-                        "             U.Status, U.CreatedDate, U.ModifiedDate, EL.EventLogId as LastLogTime, U.StringField1, U.StringField2, \r\n      " +
-                        "                  U.StringField3, U.StringField4, U.StringField5, U.LongField1, U.LongField2, U.LongField3, U.LongField4, U.LongField5 " +
+                        "             U.Status, U.CreatedDate, U.ModifiedDate, EL.TimeStamp as LastLogTime, EL.EventLogId as LastLogId, U.StringField1, U.StringField2, \r\n      " +
+                        "                  U.StringField3, U.StringField4, U.StringField5, U.LongField1, U.LongField2, U.LongField3, U.LongField4, U.LongField5, U.DisablePassword " +
                         "\r\n                        FROM (SELECT AT.LastEventId, AT.TaskId, AT.CheckInTS, AT.UserId FROM (\r\n         " +
                         "                                       SELECT\r\n                                         " +
                         "               max(CheckIn.CreatedDate) AS CheckInTS , min(CheckOut.CreatedDate) AS CheckOutTS,\r\n                        " +
@@ -2438,34 +2436,34 @@ namespace NCheck.Infastructure.Util
                         "eckIn.CustomerId,\r\n                                                    max(CheckIn.EventId) as LastEventId, max(CheckIn.Task" +
                         "Id) as TaskId \r\n                                                FROM\r\n                                               " +
                         "     (\r\n                                                        SELECT * FROM EventLog AS E \r\n                             " +
-                        "                           Where E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n             " +
-                        "                                           {0}) As CheckIn,\r\n                                                    (SELE" +
-                        "CT * FROM EventLog AS E                                                     WHERE E.EventId = 1 AND (E.Status = 1 OR E.S" +
+                        "                           Where E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n             " +
+                        "                                           AND E.UserId IN (SELECT UserId FROM UserGroupMapper WHERE UserGroupId IN ({0}))) As CheckIn,\r\n                                                    (SELE" +
+                        "CT * FROM EventLog AS E                                                     WHERE E.EventId = 2 AND (E.Status = 1 OR E.S" +
                         "tatus IS NULL) AND E.LogType = 2  \r\n                                                        ) As CheckOut\r\n      " +
-                        "                                              WHERE CheckIn.UserId = CheckOut.UserId GROUP BY CheckIn.UserId {1} {2} -- \r\n " +
-                        "                       ) as AT \r\n                        INNER JOIN [User] AS U ON AT.UserId = U.UserId  \r\n " +
-                        "                       LEFT JOIN (SELECT MAX(EventLogId) as EventLogId, UserId FROM EventLog WHERE TimeStamp IS NOT NULL  GROUP By UserId) " +
-                        "AS EL ON EL.UserId = U.UserId\r\n                        WHERE U.ModifiedDate > '{3}'  \r\n                   UNION" +
+                        "                                              WHERE CheckIn.UserId = CheckOut.UserId GROUP BY CheckIn.UserId -- \r\n " +
+                        "                       ) as AT) As M \r\n                        INNER JOIN [User] AS U ON M.UserId = U.UserId  \r\n " +
+                        "                       LEFT JOIN (SELECT MAX(EventLogId) as EventLogId, MAX(TimeStamp) as TimeStamp, UserId FROM EventLog WHERE TimeStamp IS NOT NULL  GROUP By UserId) " +
+                        "AS EL ON EL.UserId = U.UserId\r\n                        WHERE U.ModifiedDate > '{2}'  \r\n                   UNION" +
                         "\r\n                        SELECT M.LastEventId, M.TaskId, M.CheckInTS, M.UserId,\r\n           " +
                         "                     U.CustomerId , U.Platform, U.SystemId, U.LoginName, U.FirstName, U.LastName, U.EmailAddress, U.Photo," +
-                        "\r\n                                U.Status, U.CreatedDate, U.ModifiedDate, EL.EventLogId as LastLogTime, U.StringField1, U" +
-                        ".StringField2, U.StringField3, U.StringField4, U.StringField5, U.LongField1, U.LongField2, U.LongField3, U.LongField4, U.LongField" +
-                        "5 \r\n                                FROM  \r\n                                   (SELECT AT.LastEventId, AT.TaskId, A" +
+                        "\r\n                                U.Status, U.CreatedDate, U.ModifiedDate, EL.TimeStamp as LastLogTime, EL.EventLogId as LastLogId, U.StringField1, U" +
+                        ".StringField2, U.StringField3, U.StringField4, U.StringField5, U.LongField1, U.LongField2, U.LongField3, U.LongField4, U.LongField5, U.DisablePassword " +
+                        "\r\n                                FROM  \r\n                                   (SELECT AT.LastEventId, AT.TaskId, A" +
                         "T.CheckInTS, AT.UserId FROM (\r\n                                                SELECT\r\n                 " +
                         "                                               max(CheckIn.CreatedDate) AS CheckInTS , min(CheckOut.CreatedDate) AS Chec" +
                         "kOutTS,\r\n                                                           CheckIn.UserId, max(CheckIn.EventLogId) As CheckInEven" +
                         "tLogId, min(CheckOut.EventLogId) As CheckOutEventLogId, CheckIn.CustomerId,\r\n                                              " +
                         "      max(CheckIn.EventId) as LastEventId, max(CheckIn.TaskId) as TaskId \r\n                            " +
                         "                    FROM\r\n                                                    (\r\n                                 " +
-                        "                       SELECT * FROM EventLog AS E \r\n                                                        Where E.EventId = 2 AND (E.S" +
-                        "tatus = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                                                        {3}) As Check" +
-                        "In,\r\n                                                    (SELECT * FROM EventLog AS E\r\n                             " +
-                        "                       WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                      " +
+                        "                       SELECT * FROM EventLog AS E \r\n                                                        Where E.EventId = 1 AND (E.S" +
+                        "tatus = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                                                        AND E.UserId IN (SELECT UserId FROM UserGroupMapper WHERE UserGroupId IN ({0}))) As CheckIn" +
+                        ",\r\n                                                    (SELECT * FROM EventLog AS E\r\n                             " +
+                        "                       WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                      " +
                         "                  ) As CheckOut\r\n                                                WHERE CheckIn.UserId = CheckOut.Us" +
-                        "erId \r\n                                                GROUP BY CheckIn.UserId {4}) as AT\r\n                        WHE" +
-                        "RE U.ModifiedDate > '{5}') As M \r\n                        INNER JOIN [User] AS U ON M.UserId = U.UserId  \r\n              " +
-                        "          Left JOIN (SELECT MAX(EventLogId) as EventLogId, UserId FROM EventLog WHERE TimeStamp IS NOT NULL GROUP By UserId) AS EL ON EL.Us" +
-                        "erId = U.UserId  WHERE (AT.CheckInTS IS NOT NULL) AND AT.CheckInTS > '{6}' {7}   {8} {9}";
+                        "erId \r\n                                                GROUP BY CheckIn.UserId) as AT\r\n                        WHERE AT.CheckInTS > '{2}') As M" +
+                        " \r\n                        INNER JOIN [User] AS U ON M.UserId = U.UserId  \r\n              " +
+                        "          Left JOIN (SELECT MAX(EventLogId) as EventLogId, MAX(TimeStamp) as TimeStamp, UserId FROM EventLog WHERE TimeStamp IS NOT NULL GROUP By UserId) AS EL ON EL.Us" +
+                        "erId = U.UserId  WHERE (M.CheckInTS IS NOT NULL)\r\n             ) Order By {3} {1}";
                     string limitClause = string.Empty;
                     if (limit != -1 && offset != -1)
                     {
@@ -2517,9 +2515,9 @@ namespace NCheck.Infastructure.Util
                                         if (calculateStatus && reader["CheckInTS"] != DBNull.Value)
                                         {
                                             checkInTime = reader.GetDateTime(reader.GetOrdinal("CheckInTS"));
-                                            if ((reader["LastLogTime"] as long?).HasValue)
+                                            if ((reader["LastLogId"] as long?).HasValue)
                                             {
-                                                lastLogId = reader.GetInt64(reader.GetOrdinal("LastLogTime"));
+                                                lastLogId = reader.GetInt64(reader.GetOrdinal("LastLogId"));
                                             }
                                         }
                                         activeUserView.CustomerId = reader.GetInt64(reader.GetOrdinal("CustomerId"));

@@ -96,6 +96,8 @@ CREATE TABLE [EventLog] (
     [Alt] nvarchar,
     [NextEventLogId] integer NOT NULL,
     [Address] nvarchar,
+    -- Read by the raw error-event queries (Util/CheckInCheckOutQry); the EF model doesn't map it.
+    [TaskStatus] nvarchar,
     FOREIGN KEY ([CustomerId]) REFERENCES [Customer] ([CustomerId]),
     FOREIGN KEY ([EventId]) REFERENCES [Event] ([EventId]),
     FOREIGN KEY ([UserId]) REFERENCES [User] ([UserId]),
@@ -283,7 +285,7 @@ CREATE TABLE [User] (
     [LoginName] nvarchar,
     [FirstName] nvarchar,
     [LastName] nvarchar,
-    [Email] nvarchar,
+    [EmailAddress] nvarchar,
     [Photo] blob,
     [Status] integer,
     [CreatedDate] datetime NOT NULL,
@@ -299,6 +301,8 @@ CREATE TABLE [User] (
     [LongField4] integer,
     [LongField5] integer,
     [DisablePassword] bit,
+    -- Read by the raw user list queries (Util/CheckInCheckOutQry); the EF model doesn't map it.
+    [Platform] integer,
     FOREIGN KEY ([CustomerId]) REFERENCES [Customer] ([CustomerId])
 );
 
