@@ -21,7 +21,9 @@ namespace NCheck.Tests
         internal static string NewConnectionString()
         {
             var template = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServiceTechnology.EngineProp.Task.db");
-            var path = Path.Combine(Path.GetTempPath(), "ncheck-" + Guid.NewGuid().ToString("N") + ".db");
+            // Beside the test assemblies, so the files go with the build output rather than pile up in /tmp.
+            var folder = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "databases")).FullName;
+            var path = Path.Combine(folder, "ncheck-" + Guid.NewGuid().ToString("N") + ".db");
             File.Copy(template, path);
             return "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;" +
                    "provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
