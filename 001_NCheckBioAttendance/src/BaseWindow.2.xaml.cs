@@ -11,8 +11,9 @@ using Neurotec.Biometrics;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using NCheckBioAttendance.Util;
-using Resources = Module.Utility.Resources.Resources;
+using Translation = Module.Utility.Resources.Resources;
 
 namespace NCheckBioAttendance
 {
@@ -260,7 +261,7 @@ namespace NCheckBioAttendance
                             {
                                 byte irisQualityThreshold = 50;
                                 byte.TryParse(dbSetting.SettingsValue, out irisQualityThreshold);
-                                Settings.Default.FingerQualityThreshold = irisQualityThreshold;
+                                Settings.Default.IrisQualityThreshold = irisQualityThreshold;
                                 _console.ChangeIrisQualityThreshold(irisQualityThreshold);
                                 NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage(string.Format("IRISTHRESHOULD: {0}", irisQualityThreshold));
                             }
@@ -385,7 +386,11 @@ namespace NCheckBioAttendance
                 SessionId = StaticData.SessionId,
                 TimeStamp = DateTime.Now
             };
-            Task.Factory.StartNew(() =>
+            // The heartbeat runs in PingCallback (MainWindow.2), which keeps _pingInprogress set while it runs.
+            System.Threading.Tasks.Task.Factory.StartNew(() => PingCallback(pingRequest));
+            // The first draft of the ping below reads a reply it never requests (a null result): kept out of the build.
+#if false
+            System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 // The flag is set inside the task, so a second call made before the task starts
                 // can still pass the check above.
@@ -425,6 +430,7 @@ namespace NCheckBioAttendance
                 }
                 _pingInprogress = false;
             });
+#endif
         }
         #endregion
 
@@ -441,7 +447,7 @@ namespace NCheckBioAttendance
                 Dispatcher.Invoke(ShowStatusDisconnected);
                 return;
             }
-            SetProgressMessage(MessageType.Error, string.Format("{0}. {1}", Resources.ServerNotConnected, Resources.TryingToConnect));
+            SetProgressMessage(MessageType.Error, string.Format("{0}. {1}", Translation.ServerNotConnected, Translation.TryingToConnect));
             // Exactly one of the two icons is visible at a time.
             DisconnectedIcon.Visibility = Visibility.Visible;
             ConnectedIcon.Visibility = Visibility.Collapsed;

@@ -7,15 +7,11 @@ using NCheck.Core.Services;
 using NCheck.Core.Util;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.GUI.Controls;
-using NCheckBioAttendance.GUI.Dialogs;
-using NCheckBioAttendance.GUI.TemaplteEnroll;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using NCheckBioAttendance.Util;
 using Module.Utility;
 using Module.Utility.Data;
-using Module.Utility.Dialogs;
-using Module.Utility.Exceptions;
-using Module.Utility.Management;
 using Module.Utility.Resources;
 using Module.Utility.Util;
 using Neurotec.Biometrics;
@@ -29,14 +25,10 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using ErrorInfo = Module.Utility.Exceptions.ErrorInfo;
 using System.Reflection;
 using ComboBox = System.Windows.Controls.ComboBox;
-using NCheck.Core.Common;
 using Neurotec.Devices;
 using NCheckBioAttendance.GUI;
-using NCheckBioAttendance.Client;
-using Module.Utility.Common;
 using System.Configuration;
 using System.Threading.Tasks;
 using Microsoft.Win32;
@@ -578,7 +570,7 @@ namespace NCheckBioAttendance
             // time be retried.
             _lastServerUserLoadedTime = serverUpdatedTime;
             this.SetLoadingUsers(true);
-            Task.Factory.StartNew(this.LoadUserCallback);
+            System.Threading.Tasks.Task.Factory.StartNew(this.LoadUserCallback);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

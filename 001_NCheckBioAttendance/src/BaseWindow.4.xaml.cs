@@ -4,7 +4,6 @@ using Module.Utility.Data;
 using Module.Utility.Resources;
 using Module.Utility.Shared;
 using Module.Utility.Util;
-using NCheck.Core.Constants;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Util;
@@ -30,7 +29,6 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization.Charting;
 
 namespace NCheckBioAttendance
 {
@@ -54,7 +52,7 @@ namespace NCheckBioAttendance
             // server event that arrives while a refresh runs is dropped, not queued. A later event
             // with a newer time triggers the next refresh.
             if (updatingCallback) return;
-            Task.Factory.StartNew(UpdateUserCallback);
+            System.Threading.Tasks.Task.Factory.StartNew(UpdateUserCallback);
         }
 
         /// <summary>

@@ -14,11 +14,8 @@ using System.Windows.Controls;
 using System.Linq;
 using System.Threading.Tasks;
 using Module.Utility;
-using Module.Utility.Application;
 using Module.Utility.Data;
-using NCheckBioAttendance.Infrastructure;
 using NCheckBioAttendance.Util;
-using NCheckBioAttendance.View;
 using NCheck.Core.Model;
 using NCheck.Core.Util;
 using NCheck.Infastructure.Util;
@@ -26,10 +23,10 @@ using Neurotec.Biometrics;
 using Neurotec.Biometrics.Client;
 using System.Globalization;
 using NCheckBioAttendance.Properties;
-using Module.Utility.Constants;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using Module.Utility.Util;
 using Helper = Module.Utility.Shared.Helper;
-using Resources = Module.Utility.Resources.Resources;
+using Translation = Module.Utility.Resources.Resources;
 using System.ComponentModel.Design;
 using System.Security.Cryptography;
 using Module.Utility.Resources;
@@ -416,10 +413,10 @@ namespace NCheckBioAttendance
                     }
 
                     // The summary counts only the group section.
-                    var msg = string.Format(Resources.UserGrpImportMsg, success, failed);
+                    var msg = string.Format(Translation.UserGrpImportMsg, success, failed);
                     if (failed > 0)
                     {
-                        msg += Resources.SimillarUserGrpsIgnored;
+                        msg += Translation.SimillarUserGrpsIgnored;
                     }
                     OnImportCsvEnded(msg, false, true, false);
                 }
@@ -427,7 +424,7 @@ namespace NCheckBioAttendance
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                OnImportCsvEnded(Resources.OperationFailed, false, true, false);
+                OnImportCsvEnded(Translation.OperationFailed, false, true, false);
             }
             finally
             {
@@ -446,7 +443,7 @@ namespace NCheckBioAttendance
             {
                 // do the import
                 bool sucess = true;
-                string message = Resources.SuccessfullyUpdated;
+                string message = Translation.SuccessfullyUpdated;
 
                 loadingCallback = true;
                 SetLoadingUsers(true);
@@ -483,7 +480,7 @@ namespace NCheckBioAttendance
                                 // goes on.
                                 if (!AddTask(sLine, ref taskList))
                                 {
-                                    message = Resources.ReadingShiftFailed;
+                                    message = Translation.ReadingShiftFailed;
                                     sucess = false;
                                     break;
                                 }
@@ -495,7 +492,7 @@ namespace NCheckBioAttendance
                     // shown.
                     if (taskList == null || taskList.Count == 0)
                     {
-                        message = Resources.ReadingShiftFailed;
+                        message = Translation.ReadingShiftFailed;
                         sucess = false;
                     }
 
@@ -511,11 +508,11 @@ namespace NCheckBioAttendance
                                 // failure stops the remaining saves.
                                 if(long1.ReturnValue == -2L) 
                                 {
-                                    message = Resources.DuplicateShift;
+                                    message = Translation.DuplicateShift;
                                 }
                                 else
                                 {
-                                    message = Resources.OperationFailed;
+                                    message = Translation.OperationFailed;
                                     break;
                                 }
                             }
@@ -528,7 +525,7 @@ namespace NCheckBioAttendance
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                OnImportCsvEnded(Resources.OperationFailed, false, false, true);
+                OnImportCsvEnded(Translation.OperationFailed, false, false, true);
             }
             finally
             {
@@ -801,11 +798,14 @@ namespace NCheckBioAttendance
         /// <summary>
         /// The flags are not used. Every import path ends with the same information message box.
         /// </summary>
+        // Repeat of OnImportCsvEnded in BaseWindow.7 (dispatcher-safe, refreshes the tabs): kept out of the build.
+#if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void OnImportCsvEnded(string str, bool isUser, bool isGroup, bool isShift)
         {           
             MessageBox.Show(str, ApplicationConstants.ProductName,MessageBoxButton.OK,MessageBoxImage.Information);
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void UpdateConnectionInformation()

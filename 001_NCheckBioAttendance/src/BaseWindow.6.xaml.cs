@@ -5,30 +5,22 @@ using System.Windows;
 using System.Windows.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using NCheck.Core.Model;
-using NCheckBioAttendance.EnrollmentManager;
 using NCheckBioAttendance.GUI.Controls;
 using Module.Utility.Util;
 using NCheckBioAttendance.GUI.Forms;
-using NCheckBioAttendance.GUI.Windows;
 using NCheckBioAttendance.Util;
 using System.Threading.Tasks;
 using NCheck.Infastructure.Util;
-using NCheck.Core.Resources;
 using NCheck.Core.Services;
 using NCheckBioAttendance.Properties;
-using Module.Utility.Http;
-using Module.Utility.EventArg;
-using BRAVARIA.Licensing;
+using Settings = NCheckBioAttendance.Properties.Settings;
+using MessageDialogStyle = MahApps.Metro.Controls.Dialogs.MessageDialogStyle;
 using System.Security.Cryptography;
 using System.Security.Policy;
 using System.Reflection;
-using System.Infrastructure;
-using Browser = NCheckBioAttendance.GUI.Windows.Browser;
 using System.Management;
 using Module.Utility.Resources;
-using NCheckBioAttendance.GUI.UserControl;
 using NCheck.Core.Model.Custom;
-using NCheck.Core.Model.EventArgs;
 using System.ServiceModel.Security;
 using System.Printing;
 
@@ -41,7 +33,7 @@ namespace NCheckBioAttendance
     public partial class BaseWindow : MetroWindow
     {
 
-        private async Task ShowErrorMessage(string title, string message)
+        private async System.Threading.Tasks.Task ShowErrorMessage(string title, string message)
         {
 
             var settings = new MetroDialogSettings()
@@ -111,6 +103,8 @@ namespace NCheckBioAttendance
         }
 
 
+        // Repeat of AdminLogin in BaseWindow.7 (the fuller copy): kept out of the build.
+#if false
         private async void AdminLogin()
         {
             var loginForm = new LoginForm {  };
@@ -118,8 +112,11 @@ namespace NCheckBioAttendance
             loginForm.AdminIsLoggedIn += loginDisplay_OnAdminLoggedIn;
             await DialogManager.ShowMetroDialogAsync(this, loginForm);
         }
+#endif
       
 
+        // Repeat of loginDisplay_OnCloseDialog in BaseWindow.7, the close handler of the admin login: kept out of the build.
+#if false
         private async void loginDisplay_OnCloseDialog(object sender, RoutedEventArgs e)
         {
             try
@@ -139,6 +136,7 @@ namespace NCheckBioAttendance
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
+#endif
 
         private async void loginDisplay_OnAdminLoggedIn(object sender, RoutedEventArgs e)
         {
@@ -170,6 +168,11 @@ namespace NCheckBioAttendance
             // Devices are disconnected while the administrator view is active; SetLogoutView
             // starts them again.
             _console.DisconnectAllDevices(false, false);
+            LogOutButton.Visibility = Visibility.Visible;
+            BtnSettings.Visibility = Visibility.Hidden;
+            AdminButton.Visibility = Visibility.Hidden;
+            ViewModel.IsAdminLoginVisible = false;
+            SetInitialTab();
         }
 
         private void LogOutButton_OnClick(object sender, RoutedEventArgs e)
@@ -238,6 +241,8 @@ namespace NCheckBioAttendance
 
 
 
+        // Repeat of BtnSettings_Click in BaseWindow.8, which matches the SettingsForm it opens: kept out of the build.
+#if false
         private async void ButtonSettings_OnClick(object sender, RoutedEventArgs e)
         {
             var settingsDialog = new SettingsForm(_console);
@@ -245,7 +250,10 @@ namespace NCheckBioAttendance
             await DialogManager.ShowMetroDialogAsync(this, settingsDialog);
 
         }
+#endif
 
+        // Repeat of CloseSettingsDialog in BaseWindow.8: kept out of the build.
+#if false
         private async void CloseSettingsDialog(object sender, RoutedEventArgs e)
         {
             try
@@ -261,6 +269,7 @@ namespace NCheckBioAttendance
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
+#endif
 
         #region Offline
 

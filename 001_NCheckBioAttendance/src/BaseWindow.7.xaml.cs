@@ -19,22 +19,14 @@ namespace NCheckBioAttendance
     using Module.Utility.Util;
 
     using Model = NCheck.Core.Model;
-    using NCheckBioAttendance.ClassExtension;
     using NCheckBioAttendance.GUI.Forms;
-    using NCheckBioAttendance.GUI.Util;
     using NCheckBioAttendance.Util;
-    using NCheckBioAttendance.ViewModel;
-    using NCheckBioAttendance.ViewModel.Controls;
-    using NCheckBioAttendance.ViewModel.GUIData;
-    using CoreDevice = NCheck.Core.Device;
     using Services = NCheck.Infastructure.Util;
     using Translation = Module.Utility.Resources.Resources;
     using Microsoft.Win32;
     using NCheck.Infastructure.Util;
     using NCheck.Core.Model;
 
-    using ManagerUCs;
-    using NCheckBioAttendance.GUI.EmployeeManageUCs;
     using NCheck.Core.Model.Custom;
 
     public partial class BaseWindow : MetroWindow
@@ -83,7 +75,7 @@ namespace NCheckBioAttendance
 
         private async void ShowAboutDialog(object sender, RoutedEventArgs e)
         {
-            ViewModel.ViewModel viewModel = ViewModel;
+            BaseWindowViewModel viewModel = ViewModel;
             AboutForm form = null;
             try
             {
@@ -136,18 +128,18 @@ namespace NCheckBioAttendance
                 NCheck.Core.Model.NCheckServiceReturnValueBool emptyPasswordStatus = NCheck.Infastructure.Util.ServiceManager.AdministratorService?.GetUseEmptyAdminPassword(Properties.Settings.Default.CustomerId.ToString());
                 if (emptyPasswordStatus != null && emptyPasswordStatus.Code == Model.ReturnCode.Ok && emptyPasswordStatus.ReturnValue)
                 {
-                    // With no password set, a fixed administrator identity is stored and the same
-                    // handler as a successful dialog login runs, passing null sender and args.
+                    // With no password set, a fixed administrator identity is stored and the
+                    // administrator view is set as after a successful dialog login.
                     StaticData.AdminUser = new NCheck.Core.Model.User { UserId = 1, CustomerId = 1, LoginName = "admin", FirstName = "Administrator" };
                     StaticData.AdminRole = UserGroupRole.ClientAdmin;
-                    loginDisplay_OnAdminLoggedIn(null, null);
+                    SetAdiminView();
                 }
                 else
                 {
                     ViewModel.IsAdminLoginVisible = true;
-                    LoginDisplayForm form = new LoginDisplayForm(false);
-                    form.OnAdminLoggedIn += loginDisplay_OnAdminLoggedIn;
-                    form.OnCloseDialog += loginDisplay_OnCloseDialog;
+                    LoginForm form = new LoginForm();
+                    form.AdminIsLoggedIn += loginDisplay_OnAdminLoggedIn;
+                    form.CloseLoginDialog += loginDisplay_OnCloseDialog;
                     await this.ShowMetroDialogAsync(form);
                     await form.WaitUntilUnloadedAsync();
                 }

@@ -6,14 +6,8 @@ namespace NCheckBioAttendance
     using System.Windows.Interop;
     using System.Windows.Media.Animation;
     using NCheckBioAttendance.GUI;
-    using NCheckServices;
-    using NCheckBioAttendance.UserControls;
     using NCheckBioAttendance.GUI.Forms;
-    using NCheckBioAttendance.ViewModel;
-    using NCheckBioAttendance.Managers;
-    using Module.Utility.Printer;
     using ServiceUtil;
-    using Module.Utility.Helper;
     using Module.Utility.Util;
     using MahApps.Metro.Controls.Dialogs;
 
@@ -21,6 +15,8 @@ namespace NCheckBioAttendance
     {
         #region Debug
 
+        // Debug login (LoginButton_Click, CloseDialog) against members no file declares; the admin login is AdminLogin in BaseWindow.7: kept out of the build.
+#if false
         private async void LoginButton_Click(object sender, RoutedEventArgs e)
         {
             if (ViewModel.Username.ToLower().Equals(Common.ADMIN_USERNAME))
@@ -57,8 +53,11 @@ namespace NCheckBioAttendance
             ViewModel.IsAdminLoginVisible = false;
             SetInitialTab();
         }
+#endif
         #endregion
 
+        // Repeat of LogOutButton_OnClick in BaseWindow.6 (SetLogoutView), written against the debug login: kept out of the build.
+#if false
         private async void LogOutButton_Click(object sender, RoutedEventArgs e)
         {
             IsAdmin = false;
@@ -73,6 +72,7 @@ namespace NCheckBioAttendance
 
             SetUserView();
         }
+#endif
 
         private async void BtnSettings_Click(object sender, RoutedEventArgs e)
         {

@@ -1,19 +1,18 @@
 using MahApps.Metro.Controls;
+using MahApps.Metro.Controls.Dialogs;
+using Module.Utility;
 using Module.Utility.Data;
 using Module.Utility.Util;
 using Neurotec.Biometrics;
 using Neurotec.Biometrics.Client;
 using Neurotec.Devices;
-using NCheck.Core.Configuration;
-using NCheck.Core.Contracts;
-using NCheck.Core.Data;
 using NCheck.Core.Model;
 using NCheck.Core.Util;
 using NCheck.Infastructure;
-using NCheck.Infastructure.Model;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.GUI.Controls;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using NCheckBioAttendance.Util;
 using ServiceUtil;
 using System;
@@ -34,15 +33,13 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Xceed.Wpf.Toolkit;
-using Message = Module.Utility.Data.Message;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
-using NCheck.Infastructure.ServiceContracts;
-using NCheckBioAttendance.Util.SystemInfo;
 using System.Windows.Media.Imaging;
 using System.Windows.Media;
 using System.Security;
-using NCheck.Infastructure.Test;
+using MessageDialogStyle = MahApps.Metro.Controls.Dialogs.MessageDialogStyle;
+using Translation = Module.Utility.Resources.Resources;
 
 namespace NCheckBioAttendance
 {
@@ -115,7 +112,7 @@ namespace NCheckBioAttendance
             }
         }
 
-        async Task ShowMessageBox(string title, string message)
+        async System.Threading.Tasks.Task ShowMessageBox(string title, string message)
         {
             await this.ShowMessageAsync(title, message);
         }
@@ -256,17 +253,17 @@ namespace NCheckBioAttendance
                     // finish before the settings are read.
                     Thread.Sleep(2000);
 
-                    ExecutionMode executionMode;
-                    string serverIpAddress;
-                    int serverPortForDesktopAgent;
-                    bool useHttpsForWeb;
-                    int webPort;
+                    ExecutionMode executionMode = ExecutionMode.Standalone;
+                    string serverIpAddress = null;
+                    int serverPortForDesktopAgent = 0;
+                    bool useHttpsForWeb = false;
+                    int webPort = 0;
                     bool isEnableHttpWindowsAuth = false;
 
                     try
                     {
-                        ServerConfig.GetNetworkSettings(out executionMode, out serverIpAddress,
-                              out serverPortForDesktopAgent, out useHttpsForWeb, out webPort, out isEnableHttpWindowsAuth);
+                        ServerConfig.GetNetworkSettings(ref executionMode, ref serverIpAddress,
+                              ref serverPortForDesktopAgent, ref useHttpsForWeb, ref webPort, ref isEnableHttpWindowsAuth);
                     }
 
                     catch (Exception ex)
@@ -427,6 +424,8 @@ namespace NCheckBioAttendance
         /// In kiosk mode the close is allowed only once the user confirms the dialog. Otherwise
         /// closing is blocked while the busy indicator is visible.
         /// </summary>
+        // Repeat of Window_Closing in BaseWindow.6 (the kiosk-mode login copy, which consumes _canClose): kept out of the build.
+#if false
         async void Window_Closing(object sender, CancelEventArgs e)
         {
             if (Settings.Default.ConsoleMode)
@@ -445,6 +444,7 @@ namespace NCheckBioAttendance
             else
                 e.Cancel = ViewModel.IsStatusBusy.Visibility == Visibility.Visible;
         }
+#endif
 
         NCheckBioAttendance.GUI.Controls.CalendarBase _calender;
         NCheckBioAttendance.GUI.Controls.ReportPanel _reportPanel;
@@ -656,7 +656,7 @@ namespace NCheckBioAttendance
         async void ShowClosingDialog()
         {
             // The application shuts down once the dialog is dismissed.
-            await this.ShowMessageAsync(Strings.LabelAppName, String.Format(Strings.MsgCloseApplication, ConfigurationMetaData.ApplicationName), MessageDialogStyle.Affirmative, Util.MessageDialogStyle.MessageInfo);
+            await this.ShowMessageAsync(Translation.LabelAppName, String.Format(Translation.MsgCloseApplication, ConfigurationMetaData.ApplicationName), MessageDialogStyle.Affirmative, Util.MessageDialogStyle.MessageInfo);
             Application.Current.Shutdown();
         }
 

@@ -5,14 +5,7 @@ namespace NCheckBioAttendance
     using MahApps.Metro.Controls;
     using MahApps.Metro.Controls.Dialogs;
     using Microsoft.Win32;
-    using Module.Utility.Common.ObjectModels;
     using Module.Utility.Data;
-    using Module.Utility.Device;
-    using Module.Utility.Diagnostics;
-    using AttendanceService;
-    using Database;
-    using Database.Attendance;
-    using Database.File;
     using System;
     using System.ComponentModel;
     using System.Device.Location;
@@ -21,7 +14,6 @@ namespace NCheckBioAttendance
     using System.Globalization;
     using System.IO;
     using System.Linq;
-    using System.Reflection;
     using System.Runtime.CompilerServices;
     using System.Security.AccessControl;
     using System.Security.Principal;
@@ -38,7 +30,6 @@ namespace NCheckBioAttendance
     using NCheck.Core.Model;
     using NCheck.Core.Util;
     using Neurotec.Media;
-    using TaskType = NCheckBioAttendance.Util.TaskType;
     using Module.Utility.Util;
     using System.Windows.Forms;
     using System.Security.Cryptography.X509Certificates;
@@ -191,7 +182,7 @@ namespace NCheckBioAttendance
                         {
                             // Devices are disconnected without being disabled, so that Resume can
                             // start them again.
-                            _console.DisconnectAllDevices(silent: false, disableDevice: false);
+                            _console.DisconnectAllDevices(serverNotConnected: false, clearPeripherals: false);
                         }
                         NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("OS suspended");
                         break;
@@ -210,7 +201,7 @@ namespace NCheckBioAttendance
         {
             try
             {
-                Task.Factory.StartNew(() =>
+                System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
                     LogMemeory();
                 });
@@ -249,7 +240,7 @@ namespace NCheckBioAttendance
             {
                 LastLicenseCheck = DateTime.Now;
                 string status = string.Empty;
-                _trialTimeLeft = LicenseUtil.GetTrialTime(ref status);
+                _trialTimeLeft = LicenseUtil.GetTrialTime(out status);
                 if (_trialTimeLeft == 0)
                 {
                     ViewModel.TrialExpired = true;
@@ -296,7 +287,7 @@ namespace NCheckBioAttendance
         {
             try
             {
-                Task.Factory.StartNew(() =>
+                System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
                     CheckLocalServer();
                 });
@@ -544,7 +535,7 @@ namespace NCheckBioAttendance
                 this.Dispatcher.Invoke(StopDeviceContainer);
                 return;
             }
-            _console.DisconnectAllDevices(silent: true, disableDevice: false);
+            _console.DisconnectAllDevices(serverNotConnected: true, clearPeripherals: false);
             _console.UnloadAllPlugins();
         }
 

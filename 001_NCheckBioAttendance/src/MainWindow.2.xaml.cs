@@ -17,19 +17,14 @@ using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Util;
 using MahApps.Metro.Controls;
 using NCheckBioAttendance.GUI.Controls;
-using NCheckBioAttendance.GUI.Windows;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using NCheckBioAttendance.Util;
-using NCheckBioAttendance.ViewModel;
-using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Threading;
 using Xceed.Wpf.Toolkit;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using System.ServiceProcess;
-using NCheckBioAttendance.GUI.Windows.Login;
-using NCheckBioAttendance.Annotations;
-using NCheckBioAttendance.BiometricDevices.BiometricSDKs.Neurotech;
 
 namespace NCheckBioAttendance
 {
@@ -94,7 +89,7 @@ namespace NCheckBioAttendance
                                 // Users are loaded only when the offline session succeeded,
                                 // because LoadUserCallback runs under the new SessionId.
                                 StaticData.SessionId = offlineSession.ReturnValue.SessionId;
-                                Task.Factory.StartNew(LoadUserCallback);
+                                System.Threading.Tasks.Task.Factory.StartNew(LoadUserCallback);
                             }
 
                         }
@@ -130,7 +125,7 @@ namespace NCheckBioAttendance
                                 // and settings changes are applied only from the server.
                                 var entityData =
                                     offlinePingResponse.ReturnValue.UpdatedData.FirstOrDefault(
-                                        t => t.EntityType == EntityEnum.EventLog);
+                                        t => t.Entity == EntityEnum.EventLog);
                                 if (entityData != null)
                                 {
                                     HandleEventLogChanage(entityData);
@@ -234,7 +229,7 @@ namespace NCheckBioAttendance
                     var list = response.ReturnValue.UpdatedData;
                     if (list.Count > 0)
                     {
-                        var dbGuid = list.FirstOrDefault(t => t.EntityType == EntityEnum.DbGuid);
+                        var dbGuid = list.FirstOrDefault(t => t.Entity == EntityEnum.DbGuid);
                         if (dbGuid != null)
                         {
                             HandleDbGuid(dbGuid);
@@ -245,7 +240,7 @@ namespace NCheckBioAttendance
                                 return;
                             }
                         }
-                        var dug = list.FirstOrDefault(t => t.EntityType == EntityEnum.DeviceUserGroup);
+                        var dug = list.FirstOrDefault(t => t.Entity == EntityEnum.DeviceUserGroup);
                         if (dug != null)
                         {
                             HandleDeviceUserGroup(dug);
@@ -257,26 +252,26 @@ namespace NCheckBioAttendance
 
                         // Handling settings change
                         var settingsChanged =
-                            list.FirstOrDefault(t => t.EntityType == EntityEnum.Settings);
+                            list.FirstOrDefault(t => t.Entity == EntityEnum.Settings);
                         if (settingsChanged != null)
                         {
                             HandleSettingsChange(settingsChanged);
                         }
 
                         // Handling Device Changes
-                        var deviceChanged = list.FirstOrDefault(t => t.EntityType == EntityEnum.Device);
+                        var deviceChanged = list.FirstOrDefault(t => t.Entity == EntityEnum.Device);
                         if (deviceChanged != null)
                         {
                             HandleDbDeviceChnage(deviceChanged);
                         }
 
-                        var eventLog = list.FirstOrDefault(t => t.EntityType == EntityEnum.EventLog);
+                        var eventLog = list.FirstOrDefault(t => t.Entity == EntityEnum.EventLog);
                         if (eventLog != null)
                         {
                             HandleEventLogChanage(eventLog);
                         }
                         // Handling User Changes
-                        var userChanged = list.FirstOrDefault(t => t.EntityType == EntityEnum.User);
+                        var userChanged = list.FirstOrDefault(t => t.Entity == EntityEnum.User);
                         if (userChanged != null)
                         {
                             // Records that a user change was handled, so the fallback load at the
@@ -284,25 +279,25 @@ namespace NCheckBioAttendance
                             userListFound = true;
                             HandleDbUserChnage(userChanged);
                         }
-                        var activeUser = list.FirstOrDefault(t => t.EntityType == EntityEnum.DeleteLog);
+                        var activeUser = list.FirstOrDefault(t => t.Entity == EntityEnum.DeleteLog);
                         if (activeUser != null)
                         {
                             HandleDeletedData(activeUser);
                         }
 
-                        var exe = list.FirstOrDefault(t => t.EntityType == EntityEnum.ExternalExecutable);
+                        var exe = list.FirstOrDefault(t => t.Entity == EntityEnum.ExternalExecutable);
                         if (exe != null)
                         {
                             HandleExecutableChange(exe);
                         }
 
-                        var per = list.FirstOrDefault(t => t.EntityType == EntityEnum.Peripheral);
+                        var per = list.FirstOrDefault(t => t.Entity == EntityEnum.Peripheral);
                         if (per != null)
                         {
                             HandleDbPeripheralChange(per);
                         }
 
-                        var peripheralMapping = list.FirstOrDefault(t => t.EntityType == EntityEnum.PeripheralMapping);
+                        var peripheralMapping = list.FirstOrDefault(t => t.Entity == EntityEnum.PeripheralMapping);
                         if (peripheralMapping != null)
                         {
                             HandlePeripheralMappingChnage(peripheralMapping);
@@ -319,7 +314,7 @@ namespace NCheckBioAttendance
                 if (!userListFound)
                 {
                     userListFound = true;
-                    Task.Factory.StartNew(LoadUserCallback);
+                    System.Threading.Tasks.Task.Factory.StartNew(LoadUserCallback);
                 }
             }
             catch (EndpointNotFoundException) //Fully Disconnected
@@ -535,9 +530,9 @@ namespace NCheckBioAttendance
             {
                 // The refresh runs in the background so the heartbeat is not blocked. The task's
                 // result is not observed, so a failed refresh does nothing here.
-                Task.Factory.StartNew(() =>
+                System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
-                    var result = StaticData.RefreshClientSettings();
+                    var result = ObtainParameters();
                     if (!result)
                     {
                         return result;
@@ -657,7 +652,7 @@ namespace NCheckBioAttendance
                                 if (StaticData.DeviceUserGroup.UserGroupId.ToString().Equals(log.Description))
                                 {
                                     var userTest =
-                                        ViewModel.UserList.FirstOrDefault(t => t.UserGroupId.Equals(log.Description));
+                                        ViewModel.UserList.FirstOrDefault(t => t.UserGroupIds.Contains(StaticData.DeviceUserGroup.UserGroupId));
                                     if (userTest != null)
                                     {
                                         ViewModel.UserList.Remove(userTest);
@@ -680,7 +675,7 @@ namespace NCheckBioAttendance
 
                                     var enabledUser =
                                         ViewModel.EnabledUserList.FirstOrDefault(
-                                            t => t.UserGroupId.Equals(log.Description));
+                                            t => t.UserGroupIds.Contains(StaticData.DeviceUserGroup.UserGroupId));
                                     if (enabledUser != null)
                                     {
                                         ViewModel.EnabledUserList.Remove(enabledUser);
@@ -718,7 +713,7 @@ namespace NCheckBioAttendance
             try
             {
                 // The sync runs in the background. Its errors are logged inside SyncDeletedData.
-                Task.Factory.StartNew(() =>
+                System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
                     SyncDeletedData();
                 });

@@ -157,7 +157,7 @@ namespace NCheckBioAttendance {
                 var list = new List<IdentificationTypeValuePair>();
                 if(data != null && data.Count > 0) {
                     list.AddRange(data.Select(e => new IdentificationTypeValuePair(){
-                        IdentificationType = e.IdentificationType,
+                        IdType = e.IdentificationType,
                         IdentificationValue = e.IDValue,
                         DeviceType = e.DeviceType
                     }));
@@ -170,9 +170,8 @@ namespace NCheckBioAttendance {
                 _dbGuid, syncList);
             if(retVal != null && retVal.Code == ReturnCode.Ok) {
                 foreach(var item in retVal.ReturnValue) {
-                    // Server results are paired with sent punches by timestamp only. With two
-                    // punches at the same timestamp, the first one's user id is logged for both.
-                    var offlineLog = syncList.Where(x => x.TimeStamp == item.TimeStamp).FirstOrDefault();
+                    // Server results are paired with sent punches by the offline record id.
+                    var offlineLog = syncList.Where(x => x.OfflineId == item.offlineId).FirstOrDefault();
                     if(offlineLog == null) {
                         NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("Offline log not found");
                         // A result with no matching punch is skipped, so its local record is not
@@ -224,7 +223,7 @@ namespace NCheckBioAttendance {
                     }
                     // Reaching the server is not enough. An unsupported version still gets its own
                     // status.
-                    StaticData.Status = retVal.ReturnValue ? ClientStatus.ServerVersionCompatible : ClientStatus.ServerVersionIncompatible;
+                    StaticData.Status = retVal.ReturnValue ? ClientStatus.NoSession : ClientStatus.ServerVersionIncompatible;
                 } else {
                     if(retVal == null) {
                         NLogger.GetLogger(ModuleName.ControlPanel).LogInfoMessage("retVal null");
@@ -238,7 +237,7 @@ namespace NCheckBioAttendance {
                     }
                     // CreateOfflineDatabase is only called when offline mode is enabled.
                     if(Properties.Settings.Default.EnableOfflineMode && CreateOfflineDatabase()) {
-                        ServiceManager.InitializeOfflineService(DataBaseManager.GetConnectionString(GetOfflineDbName(), "admin", String.Empty));
+                        ServiceManager.InitializeOfflineService(DataBaseManager.GetConnectionString(GetOfflineDbName(), "YOUR_OFFLINE_DB_PASSWORD", String.Empty));
                         OfflineDeviceRegister();
                         // Disconnected means working from the local store with the locally
                         // registered device.
@@ -345,7 +344,7 @@ namespace NCheckBioAttendance {
                 }
                 if(Properties.Settings.Default.EnableOfflineMode) {
                     if(CreateOfflineDatabase()) {
-                        ServiceManager.InitializeOfflineService(DataBaseManager.GetConnectionString(GetOfflineDbName(), "admin", String.Empty));
+                        ServiceManager.InitializeOfflineService(DataBaseManager.GetConnectionString(GetOfflineDbName(), "YOUR_OFFLINE_DB_PASSWORD", String.Empty));
                         // Passing true keeps StaticData.Device as the server-registered device and
                         // only records the local copy in OfflineDevice.
                         OfflineDeviceRegister(true);

@@ -852,7 +852,7 @@ ON T3.UpdGuid = T2.UpdGuid
 
                         // UpgradeSchema decides which steps to run from currentVersion. A true
                         // result with isRollback set means the upgrade was abandoned, which is
-                        // reported as UpdateAborted. A false result is reported as UpgradeFailed.
+                        // reported as Error. A false result is reported as UpgradeRequired.
                         if (UpgradeToDBVersion(currentVersion, connection, out isRollback))
                         {
                             if (isRollback)
@@ -861,7 +861,7 @@ ON T3.UpdGuid = T2.UpdGuid
                                 returnValue = DatabaseConnectionStatus.CanConnect;
                         }
                         else
-                            returnValue = DatabaseConnectionStatus.Error;
+                            returnValue = DatabaseConnectionStatus.UpgradeRequired;
                     }
                     catch (SQLiteException ex)
                     {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using NCheck.Core.Model;
-using NCheckBioAttendance.Infrastructure;
 using System.Runtime.CompilerServices;
 using System.Collections.ObjectModel;
 

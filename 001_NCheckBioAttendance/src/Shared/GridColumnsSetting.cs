@@ -7,6 +7,7 @@ using Resources = Module.Utility.Resources.Resources;
 using NCheckBioAttendance.Models;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using NCheck.Core.Model;
 
 namespace NCheckBioAttendance.Shared

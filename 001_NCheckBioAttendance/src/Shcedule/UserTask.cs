@@ -9,6 +9,7 @@ using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.Shcedule
 {

@@ -3,13 +3,13 @@ using System.Text;
 
 namespace NCheckBioAttendance.Util
 {
-    public class DeviceHelper
+    public static class DeviceHelper
     {
         /// <summary>
         /// Encodes the ID's UTF-8 bytes, so non-ASCII IDs round-trip through
         /// GetBase64DecodedDeviceId. A null deviceId throws here.
         /// </summary>
-        public static string GetBase64EncodedDeviceId(string deviceId)
+        public static string GetBase64EncodedDeviceId(this string deviceId)
         {
             var ret = Convert.ToBase64String(Encoding.UTF8.GetBytes(deviceId));
             return ret;

@@ -7,6 +7,7 @@ using NCheck.Core.Services;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
 using Module.Utility.Util;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.Util
 {

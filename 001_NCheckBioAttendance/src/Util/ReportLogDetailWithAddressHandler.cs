@@ -5,6 +5,7 @@ using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using System.Globalization;
 using NCheck.Infastructure.Util;
+using NCheckDefaultEvents = NCheck.Infastructure.Repositories.Ef.SQLite.NCheckDefaultEvents;
 
 namespace NCheckBioAttendance.Util
 {
@@ -101,7 +102,7 @@ namespace NCheckBioAttendance.Util
                     newReport.TimeStamp = item.TimeStamp;
                     // Only the CheckIn event type maps to "Check-in"; every other event id is
                     // labelled "Check-out".
-                    newReport.InOutDirection = item.EventId == (long)EventTypes.CheckIn ? "Check-in" : "Check-out";
+                    newReport.InOutDirection = item.EventId == (long)NCheckDefaultEvents.CheckIn ? "Check-in" : "Check-out";
                     newReport.EmployeeCode = item.EmployeeId;
                     // The "00" format pads ids to at least two digits, so 7 becomes "07" while 123
                     // stays "123".

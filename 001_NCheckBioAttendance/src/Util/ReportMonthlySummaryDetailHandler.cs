@@ -4,10 +4,8 @@ using System.Linq;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using System.Globalization;
-using NCheckBioAttendance.ViewModel;
 using NCheck.Infastructure.Util;
 using NCheck.Core.Model.Custom;
-using NCheck.Infastructure.Api.Response;
 namespace NCheckBioAttendance.Util
 {
     /// <summary>

@@ -12,6 +12,7 @@ using System.Windows.Controls;
 using System.Drawing.Printing;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.Util
 {

@@ -7,6 +7,7 @@ using NCheckBioAttendance.Properties;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.Util
 {

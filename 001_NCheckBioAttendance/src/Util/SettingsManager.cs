@@ -976,7 +976,7 @@ namespace NCheckBioAttendance.Util
             Properties.Settings.Default.ConsoleMode = Instance.ConsoleMode;
             Properties.Settings.Default.ShowUserList = Instance.ShowUserList;
             Properties.Settings.Default.BeepOnFaceDetect = Instance.BeepOnFaceDetect;
-            Properties.Settings.Default.BeepOnResults = Properties.Settings.Default.BeepOnResults;
+            Properties.Settings.Default.BeepOnResults = Instance.BeepOnResults;
             Properties.Settings.Default.ActivateFaceDetectionOnDeviceEvent = Instance.ActivateFaceDetectionOnDeviceEvent;
             Properties.Settings.Default.ShowServerMsg = Instance.ShowServerMsg;
             Properties.Settings.Default.SubscribeToHidEvents = Instance.SubscribeToHidEvents;
@@ -991,7 +991,7 @@ namespace NCheckBioAttendance.Util
             Properties.Settings.Default.FaceTemplateSize = (int)Instance.FaceTemplateSize;
             Properties.Settings.Default.LivenessMode = (int)Instance.LivenessMode;
             Properties.Settings.Default.LivenessThreshold = Instance.LivenessThreshold;
-            Properties.Settings.Default.ShowDeletedLogs = Properties.Settings.Default.ShowDeletedLogs;
+            Properties.Settings.Default.ShowDeletedLogs = Instance.ShowDeletedLogs;
             Properties.Settings.Default.UpgradeRequiredFromProgramData = false;
             Properties.Settings.Default.Save();
             Properties.Settings.Default.Reload();

@@ -1,4 +1,3 @@
-using MigraDoc.DocumentObjectModel;
 using Module.Utility.CommonControls.Commands;
 using Module.Utility.Resources;
 using Module.Utility.Util;
@@ -6,6 +5,7 @@ using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Models;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,7 +4,7 @@ using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Models;
 using NCheckBioAttendance.Properties;
-using NCheckBioAttendance.Util.Enums;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -13,5 +13,11 @@ namespace NCheck.Core.Model
         public long? EventLogId { get; set; }
         [DataMember]
         public byte[] Image { get; set; }
+        [DataMember]
+        public IdentificationType IdentificationType { get; set; }
+        [DataMember]
+        public byte[] IDValue { get; set; }
+        [DataMember]
+        public DeviceType DeviceType { get; set; }
     }
 }

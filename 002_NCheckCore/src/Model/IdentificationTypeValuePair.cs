@@ -40,6 +40,7 @@ namespace NCheck.Core.Model
         /// crossing the wire.
         /// </summary>
         private string rawValue;
+        private DeviceType deviceType;
         
         /// <summary>
         /// Generated constructor for serializing IDENTIFICATIONTYPEVALUEPAIR
@@ -188,6 +189,22 @@ namespace NCheck.Core.Model
             set
             {
                 this.rawValue = value;
+            }
+        }
+
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public DeviceType DeviceType
+        {
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] 
+            get
+            {
+                return this.deviceType;
+            }
+
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)] 
+            set
+            {
+                this.deviceType = value;
             }
         }
     }

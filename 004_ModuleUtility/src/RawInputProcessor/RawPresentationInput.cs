@@ -15,7 +15,7 @@ namespace RawInputProcessor
     /// device and raises <see cref="KeyPressed"/> for each key, naming the device that sent it, so
     /// that readers which type like a keyboard can be told apart. Written from its callers.
     /// </summary>
-    public class RawPresentationInput
+    public class RawPresentationInput : IDisposable
     {
         private const int RIDEV_INPUTSINK = 0x00000100;
         private const uint RID_INPUT = 0x10000003;
@@ -24,9 +24,17 @@ namespace RawInputProcessor
 
         private readonly RawInputCaptureMode _captureMode;
         private readonly Dictionary<IntPtr, RawKeyboardDevice> _devices = new Dictionary<IntPtr, RawKeyboardDevice>();
+        private readonly RawKeyboard _keyboardDriver = new RawKeyboard();
         private int _handledVirtualKey = -1;
+        private HwndSource _source;
 
         public event EventHandler<RawInputEventArgs> KeyPressed;
+
+        /// <summary>The keyboard-like devices attached now (see <see cref="RawKeyboard.DeviceList"/>).</summary>
+        public RawKeyboard KeyboardDriver
+        {
+            get { return _keyboardDriver; }
+        }
 
         public RawPresentationInput(Window window, RawInputCaptureMode captureMode)
         {
@@ -44,7 +52,8 @@ namespace RawInputProcessor
 
         private void Attach(IntPtr hwnd)
         {
-            HwndSource.FromHwnd(hwnd).AddHook(Hook);
+            _source = HwndSource.FromHwnd(hwnd);
+            _source.AddHook(Hook);
 
             // Usage page 1, usage 6: keyboards. Any mode but Foreground also takes input while the
             // window is in the background.
@@ -59,6 +68,16 @@ namespace RawInputProcessor
             if (!RegisterRawInputDevices(new[] { device }, 1, (uint)Marshal.SizeOf(typeof(RawInputDevice))))
             {
                 throw new Win32Exception();
+            }
+        }
+
+        /// <summary>Stops taking the window's raw input: no more KeyPressed.</summary>
+        public void Dispose()
+        {
+            if (_source != null)
+            {
+                _source.RemoveHook(Hook);
+                _source = null;
             }
         }
 

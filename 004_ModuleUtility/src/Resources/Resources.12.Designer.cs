@@ -1,7 +1,8 @@
 namespace Module.Utility.Resources {
     // The properties between IP (end of Resources.5) and Mode (start of Resources.6) that callers
     // in the other parts and XAML use but no file of the first commit declares, and after them the
-    // five others the tray application (008) names that no file declares. Keys are the property
+    // five others the tray application (008) names that no file declares, then the two the terminal's closing
+    // dialog (001 BaseWindow.ShowClosingDialog) names. Keys are the property
     // names, as in the files beside this one; the text is in Resources.resx.
     public partial class Resources {
         
@@ -425,6 +426,24 @@ namespace Module.Utility.Resources {
         public static string UpdateNCheckDatabase {
             get {
                 return ResourceManager.GetString("UpdateNCheckDatabase", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to NCheck Bio Attendance.
+        /// </summary>
+        public static string LabelAppName {
+            get {
+                return ResourceManager.GetString("LabelAppName", HcVJ1CyYGs);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The settings file of {0} was damaged and has been removed. Please start {0} again..
+        /// </summary>
+        public static string MsgCloseApplication {
+            get {
+                return ResourceManager.GetString("MsgCloseApplication", HcVJ1CyYGs);
             }
         }
     }

@@ -3,6 +3,7 @@
 // device list stays empty (CollectionChanged is never raised) and its plugin manager has no
 // plugins.
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using Neurotec.Plugins;
 
 namespace Neurotec.Devices
@@ -36,6 +37,12 @@ namespace Neurotec.Devices
             internal DeviceCollection()
                 : base(new ObservableCollection<NDevice>())
             {
+            }
+
+            public new event NotifyCollectionChangedEventHandler CollectionChanged
+            {
+                add { base.CollectionChanged += value; }
+                remove { base.CollectionChanged -= value; }
             }
         }
     }

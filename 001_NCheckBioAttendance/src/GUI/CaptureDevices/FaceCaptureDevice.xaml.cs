@@ -22,22 +22,18 @@ using Neurotec.Devices;
 using Neurotec.Images;
 using Module.Utility;
 using Module.Utility.Data;
-using Module.Utility.Messages;
 using Module.Utility.Resources;
 using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
-using NCheck.Infastructure.Device;
-using NCheck.Infastructure.RemoteClients;
-using NCheckBioAttendance.GUI.CustomControls;
-using NCheckBioAttendance.GUI.UserControls;
-using NCheckBioAttendance.Utils;
 using System.Windows.Media;
 using NCheck.Core.Util;
 using NCheckBioAttendance.Properties;
 using Module.Utility.UI;
 using NMediaType = Neurotec.Media.NMediaType;
-using Resources = Module.Utility.Resources.Resources;
+using UtilityResources = Module.Utility.Resources.Resources;
+using Task = System.Threading.Tasks.Task;
+using NCheckDefaultEvents = NCheck.Infastructure.Repositories.Ef.SQLite.NCheckDefaultEvents;
 
 namespace NCheckBioAttendance.GUI.CaptureDevices
 {
@@ -426,7 +422,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     FaceView.ShowFaceRectangle(true);
                     if (Mode != CaptureMode.Identify)
                     {
-                        FaceStatusText = Resources.PressCaptureToBegin;
+                        FaceStatusText = UtilityResources.PressCaptureToBegin;
                     }
                 }
                 if (_face != null)
@@ -654,7 +650,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                                     }
                                     if (_waitingForPair || (!_livenessCheckInProgress && !_extractingTemplate))
                                     {
-                                        ShowStatusText(Resources.PresentVerificationKey);
+                                        ShowStatusText(UtilityResources.PresentVerificationKey);
                                         FaceView.ShowFaceRectangle(false);
                                         continue;
                                     }
@@ -1021,7 +1017,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     Dispatcher.Invoke(new Action(ShowFaceErrorText));
                     return;
                 }
-                FaceStatusText = string.Format("{0}. {1}", Resources.DeviceError, Resources.DeviceInUse);
+                FaceStatusText = string.Format("{0}. {1}", UtilityResources.DeviceError, UtilityResources.DeviceInUse);
             }
             catch (Exception)
             {
@@ -1041,7 +1037,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 }
                 if (LivenessMode == NLivenessMode.None && !_waitingForPair)
                 {
-                    ShowStatusText(Resources.StayFacingCamera);
+                    ShowStatusText(UtilityResources.StayFacingCamera);
                 }
             }
             catch (Exception)
@@ -1072,12 +1068,12 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                     FaceView.ShowFaceRectangle(false);
                     if (Mode == CaptureMode.Enroll)
                     {
-                        FaceStatusText = Resources.PressCaptureToBegin;
+                        FaceStatusText = UtilityResources.PressCaptureToBegin;
                         _isCapturing = false;
                     }
                     else if (LivenessMode == NLivenessMode.None)
                     {
-                        FaceStatusText = Resources.TryingToIdentify;
+                        FaceStatusText = UtilityResources.TryingToIdentify;
                     }
                     else if (!_waitingForPair)
                     {
@@ -1101,7 +1097,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 _isCapturing = true;
                 if (Mode != CaptureMode.Identify && LivenessMode == NLivenessMode.None && !_waitingForPair)
                 {
-                    FaceStatusText = Resources.LookAtCamera;
+                    FaceStatusText = UtilityResources.LookAtCamera;
                 }
                 FaceView.ShowFaceRectangle(true);
                 FaceView.Opacity = 1;
@@ -1157,40 +1153,40 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 switch (taskEnrollEventData.Status)
                 {
                     case TaskEnrollmentStatusCode.UserAlreadyCheckedIn:
-                        errorText = Resources.UserAlreadyIn;
+                        errorText = UtilityResources.UserAlreadyIn;
                         break;
                     case TaskEnrollmentStatusCode.UserAlreadyCheckedOut:
-                        errorText = Resources.UserAlreadyOut;
+                        errorText = UtilityResources.UserAlreadyOut;
                         break;
                     case TaskEnrollmentStatusCode.LocationRestricted:
-                        errorText = Resources.LocRestricted;
+                        errorText = UtilityResources.LocRestricted;
                         break;
                     case TaskEnrollmentStatusCode.UserNotFound:
-                        errorText = Resources.UserNotFound;
+                        errorText = UtilityResources.UserNotFound;
                         break;
                     case TaskEnrollmentStatusCode.TasksNotFound:
-                        errorText = Resources.NoShiftForUser;
+                        errorText = UtilityResources.NoShiftForUser;
                         break;
                     case TaskEnrollmentStatusCode.RestrictedTimestamp:
-                        errorText = Resources.TimeIsRestrictedForUser;
+                        errorText = UtilityResources.TimeIsRestrictedForUser;
                         break;
                     case TaskEnrollmentStatusCode.UserBlocked:
-                        errorText = Resources.UserBlocked;
+                        errorText = UtilityResources.UserBlocked;
                         break;
                     case TaskEnrollmentStatusCode.CheckInRestricted:
-                        errorText = Resources.CheckInRestricted;
+                        errorText = UtilityResources.CheckInRestricted;
                         break;
                     case TaskEnrollmentStatusCode.CheckOutRestricted:
-                        errorText = Resources.CheckOutRestricted;
+                        errorText = UtilityResources.CheckOutRestricted;
                         break;
                     case TaskEnrollmentStatusCode.VerificationFailed:
-                        errorText = Resources.VerificationFailed;
+                        errorText = UtilityResources.VerificationFailed;
                         break;
                     case TaskEnrollmentStatusCode.VerificationKeyRequired:
-                        errorText = Resources.PresentVerificationKey;
+                        errorText = UtilityResources.PresentVerificationKey;
                         break;
                     case TaskEnrollmentStatusCode.UserBlockedFromDevice:
-                        errorText = Resources.UsrBlockedFromDevice;
+                        errorText = UtilityResources.UsrBlockedFromDevice;
                         break;
                     case TaskEnrollmentStatusCode.Success:
                         // With button-started detection, a successful identification stops the
@@ -1216,7 +1212,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         errorText = " ";
                         break;
                     default:
-                        errorText = Resources.Error;
+                        errorText = UtilityResources.Error;
                         break;
                 }
                 if (!string.IsNullOrEmpty(errorText))
@@ -1265,12 +1261,12 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 {
                     if (isCancelled)
                     {
-                        this.CancelButton.Content = Resources.Deleted;
+                        this.CancelButton.Content = UtilityResources.Deleted;
                         this.CancelButton.IsEnabled = false;
                     }
                     else
                     {
-                        this.CancelButton.Content = Resources.OperationFailed;
+                        this.CancelButton.Content = UtilityResources.OperationFailed;
                     }
                 }
                 catch (Exception ex)
@@ -1340,23 +1336,23 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                             // recorded.
                             if (_ctx != null && _ctx.IsOfflineMode)
                             {
-                                this.FaceResultEvent = Resources.EventRecorded;
+                                this.FaceResultEvent = UtilityResources.EventRecorded;
                             }
                             else
                             {
-                                if (response.Events[0].EventId == (long)SmtLog.CheckIn)
+                                if (response.Events[0].EventId == (long)NCheckDefaultEvents.CheckIn)
                                 {
-                                    this.FaceResultEvent = Resources.CheckIn;
+                                    this.FaceResultEvent = UtilityResources.CheckIn;
                                 }
-                                else if (response.Events[0].EventId == (long)SmtLog.CheckOut)
+                                else if (response.Events[0].EventId == (long)NCheckDefaultEvents.CheckOut)
                                 {
-                                    this.FaceResultEvent = Resources.CheckOut;
+                                    this.FaceResultEvent = UtilityResources.CheckOut;
                                 }
                             }
                         }
                         else
                         {
-                            this.FaceResultEvent = Resources.AuthenticationSuccessTo + " ";
+                            this.FaceResultEvent = UtilityResources.AuthenticationSuccessTo + " ";
                         }
 
                         // Falls back to ":" if the culture's separator cannot be read.
@@ -1384,13 +1380,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                             // For example, 1 day 2 h 5 min 3 s shows as 26h:5min:3s with ":" as
                             // the separator.
                             this.FaceResultDay = string.Format("{0} : {1}h{2} {3}min{4} {5}s",
-                                Resources.Today, (workTime.Days * 24) + workTime.Hours, timeSeparator,
+                                UtilityResources.Today, (workTime.Days * 24) + workTime.Hours, timeSeparator,
                                 workTime.Minutes, timeSeparator, workTime.Seconds);
                             this.FaceResultWeek = string.Format("{0} : {1}h{2} {3}min{4} {5}s",
-                                Resources.ThisWeek, (weekTimeElapsed.Days * 24) + weekTimeElapsed.Hours,
+                                UtilityResources.ThisWeek, (weekTimeElapsed.Days * 24) + weekTimeElapsed.Hours,
                                 timeSeparator, weekTimeElapsed.Minutes, timeSeparator, weekTimeElapsed.Seconds);
                             this.FaceResultMonth = string.Format("{0} : {1}h{2} {3}min{4} {5}s",
-                                Resources.ThisMonth, (monthTimeElapsed.Days * 24) + monthTimeElapsed.Hours,
+                                UtilityResources.ThisMonth, (monthTimeElapsed.Days * 24) + monthTimeElapsed.Hours,
                                 timeSeparator, monthTimeElapsed.Minutes, timeSeparator,
                                 monthTimeElapsed.Seconds);
                         }
@@ -1436,7 +1432,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
         {
             if (this.Dispatcher.CheckAccess())
             {
-                this.CancelButton.Content = Resources.CancelNoUnderscore;
+                this.CancelButton.Content = UtilityResources.CancelNoUnderscore;
                 this.CancelButton.IsEnabled = true;
 
                 this.InfoGrid.Visibility = Visibility.Hidden;
@@ -1475,7 +1471,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 this.HideResult();
                 if (!_waitingForPair)
                 {
-                    this.FaceStatusText = Resources.LookAtCamera;
+                    this.FaceStatusText = UtilityResources.LookAtCamera;
                 }
                 this._isWaitingResults = false;
                 this.FaceView.ShowFaceRectangle(true);

@@ -19,6 +19,7 @@ using NCheckBioAttendance.Properties;
 using NCheckBioAttendance.Util;
 using Xceed.Wpf.Toolkit;
 using Res = Module.Utility.Resources.Resources;
+using NCheckDefaultEvents = NCheck.Infastructure.Repositories.Ef.SQLite.NCheckDefaultEvents;
 
 namespace NCheckBioAttendance.GUI.CaptureDevices
 {
@@ -641,11 +642,11 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         {
                             RfidResultEvent = Res.EventRecorded;
                         }
-                        else if (response.Events[0].EventId == EnrollmentEventCode.CheckIn)
+                        else if (response.Events[0].EventId == (long)NCheckDefaultEvents.CheckIn)
                         {
                             RfidResultEvent = Res.CheckIn;
                         }
-                        else if (response.Events[0].EventId == EnrollmentEventCode.CheckOut)
+                        else if (response.Events[0].EventId == (long)NCheckDefaultEvents.CheckOut)
                         {
                             RfidResultEvent = Res.CheckOut;
                         }

@@ -1,14 +1,9 @@
 namespace NCheckBioAttendance.GUI.CaptureDevices
 {
     using Module.Utility.Data;
-    using Module.Utility.Report;
     using Module.Utility.Util;
     using NCheck.Core.Model;
-    using NCheck.Core.Model.Attendance;
     using NCheck.Core.Model.Custom;
-    using NCheckBioAttendance.GUI.Control;
-    using NCheckBioAttendance.GUI.Reports;
-    using NCheckBioAttendance.Service;
     using NCheckBioAttendance.Util;
     using RawInputProcessor;
     using ServiceUtil;

@@ -24,6 +24,8 @@ using PropertyGroupDescription = System.Windows.Data.PropertyGroupDescription;
 using Task = System.Threading.Tasks.Task;
 using TaskStatus = Module.Utility.TaskStatus;
 using UtilityResources = Module.Utility.Resources.Resources;
+using Settings = NCheckBioAttendance.Properties.Settings;
+using MessageDialogStyle = MahApps.Metro.Controls.Dialogs.MessageDialogStyle;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

@@ -175,7 +175,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
         private void Day_Changed(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName != Util.MetaData.EventList)
+            if (e.PropertyName != MetaData.EventList)
                 return;
             
             if (DayChanged == null)

@@ -16,7 +16,6 @@ using Module.Utility.Shared;
 using Module.Utility.Util;
 using Neurotec.Biometrics;
 using Neurotec.Biometrics.Client;
-using Neurotec.Collections.ObjectModel;
 using Neurotec.Devices;
 using Neurotec.Images;
 using NCheck.Core.Model;
@@ -33,6 +32,8 @@ using UriKind = System.UriKind;
 using System.Windows.Forms;
 using Neurotec.IO;
 using Timer = System.Windows.Forms.Timer;
+using Task = System.Threading.Tasks.Task;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Data;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
@@ -24,6 +23,8 @@ using NCheckBioAttendance.Util;
 using Clipboard = System.Windows.Clipboard;
 using UserControl = System.Windows.Controls.UserControl;
 using TaskStatus = Module.Utility.TaskStatus;
+using Task = System.Threading.Tasks.Task;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

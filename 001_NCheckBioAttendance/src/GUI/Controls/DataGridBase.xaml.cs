@@ -20,6 +20,7 @@ using Module.Utility.Converters;
 using Module.Utility.Util;
 using NCheckBioAttendance.Properties;
 using UtilityResources = Module.Utility.Resources.Resources;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -251,7 +252,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 gridColum.Header = dataMember.Headers[i];
                 gridViewColumn.Header = dataMember.Headers[i];
 
-                GridView.Columns.Add(gridColum);
+                ((GridView)BaseListView.Resources["HeaderView"]).Columns.Add(gridColum);
 
                 BodyView.Columns.Add(gridViewColumn);
 

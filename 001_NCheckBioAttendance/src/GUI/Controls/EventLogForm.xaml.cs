@@ -15,6 +15,8 @@ using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
+using NCheckDefaultEvents = NCheck.Infastructure.Repositories.Ef.SQLite.NCheckDefaultEvents;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -96,12 +98,12 @@ namespace NCheckBioAttendance.GUI.Controls
                 // unchecked check-in button also yields check out.
                 if (CheckInRadioButton.IsChecked.HasValue)
                 {
-                    log.EventId = CheckInRadioButton.IsChecked.Value ? (long) EventState.CheckIn : (long) EventState.CheckOut;
+                    log.EventId = CheckInRadioButton.IsChecked.Value ? (long) NCheckDefaultEvents.CheckIn : (long) NCheckDefaultEvents.CheckOut;
 
                 }
                 else
                 {
-                    log.EventId = (long) EventState.CheckOut;
+                    log.EventId = (long) NCheckDefaultEvents.CheckOut;
                 }
 
                 return log;
@@ -438,7 +440,7 @@ namespace NCheckBioAttendance.GUI.Controls
             return true;
         }
 
-        private async Task ShowMessageBox(string title, string message)
+        private async System.Threading.Tasks.Task ShowMessageBox(string title, string message)
         {
             var settings = new MetroDialogSettings { AffirmativeButtonText = Module.Utility.Resources.Resources.OK, MaximumBodyHeight = 60.0 };
             // If the form is not hosted inside a MetroWindow, no message is shown, and the save

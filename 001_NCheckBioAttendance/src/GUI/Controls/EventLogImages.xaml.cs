@@ -11,6 +11,7 @@ using NCheck.Infastructure.Util;
 using NCheck.Core.Model;
 using NCheckBioAttendance.GUI.Forms;
 using Module.Utility.Resources;
+using Task = System.Threading.Tasks.Task;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

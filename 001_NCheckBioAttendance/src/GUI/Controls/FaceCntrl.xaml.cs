@@ -359,7 +359,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				}));
 		}
 
-	    private async Task ShowMessageBox(string title, string message)
+	    private async System.Threading.Tasks.Task ShowMessageBox(string title, string message)
 	    {
 	        var settings = new MetroDialogSettings
 	        {

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Module.Utility.Resources;
-using Module.Utility.Security;
 using Module.Utility.Shared;
 using Module.Utility.Util;
 using Neurotec.Biometrics;
@@ -19,6 +18,7 @@ using NCheck.Infastructure.Util;
 using NCheckBioAttendance.GUI.CaptureDevices;
 using NCheckBioAttendance.Util;
 using Settings = NCheckBioAttendance.Properties.Settings;
+using UtilityResources = Module.Utility.Resources.Resources;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -49,7 +49,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 else
                 {
-                    ShowStatus(Resources.NoFpScanner);
+                    ShowStatus(UtilityResources.NoFpScanner);
                 }
 
 
@@ -189,7 +189,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 else if (DeviceComboBox.Items.Count == 0)
                 {
                     ClientPanel.Visibility = Visibility.Collapsed;
-                    ShowStatus(Resources.NoFpScanner);
+                    ShowStatus(UtilityResources.NoFpScanner);
                 }
             }
             catch (Exception ex)
@@ -229,7 +229,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 if (newDevice)
                 {
-                    _fingerDevice.CapturingMessage = Resources.PlaceFingerOnScanner;
+                    _fingerDevice.CapturingMessage = UtilityResources.PlaceFingerOnScanner;
                     _fingerDevice.CaptureCompleted += fingerDevice_CaptureCompleted;
 
                     ClientPanel.Children.Clear();
@@ -273,7 +273,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             using (var img = finger.GetImage(false).ResizeImage(ImageSize.Medium, true))
                             {
                                 var template = new IdentificationRecord(-1, IdentificationType.Fp,
-                                    Shared.Helper.GetImgBytes(img), enrolledBtyes, ++_unidentifiedId);
+                                    Helper.GetImgBytes(img), enrolledBtyes, ++_unidentifiedId);
 
                                 // Subscribers receive the record as the sender argument, not
                                 // inside the EventArgs.

@@ -13,6 +13,7 @@ using MahApps.Metro.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using Task = System.Threading.Tasks.Task;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

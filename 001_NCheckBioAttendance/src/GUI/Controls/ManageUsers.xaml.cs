@@ -14,7 +14,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
-using Microsoft.Windows.Controls.Primitives;
+using System.Windows.Controls.Primitives;
 using System.Collections.ObjectModel;
 using NCheck.Core.Model;
 using Microsoft.Win32;
@@ -22,7 +22,6 @@ using MahApps.Metro.Controls.Dialogs;
 using MahApps.Metro.Controls;
 using Module.Utility.Util;
 using Module.Utility.Resources;
-using NCheck.Core.Model.Attendance;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Util;
 using Module.Utility;
@@ -30,8 +29,10 @@ using Neurotec.Images;
 using NCheckBioAttendance.Util;
 using NCheckBioAttendance.Properties;
 using NCheckBioAttendance.GUI.Forms;
-using SettingsProvider = NCheck.Infastructure.Util.SettingsProvider;
 using Res = Module.Utility.Resources.Resources;
+using Task = System.Threading.Tasks.Task;
+using Settings = NCheckBioAttendance.Properties.Settings;
+using MessageDialogStyle = MahApps.Metro.Controls.Dialogs.MessageDialogStyle;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -299,7 +300,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 List<ActiveUserView> userList = new List<ActiveUserView>();
                 NCheckServiceReturnValue<IList<ActiveUserView>> userTask =
                     ServiceManager.AdministratorService.GetAttachedUsersToUserGroups(Settings.Default.CustomerId.ToString(), 5.ToString(CultureInfo.InvariantCulture), -1, -1,
-                        "Name", DateTime.MinValue);
+                        "Name", DateTime.MinValue, false);
                 if (userTask.Code == ReturnCode.Ok)
                 {
                     userTask.ReturnValue.ToList().ForEach(item => userList.Add(item));

@@ -8,7 +8,6 @@ using Module.Utility;
 using Module.Utility.Data;
 using Module.Utility.Util;
 using NCheck.Core;
-using NCheck.Core.Biometric.MatchingProcess;
 using System.Runtime.CompilerServices;
 using NCheckBioAttendance.Util;
 using NCheckBioAttendance.GUI.CaptureDevices;

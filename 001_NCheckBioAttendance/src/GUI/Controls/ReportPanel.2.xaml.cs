@@ -6,16 +6,10 @@ using System.Threading.Tasks;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Win32;
 using Module.Utility.Util;
-using NCheck.Core.Constants;
-using NCheck.Core.Extensions;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
-using NCheckBioAttendance.Constants;
-using NCheckBioAttendance.SettingsConfig;
 using NCheckBioAttendance.Util;
 using Xceed.Wpf.Toolkit;
-using NCheck.Infastructure.Model;
-using Module.Utility.Extensions;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

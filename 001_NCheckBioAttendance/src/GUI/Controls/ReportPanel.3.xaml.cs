@@ -43,7 +43,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     // records only. Every other employee therefore needs the same dates and the
                     // same work/OT entries in the same order. Otherwise the values land under the
                     // wrong headers, or Rows.Add throws when there are more values than columns.
-                    foreach (var items in ((List<ReportMonthlySummary>)result).GroupBy(c => c.EmployeeIdentifier))
+                    foreach (var items in ((List<ReportMonthlySummary>)result).GroupBy(c => c.UserId))
                     {
                         if (bRoutine)
                             datatable.Columns.Add(GetColumnName("Name"), typeof(string));
@@ -91,7 +91,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     // Same layout rules as the monthly summary: the first employee defines the
                     // dated columns for every row.
-                    foreach (var items in ((List<ReportDailySummary>)result).GroupBy(c => c.EmployeeIdentifier))
+                    foreach (var items in ((List<ReportDailySummary>)result).GroupBy(c => c.UserId))
                     {
                         if (bRoutine)
                             datatable.Columns.Add(GetColumnName("Name"), typeof(string));

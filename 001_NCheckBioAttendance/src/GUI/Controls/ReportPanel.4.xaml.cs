@@ -6,12 +6,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using NCheck.Core.Model;
-using NCheckBioAttendance.GUI.Popup;
 using NCheckBioAttendance.Util;
 using Xceed.Wpf.Toolkit;
 using Module.Utility.Converters;
 using Module.Utility.Util;
-using Module.Utility.Util.Report;
 using AppResources = Module.Utility.Resources.Resources;
 
 namespace NCheckBioAttendance.GUI.Controls
@@ -740,12 +738,12 @@ namespace NCheckBioAttendance.GUI.Controls
             // When the end date is before the start date, no report is shown. A cleared picker is
             // refilled from the other date instead.
             if (_endDate < _firstDate) {
-                if (DTEnd.SelectedDate == null) {
-                    DTEnd.SelectedDate = _firstDate;
+                if (ToDatePicker.SelectedDate == null) {
+                    ToDatePicker.SelectedDate = _firstDate;
                 }
 
-                if (DTStart.SelectedDate == null) {
-                    DTStart.SelectedDate = _endDate;
+                if (FromDatePicker.SelectedDate == null) {
+                    FromDatePicker.SelectedDate = _endDate;
                 }
                 return;
             }

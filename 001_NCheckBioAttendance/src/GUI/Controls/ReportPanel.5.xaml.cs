@@ -10,19 +10,18 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
 using Microsoft.Win32;
 using Module.Utility.Converters;
 using Module.Utility.Resources;
 using Module.Utility.Util;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
 using NCheck.Core.Model;
 using NCheckBioAttendance.Util;
-using PdfSharp.Drawing;
-using PdfSharp.Pdf;
-using ColumnWidthConverter = Module.Utility.Converters.ColumnWidthConverter;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -349,7 +348,9 @@ namespace NCheckBioAttendance.GUI.Controls
                 // The banner is optional. The image is looked for next to the executable, and any
                 // failure here is caught so the header text still renders.
                 var path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "CustomerBanner.png");
-                var image = section.Headers.Primary.AddImage(path);
+                // MigraDocCore reads image files through an image source set once per process.
+                MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl ??= new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+                var image = section.Headers.Primary.AddImage(MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromFile(path));
                 image.Height = "2cm";
                 image.LockAspectRatio = true;
                 // The Through wrap style lets the header paragraphs flow over the image instead of
@@ -422,7 +423,7 @@ namespace NCheckBioAttendance.GUI.Controls
             double val = 1.0 / 96.0;
             foreach (var c in columnWidths)
             {
-                table.AddColumn(MigraDoc.DocumentObjectModel.Unit.FromInch(c * val)).Format.Alignment = ParagraphAlignment.Center;
+                table.AddColumn(MigraDocCore.DocumentObjectModel.Unit.FromInch(c * val)).Format.Alignment = ParagraphAlignment.Center;
                 pageWidth += c;
             }
 
@@ -445,7 +446,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
             // This sets the default page setup for the whole document on every call. Each employee
             // section is given the same column widths, so every call stores the same value.
-            doc.DefaultPageSetup.PageWidth = MigraDoc.DocumentObjectModel.Unit.FromInch(pageWidth);
+            doc.DefaultPageSetup.PageWidth = MigraDocCore.DocumentObjectModel.Unit.FromInch(pageWidth);
             pageHeight = doc.DefaultPageSetup.PageHeight.Inch;
 
             Row row = table.AddRow();
@@ -464,7 +465,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 row.Cells[iIndex].AddParagraph(columnHeaders[iIndex]);
                 row.Cells[iIndex].Format.Font.Bold = false;
                 row.Cells[iIndex].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[iIndex].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                row.Cells[iIndex].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             }
 
             table.SetEdge(0, 0, ReportViewer.Columns.Count - 2, 1, Edge.Box, BorderStyle.Single, 0.75);

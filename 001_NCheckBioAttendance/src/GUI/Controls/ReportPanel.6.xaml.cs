@@ -16,21 +16,21 @@ namespace NCheckBioAttendance.GUI.Controls
     using System.Windows.Data;
     using System.Windows.Markup;
     using System.Windows.Media.Imaging;
-    using MigraDoc.DocumentObjectModel;
-    using MigraDoc.DocumentObjectModel.Tables;
-    using MigraDoc.DocumentObjectModel.Shapes;
-    using MigraDoc.Rendering;
+    using MigraDocCore.DocumentObjectModel;
+    using MigraDocCore.DocumentObjectModel.Tables;
+    using MigraDocCore.DocumentObjectModel.Shapes;
+    using MigraDocCore.Rendering;
     using Module.Utility.Converters;
     using Module.Utility.Resources;
     using MahApps.Metro.Controls;
     using MahApps.Metro.Controls.Dialogs;
     using NCheckBioAttendance.Util;
-    using PdfSharp;
+    using PdfSharpCore;
     using Xceed.Wpf.Toolkit;
     using Xceed.Wpf.Toolkit.Primitives;
     using GUI.Forms;
-    using MigraDoc.DocumentObjectModel.Shapes.Charts;
-    using Color = MigraDoc.DocumentObjectModel.Color;
+    using MigraDocCore.DocumentObjectModel.Shapes.Charts;
+    using Color = MigraDocCore.DocumentObjectModel.Color;
     using Task = NCheck.Core.Model.Task;
     using NCheck.Infastructure;
     using Neurotec.Biometrics.Client;
@@ -106,19 +106,19 @@ namespace NCheckBioAttendance.GUI.Controls
             doc.Styles["Header"].ParagraphFormat.AddTabStop(Unit.FromCentimeter(16.0), TabAlignment.Right);
             // Centre tab at 8 cm, half of the 16 cm header tab stop.
             doc.Styles["Footer"].ParagraphFormat.AddTabStop(Unit.FromCentimeter(8.0), TabAlignment.Center);
-            MigraDoc.DocumentObjectModel.Style tableStyle = doc.Styles.AddStyle("Table", "Normal");
+            MigraDocCore.DocumentObjectModel.Style tableStyle = doc.Styles.AddStyle("Table", "Normal");
             tableStyle.Font.Name = "Verdana";
             // This second assignment overrides the first, so the table style renders in Times New
             // Roman.
             tableStyle.Font.Name = "Times New Roman";
             tableStyle.Font.Size = Unit.FromPoint(9.0);
-            MigraDoc.DocumentObjectModel.Style detailsStyle = doc.Styles.AddStyle("ReprotDetails", "Normal");
+            MigraDocCore.DocumentObjectModel.Style detailsStyle = doc.Styles.AddStyle("ReprotDetails", "Normal");
             detailsStyle.Font.Name = "Verdana";
             // Times New Roman wins over the Verdana set on the line before. The style name is
             // looked up as written, so any reference to it must use the same spelling.
             detailsStyle.Font.Name = "Times New Roman";
             detailsStyle.Font.Size = Unit.FromPoint(9.0);
-            MigraDoc.DocumentObjectModel.Style referenceStyle = doc.Styles.AddStyle("Reference", "Normal");
+            MigraDocCore.DocumentObjectModel.Style referenceStyle = doc.Styles.AddStyle("Reference", "Normal");
             referenceStyle.ParagraphFormat.SpaceBefore = Unit.FromCentimeter(0.5);
             referenceStyle.ParagraphFormat.SpaceAfter = Unit.FromCentimeter(0.5);
             referenceStyle.ParagraphFormat.TabStops.AddTabStop(Unit.FromCentimeter(16.0), TabAlignment.Right);
@@ -136,7 +136,9 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"CustomerBanner.png");
-                MigraDoc.DocumentObjectModel.Shapes.Image image = section.Headers.Primary.AddImage(path);
+                // MigraDocCore reads image files through an image source set once per process.
+                MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl ??= new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+                MigraDocCore.DocumentObjectModel.Shapes.Image image = section.Headers.Primary.AddImage(MigraDocCore.DocumentObjectModel.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromFile(path));
                 image.Height = Unit.FromCentimeter(2.0);
                 image.LockAspectRatio = true;
                 image.Top = ShapePosition.Top;
@@ -180,7 +182,7 @@ namespace NCheckBioAttendance.GUI.Controls
             footerParagraph.AddNumPagesField();
             footerParagraph.Format.Font.Size = Unit.FromPoint(9.0);
             footerParagraph.Format.Alignment = ParagraphAlignment.Center;
-            MigraDoc.DocumentObjectModel.Tables.Table table = section.AddTable();
+            MigraDocCore.DocumentObjectModel.Tables.Table table = section.AddTable();
             table.Borders.Color = TableBorder;
             pageWidth = 0.0;
             pageHeight = 0.0;
@@ -220,7 +222,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 row.Cells[i].AddParagraph(columnHeaders[i]);
                 row.Cells[i].Format.Font.Bold = false;
                 row.Cells[i].Format.Alignment = ParagraphAlignment.Left;
-                row.Cells[i].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
+                row.Cells[i].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Bottom;
             }
             // Boxes the heading row across ReportViewer's column count, not columnWidths. The two
             // counts are expected to match.
@@ -258,7 +260,7 @@ namespace NCheckBioAttendance.GUI.Controls
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void AddDataItem(MigraDoc.DocumentObjectModel.Tables.Table table, object item)
+        private void AddDataItem(MigraDocCore.DocumentObjectModel.Tables.Table table, object item)
         {
             ReportType reportType = this._reportHandeler.ReportType;
             Row row = table.AddRow();
@@ -282,7 +284,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             cellText = this.GetFormattedVal(rowView.Row[j + 2]);
                         }
                         row.Cells[j].Shading.Color = TableGray;
-                        row.Cells[j].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row.Cells[j].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row.Cells[j].Format.Alignment = ParagraphAlignment.Left;
                         row.Cells[j].Format.FirstLineIndent = 1.0;
                         row.Cells[j].AddParagraph(cellText);
@@ -300,7 +302,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             text = this.GetFormattedVal(rowView.Row[i]);
                         }
                         row.Cells[i].Shading.Color = TableGray;
-                        row.Cells[i].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                        row.Cells[i].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                         row.Cells[i].Format.Alignment = ParagraphAlignment.Left;
                         row.Cells[i].Format.FirstLineIndent = 1.0;
                         row.Cells[i].AddParagraph(text);
@@ -313,7 +315,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 if ((group != null) && (group.Name != null))
                 {
                     row.Cells[0].Shading.Color = TableGray;
-                    row.Cells[0].VerticalAlignment = MigraDoc.DocumentObjectModel.Tables.VerticalAlignment.Center;
+                    row.Cells[0].VerticalAlignment = MigraDocCore.DocumentObjectModel.Tables.VerticalAlignment.Center;
                     row.Cells[0].Format.Alignment = ParagraphAlignment.Left;
                     row.Cells[0].Format.FirstLineIndent = 1.0;
                     row.Cells[0].AddParagraph(this.GetFormattedVal(group.Name));

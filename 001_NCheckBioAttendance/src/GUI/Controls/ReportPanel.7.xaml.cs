@@ -9,36 +9,22 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Xps.Packaging;
 using Microsoft.Win32;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using Module.Utility.Caching;
-using Module.Utility.Controls;
-using Module.Utility.Dialogs;
-using Module.Utility.General;
-using Module.Utility.MIgraDoc;
-using Module.Utility.Scheduling;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using Module.Utility.Shared;
 using NCheck.Core;
-using NCheck.Core.Interface;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure;
-using NCheck.Infrastructure;
-using NCheckBioAttendance.GUI.Controls.ReportHistory;
-using NCheckBioAttendance.GUI.Dialog;
 using NCheckBioAttendance.Properties;
 using NCheckBioAttendance.Util;
-using PdfSharp.Pdf;
-using PdfSharp.Pdf.IO;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.IO;
 using Xceed.Wpf.Toolkit.Primitives;
-using Color = MigraDoc.DocumentObjectModel.Color;
-using FormatExtension = NCheck.Infastructure.FormatExtension;
+using Color = MigraDocCore.DocumentObjectModel.Color;
 using Size = System.Drawing.Size;
-using ReportRangeEnum = NCheckBioAttendance.Properties.ReportRangeEnum;
-using StringHelper = NCheck.Infastructure.StringHelper;
-using ReportType = NCheckBioAttendance.Properties.ReportType;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -91,6 +77,8 @@ namespace NCheckBioAttendance.GUI.Controls
         /// Clears and refills the three combo box sources so a reload never leaves duplicate
         /// entries. Any failure is swallowed, which can leave the lists partly filled.
         /// </summary>
+        // Repeats LoadData (ReportPanel.xaml.cs), which fills the same lists through the service; the data-access adaptors it calls are in no part: kept out of the build.
+#if false
         void CreateComboBoxItems()
         {
             try
@@ -128,6 +116,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
             }
         }
+#endif
 
         #endregion ComboBox Create
     }

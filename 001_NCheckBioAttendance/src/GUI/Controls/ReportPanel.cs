@@ -6,34 +6,21 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using Module.Utility.Controls;
-using Module.Utility.Dialogs;
-using Module.Utility.General;
-using Module.Utility.MIgraDoc;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using Module.Utility.Shared;
 using NCheck.Core;
-using NCheck.Core.Interface;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure;
 using NCheckBioAttendance.Util;
-using PdfSharp.Pdf;
+using PdfSharpCore.Pdf;
 using ToggleButton = System.Windows.Controls.Primitives.ToggleButton;
 using UserControl = System.Windows.Controls.UserControl;
-using Module.Utility.Caching;
-using Module.Utility.Scheduling;
 using Xceed.Wpf.Toolkit.Primitives;
-using FormatExtension = NCheck.Infastructure.FormatExtension;
 using Size = System.Drawing.Size;
-using PdfSharp.Pdf.IO;
-using ReportRangeEnum = NCheckBioAttendance.Properties.ReportRangeEnum;
-using StringHelper = NCheck.Infastructure.StringHelper;
-using ReportType = NCheck.Core.Model.ReportType;
-using NCheckBioAttendance.GUI.Controls.ReportHistory;
-using NCheckBioAttendance.GUI.Dialog;
+using PdfSharpCore.Pdf.IO;
 using NCheckBioAttendance.Properties;
 
 namespace NCheckBioAttendance.GUI.Controls
@@ -130,10 +117,10 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         if (result)
                         {
-                            schedule.StartTime = schedule.StartTime.Value.ToSystemTimeZone();
+                            schedule.SendTime = schedule.SendTime.ToSystemTimeZone();
                             await ReportSchedulePublisher.Instance.AddReportSchedule(schedule);
 
-                            CustomMessageBox.Show($"{Properties.Resources.MsgSavedToSchedule} {Environment.NewLine} {Properties.Resources.RecieptEmail} {schedule.SendToEmail}",
+                            CustomMessageBox.Show($"{Properties.Resources.MsgSavedToSchedule} {Environment.NewLine} {Properties.Resources.RecieptEmail} {schedule.EmailList}",
                                 Properties.Resources.MsgSavedSuccess,
                                 MessageBoxButton.OK, MessageBoxImage.None);
                         }
@@ -272,6 +259,8 @@ namespace NCheckBioAttendance.GUI.Controls
         #endregion event
 
         #region xamlGenerated
+        // InitializeComponent and Connect repeat the code the markup compiler generates from ReportPanel.xaml: kept out of the build.
+#if false
 
         /// <summary>
         /// InitializeComponent
@@ -451,6 +440,7 @@ namespace NCheckBioAttendance.GUI.Controls
             this._contentLoaded = true;
         }
 
+#endif
         #endregion xamlGenerated
     }
 }

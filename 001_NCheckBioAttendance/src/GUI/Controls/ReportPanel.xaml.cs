@@ -12,24 +12,19 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using Module.OTService.Util;
-using Module.Utility.Connection;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using Module.Utility.Converters;
 using Module.Utility.Util;
-using NCheck.BLL.Subscription;
-using NCheck.Core.Enumerations;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Infastructure.Util;
-using NCheckBioAttendance.GUI.Export;
-using NCheckBioAttendance.GUI.Util;
 using NCheckBioAttendance.Properties;
 using NCheckBioAttendance.Util;
 using DateTime = System.DateTime;
 using Task = System.Threading.Tasks.Task;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 #endregion
 
@@ -44,8 +39,11 @@ namespace NCheckBioAttendance.GUI.Controls
         /// <summary>
         /// Registered with no default metadata, so PageNumber reads 0 until it is set.
         /// </summary>
+        // Repeat of PageNumberProperty in ReportPanel.7 (registered by name; no PageNumber property exists): kept out of the build.
+#if false
         public static readonly DependencyProperty PageNumberProperty = DependencyProperty.Register(
             nameof(PageNumber), typeof(int), typeof(ReportPanel));
+#endif
 
         /// <summary>
         ///     The page size
@@ -65,12 +63,18 @@ namespace NCheckBioAttendance.GUI.Controls
         /// <summary>
         ///     The is loading report
         /// </summary>
+        // Repeat of _isLoadingReport in ReportPanel.3: kept out of the build.
+#if false
         private bool _isLoadingReport;
+#endif
 
         /// <summary>
         ///     The _report handeler
         /// </summary>
+        // Repeat of _reportHandeler in ReportPanel.3: kept out of the build.
+#if false
         private ReportHandler _reportHandeler;
+#endif
 
         /// <summary>
         ///     The _report range
@@ -159,11 +163,14 @@ namespace NCheckBioAttendance.GUI.Controls
 
         private EfficiencyToStringConverter efficiencyConverter;
 
-        private static readonly MigraDoc.DocumentObjectModel.Color TableBorder;
+        // Repeats of TableBorder/TableBlue/TableGray in ReportPanel.7 (the initialised copies): kept out of the build.
+#if false
+        private static readonly MigraDocCore.DocumentObjectModel.Color TableBorder;
 
-        private static readonly MigraDoc.DocumentObjectModel.Color TableBlue;
+        private static readonly MigraDocCore.DocumentObjectModel.Color TableBlue;
 
-        private static readonly MigraDoc.DocumentObjectModel.Color TableGray;
+        private static readonly MigraDocCore.DocumentObjectModel.Color TableGray;
+#endif
 
         /// <summary>
         ///     Gets or sets the user list.
@@ -394,7 +401,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 IsBusy = false;
                 // Only attendance groups flagged BioAttendance reach the group filter; users and
                 // shifts are passed on unfiltered.
-                OnFilterListLoaded(userList, taskList, groupList.Where(g => g.BioAttendance).ToList());
+                OnFilterListLoaded(userList, taskList, groupList.Where(g => g.Role == UserGroupRole.Common).ToList());
             }
             catch (Exception ex)
             {

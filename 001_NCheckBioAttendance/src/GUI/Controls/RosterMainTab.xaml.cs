@@ -18,6 +18,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Task = System.Threading.Tasks.Task;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

@@ -24,9 +24,10 @@ using NCheckBioAttendance.GUI.Forms;
 using Module.Utility.Shared;
 using Module.Utility.Util;
 using Binding = System.ServiceModel.Channels.Binding;
-using Strings = Module.Utility.Resources.Resources;
+using Translation = Module.Utility.Resources.Resources;
 using Timer = System.Windows.Forms.Timer;
 using UserControl = System.Windows.Controls.UserControl;
+using Task = System.Threading.Tasks.Task;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -403,14 +404,14 @@ namespace NCheckBioAttendance.GUI.Controls
                 if (CurrentServerServiceStatus == NCheckServiceStatus.Running)
                 {
                     ImageServerStatus.Source = (ImageSource) Resources["running_48"];
-                    ButtonServerStatus.ToolTip = Strings.ServerStarted;
-                    BaloonTip = Strings.ServerStarted;
+                    ButtonServerStatus.ToolTip = Translation.ServerStarted;
+                    BaloonTip = Translation.ServerStarted;
                 }
                 else
                 {
                     ImageServerStatus.Source = (ImageSource) Resources["stopped_48"];
-                    ButtonServerStatus.ToolTip = Strings.ServerStopped;
-                    BaloonTip = Strings.ServerStopped;
+                    ButtonServerStatus.ToolTip = Translation.ServerStopped;
+                    BaloonTip = Translation.ServerStopped;
                 }
             }
         }
@@ -456,24 +457,24 @@ namespace NCheckBioAttendance.GUI.Controls
             switch (_serverStatus)
             {
                 case StatusEnum.LicenseNotObtained:
-                    str = Strings.ObtainLicenseFailed;
+                    str = Translation.ObtainLicenseFailed;
                     hasAnError = true;
                     break;
 
                 case StatusEnum.ServerInvalidPortOrHostName:
-                    str = Strings.ServerIpOrPortInvalid;
+                    str = Translation.ServerIpOrPortInvalid;
                     hasAnError = true;
                     break;
 
                 case StatusEnum.NetworkConfigurationFailed:
-                    str = Strings.ConfiguringNetworkFailed;
+                    str = Translation.ConfiguringNetworkFailed;
                     hasAnError = true;
                     break;
 
                 // NetworkPreviouslyConfigured is shown with the same port-in-use text.
                 case StatusEnum.ServerPortAlreadyInUse:
                 case StatusEnum.NetworkConfigured:
-                    str = Strings.PortAlreadyInUse;
+                    str = Translation.PortAlreadyInUse;
                     hasAnError = true;
                     break;
 
@@ -481,42 +482,42 @@ namespace NCheckBioAttendance.GUI.Controls
                 case StatusEnum.WebPortAlreadyInUse:
                 case StatusEnum.WebAddressAlreadyInUse:
                 case StatusEnum.WebInvalidPortOrHostName:
-                    str = Strings.WebPortAlreadyInUse;
+                    str = Translation.WebPortAlreadyInUse;
                     hasAnError = true;
                     break;
 
                 case StatusEnum.AlternatePortGenerationFailed:
-                    str = Strings.SelectedAddressBlocked;
+                    str = Translation.SelectedAddressBlocked;
                     hasAnError = true;
                     break;
 
                 case StatusEnum.AlternateWebPortGenerationFailed:
-                    str = Strings.SelectedWebAddressBlocked;
+                    str = Translation.SelectedWebAddressBlocked;
                     hasAnError = true;
                     break;
 
                 case StatusEnum.ConfigurationNotLoaded:
-                    str = Strings.LoadingServerConfigFailed;
+                    str = Translation.LoadingServerConfigFailed;
                     hasAnError = true;
                     break;
 
                 case StatusEnum.DbError:
-                    str = Strings.ErrorConnectingDb;
+                    str = Translation.ErrorConnectingDb;
                     hasDbError = true;
                     break;
 
                 case StatusEnum.NoDatabase:
-                    str = Strings.ConfigureDb;
+                    str = Translation.ConfigureDb;
                     hasDbError = true;
                     break;
 
                 case StatusEnum.DbPasswordError:
-                    str = Strings.DbPassChanged;
+                    str = Translation.DbPassChanged;
                     hasDbError = true;
                     break;
 
                 case StatusEnum.IncompatibleDb:
-                    str = Strings.IncompatibleDb;
+                    str = Translation.IncompatibleDb;
                     hasDbError = true;
                     break;
 
@@ -526,7 +527,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     break;
 
                 case StatusEnum.SverviceStartUndefinedException:
-                    str = Strings.ErrorContactSupport;
+                    str = Translation.ErrorContactSupport;
                     hasDbError = true;
                     break;
 
@@ -578,14 +579,14 @@ namespace NCheckBioAttendance.GUI.Controls
                 if(ConfigInfo?.Mode == ExecutionMode.Standalone)
                 {
                     ImageEnableRemoteClient.Source = (ImageSource) Resources["standaloneMode_48"];
-                    ButtonEnableRemoteClient.ToolTip = Strings.ServerConfiguerForStandalone;
+                    ButtonEnableRemoteClient.ToolTip = Translation.ServerConfiguerForStandalone;
                 }
                 else if(ConfigInfo?.Mode == ExecutionMode.Networked)
                 {
                     ImageEnableRemoteClient.Source = (ImageSource) Resources["netwtworkedMode_48"];
-                    var str2 = Strings.ServerConfigureForNetworked;
-                    str2 += $"{Strings.IP}: {ConfigInfo.ServerAdress} ";
-                    str2 += $"{Strings.Port}: {ConfigInfo.ServerPort}\n";
+                    var str2 = Translation.ServerConfigureForNetworked;
+                    str2 += $"{Translation.IP}: {ConfigInfo.ServerAdress} ";
+                    str2 += $"{Translation.Port}: {ConfigInfo.ServerPort}\n";
                     ButtonEnableRemoteClient.ToolTip = str2;
                 }
             }
@@ -599,7 +600,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 ImageDatabase.Source = (ImageSource) Resources["database_48_active"];
                 if(!String.IsNullOrEmpty(ConfigInfo?.DbLocation))
-                    ButtonDatabase.ToolTip = $"{Strings.Database}: {ConfigInfo.DbLocation}";
+                    ButtonDatabase.ToolTip = $"{Translation.Database}: {ConfigInfo.DbLocation}";
             }
         }
 
@@ -1133,7 +1134,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 if (!NetworkUtil.IsValidPortNumber(ConfigInfo.ServerPort.ToString()))
                 {
                     NetworkWarnning = true;
-                    NetworkWarnningString = Strings.InvalidPort;
+                    NetworkWarnningString = Translation.InvalidPort;
                     KeyboardNavigationEx.Focus(txtPort);
                     txtPort.SelectAll();
                     return false;
@@ -1147,7 +1148,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     if (!NetworkUtil.IsValidPortNumber(txtHttpPort.Text))
                     {
                         NetworkWarnning = true;
-                        NetworkWarnningString = Strings.InvalidPort;
+                        NetworkWarnningString = Translation.InvalidPort;
                         KeyboardNavigationEx.Focus(txtHttpPort);
                         txtHttpPort.SelectAll();
                         return false;
@@ -1160,7 +1161,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     if (securePort == webPort)
                     {
                         NetworkWarnning = true;
-                        NetworkWarnningString = Strings.WebPortAlreadyInUse;
+                        NetworkWarnningString = Translation.WebPortAlreadyInUse;
                         KeyboardNavigationEx.Focus(txtHttpPort);
                         txtHttpPort.SelectAll();
                         return false;
@@ -1344,12 +1345,12 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 _openDbCancelled = false;
-                var sqlLiteFilter = $"{Strings.SqLiteDatabase}(*.db)|*.db";
-                var msAccessFilter = $"{Strings.MSAccessDb}(*.mdb)|*.mdb";
+                var sqlLiteFilter = $"{Translation.SqLiteDatabase}(*.db)|*.db";
+                var msAccessFilter = $"{Translation.MSAccessDb}(*.mdb)|*.mdb";
                 var filter = $"{sqlLiteFilter}|{msAccessFilter}";
                 var save = new System.Windows.Forms.SaveFileDialog
                 {
-                    Title = Strings.CreateDatabase, Filter = filter
+                    Title = Translation.CreateDatabase, Filter = filter
                 };
 
                 save.OverwritePrompt = false;
@@ -1401,7 +1402,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             else
                             {
                                 DatabaseError = true;
-                                DatabaseErrorString = Strings.ErrorConnectingDb;
+                                DatabaseErrorString = Translation.ErrorConnectingDb;
                             }
                         }
                     }
@@ -1460,7 +1461,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             if (string.IsNullOrEmpty(txtSqlServerDbUserName.Text))
                             {
                                 DatabaseError = true;
-                                DatabaseErrorString = Strings.EnterLoginName;
+                                DatabaseErrorString = Translation.EnterLoginName;
                                 txtSqlServerDbUserName.Focus();
                                 txtSqlServerDbUserName.SelectAll();
                                 return;
@@ -1469,7 +1470,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             if (string.IsNullOrEmpty(txtSqlServerDbPasswd.Password))
                             {
                                 DatabaseError = true;
-                                DatabaseErrorString = Strings.PleaseEnterPassword;
+                                DatabaseErrorString = Translation.PleaseEnterPassword;
                                 txtSqlServerDbPasswd.Focus();
                                 txtSqlServerDbPasswd.SelectAll();
                                 return;
@@ -1504,7 +1505,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                     if (dbStatus != DatabaseConnectionStatus.CanConnect)
                                     {
                                         DatabaseError = true;
-                                        DatabaseErrorString = Strings.CantConnectError;
+                                        DatabaseErrorString = Translation.CantConnectError;
                                         return;
                                     }
 
@@ -1567,7 +1568,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             if (dbStatus != DatabaseConnectionStatus.CanConnect)
                             {
                                 DatabaseError = true;
-                                DatabaseErrorString = Strings.CantConnectError;
+                                DatabaseErrorString = Translation.CantConnectError;
                                 return;
                             }
 
@@ -1585,7 +1586,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             return;
                         }
                         DatabaseError = true;
-                        DatabaseErrorString = Strings.DbCreationFailed;
+                        DatabaseErrorString = Translation.DbCreationFailed;
                         return;
                     }
                 }
@@ -1600,7 +1601,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     if (Path.GetExtension(ConfigInfo.DbLocation).Equals(".mdb", StringComparison.InvariantCultureIgnoreCase))
                     {
                         DatabaseError = true;
-                        DatabaseErrorString = Strings.PreviousVersionDetcted;
+                        DatabaseErrorString = Translation.PreviousVersionDetcted;
                         // Replace changes every ".mdb" in the path, not only the extension, and is
                         // case-sensitive, unlike the check above.
                         var newDb = ConfigInfo.DbLocation.Replace(".mdb", ".db");
@@ -1625,37 +1626,37 @@ namespace NCheckBioAttendance.GUI.Controls
 
                             if (dbStatus == DatabaseConnectionStatus.IncompatibleDb)
                             {
-                                DatabaseErrorString = String.Format(Strings.SelectedVerionCantImport,
+                                DatabaseErrorString = String.Format(Translation.SelectedVerionCantImport,
                                     (object) CoreVersion.GetVersion());
                             }
 
                             else if (dbStatus == DatabaseConnectionStatus.InvalidDatabasePassword)
                             {
-                                DatabaseErrorString = Strings.CantConnectDbPassWrong;
+                                DatabaseErrorString = Translation.CantConnectDbPassWrong;
                                 KeyboardNavigationEx.Focus(DatabasePasswordText);
                                 DatabasePasswordText.SelectAll();
                             }
 
                             else if (dbStatus == DatabaseConnectionStatus.UserNotFound)
                             {
-                                DatabaseErrorString = Strings.CantConnectAdminNotFound;
+                                DatabaseErrorString = Translation.CantConnectAdminNotFound;
                             }
 
                             else if (dbStatus == DatabaseConnectionStatus.UserNotFound)
                             {
-                                DatabaseErrorString = Strings.CantConnectAdminDataWrong;
+                                DatabaseErrorString = Translation.CantConnectAdminDataWrong;
                                 KeyboardNavigationEx.Focus(AdminPasswordText);
                                 AdminPasswordText.SelectAll();
                             }
                             else if (dbStatus == DatabaseConnectionStatus.IncompatibleDb 
                                      || dbStatus == DatabaseConnectionStatus.IncompatibleDb)
                             {
-                                DatabaseErrorString = string.Format(Strings.ErrorConnectingDb, CoreVersion.GetVersion());
+                                DatabaseErrorString = string.Format(Translation.ErrorConnectingDb, CoreVersion.GetVersion());
                             }
 
                             else
                             {
-                                DatabaseErrorString = Strings.CantConnectError;
+                                DatabaseErrorString = Translation.CantConnectError;
                             }
 
                             return;
@@ -1754,7 +1755,7 @@ namespace NCheckBioAttendance.GUI.Controls
             else
             {
                 DatabaseError = true;
-                DatabaseErrorString = Strings.CantConnectError;
+                DatabaseErrorString = Translation.CantConnectError;
             }
         }
 
@@ -1772,7 +1773,7 @@ namespace NCheckBioAttendance.GUI.Controls
             if (DatabasePasswordText.Password.Trim().Length < 3)
             {
                 DatabaseError = true;
-                DatabaseErrorString = Strings.MinDbPasswordCharLen;
+                DatabaseErrorString = Translation.MinDbPasswordCharLen;
                 DatabasePasswordText.Focus();
                 DatabasePasswordText.SelectAll();
                 return false;
@@ -1786,7 +1787,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
             DatabasePasswordText.SelectAll();
             DatabasePasswordText.Focus();
-            DatabaseErrorString = Strings.ConfirmDbPass;
+            DatabaseErrorString = Translation.ConfirmDbPass;
             DatabaseError = true;
             return false;
         }
@@ -1870,7 +1871,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 AdminPassWarnning = value;
                 if (value)
                 {
-                    AdminPassWarnningString = Strings.SetupAdminPass;
+                    AdminPassWarnningString = Translation.SetupAdminPass;
                 }
 
                 else

@@ -1,10 +1,8 @@
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.VisualBasic.ApplicationServices;
-using Module.Utility.AdministrationService;
 using Module.Utility.Resources;
 using Module.Utility.Util;
-using NCheck.Core.Core;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using Neurotec.Devices;
@@ -17,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Xceed.Wpf.Toolkit.Primitives;
+using UtilityResources = Module.Utility.Resources.Resources;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -25,13 +24,19 @@ namespace NCheckBioAttendance.GUI.Controls
     /// </summary>
     public partial class SettingsPanel : System.Windows.Controls.UserControl
     {
+        // Repeats _isLoading of SettingsPanel.xaml.cs: kept out of the build.
+#if false
         private bool _isLoading;
+#endif
+        // Repeats the constructor of SettingsPanel.xaml.cs (the fuller copy): kept out of the build; SettingsPanel.xaml wires KeyDown to HandleKeyDown.
+#if false
         public SettingsPanel()
         {
             InitializeComponent();
             Loaded+=SettingsPanel_Loaded;
             this.KeyDown+=new KeyEventHandler(HandleKeyDown);
         }
+#endif
         private void HandleKeyDown(object sender, KeyEventArgs e)
         {
             // Swallows Alt+F4 while focus is inside this panel, so the window is not closed from
@@ -66,12 +71,12 @@ namespace NCheckBioAttendance.GUI.Controls
                     
                     MetroDialogSettings settings = new MetroDialogSettings()
                     {
-                        AffirmativeButtonText=Resources.Yes,
-                        NegativeButtonText=Resources.No,
+                        AffirmativeButtonText=UtilityResources.Yes,
+                        NegativeButtonText=UtilityResources.No,
                         MaximumBodyHeight=60
                     };
                     var result = await
-                    DialogManager.ShowMessageAsync(TreeHelper.TryFindParent<MetroWindow>(this),Resources.NCheckBioAttendance,$"{Resources.ApplicationLanguageChanged} \n {Resources.DoYouWantTo} {Resources.RestartApplication} ?", MessageDialogStyle.AffirmativeAndNegative, settings);
+                    DialogManager.ShowMessageAsync(TreeHelper.TryFindParent<MetroWindow>(this),UtilityResources.NCheckBioAttendance,$"{UtilityResources.ApplicationLanguageChanged} \n {UtilityResources.DoYouWantTo} {UtilityResources.RestartApplication} ?", MessageDialogStyle.AffirmativeAndNegative, settings);
                     // Any result other than an explicit No restarts, including a dialog dismissed
                     // without choosing.
                     if (result!= MessageDialogResult.Negative)
@@ -89,7 +94,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception ee)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ee);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
             }
         }
 
@@ -269,11 +274,11 @@ namespace NCheckBioAttendance.GUI.Controls
                     // fault thrown by the call is logged below without any message to the user.
                     if ( ServiceManager.AdministratorService.SetSettings(settings).Code == ReturnCode.Ok)
                     {
-                        await ShowMessageBox(Resources.NCheckBioAttendance, Resources.SuccessfullySaved);
+                        await ShowMessageBox(UtilityResources.NCheckBioAttendance, UtilityResources.SuccessfullySaved);
                     }
                     else
                     {
-                        await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                        await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
                     }
                 }
                 // Reached after a failed save as well, so the flag is cleared whether or not the
@@ -323,11 +328,11 @@ namespace NCheckBioAttendance.GUI.Controls
         }
 
 
-        public async Task ShowMessageBox(string title, string message)
+        public async System.Threading.Tasks.Task ShowMessageBox(string title, string message)
         {
             var mySettings = new MetroDialogSettings()
             {
-                AffirmativeButtonText=Resources.OK,
+                AffirmativeButtonText=UtilityResources.OK,
                 MaximumBodyHeight=60
             };
             // When the panel is not hosted in a MetroWindow, no message is shown and the call
@@ -401,9 +406,12 @@ namespace NCheckBioAttendance.GUI.Controls
         {
         }
 
+        // Repeats AutoConnectClientCheckBox_Click of SettingsPanel.3 (the copy that marks the change): kept out of the build.
+#if false
         private void AutoConnectClientCheckBox_Click(object sender, RoutedEventArgs e)
         {
         }
+#endif
 
         private async void CloseChangePasswordDialog(object sender, RoutedEventArgs e)
         {

@@ -1,21 +1,8 @@
-using InfrastructureLayer.Base;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
-using Module.Database;
-using Module.Database.Entity;
 using Module.Utility.Util;
-using NCheck.Controls;
-using NCheckBioAttendance.Devices.FingerprintDevice;
-using NCheckBioAttendance.GUI.Extentions;
-using NCheckBioAttendance.GUI.Mvvm.ViewModel.SettingsViewModel;
-using NCheckBioAttendance.GUI.Mvvm.ViewModel.SettingsViewModel.FunctionSettingsViewModel;
-using NCheckBioAttendance.GUI.UI;
 using Neurotec.Biometrics.Client;
 using Neurotec.Devices;
-using NLog;
-using SecureDeviceInfrastructure.Base.Entity;
-using SecureDeviceInfrastructure.Biometrics;
-using SecureDeviceInfrastructure.Enums;
 using ServiceUtil;
 using System;
 using System.Windows;
@@ -68,7 +55,7 @@ namespace NCheckBioAttendance.GUI.Controls
         private async void ThirdPartyDevice_CheckBox_Click(object sender, RoutedEventArgs e)
         {
             ThirdPartyDeviceControl ctrlThirdPartyDevice = new ThirdPartyDeviceControl();
-            ctrlThirdPartyDevice.CloseDialog += Ctrl_CloseDialog;
+            ctrlThirdPartyDevice.CloseDialog += CloseUsbDetectorDialog;
             await this.TryFindParent<MetroWindow>().ShowMetroDialogAsync(ctrlThirdPartyDevice);
             // Unlike the USB path, exceptions here are not caught.
             await ctrlThirdPartyDevice.WaitUntilUnloadedAsync();

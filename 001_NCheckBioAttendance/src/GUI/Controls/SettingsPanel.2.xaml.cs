@@ -1,16 +1,10 @@
 #region Using Directives
 
-using Module.Utility.Extensions;
 using Module.Utility.Resources;
 using Module.Utility.Shared;
 using Module.Utility.Util;
-using NCheck.Core.DataAccess;
 using NCheck.Core.Model;
-using NCheck.Device.Privilege;
 using NCheck.Infastructure.Util;
-using NCheckBioAttendance.GUI.Common;
-using NCheckBioAttendance.GUI.Dialog;
-using NCheckBioAttendance.GUI.Report;
 using NCheckBioAttendance.Util;
 using System;
 using System.ComponentModel;
@@ -27,11 +21,10 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
-using Module.Utility.DataAccess;
 using Module.Utility.Model;
-using Microsoft.Windows.Controls;
 using System.Windows.Data;
 using Module.Utility;
+using Task = System.Threading.Tasks.Task;
 
 #endregion Using Directives
 
@@ -98,6 +91,8 @@ namespace NCheckBioAttendance.GUI.Controls
         /// notification data as changed. IsChecked.Value throws if the checkbox is ever in its
         /// indeterminate state.
         /// </summary>
+        // Repeats EmailNotifEnableCheckBox_Click of SettingsPanel.5 (the fuller copy): kept out of the build.
+#if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EmailNotifEnableCheckBox_Click(object sender, RoutedEventArgs e)
         {
@@ -115,6 +110,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 StackpanelSettings.IsEnabled = false;
             }
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void Textbox_KeyUp(object sender, KeyEventArgs e)
@@ -133,7 +129,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 if (NotificationValueChanged)
                 {
-                    SaveNoticationData();
+                    EmailNotifEnableCheckBox_Click(sender, e);
                 }
                 btnNotificationSave.IsEnabled = false;
             }
@@ -313,6 +309,8 @@ namespace NCheckBioAttendance.GUI.Controls
         /// value, including null, collapses it. This is async void, so callers cannot await it, and
         /// its exceptions are handled only by the catch here.
         /// </summary>
+        // Foreign to this product (it names the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, found in no part): kept out of the build.
+#if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void LoadFaceThresholds()
         {
@@ -338,11 +336,14 @@ namespace NCheckBioAttendance.GUI.Controls
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
+#endif
 
         /// <summary>
         /// Finger thresholds are also gated by the license. Without a fingerprint license, the
         /// visibility is left exactly as the XAML declares it.
         /// </summary>
+        // Foreign to this product (it names the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, found in no part): kept out of the build.
+#if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void LoadFingerThresholds()
         {
@@ -369,7 +370,10 @@ namespace NCheckBioAttendance.GUI.Controls
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
+#endif
 
+        // Foreign to this product (it names the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, found in no part): kept out of the build.
+#if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void LoadIrisThresholds()
         {
@@ -393,6 +397,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
+#endif
 
         /// <summary>
         /// Reloads the admin password options each time the Admin tab is selected. The change flags
@@ -495,6 +500,8 @@ namespace NCheckBioAttendance.GUI.Controls
         /// selected. Task.Delay(50) yields control so the Wait cursor can render before the service
         /// calls start. If an exception occurs, the cursor is not restored.
         /// </summary>
+        // Foreign to this product (it names the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, found in no part): kept out of the build.
+#if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void LoadDevicesDetails()
         {
@@ -547,6 +554,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
         }
+#endif
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool isValidEmail(string email)
@@ -576,7 +584,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     if (!notificationLoaded)
                     {
-                        LoadNotificationsSetting();
+                        GetServerEmailSettings();
                         NotificationValueChanged = false;
                         notificationLoaded = true;
 
@@ -587,7 +595,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     if (!miscLoaded)
                     {
-                        LoadMiscSetting();
+                        loadmisc();
                         MiscValueChanged = false;
                         miscLoaded = true;
                     }
@@ -596,7 +604,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     if (!advancedLoaded)
                     {
-                        LoadAdvancedSetting();
+                        LoadSettings();
                         AdvacnedValueChanged = false;
                         advancedLoaded = true;
 
@@ -608,7 +616,10 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 else if (MainTab.SelectedItem.Equals(DeviceTab))
                 {
+                    // LoadDevicesDetails is foreign (above) and out of the build.
+#if false
                     LoadDevicesDetails();
+#endif
                 }
                 else if (MainTab.SelectedItem.Equals(ReportsTab))
                 {

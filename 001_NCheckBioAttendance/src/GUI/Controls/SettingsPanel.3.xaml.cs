@@ -5,15 +5,7 @@ using ControlzEx;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.VisualBasic;
-using Module.Utility.DatabaseUtil;
-using Module.Utility.Settings;
-using Module.Utility.Settings.Enums;
 using Module.Utility.Util;
-using NCheckBioAttendance.GUI.Forms.UsbSerialReaderDetector;
-using NCheckBioAttendance.GUI.Interfaces;
-using NCheckBioAttendance.GUI.Util;
-using NCheckBioAttendance.GUI.ViewModel;
-using NCheckBioAttendance.MailSendUtility;
 using System.Management;
 using System.Net.Mail;
 using System.Security.Cryptography;
@@ -21,21 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using NAudio.Wave;
 using NCheckBioAttendance.GUI.Forms;
-using NCheckBioAttendance.GUI.UpdateService;
-using NCheckBioAttendance.GUI.Windows;
-using NCheckBioAttendance.Infastructure.Utility;
-using NCheckRevitalization.Common.Interfaces;
-using NCheckRevitalization.Common.Util;
-using NCheckBioAttendance.GUI.Save_Info;
-using NCheckBioAttendance.GUI.Services.WcfService.Client;
-using NCheckBioAttendance.GUI.Services.WcfService.Contracts;
-using NCheckBioAttendance.GUI.Services.WcfService.Contracts.ViewModels;
-using NCheckBioAttendance.GUI.Services.WcfService.Contracts.ViewModels.CaptureDevice;
-using NCheckRevitalization.Common;
-using SDK.CaptureDevice.SerialScanner;
-using SDK.CaptureDevice.USBScanner.USBDrive;
 using System.Timers;
 #endregion
 
@@ -70,7 +48,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 if (DevicesSettingsChanged)
                 {
                    
-                    SaveDevicesSettings();
+                    SaveButton_Click(sender, e);
                 }
             }
             catch (Exception exception)
@@ -119,10 +97,13 @@ namespace NCheckBioAttendance.GUI.Controls
         /// <summary>
         /// The panel's host window is cast to MetroWindow so the dialog can be shown on it.
         /// </summary>
+        // Repeats ShowMessageBox of SettingsPanel.10 (the fuller copy): kept out of the build.
+#if false
         private async Task ShowMessageBox(string title, string message)
         {
             await ((MetroWindow)Window.GetWindow(this)).ShowMessageAsync(title, message);
         }
+#endif
         private void ServerPortControl_ValueChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
         {
             NotificationValueChanged = true;
@@ -270,6 +251,8 @@ namespace NCheckBioAttendance.GUI.Controls
             MiscValueChanged = true;
         }
 
+        // Foreign to this product (it names SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, found in no part): kept out of the build.
+#if false
         private async void AddUsbScannerButton_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -303,7 +286,10 @@ namespace NCheckBioAttendance.GUI.Controls
                 NCheckInfo.NLogger.LogException(exception);
             }
         }
+#endif
 
+        // Repeats CloseUsbDetectorDialog of SettingsPanel.11 (the copy that closes the detector dialog): kept out of the build.
+#if false
         private async void CloseUsbDetectorDialog(object sender, RoutedEventArgs e)
         {
             // Closing is refused while no USB drive is connected, which keeps the dialog open
@@ -320,6 +306,9 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             await ((MetroWindow)Window.GetWindow(this)).HideMetroDialogAsync(Ctrl.Dialog);
         }
+#endif
+        // Foreign to this product (it names SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, found in no part): kept out of the build.
+#if false
         private async void AddSerialScannerButton_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -356,7 +345,10 @@ namespace NCheckBioAttendance.GUI.Controls
                 NCheckInfo.NLogger.LogException(exception);
             }
         }
+#endif
 
+        // Foreign to this product (it names SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, found in no part): kept out of the build.
+#if false
         private async void AddThirdpartyButton_Click(object sender, RoutedEventArgs e)
         {
             try
@@ -367,6 +359,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 NCheckInfo.NLogger.LogException(exception);
             }
         }
+#endif
 
         private void checkEmptyPass_Checked(object sender, RoutedEventArgs e)
         {

@@ -12,6 +12,7 @@ using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

@@ -6,13 +6,11 @@ using Microsoft.VisualBasic;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Util;
-using NCheckBioAttendance.GUI.FormEditors;
-using NCheckBioAttendance.GUI.Wizard;
 using NCheckBioAttendance.Properties;
-using Neurotec.Gui;
-using SDK.CaptureDevice.ComNetLib;
 using Module.Utility.Util;
 using Module.Utility.Resources;
+using Settings = NCheckBioAttendance.Properties.Settings;
+using UtilityResources = Module.Utility.Resources.Resources;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -146,7 +144,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
             }
         }
 
@@ -186,7 +184,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
             }
         }
 
@@ -227,7 +225,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
             }
         }
 
@@ -267,7 +265,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
             }
         }
 
@@ -304,7 +302,7 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
             }
         }
 
@@ -318,13 +316,13 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 if(MiscValueChanged)
                 {
-                    SaveMiscData();
+                    SaveSettings_OnClick(this, null);
                 }
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
             }
         }
 
@@ -338,14 +336,14 @@ namespace NCheckBioAttendance.GUI.Controls
             { 
                 if(AdvacnedValueChanged)
                 {
-                    SaveAdvacnedData();
+                    OnApply();
                 }
 
             }
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
             }
         }
     }

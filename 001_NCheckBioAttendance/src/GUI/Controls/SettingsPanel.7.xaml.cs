@@ -13,6 +13,7 @@ using NCheck.Core.Services;
 using NCheck.Infastructure.Util;
 using Xceed.Wpf.Toolkit;
 using UtilityResources = Module.Utility.Resources.Resources;
+using Settings = NCheckBioAttendance.Properties.Settings;
 namespace NCheckBioAttendance.GUI.Controls
 {
 	public partial class SettingsPanel : UserControl
@@ -28,11 +29,14 @@ namespace NCheckBioAttendance.GUI.Controls
 			{
 				LoadFarSetting();
 				LoadFaceTemplateSizeSetting();
-				LoadEnrollmentFarSetting();
-				LoadFaceConfidence();
+				SaveSecurityLevels();
+				LoadConfidenceSetting();
+				// The threshold loaders are foreign (SettingsPanel.2) and out of the build.
+#if false
 				LoadFaceThresholds();
 				LoadFingerThresholds();
 				LoadIrisThresholds();
+#endif
 				LoadLivenessSettings();
 				// The handlers are attached only after all values are loaded, so filling the
 				// controls from stored settings does not raise change events as if the user had

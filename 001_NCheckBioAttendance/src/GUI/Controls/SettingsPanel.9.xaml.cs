@@ -10,14 +10,13 @@ using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Win32;
 using Module.Utility;
 using Module.Utility.Util;
-using NCheck.Core.Exceptions;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Util;
-using NCheckBioAttendance.GUI.Dialogs;
 using NCheckBioAttendance.Properties;
 using NCheck.Core.Util;
 using Module.Utility.Resources;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.GUI.Controls
 {

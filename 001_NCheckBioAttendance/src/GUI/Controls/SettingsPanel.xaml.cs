@@ -450,7 +450,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
         private void btnReportSettings_Click(object sender, RoutedEventArgs e)
         {
-            SaveReportSettings();
+            BtnSaveNotificationSettings();
         }
     }
 }

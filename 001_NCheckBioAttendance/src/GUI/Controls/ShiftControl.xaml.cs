@@ -2,7 +2,7 @@ namespace NCheckBioAttendance.GUI.Controls
 {
 	using MahApps.Metro.Controls;
 	using MahApps.Metro.Controls.Dialogs;
-	using Microsoft.Windows.Controls.Primitives;
+	using System.Windows.Controls.Primitives;
 	using Microsoft.Win32;
 	using Module.Utility.Util;
 	using NCheck.Core;
@@ -24,6 +24,7 @@ namespace NCheckBioAttendance.GUI.Controls
 	using System.Windows.Media;
 	using Task = System.Threading.Tasks.Task;
 	using UtilityResources = Module.Utility.Resources.Resources;
+	using Settings = NCheckBioAttendance.Properties.Settings;
 
 	public partial class ShiftControl : INotifyPropertyChanged
 	{

@@ -17,9 +17,7 @@ using Microsoft.VisualBasic;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
 using NCheckBioAttendance.GUI.Forms;
-using NCheckBioAttendance.GUI.Forms.Download;
 using NCheckBioAttendance.Properties;
-using NCheck.Core.Logic;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheck.Core.Services;
@@ -27,6 +25,10 @@ using NCheck.Infastructure.Util;
 using Module.Utility.Resources;
 using Module.Utility.Util;
 using Resources = Module.Utility.Resources.Resources;
+using Task = System.Threading.Tasks.Task;
+using Settings = NCheckBioAttendance.Properties.Settings;
+using NCheckBioAttendance.Util;
+using MessageDialogStyle = MahApps.Metro.Controls.Dialogs.MessageDialogStyle;
 
 namespace NCheckBioAttendance.GUI.Controls
 {
@@ -384,7 +386,7 @@ namespace NCheckBioAttendance.GUI.Controls
             // The code walks up from the clicked element to a cell or a column header. Only a cell
             // opens the editor, so double-clicking a header to sort does not trigger an edit. The
             // header type checked is the WPFToolkit one.
-            while (obj != null && !(obj is DataGridCell) && !(obj is Microsoft.Windows.Controls.Primitives.DataGridColumnHeader))
+            while (obj != null && !(obj is DataGridCell) && !(obj is System.Windows.Controls.Primitives.DataGridColumnHeader))
             {
                 obj = VisualTreeHelper.GetParent(obj);
             }

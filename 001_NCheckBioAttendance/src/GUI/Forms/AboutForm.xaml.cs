@@ -94,9 +94,9 @@ namespace NCheckBioAttendance.GUI.Forms
                 }
                 else {
                     if (LicenseUtil.IsTrial()) {
-                        // GetTrialTime may fill trialString through the ref argument; when it
+                        // GetTrialTime may fill trialString through the out argument; when it
                         // leaves it empty, the generic trial text is used instead.
-                        timeLeft = LicenseUtil.GetTrialTime(ref trialString);
+                        timeLeft = LicenseUtil.GetTrialTime(out trialString);
 
                         if (string.IsNullOrEmpty(trialString)) {
                             trialString = Module.Utility.Resources.Resources.Trial;

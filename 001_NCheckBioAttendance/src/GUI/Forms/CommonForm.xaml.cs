@@ -6,7 +6,6 @@ using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 using NCheckBioAttendance.GUI.Controls;
-using NCheckBioAttendance.GUI.Forms.Base;
 using NCheckBioAttendance.Shared;
 using System;
 using System.Windows;

@@ -15,6 +15,7 @@ using ControlzEx;
 using Module.Utility;
 using Module.Utility.Model;
 using Module.Utility.Resources;
+using Translation = Module.Utility.Resources.Resources;
 using Module.Utility.Util;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
@@ -22,6 +23,7 @@ using NCheck.Core;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using Event = NCheck.Core.Model.Event;
 
 #endregion
@@ -41,11 +43,11 @@ namespace NCheckBioAttendance.GUI.Forms {
         /// </summary>
         /// <param name="title"></param>
         /// <param name="message"></param>
-        private async Task ShowMessageBox(string title, string message)
+        private async System.Threading.Tasks.Task ShowMessageBox(string title, string message)
         {
             // The message is skipped silently when this dialog is not hosted inside a MetroWindow,
             // so callers cannot rely on the user having seen it.
-            var mySettings = new MetroDialogSettings() { AffirmativeButtonText = Resources.OK, MaximumBodyHeight = 60 };
+            var mySettings = new MetroDialogSettings() { AffirmativeButtonText = Translation.OK, MaximumBodyHeight = 60 };
             var window = this.TryFindParent<MetroWindow>();
             if (window != null)
                 await DialogManager.ShowMessageAsync(window, title, message, MessageDialogStyle.Affirmative, mySettings);
@@ -87,7 +89,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             SecondPageGrid.Children.Clear();
             SettingsStackPanel.Visibility = Visibility.Visible;
             btnBack.Visibility = Visibility.Collapsed;
-            TitleTextBlock.Text = Resources.ClientConfiguration;
+            TitleTextBlock.Text = Translation.ClientConfiguration;
         }
 
         /// <summary>
@@ -166,8 +168,8 @@ namespace NCheckBioAttendance.GUI.Forms {
         {
             try
             {
-                var mySettings = new MetroDialogSettings() { AffirmativeButtonText = Resources.Yes, NegativeButtonText = Resources.No, MaximumBodyHeight = 60 };
-                var result = await DialogManager.ShowMessageAsync(this.TryFindParent<MetroWindow>(), Resources.NCheckBioAttendance, Resources.DeleteConfrim, MessageDialogStyle.AffirmativeAndNegative, mySettings);
+                var mySettings = new MetroDialogSettings() { AffirmativeButtonText = Translation.Yes, NegativeButtonText = Translation.No, MaximumBodyHeight = 60 };
+                var result = await DialogManager.ShowMessageAsync(this.TryFindParent<MetroWindow>(), Translation.NCheckBioAttendance, Translation.DeleteConfrim, MessageDialogStyle.AffirmativeAndNegative, mySettings);
                 // Anything other than an explicit No goes on to delete the items.
                 if (result == MessageDialogResult.Negative)
                     return;
@@ -202,7 +204,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             catch (Exception ex)
             {
                 NLogger.GetLogger().LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }            
         }
 
@@ -264,7 +266,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             catch (Exception ex)
             {
                 NLogger.GetLogger().LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }
         }
 
@@ -306,7 +308,7 @@ namespace NCheckBioAttendance.GUI.Forms {
                     // SecondPageGrid on the same dialog, not opened as a separate Metro dialog.
                     SettingsStackPanel.Visibility = Visibility.Collapsed;
                     btnBack.Visibility = Visibility.Visible;
-                    TitleTextBlock.Text = Resources.DeviceConfiguration;
+                    TitleTextBlock.Text = Translation.DeviceConfiguration;
 
                     var peripheral = (Peripheral)PeripheralListView.SelectedItem;
                     var form = new PeripheralForm(_device);
@@ -318,7 +320,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             catch (Exception ex)
             {
                 NLogger.GetLogger().LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }
         }
 
@@ -616,7 +618,7 @@ namespace NCheckBioAttendance.GUI.Forms {
                 if (PeripheralListView != null && PeripheralListView.SelectedItems.Count == 1) {
                     SettingsStackPanel.Visibility = Visibility.Collapsed;
                     btnBack.Visibility = Visibility.Visible;
-                    TitleTextBlock.Text = Resources.DeviceConfiguration;
+                    TitleTextBlock.Text = Translation.DeviceConfiguration;
 
                     var peripheral = (Peripheral)PeripheralListView.SelectedItem;
                     var form = new PeripheralForm(_device);
@@ -627,7 +629,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             }
             catch (Exception ex) {
                 NLogger.GetLogger().LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }
         }
 
@@ -638,7 +640,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             SecondPageGrid.Children.Clear();
             SettingsStackPanel.Visibility = Visibility.Visible;
             btnBack.Visibility = Visibility.Collapsed;
-            TitleTextBlock.Text = Resources.ClientConfiguration;
+            TitleTextBlock.Text = Translation.ClientConfiguration;
 
             // The list is cleared before the reload. If the reload fails, the grid stays empty
             // rather than showing stale rows.
@@ -672,7 +674,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             }
             catch (Exception ex) {
                 NLogger.GetLogger().LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }
         }
 
@@ -689,7 +691,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             }
             catch (Exception ex) {
                 NLogger.GetLogger().LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }
         }
 
@@ -722,7 +724,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             catch (Exception exception)
             {
                 NLogger.GetLogger().LogException(exception);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }
         }
 
@@ -732,9 +734,9 @@ namespace NCheckBioAttendance.GUI.Forms {
         private async void ButtonCancel_OnClick(object sender, RoutedEventArgs e) {
             try {
                 if (_valueChanged) {
-                    var mySettings = new MetroDialogSettings { AffirmativeButtonText = Resources.Yes, NegativeButtonText = Resources.No, MaximumBodyHeight = 60 };
+                    var mySettings = new MetroDialogSettings { AffirmativeButtonText = Translation.Yes, NegativeButtonText = Translation.No, MaximumBodyHeight = 60 };
                     // Any answer other than No, including Yes, saves before closing.
-                    if (await DialogManager.ShowMessageAsync(this.TryFindParent<MetroWindow>(), Resources.NCheckBioAttendance, Resources.DoYouWantTo + " " + Resources.SaveChanges + " ?", MessageDialogStyle.AffirmativeAndNegative, mySettings) != MessageDialogResult.Negative) {
+                    if (await DialogManager.ShowMessageAsync(this.TryFindParent<MetroWindow>(), Translation.NCheckBioAttendance, Translation.DoYouWantTo + " " + Translation.SaveChanges + " ?", MessageDialogStyle.AffirmativeAndNegative, mySettings) != MessageDialogResult.Negative) {
                         // yes
                         SaveData();
                     }
@@ -745,7 +747,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             }
             catch (Exception ex) {
                 NLogger.GetLogger().LogException(ex);
-                await ShowMessageBox(Resources.Error, Resources.ErrorOccurred);
+                await ShowMessageBox(Translation.Error, Translation.ErrorOccurred);
             }
         }
 
@@ -966,8 +968,8 @@ namespace NCheckBioAttendance.GUI.Forms {
                 // One combined error message covers every failed step. The dialog closes
                 // afterwards in either case.
                 if (!success) {
-                    var mySettings = new MetroDialogSettings() { AffirmativeButtonText = Resources.OK, MaximumBodyHeight = 60 };
-                    await DialogManager.ShowMessageAsync(this.TryFindParent<MetroWindow>(), Resources.Message, Resources.ErrorOccurred, MessageDialogStyle.Affirmative, mySettings);
+                    var mySettings = new MetroDialogSettings() { AffirmativeButtonText = Translation.OK, MaximumBodyHeight = 60 };
+                    await DialogManager.ShowMessageAsync(this.TryFindParent<MetroWindow>(), Translation.Message, Translation.ErrorOccurred, MessageDialogStyle.Affirmative, mySettings);
                 }
 
                 CloseDialog(this, null);
@@ -994,7 +996,7 @@ namespace NCheckBioAttendance.GUI.Forms {
             if (this.AssignedToUserGroup && this.SelectedUserGroup == null)
             {
                 this.HasError = true;
-                this.ErrorText = Resources.UserGrpRequired;
+                this.ErrorText = Translation.UserGrpRequired;
                 KeyboardNavigationEx.Focus(SelectedDeviceGroupTextBox);
                 return false;
             }

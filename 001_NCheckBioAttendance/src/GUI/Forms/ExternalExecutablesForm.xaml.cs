@@ -446,7 +446,7 @@ namespace NCheckBioAttendance.GUI.Forms
             CloseDialog?.Invoke(this,null);
         }
 
-        private async Task ShowMessageBox(string title, string message)
+        private async System.Threading.Tasks.Task ShowMessageBox(string title, string message)
         {
             MetroDialogSettings mySettings = new MetroDialogSettings()
             {

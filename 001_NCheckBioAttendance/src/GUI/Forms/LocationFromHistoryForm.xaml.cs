@@ -11,6 +11,7 @@ using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 
 namespace NCheckBioAttendance.GUI.Forms
 {

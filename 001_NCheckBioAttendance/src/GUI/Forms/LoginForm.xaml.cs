@@ -8,10 +8,10 @@ using ControlzEx;
 using MahApps.Metro.Controls.Dialogs;
 using Module.Utility.Shared;
 using Module.Utility.Util;
-using Module.Utility.Util.ServiceError;
 using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using NCheckBioAttendance.Util;
 
 namespace NCheckBioAttendance.GUI.Forms
@@ -29,6 +29,11 @@ namespace NCheckBioAttendance.GUI.Forms
             get { return _loginSuccess; }
         }
 
+        public bool LogoutSuccess
+        {
+            get { return false; }
+        }
+
         public LoginFormEventArgs(RoutedEvent routedEvent, bool loginSuccess)
             : base(routedEvent)
         {
@@ -43,6 +48,8 @@ namespace NCheckBioAttendance.GUI.Forms
     {
         #region variables and propeties
         public event EventHandler<RoutedEventArgs> CloseLoginDialog;
+        // Raised instead of CloseLoginDialog on a successful login when the administrator login listens to it.
+        public event EventHandler<RoutedEventArgs> AdminIsLoggedIn;
         private bool _dialogResult;
         #endregion
 
@@ -124,7 +131,7 @@ namespace NCheckBioAttendance.GUI.Forms
                             case UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess:
                                 NotifyMessage("", MessageType.Info);
                                 _dialogResult = true;
-                                CloseLoginDialog(this, new LoginFormEventArgs(null, _dialogResult));
+                                (AdminIsLoggedIn ?? CloseLoginDialog)(this, new LoginFormEventArgs(null, _dialogResult));
                                 break;
                             case UserGroupRoleBasedLoginStatusCode.MultipleUsersFound:
                                 // The resource text holds a literal backslash-n that is turned
@@ -160,7 +167,7 @@ namespace NCheckBioAttendance.GUI.Forms
                             {
                                 NotifyMessage("", MessageType.Info);
                                 _dialogResult = true;
-                                CloseLoginDialog(this, new LoginFormEventArgs(null, _dialogResult));
+                                (AdminIsLoggedIn ?? CloseLoginDialog)(this, new LoginFormEventArgs(null, _dialogResult));
                             }
                             else
                             {

@@ -394,7 +394,7 @@ namespace NCheckBioAttendance.GUI.Forms
             {
             }
         }
-        private async Task ShowMessageBox(String title, String message)
+        private async System.Threading.Tasks.Task ShowMessageBox(String title, String message)
         {
             var settings = new MetroDialogSettings
                                {

@@ -10,7 +10,7 @@ using NCheck.Core.Model;
 using NCheck.Infastructure.Util;
 using Module.Utility.Resources;
 using NCheckBioAttendance.Properties;
-using NCheckBioAttendance.GUI.Views;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using NCheckBioAttendance.GUI;
 
 namespace NCheckBioAttendance.GUI.Forms

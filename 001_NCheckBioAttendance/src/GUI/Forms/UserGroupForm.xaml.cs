@@ -7,6 +7,7 @@ using NCheck.Core.Model;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Util;
 using NCheckBioAttendance.Properties;
+using Settings = NCheckBioAttendance.Properties.Settings;
 using Module.Utility.Resources;
 using MahApps.Metro.Controls;
 using MahApps.Metro.Controls.Dialogs;
@@ -113,7 +114,7 @@ namespace NCheckBioAttendance.GUI.Forms
 			}
 		}
 
-		private async Task ShowMessageBox(string title, string message)
+		private async System.Threading.Tasks.Task ShowMessageBox(string title, string message)
 		{
 			var dialogSettings = new MetroDialogSettings()
 			{

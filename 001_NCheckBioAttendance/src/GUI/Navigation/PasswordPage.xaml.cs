@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using NCheckBioAttendance.Managers;
 using NCheck.Infastructure;
 using Module.Utility.Resources;
 using Module.Utility.Util;

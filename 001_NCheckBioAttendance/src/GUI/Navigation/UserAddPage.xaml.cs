@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using NCheck.Core.Model;
-using NCheckBioAttendance.Managers;
-using NCheckBioAttendance.Workers;
 
 namespace NCheckBioAttendance.GUI.Navigation
 {

@@ -62,6 +62,10 @@ namespace NCheck.Core.Model.Custom
         /// </summary>
         public long CurrentShiftId { get; set; }
 
+        public bool IsInheritedUserGroup { get; set; }
+
+        public bool IsInheritedUserGroupUserGroup { get; set; }
+
         public bool IsInCurrentShift
         {
             get { return TaskIds.Contains(CurrentShiftId); }
