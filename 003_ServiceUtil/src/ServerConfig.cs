@@ -369,48 +369,50 @@ namespace ServiceUtil
                     
                     var systemModel = config.GetSection("system.serviceModel/services") as ServicesSection;
 
-                    // All service entries are removed and rebuilt from the arguments. Any service
-                    // entry edited by hand in the file is lost on the next save.
-                    systemModel.Services.Clear();
+                    // Each service entry rebuilt below from the arguments is removed first; any
+                    // other service entry in the file stays.
+                    systemModel.Services.RemoveAt("NCheck.Infastructure.Service.LocalAdministratorService");
 
                     // This service name and the contract names below are matched against the
                     // hosting assembly's types when the service starts, so they must not be
                     // changed here alone.
-                    ServiceElement seCoreServiceRestLib = new ServiceElement { Name = "UAA.CoreServiceRestWin.WinService_Core.CoreServiceRestLib" };
+                    ServiceElement seCoreServiceRestLib = new ServiceElement { Name = "NCheck.Infastructure.Service.LocalAdministratorService" };
 
                     if (mode == ExecutionMode.Standalone)
                     {
-                        // TCP mode always writes a fixed localhost address and port. The hostName
+                        // Pipe mode always writes the fixed local pipe address. The hostName
                         // and port arguments are ignored in this mode.
-                        seCoreServiceRestLib.Host.BaseAddresses.Add(new BaseAddressElement { BaseAddress = "net.tcp://localhost:15555/CORE" });
+                        seCoreServiceRestLib.BehaviorConfiguration = "NCheckServiceBehavior";
                         ServiceEndpointElement endpoint1 = new ServiceEndpointElement();
-                        endpoint1.Binding = "netTcpBinding";
-                        endpoint1.BindingConfiguration = "MyNetTcpBinding";
-                        endpoint1.Contract = "UAA.CoreServiceRestWin.WinService_Core.Core.IServiceContext";
+                        endpoint1.Address = new Uri("net.pipe://localhost/ncheck/IAdministratorService");
+                        endpoint1.Binding = "customBinding";
+                        endpoint1.BindingConfiguration = "NCheckPipeBinding";
+                        endpoint1.Contract = "NCheck.Core.Services.IAdministratorService";
                         seCoreServiceRestLib.Endpoints.Add(endpoint1);
                         systemModel.Services.Add(seCoreServiceRestLib);
 
                     }
                     else
                     {
+                        systemModel.Services.RemoveAt("NCheck.Infastructure.Service.LocalWebHostingService");
                         seCoreServiceRestLib.Host.BaseAddresses.Add(new BaseAddressElement { BaseAddress = string.Format("http://{0}:{1}/web", hostName, port) });
-                        // "DefaultWeb", "Json", "rest", "web" and "WebRestBinding" name behavior
-                        // and binding entries that must already exist in the same file. WCF fails
-                        // at host start if one of them is missing.
-                        seCoreServiceRestLib.BehaviorConfiguration = "DefaultWeb";
+                        // "NCheckServiceBehavior", "Json", "rest", "web" and "WebRestBinding" name
+                        // behavior and binding entries that must already exist in the same file.
+                        // WCF fails at host start if one of them is missing.
+                        seCoreServiceRestLib.BehaviorConfiguration = "NCheckServiceBehavior";
                         ServiceEndpointElement Endpoint1 = new ServiceEndpointElement();
                         Endpoint1.BehaviorConfiguration = "Json";
                         Endpoint1.Binding = "webHttpBinding";
                         
                         Endpoint1.BindingConfiguration = "rest";
-                        Endpoint1.Contract = "UAA.CoreServiceRestWin.WinService_Core.Core.IServiceContext";
+                        Endpoint1.Contract = "NCheck.Core.Services.IAdministratorService";
                         seCoreServiceRestLib.Endpoints.Add(Endpoint1);
                         systemModel.Services.Add(seCoreServiceRestLib);
 
                         if (useHttpsForWeb)
                         {
-                            ServiceElement seCoreServiceWebLib = new ServiceElement { Name = "UAA.CoreServiceRestWin.WinService_Core.CoreServiceWebLib" };
-                            seCoreServiceWebLib.BehaviorConfiguration = "DefaultWeb";
+                            ServiceElement seCoreServiceWebLib = new ServiceElement { Name = "NCheck.Infastructure.Service.LocalWebHostingService" };
+                            seCoreServiceWebLib.BehaviorConfiguration = "NCheckServiceBehavior";
                             // The third format argument has no placeholder, so it is ignored. The
                             // address is built from hostName and port only.
                             seCoreServiceWebLib.Host.BaseAddresses.Add(new BaseAddressElement { BaseAddress = string.Format("https://{0}:{1}/web",hostName , port, "/web") });
@@ -419,20 +421,20 @@ namespace ServiceUtil
                             endLib.Binding = "webHttpBinding";
                             
                             endLib.BindingConfiguration = "web";
-                            endLib.Contract = "UAA.CoreServiceRestWin.WinService_Core.CoreServicePublicWebLib.IWebServiceRest";
+                            endLib.Contract = "NCheck.Core.Services.IWebHostingService";
                             seCoreServiceWebLib.Endpoints.Add(endLib);
                             systemModel.Services.Add(seCoreServiceWebLib);
                         }
                         else
                         {
-                            ServiceElement seCoreServiceWebLib = new ServiceElement { Name = "UAA.CoreServiceRestWin.WinService_Core.CoreServiceWebLib" };
-                            seCoreServiceWebLib.BehaviorConfiguration = "DefaultWeb";
+                            ServiceElement seCoreServiceWebLib = new ServiceElement { Name = "NCheck.Infastructure.Service.LocalWebHostingService" };
+                            seCoreServiceWebLib.BehaviorConfiguration = "NCheckServiceBehavior";
                             seCoreServiceWebLib.Host.BaseAddresses.Add(new BaseAddressElement { BaseAddress = string.Format("http://{0}:{1}/web", hostName, webPort, "/web") });
                             ServiceEndpointElement endLib = new ServiceEndpointElement();
                             endLib.BehaviorConfiguration = "Json";
                             endLib.Binding = "webHttpBinding";
                             endLib.BindingConfiguration = "WebRestBinding";
-                            endLib.Contract = "UAA.CoreServiceRestWin.WinService_Core.CoreServicePublicWebLib.IWebServiceRest";
+                            endLib.Contract = "NCheck.Core.Services.IWebHostingService";
                             seCoreServiceWebLib.Endpoints.Add(endLib);
                             systemModel.Services.Add(seCoreServiceWebLib);
                         }

@@ -3,6 +3,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Module.Utility.Util;
 
 namespace NCheckWindowsService
@@ -60,16 +61,22 @@ namespace NCheckWindowsService
             }
             else
             {
-                // Mono ignores APP_CONFIG_FILE once started: its configuration system keeps the opened
-                // configuration, so it is handed the relocated file.
-                object configSystem = typeof(ConfigurationManager)
-                    .GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)
-                    .GetValue(null);
+                // Mono ignores APP_CONFIG_FILE once started: a client configuration system holding the
+                // relocated file takes the place of the current one. System.Web (which EF loads) puts its
+                // own in place when its HttpRuntime starts, so that is started first.
+                RuntimeHelpers.RunClassConstructor(typeof(System.Web.HttpRuntime).TypeHandle);
 
-                configSystem.GetType()
+                Type clientSystemType = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
+                object configSystem = Activator.CreateInstance(clientSystemType, true);
+
+                clientSystemType
                     .GetField("cfg", BindingFlags.NonPublic | BindingFlags.Instance)
                     .SetValue(configSystem, ConfigurationManager.OpenMappedExeConfiguration(
                         new ExeConfigurationFileMap { ExeConfigFilename = configPath }, ConfigurationUserLevel.None));
+
+                typeof(ConfigurationManager)
+                    .GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)
+                    .SetValue(null, configSystem);
             }
         }
     }

@@ -1,0 +1,131 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Module.Utility.Util;
+using NCheck.Core.Model;
+using NCheck.Infastructure.Proxies;
+using NCheckWindowsService;
+using ServiceUtil;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    // Part 007's worker (NCheckService.BackgroundDoWork) from behind the licence check, which refuses on this
+    // machine: the steps it takes after a licence is obtained, run in its order against a SQLite database, with
+    // the service's own config (its embedded NCheckWindowsService.exe.config) in the server config folder.
+    public class WindowsServiceWorkerTests : IDisposable
+    {
+        private const string ConfigName = "NCheckWindowsService.exe.config";
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "ServiceWorker_" + Guid.NewGuid().ToString("N"));
+        private readonly string configPath = Path.Combine(ServerUtil.GetServerConfigLocation(), ConfigName);
+        private readonly string savedConfig;
+        private readonly string dbPath;
+        private readonly NCheckService service = new NCheckService();
+
+        public WindowsServiceWorkerTests()
+        {
+            Directory.CreateDirectory(dir);
+            dbPath = Path.Combine(dir, "ncheck.db");
+            Assert.True(DataBaseManager.CreateNewDatabase(dbPath, string.Empty, string.Empty));
+
+            // The config the service re-creates from its resource, with the database the tray would have set.
+            if (File.Exists(configPath))
+            {
+                savedConfig = File.ReadAllText(configPath);
+            }
+            XDocument config;
+            using (var stream = typeof(NCheckService).Assembly.GetManifestResourceStream("NCheckWindowsService.config.exe.config"))
+            {
+                config = XDocument.Load(stream);
+            }
+            string connectionString = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + dbPath + "\"";
+            config.Root.Element("connectionStrings").Add(new XElement("add",
+                new XAttribute("name", Module.Utility.Constants.ConnectionStringName),
+                new XAttribute("connectionString", connectionString),
+                new XAttribute("providerName", "System.Data.EntityClient")));
+            config.Save(configPath);
+        }
+
+        public void Dispose()
+        {
+            Call("StopLocalServices");
+            SQLiteConnection.ClearAllPools();
+            if (savedConfig != null)
+            {
+                File.WriteAllText(configPath, savedConfig);
+            }
+            else
+            {
+                File.Delete(configPath);
+            }
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+
+        private object[] Call(string method, params object[] args)
+        {
+            typeof(NCheckService).GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic).Invoke(service, args);
+            return args;
+        }
+
+        // One worker step: the private step method with its trailing "out StatusEnum status".
+        private StatusEnum Step(string method, params object[] args)
+        {
+            var all = Call(method, args.Concat(new object[] { null }).ToArray());
+            return (StatusEnum)all.Last();
+        }
+
+        [Fact]
+        public void LaterStepsCheckTheDatabaseAndHostTheAdminServiceOverAPipe()
+        {
+            // The tray's Apply (pipe mode) rewrites the service's own admin entry; Mono's pipe listeners do not
+            // close cleanly, so the host is opened once per process, here.
+            Assert.True(ServerConfig.SetNetworkSettings(ExecutionMode.Standalone, "127.0.0.1", 8010, false, 8000));
+
+            // Config read (and the app config relocated to it).
+            var read = new object[6];
+            Assert.True((bool)typeof(NCheckService).GetMethod("ImportConstantsFromExecutableConfig", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, read));
+            var mode = (ExecutionMode)read[0];
+            Assert.Equal(ExecutionMode.Standalone, mode);
+            var localDbConnStr = (string)read[3];
+            Assert.Contains(dbPath, localDbConnStr);
+            typeof(NCheckService).GetField("executionMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(service, mode);
+
+            // The database is found and its version read; with the target version hidden (README) every database
+            // differs from it and goes to the upgrade, which fails, so the templates are rebuilt and the loop goes on.
+            Assert.Equal(StatusEnum.UpgradeRequired, Step("IsConnectedToDatabase", localDbConnStr));
+            Assert.Equal(StatusEnum.UpdateFailed, Step("UpdateDatabase", localDbConnStr));
+            Assert.Equal(StatusEnum.DbConnected, Step("InitializeDatabase"));
+            Assert.Equal(StatusEnum.NetworkConfigured, Step("SyncBioMetrics", mode, null, 0));
+            Assert.Equal(StatusEnum.ServerUp, Step("StartLocalServices", mode));
+            Assert.Equal(StatusEnum.Done, Step("MonitorClusterConnection", mode));
+
+            // The admin service answers through its host, as the client reaches it.
+            var admin = new AdministratorHostProxy("localhost", 0, ExecutionMode.Standalone);
+            Assert.Equal(ReturnCode.Ok, admin.CustomerCount().Code);
+        }
+
+        [Fact]
+        public void ScheduledBackupWritesACopyOfTheDatabase()
+        {
+            var read = new object[6];
+            typeof(NCheckService).GetMethod("ImportConstantsFromExecutableConfig", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, read);
+            var backupDir = Path.Combine(dir, "backup");
+            Directory.CreateDirectory(backupDir);
+
+            Call("DoBackup", new BackupSettings { BackupEnabled = true, BackupPath = backupDir });
+
+            var backup = Directory.GetFiles(backupDir, "DB_*.db").Single();
+            using (var cnn = new SQLiteConnection("Data Source=" + backup))
+            {
+                cnn.Open();
+                using (var cmd = new SQLiteCommand("SELECT COUNT(*) FROM Task", cnn))
+                {
+                    Assert.True((long)cmd.ExecuteScalar() >= 3);
+                }
+            }
+        }
+    }
+}
