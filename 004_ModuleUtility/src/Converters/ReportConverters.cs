@@ -76,25 +76,11 @@ namespace Module.Utility.Converters
     }
 
     /// <summary>
-    /// Shows a check-out time as the short date and time of the given culture (the report shows every
-    /// DateTime of its rows through it); no time (null or the default DateTime) gives an empty string.
+    /// Shows a check-out time the same way as a check-in time (short date and time of the given culture;
+    /// no time gives an empty string).
     /// </summary>
-    public class CheckOutTimeToStringConverter : IValueConverter
+    public class CheckOutTimeToStringConverter : CheckInTimeToStringConverter
     {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            if (!(value is DateTime) || (DateTime)value == default(DateTime))
-            {
-                return string.Empty;
-            }
-
-            return ((DateTime)value).ToString("g", culture);
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            throw new NotImplementedException();
-        }
     }
 
     /// <summary>
