@@ -158,7 +158,7 @@ namespace NCheck.Tests
         }
 
         // What attendance rests on, made through the service where the template database lacks it: the default
-        // check-in and check-out events (ids 1 and 2), a whole-day shift of customer 1 with a group of its users, and
+        // check-in and check-out events (ids 1 and 2), a whole-day shift of customer 1 with a group of its users, on today's roster, and
         // the all-users group the attendance reports list; then a user with a card in both groups.
         private long NewAttendingUser(string login, string card, out long shiftId)
         {
@@ -171,13 +171,17 @@ namespace NCheck.Tests
             var staff = svc.PutUserGroup("-1", new UserGroup { Name = "Staff", Description = "s", CustomerId = 1, Role = UserGroupRole.Common });
             var allUsers = svc.PutUserGroup("-1", new UserGroup { Name = "All users", Description = "a", CustomerId = 1, Role = UserGroupRole.AllCommonUsers });
             Assert.Equal(ReturnCode.Ok, svc.AttachUserGroupsToTask(shiftId.ToString(), new List<long> { staff.ReturnValue }).Code);
+            var roster = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Every day", StartDate = DateTime.Today, ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 });
+            var rosterItem = new ScheduleItem { CustomerId = 1, Schedule = svc.GetSchedule(roster.ReturnValue.ToString()).ReturnValue, UserGroup = svc.GetUserGroup(staff.ReturnValue.ToString()).ReturnValue,
+                Shift = svc.GetTask(shiftId.ToString()).ReturnValue, CycleNumber = 0, DayNumber = 0 };
+            Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", rosterItem).Code);
             var userId = NewUser(login, IdentificationType.RfidTag, card);
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(staff.ReturnValue.ToString(), new List<long> { userId }).Code);
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(allUsers.ReturnValue.ToString(), new List<long> { userId }).Code);
             return userId;
         }
 
-        [Fact(Skip = "Waits for Util/CheckInCheckOutQry.ExecuteSelectInShift: its query reads tables the schema lacks, so no check-in finds a shift (EventNotFound)")]
+        [Fact]
         public void ACardCheckInAndOutAreRecordedAndAnUnknownCardIsRefused()
         {
             long shiftId;
@@ -194,11 +198,19 @@ namespace NCheck.Tests
 
             var unknown = new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.ASCII.GetBytes("NO-SUCH-CARD"), PeripheralId = -1 } };
             Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, unknown, null, null, null, "-1").ReturnValue.Status);
+            // A known card whose holder is on no roster today finds no shift.
+            NewUser("otto", IdentificationType.RfidTag, "CARD-0006");
+            var offRoster = new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.ASCII.GetBytes("CARD-0006"), PeripheralId = -1 } };
+            Assert.Equal(TaskEnrollmentStatusCode.EventNotFound, svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, offRoster, null, null, null, "-1").ReturnValue.Status);
 
             // The log report lists today's check-in (event 1) and check-out (event 2) on the shift.
             var logged = svc.GetLogReportWithLocation("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1).AddSeconds(-1), 0, 100).ReturnValue;
             Assert.Equal(new long[] { 1, 2 }, logged.Select(l => l.EventId).OrderBy(e => e).ToArray());
             Assert.All(logged, l => Assert.Equal(shiftId, l.TaskId));
+            // The daily report shows the user's day on the shift, and the monthly report the user.
+            var daily = svc.GetDailyAttendanceReportForUser("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1), 0, 100).ReturnValue;
+            Assert.Contains(daily, r => r.UserId == userId && r.StartDate == DateTime.Today && r.WorkTimeByShift.ContainsKey(shiftId));
+            Assert.Contains(svc.GetMonthlyAttendanceReportForUser("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1), 0, 100).ReturnValue, r => r.UserId == userId);
         }
 
         [Fact]

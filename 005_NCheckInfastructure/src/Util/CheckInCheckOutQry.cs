@@ -37,9 +37,18 @@ namespace NCheck.Infastructure.Util
             }
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void AddParameter(DbCommand command, string name, object value)
+        {
+            DbParameter parameter = command.CreateParameter();
+            parameter.ParameterName = name;
+            parameter.Value = value;
+            command.Parameters.Add(parameter);
+        }
+
         /// <summary>
-        /// Returns one row per schedule joined with its shift group, shift and the given user, each
-        /// stamped with timeStamp as selectedDate. On any failure the error is logged and the rows
+        /// Returns one row per roster item of the given user on the day of timeStamp, with its shift,
+        /// each stamped with that day as selectedDate. On any failure the error is logged and the rows
         /// read so far are returned, so the caller never gets null.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -50,17 +59,22 @@ namespace NCheck.Infastructure.Util
             {
                 using (NCheckDbContext context = CreateContext(conString))
                 {
-                    string query = "SELECT \r\n                             S.ScheduleId, S.InstanceStart, S.CurrentCycleNumber, S.DayNumber, " +
-                        "{0} AS selectedDate, SH.ShiftId, \r\n                             SG.UserGroupId" +
-                        ", U.UserId, SH.RestrictIn, SH.ShiftStart, SH.ShiftEnd, SH.CheckInStart, " +
-                        "SH.CheckInEnd, SH.TimeDiff\r\n                           FROM \r\n           " +
-                        "                  ((Schedule AS S LEFT JOIN ShiftGroup AS SG ON S.UserGroupId = SG.UserGroupId) \r\n  " +
-                        "                          LEFT JOIN Shift AS SH ON  SH.ShiftId = S.ShiftId) \r\n                     " +
-                        "      LEFT JOIN [User] AS U ON U.UserId = {1}";
-                    // userId goes into {0}, which is the selectedDate column, and the formatted
-                    // timestamp goes into {1}, which is the user join. The text is built by
-                    // string.Format, so any literal brace in the query would have to be doubled.
-                    query = string.Format(query, userId, timeStamp.ToString("yyyy-MM-dd HH:mm:ss"));
+                    // The user's roster items on the day of timeStamp: every roster active that day whose
+                    // item for the day (DayNumber counted from the roster's StartDate, 7 a cycle, cycles
+                    // repeating Repetition times) names the user or one of the user's groups, with its
+                    // shift's start and end on that day.
+                    string query = "SELECT S.ScheduleId, date(@day, '-' || (S.n % (7 * S.Repetition)) || ' days') AS InstanceStart, " +
+                        "CAST((S.n / 7) % S.Repetition AS REAL) AS CurrentCycleNumber, CAST(S.n % 7 AS REAL) AS DayNumber, @day AS selectedDate, " +
+                        "SH.TaskId AS ShiftId, SG.UserGroupId, @userId AS UserId, SH.RestrictIn, " +
+                        "datetime(@day, '+' || SH.StartSeconds || ' seconds') AS ShiftStart, " +
+                        "datetime(@day, '+' || (SH.StartSeconds + IFNULL(SH.SpanSeconds, 0)) || ' seconds') AS ShiftEnd, " +
+                        "datetime(@day, '+' || SH.StartSeconds || ' seconds') AS CheckInStart, " +
+                        "datetime(@day, '+' || (SH.StartSeconds + IFNULL(SH.SpanSeconds, 0)) || ' seconds') AS CheckInEnd, 0.0 AS TimeDiff " +
+                        "FROM (SELECT *, CAST(julianday(@day) - julianday(date(StartDate)) AS INTEGER) AS n FROM Schedule " +
+                        "WHERE date(StartDate) <= @day AND (EndDate IS NULL OR date(EndDate) >= @day)) AS S " +
+                        "JOIN ScheduleItem AS SG ON SG.ScheduleId = S.ScheduleId AND SG.CycleNumber = (S.n / 7) % S.Repetition AND SG.DayNumber = S.n % 7 " +
+                        "JOIN Task AS SH ON SH.TaskId = SG.Shift " +
+                        "WHERE SG.UserId = @userId OR SG.UserGroupId IN (SELECT UserGroupId FROM UserToUserGroup WHERE UserId = @userId)";
                     // Runs on the provider connection under the Entity Framework context, so the
                     // query is plain SQLite text rather than LINQ.
                     DbConnection connection = ((EntityConnection)((IObjectContextAdapter)context).ObjectContext.Connection).StoreConnection;
@@ -77,6 +91,8 @@ namespace NCheck.Infastructure.Util
                         using (DbCommand command = connection.CreateCommand())
                         {
                             command.CommandText = query;
+                            AddParameter(command, "@day", timeStamp.ToString("yyyy-MM-dd"));
+                            AddParameter(command, "@userId", userId);
                             using (DbDataReader reader = command.ExecuteReader())
                             {
                                 // Column ordinals are resolved once, before the loop. A missing
