@@ -77,7 +77,7 @@ namespace NCheck.Infastructure.Service
                 connectionString = string.Empty;
                 hostName = null;
 
-                executionMode = (ExecutionMode)Enum.Parse(typeof(ExecutionMode), ConfigurationManager.AppSettings["AppExecutionMode"]);
+                executionMode = (ExecutionMode)Enum.Parse(typeof(ExecutionMode), ConfigurationManager.AppSettings["ExecutionMode"]);
 
                 if (executionMode == ExecutionMode.Networked)
                 {
