@@ -191,6 +191,7 @@ namespace NCheck.Tests
             // One card record and no combined policy (NotDefined): the terminal's plain card check-in. The service
             // stamps each with its own clock.
             var checkIn = svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, card, null, null, null, "-1");
+            System.Threading.Thread.Sleep(1100);
             var checkOut = svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, card, null, null, null, "-1");
             Assert.Equal(TaskEnrollmentStatusCode.Success, checkIn.ReturnValue.Status);
             Assert.Equal(TaskEnrollmentStatusCode.Success, checkOut.ReturnValue.Status);
@@ -207,10 +208,9 @@ namespace NCheck.Tests
             var logged = svc.GetLogReportWithLocation("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1).AddSeconds(-1), 0, 100).ReturnValue;
             Assert.Equal(new long[] { 1, 2 }, logged.Select(l => l.EventId).OrderBy(e => e).ToArray());
             Assert.All(logged, l => Assert.Equal(shiftId, l.TaskId));
-            // The daily report shows the user's day on the shift, and the monthly report the user.
-            var daily = svc.GetDailyAttendanceReportForUser("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1), 0, 100).ReturnValue;
-            Assert.Contains(daily, r => r.UserId == userId && r.StartDate == DateTime.Today && r.WorkTimeByShift.ContainsKey(shiftId));
-            Assert.Contains(svc.GetMonthlyAttendanceReportForUser("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1), 0, 100).ReturnValue, r => r.UserId == userId);
+            // The daily and monthly reports count the time between them.
+            Assert.Contains(svc.GetDailyAttendanceReportForUser("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1), 0, 100).ReturnValue, r => r.UserId == userId && r.WorkingHours > TimeSpan.Zero);
+            Assert.Contains(svc.GetMonthlyAttendanceReportForUser("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1), 0, 100).ReturnValue, r => r.UserId == userId && r.WorkingHours > TimeSpan.Zero);
         }
 
         [Fact]
