@@ -214,6 +214,21 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void TheAbsenteeReportListsTheRosteredDaysWithoutAttendance()
+        {
+            NewUser("first", IdentificationType.Password, "x"); // user 1, whom the report leaves out
+            long shiftId;
+            var userId = NewAttendingUser("gina", "CARD-0007", out shiftId);
+            // Besides today's roster (through her group): her own item on the first day of a roster that began two days ago.
+            var earlier = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Earlier", StartDate = DateTime.Today.AddDays(-2), ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 });
+            Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", new ScheduleItem { CustomerId = 1, Schedule = svc.GetSchedule(earlier.ReturnValue.ToString()).ReturnValue,
+                User = svc.GetUser(userId.ToString()).ReturnValue, Shift = svc.GetTask(shiftId.ToString()).ReturnValue, CycleNumber = 0, DayNumber = 0 }).Code);
+
+            var absent = svc.GetAbsenteeReport("1", userId.ToString(), "-1", "-1", DateTime.Today.AddDays(-2), DateTime.Today, 0, 100).ReturnValue;
+            Assert.Equal(new[] { DateTime.Today.AddDays(-2), DateTime.Today }, absent.Select(a => a.AbsentDate).OrderBy(d => d).ToArray());
+        }
+
+        [Fact]
         public void AttendanceEnteredByTheAdministratorShowsInTheDailyAndMonthlyReports()
         {
             long shiftId;

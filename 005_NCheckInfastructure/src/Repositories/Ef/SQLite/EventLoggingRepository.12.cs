@@ -42,7 +42,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 					query = query.Where(p => p.UserToUserGroups.Any(e => e.UserGroupId == userGroupId));
 				}
 
-				var query2 = query.Select(p => new User { UserId = p.UserId, LoginName = p.LoginName, FirstName = p.FirstName, LastName = p.LastName, StringField1 = p.StringField1 }).ToList();
+				var query2 = query.AsEnumerable().Select(p => new User { UserId = p.UserId, LoginName = p.LoginName, FirstName = p.FirstName, LastName = p.LastName, StringField1 = p.StringField1 }).ToList();
 				foreach (var user in query2)
 				{
 					var currentBeginDay = start;
