@@ -243,6 +243,42 @@ namespace NCheck.Tests
             AssertAnHourInTheReports(userId);
         }
 
+        [Fact]
+        public void ALateDayShowsInTheOtherAttendanceReports()
+        {
+            NewUser("first", IdentificationType.Password, "x"); // user 1, whom some reports leave out
+            long wholeDay;
+            var userId = NewAttendingUser("hank", "CARD-0009", out wholeDay);
+            // Yesterday, on her own roster item, the 08:00-16:00 shift: in at 09:00, out at 17:00.
+            var shift = svc.PutTask("1", "-1", new Task { Description = "Eight", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 8 * 3600, Editable = true }).ReturnValue;
+            Assert.Equal(ReturnCode.Ok, svc.AttachEventsToTask(shift.ToString(), new List<long> { 1, 2 }).Code);
+            var roster = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Yesterday", StartDate = DateTime.Today.AddDays(-1), ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 });
+            Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", new ScheduleItem { CustomerId = 1, Schedule = svc.GetSchedule(roster.ReturnValue.ToString()).ReturnValue,
+                User = svc.GetUser(userId.ToString()).ReturnValue, Shift = svc.GetTask(shift.ToString()).ReturnValue, CycleNumber = 0, DayNumber = 0 }).Code);
+            var yesterday = DateTime.Today.AddDays(-1);
+            foreach (var e in new[] { Tuple.Create(1L, yesterday.AddHours(9)), Tuple.Create(2L, yesterday.AddHours(17)) })
+                Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shift, EventId = e.Item1, DeviceId = -1,
+                    AttendantId = -1, TimeStamp = e.Item2, CreatedDate = e.Item2, ModifiedDate = e.Item2, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 }, true, false).ReturnValue.Status);
+
+            var from = yesterday.AddDays(-1);
+            var to = DateTime.Today.AddDays(1);
+            var u = userId.ToString();
+            var raw = svc.GetRawEventReportForUser("1", "-1", u, "-1", from, to, 0, 100).ReturnValue.Single();
+            Assert.Equal(yesterday.AddHours(9), raw.FirstEventTimeStamp);
+            Assert.Equal(yesterday.AddHours(17), raw.LastEventTimeStamp);
+            // Worked time counts up to the shift's end.
+            Assert.Equal(TimeSpan.FromHours(7), svc.GetDailyWorkSheetReportForUser("1", "-1", u, "-1", from, to, 0, 100).ReturnValue.Single().TotalWorkedHours);
+            Assert.Equal(TimeSpan.FromHours(7), TimeSpan.FromTicks(svc.GetWeeklyAttendanceReportForUser("1", "-1", u, "-1", from, to, 0, 100).ReturnValue.Sum(r => r.WorkingHours.Ticks)));
+            Assert.Equal(TimeSpan.FromHours(7), svc.GetCustomAttendanceReportForUser("1", "-1", u, "-1", from, to, 0, 100).ReturnValue.Single().WorkingHours);
+            // The productivity report has a row a day; only yesterday's holds the day and its hour of late arrival.
+            var productivity = svc.GetProductivityReport("1", "-1", u, "-1", from, to, 0, 100, 0, 0, false, 0).ReturnValue;
+            Assert.Equal(TimeSpan.FromHours(8), productivity.Single(r => r.StartDate == yesterday).WorkingHours);
+            Assert.Equal(TimeSpan.FromHours(1), productivity.Single(r => r.StartDate == yesterday).LateArrivalHours);
+            Assert.All(productivity.Where(r => r.StartDate != yesterday), r => Assert.Equal(TimeSpan.Zero, r.WorkingHours));
+            Assert.Equal(TimeSpan.FromHours(1), svc.GetLateCheckinReport("1", u, "-1", "-1", from, to, 0, 100).ReturnValue.Single().LateHours);
+            Assert.Equal(TimeSpan.FromHours(1), svc.GetLateCheckoutReport("1", u, "-1", "-1", from, to, 0, 100).ReturnValue.Single().LateHours);
+        }
+
         // One row per user and day; yesterday holds the hour between the check-in and the check-out.
         private void AssertAnHourInTheReports(long userId)
         {

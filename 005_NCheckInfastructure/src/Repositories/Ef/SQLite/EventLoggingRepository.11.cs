@@ -111,8 +111,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     while (currentStart < currentEnd)
                     {
                         // The inner loop always steps one day at a time. Each day row is built
-                        // from every shift log of the user, not only the logs of that day.
-                        var shifts = eventLogsForCurrentUser.Where(t => t.FirstEventId == (long)NCheckDefaultEvents.CheckIn || t.LastEventId == (long)NCheckDefaultEvents.CheckOut).GroupBy(t => t.TaskId);
+                        // from the user's shift logs whose shift instance starts that day.
+                        var shifts = eventLogsForCurrentUser.Where(t => (t.FirstEventId == (long)NCheckDefaultEvents.CheckIn || t.LastEventId == (long)NCheckDefaultEvents.CheckOut)
+                            && t.TaskStartSeconds >= currentStart && t.TaskStartSeconds < currentStart.AddDays(1)).GroupBy(t => t.TaskId);
                         var userProductivity = new UserProductivityDetailsView();
                         // for each user go in shift sets and calculate total hours
                         foreach (var shiftGrp in shifts)
