@@ -77,7 +77,7 @@ namespace NCheck.Infastructure.Service
                 connectionString = string.Empty;
                 hostName = null;
 
-                executionMode = (ExecutionMode)Enum.Parse(typeof(ExecutionMode), ConfigurationManager.AppSettings["ExecutionMode"]);
+                executionMode = (ExecutionMode)Enum.Parse(typeof(ExecutionMode), ConfigurationManager.AppSettings[NCheckConstants.NCHECK_EXECUTIONMODEKEY]);
 
                 if (executionMode == ExecutionMode.Networked)
                 {

@@ -265,7 +265,7 @@ namespace NCheck.Infastructure.Service
                 // Enum.Parse throws when "ExecutionMode" is missing or unknown; the catch then returns
                 // false, and Mode keeps the Independent default set above.
                 this.serverConfig.Mode =
-                    (ExecutionMode)Enum.Parse(typeof(ExecutionMode), System.Configuration.ConfigurationManager.AppSettings["ExecutionMode"]);
+                    (ExecutionMode)Enum.Parse(typeof(ExecutionMode), System.Configuration.ConfigurationManager.AppSettings[NCheckConstants.NCHECK_EXECUTIONMODEKEY]);
 
                 // In Independent mode the service addresses, DbLocation and https flag are never
                 // read, so they stay at the defaults above: empty strings, int.MinValue ports,
@@ -278,7 +278,7 @@ namespace NCheck.Infastructure.Service
                 if (this.serverConfig.Mode == ExecutionMode.Networked)
                 {
                     var section =
-                        System.Configuration.ConfigurationManager.GetSection("system.serviceModel/services") as System.ServiceModel.Configuration.ServicesSection;
+                        System.Configuration.ConfigurationManager.GetSection(NCheckConstants.NCHECKSERVICE_SECTION_KEY) as System.ServiceModel.Configuration.ServicesSection;
                     foreach (
                         System.ServiceModel.Configuration.ServiceElement servicetest in section.Services)
                     {
