@@ -63,17 +63,16 @@ namespace NCheck.Infastructure.Util
                     // item for the day (DayNumber counted from the roster's StartDate, 7 a cycle, cycles
                     // repeating Repetition times) names the user or one of the user's groups, with its
                     // shift's start and end on that day.
-                    string query = "SELECT S.ScheduleId, date(@day, '-' || (S.n % (7 * S.Repetition)) || ' days') AS InstanceStart, " +
-                        "CAST((S.n / 7) % S.Repetition AS REAL) AS CurrentCycleNumber, CAST(S.n % 7 AS REAL) AS DayNumber, @day AS selectedDate, " +
-                        "SH.TaskId AS ShiftId, SG.UserGroupId, @userId AS UserId, SH.RestrictIn, " +
-                        "datetime(@day, '+' || SH.StartSeconds || ' seconds') AS ShiftStart, " +
-                        "datetime(@day, '+' || (SH.StartSeconds + IFNULL(SH.SpanSeconds, 0)) || ' seconds') AS ShiftEnd, " +
-                        "datetime(@day, '+' || SH.StartSeconds || ' seconds') AS CheckInStart, " +
-                        "datetime(@day, '+' || (SH.StartSeconds + IFNULL(SH.SpanSeconds, 0)) || ' seconds') AS CheckInEnd, 0.0 AS TimeDiff " +
-                        "FROM (SELECT *, CAST(julianday(@day) - julianday(date(StartDate)) AS INTEGER) AS n FROM Schedule " +
-                        "WHERE date(StartDate) <= @day AND (EndDate IS NULL OR date(EndDate) >= @day)) AS S " +
-                        "JOIN ScheduleItem AS SG ON SG.ScheduleId = S.ScheduleId AND SG.CycleNumber = (S.n / 7) % S.Repetition AND SG.DayNumber = S.n % 7 " +
-                        "JOIN Task AS SH ON SH.TaskId = SG.Shift " +
+                    string query = "SELECT S.ScheduleId, date(@day, '-' || S.CycleDay || ' days') AS InstanceStart, " +
+                        "CAST(S.CycleNumber AS REAL) AS CurrentCycleNumber, CAST(S.DayNumber AS REAL) AS DayNumber, @day AS selectedDate, " +
+                        "SH.TaskId AS ShiftId, SG.UserGroupId, @userId AS UserId, SH.RestrictIn, SH.ShiftStart, SH.ShiftEnd, " +
+                        "SH.ShiftStart AS CheckInStart, SH.ShiftEnd AS CheckInEnd, 0.0 AS TimeDiff " +
+                        "FROM (SELECT ScheduleId, n % (7 * Repetition) AS CycleDay, (n / 7) % Repetition AS CycleNumber, n % 7 AS DayNumber " +
+                        "FROM (SELECT ScheduleId, Repetition, CAST(julianday(@day) - julianday(date(StartDate)) AS INTEGER) AS n FROM Schedule " +
+                        "WHERE date(StartDate) <= @day AND (EndDate IS NULL OR date(EndDate) >= @day))) AS S " +
+                        "JOIN ScheduleItem AS SG ON SG.ScheduleId = S.ScheduleId AND SG.CycleNumber = S.CycleNumber AND SG.DayNumber = S.DayNumber " +
+                        "JOIN (SELECT TaskId, RestrictIn, datetime(@day, '+' || StartSeconds || ' seconds') AS ShiftStart, " +
+                        "datetime(@day, '+' || (StartSeconds + IFNULL(SpanSeconds, 0)) || ' seconds') AS ShiftEnd FROM Task) AS SH ON SH.TaskId = SG.Shift " +
                         "WHERE SG.UserId = @userId OR SG.UserGroupId IN (SELECT UserGroupId FROM UserToUserGroup WHERE UserId = @userId)";
                     // Runs on the provider connection under the Entity Framework context, so the
                     // query is plain SQLite text rather than LINQ.
