@@ -171,14 +171,37 @@ namespace NCheck.Tests
             var staff = svc.PutUserGroup("-1", new UserGroup { Name = "Staff", Description = "s", CustomerId = 1, Role = UserGroupRole.Common });
             var allUsers = svc.PutUserGroup("-1", new UserGroup { Name = "All users", Description = "a", CustomerId = 1, Role = UserGroupRole.AllCommonUsers });
             Assert.Equal(ReturnCode.Ok, svc.AttachUserGroupsToTask(shiftId.ToString(), new List<long> { staff.ReturnValue }).Code);
-            var roster = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Every day", StartDate = DateTime.Today, ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 });
-            var rosterItem = new ScheduleItem { CustomerId = 1, Schedule = svc.GetSchedule(roster.ReturnValue.ToString()).ReturnValue, UserGroup = svc.GetUserGroup(staff.ReturnValue.ToString()).ReturnValue,
-                Shift = svc.GetTask(shiftId.ToString()).ReturnValue, CycleNumber = 0, DayNumber = 0 };
-            Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", rosterItem).Code);
+            PutOnRosterDayZero("Every day", DateTime.Today, shiftId, new ScheduleItem { UserGroup = svc.GetUserGroup(staff.ReturnValue.ToString()).ReturnValue });
             var userId = NewUser(login, IdentificationType.RfidTag, card);
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(staff.ReturnValue.ToString(), new List<long> { userId }).Code);
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(allUsers.ReturnValue.ToString(), new List<long> { userId }).Code);
             return userId;
+        }
+
+        // A weekly roster starting on the given day, with the item (for a user or a group) on the shift on its first day.
+        private void PutOnRosterDayZero(string name, DateTime start, long shiftId, ScheduleItem item)
+        {
+            var roster = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = name, StartDate = start, ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 });
+            item.CustomerId = 1;
+            item.Schedule = svc.GetSchedule(roster.ReturnValue.ToString()).ReturnValue;
+            item.Shift = svc.GetTask(shiftId.ToString()).ReturnValue;
+            Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", item).Code);
+        }
+
+        // One card record and no combined policy (NotDefined): the terminal's plain card check-in. The service stamps it
+        // with its own clock.
+        private TaskEnrollEventData CardCheckIn(string card)
+        {
+            var id = new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.ASCII.GetBytes(card), PeripheralId = -1 } };
+            return svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, id, null, null, null, "-1").ReturnValue;
+        }
+
+        // An attendance entry as the attendance editor saves it.
+        private TaskEnrollmentStatusCode PutLog(long userId, long shiftId, long eventId, DateTime at, bool validate)
+        {
+            var log = new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shiftId, EventId = eventId, DeviceId = -1,
+                AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
+            return svc.UpdateEventLog(log, validate, false).ReturnValue.Status;
         }
 
         [Fact]
@@ -186,23 +209,17 @@ namespace NCheck.Tests
         {
             long shiftId;
             var userId = NewAttendingUser("dora", "CARD-0004", out shiftId);
-            var card = new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.ASCII.GetBytes("CARD-0004"), PeripheralId = -1 } };
 
-            // One card record and no combined policy (NotDefined): the terminal's plain card check-in. The service
-            // stamps each with its own clock.
-            var checkIn = svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, card, null, null, null, "-1");
+            Assert.Equal(TaskEnrollmentStatusCode.Success, CardCheckIn("CARD-0004").Status);
             System.Threading.Thread.Sleep(1100);
-            var checkOut = svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, card, null, null, null, "-1");
-            Assert.Equal(TaskEnrollmentStatusCode.Success, checkIn.ReturnValue.Status);
-            Assert.Equal(TaskEnrollmentStatusCode.Success, checkOut.ReturnValue.Status);
-            Assert.Equal(userId, checkOut.ReturnValue.UserId);
+            var checkOut = CardCheckIn("CARD-0004");
+            Assert.Equal(TaskEnrollmentStatusCode.Success, checkOut.Status);
+            Assert.Equal(userId, checkOut.UserId);
 
-            var unknown = new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.ASCII.GetBytes("NO-SUCH-CARD"), PeripheralId = -1 } };
-            Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, unknown, null, null, null, "-1").ReturnValue.Status);
+            Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, CardCheckIn("NO-SUCH-CARD").Status);
             // A known card whose holder is on no roster today finds no shift.
             NewUser("otto", IdentificationType.RfidTag, "CARD-0006");
-            var offRoster = new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.ASCII.GetBytes("CARD-0006"), PeripheralId = -1 } };
-            Assert.Equal(TaskEnrollmentStatusCode.EventNotFound, svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, offRoster, null, null, null, "-1").ReturnValue.Status);
+            Assert.Equal(TaskEnrollmentStatusCode.EventNotFound, CardCheckIn("CARD-0006").Status);
 
             // The log report lists today's check-in (event 1) and check-out (event 2) on the shift.
             var logged = svc.GetLogReportWithLocation("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1).AddSeconds(-1), 0, 100).ReturnValue;
@@ -220,9 +237,7 @@ namespace NCheck.Tests
             long shiftId;
             var userId = NewAttendingUser("gina", "CARD-0007", out shiftId);
             // Besides today's roster (through her group): her own item on the first day of a roster that began two days ago.
-            var earlier = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Earlier", StartDate = DateTime.Today.AddDays(-2), ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 });
-            Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", new ScheduleItem { CustomerId = 1, Schedule = svc.GetSchedule(earlier.ReturnValue.ToString()).ReturnValue,
-                User = svc.GetUser(userId.ToString()).ReturnValue, Shift = svc.GetTask(shiftId.ToString()).ReturnValue, CycleNumber = 0, DayNumber = 0 }).Code);
+            PutOnRosterDayZero("Earlier", DateTime.Today.AddDays(-2), shiftId, new ScheduleItem { User = svc.GetUser(userId.ToString()).ReturnValue });
 
             var absent = svc.GetAbsenteeReport("1", userId.ToString(), "-1", "-1", DateTime.Today.AddDays(-2), DateTime.Today, 0, 100).ReturnValue;
             Assert.Equal(new[] { DateTime.Today.AddDays(-2), DateTime.Today }, absent.Select(a => a.AbsentDate).OrderBy(d => d).ToArray());
@@ -233,12 +248,10 @@ namespace NCheck.Tests
         {
             long shiftId;
             var userId = NewAttendingUser("fred", "CARD-0005", out shiftId);
-            Func<long, DateTime, EventLog> log = (eventId, at) => new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shiftId, EventId = eventId, DeviceId = -1,
-                AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
 
-            // As the attendance editor saves it, unvalidated.
-            Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(log(1, DateTime.Today.AddDays(-1).AddHours(9)), false, false).ReturnValue.Status);
-            Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(log(2, DateTime.Today.AddDays(-1).AddHours(10)), false, false).ReturnValue.Status);
+            // Unvalidated.
+            Assert.Equal(TaskEnrollmentStatusCode.Success, PutLog(userId, shiftId, 1, DateTime.Today.AddDays(-1).AddHours(9), false));
+            Assert.Equal(TaskEnrollmentStatusCode.Success, PutLog(userId, shiftId, 2, DateTime.Today.AddDays(-1).AddHours(10), false));
 
             AssertAnHourInTheReports(userId);
         }
@@ -252,13 +265,10 @@ namespace NCheck.Tests
             // Yesterday, on her own roster item, the 08:00-16:00 shift: in at 09:00, out at 17:00.
             var shift = svc.PutTask("1", "-1", new Task { Description = "Eight", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 8 * 3600, Editable = true }).ReturnValue;
             Assert.Equal(ReturnCode.Ok, svc.AttachEventsToTask(shift.ToString(), new List<long> { 1, 2 }).Code);
-            var roster = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Yesterday", StartDate = DateTime.Today.AddDays(-1), ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 });
-            Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", new ScheduleItem { CustomerId = 1, Schedule = svc.GetSchedule(roster.ReturnValue.ToString()).ReturnValue,
-                User = svc.GetUser(userId.ToString()).ReturnValue, Shift = svc.GetTask(shift.ToString()).ReturnValue, CycleNumber = 0, DayNumber = 0 }).Code);
             var yesterday = DateTime.Today.AddDays(-1);
-            foreach (var e in new[] { Tuple.Create(1L, yesterday.AddHours(9)), Tuple.Create(2L, yesterday.AddHours(17)) })
-                Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shift, EventId = e.Item1, DeviceId = -1,
-                    AttendantId = -1, TimeStamp = e.Item2, CreatedDate = e.Item2, ModifiedDate = e.Item2, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 }, true, false).ReturnValue.Status);
+            PutOnRosterDayZero("Yesterday", yesterday, shift, new ScheduleItem { User = svc.GetUser(userId.ToString()).ReturnValue });
+            Assert.Equal(TaskEnrollmentStatusCode.Success, PutLog(userId, shift, 1, yesterday.AddHours(9), true));
+            Assert.Equal(TaskEnrollmentStatusCode.Success, PutLog(userId, shift, 2, yesterday.AddHours(17), true));
 
             var from = yesterday.AddDays(-1);
             var to = DateTime.Today.AddDays(1);
