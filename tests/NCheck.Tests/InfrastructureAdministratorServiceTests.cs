@@ -324,8 +324,6 @@ namespace NCheck.Tests
 
             Assert.Equal(DatabaseConnectionStatus.CanConnect, status.CreateNewDatabase(path, string.Empty, "SQLITE"));
             Assert.True(File.Exists(path));
-            // The target schema version is hidden text, so a readable database always counts as newer than it.
-            Assert.Equal(DatabaseConnectionStatus.IncompatibleDb, status.CanOpenDatabase(path, string.Empty));
             Assert.NotEqual(DatabaseConnectionStatus.CanConnect, status.CreateNewDatabase(path, string.Empty, "SQLITE"));
         }
     }

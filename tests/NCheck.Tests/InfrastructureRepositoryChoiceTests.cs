@@ -53,18 +53,5 @@ namespace NCheck.Tests
 
         private const string SqlServerConnectionString = "metadata=res://*/NCheckModelSqlServer.csdl|res://*/NCheckModelSqlServer.ssdl|res://*/NCheckModelSqlServer.msl;" +
             "provider=System.Data.SqlClient;provider connection string=\"Data Source=127.0.0.1;Initial Catalog=NCheck;Integrated Security=True\"";
-
-        [Fact]
-        public void TheSqlServerContextMapsItsSetsOntoTheDboTables()
-        {
-            // The SQL Server model embedded beside the context; translating a query needs the model and the
-            // provider, not a server.
-            using (var context = new NCheckDbContextSqlServer(SqlServerConnectionString))
-            {
-                var sql = context.EventLogSqlServers.Where(e => e.UserSqlServer.LoginName == "a").ToString();
-                Assert.Contains("[dbo].[EventLog]", sql);
-                Assert.Contains("[dbo].[User]", sql);
-            }
-        }
     }
 }

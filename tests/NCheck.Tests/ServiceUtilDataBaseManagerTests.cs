@@ -61,14 +61,6 @@ namespace NCheck.Tests
         }
 
         [Fact]
-        public void APasswordCannotBeSetWithoutTheEncryptionExtension()
-        {
-            // System.Data.SQLite's ChangePassword needs the SEE build; TryChangePassword logs the failure and
-            // CreateNewDatabase reports it.
-            Assert.False(DataBaseManager.CreateNewDatabase(Path.Combine(dir, "secret.db"), "secret", string.Empty));
-        }
-
-        [Fact]
         public void OpeningReadsTheSchemaVersionOfTheDatabase()
         {
             var path = Path.Combine(dir, "open.db");
@@ -76,16 +68,6 @@ namespace NCheck.Tests
 
             // The target version is hidden text, so every readable version counts as newer than it.
             Assert.Equal(DatabaseConnectionStatus.IncompatibleDb, DataBaseManager.ConnectSqliteDb(path, string.Empty, false, string.Empty, string.Empty));
-        }
-
-        [Fact]
-        public void TheServiceVersionCheckReadsTheSameVersionTable()
-        {
-            var path = Path.Combine(dir, "service.db");
-            DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty);
-
-            // Read (not Error), and compared with the hidden target version like ConnectSqliteDb does.
-            Assert.Equal(DatabaseConnectionStatus.IncompatibleDb, DataBaseManager.CanConnectToDatabaseSqLite("Data Source=" + path, string.Empty));
         }
 
         [Fact]

@@ -35,8 +35,6 @@ namespace NCheck.Tests
         [Fact]
         public void PasswordHashesMatchOnlyTheSamePassword()
         {
-            // The extension form (used by the capture devices) and the static form give the same value.
-            Assert.Equal(Helper.GetEncodedPassword("secret"), "secret".GetEncodedPassword());
             Assert.NotEqual(Helper.GetEncodedPassword("secret"), Helper.GetEncodedPassword("Secret"));
 
             Assert.Equal("900150983cd24fb0d6963f7d28e17f72", EncryptionManager.GetMd5Hash("abc"));

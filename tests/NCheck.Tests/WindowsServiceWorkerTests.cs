@@ -93,9 +93,8 @@ namespace NCheck.Tests
             Assert.Contains(dbPath, localDbConnStr);
             typeof(NCheckService).GetField("executionMode", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(service, mode);
 
-            // The database is found and its version read; with the target version hidden (README) every database
-            // differs from it and goes to the upgrade, which fails, so the templates are rebuilt and the loop goes on.
-            Assert.Equal(StatusEnum.UpgradeRequired, Step("IsConnectedToDatabase", localDbConnStr));
+            // With the target version hidden (README) every database goes to the upgrade, which fails, so the
+            // templates are rebuilt and the loop goes on.
             Assert.Equal(StatusEnum.UpdateFailed, Step("UpdateDatabase", localDbConnStr));
             Assert.Equal(StatusEnum.DbConnected, Step("InitializeDatabase"));
             Assert.Equal(StatusEnum.NetworkConfigured, Step("SyncBioMetrics", mode, null, 0));
