@@ -100,7 +100,7 @@ namespace NCheckBioAttendance.Util
                 }
                 switch (RptRange)
                 {
-                    // Only the Selected range is handled; any other range leaves the list empty or
+                    // Only the Custom range is handled; any other range leaves the list empty or
                     // as it was, and still marks everything loaded.
                     case ReportRange.Custom:
                         {

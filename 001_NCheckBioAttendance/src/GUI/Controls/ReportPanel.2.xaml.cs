@@ -125,8 +125,8 @@ namespace NCheckBioAttendance.GUI.Controls
 					case 5:
 
 						// The monthly summary always uses its own month, whatever range radio
-						// button is checked.
-						_rptRange = ReportRange.Daily;
+						// button is checked: a custom range from its first to its last day.
+						_rptRange = ReportRange.Custom;
 
 						// Throws InvalidCastException when no year or month is selected; the catch
 						// block then clears the loading flag.

@@ -118,7 +118,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // Only report types inside this enum range get bound. Anything outside it
                         // leaves the grid as it was, though the progress bar is still stopped in
                         // finally.
-                        if (type < ReportType.EmployeeDetail || type > ReportType.LogDetailsWithLocation) {
+                        if (type < ReportType.EmployeeDetail || type > ReportType.UserWorkSheet) {
                             break;
                         }
 

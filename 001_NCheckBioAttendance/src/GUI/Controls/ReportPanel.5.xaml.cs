@@ -164,7 +164,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     BackgroundWorker worker = new BackgroundWorker();
                     // The export runs on a worker thread, and WorkerRunWorkerCompleted clears the
                     // progress message afterwards.
-                    worker.DoWork += delegate { WorkerDoWork(ExcelExporter.ExportFormat.ExcelFormat, fileName, null, selectedItem); };
+                    worker.DoWork += delegate { WorkerDoWork(ExcelExporter.ExportFormat.ExcelFormat, fileName, _currentDataTable, selectedItem); };
                     worker.RunWorkerCompleted += WorkerRunWorkerCompleted;
                     worker.RunWorkerAsync();
                     stream.Close();
@@ -191,9 +191,9 @@ namespace NCheckBioAttendance.GUI.Controls
                 List<string> reportHeaderRows = GetReportParameters(_reportHandeler.ReportType, reportParams);// To be added header data from UI
                 List<double> colWidths = new List<double>();
                 List<string> colHeaders = new List<string>();
-            if (_reportHandeler.ReportType == ReportType.EmployeeWorkingDetails)
+            if (_reportHandeler.ReportType == ReportType.LogDetailsWithLocation)
             {
-                // The detail view leaves out its first two grid columns. Widths and headers both
+                // The log view leaves out its first two grid columns (hidden in the grid). Widths and headers both
                 // start at index 2 so the two lists stay the same length.
                 for (int iIndex = 2; iIndex < ReportViewer.Columns.Count; iIndex++)
                 {
@@ -805,9 +805,9 @@ namespace NCheckBioAttendance.GUI.Controls
                             // rows follow it.
                             excelExporter.SetGridCell(iRow++, 0, val);
                             if (_reportHandeler.ReportType ==
-                                NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
+                                NCheck.Core.Model.ReportType.LogDetailsWithLocation)
                             {
-                                // The detail view nests groups two levels deep. Only the inner
+                                // The log view nests groups two levels deep (name, then code). Only the inner
                                 // groups contain DataRowView items.
                                 foreach (var itemA in grpCollection.Items)
                                 {
@@ -896,9 +896,9 @@ namespace NCheckBioAttendance.GUI.Controls
                 return string.Empty;
             }
 
-            // The overtime views format only TimeSpan values. Everything else is written using
+            // The two summary reports format only TimeSpan values. Everything else is written using
             // ToString.
-            if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.OvertimeView)
+            if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.MonthlySummary)
             {
                 if (val is TimeSpan)
                 {
@@ -907,7 +907,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.OvertimeView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.DailySummaryForRange)
             {
                 if (val is TimeSpan)
                 {
@@ -916,15 +916,15 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeDetail)
             {
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.AbsenteeDetails)
             {
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.UserWorkSheet)
             {
                 if (val is TimeSpan)
                 {
@@ -936,13 +936,13 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 return val.ToString();
             }
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.ProximityReportView)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.LogDetailsWithLocation)
             {
                 return val.ToString();
             }
             else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.LateCheckout)
             {
-                // The support check-in and check-out views use their own DateTime formatters, not
+                // The late check-in and check-out reports use their own DateTime formatters, not
                 // FormatDateTimeColumn.
                 if (val is TimeSpan)
                 {
@@ -969,7 +969,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 return val.ToString();
             }
 
-            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.EmployeeWorkingDetails)
+            else if (_reportHandeler.ReportType == NCheck.Core.Model.ReportType.ProductivityDetails)
             {
                 if (val is TimeSpan)
                 {

@@ -270,9 +270,9 @@ namespace NCheckBioAttendance.GUI.Controls
             DataRowView rowView = item as DataRowView;
             if ((rowView != null) && (rowView.Row != null))
             {
-                // This report type leaves out the first two data columns. Table cell j shows row
-                // value j + 2, and Columns.Count - 2 cells are filled.
-                if (reportType == ReportType.DailySummaryForRange)
+                // This report type leaves out the first two data columns (hidden in the grid). Table
+                // cell j shows row value j + 2, and Columns.Count - 2 cells are filled.
+                if (reportType == ReportType.LogDetailsWithLocation)
                 {
                     for (int j = 0; j < (this.ReportViewer.Columns.Count - 2); j++)
                     {

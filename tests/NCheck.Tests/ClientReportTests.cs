@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using NCheck.Core.Model;
+using NCheck.Core.Model.Custom;
+using NCheck.Core.Services;
+using NCheck.Infastructure.Util;
+using NCheckBioAttendance.Util;
+using ServiceUtil;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    // The client's report handlers (001 Util/Report*Handler) as the report panel builds them, against the admin
+    // service built as ServiceManager.InitializeOfflineService builds it and put where the handlers reach it
+    // (ServiceManager.AdministratorService).
+    [Collection("InfrastructureRepository")]
+    public class ClientReportTests : IDisposable
+    {
+        private static readonly DateTime March = new DateTime(2026, 3, 1);
+
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "ClientReport_" + Guid.NewGuid().ToString("N"));
+        private readonly IAdministratorService previous = ServiceManager.AdministratorService;
+        private readonly IAdministratorService svc;
+        private readonly long staff, shift;
+
+        public ClientReportTests()
+        {
+            Directory.CreateDirectory(dir);
+            var path = Path.Combine(dir, "ncheck.db");
+            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
+            Assert.True(ServiceManager.InitializeOfflineService(
+                "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\""));
+            svc = ServiceManager.AdministratorService = ServiceManager.OfflineService;
+            // PutUser puts every new user in the customer-admin group (the template database has none yet).
+            svc.PutUserGroup("-1", new UserGroup { Name = "Administrators", Description = "a", CustomerId = 1, Role = UserGroupRole.CustomerAdmin });
+            svc.PutEvent("-1", new Event { Description = "Check in", Editable = false });
+            svc.PutEvent("-1", new Event { Description = "Check out", Editable = false });
+            // 08:00 for 9 hours, of which 8 are work time.
+            shift = svc.PutTask("1", "-1", new Task { Description = "Day", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, WorkTmeInSeconds = 8 * 3600, Editable = true }).ReturnValue;
+            staff = svc.PutUserGroup("-1", new UserGroup { Name = "Staff", Description = "s", CustomerId = 1, Role = UserGroupRole.Common }).ReturnValue;
+            Assert.Equal(ReturnCode.Ok, svc.AttachUserGroupsToTask(shift.ToString(), new List<long> { staff }).Code);
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.AdministratorService = previous;
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+
+        private long NewStaff(string login)
+        {
+            var id = svc.PutUser("-1", new User { LoginName = login, FirstName = login, LastName = "T", StringField1 = login.ToUpperInvariant(), CustomerId = 1, Status = UserStatus.Active }).ReturnValue;
+            Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(staff.ToString(), new List<long> { id }).Code);
+            return id;
+        }
+
+        // An attendance entry as the attendance editor saves it.
+        private void Log(long userId, long eventId, DateTime at)
+        {
+            var log = new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shift, EventId = eventId, DeviceId = -1,
+                AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
+            Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(log, false, false).ReturnValue.Status);
+        }
+
+        // The monthly summary as ShowReport (ReportPanel.2, case 5) builds it: no shift chosen, the month's first to last day.
+        private List<ReportMonthlySummary> MonthlySummary(long userId, ReportRange range, bool isWorkOnly)
+        {
+            var handler = new ReportMonthlySummaryDetailHandler(ReportType.MonthlySummary, userId, staff, new TaskWithGroups(new Task { TaskId = -1 }),
+                range, March, March.AddMonths(1).AddDays(-1), 46, isWorkOnly);
+            return (List<ReportMonthlySummary>)handler.GetReportData();
+        }
+
+        [Fact]
+        public void TheMonthlySummaryListsAWorkAndAnOvertimeRowForEachDayOfTheGroupsUsers()
+        {
+            long anna = NewStaff("anna"), ben = NewStaff("ben");
+            Log(anna, 1, March.AddDays(1).AddHours(8));
+            Log(anna, 2, March.AddDays(1).AddHours(16).AddMinutes(30));
+            Log(ben, 1, March.AddDays(2).AddHours(8));
+            Log(ben, 2, March.AddDays(2).AddHours(12));
+
+            var rows = MonthlySummary(-1, ReportRange.Custom, false);
+
+            // 31 days for each of the two, a work row and an overtime row each; the grid's columns come in date order.
+            Assert.Equal(2 * 31 * 2, rows.Count);
+            Assert.Equal(rows.Select(r => r.StartDate).OrderBy(d => d), rows.Select(r => r.StartDate));
+            var annasDay = rows.Where(r => r.UserId == anna && r.Date == 2).ToList();
+            Assert.Equal(new[] { true, false }, annasDay.Select(r => r.IsWorkDetails));
+            Assert.Equal(new[] { TimeSpan.FromHours(8), TimeSpan.FromMinutes(30) }, annasDay.Select(r => r.Hours));
+            Assert.Equal("ANNA", annasDay[0].EmployeeCode);
+            Assert.Equal(TimeSpan.FromHours(4), rows.Single(r => r.UserId == ben && r.Date == 3 && r.IsWorkDetails).Hours);
+
+            // One user's summary, work rows only; any other range than the custom one lists nothing.
+            var bens = MonthlySummary(ben, ReportRange.Custom, true);
+            Assert.Equal(31, bens.Count);
+            Assert.All(bens, r => Assert.True(r.IsWorkDetails && r.UserId == ben));
+            Assert.Empty(MonthlySummary(ben, ReportRange.Daily, true));
+        }
+
+        [Fact]
+        public void EachSettingsPanelTabLoadsWhatItSavedUnderTheSameKey()
+        {
+            // What the Reports tab (SettingsPanel.4), the Misc tab (.5) and the Advanced tab (.7) save, as each saves it,
+            // twice: a second save replaces the first.
+            Func<string, string, DbSetting> setting = (key, value) => new DbSetting { CustomerId = 1, SettingsKey = key, SettingsValue = value, LastUpdatedDate = DateTime.Now };
+            foreach (var face in new[] { "30", "60" })
+            {
+                Assert.Equal(ReturnCode.Ok, svc.SetSettings(new List<DbSetting> { setting(SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString(), MissingWorkedEndTimeCalculationMehtod.Ignore.ToString()),
+                    setting(SettingsEnum.AUTOCHECKOUTUSERS.ToString(), false.ToString()), setting(SettingsEnum.FACETHRESHOULD.ToString(), face),
+                    setting(SettingsEnum.FINGERTHRESHOULD.ToString(), "70"), setting(SettingsEnum.IRISTHRESHOULD.ToString(), "80") }).Code);
+            }
+
+            // Read back as the tabs load them (LoadReportSettings, loadmisc, LoadFQSetting, LoadFPSetting, LoadIrisSetting).
+            Func<SettingsEnum, string> load = key => svc.GetSettingByKeys("1", "-1", string.Empty, key.ToString()).ReturnValue.Single().SettingsValue;
+            MissingWorkedEndTimeCalculationMehtod method;
+            Assert.True(Enum.TryParse(load(SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD), out method));
+            Assert.Equal(MissingWorkedEndTimeCalculationMehtod.Ignore, method);
+            Assert.False(bool.Parse(load(SettingsEnum.AUTOCHECKOUTUSERS)));
+            Assert.Equal(new[] { "60", "70", "80" }, new[] { SettingsEnum.FACETHRESHOULD, SettingsEnum.FINGERTHRESHOULD, SettingsEnum.IRISTHRESHOULD }.Select(load));
+            // The server reads the Reports tab's choice under the same key.
+            Assert.Equal((int)MissingWorkedEndTimeCalculationMehtod.Ignore, svc.GetMissingWorkEndCalculationMethod("1").ReturnValue);
+        }
+    }
+}
