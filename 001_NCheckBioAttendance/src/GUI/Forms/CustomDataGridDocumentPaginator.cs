@@ -14,7 +14,8 @@ namespace NCheckBioAttendance.GUI.Forms
     /// <summary>
     /// The pages PrintPreview writes into its XPS preview: the title, subtitle and extra title lines, then the rows of
     /// the report grid (a DataGrid, or a ListView with a GridView) as a table, its column headers on every page when
-    /// repeatTableHeader is set.
+    /// repeatTableHeader is set. A column without a binding (the report's formatted time and date columns) prints
+    /// through its cell template, as the grid shows it.
     /// </summary>
     public class CustomDataGridDocumentPaginator : DocumentPaginator
     {
@@ -22,6 +23,7 @@ namespace NCheckBioAttendance.GUI.Forms
 
         private readonly List<string> _headers = new List<string>();
         private readonly List<BindingBase> _bindings = new List<BindingBase>();
+        private readonly List<DataTemplate> _templates = new List<DataTemplate>();
         private readonly List<object> _items;
         private readonly string _title;
         private readonly string _subTitle;
@@ -40,6 +42,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 _headers.Add(Convert.ToString(column.Header));
                 var boundColumn = column as DataGridBoundColumn;
                 _bindings.Add(boundColumn != null ? boundColumn.Binding : null);
+                _templates.Add((column as DataGridTemplateColumn)?.CellTemplate);
             }
         }
 
@@ -53,6 +56,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 {
                     _headers.Add(Convert.ToString(column.Header));
                     _bindings.Add(column.DisplayMemberBinding);
+                    _templates.Add(column.CellTemplate);
                 }
             }
         }
@@ -130,12 +134,17 @@ namespace NCheckBioAttendance.GUI.Forms
             foreach (var item in _items.Skip(pageNumber * _rowsPerPage).Take(_rowsPerPage))
             {
                 var cells = new List<UIElement>();
-                foreach (var binding in _bindings)
+                for (int i = 0; i < _bindings.Count; i++)
                 {
-                    var cell = new TextBlock { DataContext = item, TextTrimming = TextTrimming.CharacterEllipsis };
-                    if (binding != null)
+                    if (_bindings[i] == null && _templates[i] != null)
                     {
-                        cell.SetBinding(TextBlock.TextProperty, binding);
+                        cells.Add(new ContentPresenter { Content = item, ContentTemplate = _templates[i] });
+                        continue;
+                    }
+                    var cell = new TextBlock { DataContext = item, TextTrimming = TextTrimming.CharacterEllipsis };
+                    if (_bindings[i] != null)
+                    {
+                        cell.SetBinding(TextBlock.TextProperty, _bindings[i]);
                     }
                     cells.Add(cell);
                 }

@@ -187,12 +187,12 @@ namespace NCheckBioAttendance.GUI.Forms
         }
 
         /// <summary>
-        /// ShowDialog's result is ignored; this only opens the dialog, and nothing here sends the
-        /// document to the printer.
+        /// Prints the previewed document once the print dialog is confirmed.
         /// </summary>
         private void PrintButton_Click(object sender, RoutedEventArgs e)
         {
-            printDialog.ShowDialog();
+            if (printDialog.ShowDialog() == true)
+                printDialog.PrintDocument(_document.DocumentPaginator, documentTitle);
         }
     }
 }
