@@ -118,7 +118,6 @@ namespace NCheckBioAttendance.GUI.Controls
                         if (result)
                         {
                             schedule.SendTime = schedule.SendTime.ToSystemTimeZone();
-                            await ReportSchedulePublisher.Instance.AddReportSchedule(schedule);
 
                             CustomMessageBox.Show($"{Properties.Resources.MsgSavedToSchedule} {Environment.NewLine} {Properties.Resources.RecieptEmail} {schedule.EmailList}",
                                 Properties.Resources.MsgSavedSuccess,

@@ -27,19 +27,18 @@ namespace NCheckBioAttendance.GUI.Controls
         public ReportSheduleView ReportSchedule { get; private set; }
 
         /// <summary>
-        /// Stores the schedule; true when the server accepted it.
+        /// Stores the schedule (a new one, Id 0, under the id "-1" that asks the server for a new
+        /// row, as every Put call does); true when the server stored it (it returns the stored
+        /// schedule, and none when nothing was stored).
         /// </summary>
         public async System.Threading.Tasks.Task<bool> Save(ReportSheduleView schedule)
         {
-            var result = await Task.Run(() => ServiceManager.AdministratorService.PutReportSchedule(schedule.Id.ToString(), schedule));
-            if (result.Code != ReturnCode.Ok)
+            var result = await Task.Run(() => ServiceManager.AdministratorService.PutReportSchedule(schedule.Id == 0 ? "-1" : schedule.Id.ToString(), schedule));
+            if (result.Code != ReturnCode.Ok || result.ReturnValue == null)
             {
                 return false;
             }
-            if (result.ReturnValue != null)
-            {
-                schedule.Id = result.ReturnValue.Id;
-            }
+            schedule.Id = result.ReturnValue.Id;
             return true;
         }
 
