@@ -719,6 +719,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
         }
 
+        // No element raises this: the built layout (the 46 ids of Connect in ReportPanel.cs) has no location box.
         private void CmbLocation_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!filtersLoading) {

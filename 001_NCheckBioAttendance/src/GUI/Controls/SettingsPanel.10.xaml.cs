@@ -394,14 +394,17 @@ namespace NCheckBioAttendance.GUI.Controls
 
         }
 
+        // Empty, and the panel has no such element: nothing raises it.
         private async void AddSurprisBtn_Click(object sender, RoutedEventArgs e)
         {
         }
 
+        // Empty, and the panel has no such element: nothing raises it.
         private void IdentificationLimitResultCheckbox_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
         }
         
+        // Empty, and the panel has no such element: nothing raises it.
         private void IdentificationLimitPeriodVisablity(object sender, RoutedEventArgs e)
         {
         }
@@ -413,6 +416,7 @@ namespace NCheckBioAttendance.GUI.Controls
         }
 #endif
 
+        // No dialog raises this: the Admin tab changes the password in place, without a dialog.
         private async void CloseChangePasswordDialog(object sender, RoutedEventArgs e)
         {
             try
@@ -429,10 +433,12 @@ namespace NCheckBioAttendance.GUI.Controls
         {
         }
 
+        // Empty, and the panel has no such element: nothing raises it.
         private void UploadQueueButton_Click(object sender, RoutedEventArgs e)
         {
         }
 
+        // Empty, and the panel has no such element: nothing raises it.
         private void InternalSettingsChanged(object sender, RoutedEventArgs e)
         {
         }

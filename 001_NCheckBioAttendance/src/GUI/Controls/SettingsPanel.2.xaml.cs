@@ -51,9 +51,9 @@ namespace NCheckBioAttendance.GUI.Controls
               MissingWorkedEndTimeCalculationMehtod missingWorkedEndTimeCalculationMehtod = MissingWorkedEndTimeCalculationMehtod.UseShiftEnd;
 
               // "-1" and the empty string are passed as the other two keys of the lookup. The
-              // setting is read under the AutoCheckOutMissedUsers key, not under a name tied to
-              // the calculation method.
-              var returnValue = ServiceManager.AdministratorService.GetSettingByKeys(Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty, SettingsEnum.AUTOCHECKOUTUSERS.ToString());
+              // setting is read under the key BtnSaveNotificationSettings saves it under and the
+              // reports read.
+              var returnValue = ServiceManager.AdministratorService.GetSettingByKeys(Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1", string.Empty, SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString());
               // An empty or failed result leaves the ShiftEndTime default in place. Only the first
               // row is used when several come back.
               if (returnValue.Code == ReturnCode.Ok && returnValue.ReturnValue != null && returnValue.ReturnValue.Count > 0)

@@ -194,10 +194,10 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var settingValue = ServiceManager.AdministratorService.GetSettingByKeys(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), "-1",
-              string.Empty, SettingsEnum.FINGERTHRESHOULD.ToString());
+              string.Empty, SettingsEnum.FACETHRESHOULD.ToString());
                 if (settingValue.Code == ReturnCode.Ok && settingValue.ReturnValue != null && settingValue.ReturnValue.Count > 0)
                 {
-                    // Fingerprint quality has four levels: 30, 40, 50 and 60. Any other number
+                    // Face quality has four levels: 30, 40, 50 and 60. Any other number
                     // selects nothing, and non-numeric text throws.
                     switch (int.Parse(settingValue.ReturnValue[0].SettingsValue))
                     {

@@ -31,12 +31,16 @@ namespace NCheckBioAttendance.GUI.Controls
 				LoadFaceTemplateSizeSetting();
 				SaveSecurityLevels();
 				LoadConfidenceSetting();
-				// The threshold loaders are foreign (SettingsPanel.2) and out of the build.
+				// The threshold loaders are foreign (SettingsPanel.2) and out of the build; the
+				// quality thresholds OnApply saves load through those of SettingsPanel.6.
 #if false
 				LoadFaceThresholds();
 				LoadFingerThresholds();
 				LoadIrisThresholds();
 #endif
+				LoadFQSetting();
+				LoadFPSetting();
+				LoadIrisSetting();
 				LoadLivenessSettings();
 				// The handlers are attached only after all values are loaded, so filling the
 				// controls from stored settings does not raise change events as if the user had

@@ -306,6 +306,8 @@ namespace NCheckBioAttendance.GUI.Controls
             ModalityTimeControl.ValueChanged += UpDown_ValueChanged;
             ModalityCountUpDown.ValueChanged += UpDown_ValueChanged;
             LogImagesTimeControl.ValueChanged += LogImagesTimeControl_ValueChanged;
+            btnAdvancedSave.Click += (sender, e) => SaveAdvanced();
+            Loaded += SettingsPanel_Loaded;
             // Going through the properties rather than the fields also disables each section's
             // save button. This gives every section a clean, unchanged state when the panel opens.
             AdminPasswordValueChanged = false;
