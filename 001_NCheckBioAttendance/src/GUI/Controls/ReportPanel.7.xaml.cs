@@ -77,7 +77,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// Clears and refills the three combo box sources so a reload never leaves duplicate
         /// entries. Any failure is swallowed, which can leave the lists partly filled.
         /// </summary>
-        // Repeats LoadData (ReportPanel.xaml.cs), which fills the same lists through the service; the data-access adaptors it calls are in no part: kept out of the build.
+        // An uncalled draft (nothing calls CreateComboBoxItems) that fills the lists through data-access adaptors found in no part; LoadData (ReportPanel.xaml.cs) fills them through the service: kept out of the build.
 #if false
         void CreateComboBoxItems()
         {

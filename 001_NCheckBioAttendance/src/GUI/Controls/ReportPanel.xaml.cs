@@ -399,8 +399,8 @@ namespace NCheckBioAttendance.GUI.Controls
                 // state ends once the data is in hand rather than after the combo boxes are
                 // refilled.
                 IsBusy = false;
-                // Only attendance groups flagged BioAttendance reach the group filter; users and
-                // shifts are passed on unfiltered.
+                // Only groups with the Common role (not the admin groups) reach the group filter;
+                // users and shifts are passed on unfiltered.
                 OnFilterListLoaded(userList, taskList, groupList.Where(g => g.Role == UserGroupRole.Common).ToList());
             }
             catch (Exception ex)
