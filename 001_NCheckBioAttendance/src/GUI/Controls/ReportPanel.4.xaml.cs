@@ -118,7 +118,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // Only report types inside this enum range get bound. Anything outside it
                         // leaves the grid as it was, though the progress bar is still stopped in
                         // finally.
-                        if (type < ReportType.EmployeeDetail || type > ReportType.LogDetailsWithLocation) {
+                        if (type < ReportType.EmployeeDetail || type > ReportType.UserWorkSheet) {
                             break;
                         }
 
@@ -719,6 +719,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
         }
 
+        // No element raises this: the built layout (the 46 ids of Connect in ReportPanel.cs) has no location box.
         private void CmbLocation_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!filtersLoading) {

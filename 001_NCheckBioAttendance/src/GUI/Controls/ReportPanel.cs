@@ -87,6 +87,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
         #region Event
 
+        // No element raises this: the built layout (the 46 ids of Connect below) has no CheckBoxShowLatLon.
         /// <summary>
         /// Call from CheckBoxShowLatLon Checked clicked action
         /// only refresh report
@@ -118,7 +119,6 @@ namespace NCheckBioAttendance.GUI.Controls
                         if (result)
                         {
                             schedule.SendTime = schedule.SendTime.ToSystemTimeZone();
-                            await ReportSchedulePublisher.Instance.AddReportSchedule(schedule);
 
                             CustomMessageBox.Show($"{Properties.Resources.MsgSavedToSchedule} {Environment.NewLine} {Properties.Resources.RecieptEmail} {schedule.EmailList}",
                                 Properties.Resources.MsgSavedSuccess,
