@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 							// This raw statement runs against the database at once, inside the
 							// open transaction, before the tracked removals are saved. A rollback
 							// undoes it together with them.
-							context.Database.ExecuteSqlCommand ("DELETE FROM DEVICECUSTOMS WHERE DeviceId = @p0", id);
+							context.Database.ExecuteSqlCommand ("DELETE FROM CustomerToDeviceCustom WHERE DeviceId = @p0", id);
 
 							// The log keeps the customer of the removed device, so the deletion
 							// can be traced per customer.
@@ -298,9 +298,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 				// The link table is emptied before Devices. Each statement runs on its own,
 				// outside any transaction.
 				context.Database.ExecuteSqlCommand ("DELETE FROM [GeoLocationToDevice];");
-				context.Database.ExecuteSqlCommand ("DELETE FROM [Devices];");
-				context.Database.ExecuteSqlCommand ("DELETE FROM [Peripherals];");
-				context.Database.ExecuteSqlCommand ("DELETE FROM [MediaFormats];");
+				context.Database.ExecuteSqlCommand ("DELETE FROM [Device];");
+				context.Database.ExecuteSqlCommand ("DELETE FROM [Peripheral];");
+				context.Database.ExecuteSqlCommand ("DELETE FROM [MediaFormat];");
 			}
 			return true;
 		}

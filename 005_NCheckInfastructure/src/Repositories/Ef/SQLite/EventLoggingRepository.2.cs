@@ -236,7 +236,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             // Each id is cleared with its own statement, and a failure is
                             // swallowed, so one bad row never stops the rest. Raw SQL changes the
                             // table directly, so no tracked entities need loading.
-                            context.Database.ExecuteSqlCommand("UPDATE EventLogData set ImageData = NULL, FingerData = NULL, NonImageData = NULL, TemplateData = NULL where EventLogDataId ={0}; ", v);
+                            context.Database.ExecuteSqlCommand("UPDATE EventLogData set Image = NULL where EventLogDataId ={0}; ", v);
                             context.SaveChanges();
                         } catch (Exception) {}
                         

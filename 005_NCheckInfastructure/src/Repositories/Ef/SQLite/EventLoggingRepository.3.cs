@@ -197,7 +197,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // EventLog already emptied; the method always returns true unless an exception
                 // leaves it.
                 db.Database.ExecuteSqlCommand("Delete From EventLog");
-                db.Database.ExecuteSqlCommand("Delete From LoggingFileTable");
+                db.Database.ExecuteSqlCommand("Delete From EventLogData");
             }
             return true;
         }

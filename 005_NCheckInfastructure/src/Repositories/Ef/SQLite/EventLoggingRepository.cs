@@ -376,7 +376,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 // Bypasses change tracking and deletes all rows in one statement regardless of
                 // age, unlike RemoveAllErrorModalitiesLogs.
-                ncheckDb.Database.ExecuteSqlCommand("delete from ErrorModalities");
+                ncheckDb.Database.ExecuteSqlCommand("delete from ErrorModality");
             }
             return true;
         }

@@ -14,6 +14,8 @@ CREATE TABLE [CustomerToDeviceCustom] (
     [CustomerId] integer,
     [ValueType] nvarchar,
     [DisplayText] nvarchar,
+    -- Read by the device delete (DeviceRepository.RemoveDevice); the EF model doesn't map it.
+    [DeviceId] integer,
     PRIMARY KEY ([FieldName]),
     FOREIGN KEY ([CustomerId]) REFERENCES [Customer] ([CustomerId])
 );

@@ -595,7 +595,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         #region Process UserGroup-Update Stats
                         // This counts status-2 users in the group. The group id is an integer
                         // formatted straight into the SQL.
-                        string sqlQuery = @"select count(*) as val from UserToUserGroup m join users u on u.UserId = m.UserId and u.status = 2 where m.UserGroupId = {0}";
+                        string sqlQuery = @"select count(*) as val from UserToUserGroup m join [User] u on u.UserId = m.UserId and u.status = 2 where m.UserGroupId = {0}";
                         sqlQuery = string.Format(sqlQuery, association.UserGroupId);
                         int usersNotSeenInSpecGroup = context.Database.SqlQuery<int>(sqlQuery).FirstOrDefault();
 
@@ -621,7 +621,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         // This counts one row per distinct first name, last name and modified date
                         // among status-0 users of the group who have at least one log in the
                         // window. Two users sharing all three values count once.
-                        string sqlQuerySeen = @"select count(*) val from (select GROUP_CONCAT(m.PresentedId) as ids, u.FirstName, u.LastName, u.ModifiedDate from UserToUserGroup m join users u on u.UserId = m.UserId and u.Status = 0 and m.UserGroupId = {0} join logs l on l.PresentedId = u.UserId and l.ModifiedDate >= '{1}' and l.ModifiedDate <= '{2}' group by u.FirstName, u.LastName, u.ModifiedDate ) o";
+                        string sqlQuerySeen = @"select count(*) val from (select GROUP_CONCAT(m.UserId) as ids, u.FirstName, u.LastName, u.ModifiedDate from UserToUserGroup m join [User] u on u.UserId = m.UserId and u.Status = 0 and m.UserGroupId = {0} join EventLog l on l.UserId = u.UserId and l.ModifiedDate >= '{1}' and l.ModifiedDate <= '{2}' group by u.FirstName, u.LastName, u.ModifiedDate ) o";
                         // The window starts at midnight two days before today, not 48 hours before
                         // now. For example, at 15:00 on day D it starts at 00:00 on D-2, a span of
                         // about 63 hours. Both bounds are formatted with the "u" pattern

@@ -310,7 +310,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 // Runs directly against the database and removes every row, with no customer
                 // filter and no SaveChanges needed.
-                context.Database.ExecuteSqlCommand("DELETE FROM DeletedRecords");
+                context.Database.ExecuteSqlCommand("DELETE FROM DeleteLog");
             }
         }
     }

@@ -162,11 +162,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     if (!loadExpired)
                     {
-                        // Paging on this path happens in memory, after the stored procedure has
-                        // returned all its rows.
-                        var sqlQuery = "EXEC sp_GetScheduleRangeById_05";
+                        // Paging on this path happens in memory, after the query has returned
+                        // all its rows: the rosters whose end date is not before the current day.
+                        var sqlQuery = "SELECT *, [Name] AS [ScheduleName] FROM [Schedule] WHERE [EndDate] IS NULL OR [EndDate] >= @p0";
 
-                        list = Mapper.Map<List<Schedule>, List<Core.Model.Schedule>>(context.Schedules.SqlQuery(sqlQuery).AsEnumerable().Skip(startIndex).Take(count).ToList());
+                        list = Mapper.Map<List<Schedule>, List<Core.Model.Schedule>>(context.Schedules.SqlQuery(sqlQuery, DateTime.Now.Subtract(dayBegin.TimeOfDay).Date).AsEnumerable().Skip(startIndex).Take(count).ToList());
                     }
                     else
                     {

@@ -272,13 +272,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             using (var context = GetContext())
             {
                 // Release FK for users groups and devices
-                context.Database.ExecuteSqlCommand("UPDATE `tbl_users` SET `usergroup_id` = 0, `device_id` = 0 WHERE `user_id` != 1;");
+                context.Database.ExecuteSqlCommand("DELETE FROM `UserToUserGroup` WHERE `UserId` != 1; DELETE FROM `UserToDevice` WHERE `UserId` != 1;");
                 // Remove all non-admin users
-                context.Database.ExecuteSqlCommand("DELETE FROM `tbl_users` WHERE `user_id` != 1;");
+                context.Database.ExecuteSqlCommand("DELETE FROM `User` WHERE `UserId` != 1;");
                 // Remove all non-admin user groups
-                context.Database.ExecuteSqlCommand("DELETE FROM `tbl_users_group` WHERE `usergroup_id` != 1;");
+                context.Database.ExecuteSqlCommand("DELETE FROM `UserGroup` WHERE `UserGroupId` != 1;");
                 // Remove all non-admin user devices
-                context.Database.ExecuteSqlCommand("DELETE FROM `tbl_users_device` WHERE `device_id` != 1;");
+                context.Database.ExecuteSqlCommand("DELETE FROM `Device` WHERE `DeviceId` != 1;");
             }
 
             return true;
@@ -289,7 +289,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             using (var context = GetContext())
             {
                 // Remove all identification records excluding admin records
-                context.Database.ExecuteSqlCommand("DELETE FROM `tbl_identification_records` WHERE `user_id` > 1;");
+                context.Database.ExecuteSqlCommand("DELETE FROM `IdentificationRecord` WHERE `UserId` > 1;");
             }
 
             return true;
