@@ -194,6 +194,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 CustomerId = userGroup.CustomerId,
                                 EntityId = userGroup.UserGroupId,
                                 EntityType = (int)EntityTypeEnum.UserGroup,
+                                Description = userGroup.UserGroupId.ToString(),
                                 DeletedDate = DateTime.Now
                             };
 

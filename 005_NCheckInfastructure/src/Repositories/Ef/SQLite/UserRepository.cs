@@ -230,6 +230,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             // here we must delete the User to User Groups relationship
                             var userToGroups = nContext.UserToUserGroups.Where(r => r.UserId == id);
                             nContext.UserToUserGroups.RemoveRange(userToGroups);
+                            // here we must delete the identification records of the user
+                            nContext.Database.ExecuteSqlCommand(@"delete from IdentificationRecord where UserID = {0}", id);
                             // here we must delete the Images that relates to the user
                             var images = nContext.IdentificationRecords.Where(r => r.UserId == id);
                             nContext.IdentificationRecords.RemoveRange(images);
@@ -237,10 +239,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             var scheduleItems = nContext.ScheduleItems.Where(r => r.UserId == id);
                             nContext.ScheduleItems.RemoveRange(scheduleItems);
 
-                            // here we must delete the identification records of the user
-                            nContext.Database.ExecuteSqlCommand(@"delete from IdentificationRecords where UserID = {0}", id);
 
-
+                            var loginName = user.LoginName;
                             // The login name is suffixed with the deletion time so the
                             // soft-deleted row no longer matches duplicate checks and the name can
                             // be reused. The format has seven placeholders, so the millisecond
@@ -258,9 +258,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             DeleteLog dl = new DeleteLog();
                             dl.CustomerId = user.CustomerId;
                             dl.EntityId = user.UserId;
-                            // The description takes the already suffixed login name, not the name
-                            // the user had before deletion.
-                            dl.Description = user.LoginName;
+                            // The description takes the login name the user had before deletion.
+                            dl.Description = loginName;
                             dl.EntityType = (int)EntityTypeEnum.User;
                             dl.DeletedDate = DateTime.Now;
 
