@@ -905,7 +905,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             string dataBaseKey = string.Empty;
 
-            var guidEntity = context.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == "Briradex.NCheck.DaatabaseLinkKey").FirstOrDefault();
+            var guidEntity = context.Settings.Where(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.DBGuidSettingKey).FirstOrDefault();
             if (guidEntity != null)
             {
                 dataBaseKey = Convert.ToString(guidEntity.SettingsValue);
@@ -921,7 +921,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                     var newGuid = new Setting();
                     newGuid.CustomerId = customerId;
-                    newGuid.SettingsKey = "Briradex.NCheck.DaatabaseLinkKey";
+                    newGuid.SettingsKey = SettingsKeyName.DBGuidSettingKey;
                     newGuid.SettingsValue = dataBaseKey;
 
                     context.Settings.Add(newGuid);
