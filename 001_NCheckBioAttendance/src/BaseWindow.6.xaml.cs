@@ -69,6 +69,11 @@ namespace NCheckBioAttendance
                     // succeeded.
                     await loginForm.WaitUntilUnloadedAsync();
                 }
+                else if (ViewModel.IsBusy)
+                {
+                    // Closing is blocked while the busy indicator is shown.
+                    e.Cancel = true;
+                }
                 else
                 {
                     CloseWindow();
@@ -145,7 +150,7 @@ namespace NCheckBioAttendance
                 var metroDialog = sender as BaseMetroDialog;
                 await DialogManager.HideMetroDialogAsync(this, metroDialog);
 
-                // A result that is neither a login nor a logout leaves the current view unchanged.
+                // A login shows the administrator view; any other result the logged-out view.
                 if (((LoginFormEventArgs)e).LoginSuccess)
                 {
                     SetAdiminView();
@@ -207,7 +212,7 @@ namespace NCheckBioAttendance
                 Dispatcher.Invoke(SetInitialTab);
                 return;
             }
-            if (StaticData.AdminRole == UserGroupRole.CustomerAdmin)
+            if (StaticData.AdminRole == UserGroupRole.ClientAdmin)
             {
                 tabClients.Visibility = Visibility.Visible;
                 tabSettings.Visibility = Visibility.Visible;

@@ -29,9 +29,12 @@ namespace NCheckBioAttendance.GUI.Forms
             get { return _loginSuccess; }
         }
 
+        /// <summary>
+        /// A result that is not a login (the Cancel button's) is a logout.
+        /// </summary>
         public bool LogoutSuccess
         {
-            get { return false; }
+            get { return !_loginSuccess; }
         }
 
         public LoginFormEventArgs(RoutedEvent routedEvent, bool loginSuccess)
@@ -104,7 +107,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 {
                     var user = new User
                     {
-                        LoginName = "admin"
+                        LoginName = UserNameTextBox.Text.Trim()
                     };
                     
                     List<IdentificationTypeValuePair> idList = new List<IdentificationTypeValuePair>();
@@ -130,6 +133,8 @@ namespace NCheckBioAttendance.GUI.Forms
                         {
                             case UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess:
                                 NotifyMessage("", MessageType.Info);
+                                StaticData.AdminUser = servResult.ReturnValue.UserData;
+                                StaticData.AdminRole = servResult.ReturnValue.Role;
                                 _dialogResult = true;
                                 (AdminIsLoggedIn ?? CloseLoginDialog)(this, new LoginFormEventArgs(null, _dialogResult));
                                 break;

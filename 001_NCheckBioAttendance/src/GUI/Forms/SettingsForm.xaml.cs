@@ -546,7 +546,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 // UTF-8 bytes.
                 User user = new User { LoginName = "admin" };
                 idType = new IdentificationTypeValuePair();
-                idType.IdType = IdentificationType.WebUiAdminPassword;
+                idType.IdType = IdentificationType.Password;
                 idType.IdentificationValue = Encoding.UTF8.GetBytes(Helper.GetEncodedPassword(PasswordBox.Password.Trim()));
                 var identities = new List<IdentificationTypeValuePair> { idType };
                 NotifyMessage(Module.Utility.Resources.Resources.Connecting, MessageType.Indefinite);
@@ -593,15 +593,15 @@ namespace NCheckBioAttendance.GUI.Forms
                         {
                             if (response.ReturnValue != null)
                             {
-                                // Any role other than Visitor is reported as an authentication
-                                // failure. The settings are written only when the status is
-                                // Success.
+                                // Any role other than ClientAdmin is reported as an
+                                // authentication failure. The settings are written only when the
+                                // status is Success.
                                 if (response.Code != ReturnCode.Ok && string.IsNullOrEmpty((response.ReturnValue.Status).ToString()))
                                 {
                                     NotifyMessage(Module.Utility.Resources.Resources.CannotConnectToServer, MessageType.Error);
                                     KeyboardNavigationEx.Focus(PasswordBox);
                                 }
-                                else if (response.ReturnValue.Role != UserGroupRole.Common)
+                                else if (response.ReturnValue.Role != UserGroupRole.ClientAdmin)
                                 {
                                     NotifyMessage(Module.Utility.Resources.Resources.AuthenticationFailed, MessageType.Error);
                                     KeyboardNavigationEx.Focus(PasswordBox);
