@@ -107,6 +107,9 @@ namespace NCheckBioAttendance
             try
             {
                 await DialogManager.HideMetroDialogAsync(this, (BaseMetroDialog)sender);
+                // Offline settings are applied after every settings dialog closes, whether or not
+                // they were changed.
+                SetOfflineOperation();
 
                 if (!ViewModel.ResetPending)
                 {
