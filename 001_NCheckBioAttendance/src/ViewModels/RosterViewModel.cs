@@ -963,7 +963,7 @@ namespace NCheckBioAttendance.ViewModels
                     {
                         FetchDataFinished(false, null, null, null, null); return;
                     }
-                    groupsRetVal = ServiceManager.AdministratorService.GetUserGroupRangeWithRole(Settings.Default.CustomerId.ToString(), -1, -1, UserGroupRole.NotDefined.ToString());
+                    groupsRetVal = ServiceManager.AdministratorService.GetUserGroupRangeWithRole(Settings.Default.CustomerId.ToString(), -1, -1, UserGroupRole.ClientAdmin.ToString());
                     if (groupsRetVal == null || groupsRetVal.Code != ReturnCode.Ok)
                     {
                         FetchDataFinished(false, null, null, null, null); return;
