@@ -320,13 +320,13 @@ namespace NCheckBioAttendance
                                     // which turns the row into an update.
                                     var result = ServiceManager.AdministratorService.PutUser(@"-1", user);
 
-                                    if (result.Code == ReturnCode.DuplicateLoginName)
+                                    if (result.Code == ReturnCode.DuplicateRecord)
                                     {
                                         allExist++;
                                         NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(String.Format("Login name already exist: [{0}]. Tyring to update", user.LoginName));
                                         var usrRslt = ServiceManager.AdministratorService.GetUserByUserName(user.LoginName, "-1", "False");
                                         // If the lookup fails, isExist stays false and result
-                                        // keeps the UserIdAlreadyExist code. The row is then
+                                        // keeps the DuplicateRecord code. The row is then
                                         // counted as a skipped new user, even though allExist has
                                         // already been incremented.
                                         if (usrRslt != null && usrRslt.Code == ReturnCode.Ok && usrRslt.ReturnValue != null)
