@@ -105,7 +105,7 @@ namespace Module.Utility.Util
         {
             var eventId = -1;
             var loginName = "unknown";
-            if (eventInfo.Status == TaskEnrollmentStatusCode.UserNotFound)
+            if (eventInfo.Status == TaskEnrollmentStatusCode.Success)
             {
                 eventId = (int)eventInfo.Events[0].EventId;
                 loginName = eventInfo.LoginName;

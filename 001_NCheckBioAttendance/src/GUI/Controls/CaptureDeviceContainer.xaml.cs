@@ -2691,7 +2691,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                         var loginPass = new IdentificationTypeValuePair
                         {
-                            IdType = IdentificationType.PinPad,
+                            IdType = IdentificationType.Password,
                             IdentificationValue = pass,
                             ImageValue = null,
                             HardwareId = capture.DeviceId.GetBase64EncodedDeviceId(),

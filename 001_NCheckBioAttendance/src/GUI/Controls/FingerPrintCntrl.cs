@@ -105,7 +105,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     foreach (Peripheral device in peripheral.ReturnValue)
                     {
-                        if (device.Capability == IdentificationType.Fp)
+                        if (device.Capability == IdentificationType.ThirdPartyFpScanner)
                         {
                             _ = DeviceComboBox.Items.Add(device);
                         }

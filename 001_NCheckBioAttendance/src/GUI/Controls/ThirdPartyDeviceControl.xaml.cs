@@ -196,7 +196,7 @@ namespace NCheckBioAttendance.GUI.Controls
             // Capability.
             if (SelectedDeviceType.Equals(Module.Utility.Resources.Resources.FingerPrint))
             {
-                newPeripheral.Capability = IdentificationType.Fp;
+                newPeripheral.Capability = IdentificationType.ThirdPartyFpScanner;
             }
             else
             {
