@@ -399,6 +399,7 @@ namespace NCheckBioAttendance
                     {
                         _manageUsersControl = new ManageUsers();
                         _manageUsersControl.ShowEnrollWindow = _showUserEnrollWindow;
+                        _showUserEnrollWindow = false;
                         _manageUsersControl.RequestUserLoad += LoadUsersList;
                         _manageUsersControl.RequestUserImport += ImportUsers;
                         dockUsers.Children.Add(_manageUsersControl);

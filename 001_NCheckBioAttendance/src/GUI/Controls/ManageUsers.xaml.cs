@@ -1206,6 +1206,12 @@ namespace NCheckBioAttendance.GUI.Controls
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             TxtFilter.Focus();
+            // The first-user wizard opens the user form, with its enrolment, once.
+            if (ShowEnrollWindow)
+            {
+                ShowEnrollWindow = false;
+                ButtonAdd_Click(this, e);
+            }
         }
 
         private void BtnUserRefresh_Click(object sender, RoutedEventArgs e)
