@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Module.Utility.Shared;
+using Module.Utility.Util;
+using NCheck.Core.Model;
+using NCheck.Core.Services;
+using NCheck.Infastructure.Util;
+using NCheckBioAttendance.ViewModels;
+using ServiceUtil;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    // The client's (001) calls that run without a window, against the admin service built as the client's offline
+    // mode builds it (ServiceManager.InitializeOfflineService): the console's password and card check-ins, the CSV
+    // import's update of an existing user, the roster editor's lookups; and the external program a terminal runs
+    // after an identification (004's DeviceUtil).
+    [Collection("InfrastructureRepository")]
+    public class ClientLoginAndConsoleTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "ClientSvc_" + Guid.NewGuid().ToString("N"));
+        private readonly IAdministratorService svc;
+
+        public ClientLoginAndConsoleTests()
+        {
+            Directory.CreateDirectory(dir);
+            var path = Path.Combine(dir, "ncheck.db");
+            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
+            Assert.True(ServiceManager.InitializeOfflineService(
+                "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\""));
+            svc = ServiceManager.OfflineService;
+            // PutUser puts every new user in the customer-admin group.
+            svc.PutUserGroup("-1", new UserGroup { Name = "Client admins", Description = "a", CustomerId = 1, Role = UserGroupRole.CustomerAdmin });
+        }
+
+        public void Dispose()
+        {
+            ServiceManager.AdministratorService = null;
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(dir, true); } catch (IOException) { }
+        }
+
+        // A user in a group whose whole-day shift is on today's roster (with the default check-in and check-out
+        // events 1 and 2), holding one record stored as the client stores it: the encoded text in UTF-8 bytes.
+        private long NewRosteredUser(string login, IdentificationType type, string value)
+        {
+            if (svc.GetEvent("1").ReturnValue == null)
+            {
+                svc.PutEvent("-1", new Event { Description = "Check in", Editable = false });
+                svc.PutEvent("-1", new Event { Description = "Check out", Editable = false });
+            }
+            var shift = svc.PutTask("1", "-1", new Task { Description = "Day " + login, StartTimeSeconds = 0, SpanTimeSeconds = 86399, Editable = true }).ReturnValue;
+            var group = svc.PutUserGroup("-1", new UserGroup { Name = "Staff " + login, Description = "s", CustomerId = 1, Role = UserGroupRole.Common }).ReturnValue;
+            var roster = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Roster " + login, StartDate = DateTime.Today, ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 }).ReturnValue;
+            Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", new ScheduleItem { CustomerId = 1, Schedule = svc.GetSchedule(roster.ToString()).ReturnValue,
+                UserGroup = svc.GetUserGroup(group.ToString()).ReturnValue, Shift = svc.GetTask(shift.ToString()).ReturnValue }).Code);
+            var userId = svc.PutUser("-1", new User { LoginName = login, FirstName = login, LastName = "T", CustomerId = 1, Status = UserStatus.Active }).ReturnValue;
+            Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(group.ToString(), new List<long> { userId }).Code);
+            var record = new IdentificationRecord { Id = -1, UserId = userId, IdType = type, IdentificationValue = Encoding.UTF8.GetBytes(value.GetEncodedPassword()) };
+            Assert.Equal(ReturnCode.Ok, svc.AttachIdentificationRecordsToUser(userId.ToString(), new List<IdentificationRecord> { record }).Code);
+            return userId;
+        }
+
+        // The console's keyboard check-in (CaptureDeviceContainer.passwordDevice_CaptureCompleted): the typed login
+        // name and the encoded password, sent as a keyboard capture.
+        private TaskEnrollmentStatusCode PasswordCheckIn(string login, string password)
+        {
+            var pair = new IdentificationTypeValuePair { IdType = IdentificationType.Password, IdentificationValue = Encoding.UTF8.GetBytes(password.GetEncodedPassword()),
+                PeripheralId = -1, CreatedTime = DateTime.Now, KnownUserData = new User { LoginName = login } };
+            return svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, new User { LoginName = login }, IdentificationType.PinPad,
+                new List<IdentificationTypeValuePair> { pair }, null, null, null, "-1").ReturnValue.Status;
+        }
+
+        // The console's card check-in (rfidDevice_CaptureCompleted): the encoded card number.
+        private TaskEnrollmentStatusCode CardCheckIn(string card)
+        {
+            var pair = new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.UTF8.GetBytes(card.GetEncodedPassword()),
+                RawValue = card, PeripheralId = -1, CreatedTime = DateTime.Now };
+            return svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.RfidTag,
+                new List<IdentificationTypeValuePair> { pair }, null, null, null, "-1").ReturnValue.Status;
+        }
+
+        [Fact]
+        public void APasswordOrCardAsTheConsoleSendsItChecksInAndOutAndAWrongOneIsNotFound()
+        {
+            // The password as the user form and the import store it (BaseWindow.Savepassword), the card as the
+            // enrolment and the import store it.
+            NewRosteredUser("pat", IdentificationType.Password, "secret");
+            NewRosteredUser("rita", IdentificationType.RfidTag, "CARD-77");
+
+            Assert.Equal(TaskEnrollmentStatusCode.Success, PasswordCheckIn("pat", "secret"));
+            Assert.Equal(TaskEnrollmentStatusCode.Success, CardCheckIn("CARD-77"));
+            Thread.Sleep(1100);
+            Assert.Equal(TaskEnrollmentStatusCode.Success, PasswordCheckIn("pat", "secret"));
+            Assert.Equal(new long[] { 1, 2 }, svc.GetLogReportWithLocation("1", "-1", svc.GetUserByUserName("pat").ReturnValue.UserId.ToString(), "-1",
+                DateTime.Today, DateTime.Today.AddDays(1).AddSeconds(-1), 0, 100).ReturnValue.Select(l => l.EventId).OrderBy(e => e).ToArray());
+
+            Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, PasswordCheckIn("pat", "wrong"));
+            Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, CardCheckIn("CARD-78"));
+        }
+
+        [Fact]
+        public void TheImportUpdatesAUserWhoseLoginNameExists()
+        {
+            var id = svc.PutUser("-1", new User { LoginName = "ivan", FirstName = "Ivan", LastName = "T", EmailAddress = "old@example.org", CustomerId = 1, Status = UserStatus.Active }).ReturnValue;
+
+            // BaseWindow.ImportUsers: a new user first; on DuplicateRecord the existing one is looked up and updated.
+            var row = new User { LoginName = "ivan", FirstName = "Ivan", LastName = "T", EmailAddress = "new@example.org", CustomerId = 1, Status = UserStatus.Active };
+            Assert.Equal(ReturnCode.DuplicateRecord, svc.PutUser("-1", row).Code);
+            var existing = svc.GetUserByUserName(row.LoginName, "-1", "False");
+            Assert.Equal(id, existing.ReturnValue.UserId);
+            row.UserId = existing.ReturnValue.UserId;
+            Assert.Equal(ReturnCode.Ok, svc.PutUser(row.UserId.ToString(), row).Code);
+            Assert.Equal("new@example.org", svc.GetUser(id.ToString()).ReturnValue.EmailAddress);
+        }
+
+        [Fact]
+        public void TheRosterEditorListsTheUsersAndEveryGroup()
+        {
+            svc.PutUser("-1", new User { LoginName = "first", FirstName = "first", LastName = "T", CustomerId = 1, Status = UserStatus.Active }); // user 1, whom the list leaves out
+            NewRosteredUser("olga", IdentificationType.RfidTag, "CARD-90");
+            var schedule = svc.GetSchedule(svc.GetScheduleRange(0, 100, true).ReturnValue.First(s => s.ScheduleName == "Roster olga").ScheduleId.ToString()).ReturnValue;
+            ServiceManager.AdministratorService = svc;
+
+            var loaded = new ManualResetEventSlim();
+            var vm = new RosterViewModel(schedule);
+            vm.PropertyChanged += (sender, e) => { if (e.PropertyName == "ScheduleInstances") loaded.Set(); };
+            Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)));
+
+            Assert.False(vm.HasError);
+            var names = vm.UsersAndGroups.Select(x => x.Name).ToList();
+            Assert.Contains("Staff olga", names);
+            Assert.Contains("olga T [olga]", names);
+        }
+
+        [Fact]
+        public void AnExternalProgramGetsTheIdentifiedUserAndEventAndUnknownForAnUnidentifiedPerson()
+        {
+            // A program that writes its arguments beside itself.
+            var program = Path.Combine(dir, "run.sh");
+            File.WriteAllText(program, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
+            Process.Start("chmod", "+x " + program).WaitForExit();
+            var exe = new ExternalExecutable { EventArgs = true, ExecutablePath = program };
+            var reader = new Peripheral { PeripheralId = 7 };
+
+            DeviceUtil.ExecuteExternalExe(exe, reader, null, new TaskEnrollEventData { Status = TaskEnrollmentStatusCode.Success, LoginName = "anna", UserName = "Anna",
+                Events = new List<Event> { new Event { EventId = 1 } }, TimeStamp = DateTime.Now }, true);
+            Assert.StartsWith("anna 1 Anna ", File.ReadAllText(program + ".args"));
+
+            DeviceUtil.ExecuteExternalExe(exe, reader, null, new TaskEnrollEventData { Status = TaskEnrollmentStatusCode.UserNotFound, TimeStamp = DateTime.Now }, true);
+            Assert.StartsWith("unknown -1 ", File.ReadAllText(program + ".args"));
+        }
+    }
+}
