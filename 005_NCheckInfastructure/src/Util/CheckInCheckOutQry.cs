@@ -122,9 +122,9 @@ namespace NCheck.Infastructure.Util
                                         selectedDate = reader.GetDateTime(selectedDateOrdinal),
                                         ShiftId = reader.GetInt64(shiftIdOrdinal)
                                     };
-                                    // A NULL from the left join raises InvalidCastException on the
-                                    // typed getter. The catch turns that into -1 instead of
-                                    // dropping the row.
+                                    // A roster item that names the user has no UserGroupId: the NULL
+                                    // raises InvalidCastException on the typed getter, and the catch
+                                    // turns it into -1 instead of dropping the row.
                                     try
                                     {
                                         result.UserGroupId = reader.GetInt64(userGroupIdOrdinal);
@@ -1348,8 +1348,8 @@ namespace NCheck.Infastructure.Util
 
         /// <summary>
         /// Returns error days for the calendar as the UNION of three parts: days with both check-in
-        /// and check-out, days with a check-in only, and overtime days built from events with
-        /// EventId 7.
+        /// and check-out, days with a check-in that no check-out follows before the next check-in,
+        /// and overtime days built from events with EventId 7.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<CheckInCheckOutHelperView> ExecuteGetErrorEventsForCalender(string conString, long firstEventId, long lastEventId, long userId, long userGroupId, long customerId, long taskId, DateTime from, DateTime to, long dayBeginSeconds, long taskSpanSeconds, int limit, int offset = -1)
@@ -1401,16 +1401,16 @@ namespace NCheck.Infastructure.Util
                         "               FROM\r\n                                (\r\n                                    Select *\r\n                         " +
                         "               FROM EventLog As E\r\n                                            WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) A" +
                         "ND E.LogType = 2 {1} {2} {8} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                " +
-                        "        ) As CheckIn,\r\n                                (\r\n                                    Select *\r\n                           " +
+                        "        ) As CheckIn LEFT JOIN\r\n                                (\r\n                                    Select *\r\n                           " +
                         "         From EventLog As E\r\n                                            Where E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL)" +
                         " AND E.LogType = 2  {1} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                        ) As CheckOut\r\n" +
-                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate\r\n                " +
+                        "                                ON CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate AND NOT EXISTS (SELECT 1 FROM EventLog AS N WHERE N.EventId = 1 AND (N.Status = 1 OR N.Status IS NULL) AND N.LogType = 2 AND N.UserId = CheckIn.UserId AND N.CreatedDate > CheckIn.CreatedDate AND N.CreatedDate < CheckOut.CreatedDate)\r\n                " +
                         "                Group BY CheckIn.UserId, Date(CheckIn.CreatedDate)\r\n                                                    ) AS" +
                         " AT\r\n                                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n              " +
                         "  LEFT JOIN EventLog AS LastEvent ON AT.CheckInEventLogId = LastEvent.EventLogId\r\n                INNER JOIN [User] AS U ON AT" +
                         ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId\r\n " +
                         "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId WHERE AT.CustomerId = {5} {6} {11}    -- WHERE TUM.StringField1 = 'A' and TUM.StringField" +
-                        "2 = 'T'\r\n                            ) AS AT\r\nWHERE AT.CheckOutTS IS NULL AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}'" +
+                        "2 = 'T'\r\n                            ) AS AT\r\nWHERE AT.CheckOutTS IS NULL AND AT.CheckInTS <= '{4}' AND AT.CheckInTS >= '{3}'" +
                         "    \r\nUNION\r\nSELECT OTL.* from (SELECT\r\n                U.FirstName,\r\n                U.LastN" +
                         "ame,\r\n                U.StringField1 AS EmployeeId,\r\n                FirstEvent.TaskId AS TaskId,\r\n                U.UserId AS UserId" +
                         ",\r\n                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n                FirstEvent.TaskStart AS TaskStartSeconds,\r\n          " +
@@ -1854,16 +1854,16 @@ namespace NCheck.Infastructure.Util
                         "               FROM\r\n                                (\r\n                                    Select *\r\n                         " +
                         "               FROM EventLog As E\r\n                                            WHERE E.EventId = 1 AND (E.Status = 1 OR E.Status IS NULL) A" +
                         "ND E.LogType = 2 {1} {2} {8} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                " +
-                        "        ) As CheckIn,\r\n                                (\r\n                                    Select *\r\n                           " +
+                        "        ) As CheckIn LEFT JOIN\r\n                                (\r\n                                    Select *\r\n                           " +
                         "         From EventLog As E\r\n                                            Where E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL)" +
                         " AND E.LogType = 2  {1} -- AND CONVERT(TIME, [CreatedDate]) >= @{{dayBeginSeconds}}\r\n                                        ) As CheckOut\r\n" +
-                        "                                Where CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate\r\n                " +
+                        "                                ON CheckIn.UserId = CheckOut.UserId AND CheckIn.TaskId = CheckOut.TaskId AND CheckIn.CreatedDate <= CheckOut.CreatedDate AND NOT EXISTS (SELECT 1 FROM EventLog AS N WHERE N.EventId = 1 AND (N.Status = 1 OR N.Status IS NULL) AND N.LogType = 2 AND N.UserId = CheckIn.UserId AND N.CreatedDate > CheckIn.CreatedDate AND N.CreatedDate < CheckOut.CreatedDate)\r\n                " +
                         "                Group BY CheckIn.UserId, Date(CheckIn.CreatedDate)\r\n                                                    ) AS" +
                         " AT\r\n                                LEFT JOIN EventLog AS FirstEvent ON AT.CheckInEventLogId = FirstEvent.EventLogId\r\n              " +
                         "  LEFT JOIN EventLog AS LastEvent ON AT.CheckInEventLogId = LastEvent.EventLogId\r\n                INNER JOIN [User] AS U ON AT" +
                         ".UserId = U.UserId\r\n                LEFT JOIN [TaskUserMapper] AS TUM ON TUM.UserId = AT.UserId AND TUM.TaskId = FirstEvent.TaskId\r\n " +
                         "               LEFT JOIN [TaskRequirement] AS TR ON TR.TaskId = TUM.TaskId WHERE AT.CustomerId = {5} {6} {11}    -- WHERE TUM.StringField1 = 'A' and TUM.StringField" +
-                        "2 = 'T'\r\n                            ) AS AT\r\nWHERE AT.CheckOutTS IS NULL AND AT.CheckInTS <= '{4}' AND AT.CheckOutTS >= '{3}'" +
+                        "2 = 'T'\r\n                            ) AS AT\r\nWHERE AT.CheckOutTS IS NULL AND AT.CheckInTS <= '{4}' AND AT.CheckInTS >= '{3}'" +
                         "    \r\nUNION\r\nSELECT OTL.* from (SELECT\r\n                U.FirstName,\r\n                U.LastN" +
                         "ame,\r\n                U.StringField1 AS EmployeeId,\r\n                FirstEvent.TaskId AS TaskId,\r\n                U.UserId AS UserId" +
                         ",\r\n                FirstEvent.WorkTimeInSeconds AS MinWorkTimeSeconds,\r\n                FirstEvent.TaskStart AS TaskStartSeconds,\r\n          " +
@@ -2087,11 +2087,11 @@ namespace NCheck.Infastructure.Util
                         "                            max(CheckIn.EventId) as LastEventId, max(CheckIn.TaskId) as TaskId \r\n                            " +
                         "                FROM\r\n                                                    (\r\n                                 " +
                         "                       SELECT * FROM EventLog AS E \r\n                                                    Where E.EventId = 1 AND (E.S" +
-                        "tatus = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                                                ) As CheckIn,\r\n  " +
+                        "tatus = 1 OR E.Status IS NULL) AND E.LogType = 2  \r\n                                                ) As CheckIn LEFT JOIN\r\n  " +
                         "                                              (SELECT * FROM EventLog AS E \r\n                                         " +
                         "                   WHERE E.EventId = 2 AND (E.Status = 1 OR E.Status IS NULL) AND E.Lo" +
                         "gType = 2  \r\n                                                    ) As CheckOut\r\n                                 " +
-                        "               WHERE CheckIn.UserId = CheckOut.UserId AND CheckOut.CreatedDate IS NOT NULL \r\n                                 " +
+                        "               ON CheckIn.UserId = CheckOut.UserId AND CheckOut.CreatedDate IS NOT NULL \r\n                                 " +
                         "               GROUP BY CheckIn.UserId) as AT\r\n                                WHERE AT.CheckInTS <= datetime('now', 'localtime'" +
                         ") AND (AT.CheckOutTS IS NULL) IS NOT NULL) As M ON M.UserId = U.UserId" +
                         "  \r\n                        LEFT JOIN (SELECT MAX(EventLogId) as EventLogId, MAX(TimeStamp) as TimeStamp, UserId FROM EventLog WHERE TimeStamp IS NOT NULL GROUP By UserId ) AS EL ON EL.UserId = U.UserId WHERE U.UserId IN (SELECT UserId FROM UserGroupMapper WHERE UserGroupId IN ({0})) AND U.ModifiedDate >= '{2}' {5}" +
