@@ -67,7 +67,7 @@ namespace NCheck.Infastructure.Service
             {
                 long eventLogId = -1;
 
-                UserGroupWithTasks adminUserGroup = userGroupRepository.GetUserGroupByRole(UserGroupRole.ClientAdmin);
+                UserGroupWithTasks adminUserGroup = userGroupRepository.GetUserGroupByRole(UserGroupRole.CustomerAdmin);
                 IList<ActiveUserView> users = userGroupRepository.GetAttachedUsers(new List<long> { adminUserGroup.UserGroupId }, DateTime.MinValue, -1, -1, "WITH EVENTLOGS", false, false, true, true, false);
                 var userAdmins = users.Where(u => u.LastEventId > 0);
 
@@ -102,7 +102,7 @@ namespace NCheck.Infastructure.Service
                                     UserId = admin.UserId,
                                     AttendantId = -1,
                                     TimeStamp = taskEndTime,
-                                    CreatedDate = DateTime.Now,
+                                    CreatedDate = taskEndTime,
                                     IsDeleted = false,
                                     ModifiedDate = DateTime.Now,
                                     LogType = EventLogType.Self,

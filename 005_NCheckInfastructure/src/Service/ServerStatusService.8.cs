@@ -115,7 +115,7 @@ namespace NCheck.Infastructure.Service
                     foreach (Customer customer in customerRepository.GetRangeById(0, customerRepository.GetCustomerCount()))
                     {
                         IList<DbSetting> settings = settingsRepository.GetSettingByKeys(customer.CustomerId, -1,
-                                string.Empty, SettingsEnum.ENABLE_AUTO_COMPLETE_SCHEDULES.ToString());
+                                string.Empty, SettingsEnum.AUTOCHECKOUTUSERS.ToString());
                         bool enabled;
 
                         if (settings == null || settings.Count <= 0 || !bool.TryParse(settings[0].SettingsValue, out enabled))
