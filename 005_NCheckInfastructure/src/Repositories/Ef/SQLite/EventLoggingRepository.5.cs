@@ -245,7 +245,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 			UserId = userId,
 			AttendantId = -1,
 			TimeStamp = logTime,
-			CreatedDate = DateTime.Now,
+			CreatedDate = logTime,
 			IsDeleted = false,
 			ModifiedDate = DateTime.Now,
 			LogType = 2,
