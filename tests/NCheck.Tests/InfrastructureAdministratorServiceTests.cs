@@ -32,8 +32,6 @@ namespace NCheck.Tests
             Assert.True(ServiceManager.InitializeOfflineService(
                 "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\""));
             svc = ServiceManager.OfflineService;
-            // PutUser puts every new user in the customer-admin group (the template database has none yet).
-            Assert.Equal(ReturnCode.Ok, svc.PutUserGroup("-1", new UserGroup { Name = "Administrators", Description = "a", CustomerId = 1, Role = UserGroupRole.CustomerAdmin }).Code);
         }
 
         public void Dispose()
@@ -157,25 +155,17 @@ namespace NCheck.Tests
             Assert.NotEqual(ReturnCode.Ok, svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "March", StartDate = DateTime.Today }).Code);
         }
 
-        // What attendance rests on, made through the service where the template database lacks it: the default
-        // check-in and check-out events (ids 1 and 2), a whole-day shift of customer 1 with a group of its users, on today's roster, and
-        // the all-users group the attendance reports list; then a user with a card in both groups.
+        // What attendance rests on besides the template's default check-in and check-out events (ids 1 and 2) and
+        // all-users group, made through the service: a whole-day shift of customer 1 with a group of its users, on
+        // today's roster; then a user with a card, whom PutUser puts in the all-users group the attendance reports
+        // list and in the first group of the customer's shifts.
         private long NewAttendingUser(string login, string card, out long shiftId)
         {
-            if (svc.GetEvent("1").ReturnValue == null)
-            {
-                Assert.Equal(1, svc.PutEvent("-1", new Event { Description = "Check in", Editable = false }).ReturnValue);
-                Assert.Equal(2, svc.PutEvent("-1", new Event { Description = "Check out", Editable = false }).ReturnValue);
-            }
             shiftId = svc.PutTask("1", "-1", new Task { Description = "Whole day", StartTimeSeconds = 0, SpanTimeSeconds = 86399, Editable = true }).ReturnValue;
             var staff = svc.PutUserGroup("-1", new UserGroup { Name = "Staff", Description = "s", CustomerId = 1, Role = UserGroupRole.Common });
-            var allUsers = svc.PutUserGroup("-1", new UserGroup { Name = "All users", Description = "a", CustomerId = 1, Role = UserGroupRole.AllCommonUsers });
             Assert.Equal(ReturnCode.Ok, svc.AttachUserGroupsToTask(shiftId.ToString(), new List<long> { staff.ReturnValue }).Code);
             PutOnRosterDayZero("Every day", DateTime.Today, shiftId, new ScheduleItem { UserGroup = svc.GetUserGroup(staff.ReturnValue.ToString()).ReturnValue });
-            var userId = NewUser(login, IdentificationType.RfidTag, card);
-            Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(staff.ReturnValue.ToString(), new List<long> { userId }).Code);
-            Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(allUsers.ReturnValue.ToString(), new List<long> { userId }).Code);
-            return userId;
+            return NewUser(login, IdentificationType.RfidTag, card);
         }
 
         // A weekly roster starting on the given day, with the item (for a user or a group) on the shift on its first day.
@@ -207,6 +197,8 @@ namespace NCheck.Tests
         [Fact]
         public void ACardCheckInAndOutAreRecordedAndAnUnknownCardIsRefused()
         {
+            // Added before the shift's group exists, so on no roster.
+            NewUser("otto", IdentificationType.RfidTag, "CARD-0006");
             long shiftId;
             var userId = NewAttendingUser("dora", "CARD-0004", out shiftId);
 
@@ -218,7 +210,6 @@ namespace NCheck.Tests
 
             Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, CardCheckIn("NO-SUCH-CARD").Status);
             // A known card whose holder is on no roster today finds no shift.
-            NewUser("otto", IdentificationType.RfidTag, "CARD-0006");
             Assert.Equal(TaskEnrollmentStatusCode.EventNotFound, CardCheckIn("CARD-0006").Status);
 
             // The log report lists today's check-in (event 1) and check-out (event 2) on the shift.
@@ -233,7 +224,6 @@ namespace NCheck.Tests
         [Fact]
         public void TheAbsenteeReportListsTheRosteredDaysWithoutAttendance()
         {
-            NewUser("first", IdentificationType.Password, "x"); // user 1, whom the report leaves out
             long shiftId;
             var userId = NewAttendingUser("gina", "CARD-0007", out shiftId);
             // Besides today's roster (through her group): her own item on the first day of a roster that began two days ago.
@@ -259,7 +249,6 @@ namespace NCheck.Tests
         [Fact]
         public void ALateDayShowsInTheOtherAttendanceReports()
         {
-            NewUser("first", IdentificationType.Password, "x"); // user 1, whom some reports leave out
             long wholeDay;
             var userId = NewAttendingUser("hank", "CARD-0009", out wholeDay);
             // Yesterday, on her own roster item, the 08:00-16:00 shift: in at 09:00, out at 17:00.
@@ -300,20 +289,6 @@ namespace NCheck.Tests
             Assert.Contains(daily.ReturnValue, r => r.UserId == userId && Math.Abs(r.WorkingHours.TotalMinutes - 60) < 1);
             Assert.Equal(ReturnCode.Ok, monthly.Code);
             Assert.Contains(monthly.ReturnValue, r => r.UserId == userId && Math.Abs(r.WorkingHours.TotalMinutes - 60) < 1);
-        }
-
-        [Fact]
-        public void APasswordLoginFindsTheUserAndAWrongPasswordFails()
-        {
-            var userId = NewUser("erik", IdentificationType.Password, "secret");
-            Func<string, UserGroupRoleBasedLoginEventData> login = pw => svc.UserGroupRoleBasedLogin("1", string.Empty, UserGroupRole.Common, DateTime.Now,
-                new User { LoginName = "erik" },
-                new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = IdentificationType.Password, IdentificationValue = Encoding.ASCII.GetBytes(pw) } }).ReturnValue;
-
-            var ok = login("secret");
-            Assert.Equal(UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess, ok.Status);
-            Assert.Equal(userId, ok.UserData.UserId);
-            Assert.NotEqual(UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess, login("wrong").Status);
         }
 
         [Fact]

@@ -18,8 +18,8 @@ namespace NCheck.Tests
             Assert.True(repository.AddCustomer(new Customer { Name = "South" }, out second));
 
             Assert.Equal("first site", repository.GetCustomer(first).Description);
-            Assert.Equal(new[] { "North", "South" }, repository.GetRangeById(0, 10).Select(c => c.Name));
-            Assert.Single(repository.GetRangeById(1, 10));
+            Assert.Equal(new[] { "Default", "North", "South" }, repository.GetRangeById(0, 10).Select(c => c.Name));
+            Assert.Single(repository.GetRangeById(2, 10));
             Assert.False(repository.RemoveCustomer(second + 100));
         }
     }

@@ -23,7 +23,8 @@ namespace NCheck.Tests
             Assert.Equal(start, stored.StartTime);
             Assert.True(stored.Editable);
             Assert.False(repository.GetEvent(checkOut).Editable);
-            Assert.Equal(new[] { "Check in", "Check out" }, repository.GetAllEvents().Select(e => e.Description));
+            // The template's default events, then the two added.
+            Assert.Equal(new[] { "Check in", "Check out", "Check in", "Check out" }, repository.GetAllEvents().Select(e => e.Description));
             Assert.False(repository.RemoveEvent(checkOut + 100));
         }
     }

@@ -20,7 +20,7 @@ namespace NCheck.Tests
             Assert.True(repository.AddIdPolicy(new IdPolicy { Name = "Face", IdTypes = new List<IdentificationType> { IdentificationType.Face } }));
 
             Assert.Equal(new[] { IdentificationType.Fp, IdentificationType.RfidTag }, repository.GetIdPoliciesByName("FingerOrCard").IdTypes);
-            Assert.Equal(2, repository.GetIdPolicies().Count);
+            Assert.Equal(3, repository.GetIdPolicies().Count); // and the template's default policy
             Assert.False(repository.CanInsertIdPolicy(new IdPolicy { Name = "FingerOrCard", IdTypes = new List<IdentificationType>() }));
         }
     }

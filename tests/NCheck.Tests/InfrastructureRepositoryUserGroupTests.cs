@@ -20,7 +20,7 @@ namespace NCheck.Tests
             users.AddUser(new User { CustomerId = 1, LoginName = "anna", StringField1 = "E1" }, out anna, out duplicateLogin, out duplicateCode);
             users.AddUser(new User { CustomerId = 1, LoginName = "ben", StringField1 = "E2" }, out ben, out duplicateLogin, out duplicateCode);
 
-            Assert.True(groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Everyone", Role = UserGroupRole.AllCommonUsers }, out everyone));
+            everyone = groups.GetUserGroupByRole(UserGroupRole.AllCommonUsers).UserGroupId; // the template's all-users group
             Assert.True(groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Day" }, out day));
             Assert.True(groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Night" }, out night));
             Assert.True(groups.AttachUsers(everyone, new List<long> { anna, ben }, false));
@@ -28,7 +28,6 @@ namespace NCheck.Tests
 
             Assert.True(groups.AttachUsers(night, new List<long> { anna, ben }, true));
 
-            Assert.Equal("Everyone", groups.GetUserGroupByRole(UserGroupRole.AllCommonUsers).Name);
             Assert.Equal(new List<long> { anna, ben }, groups.GetUserGroupUserIds(new List<long> { night }).OrderBy(id => id).ToList());
             Assert.Empty(groups.GetUserGroupUserIds(new List<long> { day }));
             Assert.Equal(2, groups.GetUserGroupUserIds(new List<long> { everyone }).Count);

@@ -43,7 +43,7 @@ namespace NCheck.Infastructure.Service
                     if (_userRepository.AddUser(entity, out value, out duplicate, out duplicateCustomFields))
                     {
                         UserGroupWithTasks userGroup =
-                            _userGroupRepository.GetUserGroupByRole(UserGroupRole.CustomerAdmin);
+                            _userGroupRepository.GetUserGroupByRole(UserGroupRole.AllCommonUsers);
                         if (_userGroupRepository.AttachUsers(userGroup.UserGroupId, new long[] { value }, false))
                         {
                             TaskWithGroups task = _customerRepository.GetAttachedTasks(entity.CustomerId).FirstOrDefault();

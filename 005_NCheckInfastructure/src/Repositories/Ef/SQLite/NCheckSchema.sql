@@ -739,3 +739,25 @@ INSERT INTO [Task] ([TaskId], [Description], [Occurrence], [StartSeconds], [Span
     VALUES (1, 'Default', 0, 0, 86399, 0, 0, '2000-01-01 00:00:00', 2, 0, 0, 0, 0),
            (2, 'Check in', 0, 0, 86399, 0, 0, '2000-01-01 00:00:00', 2, 0, 0, 0, 0),
            (3, 'Check out', 0, 0, 86399, 0, 0, '2000-01-01 00:00:00', 2, 0, 0, 0, 0);
+
+-- The other rows the code expects on a new database: customer 1 (the clients' customer); the default events,
+-- check-in (1) and check-out (2), attached to it (the terminal and peripheral forms list the customer's events);
+-- shift 1 as the customer's shift with both events and an id policy (a new terminal takes the events of the first
+-- shift when that shift has a policy); the all-users group 4 (the group 003's default roster names, PutUser puts
+-- every new user in and the attendance reports read); the client-admin group 1 holding the super user 1, 'admin'
+-- (the admin login and the tray's password wizard look for it there).
+INSERT INTO [Customer] ([CustomerId], [Name]) VALUES (1, 'Default');
+INSERT INTO [Event] ([EventId], [Description], [Start], [Occurrence], [Editable], [CreatedDate], [CustomerId])
+    VALUES (1, 'Check in', '2000-01-01 00:00:00', 0, 0, '2000-01-01 00:00:00', 1),
+           (2, 'Check out', '2000-01-01 00:00:00', 0, 0, '2000-01-01 00:00:00', 1);
+INSERT INTO [CustomerToEvent] ([CustomerId], [EventId]) VALUES (1, 1), (1, 2);
+INSERT INTO [CustomerToTask] ([CustomerId], [TaskId]) VALUES (1, 1);
+INSERT INTO [TaskToEvent] ([TaskId], [EventId]) VALUES (1, 1), (1, 2);
+INSERT INTO [IdPolicy] ([IdentificationType], [Name]) VALUES (0, 'Default');
+INSERT INTO [TaskToIdPolicy] ([TaskId], [IdPolicyName]) VALUES (1, 'Default');
+INSERT INTO [UserGroup] ([UserGroupId], [CustomerId], [Name], [CreatedDate], [UserGroupRole])
+    VALUES (1, 1, 'Administrators', '2000-01-01 00:00:00', 1),
+           (4, 1, 'All users', '2000-01-01 00:00:00', 4);
+INSERT INTO [User] ([UserId], [CustomerId], [LoginName], [FirstName], [Status], [CreatedDate], [DisablePassword])
+    VALUES (1, 1, 'admin', 'Administrator', 2, '2000-01-01 00:00:00', 0);
+INSERT INTO [UserToUserGroup] ([UserId], [UserGroupId]) VALUES (1, 1);
