@@ -163,9 +163,9 @@ namespace ServiceUtil
                             //by default shedule for read all activity in 7 days a week
                             schedule = new TaskToUserGroupShedule();
                             // Moves Start back to the Monday of the current week, since DayOfWeek
-                            // counts Sunday as 0. On a Wednesday (3), this adds 1 - 3 = -2 days.
-                            // On a Sunday (0), it adds +1, which gives the following Monday.
-                            schedule.Start = DateTime.Now.Date; schedule.Start = schedule.Start.Date.AddDays(1 - (int)schedule.Start.DayOfWeek);
+                            // counts Sunday as 0. On a Wednesday (3), this adds -2 days; on a
+                            // Sunday (0), -6.
+                            schedule.Start = DateTime.Now.Date; schedule.Start = schedule.Start.Date.AddDays(-(((int)schedule.Start.DayOfWeek + 6) % 7));
 
                             schedule.TimeRestricted = false;
 
@@ -284,7 +284,7 @@ namespace ServiceUtil
 
                             //by default shedule for read all activity in 7 days a week
                             schedule = new TaskToUserGroupShedule();
-                            schedule.Start = DateTime.Now.Date; schedule.Start = schedule.Start.Date.AddDays(1 - (int)schedule.Start.DayOfWeek);
+                            schedule.Start = DateTime.Now.Date; schedule.Start = schedule.Start.Date.AddDays(-(((int)schedule.Start.DayOfWeek + 6) % 7));
 
                             schedule.TimeRestricted = false;
 
@@ -388,7 +388,7 @@ namespace ServiceUtil
         }
 
         /// <summary>
-        /// Returns FAIL for SQL Server Express, because neither branch runs for that type. Any
+        /// Returns Error for SQL Server Express, because neither branch runs for that type. Any
         /// other dbType value, including empty, is treated as a SQLite file path.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)] public static DatabaseConnectionStatus ConnectSqliteDb(string path, string pass, bool validateAdminPassword, string adminPassword, string dbType)
@@ -439,9 +439,9 @@ namespace ServiceUtil
                     var currentDbVersion = new Version(int.Parse(vesionNo[0]), int.Parse(vesionNo[1]), int.Parse(vesionNo[2]), int.Parse(vesionNo[3]));
 
                     // A database at or below TargetVersion is accepted; a newer one gives
-                    // DB_BACKVERSION. TargetVersion is a static field that is never assigned in
-                    // this class, so until something sets it, it is null and CompareTo returns 1,
-                    // which makes every readable database DB_BACKVERSION.
+                    // IncompatibleDb. TargetVersion is parsed from a hidden text in the static
+                    // constructor; while it is null, CompareTo returns 1, which makes every
+                    // readable database IncompatibleDb.
                     if (currentDbVersion.CompareTo(TargetVersion) <= 0)
                     {
                         _status = DatabaseConnectionStatus.CanConnect;
@@ -509,11 +509,11 @@ namespace ServiceUtil
                     // Same four-part parse as the SQL Server path. An empty or short version
                     // string throws IndexOutOfRangeException and a non-numeric part throws
                     // FormatException; neither is a SQLiteException, so both escape to
-                    // ConnectSqliteDb, which logs them and returns FAIL.
+                    // ConnectSqliteDb, which logs them and returns Error.
                     var currentDbVersion = new Version(int.Parse(vesionNo[0]), int.Parse(vesionNo[1]), int.Parse(vesionNo[2]), int.Parse(vesionNo[3]));
 
                     // Same rule as the SQL Server check: only a schema version less than or equal
-                    // to TargetVersion yields SUCCESS, and the admin password is checked only
+                    // to TargetVersion yields CanConnect, and the admin password is checked only
                     // after this passes.
                     if (currentDbVersion.CompareTo(TargetVersion) <= 0)
                     {
@@ -526,7 +526,7 @@ namespace ServiceUtil
 
                     // The admin password is checked only when the version check passed and the
                     // caller asked for it. If tblMaster says an administrator is registered, the
-                    // check is skipped and the result is SUCCESS.
+                    // check is skipped and the result is CanConnect.
                     if (_databaseConnectStatus == DatabaseConnectionStatus.CanConnect && validateAdminPassword)
                     {
                         bool _adminRegistered = false;
@@ -558,7 +558,7 @@ namespace ServiceUtil
                                 using (var reader = command.ExecuteReader())
                                 {
                                     // Only the lowest id in the user table is considered. An empty
-                                    // table gives USER_ADMIN_NOT_FOUND.
+                                    // table gives UserNotFound.
                                     if (reader.Read())
                                     {
                                         long id = reader.GetInt64(0);
@@ -567,7 +567,7 @@ namespace ServiceUtil
                                         {
                                             // The lowest-id user matches only if it is in user
                                             // group 5. If it is not, or its passphrase is NULL,
-                                            // the result is null and the status stays SUCCESS from
+                                            // the result is null and the status stays CanConnect from
                                             // the version check.
                                             cmd.CommandText = string.Format("SELECT passphrase FROM user WHERE id = {0} AND userGroupId = {1}", id, 5);
 
