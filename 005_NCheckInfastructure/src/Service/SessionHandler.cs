@@ -103,7 +103,7 @@ namespace NCheck.Infastructure.Service
                 {
                     Session found = sessions.FirstOrDefault(x => x.SessionId == id);
                     if (found != null)
-                        sessions.Remove(found);
+                        expiredSessions.Remove(found);
                     return found;
                 }
             }
