@@ -305,6 +305,7 @@ namespace NCheck.Infastructure.Service
 
                     case IdentificationType.NotDefined:
                     case IdentificationType.RfidTag:
+                    case IdentificationType.Barcode:
                         VerifyIdentityData(idData.IdType, idData.IdentificationValue, ref matches);
                         break;
                     default:
