@@ -582,8 +582,9 @@ namespace NCheck.Infastructure.Service
         }
 
         /// <summary>
-        /// Uses only the first identification entry. Returns Failed on no result or a spoof hit,
-        /// Success with the stored role on exactly one match, and MultipleMatching on several.
+        /// Uses only the first identification entry. Returns UserNotFound on no match, a spoof hit or
+        /// a user in none of the customer's groups with the asked role, Success with the asked role
+        /// on exactly one match, and MultipleUsersFound on several.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData> UserGroupRoleBasedLogin(
@@ -602,20 +603,24 @@ namespace NCheck.Infastructure.Service
                 var matchingUsers = SinglePersonVarificationEnteriesOut(Convert.ToInt64(customerId),deviceCode, knownUserData,
                     idData.FirstOrDefault(), out isSpoofExpectedUser, out storedUserRole);
 
-                if (matchingUsers == null || isSpoofExpectedUser)
+                if (matchingUsers == null || matchingUsers.Count == 0 || isSpoofExpectedUser)
                 {
                     result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.UserNotFound;
                     return result;
                 }
-                // With an empty, non-null match list neither branch runs, and the result is
-                // returned with the status left at its default.
                 if (matchingUsers.Count == 1)
                 {
+                    var user = matchingUsers[0];
+                    var roleGroupIds = _userGroupRepository.GetUserGroupsForCustomer(Convert.ToInt64(customerId), role).Select(g => g.UserGroupId).ToList();
+                    if (!_userGroupRepository.GetUserGroupUserIds(roleGroupIds).Contains(user.UserId))
+                    {
+                        result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.UserNotFound;
+                        return result;
+                    }
                     result.ReturnValue.Status = UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess;
                     result.Code = ReturnCode.Ok;
-                    var user = matchingUsers[0];
                     result.ReturnValue.UserData = user;
-                    result.ReturnValue.Role = storedUserRole;
+                    result.ReturnValue.Role = role;
                     return result;
                 }
                 else if (matchingUsers.Count > 1)
