@@ -470,6 +470,7 @@ namespace NCheck.Infastructure.Service
                 // an error.
                 _eventLoggingRepository.SetOfflineId(Convert.ToInt64(customerId), Convert.ToInt64(deviceId), dbGuid, EntityEnum.EventLog);
                 returnValue.ReturnValue = true;
+                returnValue.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
             {
