@@ -420,7 +420,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             IList<Core.Model.UserGroup> userGroupList = new List<Core.Model.UserGroup>();
             using (var context = GetContext())
             {
-                // Each link row is resolved through context.Events using the link's EventId.
+                // Each link row is resolved through context.UserGroups using the link's UserGroupId.
                 var eventsToUserGroup = context.EventToUserGroups.Where(ee => ee.EventId == eventId);
                 foreach (var eventToUserGroup in eventsToUserGroup)
                 {
@@ -485,8 +485,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             IList<Core.Model.UserGroup> userGroupList = new List<Core.Model.UserGroup>();
             using (var context = GetContext())
             {
-                // The attendant links for the event are resolved through context.Events, one Find
-                // per link.
+                // The attendant links for the event are resolved through context.UserGroups, one
+                // Find per link.
                 var eventsToUserGroup = context.EventToAttendantGroups.Where(ee => ee.EventId == eventId);
                 foreach (var eventToAtentantGroup in eventsToUserGroup)
                 {
