@@ -34,10 +34,6 @@ namespace NCheck.Tests
             Assert.True(ServiceManager.InitializeOfflineService(
                 "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\""));
             svc = ServiceManager.AdministratorService = ServiceManager.OfflineService;
-            // PutUser puts every new user in the customer-admin group (the template database has none yet).
-            svc.PutUserGroup("-1", new UserGroup { Name = "Administrators", Description = "a", CustomerId = 1, Role = UserGroupRole.CustomerAdmin });
-            svc.PutEvent("-1", new Event { Description = "Check in", Editable = false });
-            svc.PutEvent("-1", new Event { Description = "Check out", Editable = false });
             // 08:00 for 9 hours, of which 8 are work time.
             shift = svc.PutTask("1", "-1", new Task { Description = "Day", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, WorkTmeInSeconds = 8 * 3600, Editable = true }).ReturnValue;
             staff = svc.PutUserGroup("-1", new UserGroup { Name = "Staff", Description = "s", CustomerId = 1, Role = UserGroupRole.Common }).ReturnValue;
@@ -54,7 +50,8 @@ namespace NCheck.Tests
         private long NewStaff(string login)
         {
             var id = svc.PutUser("-1", new User { LoginName = login, FirstName = login, LastName = "T", StringField1 = login.ToUpperInvariant(), CustomerId = 1, Status = UserStatus.Active }).ReturnValue;
-            Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(staff.ToString(), new List<long> { id }).Code);
+            // PutUser may already have put the user in the group of the customer's first shift.
+            svc.AttachUsersToUserGroup(staff.ToString(), new List<long> { id });
             return id;
         }
 

@@ -35,14 +35,6 @@ namespace NCheck.Tests
             connectionString = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
             Assert.True(ServiceManager.InitializeOfflineService(connectionString));
             svc = ServiceManager.OfflineService;
-            // What the template database may lack: the customer-admin group PutUser puts every new user in, and the
-            // default check-in and check-out events (ids 1 and 2).
-            Assert.Equal(ReturnCode.Ok, svc.PutUserGroup("-1", new UserGroup { Name = "Administrators", Description = "a", CustomerId = 1, Role = UserGroupRole.CustomerAdmin }).Code);
-            if (svc.GetEvent("1").ReturnValue == null)
-            {
-                Assert.Equal(1, svc.PutEvent("-1", new Event { Description = "Check in", Editable = false }).ReturnValue);
-                Assert.Equal(2, svc.PutEvent("-1", new Event { Description = "Check out", Editable = false }).ReturnValue);
-            }
             // The 08:00-16:00 shift, and a group of its own for the reports' group filter.
             shiftId = svc.PutTask("1", "-1", new Task { Description = "Eight", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 8 * 3600, Editable = true }).ReturnValue;
             Assert.Equal(ReturnCode.Ok, svc.AttachEventsToTask(shiftId.ToString(), new List<long> { 1, 2 }).Code);
@@ -134,9 +126,6 @@ namespace NCheck.Tests
             // The repositories keep their connection string in a static field: building the admin service again
             // points the status service's repositories back at this database.
             Assert.True(ServiceManager.InitializeOfflineService(connectionString));
-            // The timer goes through the customers (the template database has none yet).
-            if (svc.GetCustomer("1").ReturnValue == null)
-                Assert.Equal(1, svc.PutCustomer("-1", new Customer { Name = "Main", Description = "m" }).ReturnValue);
             // Ida's only event is yesterday's check-in; Jon worked a whole day before he checked in yesterday.
             var ida = NewUser("ida");
             var jon = NewUser("jon");

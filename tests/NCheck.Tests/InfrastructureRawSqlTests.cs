@@ -32,8 +32,6 @@ namespace NCheck.Tests
             connection = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
             Assert.True(ServiceManager.InitializeOfflineService(connection));
             svc = ServiceManager.OfflineService;
-            // PutUser puts every new user in the customer-admin group (the template database has none yet).
-            Assert.Equal(ReturnCode.Ok, svc.PutUserGroup("-1", new UserGroup { Name = "Administrators", Description = "a", CustomerId = 1, Role = UserGroupRole.CustomerAdmin }).Code);
         }
 
         public void Dispose()
@@ -176,8 +174,8 @@ namespace NCheck.Tests
         [Fact]
         public void TheOfflineStoreResetEmptiesTheStoreButUserOneAndTakesTheServersGuid()
         {
-            var first = NewUser("admin", UserStatus.Active);
-            Assert.Equal(1, first);
+            // The seeded super user 1 ("admin") keeps its card.
+            Assert.Equal(ReturnCode.Ok, svc.AttachIdentificationRecordsToUser("1", new List<IdentificationRecord> { new IdentificationRecord { UserId = 1, IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.ASCII.GetBytes("CARD-admin") } }).Code);
             var anna = NewUser("anna", UserStatus.Active);
             var device = NewDevice("T-1");
             var peripheral = svc.PutPeripheral("-1", device.ToString(), new Peripheral { HardwareId = "HW-1", Name = "Card reader", Capability = IdentificationType.RfidTag, ConnectedDate = DateTime.Now });

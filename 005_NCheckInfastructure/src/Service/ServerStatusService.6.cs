@@ -67,7 +67,7 @@ namespace NCheck.Infastructure.Service
             {
                 long eventLogId = -1;
 
-                UserGroupWithTasks adminUserGroup = userGroupRepository.GetUserGroupByRole(UserGroupRole.CustomerAdmin);
+                UserGroupWithTasks adminUserGroup = userGroupRepository.GetUserGroupByRole(UserGroupRole.AllCommonUsers);
                 IList<ActiveUserView> users = userGroupRepository.GetAttachedUsers(new List<long> { adminUserGroup.UserGroupId }, DateTime.MinValue, -1, -1, "WITH EVENTLOGS", false, false, true, true, false);
                 var userAdmins = users.Where(u => u.LastEventId > 0);
 
