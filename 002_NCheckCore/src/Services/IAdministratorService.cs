@@ -126,9 +126,11 @@ namespace NCheck.Core.Services
 
         #region External Executable
 
+        [OperationContract]
         [WebInvoke(Method = "PUT", UriTemplate = "externalexecutables/put", RequestFormat = WebMessageFormat.Xml, BodyStyle = WebMessageBodyStyle.Wrapped)]
         NCheckServiceReturnValueLong PutExternalExecutable(ExternalExecutable entity);
 
+        [OperationContract]
         [WebInvoke(Method = "DELETE", UriTemplate = "externalexecutables/{id}", RequestFormat = WebMessageFormat.Xml, BodyStyle = WebMessageBodyStyle.Bare)]
         NCheckServiceReturnValue DeleteExternalExecutable(string id);
 
@@ -136,6 +138,7 @@ namespace NCheck.Core.Services
         [WebInvoke(Method = "GET", UriTemplate = "peripheralsbycomport?deviceId={deviceId}&comPort={comPort}", RequestFormat = WebMessageFormat.Xml, BodyStyle = WebMessageBodyStyle.Bare)]
         NCheckServiceReturnValue<Peripheral> GetDeviceBySerialPort(string deviceId, string comPort);
 
+        [OperationContract]
         [WebInvoke(Method = "PUT", UriTemplate = "externalexecutables/update/{clientCode}", RequestFormat = WebMessageFormat.Xml, BodyStyle = WebMessageBodyStyle.Wrapped)]
         NCheckServiceReturnValueBool UpdateExternalExecutable(string clientCode, DateTime lastUpdatedTime);
 

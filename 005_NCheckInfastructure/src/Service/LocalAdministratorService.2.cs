@@ -413,6 +413,7 @@ namespace NCheck.Infastructure.Service
                 if (_settingsRepository.UpdateExternalExecutables(clientCode, lastUpdatedTime))
                 {
                     _retVal.ReturnValue = true;
+                    _retVal.Code = ReturnCode.Ok;
                 }
             }
             catch (Exception ex)
