@@ -99,8 +99,8 @@ namespace NCheck.Infastructure.Util
                 .Where(t => t.Namespace == typeof(Entity.NCheckDbContext).Namespace && t.IsClass && t.IsPublic
                             && !typeof(System.Data.Entity.DbContext).IsAssignableFrom(t)
                             && !t.Name.EndsWith("Repository") && t.GetConstructor(Type.EmptyTypes) != null);
-            // Event, Task, IdentificationRecord, User, UserGroup, Schedule, ScheduleItem and EventLog are mapped below, member by member.
-            var mappedBelow = new[] { "Event", "Task", "IdentificationRecord", "User", "UserGroup", "Schedule", "ScheduleItem", "EventLog" };
+            // Event, Task, IdentificationRecord, User, UserGroup, Schedule, ScheduleItem, EventLog, ExternalExecutable, GeoLocation and DeleteLog are mapped below, member by member.
+            var mappedBelow = new[] { "Event", "Task", "IdentificationRecord", "User", "UserGroup", "Schedule", "ScheduleItem", "EventLog", "ExternalExecutable", "GeoLocation", "DeleteLog" };
             foreach (var entityType in entityTypes.Where(t => !mappedBelow.Contains(t.Name)))
             {
                 var coreType = typeof(Core.Model.Customer).Assembly.GetType("NCheck.Core.Model." + entityType.Name);
@@ -127,9 +127,40 @@ namespace NCheck.Infastructure.Util
                 .ForMember(d => d.LastUpdatedTime, o => o.MapFrom(s => s.LastUpdatedDate));
             m.CreateMap<Entity.GeoLocationHistory, Core.Model.GeoLocationHistoryImpl>();
             m.CreateMap<Core.Model.GeoLocationHistoryImpl, Entity.GeoLocationHistory>();
-            m.CreateMap<Entity.ReportShedule, Core.Model.ReportSheduleView>();
-            m.CreateMap<Core.Model.ReportSheduleView, Entity.ReportShedule>();
+            m.CreateMap<Entity.ReportShedule, Core.Model.ReportSheduleView>()
+                .ForMember(d => d.ExportType, o => o.MapFrom(s => (Core.Model.ReportExportType)(s.ReportExportType ?? 0)));
+            m.CreateMap<Core.Model.ReportSheduleView, Entity.ReportShedule>()
+                .ForMember(d => d.ReportExportType, o => o.MapFrom(s => (int)s.ExportType));
             m.CreateMap<Entity.EventLogData, Core.Model.EventLogDataModel>();
+
+            // MapperHelper.3/.43/.2/.11: the program's id, flag and peripheral text, the location's radius, the
+            // deletion's id and time and the pair's ids are named otherwise in the Core model.
+            m.CreateMap<Core.Model.ExternalExecutable, Entity.ExternalExecutable>()
+                .ForMember(dest => dest.ExternalExecutableId, opt => opt.MapFrom(src => src.Id))
+                .ForMember(dest => dest.Args, opt => opt.MapFrom(src => src.EventArgs))
+                .ForMember(dest => dest.PeripheralDesc, opt => opt.MapFrom(src => src.PeripheralDescription));
+            m.CreateMap<Entity.ExternalExecutable, Core.Model.ExternalExecutable>()
+                .ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.ExternalExecutableId))
+                .ForMember(dest => dest.EventArgs, opt => opt.MapFrom(src => src.Args ?? false))
+                .ForMember(dest => dest.PeripheralDescription, opt => opt.MapFrom(src => src.PeripheralDesc));
+            m.CreateMap<Core.Model.GeoLocation, Entity.GeoLocation>()
+                .ForMember(dest => dest.Radius, opt => opt.MapFrom(src => src.RestrictedRadius));
+            m.CreateMap<Entity.GeoLocation, Core.Model.GeoLocation>()
+                .ForMember(dest => dest.RestrictedRadius, opt => opt.MapFrom(src => src.Radius));
+            m.CreateMap<Core.Model.DeleteLog, Entity.DeleteLog>()
+                .ForMember(dest => dest.DeleteLogId, opt => opt.MapFrom(src => src.Id))
+                .ForMember(dest => dest.DeletedDate, opt => opt.MapFrom(src => src.DeletedTime));
+            m.CreateMap<Entity.DeleteLog, Core.Model.DeleteLog>()
+                .ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.DeleteLogId))
+                .ForMember(dest => dest.DeletedTime, opt => opt.MapFrom(src => src.DeletedDate));
+            m.CreateMap<Core.Model.PeripheralPair, Entity.PeripheralMapping>()
+                .ForMember(dest => dest.MappingId, opt => opt.MapFrom(src => src.PeripheralPairId))
+                .ForMember(dest => dest.FromId, opt => opt.MapFrom(src => src.FromDeviceId))
+                .ForMember(dest => dest.ToId, opt => opt.MapFrom(src => src.ToDeviceId));
+            m.CreateMap<Entity.PeripheralMapping, Core.Model.PeripheralPair>()
+                .ForMember(dest => dest.PeripheralPairId, opt => opt.MapFrom(src => src.MappingId))
+                .ForMember(dest => dest.FromDeviceId, opt => opt.MapFrom(src => src.FromId))
+                .ForMember(dest => dest.ToDeviceId, opt => opt.MapFrom(src => src.ToId));
 
             // MapperHelper.18/.42: the record id and the id type are named otherwise in the Core model.
             m.CreateMap<Core.Model.IdentificationRecord, Entity.IdentificationRecord>()
