@@ -1048,7 +1048,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 		public bool RemovePairedPeripheral (long id)
 		{
 			using (var context = CreateContext()) {
-				var dbObj = context.PeripheralMappings.Include ("Peripherals").FirstOrDefault (p => p.MappingId == id);
+				var dbObj = context.PeripheralMappings.Include ("Device").FirstOrDefault (p => p.MappingId == id);
 				if (dbObj != null) {
 					var dltLog = new DeleteLog {
 						CustomerId = dbObj.Device.CustomerId,
