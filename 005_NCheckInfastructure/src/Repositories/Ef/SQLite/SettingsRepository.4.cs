@@ -24,7 +24,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 // Each setting is one row keyed by customer and key; FirstOrDefault picks one row
                 // if duplicates exist and updates only that one.
-                var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.ErrorModalitiesDetailsNickNamePriority1).FirstOrDefault();
+                var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.Setting_ErrorModaltiesMaxCount).FirstOrDefault();
                 if (setting != null)
                 {
                     // InvariantCulture keeps the number free of culture-specific formatting, so it
@@ -35,7 +35,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 else
                 {
                     Setting newSetting = new Setting();
-                    newSetting.SettingsKey = SettingsKeyName.ErrorModalitiesDetailsNickNamePriority1;
+                    newSetting.SettingsKey = SettingsKeyName.Setting_ErrorModaltiesMaxCount;
                     newSetting.CustomerId = customerId;
                     newSetting.SettingsValue = errorModalitiesDetails.MaxCount.ToString(CultureInfo.InvariantCulture);
                     newSetting.LastUpdatedTime = DateTime.Now;
@@ -46,7 +46,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // Saved per key so that each upsert is committed before the next lookup.
                 db.SaveChanges();
 
-                var setting1 = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.ErrorModalitiesDetailsExpireDays).FirstOrDefault();
+                var setting1 = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.Setting_ErrorModaltiesExpireTime).FirstOrDefault();
                 if (setting1 != null)
                 {
                     setting1.SettingsValue = errorModalitiesDetails.ExpireTimeInDays.ToString(CultureInfo.InvariantCulture);
@@ -55,7 +55,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 else
                 {
                     Setting newSetting = new Setting();
-                    newSetting.SettingsKey = SettingsKeyName.ErrorModalitiesDetailsExpireDays;
+                    newSetting.SettingsKey = SettingsKeyName.Setting_ErrorModaltiesExpireTime;
                     newSetting.CustomerId = customerId;
                     newSetting.SettingsValue = errorModalitiesDetails.ExpireTimeInDays.ToString(CultureInfo.InvariantCulture);
                     newSetting.LastUpdatedTime = DateTime.Now;
@@ -64,7 +64,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                 db.SaveChanges();
 
-                var setting2 = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.ErrorModalitiesDetailsEnable).FirstOrDefault();
+                var setting2 = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.Setting_SetErrorModaltiesOnOff).FirstOrDefault();
                 if (setting2 != null)
                 {
                     // Stored as the text of the flag's value in invariant form.
@@ -74,7 +74,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 else
                 {
                     Setting newSetting = new Setting();
-                    newSetting.SettingsKey = SettingsKeyName.ErrorModalitiesDetailsEnable;
+                    newSetting.SettingsKey = SettingsKeyName.Setting_SetErrorModaltiesOnOff;
                     newSetting.CustomerId = customerId;
                     newSetting.SettingsValue = errorModalitiesDetails.SaveErrorModalities.ToString(CultureInfo.InvariantCulture);
                     newSetting.LastUpdatedTime = DateTime.Now;
@@ -285,9 +285,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             string result = string.Empty;
             using (var db = GetNCheckContext())
             {
-                // The port is read under the SmtpSenderPort key and is returned as raw text, with
+                // The port is read under the key SetSmtpServerPort writes and is returned as raw text, with
                 // no parsing; an empty string means no row exists.
-                var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == SettingsKeyName.SmtpSenderPort).FirstOrDefault();
+                var setting = db.Settings.Where(p => p.CustomerId == customerId && p.SettingsKey == "SmtpServerPort").FirstOrDefault();
                 if (setting != null)
                 {
                     result = setting.SettingsValue;
