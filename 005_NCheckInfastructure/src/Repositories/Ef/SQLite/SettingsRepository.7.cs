@@ -23,21 +23,21 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // inserted; any other value is parsed as the id of an existing schedule.
                 if (scheduleId == SN("3502"))
                 {
-                    if (entity.SendType == ReportScheduleSendType.Fixed || entity.SendType == ReportScheduleSendType.Fixed)
+                    if (entity.SendType == ReportScheduleSendType.ShiftStart || entity.SendType == ReportScheduleSendType.ShiftEnd)
                     {
                         // The entered SendTime keeps only its time of day, which is used as an
                         // offset from the selected shift (task).
                         var task = ctx.Tasks.FirstOrDefault(t => t.TaskId == entity.ShiftId);
 
-                        // Weekly sends are offset from the shift end. For example, start 28800 s
+                        // ShiftEnd sends are offset from the shift end. For example, start 28800 s
                         // (08:00), span 32400 s (9 h) and an entered time of 00:30 give today at
                         // 18:00.
-                        if (entity.SendType == ReportScheduleSendType.Fixed)
+                        if (entity.SendType == ReportScheduleSendType.ShiftEnd)
                             entity.SendTime = DateTime.Now.Date.AddSeconds(task.StartSeconds + task.SpanSeconds.Value).AddSeconds(entity.SendTime.TimeOfDay.TotalSeconds);
 
-                        // Daily sends are offset from the shift start, so the same input gives
+                        // ShiftStart sends are offset from the shift start, so the same input gives
                         // today at 08:30.
-                        if (entity.SendType == ReportScheduleSendType.Fixed)
+                        if (entity.SendType == ReportScheduleSendType.ShiftStart)
                             entity.SendTime = DateTime.Now.Date.AddSeconds(task.StartSeconds).AddSeconds(entity.SendTime.TimeOfDay.TotalSeconds);
                     }
 
