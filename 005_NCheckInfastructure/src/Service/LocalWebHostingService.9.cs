@@ -225,7 +225,8 @@ namespace NCheck.Infastructure.Service
                  // text into the stream instead.
                  MemoryStream ms = new MemoryStream();
 
-                StreamWriter sw = new StreamWriter (ms);
+                // UTF-16, the encoding the XML replies declare (they are written through a StringWriter).
+                StreamWriter sw = new StreamWriter (ms, Encoding.Unicode);
 
                 sw.Write (s);
                 sw.Flush();
