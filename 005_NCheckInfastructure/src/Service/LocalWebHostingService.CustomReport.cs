@@ -49,10 +49,11 @@ namespace NCheck.Infastructure.Service
                 // catch below.
                 var userGroups = HostProxy.GetUserGroupByRole(1L.ToString(), UserGroupRole.Common.ToString());
                 
-                // The two -1 arguments and DateTime.MinValue are passed as they are; print and
-                // userId come from the caller.
+                // One page of the client's user-list size from the caller's start position (enableFields
+                // holds the page's startPos); DateTime.MinValue is passed as it is; print and userId come
+                // from the caller.
                 var users = HostProxy.GetAttachedUsersToUserGroups(1L.ToString(), userGroups.ReturnValue.First().UserGroupId.ToString(),
-                    -1, -1, userId, DateTime.MinValue, print, false);
+                    Convert.ToInt32(enableFields), MetaData.UserRowsPerPage, userId, DateTime.MinValue, print, false);
 
                 // Read once before the loop so each user needs only a list lookup. If the read
                 // fails, the helper returns an empty list and every user then gets 0.

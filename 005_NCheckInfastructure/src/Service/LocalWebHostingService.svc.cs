@@ -98,7 +98,8 @@ namespace NCheck.Infastructure.Service
 								// Confirm if the confirm password is entered correctly.
 								if (newPassword.Equals(confirmedPassword))
 								{
-									// Save the new password.
+									// Save the new password in place of the old ones.
+									userRepository.RemoveIdentificationRecordsType(resultUser.UserId, (int)IdentificationType.Password);
 									byte[] encryptedNewPassword = System.Text.Encoding.UTF8.GetBytes(GetMd5Sum(newPassword.Trim()));
 									IdentificationRecord idRecord = new IdentificationRecord
 									{
@@ -198,7 +199,7 @@ namespace NCheck.Infastructure.Service
 		public Stream GetShift(Stream input)
 		{
 			XmlDocument xmlDoc = new XmlDocument();
-			XmlElement rootElement = xmlDoc.CreateElement("tns:GetShift");
+			XmlElement rootElement = xmlDoc.CreateElement("tns:GetShift", Namespaces.ServiceContractUri);
 			xmlDoc.AppendChild(rootElement);
 
 			StringBuilder result = new StringBuilder();
@@ -267,7 +268,7 @@ namespace NCheck.Infastructure.Service
 		public Stream GetAttendanceGroups(Stream input)
 		{
 			XmlDocument xmlDoc = new XmlDocument();
-			XmlElement rootElement = xmlDoc.CreateElement("tns:GetAttendanceGroups");
+			XmlElement rootElement = xmlDoc.CreateElement("tns:GetAttendanceGroups", Namespaces.ServiceContractUri);
 			xmlDoc.AppendChild(rootElement);
 			StringBuilder result = new StringBuilder();
 			try
@@ -488,7 +489,7 @@ namespace NCheck.Infastructure.Service
 		public Stream GetUsers(Stream input)
 		{
 			XmlDocument xmlDoc = new XmlDocument();
-			XmlElement rootElement = xmlDoc.CreateElement("tns:GetUsers");
+			XmlElement rootElement = xmlDoc.CreateElement("tns:GetUsers", Namespaces.ServiceContractUri);
 			xmlDoc.AppendChild(rootElement);
 
 			StringBuilder result = new StringBuilder();
