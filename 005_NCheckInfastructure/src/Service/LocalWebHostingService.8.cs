@@ -127,7 +127,7 @@ namespace NCheck.Infastructure.Service
             }
             else
             {
-                userList = eventLogRepository.GetDailyAttendanceReportForUser(Convert.ToInt64(StrUserId), Convert.ToInt64(strDepartmentId), Convert.ToInt64(CustomerId), -1, strStartDate, strEndDate, -1, -1).ToList();
+                userList = eventLogRepository.GetDailyAttendanceReportForUser(Convert.ToInt64(CustomerId), Convert.ToInt64(strDepartmentId), Convert.ToInt64(StrUserId), -1, strStartDate, strEndDate, -1, -1).ToList();
             }
 
             // Rows are always ordered by Name, whatever sortColumn holds.

@@ -172,8 +172,8 @@ namespace NCheck.Infastructure.Service
         }
 
         /// <summary>
-        /// The event log report of the web pages: per user and day the first check-in and last check-out
-        /// (GetUserWorkingDetails), in the columns GetEventLogReport announces.
+        /// The event log report of the web pages: per user and day (GetUserWorkingDetails) the first check-in and
+        /// last check-out of the user's punches that day, in the columns GetEventLogReport announces.
         /// </summary>
         private XmlDocument BuildEventLogReport(bool isMobileRequest, string userId, long departmentId, long firstInLastOut,
             DateTime startDate, DateTime endDate, bool isReal, string calculationType, XmlDocument xmlDoc, XmlElement rootElement)
@@ -184,12 +184,16 @@ namespace NCheck.Infastructure.Service
             var details = rootElement[HttpResponse.Details] ?? rootElement;
             foreach (var row in rows)
             {
+                var punches = eventLogRepository.GetLogReportWithLocation(1, -1, row.UserId, -1, row.StartDate, row.EndDate, -1, -1)
+                    .Where(log => !log.IsDeleted).OrderBy(log => log.TimeStamp).ToList();
+                var checkIn = punches.FirstOrDefault(log => log.EventId == Events.In);
+                var checkOut = punches.LastOrDefault(log => log.EventId == Events.Out);
                 var rowElement = xmlDoc.CreateElement("Row");
                 details.AppendChild(rowElement);
                 AppendCell(xmlDoc, rowElement, WebServiceParams.ColumnType, row.Name);
                 AppendCell(xmlDoc, rowElement, WebServiceParams.EmployeeCodeColumn, row.StringField1);
-                AppendCell(xmlDoc, rowElement, WebServiceParams.CheckInColumn, row.StartDate.ToString(CultureInfo.CurrentCulture));
-                AppendCell(xmlDoc, rowElement, WebServiceParams.CheckOutColumn, row.EndDate.ToString(CultureInfo.CurrentCulture));
+                AppendCell(xmlDoc, rowElement, WebServiceParams.CheckInColumn, checkIn == null ? string.Empty : checkIn.TimeStamp.ToString(CultureInfo.CurrentCulture));
+                AppendCell(xmlDoc, rowElement, WebServiceParams.CheckOutColumn, checkOut == null ? string.Empty : checkOut.TimeStamp.ToString(CultureInfo.CurrentCulture));
                 AppendCell(xmlDoc, rowElement, WebServiceParams.ShiftStartColumn, row.StartDate.Date.Add(GetDayStartTime(1.ToString()).TimeOfDay).ToString(CultureInfo.CurrentCulture));
             }
             return xmlDoc;
