@@ -440,13 +440,18 @@ namespace NCheck.Infastructure.Service
                     column1.Attributes.Append(columnName1);
                     columns.AppendChild(column1);
 
-                    XmlElement row = xmlDoc.CreateElement(nameof(row));
-                    // The attribute is named "row" (from nameof(row)) and holds an empty string.
-                    XmlAttribute id = xmlDoc.CreateAttribute(nameof(row));
-                    id.InnerText = "";
-                    row.Attributes.Append(id);
+                    foreach (var summary in res)
+                    {
+                        XmlElement row = xmlDoc.CreateElement(nameof(row));
+                        // The attribute is named "row" (from nameof(row)) and holds the user's name; the
+                        // text is the user's worked hours of the month.
+                        XmlAttribute id = xmlDoc.CreateAttribute(nameof(row));
+                        id.InnerText = summary.Name;
+                        row.Attributes.Append(id);
+                        row.InnerText = FormatTimeSpan(summary.WorkingHours);
 
-                    rows.AppendChild(row);
+                        rows.AppendChild(row);
+                    }
 
                     int day = 1;
                     // TotalDays is exactly the month length in whole days because both ends are at
