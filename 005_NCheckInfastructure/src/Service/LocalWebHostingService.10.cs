@@ -211,7 +211,7 @@ namespace NCheck.Infastructure.Service
                                 UserGroup nonAdminUserGroup = this.taskRepository.GetAllAttachedNonAdminUserGroups(dashboardTask.TaskId).First();
                                 UserGroupWithTasks guardUserGroup = this.userGroupRepository.GetUserGroupByRole(UserGroupRole.Common);
                                 if (this.userGroupRepository.AttachUsers(nonAdminUserGroup.UserGroupId, new long[] { gId }, false)
-                                    && this.userGroupRepository.AttachUsers(guardUserGroup.UserGroupId, new long[] { gId }, false))
+                                    && (guardUserGroup.UserGroupId == nonAdminUserGroup.UserGroupId || this.userGroupRepository.AttachUsers(guardUserGroup.UserGroupId, new long[] { gId }, false)))
                                 {
                                     if (res && !string.IsNullOrEmpty(template.Trim()))
                                     {
