@@ -44,9 +44,13 @@ namespace NCheck.Tests
             File.Delete(configFile);
         }
 
+        /// <summary>
+        /// The reply read from its bytes as an XML parser reads it, by the encoding the reply declares: a reply that
+        /// is not such XML fails here.
+        /// </summary>
         private XElement Call(string operation, string form)
         {
-            return XElement.Parse(host.Call(operation, form));
+            return XElement.Load(new MemoryStream(host.Call(operation, form)));
         }
 
         private string Login(string login, string password)
@@ -82,6 +86,57 @@ namespace NCheck.Tests
             Assert.Equal(new[] { "anna T", "ben T" }, list.Element("Users").Elements("User").Select(u => u.Value).OrderBy(n => n).ToArray());
 
             Assert.Null(Call("GetUsersByName", "Identifier=" + Guid.NewGuid()).Element("Users"));
+            // The paged list answers an unknown session with its error, as XML.
+            Assert.NotNull(Call("GetUsers", "startPos=0&token=" + Guid.NewGuid()).Element("Error"));
+        }
+
+        [Fact]
+        public void AUserAddedFromTheWebIsStoredInTheUsersGroup()
+        {
+            host.CustomerShift();
+            host.NewUser("anna", "a");
+            var session = Login("anna", "a");
+            var form = "FIRSTNAME=Cara&LASTNAME=T&LOGINNAME=cara&EMAILADDRESS=&EMPCODE=E-cara&ID=-1&TEMPLATE=&IMAGES=&PASSWORDENABLED=true&mycookie=";
+
+            Assert.Equal("NCHECKOKAY", (string)Call("EditUser", form + session).Element("Result"));
+            Assert.Contains("Cara T", Call("GetUsersByName", "Identifier=" + session).Element("Users").Elements("User").Select(u => u.Value));
+        }
+
+        [Fact]
+        public void AChangedPasswordReplacesTheOldOneAndAWrongCurrentPasswordChangesNothing()
+        {
+            host.NewUser("anna", "old");
+            Func<string, string, XElement> change = (current, next) => Call("SavePassword", "empNO=anna&currentPassword=" + current + "&newPassword=" + next + "&confirmedPassword=" + next);
+
+            Assert.NotNull(change("wrong", "new").Element("Error"));
+            Assert.NotNull(Login("anna", "old"));
+
+            Assert.NotNull(change("old", "new").Element("Success"));
+            Assert.NotNull(Login("anna", "new"));
+            Assert.Null(Login("anna", "old"));
+        }
+
+        [Fact]
+        public void AUsersEventLogReportShowsTheirFirstCheckInAndLastCheckOutOnly()
+        {
+            var day = host.NewShift();
+            // ben, the first user, has the customer's id (1); anna has another.
+            var ben = host.NewUser("ben", "b");
+            var anna = host.NewUser("anna", "a");
+            host.AllUsersGroup(new[] { ben, anna });
+            var monday = new DateTime(2026, 3, 2);
+            host.PutEvent(ben, day, monday.AddHours(7), Events.In);
+            host.PutEvent(ben, day, monday.AddHours(15), Events.Out);
+            host.PutEvent(anna, day, monday.AddHours(8), Events.In);
+            host.PutEvent(anna, day, monday.AddHours(12), Events.Out);
+            host.PutEvent(anna, day, monday.AddHours(13), Events.In);
+            host.PutEvent(anna, day, monday.AddHours(17), Events.Out);
+
+            var report = Call("GetEventLogReport", "UserId=" + anna + "&RequestType=true&IsReal=false&ReportType=1&Date=2026:3:2&EndDate=2026:3:2&FirstInLastOut=1&Facility=0&SessionId=" + Login("anna", "a"));
+            var row = report.Element("Details").Elements("Row").Single();
+            Assert.Equal("anna T", (string)row.Element("Name"));
+            Assert.Equal(monday.AddHours(8), DateTime.Parse((string)row.Element("CheckIn")));
+            Assert.Equal(monday.AddHours(17), DateTime.Parse((string)row.Element("CheckOut")));
         }
 
         [Fact]
@@ -108,7 +163,7 @@ namespace NCheck.Tests
         }
 
         [Fact]
-        public void TheMonthlySummaryCountsTheUsersWithAttendanceAndAnExpiredSessionGetsNoReport()
+        public void TheMonthlySummaryHasARowPerUserOfTheGroupAndAnExpiredSessionGetsNoReport()
         {
             var day = host.NewShift();
             var anna = host.NewUser("anna", "a");
@@ -121,7 +176,9 @@ namespace NCheck.Tests
             var staff = host.CommonGroup(new[] { anna, ben });
             var form = "userId=all&actionType=1&isCurrentMonth=false&fromDate=2026:3:1&showMinutes=0&userGroup=" + staff + "&sessionId=";
 
-            Assert.Equal("2", (string)Call("GetMonthlySummaryReport", form + Login("anna", "a")).Element("totalCount"));
+            var report = Call("GetMonthlySummaryReport", form + Login("anna", "a"));
+            Assert.Equal("2", (string)report.Element("totalCount"));
+            Assert.Equal(new[] { "anna T", "ben T" }, report.Element("rows").Elements("row").Select(r => (string)r.Attribute("row")).OrderBy(n => n).ToArray());
 
             var expired = Call("GetMonthlySummaryReport", form + Guid.NewGuid());
             Assert.Null(expired.Element("totalCount"));
@@ -147,14 +204,13 @@ namespace NCheck.Tests
             Check(new Sqlite.UserGroupRepository(connection).AddUserGroup(new UserGroup { CustomerId = 1, Name = "Administrators", Role = UserGroupRole.CustomerAdmin }, out administrators));
         }
 
-        public string Call(string operation, string form)
+        public byte[] Call(string operation, string form)
         {
             var reply = (Stream)typeof(LocalWebHostingService).GetMethod(operation, new[] { typeof(Stream) })
                 .Invoke(service, new object[] { new MemoryStream(Encoding.UTF8.GetBytes(form)) });
-            using (var reader = new StreamReader(reply))
-            {
-                return reader.ReadToEnd();
-            }
+            var bytes = new MemoryStream();
+            reply.CopyTo(bytes);
+            return bytes.ToArray();
         }
 
         /// <summary>
@@ -182,6 +238,34 @@ namespace NCheck.Tests
             var id = groups.GetUserGroupByRole(UserGroupRole.Common).UserGroupId;
             Check(groups.AttachUsers(id, members.ToList(), false));
             return id;
+        }
+
+        /// <summary>
+        /// The members put into a group of role AllCommonUsers, whose members the attendance reports read when they
+        /// name no group.
+        /// </summary>
+        public void AllUsersGroup(long[] members)
+        {
+            var groups = new Sqlite.UserGroupRepository(connectionString);
+            long id;
+            Check(groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "All users", Role = UserGroupRole.AllCommonUsers }, out id));
+            Check(groups.AttachUsers(id, members.ToList(), false));
+        }
+
+        /// <summary>
+        /// The customer (1) with the default shift (task 1) and the users' group attached to that shift, as on a
+        /// fresh database, where the shift's group and the users' group are one group; a database that already has
+        /// them keeps its own.
+        /// </summary>
+        public void CustomerShift()
+        {
+            var admin = ServiceManager.OfflineService;
+            if (admin.GetAttachedTasksFromCustomer("1").ReturnValue.Count == 0)
+            {
+                Check(admin.PutCustomer("-1", new Customer { Name = "Site" }).Code == ReturnCode.Ok);
+                Check(admin.AttachTasksToCustomer("1", new List<long> { 1 }).Code == ReturnCode.Ok);
+                Check(admin.AttachUserGroupsToTask("1", new List<long> { new Sqlite.UserGroupRepository(connectionString).GetUserGroupByRole(UserGroupRole.Common).UserGroupId }).Code == ReturnCode.Ok);
+            }
         }
 
         public long NewShift()
