@@ -123,7 +123,8 @@ namespace NCheck.Tests
             var shift = svc.PutTask("1", "-1", new Task { Description = "Office", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, Editable = true });
             Assert.Equal(ReturnCode.Ok, svc.AttachUserGroupsToTask(shift.ReturnValue.ToString(), new List<long> { g1.ReturnValue }).Code);
 #pragma warning disable 618
-            Assert.Equal(new[] { "Day" }, svc.GetAttachedUserGroupsToAllTasks("1").ReturnValue.Select(g => g.Name).ToArray());
+            // Beside the default shift's group 2, whose name 003 seeds from a hidden text.
+            Assert.Equal(new[] { null, "Day" }, svc.GetAttachedUserGroupsToAllTasks("1").ReturnValue.Select(g => g.Name).OrderBy(n => n).ToArray());
 #pragma warning restore 618
             Assert.NotEqual(ReturnCode.Ok, svc.PutUserGroup("-1", new UserGroup { Name = "Day", Description = "again", CustomerId = 1 }).Code);
         }
@@ -157,15 +158,17 @@ namespace NCheck.Tests
 
         // What attendance rests on besides the template's default check-in and check-out events (ids 1 and 2) and
         // all-users group, made through the service: a whole-day shift of customer 1 with a group of its users, on
-        // today's roster; then a user with a card, whom PutUser puts in the all-users group the attendance reports
-        // list and in the first group of the customer's shifts.
+        // today's roster; then a user with a card in that group, whom PutUser puts in the all-users group the
+        // attendance reports list.
         private long NewAttendingUser(string login, string card, out long shiftId)
         {
             shiftId = svc.PutTask("1", "-1", new Task { Description = "Whole day", StartTimeSeconds = 0, SpanTimeSeconds = 86399, Editable = true }).ReturnValue;
             var staff = svc.PutUserGroup("-1", new UserGroup { Name = "Staff", Description = "s", CustomerId = 1, Role = UserGroupRole.Common });
             Assert.Equal(ReturnCode.Ok, svc.AttachUserGroupsToTask(shiftId.ToString(), new List<long> { staff.ReturnValue }).Code);
             PutOnRosterDayZero("Every day", DateTime.Today, shiftId, new ScheduleItem { UserGroup = svc.GetUserGroup(staff.ReturnValue.ToString()).ReturnValue });
-            return NewUser(login, IdentificationType.RfidTag, card);
+            var userId = NewUser(login, IdentificationType.RfidTag, card);
+            Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(staff.ReturnValue.ToString(), new List<long> { userId }).Code);
+            return userId;
         }
 
         // A weekly roster starting on the given day, with the item (for a user or a group) on the shift on its first day.

@@ -78,7 +78,8 @@ namespace NCheck.Tests
         [Fact]
         public void TheUserListHasTheCommonGroupsMembersAndAnUnknownSessionGetsNone()
         {
-            host.CommonGroup(new[] { host.NewUser("anna", "a"), host.NewUser("ben", "b") });
+            host.NewUser("anna", "a");
+            host.NewUser("ben", "b");
             var session = Login("anna", "a");
 
             var list = Call("GetUsersByName", "Identifier=" + session);
@@ -93,7 +94,6 @@ namespace NCheck.Tests
         [Fact]
         public void AUserAddedFromTheWebIsStoredInTheUsersGroup()
         {
-            host.CustomerShift();
             host.NewUser("anna", "a");
             var session = Login("anna", "a");
             var form = "FIRSTNAME=Cara&LASTNAME=T&LOGINNAME=cara&EMAILADDRESS=&EMPCODE=E-cara&ID=-1&TEMPLATE=&IMAGES=&PASSWORDENABLED=true&mycookie=";
@@ -120,10 +120,9 @@ namespace NCheck.Tests
         public void AUsersEventLogReportShowsTheirFirstCheckInAndLastCheckOutOnly()
         {
             var day = host.NewShift();
-            // ben, the first user, has the customer's id (1); anna has another.
+            // The customer's id (1) is the super user's, who has no punches.
             var ben = host.NewUser("ben", "b");
             var anna = host.NewUser("anna", "a");
-            host.AllUsersGroup(new[] { ben, anna });
             var monday = new DateTime(2026, 3, 2);
             host.PutEvent(ben, day, monday.AddHours(7), Events.In);
             host.PutEvent(ben, day, monday.AddHours(15), Events.Out);
@@ -173,7 +172,7 @@ namespace NCheck.Tests
                 host.PutEvent(user, day, new DateTime(2026, 3, 2, 8, 0, 0), Events.In);
                 host.PutEvent(user, day, new DateTime(2026, 3, 2, 17, 0, 0), Events.Out);
             }
-            var staff = host.CommonGroup(new[] { anna, ben });
+            var staff = host.CommonGroup();
             var form = "userId=all&actionType=1&isCurrentMonth=false&fromDate=2026:3:1&showMinutes=0&userGroup=" + staff + "&sessionId=";
 
             var report = Call("GetMonthlySummaryReport", form + Login("anna", "a"));
@@ -230,42 +229,12 @@ namespace NCheck.Tests
         }
 
         /// <summary>
-        /// The members put into the users' group (the group of role Common, which the web user list shows).
+        /// The users' group (the group of role Common, which the web user list shows): the group of the customer's
+        /// first shift, which PutUser puts every new user in.
         /// </summary>
-        public long CommonGroup(long[] members)
+        public long CommonGroup()
         {
-            var groups = new Sqlite.UserGroupRepository(connectionString);
-            var id = groups.GetUserGroupByRole(UserGroupRole.Common).UserGroupId;
-            Check(groups.AttachUsers(id, members.ToList(), false));
-            return id;
-        }
-
-        /// <summary>
-        /// The members put into a group of role AllCommonUsers, whose members the attendance reports read when they
-        /// name no group.
-        /// </summary>
-        public void AllUsersGroup(long[] members)
-        {
-            var groups = new Sqlite.UserGroupRepository(connectionString);
-            long id;
-            Check(groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "All users", Role = UserGroupRole.AllCommonUsers }, out id));
-            Check(groups.AttachUsers(id, members.ToList(), false));
-        }
-
-        /// <summary>
-        /// The customer (1) with the default shift (task 1) and the users' group attached to that shift, as on a
-        /// fresh database, where the shift's group and the users' group are one group; a database that already has
-        /// them keeps its own.
-        /// </summary>
-        public void CustomerShift()
-        {
-            var admin = ServiceManager.OfflineService;
-            if (admin.GetAttachedTasksFromCustomer("1").ReturnValue.Count == 0)
-            {
-                Check(admin.PutCustomer("-1", new Customer { Name = "Site" }).Code == ReturnCode.Ok);
-                Check(admin.AttachTasksToCustomer("1", new List<long> { 1 }).Code == ReturnCode.Ok);
-                Check(admin.AttachUserGroupsToTask("1", new List<long> { new Sqlite.UserGroupRepository(connectionString).GetUserGroupByRole(UserGroupRole.Common).UserGroupId }).Code == ReturnCode.Ok);
-            }
+            return new Sqlite.UserGroupRepository(connectionString).GetUserGroupByRole(UserGroupRole.Common).UserGroupId;
         }
 
         public long NewShift()

@@ -745,7 +745,8 @@ INSERT INTO [Task] ([TaskId], [Description], [Occurrence], [StartSeconds], [Span
 -- The other rows the code expects on a new database: customer 1 (the clients' customer); the default events,
 -- check-in (1) and check-out (2), attached to it (the terminal and peripheral forms list the customer's events);
 -- shift 1 as the customer's shift with both events and an id policy (a new terminal takes the events of the first
--- shift when that shift has a policy); the all-users group 4 (the group 003's default roster names, PutUser puts
+-- shift when that shift has a policy) and its default group 2 (PutUser and the web's new user join the group of the
+-- customer's first shift); the all-users group 4 (the group 003's default roster names, PutUser puts
 -- every new user in and the attendance reports read); the client-admin group 1 holding the super user 1, 'admin'
 -- (the admin login and the tray's password wizard look for it there).
 INSERT INTO [Customer] ([CustomerId], [Name]) VALUES (1, 'Default');
@@ -757,6 +758,7 @@ INSERT INTO [CustomerToTask] ([CustomerId], [TaskId]) VALUES (1, 1);
 INSERT INTO [TaskToEvent] ([TaskId], [EventId]) VALUES (1, 1), (1, 2);
 INSERT INTO [IdPolicy] ([IdentificationType], [Name]) VALUES (0, 'Default');
 INSERT INTO [TaskToIdPolicy] ([TaskId], [IdPolicyName]) VALUES (1, 'Default');
+INSERT INTO [TaskToUserGroup] ([TaskId], [UserGroupId], [timeRestricted]) VALUES (1, 2, 0);
 INSERT INTO [UserGroup] ([UserGroupId], [CustomerId], [Name], [CreatedDate], [UserGroupRole])
     VALUES (1, 1, 'Administrators', '2000-01-01 00:00:00', 1),
            (4, 1, 'All users', '2000-01-01 00:00:00', 4);
