@@ -615,7 +615,7 @@ namespace NCheckTray
                     if (LicenseUtil.IsServerActivated(licenseType) != 0)
                     {
                         NLogger.GetLogger(ModuleName.TrayApplication).LogInfoMessage("nMetalWeb service is Activated proceeding...");
-                        if (ExecutionUtil.ExecuteService(AppDomain.CurrentDomain.BaseDirectory, ExecutionFlag.Activate, true, true) == ExecutionResultFlag.Success)
+                        if (ExecutionUtil.ExecuteService(AppDomain.CurrentDomain.BaseDirectory, ExecutionFlag.ActivateServer, true, true) == ExecutionResultFlag.Success)
                         {
                             result = (LicenseUtil.ObtainServerLicenses(licenseType) == 0);
                         }

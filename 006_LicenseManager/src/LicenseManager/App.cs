@@ -132,6 +132,24 @@ namespace LicenseManager
                                 ActivateLicenses();
                                 break;
 
+                            case ExecutionFlag.StartServer:
+                            case ExecutionFlag.InstallUserService:
+                                NLogger.GetLogger(ModuleName.License).LogInfoMessage("Start server service.");
+                                new ServiceController("NCheckService").Start();
+                                break;
+                            case ExecutionFlag.StopServer:
+                            case ExecutionFlag.RemoveUserService:
+                                NLogger.GetLogger(ModuleName.License).LogInfoMessage("Stop server service.");
+                                new ServiceController("NCheckService").Stop();
+                                break;
+                            case ExecutionFlag.AddRemoveRetry:
+                                NLogger.GetLogger(ModuleName.License).LogInfoMessage("Restart server service.");
+                                var serverService = new ServiceController("NCheckService");
+                                serverService.Stop();
+                                Thread.Sleep(2000);
+                                serverService.Start();
+                                break;
+
                             case ExecutionFlag.None_license_already_running:
                                 executionResult = ExecutionResultFlag.Success;
                                 break;
