@@ -7,6 +7,8 @@ using System.ServiceModel.Configuration;
 using Module.Utility;
 using Module.Utility.Util;
 using NCheck.Core.Model;
+using NCheck.Core.Services;
+using NCheck.Core.Util;
 
 namespace ServiceUtil
 {
@@ -86,12 +88,9 @@ namespace ServiceUtil
                         {
                             foreach (System.ServiceModel.Configuration.BaseAddressElement baseAddress in item.Host.BaseAddresses)
                             {
-                                // The "http:" test runs first, so a plain-http address ending in
-                                // "/web" sets the host and port. An https address does not contain
-                                // "http:", so only an address like that can reach the "/web"
-                                // branch and set webPort. When several plain-http addresses are
-                                // listed, the last one read sets hostName and port.
-                                if (baseAddress.BaseAddress.Contains("http:"))
+                                // The admin service's address sets the host and port, and the
+                                // web hosting service's address ("/web") sets webPort.
+                                if (item.Name.Equals("NCheck.Infastructure.Service.LocalAdministratorService"))
                                 {
                                     var uri = new Uri(baseAddress.BaseAddress);
                                     hostName = uri.Host;
@@ -395,7 +394,7 @@ namespace ServiceUtil
                     else
                     {
                         systemModel.Services.RemoveAt("NCheck.Infastructure.Service.LocalWebHostingService");
-                        seCoreServiceRestLib.Host.BaseAddresses.Add(new BaseAddressElement { BaseAddress = string.Format("http://{0}:{1}/web", hostName, port) });
+                        seCoreServiceRestLib.Host.BaseAddresses.Add(new BaseAddressElement { BaseAddress = NetworkUtil.CreateBaseAddressHttps(typeof(IAdministratorService).Name, hostName, port) });
                         // "NCheckServiceBehavior", "Json", "rest", "web" and "WebRestBinding" name
                         // behavior and binding entries that must already exist in the same file.
                         // WCF fails at host start if one of them is missing.
