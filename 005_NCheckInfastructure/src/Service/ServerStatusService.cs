@@ -312,17 +312,15 @@ namespace NCheck.Infastructure.Service
                     var connString = connStrings[0].ConnectionString;
                     System.Data.Common.DbConnectionStringBuilder connStringBuilder = new System.Data.Common.DbConnectionStringBuilder();
                     connStringBuilder.ConnectionString = connString;
+                    // The EntityClient string holds the database's own connection string.
+                    connStringBuilder.ConnectionString = connStringBuilder["provider connection string"] as string;
 
                     var connProps = connStringBuilder["Data Source"] as string;
                     if(!string.IsNullOrEmpty(connProps))
                     {
-                        // The "Data Source" value is split on '=' and then on ';' and element [1]
-                        // is taken, so a value with no '=' throws IndexOutOfRangeException; the
-                        // outer catch logs it and LoadConfig returns false.
-                        var ip = connProps.Split(new char[] { '=' })[1].Split(new char[] { ';' })[0];
                         // Appends to the string.Empty set at the top, so DbLocation holds only
                         // this one value per LoadConfig call.
-                        this.serverConfig.DbLocation += ip;
+                        this.serverConfig.DbLocation += connProps;
                     }
                 }
 
