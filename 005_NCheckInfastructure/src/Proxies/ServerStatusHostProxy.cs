@@ -24,7 +24,7 @@ namespace NCheck.Infastructure.Proxies
         #region Fields
 
         private IServerStatusService _iServerStatusService;
-        private WebChannelFactory<IServerStatusService> _iProxy;
+        private ChannelFactory<IServerStatusService> _iProxy;
 
         #endregion
 
@@ -84,9 +84,8 @@ namespace NCheck.Infastructure.Proxies
                 // The pipe address is built from the contract name and the server IP, so it must
                 // match the name the server hosts under.
                 var endpointAddress = NetworkUtil.CreateBaseAddressNamedPipe(typeof(IServerStatusService).Name, _serverIp);
-                var channelFactory = new ChannelFactory<IServerStatusService>(binding, endpointAddress);
-                _iServerStatusService = channelFactory.CreateChannel();
-                if (_iProxy == null) return;
+                _iProxy = new ChannelFactory<IServerStatusService>(binding, endpointAddress);
+                _iServerStatusService = _iProxy.CreateChannel();
                 _iProxy.Faulted += _proxy_Faulted;
             }
             catch (Exception ex)
