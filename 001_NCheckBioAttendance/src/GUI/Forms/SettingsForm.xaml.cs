@@ -1147,9 +1147,9 @@ namespace NCheckBioAttendance.GUI.Forms
             try
             {
                 SearchStart = DateTime.Now;
-                // Probes for beacons of the "NCheck" type. Each search creates and subscribes a
+                // Probes for beacons of the "NCheck-LocalAdmin" type. Each search creates and subscribes a
                 // new probe.
-                probe = new Probe("NCheck");
+                probe = new Probe("NCheck-LocalAdmin");
                 probe.BeaconsUpdated += Probe_BeaconsUpdated;
                 probe.OnStopped += Probe_OnStopped;
                 probe.Start();
