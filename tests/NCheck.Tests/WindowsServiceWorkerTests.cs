@@ -3,9 +3,12 @@ using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.ServiceModel;
 using System.Xml.Linq;
 using Module.Utility.Util;
 using NCheck.Core.Model;
+using NCheck.Core.Services;
+using NCheck.Core.Util;
 using NCheck.Infastructure.Proxies;
 using NCheckWindowsService;
 using ServiceUtil;
@@ -105,6 +108,14 @@ namespace NCheck.Tests
             // The admin service answers through its host, as the client reaches it.
             var admin = new AdministratorHostProxy("localhost", 0, ExecutionMode.Standalone);
             Assert.Equal(ReturnCode.Ok, admin.CustomerCount().Code);
+
+            // So does the biometric update service, hosted beside the REST API (no such user: false). Mono's pipe
+            // client waits for a pipe that isn't there, so the call gets a time limit.
+            var biometricUpdate = new ChannelFactory<IBiometricUpdateService>(NetworkUtil.GenerateNamedPipeBinding(NetworkUtil.RemoteConnectionTimeout),
+                NetworkUtil.CreateBaseAddressNamedPipe(typeof(IBiometricUpdateService).Name, null)).CreateChannel();
+            var call = System.Threading.Tasks.Task.Run(() => biometricUpdate.UpdateUserPassword(-1, "secret"));
+            Assert.True(call.Wait(TimeSpan.FromSeconds(30)));
+            Assert.False(call.Result);
         }
 
         [Fact]
