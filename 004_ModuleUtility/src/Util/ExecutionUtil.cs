@@ -41,8 +41,8 @@ namespace Module.Utility.Util
                 try
                 {
                     Process.Start(info);
-                    // Without waiting, success only means the process started.
-                    return ExecutionResultFlag.Success;
+                    // Without waiting, the result is not known; only that the process started.
+                    return ExecutionResultFlag.Unknown;
                 }
                 catch
                 {

@@ -74,32 +74,6 @@ namespace Module.Utility.Util
         }
 
         /// <summary>
-        /// Logs the <see cref="Exception"/> as error with the logger of <see cref="GetLogger()"/>.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void LogException(Exception exception)
-        {
-            NCheckLogger logger = GetLogger();
-            if (logger != null)
-            {
-                logger.LogException(exception);
-            }
-        }
-
-        /// <summary>
-        /// Logs the message as info with the logger of <see cref="GetLogger()"/>.
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void LogInfo(string message)
-        {
-            NCheckLogger logger = GetLogger();
-            if (logger != null)
-            {
-                logger.LogInfoMessage(message);
-            }
-        }
-
-        /// <summary>
         /// Creates the logger used by the HID scanner settings ahead of their first message.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
