@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel;
+using System.Threading;
+using System.Xml.Linq;
+using BeaconLib;
+using Module.Utility.Util;
+using NCheck.Core.Model;
+using NCheck.Core.Services;
+using NCheck.Infastructure.Proxies;
+using NCheck.Infastructure.Service;
+using NCheckWindowsService;
+using ServiceUtil;
+using Xunit;
+
+namespace NCheck.Tests
+{
+    // The server's network settings as the tray and the client write them (ServerConfig) and as the service reads
+    // them back, in the service's own config (its embedded NCheckWindowsService.exe.config) in the server config
+    // folder; the status service's view of that config; and the LAN discovery between client and server.
+    [Collection("InfrastructureRepository")]
+    public class ServerConfigAndTrayTests : IDisposable
+    {
+        private const string ConfigName = "NCheckWindowsService.exe.config";
+        private readonly string configPath = Path.Combine(ServerUtil.GetServerConfigLocation(), ConfigName);
+        private readonly string savedConfig;
+        private readonly string connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+
+        public ServerConfigAndTrayTests()
+        {
+            if (File.Exists(configPath))
+            {
+                savedConfig = File.ReadAllText(configPath);
+            }
+            XDocument config;
+            using (var stream = typeof(NCheckService).Assembly.GetManifestResourceStream("NCheckWindowsService.config.exe.config"))
+            {
+                config = XDocument.Load(stream);
+            }
+            config.Root.Element("connectionStrings").Add(new XElement("add",
+                new XAttribute("name", Module.Utility.Constants.ConnectionStringName),
+                new XAttribute("connectionString", connectionString),
+                new XAttribute("providerName", "System.Data.EntityClient")));
+            config.Save(configPath);
+        }
+
+        public void Dispose()
+        {
+            if (savedConfig != null)
+            {
+                File.WriteAllText(configPath, savedConfig);
+            }
+            else
+            {
+                File.Delete(configPath);
+            }
+        }
+
+        // The service's reader (NCheckService.ImportConstantsFromExecutableConfig), which also points the
+        // application config at the service's config file, as the service does at start.
+        private static object[] ReadAsTheService()
+        {
+            var read = new object[6];
+            Assert.True((bool)typeof(NCheckService).GetMethod("ImportConstantsFromExecutableConfig", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(new NCheckService(), read));
+            return read;
+        }
+
+        [Fact]
+        public void ANetworkSettingReadsBackAsWrittenAndTheClientDialsTheAdminServicesAddress()
+        {
+            // The tray's and the client's Apply: the admin service on 9010, the web hosting service on 8000.
+            Assert.True(ServerConfig.SetNetworkSettings(ExecutionMode.Networked, "127.0.0.1", 9010, false, 8000));
+
+            var mode = ExecutionMode.Standalone;
+            string host = null;
+            int port = 0, webPort = 0;
+            bool useHttpsForWeb = true, logStats = true;
+            ServerConfig.GetNetworkSettings(ref mode, ref host, ref port, ref useHttpsForWeb, ref webPort, ref logStats);
+            Assert.Equal(ExecutionMode.Networked, mode);
+            Assert.Equal("127.0.0.1", host);
+            Assert.Equal(9010, port);
+            Assert.Equal(8000, webPort);
+
+            var read = ReadAsTheService();
+            Assert.Equal(ExecutionMode.Networked, (ExecutionMode)read[0]);
+            Assert.Equal("127.0.0.1", read[1]);
+            Assert.Equal(9010, read[2]);
+
+            // The admin host the service builds from that config (bindings and behaviours resolved by name), and
+            // the address the client's networked proxy dials.
+            var adminHost = new ServiceHost(typeof(LocalAdministratorService));
+            var endpoint = adminHost.Description.Endpoints.Single();
+            Assert.Contains(endpoint.Behaviors, b => b.GetType().Name == "WebHttpBehavior");
+            var proxy = new AdministratorHostProxy("127.0.0.1", 9010, ExecutionMode.Networked);
+            var factory = (ChannelFactory<IAdministratorService>)typeof(AdministratorHostProxy).GetField("_webchannelFactory", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(proxy);
+            Assert.Equal(factory.Endpoint.Address.Uri, endpoint.Address.Uri);
+        }
+
+        [Fact]
+        public void TheStatusServiceShowsTheDatabaseInUse()
+        {
+            Assert.True(ServerConfig.SetNetworkSettings(ExecutionMode.Networked, "127.0.0.1", 9010, false, 8000));
+            ReadAsTheService();
+
+            // Networked: in Standalone, LoadConfig returns before it reads the connection string.
+            var dbPath = connectionString.Split('"')[1].Substring("data source=".Length);
+            Assert.Equal(dbPath, new ServerStatusService().GetServerConfig().DbLocation);
+        }
+
+        // The beacon as the service starts it (type LocalAdminName, the admin port) and the probe of the client's
+        // settings dialog (SettingsForm.SearchNetwork, a WPF window: the type it probes for is copied here).
+        [Fact]
+        public void TheClientsProbeFindsTheServersBeacon()
+        {
+            var beaconType = (string)typeof(NCheckService).GetField("LocalAdminName", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            using (var beacon = new Beacon(beaconType, 9010))
+            using (var found = new ManualResetEventSlim())
+            {
+                beacon.Start();
+                var probe = new NCheck.Infastructure.Beacon.Probe("NCheck-LocalAdmin");
+                int foundPort = 0;
+                probe.BeaconsUpdated += beacons =>
+                {
+                    var b = beacons.FirstOrDefault();
+                    if (b != null)
+                    {
+                        foundPort = b.Address.Port;
+                        found.Set();
+                    }
+                };
+                probe.Start();
+                Assert.True(found.Wait(TimeSpan.FromSeconds(10)));
+                probe.Stop();
+                Assert.Equal(9010, foundPort);
+            }
+        }
+    }
+}
