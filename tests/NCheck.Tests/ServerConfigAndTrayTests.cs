@@ -48,6 +48,10 @@ namespace NCheck.Tests
 
         public void Dispose()
         {
+            // The service's reader pointed this process's config at that file: later hosts (in pipe mode) read it
+            // as the shipped Standalone config has it.
+            ServerConfig.SetNetworkSettings(ExecutionMode.Standalone, "127.0.0.1", 8010, false, 8000);
+            AppConfig.RelocateAppConfig();
             if (savedConfig != null)
             {
                 File.WriteAllText(configPath, savedConfig);

@@ -134,6 +134,7 @@ namespace LicenseManager
 
                             case ExecutionFlag.StartServer:
                             case ExecutionFlag.InstallUserService:
+                            case ExecutionFlag.ConfigService:
                                 NLogger.GetLogger(ModuleName.License).LogInfoMessage("Start server service.");
                                 new ServiceController("NCheckService").Start();
                                 break;
@@ -143,6 +144,7 @@ namespace LicenseManager
                                 new ServiceController("NCheckService").Stop();
                                 break;
                             case ExecutionFlag.AddRemoveRetry:
+                            case ExecutionFlag.ResetNetwork:
                                 NLogger.GetLogger(ModuleName.License).LogInfoMessage("Restart server service.");
                                 var serverService = new ServiceController("NCheckService");
                                 serverService.Stop();
