@@ -25,36 +25,25 @@ namespace NCheck.Tests
     public class ClientLoginAndConsoleTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "ClientSvc_" + Guid.NewGuid().ToString("N"));
+        private readonly OfflineServiceDb database;
         private readonly IAdministratorService svc;
 
         public ClientLoginAndConsoleTests()
         {
-            Directory.CreateDirectory(dir);
-            var path = Path.Combine(dir, "ncheck.db");
-            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
-            Assert.True(ServiceManager.InitializeOfflineService(
-                "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\""));
-            svc = ServiceManager.OfflineService;
-            // PutUser puts every new user in the customer-admin group.
-            svc.PutUserGroup("-1", new UserGroup { Name = "Client admins", Description = "a", CustomerId = 1, Role = UserGroupRole.CustomerAdmin });
+            database = new OfflineServiceDb(dir);
+            svc = database.Service;
         }
 
         public void Dispose()
         {
             ServiceManager.AdministratorService = null;
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            database.Dispose();
         }
 
         // A user in a group whose whole-day shift is on today's roster (with the default check-in and check-out
         // events 1 and 2), holding one record stored as the client stores it: the encoded text in UTF-8 bytes.
         private long NewRosteredUser(string login, IdentificationType type, string value)
         {
-            if (svc.GetEvent("1").ReturnValue == null)
-            {
-                svc.PutEvent("-1", new Event { Description = "Check in", Editable = false });
-                svc.PutEvent("-1", new Event { Description = "Check out", Editable = false });
-            }
             var shift = svc.PutTask("1", "-1", new Task { Description = "Day " + login, StartTimeSeconds = 0, SpanTimeSeconds = 86399, Editable = true }).ReturnValue;
             var group = svc.PutUserGroup("-1", new UserGroup { Name = "Staff " + login, Description = "s", CustomerId = 1, Role = UserGroupRole.Common }).ReturnValue;
             var roster = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Roster " + login, StartDate = DateTime.Today, ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 }).ReturnValue;
@@ -123,7 +112,6 @@ namespace NCheck.Tests
         [Fact]
         public void TheRosterEditorListsTheUsersAndEveryGroup()
         {
-            svc.PutUser("-1", new User { LoginName = "first", FirstName = "first", LastName = "T", CustomerId = 1, Status = UserStatus.Active }); // user 1, whom the list leaves out
             NewRosteredUser("olga", IdentificationType.RfidTag, "CARD-90");
             var schedule = svc.GetSchedule(svc.GetScheduleRange(0, 100, true).ReturnValue.First(s => s.ScheduleName == "Roster olga").ScheduleId.ToString()).ReturnValue;
             ServiceManager.AdministratorService = svc;
@@ -142,19 +130,26 @@ namespace NCheck.Tests
         [Fact]
         public void AnExternalProgramGetsTheIdentifiedUserAndEventAndUnknownForAnUnidentifiedPerson()
         {
-            // A program that writes its arguments beside itself.
+            // A program that writes its arguments beside itself; the console starts it and goes on.
             var program = Path.Combine(dir, "run.sh");
-            File.WriteAllText(program, "#!/bin/sh\necho \"$@\" > \"$0.args\"\n");
+            File.WriteAllText(program, "#!/bin/sh\necho \"$@\" > \"$0.args.tmp\" && mv \"$0.args.tmp\" \"$0.args\"\n");
             Process.Start("chmod", "+x " + program).WaitForExit();
             var exe = new ExternalExecutable { EventArgs = true, ExecutablePath = program };
             var reader = new Peripheral { PeripheralId = 7 };
+            Func<TaskEnrollEventData, string> run = eventInfo =>
+            {
+                File.Delete(program + ".args");
+                DeviceUtil.ExecuteExternalExe(exe, reader, null, eventInfo);
+                for (var i = 0; i < 100 && !File.Exists(program + ".args"); i++)
+                {
+                    System.Threading.Thread.Sleep(100);
+                }
+                return File.ReadAllText(program + ".args").Trim();
+            };
 
-            DeviceUtil.ExecuteExternalExe(exe, reader, null, new TaskEnrollEventData { Status = TaskEnrollmentStatusCode.Success, LoginName = "anna", UserName = "Anna",
-                Events = new List<Event> { new Event { EventId = 1 } }, TimeStamp = DateTime.Now }, true);
-            Assert.StartsWith("anna 1 Anna ", File.ReadAllText(program + ".args"));
-
-            DeviceUtil.ExecuteExternalExe(exe, reader, null, new TaskEnrollEventData { Status = TaskEnrollmentStatusCode.UserNotFound, TimeStamp = DateTime.Now }, true);
-            Assert.StartsWith("unknown -1 ", File.ReadAllText(program + ".args"));
+            Assert.Equal("anna 1", run(new TaskEnrollEventData { Status = TaskEnrollmentStatusCode.Success, LoginName = "anna", UserName = "Anna",
+                Events = new List<Event> { new Event { EventId = 1 } }, TimeStamp = DateTime.Now }));
+            Assert.Equal("unknown -1", run(new TaskEnrollEventData { Status = TaskEnrollmentStatusCode.UserNotFound, TimeStamp = DateTime.Now }));
         }
     }
 }

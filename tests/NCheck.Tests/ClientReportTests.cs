@@ -22,18 +22,15 @@ namespace NCheck.Tests
         private static readonly DateTime March = new DateTime(2026, 3, 1);
 
         private readonly string dir = Path.Combine(Path.GetTempPath(), "ClientReport_" + Guid.NewGuid().ToString("N"));
+        private readonly OfflineServiceDb database;
         private readonly IAdministratorService previous = ServiceManager.AdministratorService;
         private readonly IAdministratorService svc;
         private readonly long staff, shift;
 
         public ClientReportTests()
         {
-            Directory.CreateDirectory(dir);
-            var path = Path.Combine(dir, "ncheck.db");
-            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
-            Assert.True(ServiceManager.InitializeOfflineService(
-                "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\""));
-            svc = ServiceManager.AdministratorService = ServiceManager.OfflineService;
+            database = new OfflineServiceDb(dir);
+            svc = ServiceManager.AdministratorService = database.Service;
             // 08:00 for 9 hours, of which 8 are work time.
             shift = svc.PutTask("1", "-1", new Task { Description = "Day", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, WorkTmeInSeconds = 8 * 3600, Editable = true }).ReturnValue;
             staff = svc.PutUserGroup("-1", new UserGroup { Name = "Staff", Description = "s", CustomerId = 1, Role = UserGroupRole.Common }).ReturnValue;
@@ -43,8 +40,7 @@ namespace NCheck.Tests
         public void Dispose()
         {
             ServiceManager.AdministratorService = previous;
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            database.Dispose();
         }
 
         private long NewStaff(string login)

@@ -21,23 +21,18 @@ namespace NCheck.Tests
     public class InfrastructureAdministratorServiceTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "AdminSvc_" + Guid.NewGuid().ToString("N"));
+        private readonly OfflineServiceDb database;
         private readonly IAdministratorService svc;
 
         public InfrastructureAdministratorServiceTests()
         {
-            Directory.CreateDirectory(dir);
-            var path = Path.Combine(dir, "ncheck.db");
-            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
-            // The EntityClient string the SQLite repositories take (the EF model the data layer ships).
-            Assert.True(ServiceManager.InitializeOfflineService(
-                "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\""));
-            svc = ServiceManager.OfflineService;
+            database = new OfflineServiceDb(dir);
+            svc = database.Service;
         }
 
         public void Dispose()
         {
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            database.Dispose();
         }
 
         private long NewUser(string login, IdentificationType type, string value)
@@ -297,7 +292,7 @@ namespace NCheck.Tests
         [Fact]
         public void TheStatusServiceCreatesAndOpensASqliteDatabaseButNeverOverwritesOne()
         {
-            var status = new NCheck.Infastructure.Service.ServerStatusService();
+            var status = InfrastructureRepositoryTestDb.NewStatusService();
             var path = Path.Combine(dir, "status.db");
 
             Assert.Equal(DatabaseConnectionStatus.CanConnect, status.CreateNewDatabase(path, string.Empty, "SQLITE"));

@@ -21,6 +21,7 @@ namespace NCheck.Tests
     public class InfrastructureAttendanceFixTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "AttendanceFix_" + Guid.NewGuid().ToString("N"));
+        private readonly OfflineServiceDb database;
         private readonly string connectionString;
         private readonly IAdministratorService svc;
         private readonly long shiftId;
@@ -29,12 +30,9 @@ namespace NCheck.Tests
 
         public InfrastructureAttendanceFixTests()
         {
-            Directory.CreateDirectory(dir);
-            var path = Path.Combine(dir, "ncheck.db");
-            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
-            connectionString = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
-            Assert.True(ServiceManager.InitializeOfflineService(connectionString));
-            svc = ServiceManager.OfflineService;
+            database = new OfflineServiceDb(dir);
+            connectionString = database.ConnectionString;
+            svc = database.Service;
             // The 08:00-16:00 shift, and a group of its own for the reports' group filter.
             shiftId = svc.PutTask("1", "-1", new Task { Description = "Eight", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 8 * 3600, Editable = true }).ReturnValue;
             Assert.Equal(ReturnCode.Ok, svc.AttachEventsToTask(shiftId.ToString(), new List<long> { 1, 2 }).Code);
@@ -43,8 +41,7 @@ namespace NCheck.Tests
 
         public void Dispose()
         {
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            database.Dispose();
         }
 
         private long NewUser(string login)
@@ -122,7 +119,7 @@ namespace NCheck.Tests
         [Fact]
         public void TheAutomaticCheckOutClosesEveryOpenCheckInPastItsShiftEndWhenSwitchedOn()
         {
-            var status = new ServerStatusService();
+            var status = InfrastructureRepositoryTestDb.NewStatusService();
             // The repositories keep their connection string in a static field: building the admin service again
             // points the status service's repositories back at this database.
             Assert.True(ServiceManager.InitializeOfflineService(connectionString));

@@ -19,22 +19,18 @@ namespace NCheck.Tests
     public class InfrastructureFreshDatabaseTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "FreshDb_" + Guid.NewGuid().ToString("N"));
+        private readonly OfflineServiceDb database;
         private readonly IAdministratorService svc;
 
         public InfrastructureFreshDatabaseTests()
         {
-            Directory.CreateDirectory(dir);
-            var path = Path.Combine(dir, "ncheck.db");
-            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
-            Assert.True(ServiceManager.InitializeOfflineService(
-                "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\""));
-            svc = ServiceManager.OfflineService;
+            database = new OfflineServiceDb(dir);
+            svc = database.Service;
         }
 
         public void Dispose()
         {
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            database.Dispose();
         }
 
         private long NewUser(string login, IdentificationType type, string value)

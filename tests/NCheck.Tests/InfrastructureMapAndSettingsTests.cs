@@ -22,18 +22,16 @@ namespace NCheck.Tests
     public class InfrastructureMapAndSettingsTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "MapSettings_" + Guid.NewGuid().ToString("N"));
+        private readonly OfflineServiceDb database;
         private readonly string connectionString;
         private IAdministratorService svc;
         private ServiceHost host;
 
         public InfrastructureMapAndSettingsTests()
         {
-            Directory.CreateDirectory(dir);
-            var path = Path.Combine(dir, "ncheck.db");
-            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
-            connectionString = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
-            Assert.True(ServiceManager.InitializeOfflineService(connectionString));
-            svc = ServiceManager.OfflineService;
+            database = new OfflineServiceDb(dir);
+            connectionString = database.ConnectionString;
+            svc = database.Service;
         }
 
         public void Dispose()
@@ -42,8 +40,7 @@ namespace NCheck.Tests
             {
                 host.Abort();
             }
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            database.Dispose();
         }
 
         // The service behind 007's pipe binding; each call on a new channel factory, as the client's proxy makes it in pipe mode.
@@ -155,7 +152,7 @@ namespace NCheck.Tests
         {
             // The status service takes its repositories from the configuration; the offline service is built again
             // after it, so both work on this database.
-            var status = new NCheck.Infastructure.Service.ServerStatusService();
+            var status = InfrastructureRepositoryTestDb.NewStatusService();
             Assert.True(ServiceManager.InitializeOfflineService(connectionString));
             svc = ServiceManager.OfflineService;
             var folder = Path.Combine(dir, "reports");

@@ -21,23 +21,20 @@ namespace NCheck.Tests
     public class InfrastructureRawSqlTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "RawSql_" + Guid.NewGuid().ToString("N"));
+        private readonly OfflineServiceDb database;
         private readonly string connection;
         private readonly IAdministratorService svc;
 
         public InfrastructureRawSqlTests()
         {
-            Directory.CreateDirectory(dir);
-            var path = Path.Combine(dir, "ncheck.db");
-            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
-            connection = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
-            Assert.True(ServiceManager.InitializeOfflineService(connection));
-            svc = ServiceManager.OfflineService;
+            database = new OfflineServiceDb(dir);
+            connection = database.ConnectionString;
+            svc = database.Service;
         }
 
         public void Dispose()
         {
-            SQLiteConnection.ClearAllPools();
-            try { Directory.Delete(dir, true); } catch (IOException) { }
+            database.Dispose();
         }
 
         private Sqlite.NCheckDbContext Db()

@@ -1,5 +1,12 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using NCheck.Core.Services;
+using NCheck.Infastructure.Service;
+using NCheck.Infastructure.Util;
+using ServiceUtil;
 using Xunit;
 
 namespace NCheck.Tests
@@ -27,6 +34,64 @@ namespace NCheck.Tests
             File.Copy(template, path);
             return "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;" +
                    "provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
+        }
+
+        /// <summary>
+        /// A status service whose timers (50 s and 59 min) are stopped: the tests call its timer work themselves, and
+        /// left running it would work on whichever database the repositories point at in a later test.
+        /// </summary>
+        internal static NCheck.Infastructure.Service.ServerStatusService NewStatusService()
+        {
+            var status = new NCheck.Infastructure.Service.ServerStatusService();
+            foreach (var timer in new[] { "timerEq", "timerAr" })
+            {
+                ((System.Timers.Timer)typeof(NCheck.Infastructure.Service.ServerStatusService)
+                    .GetField(timer, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(status)).Stop();
+            }
+            return status;
+        }
+    }
+
+    /// <summary>
+    /// A database made by DataBaseManager.CreateNewDatabase in the given folder, and the admin service built on it as
+    /// the client's offline mode builds it (ServiceManager.InitializeOfflineService). Disposing stops the service's
+    /// timers, which otherwise run for as long as the process (the session repositories' statistics every 3.5 s
+    /// and the heartbeat check) and would pile up on the later tests' databases, and deletes the folder.
+    /// </summary>
+    internal sealed class OfflineServiceDb : IDisposable
+    {
+        private const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+        internal readonly string Folder;
+        internal readonly string ConnectionString;
+        internal readonly IAdministratorService Service;
+
+        internal OfflineServiceDb(string folder)
+        {
+            Folder = Directory.CreateDirectory(folder).FullName;
+            var path = Path.Combine(Folder, "ncheck.db");
+            Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
+            // The EntityClient string the SQLite repositories take (the EF model the data layer ships).
+            ConnectionString = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;" +
+                               "provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
+            Assert.True(ServiceManager.InitializeOfflineService(ConnectionString));
+            Service = ServiceManager.OfflineService;
+        }
+
+        public void Dispose()
+        {
+            foreach (var field in typeof(LocalAdministratorService).GetFields(Private).Where(f => f.FieldType.Name == "ISessionRepository"))
+            {
+                var repository = field.GetValue(Service);
+                var timerState = repository == null ? null : repository.GetType().GetField("_timerStateMachine", Private);
+                if (timerState != null)
+                {
+                    var state = timerState.GetValue(repository);
+                    state.GetType().GetField("Shutdown").SetValue(state, true);
+                }
+            }
+            typeof(SessionHandler).GetMethod("Stop", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }
 }

@@ -110,7 +110,7 @@ namespace NCheck.Tests
 
             // Networked: in Standalone, LoadConfig returns before it reads the connection string.
             var dbPath = connectionString.Split('"')[1].Substring("data source=".Length);
-            Assert.Equal(dbPath, new ServerStatusService().GetServerConfig().DbLocation);
+            Assert.Equal(dbPath, InfrastructureRepositoryTestDb.NewStatusService().GetServerConfig().DbLocation);
         }
 
         // The beacon as the service starts it (type LocalAdminName, the admin port) and the probe of the client's

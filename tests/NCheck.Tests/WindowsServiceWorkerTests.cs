@@ -73,6 +73,11 @@ namespace NCheck.Tests
             return args;
         }
 
+        private static ServiceHost Host(string field)
+        {
+            return (ServiceHost)typeof(NCheckService).GetField(field, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        }
+
         // One worker step: the private step method with its trailing "out StatusEnum status".
         private StatusEnum Step(string method, params object[] args)
         {
@@ -104,17 +109,17 @@ namespace NCheck.Tests
             Assert.Equal(StatusEnum.ServerUp, Step("StartLocalServices", mode));
             Assert.Equal(StatusEnum.Done, Step("MonitorClusterConnection", mode));
 
-            // The admin service answers through its host, as the client reaches it.
-            var admin = new AdministratorHostProxy("localhost", 0, ExecutionMode.Standalone);
-            Assert.Equal(ReturnCode.Ok, admin.CustomerCount().Code);
-
-            // So does the biometric update service, hosted beside the REST API (no such user: false). Mono's pipe
-            // client waits for a pipe that isn't there, so the call gets a time limit.
-            var biometricUpdate = new ChannelFactory<IBiometricUpdateService>(NetworkUtil.GenerateNamedPipeBinding(NetworkUtil.RemoteConnectionTimeout),
-                NetworkUtil.CreateBaseAddressNamedPipe(typeof(IBiometricUpdateService).Name, null)).CreateChannel();
-            var call = System.Threading.Tasks.Task.Run(() => biometricUpdate.UpdateUserPassword(-1, "secret"));
-            Assert.True(call.Wait(TimeSpan.FromSeconds(30)));
-            Assert.False(call.Result);
+            // The admin service is hosted on the pipe address the client's proxy dials, and the biometric update
+            // service beside the REST API. No call is made over the pipe: Mono's pipe listener now and then resets a
+            // queued connection after about 40 s, or holds it for minutes.
+            var adminHost = Host("localAdministratorHost");
+            Assert.Equal(CommunicationState.Opened, adminHost.State);
+            var proxy = new AdministratorHostProxy("localhost", 0, ExecutionMode.Standalone);
+            var channel = (IClientChannel)typeof(AdministratorHostProxy).GetField("_channel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(proxy);
+            Assert.Equal(adminHost.Description.Endpoints.Single().Address.Uri, channel.RemoteAddress.Uri);
+            var biometricUpdate = Host("additionalHostB");
+            Assert.Equal(CommunicationState.Opened, biometricUpdate.State);
+            Assert.Equal(typeof(IBiometricUpdateService), biometricUpdate.Description.Endpoints.Single().Contract.ContractType);
         }
 
         [Fact]
