@@ -35,15 +35,6 @@ namespace NCheck.Tests
             database.Dispose();
         }
 
-        private long NewUser(string login, IdentificationType type, string value)
-        {
-            var id = svc.PutUser("-1", new User { LoginName = login, FirstName = login, LastName = "T", CustomerId = 1, Status = UserStatus.Active });
-            Assert.Equal(ReturnCode.Ok, id.Code);
-            var record = new IdentificationRecord { UserId = id.ReturnValue, IdType = type, IdentificationValue = Encoding.ASCII.GetBytes(value) };
-            Assert.Equal(ReturnCode.Ok, svc.AttachIdentificationRecordsToUser(id.ReturnValue.ToString(), new List<IdentificationRecord> { record }).Code);
-            return id.ReturnValue;
-        }
-
         [Fact]
         public void CustomersAndSettingsAreStoredAndABadIdIsRefused()
         {
@@ -95,8 +86,8 @@ namespace NCheck.Tests
         [Fact]
         public void UsersWithRecordsAreStoredAndADuplicateLoginIsRefused()
         {
-            NewUser("anna", IdentificationType.Password, "pw1");
-            NewUser("ben", IdentificationType.RfidTag, "CARD-0002");
+            database.NewUser("anna", IdentificationType.Password, "pw1");
+            database.NewUser("ben", IdentificationType.RfidTag, "CARD-0002");
 
             Assert.Equal("ben", svc.GetUserByUserName("ben").ReturnValue.LoginName);
             Assert.True(svc.GetUserCountByCustomerId("1").ReturnValue >= 2);
@@ -110,7 +101,7 @@ namespace NCheck.Tests
             var g2 = svc.PutUserGroup("-1", new UserGroup { Name = "Night", Description = "n", CustomerId = 1, Role = UserGroupRole.Common });
             Assert.Equal(ReturnCode.Ok, g1.Code);
             Assert.Equal(ReturnCode.Ok, g2.Code);
-            var u = NewUser("carl", IdentificationType.RfidTag, "CARD-0003");
+            var u = database.NewUser("carl", IdentificationType.RfidTag, "CARD-0003");
 
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(g1.ReturnValue.ToString(), new List<long> { u }).Code);
             Assert.Equal("Night", svc.GetUserGroupByName("Night").ReturnValue.Name);
@@ -161,7 +152,7 @@ namespace NCheck.Tests
             var staff = svc.PutUserGroup("-1", new UserGroup { Name = "Staff", Description = "s", CustomerId = 1, Role = UserGroupRole.Common });
             Assert.Equal(ReturnCode.Ok, svc.AttachUserGroupsToTask(shiftId.ToString(), new List<long> { staff.ReturnValue }).Code);
             PutOnRosterDayZero("Every day", DateTime.Today, shiftId, new ScheduleItem { UserGroup = svc.GetUserGroup(staff.ReturnValue.ToString()).ReturnValue });
-            var userId = NewUser(login, IdentificationType.RfidTag, card);
+            var userId = database.NewUser(login, IdentificationType.RfidTag, card);
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(staff.ReturnValue.ToString(), new List<long> { userId }).Code);
             return userId;
         }
@@ -196,7 +187,7 @@ namespace NCheck.Tests
         public void ACardCheckInAndOutAreRecordedAndAnUnknownCardIsRefused()
         {
             // Added before the shift's group exists, so on no roster.
-            NewUser("otto", IdentificationType.RfidTag, "CARD-0006");
+            database.NewUser("otto", IdentificationType.RfidTag, "CARD-0006");
             long shiftId;
             var userId = NewAttendingUser("dora", "CARD-0004", out shiftId);
 

@@ -33,15 +33,6 @@ namespace NCheck.Tests
             database.Dispose();
         }
 
-        private long NewUser(string login, IdentificationType type, string value)
-        {
-            var id = svc.PutUser("-1", new User { LoginName = login, FirstName = login, LastName = "T", CustomerId = 1, Status = UserStatus.Active });
-            Assert.Equal(ReturnCode.Ok, id.Code);
-            var record = new IdentificationRecord { UserId = id.ReturnValue, IdType = type, IdentificationValue = Encoding.ASCII.GetBytes(value) };
-            Assert.Equal(ReturnCode.Ok, svc.AttachIdentificationRecordsToUser(id.ReturnValue.ToString(), new List<IdentificationRecord> { record }).Code);
-            return id.ReturnValue;
-        }
-
         private TaskEnrollmentStatusCode CheckIn(string deviceId, IdentificationType type, string value)
         {
             var id = new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = type, IdentificationValue = Encoding.ASCII.GetBytes(value), PeripheralId = -1 } };
@@ -79,8 +70,8 @@ namespace NCheck.Tests
             // New users land in the all-users group. 003's default roster of that group on the default shift starts
             // this week's Monday, but gets its days only under its name, a hidden text: a roster of today stands in.
             Assert.True(svc.GetSchedule("1").ReturnValue.StartDate <= DateTime.Today);
-            NewUser("card", IdentificationType.RfidTag, "CARD-0001");
-            NewUser("code", IdentificationType.Barcode, "BAR-0001");
+            database.NewUser("card", IdentificationType.RfidTag, "CARD-0001");
+            database.NewUser("code", IdentificationType.Barcode, "BAR-0001");
             var roster = svc.PutSchedule("1", "-1", new Schedule { ScheduleName = "Every day", StartDate = DateTime.Today, ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 });
             Assert.Equal(ReturnCode.Ok, svc.PutScheduleItem("1", "-1", new ScheduleItem { CustomerId = 1, Schedule = svc.GetSchedule(roster.ReturnValue.ToString()).ReturnValue,
                 UserGroup = svc.GetUserGroupByRole("1", UserGroupRole.AllCommonUsers.ToString()).ReturnValue.Single(), Shift = svc.GetTask("1").ReturnValue, CycleNumber = 0, DayNumber = 0 }).Code);
@@ -96,7 +87,7 @@ namespace NCheck.Tests
         {
             // The administrator's password as the settings panel sets it for the super user, 'admin'.
             Assert.Equal(ReturnCode.Ok, svc.SetUseEmptyAdminPassword("1", false, new IdentificationRecord { UserId = 1, IdType = IdentificationType.Password, IdentificationValue = Encoding.ASCII.GetBytes("secret") }).Code);
-            var erik = NewUser("erik", IdentificationType.Password, "pw");
+            var erik = database.NewUser("erik", IdentificationType.Password, "pw");
 
             var admin = Login("admin", "secret");
             Assert.Equal(UserGroupRoleBasedLoginStatusCode.AuthenticationSuccess, admin.Status);

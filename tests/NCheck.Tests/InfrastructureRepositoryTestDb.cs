@@ -1,11 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
+using System.Xml.Linq;
+using NCheck.Core.Model;
 using NCheck.Core.Services;
 using NCheck.Infastructure.Service;
 using NCheck.Infastructure.Util;
+using NCheckWindowsService;
+using Module.Utility.Util;
 using ServiceUtil;
 using Xunit;
 
@@ -77,6 +83,18 @@ namespace NCheck.Tests
             Service = ServiceManager.OfflineService;
         }
 
+        /// <summary>
+        /// An active user of customer 1 put through the service, holding one identification record of the given type.
+        /// </summary>
+        internal long NewUser(string login, IdentificationType type, string value)
+        {
+            var id = Service.PutUser("-1", new User { LoginName = login, FirstName = login, LastName = "T", CustomerId = 1, Status = UserStatus.Active });
+            Assert.Equal(ReturnCode.Ok, id.Code);
+            var record = new IdentificationRecord { UserId = id.ReturnValue, IdType = type, IdentificationValue = Encoding.ASCII.GetBytes(value) };
+            Assert.Equal(ReturnCode.Ok, Service.AttachIdentificationRecordsToUser(id.ReturnValue.ToString(), new List<IdentificationRecord> { record }).Code);
+            return id.ReturnValue;
+        }
+
         public void Dispose()
         {
             foreach (var field in typeof(LocalAdministratorService).GetFields(Private).Where(f => f.FieldType.Name == "ISessionRepository"))
@@ -92,6 +110,46 @@ namespace NCheck.Tests
             typeof(SessionHandler).GetMethod("Stop", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             SQLiteConnection.ClearAllPools();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>
+    /// The service's own config (its embedded NCheckWindowsService.exe.config) in the server config folder, with the
+    /// given database as the tray would have set it; disposing puts back what the folder held before.
+    /// </summary>
+    internal sealed class ServiceConfigFile : IDisposable
+    {
+        internal readonly string Path = System.IO.Path.Combine(ServerUtil.GetServerConfigLocation(), "NCheckWindowsService.exe.config");
+        private readonly string savedConfig;
+
+        internal ServiceConfigFile(string connectionString)
+        {
+            if (File.Exists(Path))
+            {
+                savedConfig = File.ReadAllText(Path);
+            }
+            XDocument config;
+            using (var stream = typeof(NCheckService).Assembly.GetManifestResourceStream("NCheckWindowsService.config.exe.config"))
+            {
+                config = XDocument.Load(stream);
+            }
+            config.Root.Element("connectionStrings").Add(new XElement("add",
+                new XAttribute("name", Module.Utility.Constants.ConnectionStringName),
+                new XAttribute("connectionString", connectionString),
+                new XAttribute("providerName", "System.Data.EntityClient")));
+            config.Save(Path);
+        }
+
+        public void Dispose()
+        {
+            if (savedConfig != null)
+            {
+                File.WriteAllText(Path, savedConfig);
+            }
+            else
+            {
+                File.Delete(Path);
+            }
         }
     }
 }

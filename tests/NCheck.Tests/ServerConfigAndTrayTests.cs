@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
-using System.Xml.Linq;
 using BeaconLib;
 using Module.Utility.Util;
 using NCheck.Core.Model;
@@ -23,27 +22,12 @@ namespace NCheck.Tests
     [Collection("InfrastructureRepository")]
     public class ServerConfigAndTrayTests : IDisposable
     {
-        private const string ConfigName = "NCheckWindowsService.exe.config";
-        private readonly string configPath = Path.Combine(ServerUtil.GetServerConfigLocation(), ConfigName);
-        private readonly string savedConfig;
         private readonly string connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+        private readonly ServiceConfigFile configFile;
 
         public ServerConfigAndTrayTests()
         {
-            if (File.Exists(configPath))
-            {
-                savedConfig = File.ReadAllText(configPath);
-            }
-            XDocument config;
-            using (var stream = typeof(NCheckService).Assembly.GetManifestResourceStream("NCheckWindowsService.config.exe.config"))
-            {
-                config = XDocument.Load(stream);
-            }
-            config.Root.Element("connectionStrings").Add(new XElement("add",
-                new XAttribute("name", Module.Utility.Constants.ConnectionStringName),
-                new XAttribute("connectionString", connectionString),
-                new XAttribute("providerName", "System.Data.EntityClient")));
-            config.Save(configPath);
+            configFile = new ServiceConfigFile(connectionString);
         }
 
         public void Dispose()
@@ -52,14 +36,7 @@ namespace NCheck.Tests
             // as the shipped Standalone config has it.
             ServerConfig.SetNetworkSettings(ExecutionMode.Standalone, "127.0.0.1", 8010, false, 8000);
             AppConfig.RelocateAppConfig();
-            if (savedConfig != null)
-            {
-                File.WriteAllText(configPath, savedConfig);
-            }
-            else
-            {
-                File.Delete(configPath);
-            }
+            configFile.Dispose();
         }
 
         // The service's reader (NCheckService.ImportConstantsFromExecutableConfig), which also points the

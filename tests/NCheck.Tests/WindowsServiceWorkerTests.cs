@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
-using System.Xml.Linq;
 using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
@@ -21,11 +20,9 @@ namespace NCheck.Tests
     // the service's own config (its embedded NCheckWindowsService.exe.config) in the server config folder.
     public class WindowsServiceWorkerTests : IDisposable
     {
-        private const string ConfigName = "NCheckWindowsService.exe.config";
         private readonly string dir = Path.Combine(Path.GetTempPath(), "ServiceWorker_" + Guid.NewGuid().ToString("N"));
-        private readonly string configPath = Path.Combine(ServerUtil.GetServerConfigLocation(), ConfigName);
-        private readonly string savedConfig;
         private readonly string dbPath;
+        private readonly ServiceConfigFile configFile;
         private readonly NCheckService service = new NCheckService();
 
         public WindowsServiceWorkerTests()
@@ -35,35 +32,14 @@ namespace NCheck.Tests
             Assert.True(DataBaseManager.CreateNewDatabase(dbPath, string.Empty, string.Empty));
 
             // The config the service re-creates from its resource, with the database the tray would have set.
-            if (File.Exists(configPath))
-            {
-                savedConfig = File.ReadAllText(configPath);
-            }
-            XDocument config;
-            using (var stream = typeof(NCheckService).Assembly.GetManifestResourceStream("NCheckWindowsService.config.exe.config"))
-            {
-                config = XDocument.Load(stream);
-            }
-            string connectionString = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + dbPath + "\"";
-            config.Root.Element("connectionStrings").Add(new XElement("add",
-                new XAttribute("name", Module.Utility.Constants.ConnectionStringName),
-                new XAttribute("connectionString", connectionString),
-                new XAttribute("providerName", "System.Data.EntityClient")));
-            config.Save(configPath);
+            configFile = new ServiceConfigFile("metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + dbPath + "\"");
         }
 
         public void Dispose()
         {
             Call("StopLocalServices");
             SQLiteConnection.ClearAllPools();
-            if (savedConfig != null)
-            {
-                File.WriteAllText(configPath, savedConfig);
-            }
-            else
-            {
-                File.Delete(configPath);
-            }
+            configFile.Dispose();
             try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 
