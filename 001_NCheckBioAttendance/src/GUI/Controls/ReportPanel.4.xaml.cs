@@ -719,7 +719,6 @@ namespace NCheckBioAttendance.GUI.Controls
             }
         }
 
-        // No element raises this: the built layout (the 46 ids of Connect in ReportPanel.cs) has no location box.
         private void CmbLocation_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!filtersLoading) {

@@ -87,7 +87,6 @@ namespace NCheckBioAttendance.GUI.Controls
 
         #region Event
 
-        // No element raises this: the built layout (the 46 ids of Connect below) has no CheckBoxShowLatLon.
         /// <summary>
         /// Call from CheckBoxShowLatLon Checked clicked action
         /// only refresh report

@@ -394,17 +394,14 @@ namespace NCheckBioAttendance.GUI.Controls
 
         }
 
-        // Empty, and the panel has no such element: nothing raises it.
         private async void AddSurprisBtn_Click(object sender, RoutedEventArgs e)
         {
         }
 
-        // Empty, and the panel has no such element: nothing raises it.
         private void IdentificationLimitResultCheckbox_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
         }
         
-        // Empty, and the panel has no such element: nothing raises it.
         private void IdentificationLimitPeriodVisablity(object sender, RoutedEventArgs e)
         {
         }
@@ -433,12 +430,10 @@ namespace NCheckBioAttendance.GUI.Controls
         {
         }
 
-        // Empty, and the panel has no such element: nothing raises it.
         private void UploadQueueButton_Click(object sender, RoutedEventArgs e)
         {
         }
 
-        // Empty, and the panel has no such element: nothing raises it.
         private void InternalSettingsChanged(object sender, RoutedEventArgs e)
         {
         }

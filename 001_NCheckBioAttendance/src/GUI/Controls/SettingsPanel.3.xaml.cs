@@ -81,7 +81,7 @@ namespace NCheckBioAttendance.GUI.Controls
             DevicesSettingsChanged = true;
         }
 
-        // No element raises this: the panel has no such check box, and no setting saves or loads one.
+        // No setting saves or loads this check box.
         private void BeginWithCheckinCheckBox_Click(object sender, RoutedEventArgs e)
         {
             DevicesSettingsChanged = true;
