@@ -101,5 +101,20 @@ namespace NCheck.Tests
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(adminGroup.UserGroupId.ToString(), new List<long> { erik }).Code);
             Assert.Equal(erik, Login("erik", "pw").UserData.UserId);
         }
+
+        [Fact]
+        public void TheDashboardsGroupListsEveryUserMade()
+        {
+            var anna = database.NewUser("anna", IdentificationType.Password, "pw");
+            var dashboard = svc.GetAttachedUsersToUserGroups("1", "5", -1, -1, "Name", DateTime.MinValue, false, false);
+            Assert.Equal(new[] { anna }, dashboard.ReturnValue.Select(u => u.UserId).ToArray());
+        }
+
+        [Fact]
+        public void TheUserFormSavesTheSeededAdministratorAsItReadIt()
+        {
+            Assert.Equal(ReturnCode.Ok, svc.PutUser("1", svc.GetUser("1").ReturnValue).Code);
+        }
     }
 }
+

@@ -197,12 +197,13 @@ namespace NCheck.Tests
                 Assert.Equal(new long[] { 1 }, db.Users.Select(u => u.UserId).ToArray());
                 Assert.Equal(new long[] { 1 }, db.IdentificationRecords.Select(r => r.UserId).ToArray());
                 Assert.Empty(db.UserToUserGroups.Where(m => m.UserId != 1));
-                Assert.Empty(db.UserGroups.Where(g => g.UserGroupId != 1));
                 Assert.Empty(db.Devices);
                 Assert.Empty(db.Peripherals);
                 Assert.Empty(db.EventLogs);
                 Assert.Empty(db.ErrorModalities);
             }
+            // The groups stay, so the client's sync puts the server's users with their records again.
+            NewUser("ben", UserStatus.Active);
         }
 
         [Fact]

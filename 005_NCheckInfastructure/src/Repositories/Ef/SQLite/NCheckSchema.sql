@@ -762,6 +762,14 @@ INSERT INTO [TaskToUserGroup] ([TaskId], [UserGroupId], [timeRestricted]) VALUES
 INSERT INTO [UserGroup] ([UserGroupId], [CustomerId], [Name], [CreatedDate], [UserGroupRole])
     VALUES (1, 1, 'Administrators', '2000-01-01 00:00:00', 1),
            (4, 1, 'All users', '2000-01-01 00:00:00', 4);
-INSERT INTO [User] ([UserId], [CustomerId], [LoginName], [FirstName], [Status], [CreatedDate], [DisablePassword])
-    VALUES (1, 1, 'admin', 'Administrator', 2, '2000-01-01 00:00:00', 0);
+INSERT INTO [User] ([UserId], [CustomerId], [LoginName], [FirstName], [LastName], [Status], [CreatedDate], [DisablePassword])
+    VALUES (1, 1, 'admin', 'Administrator', 'Admin', 2, '2000-01-01 00:00:00', 0);
 INSERT INTO [UserToUserGroup] ([UserId], [UserGroupId]) VALUES (1, 1);
+
+-- Group 5, which the client's dashboard, its offline user list and its user-group panel, and the stats' fallback
+-- read by that id: every user added after the seed joins it.
+INSERT INTO [UserGroup] ([UserGroupId], [CustomerId], [Name], [CreatedDate], [UserGroupRole]) VALUES (5, 1, 'Everyone', '2000-01-01 00:00:00', 0);
+CREATE TRIGGER [User_Insert] AFTER INSERT ON [User]
+BEGIN
+    INSERT INTO [UserToUserGroup] ([UserId], [UserGroupId]) VALUES (NEW.[UserId], 5);
+END;

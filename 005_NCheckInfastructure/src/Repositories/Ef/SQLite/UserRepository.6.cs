@@ -276,9 +276,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // Remove all non-admin users
                 context.Database.ExecuteSqlCommand("DELETE FROM `User` WHERE `UserId` != 1;");
                 // Remove all non-admin user groups
-                context.Database.ExecuteSqlCommand("DELETE FROM `UserGroup` WHERE `UserGroupId` != 1;");
+                context.Database.ExecuteSqlCommand("DELETE FROM `UserToUserGroup` WHERE `UserGroupId` != 1;");
                 // Remove all non-admin user devices
-                context.Database.ExecuteSqlCommand("DELETE FROM `Device` WHERE `DeviceId` != 1;");
+                context.Database.ExecuteSqlCommand("DELETE FROM `UserToDevice` WHERE `DeviceId` != 1;");
             }
 
             return true;
