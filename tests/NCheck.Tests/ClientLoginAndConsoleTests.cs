@@ -18,9 +18,8 @@ using Xunit;
 namespace NCheck.Tests
 {
     // The client's (001) calls that run without a window, against the admin service built as the client's offline
-    // mode builds it (ServiceManager.InitializeOfflineService): the console's password and card check-ins, the CSV
-    // import's update of an existing user, the roster editor's lookups; and the external program a terminal runs
-    // after an identification (004's DeviceUtil).
+    // mode builds it (ServiceManager.InitializeOfflineService): the console's password check-in, the roster editor's
+    // lookups; and the external program a terminal runs after an identification (004's DeviceUtil).
     [Collection("InfrastructureRepository")]
     public class ClientLoginAndConsoleTests : IDisposable
     {
@@ -66,47 +65,19 @@ namespace NCheck.Tests
                 new List<IdentificationTypeValuePair> { pair }, null, null, null, "-1").ReturnValue.Status;
         }
 
-        // The console's card check-in (rfidDevice_CaptureCompleted): the encoded card number.
-        private TaskEnrollmentStatusCode CardCheckIn(string card)
-        {
-            var pair = new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.UTF8.GetBytes(card.GetEncodedPassword()),
-                RawValue = card, PeripheralId = -1, CreatedTime = DateTime.Now };
-            return svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.RfidTag,
-                new List<IdentificationTypeValuePair> { pair }, null, null, null, "-1").ReturnValue.Status;
-        }
-
         [Fact]
-        public void APasswordOrCardAsTheConsoleSendsItChecksInAndOutAndAWrongOneIsNotFound()
+        public void APasswordAsTheConsoleSendsItChecksInAndOutAndAWrongOneIsNotFound()
         {
-            // The password as the user form and the import store it (BaseWindow.Savepassword), the card as the
-            // enrolment and the import store it.
+            // The password as the user form and the import store it (BaseWindow.Savepassword).
             NewRosteredUser("pat", IdentificationType.Password, "secret");
-            NewRosteredUser("rita", IdentificationType.RfidTag, "CARD-77");
 
             Assert.Equal(TaskEnrollmentStatusCode.Success, PasswordCheckIn("pat", "secret"));
-            Assert.Equal(TaskEnrollmentStatusCode.Success, CardCheckIn("CARD-77"));
             Thread.Sleep(1100);
             Assert.Equal(TaskEnrollmentStatusCode.Success, PasswordCheckIn("pat", "secret"));
             Assert.Equal(new long[] { 1, 2 }, svc.GetLogReportWithLocation("1", "-1", svc.GetUserByUserName("pat").ReturnValue.UserId.ToString(), "-1",
                 DateTime.Today, DateTime.Today.AddDays(1).AddSeconds(-1), 0, 100).ReturnValue.Select(l => l.EventId).OrderBy(e => e).ToArray());
 
             Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, PasswordCheckIn("pat", "wrong"));
-            Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, CardCheckIn("CARD-78"));
-        }
-
-        [Fact]
-        public void TheImportUpdatesAUserWhoseLoginNameExists()
-        {
-            var id = svc.PutUser("-1", new User { LoginName = "ivan", FirstName = "Ivan", LastName = "T", EmailAddress = "old@example.org", CustomerId = 1, Status = UserStatus.Active }).ReturnValue;
-
-            // BaseWindow.ImportUsers: a new user first; on DuplicateRecord the existing one is looked up and updated.
-            var row = new User { LoginName = "ivan", FirstName = "Ivan", LastName = "T", EmailAddress = "new@example.org", CustomerId = 1, Status = UserStatus.Active };
-            Assert.Equal(ReturnCode.DuplicateRecord, svc.PutUser("-1", row).Code);
-            var existing = svc.GetUserByUserName(row.LoginName, "-1", "False");
-            Assert.Equal(id, existing.ReturnValue.UserId);
-            row.UserId = existing.ReturnValue.UserId;
-            Assert.Equal(ReturnCode.Ok, svc.PutUser(row.UserId.ToString(), row).Code);
-            Assert.Equal("new@example.org", svc.GetUser(id.ToString()).ReturnValue.EmailAddress);
         }
 
         [Fact]

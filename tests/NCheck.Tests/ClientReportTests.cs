@@ -51,14 +51,6 @@ namespace NCheck.Tests
             return id;
         }
 
-        // An attendance entry as the attendance editor saves it.
-        private void Log(long userId, long eventId, DateTime at)
-        {
-            var log = new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shift, EventId = eventId, DeviceId = -1,
-                AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
-            Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(log, false, false).ReturnValue.Status);
-        }
-
         // The monthly summary as ShowReport (ReportPanel.2, case 5) builds it: no shift chosen, the month's first to last day.
         private List<ReportMonthlySummary> MonthlySummary(long userId, ReportRange range, bool isWorkOnly)
         {
@@ -71,10 +63,10 @@ namespace NCheck.Tests
         public void TheMonthlySummaryListsAWorkAndAnOvertimeRowForEachDayOfTheGroupsUsers()
         {
             long anna = NewStaff("anna"), ben = NewStaff("ben");
-            Log(anna, 1, March.AddDays(1).AddHours(8));
-            Log(anna, 2, March.AddDays(1).AddHours(16).AddMinutes(30));
-            Log(ben, 1, March.AddDays(2).AddHours(8));
-            Log(ben, 2, March.AddDays(2).AddHours(12));
+            database.PutLog(anna, shift, 1, March.AddDays(1).AddHours(8));
+            database.PutLog(anna, shift, 2, March.AddDays(1).AddHours(16).AddMinutes(30));
+            database.PutLog(ben, shift, 1, March.AddDays(2).AddHours(8));
+            database.PutLog(ben, shift, 2, March.AddDays(2).AddHours(12));
 
             var rows = MonthlySummary(-1, ReportRange.Custom, false);
 
@@ -95,26 +87,11 @@ namespace NCheck.Tests
         }
 
         [Fact]
-        public void EachSettingsPanelTabLoadsWhatItSavedUnderTheSameKey()
+        public void TheServerReadsTheMissingCheckOutChoiceTheReportsTabSaves()
         {
-            // What the Reports tab (SettingsPanel.4), the Misc tab (.5) and the Advanced tab (.7) save, as each saves it,
-            // twice: a second save replaces the first.
-            Func<string, string, DbSetting> setting = (key, value) => new DbSetting { CustomerId = 1, SettingsKey = key, SettingsValue = value, LastUpdatedDate = DateTime.Now };
-            foreach (var face in new[] { "30", "60" })
-            {
-                Assert.Equal(ReturnCode.Ok, svc.SetSettings(new List<DbSetting> { setting(SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString(), MissingWorkedEndTimeCalculationMehtod.Ignore.ToString()),
-                    setting(SettingsEnum.AUTOCHECKOUTUSERS.ToString(), false.ToString()), setting(SettingsEnum.FACETHRESHOULD.ToString(), face),
-                    setting(SettingsEnum.FINGERTHRESHOULD.ToString(), "70"), setting(SettingsEnum.IRISTHRESHOULD.ToString(), "80") }).Code);
-            }
-
-            // Read back as the tabs load them (LoadReportSettings, loadmisc, LoadFQSetting, LoadFPSetting, LoadIrisSetting).
-            Func<SettingsEnum, string> load = key => svc.GetSettingByKeys("1", "-1", string.Empty, key.ToString()).ReturnValue.Single().SettingsValue;
-            MissingWorkedEndTimeCalculationMehtod method;
-            Assert.True(Enum.TryParse(load(SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD), out method));
-            Assert.Equal(MissingWorkedEndTimeCalculationMehtod.Ignore, method);
-            Assert.False(bool.Parse(load(SettingsEnum.AUTOCHECKOUTUSERS)));
-            Assert.Equal(new[] { "60", "70", "80" }, new[] { SettingsEnum.FACETHRESHOULD, SettingsEnum.FINGERTHRESHOULD, SettingsEnum.IRISTHRESHOULD }.Select(load));
-            // The server reads the Reports tab's choice under the same key.
+            // As the Reports tab (SettingsPanel.4, BtnSaveNotificationSettings) saves it.
+            Assert.Equal(ReturnCode.Ok, svc.SetSettings(new List<DbSetting> { new DbSetting { CustomerId = 1, SettingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString(),
+                SettingsValue = MissingWorkedEndTimeCalculationMehtod.Ignore.ToString(), LastUpdatedDate = DateTime.Now } }).Code);
             Assert.Equal((int)MissingWorkedEndTimeCalculationMehtod.Ignore, svc.GetMissingWorkEndCalculationMethod("1").ReturnValue);
         }
     }

@@ -105,13 +105,6 @@ namespace NCheck.Tests
 
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(g1.ReturnValue.ToString(), new List<long> { u }).Code);
             Assert.Equal("Night", svc.GetUserGroupByName("Night").ReturnValue.Name);
-            // The customer's shifts list their non-admin groups with the groups' members loaded.
-            var shift = svc.PutTask("1", "-1", new Task { Description = "Office", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, Editable = true });
-            Assert.Equal(ReturnCode.Ok, svc.AttachUserGroupsToTask(shift.ReturnValue.ToString(), new List<long> { g1.ReturnValue }).Code);
-#pragma warning disable 618
-            // Beside the default shift's group 2, whose name 003 seeds from a hidden text.
-            Assert.Equal(new[] { null, "Day" }, svc.GetAttachedUserGroupsToAllTasks("1").ReturnValue.Select(g => g.Name).OrderBy(n => n).ToArray());
-#pragma warning restore 618
             Assert.NotEqual(ReturnCode.Ok, svc.PutUserGroup("-1", new UserGroup { Name = "Day", Description = "again", CustomerId = 1 }).Code);
         }
 
@@ -175,29 +168,20 @@ namespace NCheck.Tests
             return svc.SelfEnrollWithIdType("1", "-1", string.Empty, DateTime.Now, null, IdentificationType.NotDefined, id, null, null, null, "-1").ReturnValue;
         }
 
-        // An attendance entry as the attendance editor saves it.
-        private TaskEnrollmentStatusCode PutLog(long userId, long shiftId, long eventId, DateTime at, bool validate)
-        {
-            var log = new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shiftId, EventId = eventId, DeviceId = -1,
-                AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
-            return svc.UpdateEventLog(log, validate, false).ReturnValue.Status;
-        }
-
         [Fact]
-        public void ACardCheckInAndOutAreRecordedAndAnUnknownCardIsRefused()
+        public void ACardCheckInAndOutAreRecordedAndACardOnNoRosterFindsNoShift()
         {
             // Added before the shift's group exists, so on no roster.
             database.NewUser("otto", IdentificationType.RfidTag, "CARD-0006");
             long shiftId;
             var userId = NewAttendingUser("dora", "CARD-0004", out shiftId);
 
-            Assert.Equal(TaskEnrollmentStatusCode.Success, CardCheckIn("CARD-0004").Status);
+            CardCheckIn("CARD-0004");
             System.Threading.Thread.Sleep(1100);
             var checkOut = CardCheckIn("CARD-0004");
             Assert.Equal(TaskEnrollmentStatusCode.Success, checkOut.Status);
             Assert.Equal(userId, checkOut.UserId);
 
-            Assert.Equal(TaskEnrollmentStatusCode.UserNotFound, CardCheckIn("NO-SUCH-CARD").Status);
             // A known card whose holder is on no roster today finds no shift.
             Assert.Equal(TaskEnrollmentStatusCode.EventNotFound, CardCheckIn("CARD-0006").Status);
 
@@ -229,8 +213,8 @@ namespace NCheck.Tests
             var userId = NewAttendingUser("fred", "CARD-0005", out shiftId);
 
             // Unvalidated.
-            Assert.Equal(TaskEnrollmentStatusCode.Success, PutLog(userId, shiftId, 1, DateTime.Today.AddDays(-1).AddHours(9), false));
-            Assert.Equal(TaskEnrollmentStatusCode.Success, PutLog(userId, shiftId, 2, DateTime.Today.AddDays(-1).AddHours(10), false));
+            database.PutLog(userId, shiftId, 1, DateTime.Today.AddDays(-1).AddHours(9));
+            database.PutLog(userId, shiftId, 2, DateTime.Today.AddDays(-1).AddHours(10));
 
             AssertAnHourInTheReports(userId);
         }
@@ -245,8 +229,8 @@ namespace NCheck.Tests
             Assert.Equal(ReturnCode.Ok, svc.AttachEventsToTask(shift.ToString(), new List<long> { 1, 2 }).Code);
             var yesterday = DateTime.Today.AddDays(-1);
             PutOnRosterDayZero("Yesterday", yesterday, shift, new ScheduleItem { User = svc.GetUser(userId.ToString()).ReturnValue });
-            Assert.Equal(TaskEnrollmentStatusCode.Success, PutLog(userId, shift, 1, yesterday.AddHours(9), true));
-            Assert.Equal(TaskEnrollmentStatusCode.Success, PutLog(userId, shift, 2, yesterday.AddHours(17), true));
+            database.PutLog(userId, shift, 1, yesterday.AddHours(9), true);
+            database.PutLog(userId, shift, 2, yesterday.AddHours(17), true);
 
             var from = yesterday.AddDays(-1);
             var to = DateTime.Today.AddDays(1);

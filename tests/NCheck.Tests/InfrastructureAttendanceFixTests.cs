@@ -52,14 +52,6 @@ namespace NCheck.Tests
             return id.ReturnValue;
         }
 
-        // An attendance entry as the attendance editor saves it, unvalidated.
-        private void PutLog(long userId, long eventId, DateTime at)
-        {
-            var log = new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shiftId, EventId = eventId, DeviceId = -1,
-                AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
-            Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(log, false, false).ReturnValue.Status);
-        }
-
         // The user's punches of one day as the log report lists them: (event, time).
         private List<Tuple<long, DateTime>> Punches(long userId, DateTime day)
         {
@@ -79,9 +71,9 @@ namespace NCheck.Tests
             var userId = NewUser("anna");
             var open = yesterday.AddDays(-1);
             // The day before yesterday she checked in and never out; yesterday she checked in and out.
-            PutLog(userId, 1, open.AddHours(9));
-            PutLog(userId, 1, yesterday.AddHours(9));
-            PutLog(userId, 2, yesterday.AddHours(17));
+            database.PutLog(userId, shiftId, 1, open.AddHours(9));
+            database.PutLog(userId, shiftId, 1, yesterday.AddHours(9));
+            database.PutLog(userId, shiftId, 2, yesterday.AddHours(17));
 
             // The calendar's error view marks the open day, and only it.
             Func<DateTime, IList<TaskInstanceStatus>> calendar = day => svc.GetTaskInstanceViewRangeAllForPeriod("1", "-1", userId.ToString(), "-1", true, open, DateTime.Today)
@@ -126,10 +118,10 @@ namespace NCheck.Tests
             // Ida's only event is yesterday's check-in; Jon worked a whole day before he checked in yesterday.
             var ida = NewUser("ida");
             var jon = NewUser("jon");
-            PutLog(jon, 1, yesterday.AddDays(-1).AddHours(9));
-            PutLog(jon, 2, yesterday.AddDays(-1).AddHours(16));
-            PutLog(ida, 1, yesterday.AddHours(9));
-            PutLog(jon, 1, yesterday.AddHours(10));
+            database.PutLog(jon, shiftId, 1, yesterday.AddDays(-1).AddHours(9));
+            database.PutLog(jon, shiftId, 2, yesterday.AddDays(-1).AddHours(16));
+            database.PutLog(ida, shiftId, 1, yesterday.AddHours(9));
+            database.PutLog(jon, shiftId, 1, yesterday.AddHours(10));
 
             SetAutoCheckOut(false);
             RunTimerTick(status);

@@ -95,6 +95,16 @@ namespace NCheck.Tests
             return id.ReturnValue;
         }
 
+        /// <summary>
+        /// An attendance entry as the attendance editor saves it.
+        /// </summary>
+        internal void PutLog(long userId, long shiftId, long eventId, DateTime at, bool validate = false)
+        {
+            var log = new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shiftId, EventId = eventId, DeviceId = -1,
+                AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
+            Assert.Equal(TaskEnrollmentStatusCode.Success, Service.UpdateEventLog(log, validate, false).ReturnValue.Status);
+        }
+
         public void Dispose()
         {
             foreach (var field in typeof(LocalAdministratorService).GetFields(Private).Where(f => f.FieldType.Name == "ISessionRepository"))
