@@ -150,7 +150,7 @@ namespace NCheckBioAttendance
                 var metroDialog = sender as BaseMetroDialog;
                 await DialogManager.HideMetroDialogAsync(this, metroDialog);
 
-                // A login shows the administrator view; any other result the logged-out view.
+                // Raised only after a successful login, which shows the administrator view.
                 if (((LoginFormEventArgs)e).LoginSuccess)
                 {
                     SetAdiminView();

@@ -619,8 +619,6 @@ namespace NCheck.Core.Model
         LateCheckout,
         LateCheckin,
         UserWorkSheet,
-        OvertimeView,
-        ProximityReportView,
         MY_REPORT,
         CLOCK_SYNC,
         Idenification,

@@ -29,9 +29,6 @@ namespace NCheckBioAttendance.GUI.Forms
             get { return _loginSuccess; }
         }
 
-        /// <summary>
-        /// A result that is not a login (the Cancel button's) is a logout.
-        /// </summary>
         public bool LogoutSuccess
         {
             get { return !_loginSuccess; }
