@@ -1077,7 +1077,7 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 var echo = ExecutionUtil.ExecuteService(System.Windows.Forms.Application.StartupPath,
-                    ExecutionFlag.RestartService, false, true);
+                    ExecutionFlag.AddRemoveRetry, false, true);
             }
             catch (Exception exception)
             {
