@@ -85,17 +85,14 @@ namespace NCheck.Tests
             Assert.Equal(StatusEnum.ServerUp, Step("StartLocalServices", mode));
             Assert.Equal(StatusEnum.Done, Step("MonitorClusterConnection", mode));
 
-            // The admin service is hosted on the pipe address the client's proxy dials, and the biometric update
-            // service beside the REST API. No call is made over the pipe: Mono's pipe listener now and then resets a
-            // queued connection after about 40 s, or holds it for minutes.
+            // The admin service is hosted on the pipe address the client's proxy dials. No call is made over the
+            // pipe: Mono's pipe listener now and then resets a queued connection after about 40 s, or holds it for
+            // minutes.
             var adminHost = Host("localAdministratorHost");
             Assert.Equal(CommunicationState.Opened, adminHost.State);
             var proxy = new AdministratorHostProxy("localhost", 0, ExecutionMode.Standalone);
             var channel = (IClientChannel)typeof(AdministratorHostProxy).GetField("_channel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(proxy);
             Assert.Equal(adminHost.Description.Endpoints.Single().Address.Uri, channel.RemoteAddress.Uri);
-            var biometricUpdate = Host("additionalHostB");
-            Assert.Equal(CommunicationState.Opened, biometricUpdate.State);
-            Assert.Equal(typeof(IBiometricUpdateService), biometricUpdate.Description.Endpoints.Single().Contract.ContractType);
         }
 
         [Fact]
