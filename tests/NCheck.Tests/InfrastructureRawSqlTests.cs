@@ -65,14 +65,6 @@ namespace NCheck.Tests
             return device.ReturnValue.DeviceId;
         }
 
-        private void PutLog(long userId)
-        {
-            var now = DateTime.Now.AddMinutes(-1);
-            var log = new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = 1, EventId = 1, DeviceId = -1, AttendantId = -1,
-                TimeStamp = now, CreatedDate = now, ModifiedDate = now, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 };
-            Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(log, false, false).ReturnValue.Status);
-        }
-
         [Fact]
         public void ADeletedUserDeviceAndGroupAreGoneAndLoggedAsTheTerminalsMatchThemUntilTheServiceStartsAgain()
         {
@@ -120,7 +112,7 @@ namespace NCheck.Tests
             var seen = NewUser("ben", UserStatus.NotDefined);
             NewUser("carl", UserStatus.Active);
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(group.ToString(), new List<long> { active, seen }).Code);
-            PutLog(seen);
+            database.PutLog(seen, 1, 1, DateTime.Now.AddMinutes(-1));
             Assert.Equal(ReturnCode.Ok, svc.SetSettings(new List<DbSetting> { new DbSetting { CustomerId = 1, SettingsKey = "IDLETIMEOUT", SettingsValue = "30", LastUpdatedDate = DateTime.Now } }).Code);
             Assert.Equal(ReturnCode.Ok, svc.DeleteUserGroup(NewGroup("Night").ToString()).Code);
 
@@ -178,7 +170,7 @@ namespace NCheck.Tests
             var peripheral = svc.PutPeripheral("-1", device.ToString(), new Peripheral { HardwareId = "HW-1", Name = "Card reader", Capability = IdentificationType.RfidTag, ConnectedDate = DateTime.Now });
             Assert.Equal(ReturnCode.Ok, svc.AttachPeripheralToDevice(device.ToString(), peripheral.ReturnValue.ToString()).Code);
             Assert.Equal(ReturnCode.Ok, svc.PutErrorModality("-1", new ErrorModality { CustomerId = 1, TimeStamp = DateTime.Now, Type = IdentificationType.RfidTag }).Code);
-            PutLog(anna);
+            database.PutLog(anna, 1, 1, DateTime.Now.AddMinutes(-1));
 
             // The client's order when its store belongs to another server database (MainWindow.InitializeOfflineOperation).
             Assert.Equal(ReturnCode.Ok, svc.ClearAllErrorModalities().Code);
