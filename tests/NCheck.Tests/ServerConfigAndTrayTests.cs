@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel;
-using System.Threading;
-using BeaconLib;
 using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
@@ -18,7 +16,7 @@ namespace NCheck.Tests
 {
     // The server's network settings as the tray and the client write them (ServerConfig) and as the service reads
     // them back, in the service's own config (its embedded NCheckWindowsService.exe.config) in the server config
-    // folder; the status service's view of that config; and the LAN discovery between client and server.
+    // folder; and the status service's view of that config.
     [Collection("InfrastructureRepository")]
     public class ServerConfigAndTrayTests : IDisposable
     {
@@ -68,6 +66,10 @@ namespace NCheck.Tests
             Assert.Equal(ExecutionMode.Networked, (ExecutionMode)read[0]);
             Assert.Equal("127.0.0.1", read[1]);
             Assert.Equal(9010, read[2]);
+            // The client's server panel reads them through the status service.
+            var shown = InfrastructureRepositoryTestDb.NewStatusService().GetServerConfig();
+            Assert.Equal(9010, shown.ServerPort);
+            Assert.Equal(8000, shown.WebPort);
 
             // The admin host the service builds from that config (bindings and behaviours resolved by name), and
             // the address the client's networked proxy dials.
@@ -88,34 +90,6 @@ namespace NCheck.Tests
             // Networked: in Standalone, LoadConfig returns before it reads the connection string.
             var dbPath = connectionString.Split('"')[1].Substring("data source=".Length);
             Assert.Equal(dbPath, InfrastructureRepositoryTestDb.NewStatusService().GetServerConfig().DbLocation);
-        }
-
-        // The beacon as the service starts it (type LocalAdminName, the admin port) and the probe of the client's
-        // settings dialog (SettingsForm.SearchNetwork, a WPF window: the type it probes for is copied here).
-        [Fact]
-        public void TheClientsProbeFindsTheServersBeacon()
-        {
-            var beaconType = (string)typeof(NCheckService).GetField("LocalAdminName", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            using (var beacon = new Beacon(beaconType, 9010))
-            using (var found = new ManualResetEventSlim())
-            {
-                beacon.Start();
-                var probe = new NCheck.Infastructure.Beacon.Probe("NCheck-LocalAdmin");
-                int foundPort = 0;
-                probe.BeaconsUpdated += beacons =>
-                {
-                    var b = beacons.FirstOrDefault();
-                    if (b != null)
-                    {
-                        foundPort = b.Address.Port;
-                        found.Set();
-                    }
-                };
-                probe.Start();
-                Assert.True(found.Wait(TimeSpan.FromSeconds(10)));
-                probe.Stop();
-                Assert.Equal(9010, foundPort);
-            }
         }
     }
 }

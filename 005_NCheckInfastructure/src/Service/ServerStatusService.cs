@@ -286,15 +286,15 @@ namespace NCheck.Infastructure.Service
                             System.ServiceModel.Configuration.BaseAddressElement baseAddressElement in
                                 servicetest.Host.BaseAddresses)
                         {
-                            // Any base address containing "net.tcp" supplies host and port; when
-                            // several match, the last one read wins.
-                            if (baseAddressElement.BaseAddress.Contains("net.tcp"))
+                            // The admin service's base address supplies host and port, and the web
+                            // hosting service's ("/web") the web port, as ServerConfig writes them.
+                            if (servicetest.Name.Equals("NCheck.Infastructure.Service.LocalAdministratorService"))
                             {
                                 Uri uri = new Uri(baseAddressElement.BaseAddress);
                                 this.serverConfig.ServerAdress = uri.Host;
                                 this.serverConfig.ServerPort = uri.Port;
                             }
-                            else if (baseAddressElement.BaseAddress.EndsWith("webTcpPort"))
+                            else if (baseAddressElement.BaseAddress.EndsWith("/web"))
                             {
                                 Uri uri = new Uri(baseAddressElement.BaseAddress);
                                 this.serverConfig.WebPort = uri.Port;
@@ -312,21 +312,23 @@ namespace NCheck.Infastructure.Service
                     var connString = connStrings[0].ConnectionString;
                     System.Data.Common.DbConnectionStringBuilder connStringBuilder = new System.Data.Common.DbConnectionStringBuilder();
                     connStringBuilder.ConnectionString = connString;
-                    // The EntityClient string holds the database's own connection string.
-                    connStringBuilder.ConnectionString = connStringBuilder["provider connection string"] as string;
 
-                    var connProps = connStringBuilder["Data Source"] as string;
+                    var connProps = connStringBuilder["provider connection string"] as string;
                     if(!string.IsNullOrEmpty(connProps))
                     {
+                        // The "provider connection string" value is split on '=' and then on ';' and element [1]
+                        // is taken, so a value with no '=' throws IndexOutOfRangeException; the
+                        // outer catch logs it and LoadConfig returns false.
+                        var ip = connProps.Split(new char[] { '=' })[1].Split(new char[] { ';' })[0];
                         // Appends to the string.Empty set at the top, so DbLocation holds only
                         // this one value per LoadConfig call.
-                        this.serverConfig.DbLocation += connProps;
+                        this.serverConfig.DbLocation += ip;
                     }
                 }
 
                 bool useHttpsWeb;
-                // A missing or unparsable "https" value leaves useHttpsWeb false.
-                bool.TryParse(System.Configuration.ConfigurationManager.AppSettings["https"], out useHttpsWeb);
+                // A missing or unparsable "UseHttpsForWeb" value leaves useHttpsWeb false.
+                bool.TryParse(System.Configuration.ConfigurationManager.AppSettings["UseHttpsForWeb"], out useHttpsWeb);
                 this.serverConfig.UseHttpsWeb = useHttpsWeb;
 
                 return true;
