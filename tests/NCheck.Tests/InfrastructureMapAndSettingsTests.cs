@@ -177,5 +177,14 @@ namespace NCheck.Tests
             // Sent, the schedule moves to its next day.
             Assert.Equal(stored.SendTime.AddDays(1), svc.GetReportSchedules("1", -1, -1).ReturnValue.Single().SendTime);
         }
+
+        // SQL Server does not run here: a schedule through the maps its repository stores and reads it by, in memory.
+        [Fact]
+        public void AScheduleKeepsItsExportTypeThroughTheSqlServerMaps()
+        {
+            MapperHelper.MapInit();
+            var entity = AutoMapper.Mapper.Map<NCheck.Infastructure.Repositories.Ef.SqlServer.ReportSheduleSqlServer>(new ReportSheduleView { ExportType = ReportExportType.Ftp });
+            Assert.Equal(ReportExportType.Ftp, AutoMapper.Mapper.Map<ReportSheduleView>(entity).ExportType);
+        }
     }
 }

@@ -317,9 +317,11 @@ namespace NCheck.Infastructure.Util
             m.CreateMap<SqlServerEntity.GeoLocationHistorySqlServer, Core.Model.GeoLocationHistoryImpl>();
             m.CreateMap<Core.Model.GeoLocationHistoryImpl, SqlServerEntity.GeoLocationHistorySqlServer>();
             m.CreateMap<SqlServerEntity.ReportSheduleSqlServer, Core.Model.ReportSheduleView>()
-                .ForMember(d => d.Schedule, o => o.MapFrom(s => (Core.Model.ReportExportSchedule)s.ScheduleSqlServer));
+                .ForMember(d => d.Schedule, o => o.MapFrom(s => (Core.Model.ReportExportSchedule)s.ScheduleSqlServer))
+                .ForMember(d => d.ExportType, o => o.MapFrom(s => (Core.Model.ReportExportType)(s.ReportExportType ?? 0)));
             m.CreateMap<Core.Model.ReportSheduleView, SqlServerEntity.ReportSheduleSqlServer>()
-                .ForMember(d => d.ScheduleSqlServer, o => o.MapFrom(s => (int)s.Schedule));
+                .ForMember(d => d.ScheduleSqlServer, o => o.MapFrom(s => (int)s.Schedule))
+                .ForMember(d => d.ReportExportType, o => o.MapFrom(s => (int)s.ExportType));
             m.CreateMap<SqlServerEntity.EventLogDataSqlServer, Core.Model.EventLogDataModel>();
             m.CreateMap<SqlServerEntity.ErrorModalitiesSqlServer, Core.Model.ErrorModality>();
             m.CreateMap<Core.Model.ErrorModality, SqlServerEntity.ErrorModalitiesSqlServer>();
