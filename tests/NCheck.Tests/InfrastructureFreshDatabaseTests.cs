@@ -117,4 +117,3 @@ namespace NCheck.Tests
         }
     }
 }
-

@@ -38,6 +38,15 @@ namespace NCheck.Tests
             var folder = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "databases")).FullName;
             var path = Path.Combine(folder, "ncheck-" + Guid.NewGuid().ToString("N") + ".db");
             File.Copy(template, path);
+            return EntityConnectionString(path);
+        }
+
+        /// <summary>
+        /// The EntityClient string the SQLite repositories take for the database at the path (the EF model the data
+        /// layer ships).
+        /// </summary>
+        internal static string EntityConnectionString(string path)
+        {
             return "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;" +
                    "provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
         }
@@ -76,9 +85,7 @@ namespace NCheck.Tests
             Folder = Directory.CreateDirectory(folder).FullName;
             var path = Path.Combine(Folder, "ncheck.db");
             Assert.True(DataBaseManager.CreateNewDatabase(path, string.Empty, string.Empty));
-            // The EntityClient string the SQLite repositories take (the EF model the data layer ships).
-            ConnectionString = "metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;" +
-                               "provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + path + "\"";
+            ConnectionString = InfrastructureRepositoryTestDb.EntityConnectionString(path);
             Assert.True(ServiceManager.InitializeOfflineService(ConnectionString));
             Service = ServiceManager.OfflineService;
         }

@@ -32,7 +32,7 @@ namespace NCheck.Tests
             Assert.True(DataBaseManager.CreateNewDatabase(dbPath, string.Empty, string.Empty));
 
             // The config the service re-creates from its resource, with the database the tray would have set.
-            configFile = new ServiceConfigFile("metadata=res://*/NCheckModel.csdl|res://*/NCheckModel.ssdl|res://*/NCheckModel.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + dbPath + "\"");
+            configFile = new ServiceConfigFile(InfrastructureRepositoryTestDb.EntityConnectionString(dbPath));
         }
 
         public void Dispose()
