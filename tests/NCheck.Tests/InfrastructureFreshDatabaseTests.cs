@@ -67,8 +67,8 @@ namespace NCheck.Tests
             Assert.Equal(new long[] { 1, 2 }, svc.GetAttachedEventsFromCustomer("1").ReturnValue.Select(e => e.EventId).OrderBy(e => e).ToArray());
             Assert.Equal(new long[] { 1, 2 }, svc.GetAttachedEventsForDevice(deviceId).ReturnValue.Select(e => e.EventId).OrderBy(e => e).ToArray());
 
-            // New users land in the all-users group. 003's default roster of that group on the default shift starts
-            // this week's Monday, but gets its days only under its name, a hidden text: a roster of today stands in.
+            // 003's default roster (group 4 on the default shift) starts this week's Monday, but gets its days only under
+            // its name, a hidden text: a roster of today for the all-users group, which new users land in, stands in.
             Assert.True(svc.GetSchedule("1").ReturnValue.StartDate <= DateTime.Today);
             database.NewUser("card", IdentificationType.RfidTag, "CARD-0001");
             database.NewUser("code", IdentificationType.Barcode, "BAR-0001");
@@ -103,11 +103,16 @@ namespace NCheck.Tests
         }
 
         [Fact]
-        public void TheDashboardsGroupListsEveryUserMade()
+        public void TheDashboardsGroupListsEveryUserMadeAndKeepsThemThroughARestrictedAttach()
         {
             var anna = database.NewUser("anna", IdentificationType.Password, "pw");
+            var ben = database.NewUser("ben", IdentificationType.Password, "pw");
+            // The user-group panel's attach with its "restrict to one group" box ticked, to the seeded group 4.
+            Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroupFlagged("4", "True", new List<long> { anna }).Code);
             var dashboard = svc.GetAttachedUsersToUserGroups("1", "5", -1, -1, "Name", DateTime.MinValue, false, false);
-            Assert.Equal(new[] { anna }, dashboard.ReturnValue.Select(u => u.UserId).ToArray());
+            Assert.Equal(new[] { anna, ben }, dashboard.ReturnValue.Select(u => u.UserId).ToArray());
+            // The panel offers only the Common groups for deletion; group 5 is not among them.
+            Assert.DoesNotContain(svc.GetUserGroupRangeByCustomerId("1", -1, -1).ReturnValue, g => g.Role == UserGroupRole.Common && g.UserGroupId == 5);
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace NCheck.Tests
             Assert.Equal(1, list[0].LastEventId);
             Assert.Equal(-1, list[1].LastEventId);
             Assert.Equal("ben@example.org", list[1].EmailAddress);
-            Assert.Equal(new[] { "Everyone", "Staff" }, list[1].UserGroupNames.ToArray());
+            Assert.Equal(new[] { "Staff", "All users" }, list[1].UserGroupNames.ToArray());
             Assert.Equal(new[] { anna, ben }, groups.GetAttachedUsers(new List<long> { staff }, DateTime.MinValue, -1, -1, "UserId", false, false, true, false, false).Select(u => u.UserId).ToArray());
             // A page of one, from the second user on.
             Assert.Equal(new[] { ben }, groups.GetAttachedUsers(new List<long> { staff }, DateTime.MinValue, 1, 1, "UserId", false, false, false, true, false).Select(u => u.UserId).ToArray());

@@ -100,6 +100,8 @@ namespace NCheck.Tests
 
             Assert.Equal("NCHECKOKAY", (string)Call("EditUser", form + session).Element("Result"));
             Assert.Contains("Cara T", Call("GetUsersByName", "Identifier=" + session).Element("Users").Elements("User").Select(u => u.Value));
+            // The web's new user is in the all-users group 5 once, as the one PutUser made.
+            Assert.Equal(new[] { "anna: 1", "cara: 1" }, host.AllUsersGroupMembers());
         }
 
         [Fact]
@@ -235,6 +237,15 @@ namespace NCheck.Tests
         public long CommonGroup()
         {
             return new Sqlite.UserGroupRepository(connectionString).GetUserGroupByRole(UserGroupRole.Common).UserGroupId;
+        }
+
+        /// <summary>
+        /// The all-users group 5's members, each as its login name and its number of links to the group.
+        /// </summary>
+        public string[] AllUsersGroupMembers()
+        {
+            return new Sqlite.UserGroupRepository(connectionString).GetAttachedUsers(new List<long> { 5 }, DateTime.MinValue, -1, -1, "UserId", false, false)
+                .Select(u => u.LoginName + ": " + u.UserGroupIds.Count(id => id == 5)).ToArray();
         }
 
         public long NewShift()

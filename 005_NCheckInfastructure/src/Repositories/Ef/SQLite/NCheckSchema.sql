@@ -746,9 +746,8 @@ INSERT INTO [Task] ([TaskId], [Description], [Occurrence], [StartSeconds], [Span
 -- check-in (1) and check-out (2), attached to it (the terminal and peripheral forms list the customer's events);
 -- shift 1 as the customer's shift with both events and an id policy (a new terminal takes the events of the first
 -- shift when that shift has a policy) and its default group 2 (PutUser and the web's new user join the group of the
--- customer's first shift); the all-users group 4 (the group 003's default roster names, PutUser puts
--- every new user in and the attendance reports read); the client-admin group 1 holding the super user 1, 'admin'
--- (the admin login and the tray's password wizard look for it there).
+-- customer's first shift); group 4, a plain group that 003's default roster names; the client-admin group 1 holding
+-- the super user 1, 'admin' (the admin login and the tray's password wizard look for it there).
 INSERT INTO [Customer] ([CustomerId], [Name]) VALUES (1, 'Default');
 INSERT INTO [Event] ([EventId], [Description], [Start], [Occurrence], [Editable], [CreatedDate], [CustomerId])
     VALUES (1, 'Check in', '2000-01-01 00:00:00', 0, 0, '2000-01-01 00:00:00', 1),
@@ -761,15 +760,18 @@ INSERT INTO [TaskToIdPolicy] ([TaskId], [IdPolicyName]) VALUES (1, 'Default');
 INSERT INTO [TaskToUserGroup] ([TaskId], [UserGroupId], [timeRestricted]) VALUES (1, 2, 0);
 INSERT INTO [UserGroup] ([UserGroupId], [CustomerId], [Name], [CreatedDate], [UserGroupRole])
     VALUES (1, 1, 'Administrators', '2000-01-01 00:00:00', 1),
-           (4, 1, 'All users', '2000-01-01 00:00:00', 4);
+           (4, 1, 'Roster', '2000-01-01 00:00:00', 0);
 INSERT INTO [User] ([UserId], [CustomerId], [LoginName], [FirstName], [LastName], [Status], [CreatedDate], [DisablePassword])
     VALUES (1, 1, 'admin', 'Administrator', 'Admin', 2, '2000-01-01 00:00:00', 0);
 INSERT INTO [UserToUserGroup] ([UserId], [UserGroupId]) VALUES (1, 1);
 
--- Group 5, which the client's dashboard, its offline user list and its user-group panel, and the stats' fallback
--- read by that id: every user added after the seed joins it.
-INSERT INTO [UserGroup] ([UserGroupId], [CustomerId], [Name], [CreatedDate], [UserGroupRole]) VALUES (5, 1, 'Everyone', '2000-01-01 00:00:00', 0);
-CREATE TRIGGER [User_Insert] AFTER INSERT ON [User]
+-- The all-users group 5: the client's dashboard, its offline user list and its user-group panel, and the stats'
+-- fallback read it by that id; PutUser joins every new user to it by its role, the restricted attach keeps it, and the
+-- attendance reports and the automatic check-out read it. A user whose first group link is to another group (the
+-- web's new user) is put in it too.
+INSERT INTO [UserGroup] ([UserGroupId], [CustomerId], [Name], [CreatedDate], [UserGroupRole]) VALUES (5, 1, 'All users', '2000-01-01 00:00:00', 4);
+CREATE TRIGGER [UserToUserGroup_Insert] AFTER INSERT ON [UserToUserGroup]
+    WHEN NEW.[UserGroupId] != 5 AND NOT EXISTS (SELECT 1 FROM [UserToUserGroup] WHERE [UserId] = NEW.[UserId] AND [UserToUserGroupId] != NEW.[UserToUserGroupId])
 BEGIN
     INSERT INTO [UserToUserGroup] ([UserId], [UserGroupId]) VALUES (NEW.[UserId], 5);
 END;
