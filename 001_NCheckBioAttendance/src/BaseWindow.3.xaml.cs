@@ -888,7 +888,7 @@ namespace NCheckBioAttendance
             // Paging stops on the first page that returns fewer than UserRowsPerPage rows. A page
             // that fails or returns null ends the loop, and so does an empty page. A page that is
             // exactly full always triggers one more request, which may come back empty.
-            if (ret != null && ret.ReturnValue.Count >= MetaData.UserRowsPerPage)
+            if (ret != null && ret.ReturnValue != null && ret.ReturnValue.Count >= MetaData.UserRowsPerPage)
             {
                 shouldLoad = true;
             }
