@@ -464,9 +464,9 @@ namespace NCheckBioAttendance
                                             {
                                                 NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                                    String.Format("serching for faces for login name:[{0}]", user.LoginName));
-                                                // The extension match is case-sensitive. Files
-                                                // ending in .JPG or .PNG are ignored.
-                                                var imgList = Directory.GetFiles(faceImageFolder, "*.*", SearchOption.AllDirectories).Where(s => s.EndsWith(".jpg") || s.EndsWith(".jpeg") || s.EndsWith(".png"));
+                                                // The extension match ignores case, so files
+                                                // ending in .JPG or .PNG are included.
+                                                var imgList = Directory.GetFiles(faceImageFolder, "*.*", SearchOption.AllDirectories).Where(s => s.EndsWith(".jpg", StringComparison.OrdinalIgnoreCase) || s.EndsWith(".jpeg", StringComparison.OrdinalIgnoreCase) || s.EndsWith(".png", StringComparison.OrdinalIgnoreCase));
 
                                                 // Old records are removed only after at least one
                                                 // new face is added. A failed enrollment leaves the
@@ -485,12 +485,12 @@ namespace NCheckBioAttendance
                                                     NLogger.GetLogger(ModuleName.ClientUserImportExport).LogInfoMessage(
                                                    String.Format("New faces added. Removing old face templates for login name:[{0}]", user.LoginName));
                                                     var removeList = new List<long>();
-                                                    // Every record fetched earlier is detached. This can
-                                                    // include the barcode, RFID or password records
-                                                    // attached above, since they were fetched before
-                                                    // this step.
+                                                    // Only the face records fetched earlier are detached;
+                                                    // barcode, RFID, password and other records are kept.
                                                     foreach (var rec in preRecords)
                                                     {
+                                                        if (rec.IdType != IdentificationType.Face && rec.IdType != IdentificationType.FaceFromImage)
+                                                            continue;
                                                         removeList.Add(rec.Id);
                                                     }
                                                     //remove
