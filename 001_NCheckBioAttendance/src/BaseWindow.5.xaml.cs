@@ -341,15 +341,15 @@ namespace NCheckBioAttendance
                                                     // fill it only if it contains all data
                                                     GeoLocation location = new GeoLocation();
 
-                                                    location.Address = outputs;
+                                                    location.Address = outputs ?? locationRow[1];
                                                     float lat = 0.0f;
                                                     // Values that fail to parse stay at 0 or false and
                                                     // do not reject the row. Latitude and longitude are
-                                                    // parsed with the current culture.
-                                                    float.TryParse(locationRow[2], out lat);
+                                                    // parsed with the invariant culture.
+                                                    float.TryParse(locationRow[2], NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
                                                     location.Lat = lat;
                                                     float lon = 0.0f;
-                                                    float.TryParse(locationRow[3], out lon);
+                                                    float.TryParse(locationRow[3], NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
                                                     location.Lon = lon;
                                                     location.Description = locationRow[4];
                                                     if (locationRow.Length > 5)
