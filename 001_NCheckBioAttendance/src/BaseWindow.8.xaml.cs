@@ -19,6 +19,7 @@ namespace NCheckBioAttendance
 #if false
         private async void LoginButton_Click(object sender, RoutedEventArgs e)
         {
+#if DEBUG
             if (ViewModel.Username.ToLower().Equals(Common.ADMIN_USERNAME))
             {
                 SetAdiminView();
@@ -29,6 +30,7 @@ namespace NCheckBioAttendance
                 SetInitialTab();        
             }
             else
+#endif
             {
                 switch (GetAuthenticationResult())
                 {
