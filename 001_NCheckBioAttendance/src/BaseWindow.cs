@@ -430,9 +430,12 @@ namespace NCheckBioAttendance
         {
             if (Settings.Default.ConsoleMode)
             {
-                // The await lets the handler return before the user answers, so the close goes
-                // ahead unless it is cancelled or the window closes first. A confirmed exit goes
-                // through CloseWindow, which calls Application.Shutdown.
+                if (_canClose)
+                    return;
+                // The await lets the handler return before the user answers, so the close is
+                // cancelled first. A confirmed exit goes through CloseWindow, which calls
+                // Application.Shutdown.
+                e.Cancel = true;
                 var result = await this.ShowMessageAsync(Strings.LabelExit, Strings.MsgExitApplication, MessageDialogStyle.AffirmativeAndNegative, Util.MessageDialogStyle.MessageInfo);
                 if (result == MessageDialogResult.Affirmative)
                 {
