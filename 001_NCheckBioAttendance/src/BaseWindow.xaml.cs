@@ -334,9 +334,10 @@ namespace NCheckBioAttendance
                 _locationWatcher.StatusChanged += _locationWatcher_StatusChanged;
 
                 // TryStart waits up to 5 seconds each time. The loop keeps retrying until it
-                // succeeds, so this call blocks its thread until location services start.
+                // succeeds or location services report disabled or access denied.
                 bool started = _locationWatcher.TryStart(false, TimeSpan.FromMilliseconds(5000));
-                while (!started)
+                while (!started && _locationWatcher.Status != GeoPositionStatus.Disabled
+                    && _locationWatcher.Permission != GeoPositionPermission.Denied)
                 {
                     started = _locationWatcher.TryStart(false, TimeSpan.FromMilliseconds(5000));
                 }
