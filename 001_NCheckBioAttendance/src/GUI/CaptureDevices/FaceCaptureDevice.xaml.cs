@@ -413,6 +413,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 {
                     client = new NBiometricClient { UseDeviceManager = false, BiometricTypes = NBiometricType.Face };
                     ApplyParameters(client);
+                    previousWidth = -1;
                 }
 
                 if (_face == null)
@@ -524,6 +525,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 // One DetectSegments task is reused for every frame on the shared subject. It only
                 // draws detection for the view; templates come from the separate paths below.
                 var extractTask = client.CreateTask(NBiometricOperations.DetectSegments, subject);
+                var taskSubject = subject;
 
                 // Templates are built on a separate client so that detection on client can keep
                 // running on new frames while a template is in progress.
@@ -636,6 +638,13 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                                 // loop only shows a prompt.
                                 if (!_livenessCheckInProgress && !_extractingTemplate && !_waitingForPair)
                                 {
+                                    if (taskSubject != subject)
+                                    {
+                                        extractTask.Dispose();
+                                        taskSubject.Dispose();
+                                        taskSubject = subject;
+                                        extractTask = client.CreateTask(NBiometricOperations.DetectSegments, subject);
+                                    }
                                     client.PerformTask(extractTask);
                                 }
                                 else
@@ -736,6 +745,8 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 // Tells the SDK that the live face sequence has ended before the task is disposed.
                 _face.HasMoreSamples = false;
                 extractTask.Dispose();
+                if (taskSubject != subject)
+                    taskSubject.Dispose();
             }
             catch (Exception ex)
             {
@@ -976,6 +987,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             {
                 // Cleared on every outcome, or the capture loop would never detect or extract
                 // again.
+                _livenessCheckInProgress = false;
                 _extractingTemplate = false;
             }
         }
