@@ -654,6 +654,10 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 var task = _biometricClient.EndPerformTask(r);
                 if (task.Status == NBiometricStatus.Canceled)
                 {
+                    if (_isCapturing)
+                    {
+                        StartExtracting();
+                    }
                     return;
                 }
                 if (task.Status == NBiometricStatus.Ok)
