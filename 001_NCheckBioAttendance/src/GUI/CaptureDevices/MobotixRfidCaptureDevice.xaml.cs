@@ -283,7 +283,7 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                 // request, and a failed pass waits 5 s instead of 500 ms before the next poll.
                 while (true)
                 {
-                    if (_worker.CancellationPending)
+                    if (((BackgroundWorker)sender).CancellationPending)
                     {
                         return;
                     }
