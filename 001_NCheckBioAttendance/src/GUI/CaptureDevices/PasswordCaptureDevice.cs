@@ -328,7 +328,10 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
                         else if (item.CommInterface == CommunicationType.Serial)
                         {
                             this.OnDevicePlugged(item);
-                            StartSerialReader(item);
+                            if (!item.Disabled)
+                            {
+                                StartSerialReader(item);
+                            }
                         }
 
                         // This runs for every peripheral, matched or not, so the title and the
