@@ -350,6 +350,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 else
                 {
+                    IsCalenderBusy = false;
                     HasError = true;
                     return;
                 }
@@ -363,6 +364,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 else
                 {
+                    IsCalenderBusy = false;
                     HasError = true;
                     return;
                 }
@@ -375,6 +377,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 else
                 {
+                    IsCalenderBusy = false;
                     HasError = true;
                     return;
                 }
