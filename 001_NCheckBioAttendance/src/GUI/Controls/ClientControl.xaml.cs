@@ -123,8 +123,8 @@ namespace NCheckBioAttendance.GUI.Controls
         public void LoadDevices(DateTime lastUpdatedTime)
         {
             // Calls whose time is not later than the last stored load time are dropped.
-            // DateTime.MinValue is never later than anything, so the edit dialogs' reload requests
-            // through this method never start a load.
+            // DateTime.MinValue is never later than anything, so a request passing it never
+            // starts a load.
             if (lastUpdatedTime <= _lastDeviceUpdatedTime)
             {
                 return;
@@ -259,7 +259,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // The list is reloaded only after the dialog has been unloaded, which is after
                 // CloseDeviceFormDialog has hidden it.
                 await dlg.WaitUntilUnloadedAsync();
-                LoadDevices(DateTime.MinValue);
+                LoadDevices(DateTime.Now);
             }
             // Marked handled whether or not a row was selected, so the double-click goes no
             // further up the tree.
@@ -481,7 +481,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 var dlg = form;
                 await TreeHelper.TryFindParent<MetroWindow>(this).ShowMetroDialogAsync(dlg);
                 await dlg.WaitUntilUnloadedAsync();
-                LoadDevices(DateTime.MinValue);
+                LoadDevices(DateTime.Now);
             }
         }
 
