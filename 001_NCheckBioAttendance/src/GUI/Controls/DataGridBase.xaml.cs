@@ -164,7 +164,7 @@ namespace NCheckBioAttendance.GUI.Controls
             // Step back from now to the configured first day of the week. For example, with a
             // Monday start on a Thursday, the difference is 4 - 1 = 3 days. The weekday comes from
             // Today, and the time of day is dropped on the next line.
-            date = date.AddDays(-(int)(DateTime.Today.DayOfWeek - StaticData.FirstDayOfWeek));
+            date = date.AddDays(-(((int)DateTime.Today.DayOfWeek - (int)StaticData.FirstDayOfWeek + 7) % 7));
             _startDate = date.Date;
             _userId = userId;
 
@@ -366,6 +366,11 @@ namespace NCheckBioAttendance.GUI.Controls
                         if (string.IsNullOrEmpty(_header)) return;
 
                         LoadData();
+                        if (Source != null && Source.CanSort)
+                        {
+                            Source.SortDescriptions.Clear();
+                            Source.SortDescriptions.Add(new SortDescription(_header, direction));
+                        }
                     }
                 }
             }
@@ -486,7 +491,8 @@ namespace NCheckBioAttendance.GUI.Controls
                 // The count is fetched before the page total is worked out. This is ceiling
                 // division: 45 rows at 20 per page gives 45 / 20 = 2, plus 1 for the remainder, so
                 // 3 pages.
-                Source = null;
+                if (_type != ListViewType.Logs && _type != ListViewType.RawEventReportForAll)
+                    Source = null;
                 _totCount = FetchCount();
                 _totalPage = _totCount / _pageSize;
 
@@ -597,8 +603,8 @@ namespace NCheckBioAttendance.GUI.Controls
             ButtonWeek.Content = string.Format("week {0} of {1} {2}", weekNumber, startDate.ToString("MMMM"), startDate.Year);
             // The stored week start is moved back to the first day of the week. The callback still
             // receives the date exactly as picked.
-            _startDate = startDate.AddDays(-(int)(startDate.DayOfWeek - StaticData.FirstDayOfWeek)).Date;
-            SetWeeklyCallback(startDate);
+            _startDate = startDate.AddDays(-(((int)startDate.DayOfWeek - (int)StaticData.FirstDayOfWeek + 7) % 7)).Date;
+            SetWeeklyCallback?.Invoke(startDate);
 
             
         }
@@ -720,8 +726,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         if (item == null) return false;
                         var propertyInfo = item.GetType().GetProperty(_dateColumn);
                         var dateTime = (DateTime) propertyInfo.GetValue(item, null);
-                        return dateTime <= ToDatePicker.SelectedDate &&
-                               dateTime >= FromDatePicker.SelectedDate;
+                        return dateTime.Date == FromDatePicker1.SelectedDate;
                     };
                 }
             }
