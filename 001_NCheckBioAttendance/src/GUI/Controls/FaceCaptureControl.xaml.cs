@@ -282,7 +282,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
         private void CaptureButton_Click(object sender, RoutedEventArgs e)
         {
-            _faceDevice.StartCapture();
+            _faceDevice?.StartCapture();
         }
 
         private void StopPreview()
