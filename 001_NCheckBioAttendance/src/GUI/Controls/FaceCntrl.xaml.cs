@@ -115,7 +115,8 @@ namespace NCheckBioAttendance.GUI.Controls
 					case NotifyCollectionChangedAction.Add:
 						foreach (NDevice device in e.NewItems)
 						{
-							DeviceComboBox.Items.Add(device);
+							if ((device.DeviceType & NDeviceType.Camera) != 0)
+								DeviceComboBox.Items.Add(device);
 						}
 						if (DeviceComboBox.Items.Count > 0)
 							DeviceComboBox.SelectedIndex = 0;
