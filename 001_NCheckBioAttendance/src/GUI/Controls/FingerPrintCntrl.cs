@@ -41,6 +41,11 @@ namespace NCheckBioAttendance.GUI.Controls
                 // subscribes to it and never disposes it.
                 _deviceManager = BaseWindow.BaseDeviceManager;
                 _deviceManager.Devices.CollectionChanged += Devices_CollectionChanged;
+                Loaded += (s, a) =>
+                {
+                    _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+                    _deviceManager.Devices.CollectionChanged += Devices_CollectionChanged;
+                };
 
                 UpdateScannerList();
                 if (DeviceComboBox.Items.Count > 0)
@@ -139,10 +144,9 @@ namespace NCheckBioAttendance.GUI.Controls
                     case NotifyCollectionChangedAction.Add:
                         foreach (var device in e.NewItems)
                         {
-                            // An exact equality test, unlike the bitwise test in
-                            // UpdateScannerList, so a device whose type combines FScanner with
-                            // other flags is not added here.
-                            if (((NDevice)device).DeviceType == NDeviceType.FScanner)
+                            // The same bitwise test as in UpdateScannerList, so a device whose
+                            // type combines FScanner with other flags is added here too.
+                            if ((((NDevice)device).DeviceType & NDeviceType.FScanner) != 0)
                             {
                                 _ = DeviceComboBox.Items.Add(((NDevice)device));
                             }
@@ -151,28 +155,27 @@ namespace NCheckBioAttendance.GUI.Controls
                     case NotifyCollectionChangedAction.Remove:
                         foreach (var device in e.OldItems)
                         {
-                            if (((NDevice)device).DeviceType == NDeviceType.FScanner)
+                            if ((((NDevice)device).DeviceType & NDeviceType.FScanner) != 0)
                             {
                                 foreach (var curDevice in DeviceComboBox.Items)
                                 {
-                                    // Only the first combo item is examined: on a match it is
-                                    // removed, otherwise the loop breaks after the capture check
-                                    // below.
-                                    if (((NDevice)curDevice).Id == ((NDevice)device).Id)
+                                    // Every local scanner in the list is examined; a match is
+                                    // removed and ends the search.
+                                    var curScanner = curDevice as NDevice;
+                                    if (curScanner != null && curScanner.Id == ((NDevice)device).Id)
                                     {
                                         DeviceComboBox.Items.Remove(curDevice);
                                         break;
                                     }
-                                    // The selected scanner was unplugged, so capture is torn down
-                                    // before the next auto-selection starts a new one.
-                                    if (_fingerDevice != null && _fingerDevice.DeviceId.Equals(((NDevice)device).Id))
-                                    {
-                                        StopPreview();
-                                        StopCapture();
-                                        _fingerDevice = null;
-                                        ClientPanel.Children.Clear();
-                                    }
-                                    break;
+                                }
+                                // The selected scanner was unplugged, so capture is torn down
+                                // before the next auto-selection starts a new one.
+                                if (_fingerDevice != null && _fingerDevice.DeviceId.Equals(((NDevice)device).Id))
+                                {
+                                    StopPreview();
+                                    StopCapture();
+                                    _fingerDevice = null;
+                                    ClientPanel.Children.Clear();
                                 }
                             }
                         }
@@ -317,6 +320,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
         private void FingerPrintCntrl_OnUnloaded(object sender, RoutedEventArgs e)
         {
+            _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
             StopPreview();
             StopCapture();
         }
