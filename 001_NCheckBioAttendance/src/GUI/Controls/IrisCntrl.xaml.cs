@@ -55,6 +55,16 @@ namespace NCheckBioAttendance.GUI.Controls
             // StopPreview would do nothing.
             StopPreview();
             StopCapture();
+            if (_deviceManager != null)
+                _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+        }
+
+        private void IrisCntrl_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (_deviceManager == null)
+                return;
+            _deviceManager.Devices.CollectionChanged -= Devices_CollectionChanged;
+            _deviceManager.Devices.CollectionChanged += Devices_CollectionChanged;
         }
 
         /// <summary>
@@ -90,6 +100,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // subscription below throws and is only logged.
                 _deviceManager = BaseWindow.BaseDeviceManager;
                 _deviceManager.Devices.CollectionChanged += Devices_CollectionChanged;
+                Loaded += IrisCntrl_OnLoaded;
                 UpdateScannerList();
                 if (DeviceComboBox.Items.Count > 0)
                 {
@@ -169,28 +180,25 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     case NotifyCollectionChangedAction.Add:
                         foreach (var item in e.NewItems)
-                            if (((NDevice)item).DeviceType == NDeviceType.IrisScanner)
+                            if ((((NDevice)item).DeviceType & NDeviceType.IrisScanner) == NDeviceType.IrisScanner)
                                 DeviceComboBox.Items.Add((NDevice)item);
                         break;
                     case NotifyCollectionChangedAction.Remove:
                         foreach (NDevice item in e.OldItems)
-                            if (item.DeviceType == NDeviceType.IrisScanner)
+                            if ((item.DeviceType & NDeviceType.IrisScanner) == NDeviceType.IrisScanner)
                                 foreach (NDevice iItem in DeviceComboBox.Items)
                                     if (iItem.Id == item.Id)
                                     {
+                                        if ((_irisDevice != null) && (_irisDevice.DeviceId.Equals(item.Id)))
+                                        {
+                                            StopPreview();
+                                            StopCapture();
+                                            _irisDevice = null;
+                                            ClientPanel.Children.Clear();
+                                        }
                                         DeviceComboBox.Items.Remove(iItem);
                                         break;
                                     }
-                                    else if ((_irisDevice != null) && (_irisDevice.DeviceId.Equals(item.Id)))
-                                    {
-                                        StopPreview();
-                                        StopCapture();
-                                        _irisDevice = null;
-                                        ClientPanel.Children.Clear();
-                                        break;
-                                    }
-                                    else
-                                        break;
                         break;
                     default:
                         break;
