@@ -24,11 +24,12 @@ namespace NCheckBioAttendance.GUI.Controls
 
         private long _userGroupId = -1;
         private long _userId = -1;
+        private int _loadVersion;
         private BaseMetroDialog _dialog;
         /// <summary>
         /// Holds only locations that were already saved on the server and then deleted here.
-        /// SaveChanges sends one removal call for each entry, and the list is never cleared
-        /// afterwards.
+        /// SaveChanges sends one removal call for each entry, and the list is cleared once
+        /// all of them have been sent or the locations are reloaded.
         /// </summary>
         private List<GeoLocation> _remoevdList = new List<GeoLocation>();
 
@@ -54,7 +55,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 _userGroupId = value;
                 // Each assignment starts its own background load. Setting UserGroupId and then
-                // UserId starts two loads, and whichever finishes last fills the list.
+                // UserId starts two loads, and only the most recently started one fills the list.
                 Task.Factory.StartNew(() => { LoadLocations(); });
             }
         }
@@ -97,13 +98,19 @@ namespace NCheckBioAttendance.GUI.Controls
                 // marshalled back through the Dispatcher.
                 this.Dispatcher.Invoke(new Action<bool>(SetBusyState), true);
 
+                int version = System.Threading.Interlocked.Increment(ref _loadVersion);
+
                 NCheckServiceReturnValue<List<GeoLocation>> result = ServiceManager.AdministratorService.LoadRestrictedLocations(Properties.Settings.Default.CustomerId, _userGroupId, _userId);
 
                 // A success code with a null list counts as a failure. A successful load does not
                 // clear ErrorLabel, so an earlier error message stays on screen.
                 if (result.Code == ReturnCode.Ok && result.ReturnValue != null)
                 {
-                    this.Dispatcher.Invoke(new Action<List<GeoLocation>>(LoadLocationsImpl), result.ReturnValue);
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        if (version == System.Threading.Volatile.Read(ref _loadVersion))
+                            LoadLocationsImpl(result.ReturnValue);
+                    }));
                 }
                 else
                 {
@@ -137,6 +144,7 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 RestrictedAddressList.Clear();
+                this._remoevdList.Clear();
 
                 foreach (var item in locations)
                 {
@@ -287,7 +295,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// <summary>
         /// Attaches history rows first and then removes deleted rows, one call each. Return values
         /// are ignored. An exception stops any calls that have not run yet and is only logged.
-        /// Calling this again sends the same requests again, because neither list is reset.
+        /// Sent history rows are marked as stored and the removed list is cleared once sent.
         /// </summary>
         public void SaveChanges()
         {
@@ -307,6 +315,11 @@ namespace NCheckBioAttendance.GUI.Controls
                 if(newLocs.Count > 0)
                 {
                     ServiceManager.AdministratorService.AttachLocationRestrictionsFromHistory(Properties.Settings.Default.CustomerId, UserGroupId, UserId, newLocs);
+
+                    foreach (var attachedItem in newLocs)
+                    {
+                        attachedItem.IsFromHistory = false;
+                    }
                 }
 
                 if(this._remoevdList.Count > 0)
@@ -317,6 +330,8 @@ namespace NCheckBioAttendance.GUI.Controls
                         // calls pass it unconverted.
                         ServiceManager.AdministratorService.RemoveRestrictedLocations(Properties.Settings.Default.CustomerId.ToString(), UserGroupId, UserId, removedItem.LocationId);
                     }
+
+                    this._remoevdList.Clear();
                 }
             }
             catch (Exception exp)
