@@ -996,7 +996,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 SaveFileDialog sDialog = new SaveFileDialog();
                 sDialog.Filter = "CSV Files (.csv)|*.csv";
 
-                bool? show = sDialog.ShowDialog();
+                bool? show = Dispatcher.Invoke(() => sDialog.ShowDialog(Window.GetWindow(this)));
                 if (show != null && show.Value)
                 {
 
@@ -1102,7 +1102,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                         // Only the address is wrapped in quotes. Columns are login
                                         // name, address, latitude, longitude, description,
                                         // restricted radius and allow-bypass.
-                                        var locationStatus = string.Format("{0},\"{1}\",{2},{3},{4},{5},{6}",
+                                        var locationStatus = string.Format(CultureInfo.InvariantCulture, "{0},\"{1}\",{2},{3},{4},{5},{6}",
                                         user.LoginName,
                                         locData.Address, locData.Lat, locData.Lon, locData.Description, locData.RestrictedRadius, locData.AllowBypass);
 
