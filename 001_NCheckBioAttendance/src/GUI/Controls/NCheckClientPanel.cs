@@ -181,7 +181,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 // Spare vertical space is shared out in proportion to each row's height. After the
                 // shrink above the spare space is zero.
-                paddingHeight = lineHeight[i] * (finalSize.Height - summHeight) / finalSize.Height;
+                paddingHeight = lineHeight[i] * (finalSize.Height - summHeight) / summHeight;
 
                 double offsetWidth = 0;
                 for (int j = 0; j < elemsInLine[i]; j++)
