@@ -571,7 +571,7 @@ namespace NCheckBioAttendance.GUI.Controls
                     col.Header = e.Column.Header;
                     col.SortMemberPath = e.Column.SortMemberPath;
                     FrameworkElementFactory factory = new FrameworkElementFactory(typeof(Label));
-                    Binding binding = new Binding(e.PropertyName);
+                    Binding binding = new Binding("[" + e.PropertyName + "]");
                     binding.Converter = new TimespanToToTimeRangeConverter();
                     binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
                     binding.Mode = BindingMode.TwoWay;
