@@ -409,10 +409,10 @@ namespace NCheckBioAttendance.GUI.Controls
                     toDate = toDate.AddSeconds(-1);
                 }
                 else {
-                    // With any other start time, one day and one second are taken off. For
-                    // example, Mar 1 06:00:00 goes to Apr 1 06:00:00, which becomes Mar 31
+                    // With any other start time, one second is taken off. For example,
+                    // Mar 1 06:00:00 goes to Apr 1 06:00:00, which becomes Apr 1
                     // 05:59:59.
-                    toDate = toDate.AddDays(-1).AddSeconds(-1);
+                    toDate = toDate.AddSeconds(-1);
                 }
             }
             else {
