@@ -100,8 +100,9 @@ namespace NCheckBioAttendance.GUI.Controls
         [MethodImpl(MethodImplOptions.NoInlining)]
         void CustomRadioButton_Checked(object sender, RoutedEventArgs e)
         {
-            // This handler has no try/catch, so a failed cast or a failure in ShowReport
-            // propagates from the Checked event.
+            // This handler has no try/catch, so a failure in ShowReport propagates from the
+            // Checked event. With no template selected it returns before the cast.
+            if (this.reportTemplatesComboBox.SelectedItem == null) return;
             var selectedItem = (KeyValuePair<int, string>) this.reportTemplatesComboBox.SelectedItem;
             ShowReport();
 
