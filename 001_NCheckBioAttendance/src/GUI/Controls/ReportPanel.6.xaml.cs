@@ -194,9 +194,9 @@ namespace NCheckBioAttendance.GUI.Controls
                 table.AddColumn(Unit.FromInch(columnWidth * pixelToInch)).Format.Alignment = ParagraphAlignment.Center;
                 pageWidth += columnWidth;
             }
-            // The margin is written as a string such as "6.6cm". float.ToString follows the
-            // current culture, so a culture using a comma decimal separator yields "6,6cm".
-            doc.LastSection.PageSetup.TopMargin = $"{topMargin}cm";
+            // The margin is written as a string such as "6.6cm". The number is formatted with the
+            // invariant culture, so the decimal separator is always a point.
+            doc.LastSection.PageSetup.TopMargin = $"{topMargin.ToString(CultureInfo.InvariantCulture)}cm";
             doc.LastSection.PageSetup.RightMargin.ToString();
             doc.LastSection.PageSetup.LeftMargin.ToString();
             // At this point pageWidth holds the sum of the raw column widths. It is scaled to
