@@ -445,9 +445,9 @@ namespace NCheckBioAttendance.GUI.Controls
         {
             if (!Dispatcher.CheckAccess())
             {
-                // Invoked synchronously from the monitor thread; the 200-tick timeout is 20
-                // microseconds, so the call returns almost at once if the UI thread is busy.
-                Dispatcher.Invoke(DispatcherPriority.Normal, new TimeSpan(200), new Action(UpdateServerStatus));
+                // Invoked synchronously from the monitor thread; the call waits until the UI
+                // thread has run the update.
+                Dispatcher.Invoke(DispatcherPriority.Normal, new Action(UpdateServerStatus));
                 return;
             }
 
@@ -1602,9 +1602,8 @@ namespace NCheckBioAttendance.GUI.Controls
                     {
                         DatabaseError = true;
                         DatabaseErrorString = Translation.PreviousVersionDetcted;
-                        // Replace changes every ".mdb" in the path, not only the extension, and is
-                        // case-sensitive, unlike the check above.
-                        var newDb = ConfigInfo.DbLocation.Replace(".mdb", ".db");
+                        // Only the file extension is changed to ".db".
+                        var newDb = Path.ChangeExtension(ConfigInfo.DbLocation, ".db");
 
                         ImportNCheck2Database(ConfigInfo.DbLocation, newDb,
                             DatabasePasswordText.Password.Trim(), AdminPasswordText.Password.Trim());
@@ -1882,9 +1881,9 @@ namespace NCheckBioAttendance.GUI.Controls
             catch (Exception exception)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
-                // Retries with true; if setting the warning itself keeps failing this recursion
-                // does not end.
-                SetEmptyAdminPassWarnning(true);
+                // Retries once with true when clearing the warning failed.
+                if (!value)
+                    SetEmptyAdminPassWarnning(true);
             }
         }
 
