@@ -172,9 +172,10 @@ namespace NCheckBioAttendance.GUI.Controls
                 return false;
             }
 
-            // The server address must pass NetworkManager.IsValidIpAddress after trimming. The
+            // The server address, after trimming, must be a valid IP address or host name. The
             // binding is then pushed so that any binding validation on the box also runs.
-            if (!NetworkManager.IsValidIpAddress(ServerAddressText.Text.Trim()))
+            if (!NetworkManager.IsValidIpAddress(ServerAddressText.Text.Trim()) &&
+                Uri.CheckHostName(ServerAddressText.Text.Trim()) == UriHostNameType.Unknown)
             {
                 ShowError(Module.Utility.Resources.Resources.EnterValidServerAddress);
                 ServerAddressText.SelectAll();
