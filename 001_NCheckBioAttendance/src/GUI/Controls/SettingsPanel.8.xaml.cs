@@ -80,10 +80,22 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 // The empty-password branch stores an encoded empty string as the password and
-                // returns early. It skips the current-password check and all new-password
+                // returns early. It checks the current password but skips all new-password
                 // validation.
                 if (checkEmptyPass.IsChecked == true)
                 {
+                    var checkEmptyResult = NCheck.Infastructure.Util.ServiceManager.AdministratorService.CheckCurrentPassword(
+                        Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture),
+                        StaticData.AdminUser.LoginName,
+                        System.Text.Encoding.Default.GetBytes(Module.Utility.Shared.Helper.GetEncodedPassword(CurrentPasswordBox.Password.Trim())),
+                        StaticData.AdminRole.ToString());
+                    if (checkEmptyResult == null || checkEmptyResult.ReturnValue != true)
+                    {
+                        adminErrorText.Content = Module.Utility.Resources.Resources.InvalidPassword;
+                        CurrentPasswordBox.Password = string.Empty;
+                        KeyboardNavigationEx.Focus(CurrentPasswordBox);
+                        return;
+                    }
                     var identityRecord = new IdentificationRecord
                     {
                         UserId = StaticData.AdminUser.UserId,
@@ -199,11 +211,13 @@ namespace NCheckBioAttendance.GUI.Controls
 
         /// <summary>
         /// SaveWebPassword is async void and is called without awaiting it, so an exception thrown
-        /// here never reaches the catch in SaveWebPasswordSettings. Nothing in this method catches,
-        /// so a failing service call or a null AdminUser escapes unlogged.
+        /// here never reaches the catch in SaveWebPasswordSettings. This method therefore catches
+        /// and logs a failing service call or a null AdminUser itself.
         /// </summary>
         private async void SaveWebPassword(bool useAdminPass)
         {
+            try
+            {
             if (useAdminPass)
             {
                 var useAdminPassResult = NCheck.Infastructure.Util.ServiceManager.AdministratorService.SetUseSeperatePasswordForWebUi(
@@ -224,6 +238,22 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             else
             {
+                // Both boxes left empty with a stored web password keep it; only the flag is set.
+                if (hasExistingWebPass && string.IsNullOrEmpty(SeperatePasswordBox.Password))
+                {
+                    var keepResult = NCheck.Infastructure.Util.ServiceManager.AdministratorService.SetUseSeperatePasswordForWebUi(
+                        Properties.Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), true);
+                    if (keepResult != null && keepResult.Code == ReturnCode.Ok)
+                    {
+                        await ShowMessageBox(Module.Utility.Resources.Resources.NCheckBioAttendance, Module.Utility.Resources.Resources.SuccessfullySaved);
+                        WebPasswordValueChanged = false;
+                    }
+                    else
+                    {
+                        await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
+                    }
+                    return;
+                }
                 var identityList = new List<IdentificationRecord>();
                 var identityRecord = new IdentificationRecord
                 {
@@ -251,6 +281,12 @@ namespace NCheckBioAttendance.GUI.Controls
                 {
                     await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
                 }
+            }
+            }
+            catch (Exception exc)
+            {
+                Module.Utility.Util.NLogger.GetLogger().LogException(exc);
+                await ShowMessageBox(Module.Utility.Resources.Resources.Error, Module.Utility.Resources.Resources.ErrorOccurred);
             }
         }
 
