@@ -568,8 +568,13 @@ namespace NCheckBioAttendance.GUI.Controls
                 var selectedUser = row.Item as ActiveUserView;
                 // This assumes a group is selected in the left grid. RefreshButtons selects row 0
                 // whenever there are groups, but if the group list is empty, details is null and
-                // the next line throws.
+                // the click is ignored.
                 var details = UserGroupDataGrid.SelectedItem as UserGroupWithTasks;
+                if (details == null)
+                {
+                    e.Handled = true;
+                    return;
+                }
                 var updateStruct = new UpdateUserGroupStruct
                 {
                     GroupId = details.UserGroupId,
@@ -1041,8 +1046,8 @@ namespace NCheckBioAttendance.GUI.Controls
                                     // Only the address is quoted, because addresses often contain
                                     // commas. The columns are group, address, lat, lon,
                                     // description, radius and bypass flag. Lat and lon use the
-                                    // current culture's number format.
-                                    var lcLine = String.Format("{0},\"{1}\",{2},{3},{4},{5},{6}",
+                                    // invariant number format.
+                                    var lcLine = String.Format(CultureInfo.InvariantCulture, "{0},\"{1}\",{2},{3},{4},{5},{6}",
                                         group.Name,
                                         floc.Address,
                                         floc.Lat,
