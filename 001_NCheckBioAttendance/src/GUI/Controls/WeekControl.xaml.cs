@@ -76,7 +76,7 @@ public void SetselectedDates(DateTime date)
     var firdate = (int)_firstdayofweek;
     // Offset from the week's first day. For a Wednesday (3) with Monday (1) as the first day, delt
     // is 2, so weekStart falls two days earlier, on the Monday.
-    var delt = firstday - firdate;
+    var delt = (firstday - firdate + 7) % 7;
     var weekStart = date.AddDays(-delt);
     dates.Add(weekStart);
     dates.AddRange(new[] { weekStart.AddDays(1), weekStart.AddDays(2), weekStart.AddDays(3), weekStart.AddDays(4), weekStart.AddDays(5), weekStart.AddDays(6) });
