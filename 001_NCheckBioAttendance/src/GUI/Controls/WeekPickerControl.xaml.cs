@@ -60,7 +60,7 @@ namespace NCheckBioAttendance.GUI.Controls
             // SelectedDate (now). Changing either later does not move the bound. The extra -1 day
             // puts the blackout up to the day before the current week's start.
             _lowerBound = DateTime.Now.Date
-                                .AddDays(WeekStartDay - (int)SelectedDate.DayOfWeek)
+                                .AddDays(-(((int)SelectedDate.DayOfWeek - WeekStartDay + 7) % 7))
                                 .AddDays(-1);
             // Dates up to and including _lowerBound cannot be chosen in the DatePicker.
             var blackout = new CalendarDateRange(DateTime.MinValue, _lowerBound);
@@ -78,7 +78,7 @@ namespace NCheckBioAttendance.GUI.Controls
             try
             {
                 SelectedWeekStart = SelectedDate.Date
-                    .AddDays(WeekStartDay - (int) SelectedDate.DayOfWeek);
+                    .AddDays(-(((int) SelectedDate.DayOfWeek - WeekStartDay + 7) % 7));
                 SelectedWeekEnd = SelectedWeekStart.AddDays(6);
                 DisplayText = SelectedWeekStart.ToShortDateString() + " - " + SelectedWeekEnd.ToShortDateString();
             }
@@ -106,7 +106,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 // With the lower bound on, the date is snapped to its week start before it is
                 // compared with _lowerBound.
-                date = date.Date.AddDays(WeekStartDay - (int) SelectedDate.DayOfWeek);
+                date = date.Date.AddDays(-(((int) SelectedDate.DayOfWeek - WeekStartDay + 7) % 7));
 
                 if (date >= _lowerBound)
                 {
