@@ -165,7 +165,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 // The sender must be a BaseMetroDialog, since the cast throws otherwise. The
                 // dialog is hidden from the same MetroWindow that the menu handlers show it on.
                 var dialog = (BaseMetroDialog)sender;
-                var parent = this.TryFindParent<MetroWindow>();
+                var parent = this;
                 await DialogManager.HideMetroDialogAsync(parent, dialog);
             }
             catch (Exception ex)
@@ -191,7 +191,7 @@ namespace NCheckBioAttendance.GUI.Forms
                             deviceForm.LoadEditMode(device);
 
                             var dialog = (BaseMetroDialog)deviceForm;
-                            var dialogParent = this.TryFindParent<MetroWindow>();
+                            var dialogParent = this;
                             await DialogManager.ShowMetroDialogAsync(dialogParent, dialog);
                             // Waiting until the dialog unloads holds the grid reload back until
                             // the device form has been dismissed, so the list shows the result of
@@ -230,7 +230,7 @@ namespace NCheckBioAttendance.GUI.Forms
                         deviceForm.CloseDialog += CloseCustomDialog;
 
                         var dialog = (BaseMetroDialog)deviceForm;
-                        var dialogParent = this.TryFindParent<MetroWindow>();
+                        var dialogParent = this;
                         await DialogManager.ShowMetroDialogAsync(dialogParent, dialog);
                         await dialog.WaitUntilUnloadedAsync();
                         // Reloads after the device dialog has closed, so a newly added device
