@@ -176,13 +176,14 @@ namespace NCheckBioAttendance.GUI.Forms {
 
                 if (ExecutablesDataGrid == null || ExecutablesDataGrid.SelectedItems.Count <= 0)
                     return;
-                // The count is read once, before the loop starts. Items are then read by index
-                // from SelectedItems while matching entries are removed from the bound list.
-                var totalItems = ExecutablesDataGrid.SelectedItems.Count;
+                // The selection is copied once, before the loop starts. Items are then read by index
+                // from that copy while matching entries are removed from the bound list.
+                var selectedExecutables = ExecutablesDataGrid.SelectedItems.Cast<object>().ToList();
+                var totalItems = selectedExecutables.Count;
                 bool isChanged = false;
                 for (var i = 0; i < totalItems; i++)
                 {
-                    ExternalExecutable externalExecutable = ExecutablesDataGrid.SelectedItems[i] as ExternalExecutable;
+                    ExternalExecutable externalExecutable = selectedExecutables[i] as ExternalExecutable;
                     // An item leaves the local list only if the service reports Successful for it.
                     // Failed deletes stay visible until the reload below.
                     if (ServiceManager.AdministratorService.DeleteExternalExecutable(externalExecutable.Id.ToString(CultureInfo.InvariantCulture)).Code == ReturnCode.Ok)
@@ -247,11 +248,12 @@ namespace NCheckBioAttendance.GUI.Forms {
                 // removed.
                 if (PairedDevicesDataGrid == null || PairedDevicesDataGrid.SelectedItems.Count <= 0)
                     return;
-                var totalItems = PairedDevicesDataGrid.SelectedItems.Count;
+                var selectedPairs = PairedDevicesDataGrid.SelectedItems.Cast<object>().ToList();
+                var totalItems = selectedPairs.Count;
                 bool isChanged = false;
                 for (var i = 0; i < totalItems; i++)
                 {
-                    PeripheralPair pair = PairedDevicesDataGrid.SelectedItems[i] as PeripheralPair;
+                    PeripheralPair pair = selectedPairs[i] as PeripheralPair;
                     if (ServiceManager.AdministratorService.RemovePairedPeripheral(pair.PeripheralPairId.ToString(CultureInfo.InvariantCulture)).Code == ReturnCode.Ok)
                     {
                         isChanged = true;
@@ -654,12 +656,13 @@ namespace NCheckBioAttendance.GUI.Forms {
         private async void MenuPheriperalDelete_Click(object sender, RoutedEventArgs e) {
             try {
                 if (PeripheralListView != null && PeripheralListView.SelectedItems.Count > 0) {
-                    var totalItems = PeripheralListView.SelectedItems.Count;
+                    var selectedPeripherals = PeripheralListView.SelectedItems.Cast<object>().ToList();
+                    var totalItems = selectedPeripherals.Count;
 
                     // The detach result is not checked. The reload afterwards is what makes the
                     // grid reflect the server.
                     for (var i = 0; i < totalItems; i++) {
-                        var peripheral = (Peripheral)PeripheralListView.SelectedItems[i];
+                        var peripheral = (Peripheral)selectedPeripherals[i];
                         Peripherals.Remove(peripheral);
 
                         // This uses _deviceId, which is set only at the end of a successful
@@ -739,10 +742,11 @@ namespace NCheckBioAttendance.GUI.Forms {
                     if (await DialogManager.ShowMessageAsync(this.TryFindParent<MetroWindow>(), Translation.NCheckBioAttendance, Translation.DoYouWantTo + " " + Translation.SaveChanges + " ?", MessageDialogStyle.AffirmativeAndNegative, mySettings) != MessageDialogResult.Negative) {
                         // yes
                         SaveData();
+                        return;
                     }
                 }
-                // CloseDialog is raised without a null check. Because SaveData is not awaited,
-                // this runs before SaveData's own result message and close.
+                // CloseDialog is raised without a null check. When saving was chosen, SaveData
+                // raises it itself after its result message.
                 CloseDialog(this, null);
             }
             catch (Exception ex) {
@@ -835,9 +839,10 @@ namespace NCheckBioAttendance.GUI.Forms {
                 // Removal works on the local list only. Nothing here sends news items to the
                 // service.
                 if (NewsGrid == null || NewsGrid.SelectedItems.Count <= 0) return;
-                var totalItems = NewsGrid.SelectedItems.Count;
+                var selectedNews = NewsGrid.SelectedItems.Cast<object>().ToList();
+                var totalItems = selectedNews.Count;
                 for (var i = 0; i < totalItems; i++) {
-                    var item = (News)NewsGrid.SelectedItems[i];
+                    var item = (News)selectedNews[i];
                     NewsList.Remove(item);
                 }
             }
