@@ -89,15 +89,17 @@ namespace NCheckBioAttendance.GUI.Forms
 		}
 
 		/// <summary>
-		/// Unlike LoadPlugins, this keeps the same collection and only re-raises Plugins so the
-		/// State column re-reads each row.
+		/// Like LoadPlugins, this sets a new collection on Plugins so the grid and the State
+		/// column re-read each row.
 		/// </summary>
 		private void RefreshPlugins()
 		{
 			_removedPlugins.Clear();
 			NDeviceManager.PluginManager.Refresh();
+			ObservableCollection<NPlugin> plugins = new ObservableCollection<NPlugin>();
 			foreach (NPlugin plugin in NDeviceManager.PluginManager.Plugins)
 			{
+				plugins.Add(plugin);
 				if (plugin.State == NPluginState.Failed || plugin.State == NPluginState.Unplugged)
 				{
 					_removedPlugins.Add(plugin.Module.PluginName);
@@ -110,7 +112,8 @@ namespace NCheckBioAttendance.GUI.Forms
 			// Called with null arguments to re-sync the Load/Unload buttons with the selected
 			// plugin's new state; the handler tolerates a null e.
 			PluginGrid_OnSelectionChanged(null, null);
-			OnPropertyChanged("Plugins");
+			Plugins = plugins;
+			PluginCount = plugins.Count;
 		}
 
 		private void UnPlugPlugin(NPlugin plugin)
