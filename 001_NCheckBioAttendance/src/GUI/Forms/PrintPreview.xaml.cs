@@ -22,6 +22,7 @@ namespace NCheckBioAttendance.GUI.Forms
         /// package is closed.
         /// </summary>
         private FixedDocumentSequence _document;
+        private readonly string _previewPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xps");
         /// <summary>
         /// This dialog's PrintTicket holds the chosen page size and orientation, and its printable
         /// area sizes every page rendered.
@@ -156,12 +157,11 @@ namespace NCheckBioAttendance.GUI.Forms
             Size printSize = new Size(printDialog.PrintableAreaWidth, printDialog.PrintableAreaHeight);
             try
             {
-                // A fixed relative path, so it resolves against the current directory and is
-                // shared by every preview window.
-                if (File.Exists("printPreview.xps"))
-                    File.Delete("printPreview.xps");
+                // A per-window path in the temporary folder, so no two preview windows share it.
+                if (File.Exists(_previewPath))
+                    File.Delete(_previewPath);
 
-                using (XpsDocument xpsDoc = new XpsDocument("printPreview.xps", FileAccess.ReadWrite))
+                using (XpsDocument xpsDoc = new XpsDocument(_previewPath, FileAccess.ReadWrite))
 
                 {
                     XpsDocumentWriter xpsdw = System.Windows.Xps.Packaging.XpsDocument.CreateXpsDocumentWriter(xpsDoc);
