@@ -126,15 +126,20 @@ namespace NCheckBioAttendance {
                 // The range ends a day ahead so punches stamped later today are included.
                 var retVal = ServiceManager.OfflineService.GetRawEventLogViewWithDataRange(Properties.Settings.Default.CustomerId, -1L, -1L, -1L, false, false, DateTime.MinValue, DateTime.Now.AddDays(1), offset, 100);
                 // A full page may mean more records follow. A short page ends the loop.
+                // All pages are read before any upload, since uploading deletes local records.
+                var pages = new List<IList<EventLogViewWithData>>();
                 while(retVal.ReturnValue.Count == 100) {
-                    SyncLogs(retVal.ReturnValue);
+                    pages.Add(retVal.ReturnValue);
                     offset += 100;
                     retVal = ServiceManager.OfflineService.GetRawEventLogViewWithDataRange(Properties.Settings.Default.CustomerId, -1L, -1L, -1L, false,
                         false, DateTime.MinValue, DateTime.Now.AddDays(1), offset, 100);
                 }
                 // An empty last page, as when the total is an exact multiple of 100, is not sent.
                 if(retVal.ReturnValue.Count >0) {
-                    SyncLogs(retVal.ReturnValue);
+                    pages.Add(retVal.ReturnValue);
+                }
+                foreach(var page in pages) {
+                    SyncLogs(page);
                 }
                 ServiceManager.OfflineService.ClearAllErrorModalities();
             }catch(Exception e) {
