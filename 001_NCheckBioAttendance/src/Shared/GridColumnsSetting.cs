@@ -67,9 +67,8 @@ namespace NCheckBioAttendance.Shared
             {
                 foreach (var dictionary in customUserFields)
                 {
-                    // A value type outside the listed cases adds no type, yet the field name and
-                    // caption below are still added. The type list then falls short by one, and
-                    // every later custom column is paired with the wrong type.
+                    // A value type outside the listed cases is typed as string, so the type list
+                    // stays the same length as the field name and caption lists.
                     switch (dictionary.ValueType)
                     {
                         case "String":
@@ -85,6 +84,9 @@ namespace NCheckBioAttendance.Shared
                         // come out as 64-bit.
                         case "Integer":
                             valueTypes.Add(typeof(Int64));
+                            break;
+                        default:
+                            valueTypes.Add(typeof(string));
                             break;
                     }
                     columnBindingAttributes.Add(dictionary.FieldName);
@@ -473,7 +475,7 @@ namespace NCheckBioAttendance.Shared
                     columnBindingAttributes.Add(values[0]);
                     headers.Add(values[1]);
                     // The field and caption are already added at this point. An unknown type name
-                    // adds no type, which misaligns the type list from this column onward.
+                    // is typed as string, so the type list stays aligned with them.
                     switch (values[2])
                     {
                         case "String":
@@ -493,6 +495,9 @@ namespace NCheckBioAttendance.Shared
                             break;
                         case "double":
                             valueTypes.Add(typeof(double));
+                            break;
+                        default:
+                            valueTypes.Add(typeof(string));
                             break;
                     }
                 }
