@@ -53,7 +53,8 @@ namespace NCheckBioAttendance.Util
         public override object GetReportData()
         {
             // Clears first, so repeated calls do not duplicate rows.
-            LoadDataFromServer(true);
+            if (!LoadDataFromServer(true) && !isAllDataLoaded)
+                throw new InvalidOperationException("Absentee report could not be loaded.");
             return _reportData;
         }
 
@@ -66,7 +67,7 @@ namespace NCheckBioAttendance.Util
 
         /// <summary>
         /// Returns true only when rows were appended. Without deleteCurrentData, each call appends
-        /// the full result again, so a second NextPage doubles the list.
+        /// the full result again; NextPage therefore stops once everything is loaded.
         /// </summary>
         public override bool LoadDataFromServer(bool deleteCurrentData = false)
         {
