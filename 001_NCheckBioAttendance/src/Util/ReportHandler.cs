@@ -70,11 +70,13 @@ namespace NCheckBioAttendance.Util
     }
 
     /// <summary>
-    /// Pages only through whatever LoadDataFromServer does. Without a reset, subclasses may append
-    /// duplicate rows.
+    /// Pages only through whatever LoadDataFromServer does, and does nothing once all data is
+    /// loaded, so a handler that fetches everything in one call does not append it again.
     /// </summary>
     public void NextPage()
     {
+      if (isAllDataLoaded)
+        return;
       LoadDataFromServer();
     }
     /// <summary>
