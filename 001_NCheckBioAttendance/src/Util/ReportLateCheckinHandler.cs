@@ -50,7 +50,10 @@ namespace NCheckBioAttendance.Util
     public override object GetReportData()
     {
       // Reloads from scratch so repeated calls do not duplicate rows.
-      LoadDataFromServer(true);
+      if (!LoadDataFromServer(true) && !isAllDataLoaded)
+      {
+        throw new InvalidOperationException("Failed to load late check-in report data.");
+      }
       return _reportData;
     }
 
