@@ -19,6 +19,11 @@ namespace NCheckBioAttendance.Util
         /// </summary>
         private List<ReportLateCheckoutView> reportData;
 
+        /// <summary>
+        /// Holds the error of the last failed load, if any
+        /// </summary>
+        private Exception lastLoadError;
+
         public List<ReportLateCheckoutView> ReportData
         {
             get { return reportData; }
@@ -58,6 +63,10 @@ namespace NCheckBioAttendance.Util
             // A full reload is forced on every call, so repeated calls never return duplicated
             // rows.
             this.LoadDataFromServer(deleteCurrentData: true);
+            if (this.lastLoadError != null)
+            {
+                throw new InvalidOperationException("The late check-out report could not be loaded.", this.lastLoadError);
+            }
             return this.ReportData;
         }
 
@@ -75,6 +84,7 @@ namespace NCheckBioAttendance.Util
         /// </summary>
         public override bool LoadDataFromServer(bool deleteCurrentData = false)
         {
+            this.lastLoadError = null;
             try
             {
                 // Clearing resets the page index and the loaded flag together, so the handler
@@ -112,6 +122,7 @@ namespace NCheckBioAttendance.Util
             {
                 // Any service failure returns false and leaves whatever rows were already added in
                 // place.
+                this.lastLoadError = e;
                 return false;
             }
 
