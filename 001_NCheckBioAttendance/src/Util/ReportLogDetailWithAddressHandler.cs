@@ -112,8 +112,8 @@ namespace NCheckBioAttendance.Util
                     double lon = 0.0;
                     // If Lat or Lon cannot be parsed, TryParse leaves it at 0.0, so the row shows
                     // zero instead of failing the load.
-                    double.TryParse(item.Lat, out lat);
-                    double.TryParse(item.Lon, out lon);
+                    double.TryParse(item.Lat, NumberStyles.Float, CultureInfo.InvariantCulture, out lat);
+                    double.TryParse(item.Lon, NumberStyles.Float, CultureInfo.InvariantCulture, out lon);
                     newReport.Lat = lat;
                     newReport.Lon = lon;
                     newReport.Address = item.Address;
