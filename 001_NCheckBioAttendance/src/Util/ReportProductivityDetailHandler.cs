@@ -140,8 +140,8 @@ namespace NCheckBioAttendance.Util
             }
             catch (Exception)
             {
-                // Failures are swallowed, and any rows already added are kept.
-                return false;
+                // Failures are passed on to the caller, and any rows already added are kept.
+                throw;
             }
         }
         /// <summary>
