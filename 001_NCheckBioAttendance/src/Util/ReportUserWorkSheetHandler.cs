@@ -169,8 +169,7 @@ namespace NCheckBioAttendance.Util
                         {
                             if (responseResult == null || responseResult.UserWorkSheetDetailsViewCollection.Count == 0)
                             {
-                                this.isAllDataLoaded = true;
-                                return false;
+                                continue;
                             }
                             foreach (UserWorkSheetDetailsView workingDetail in responseResult.UserWorkSheetDetailsViewCollection)
                             {
