@@ -323,7 +323,7 @@ namespace NCheckBioAttendance.ViewModels
                 // The shift and assignee are found by id in the parent's lists, not taken from the
                 // item itself. This way they are the same instances the selection controls hold.
                 // If no id matches, the value stays null.
-                CurrentTask = parentVm.Shifts.FirstOrDefault(x => x.TaskId == scheduleItem.Shift.TaskId);
+                _currentTask = parentVm.Shifts.FirstOrDefault(x => x.TaskId == scheduleItem.Shift.TaskId);
 
                 if (scheduleItem.User != null)
                     CurrentUserOrGroup = parentVm.UsersAndGroups.FirstOrDefault(x => x.User != null && x.User.UserId == scheduleItem.User.UserId);
@@ -395,22 +395,22 @@ namespace NCheckBioAttendance.ViewModels
                 ScheduleItem.DayNumber = DayInstance.DayNumber;
                 ScheduleItem.Schedule = ParentVM.SelectedSchedule;
 
-                // Shift and assignee are copied into the item only for new entries. In edit mode
-                // the selections are used only to compute the change flags, so the item keeps its
-                // original shift and assignee when sent.
-                if (!IsEditMode)
+                // Shift and assignee are copied into the item for new entries and for edited
+                // entries whose selections have changed.
+                if (!IsEditMode || HasEditModeChanged)
                 {
                     ScheduleItem.Shift = CurrentTask;
 
                     if (CurrentUserOrGroup.IsUser)
                     {
-                        // Only one of User and UserGroup is set. The other stays as it was on the
-                        // blank item created in the constructor.
+                        // Only one of User and UserGroup is set. The other is cleared.
                         ScheduleItem.User = CurrentUserOrGroup.User;
+                        ScheduleItem.UserGroup = null;
                     }
                     else
                     {
                         ScheduleItem.UserGroup = CurrentUserOrGroup.UserGroup;
+                        ScheduleItem.User = null;
                     }
                 }
 
