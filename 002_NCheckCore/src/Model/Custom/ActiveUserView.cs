@@ -101,6 +101,12 @@ namespace NCheck.Core.Model.Custom
                 newUaer.ShiftNames.Add(i);
             }
             newUaer.UserId = this.UserId;
+            newUaer.SystemId = this.SystemId;
+            newUaer.Photo = this.Photo;
+            newUaer.FaceCount = this.FaceCount;
+            newUaer.FingerCount = this.FingerCount;
+            newUaer.IrisCount = this.IrisCount;
+            newUaer.AllRestrictedLocations = this.AllRestrictedLocations == null ? null : new List<GeoLocation>(this.AllRestrictedLocations);
 
             newUaer.LastEventDescrition = this.LastEventDescrition;
             newUaer.TaskId = this.TaskId;
