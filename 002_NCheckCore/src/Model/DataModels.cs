@@ -97,7 +97,7 @@ namespace NCheck.Core.Model
         }
     }
 
-    [DataContract(Namespace = "NCheck.Core.Model", Name = "ReportLateCheckoutView")]
+    [DataContract(Namespace = "NCheck.Core.Model", Name = "ReportLateView")]
     public class ReportLateView
     {
         [DataMember]
