@@ -792,10 +792,10 @@ namespace NCheck.Core.Model
         [EnumMember]
         InitMapperFailed,
         /// <summary>
-        /// Set explicitly to 1, which overrides the count-up from the member before it.
+        /// Counts up from the member before it, so it is 2.
         /// </summary>
         [EnumMember]
-        LoadConfigFailed = 1,
+        LoadConfigFailed,
         /// <summary>
         /// Starts the database block at 200. The next four members are 201 through 204.
         /// </summary>
