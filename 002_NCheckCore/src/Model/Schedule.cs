@@ -297,7 +297,7 @@ namespace NCheck.Core.Model
                     var todaysTime = DateTime.Today.AddDays(-1*((((int) DateTime.Today.DayOfWeek - WeekStartDay) % 7 + 7) % 7));
 
                     //cycle number
-                    var cycle = ((todaysTime.Date - startDate.Date).TotalDays/7)%Repeatition;
+                    var cycle = Repeatition > 0 ? ((todaysTime.Date - startDate.Date).TotalDays/7)%Repeatition : 0;
                     
                     //instance start
                     var instStart = todaysTime.AddDays(-1*cycle*7);
@@ -310,7 +310,7 @@ namespace NCheck.Core.Model
                 if (EndDate != null)
                 {
                     var endDate = EndDate.Value;
-                    return endDate.Date.AddDays(WeekStartDay - (int) endDate.DayOfWeek);
+                    return endDate.Date.AddDays(-(((int) endDate.DayOfWeek - WeekStartDay + 7) % 7));
                 }
                 return DateTime.MinValue;
             }
