@@ -83,12 +83,14 @@ namespace NCheck.Core.Util
                     gdiGraphic.SetClip(path);
                 }
 
-                Rectangle gdiRect = new Rectangle(0, 0, newHeight, newWidth);
+                Rectangle gdiRect = new Rectangle(adjustCenterX, adjustCenterY, newHeight, newWidth);
                 newImage.SetResolution(image.HorizontalResolution, image.VerticalResolution);
 
                 using (ImageAttributes wrapMode = new ImageAttributes())
                 {
-                    return (Bitmap)image.GetThumbnailImage(newHeight, (newHeight * image.Height) / originalWidth, null, IntPtr.Zero);
+                    wrapMode.SetWrapMode(WrapMode.TileFlipXY);
+                    gdiGraphic.DrawImage(image, gdiRect, 0, 0, originalWidth, originalHeight, GraphicsUnit.Pixel, wrapMode);
+                    return newImage;
                 }
             }
             catch (Exception)
