@@ -598,9 +598,9 @@ KaniZensuText6 nvarchar(6) NULL)";
                     // vLatestProgram must exist before vProgramUpdatedInfo, because the second
                     // view selects from it.
                     command.CommandText = @"CREATE VIEW vLatestProgram AS
- SELECT REVERSE(T1.FileName)AS 'ReverseFileName' ,
+ SELECT T1.FileName AS 'ReverseFileName' ,
  MAX(T1.UpdGuid) AS 'UpdGuid', MAX(T1.CreatedDate) AS 'MaxCreatedDate' FROM ExecutableProgram T1
- GROUP BY REVERSE(T1.FileName)";
+ GROUP BY T1.FileName";
                     command.ExecuteNonQuery();
 
                     #endregion
@@ -609,10 +609,10 @@ KaniZensuText6 nvarchar(6) NULL)";
                     // This view depends on vLatestProgram, ExecutableProgram and ProgramUpdateLog.
                     // If the CREATE fails, the error is logged and not reported.
                     command.CommandText = @"CREATE VIEW vProgramUpdatedInfo AS
- SELECT T1.UpdGuid AS 'LatestUpdGuid' , COUNT(CASE WHEN T2.ProcessClsCd = 1 THEN NULL ELSE T2.ProcessClsCd END) AS 'CountLocalUpdated' , MAX(T2.ProcessDatetime) AS 'LastUpdated' FROM vLatestProgram T1 WITH (NOLOCK)
- INNER JOIN ExecutableProgram T3 WITH (NOLOCK)
-ON T1.UpdGuid = T3.UpdGuid AND T1.ReverseFileName = REVERSE(T3.FileName)
- LEFT JOIN ProgramUpdateLog T2 WITH (NOLOCK)
+ SELECT T1.UpdGuid AS 'LatestUpdGuid' , COUNT(CASE WHEN T2.ProcessClsCd = 1 THEN NULL ELSE T2.ProcessClsCd END) AS 'CountLocalUpdated' , MAX(T2.ProcessDatetime) AS 'LastUpdated' FROM vLatestProgram T1
+ INNER JOIN ExecutableProgram T3
+ON T1.UpdGuid = T3.UpdGuid AND T1.ReverseFileName = T3.FileName
+ LEFT JOIN ProgramUpdateLog T2
 ON T3.UpdGuid = T2.UpdGuid
  GROUP BY T1.UpdGuid";
                     command.ExecuteNonQuery();
