@@ -46,6 +46,14 @@ ALTER TABLE [main].Zone ADD COLUMN padding INT NOT NULL DEFAULT 10
 ";
                     command.ExecuteNonQuery();
                 }
+            }
+            catch (Exception ex)
+            {
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("DropEditVersionOnDevice");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+            }
+            try
+            {
                 using (var command = con.CreateCommand())
                 {
                     command.CommandText =
@@ -54,6 +62,14 @@ ALTER TABLE [main].PolicyZone ADD COLUMN padding INT NOT NULL DEFAULT 10
 ";
                     command.ExecuteNonQuery();
                 }
+            }
+            catch (Exception ex)
+            {
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("DropEditVersionOnDevice");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+            }
+            try
+            {
                 using (var command = con.CreateCommand())
                 {
                     command.CommandText =
@@ -62,6 +78,14 @@ ALTER TABLE [main].Pesent_PersonPolicy ADD COLUMN [UID_KID] TEXT NOT NULL DEFAUL
 ";
                     command.ExecuteNonQuery();
                 }
+            }
+            catch (Exception ex)
+            {
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("DropEditVersionOnDevice");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+            }
+            try
+            {
                 using (var command = con.CreateCommand())
                 {
                     command.CommandText =
@@ -70,6 +94,14 @@ ALTER TABLE [main].Request ADD COLUMN [UID_KID] TEXT NOT NULL DEFAULT ''
 ";
                     command.ExecuteNonQuery();
                 }
+            }
+            catch (Exception ex)
+            {
+                NLogger.GetLogger(ModuleName.Service).LogInfoMessage("DropEditVersionOnDevice");
+                NLogger.GetLogger(ModuleName.Service).LogException(ex);
+            }
+            try
+            {
                 using (var command = con.CreateCommand())
                 {
                     command.CommandText =
@@ -302,8 +334,7 @@ CREATE TABLE [ShiftModelSequence](
   [NELoginUID_KID] TEXT NOT NULL DEFAULT '',
   [datatype] [tinyint] NOT NULL DEFAULT 0,
   [iLogId] [int] NULL,
-  CONSTRAINT [PK__EventLog3213E83F5663183C] PRIMARY KEY CLUSTERED ([EventLogID] ASC) ON [PRIMARY]) ON [PRIMARY]
- TEXTIMAGE_ON [PRIMARY]
+  CONSTRAINT [PK__EventLog3213E83F5663183C] PRIMARY KEY ([EventLogID] ASC))
 ;";
                         command.ExecuteNonQuery();
 
@@ -742,7 +773,7 @@ ALTER TABLE [main].EventLog2 RENAME TO [EventLog];
   [CreationAlias] [nvarchar](256) NULL,
   [Branch] [nvarchar](40) NULL,
   [isReady] [int] NOT NULL DEFAULT 0,
-  PRIMARY KEY ([UID_ReaderDevice] ASC) ON CONFLICT REPLACE Autoincrement);
+  PRIMARY KEY ([UID_ReaderDevice] ASC) ON CONFLICT REPLACE);
 
   ";
                         command.ExecuteNonQuery();
