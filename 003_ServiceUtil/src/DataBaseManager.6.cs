@@ -248,6 +248,7 @@ namespace ServiceUtil
 
                             NLogger.GetLogger(ModuleName.Service).LogInfoMessage("**********DataBaseManager - ImproveDeviceToEventLog (1) Exception");
                             NLogger.GetLogger(ModuleName.Service).LogException(x);
+                            throw;
                         }
 
                         // The rename order matters. The old table has to free the DeviceToEventLog
@@ -368,6 +369,7 @@ namespace ServiceUtil
 
                             NLogger.GetLogger(ModuleName.Service).LogInfoMessage("**********DataBaseManager - ImproveEventLogData (1) Exception");
                             NLogger.GetLogger(ModuleName.Service).LogException(x);
+                            throw;
                         }
 
                         // The old table must be renamed away first, so that the name EventLogData
@@ -480,6 +482,7 @@ namespace ServiceUtil
 
                             NLogger.GetLogger(ModuleName.Service).LogInfoMessage("**********DataBaseManager - ImproveEventToDevice (1) Exception");
                             NLogger.GetLogger(ModuleName.Service).LogException(x);
+                            throw;
                         }
 
                         // The original is renamed first so that EventToDeviceTmp can take the name
