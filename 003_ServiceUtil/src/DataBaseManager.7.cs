@@ -39,10 +39,10 @@ namespace ServiceUtil
                                                        UserGroupId       INTEGER REFERENCES UserGroup (Id) ON DELETE CASCADE); ";
                         command.ExecuteNonQuery();
 
-                        // Values are matched to the column list by position, not by name. The old
-                        // table's column order decides which new column each value lands in, and
+                        // Values are matched to the column list by position, not by name. The
+                        // SELECT lists the old columns in the new table's column order, and
                         // the SELECT must yield exactly four values.
-                        command.CommandText = @"INSERT INTO UserAssociationToUserGroup ( Identifier, UserId, ParentUserId,UserGroupId) SELECT UserAssociation.*, 0 AS ParentUserId FROM UserAssociation;";
+                        command.CommandText = @"INSERT INTO UserAssociationToUserGroup ( Identifier, UserId, ParentUserId,UserGroupId) SELECT Identifier, UserId, 0 AS ParentUserId, UserGroupId FROM UserAssociation;";
                         command.ExecuteNonQuery();
                         // With foreign keys off, this drop does not trigger ON DELETE CASCADE in
                         // referencing tables. The copy made just above is the only surviving data.
@@ -261,9 +261,9 @@ namespace ServiceUtil
                         {
                             // Both adds share one try block. If the first throws, the second is
                             // never attempted.
-                            command.CommandText = @"ALTER TABLE IdentificationRecord ADD COLUMN Category INTEGER  NOT NULL;";
+                            command.CommandText = @"ALTER TABLE IdentificationRecord ADD COLUMN Category INTEGER  NOT NULL DEFAULT 0;";
                             command.ExecuteNonQuery();
-                            command.CommandText = @"ALTER TABLE IdentificationRecord ADD COLUMN IdentificationType INTEGER  NOT NULL;";
+                            command.CommandText = @"ALTER TABLE IdentificationRecord ADD COLUMN IdentificationType INTEGER  NOT NULL DEFAULT 0;";
                             command.ExecuteNonQuery();
                         }
                         catch (Exception  except)
