@@ -130,17 +130,24 @@ namespace ServiceUtil
         }
 
         /// <summary>
-        /// Reconnect passes an empty password to Connect, which then rebuilds its text from the
-        /// stored connection string.
+        /// Reconnect opens a new connection from the stored connection string as it is.
         /// </summary>
         public static void Reconnect()
         {
             if (!IsConnected)
             {
-                // The result of Connect is ignored here. When it fails, connection may stay null
+                // Failures are ignored here. When the open fails, connection may stay null
                 // or closed, and the caller's next use of connection throws inside its own try
                 // block.
-                Connect(connectionString, string.Empty);
+                try
+                {
+                    Disconnect();
+                    connection = new OleDbConnection(connectionString);
+                    connection.Open();
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 
