@@ -39,7 +39,7 @@ namespace BoundedCollections
 
 		public bool TryInsert(int index, string value)
 		{
-			bool flag = index >= this._maxCount;
+			bool flag = index >= this._maxCount || this._items.Count >= this._maxCount;
 			bool result;
 			if (flag)
 			{
