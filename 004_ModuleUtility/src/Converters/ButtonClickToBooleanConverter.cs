@@ -15,7 +15,7 @@ namespace Module.Utility.Converters
             {
                 // The input value is ignored; every conversion shows a blocking message box on the
                 // calling thread.
-                var mesResult = MessageBox.Show("Are you sure to close the window?");
+                var mesResult = MessageBox.Show("Are you sure to close the window?", string.Empty, MessageBoxButton.OKCancel);
                 // OK returns false and any other result returns true.
                 if (mesResult == MessageBoxResult.OK)
                     return false;
