@@ -119,17 +119,17 @@ namespace Module.Utility.Data
                 // runs for each item are not caught here.
                 try
                 {
-                    // StringField1 is the only field checked for null before matching. A user
-                    // without it is matched on the other four fields alone.
+                    // Each field is checked for null before matching. A user without one of them
+                    // is matched on the remaining fields alone.
                     return (searchText, obj) =>
-                        ((User)(obj as ActiveUserView)).Name.StartsWith(searchText,
-                            StringComparison.InvariantCultureIgnoreCase)
-                        || ((User)(obj as ActiveUserView)).FirstName.StartsWith(searchText,
-                            StringComparison.InvariantCultureIgnoreCase)
-                        || ((User)(obj as ActiveUserView)).LastName.StartsWith(searchText,
-                            StringComparison.InvariantCultureIgnoreCase)
-                        || ((User)(obj as ActiveUserView)).LoginName.StartsWith(searchText,
-                            StringComparison.InvariantCultureIgnoreCase)
+                        (((User)(obj as ActiveUserView)).Name != null && ((User)(obj as ActiveUserView)).Name.StartsWith(searchText,
+                            StringComparison.InvariantCultureIgnoreCase))
+                        || (((User)(obj as ActiveUserView)).FirstName != null && ((User)(obj as ActiveUserView)).FirstName.StartsWith(searchText,
+                            StringComparison.InvariantCultureIgnoreCase))
+                        || (((User)(obj as ActiveUserView)).LastName != null && ((User)(obj as ActiveUserView)).LastName.StartsWith(searchText,
+                            StringComparison.InvariantCultureIgnoreCase))
+                        || (((User)(obj as ActiveUserView)).LoginName != null && ((User)(obj as ActiveUserView)).LoginName.StartsWith(searchText,
+                            StringComparison.InvariantCultureIgnoreCase))
                         || (((User)(obj as ActiveUserView)).StringField1 != null && ((User)(obj as ActiveUserView))
                             .StringField1.StartsWith(searchText, StringComparison.InvariantCultureIgnoreCase));
                 }
