@@ -77,6 +77,10 @@ namespace Module.Utility.Print
             {
                 cvs.Source = lc.SourceCollection;
             }
+            else
+            {
+                cvs.Source = listview.ItemsSource;
+            }
 
             if (mvList.Group != null && mvList.Group.GroupDescriptions != null)
             {
