@@ -408,11 +408,11 @@ namespace Module.Utility.Shared
             {
                 // Creeate header.
                 List<string> headers = new List<string>();
-                Dictionary<string, List<string>> rows = new Dictionary<string, List<string>>();
+                Dictionary<object, List<string>> rows = new Dictionary<object, List<string>>();
 
                 // The as-cast succeeds because this method is only called when T is
                 // ReportDailySummary.
-                var groupNames = (Objects as List<ReportDailySummary>).GroupBy(x => x.Name);
+                var groupNames = (Objects as List<ReportDailySummary>).GroupBy(x => new { x.Name, x.EmployeeCode });
 
                 headers.Add(Resources.Resources.UserName);
                 headers.Add(Resources.Resources.EmployeeID);
@@ -424,10 +424,10 @@ namespace Module.Utility.Shared
                     // Work, Ot.
                     var columns = sheet.OrderBy(x => x.StartDate).ThenByDescending(x => x.IsWorkDetails);
                     List<string> items = new List<string>();
-                    // Rows are keyed by employee name; grouping by Name above keeps these keys
-                    // unique, so Add does not collide.
-                    rows.Add(columns.First().Name, items);
-                    items.Add(columns.First().Name);
+                    // Rows are keyed by employee name and code; grouping by both above keeps these
+                    // keys unique, so Add does not collide.
+                    rows.Add(sheet.Key, items);
+                    items.Add(GetDataToString(columns.First().Name));
                     items.Add(columns.First().EmployeeCode);
                     foreach (var column in columns)
                     {
@@ -489,11 +489,11 @@ namespace Module.Utility.Shared
             {
                 // Creeate header.
                 List<string> headers = new List<string>();
-                Dictionary<string, List<string>> rows = new Dictionary<string, List<string>>();
+                Dictionary<object, List<string>> rows = new Dictionary<object, List<string>>();
 
                 // The as-cast succeeds because this method is only called when T is
                 // ReportMonthlySummary.
-                var groupNames = (Objects as List<ReportMonthlySummary>).GroupBy(x => x.Name);
+                var groupNames = (Objects as List<ReportMonthlySummary>).GroupBy(x => new { x.Name, x.EmployeeCode });
 
                 headers.Add(Resources.Resources.UserName);
                 headers.Add(Resources.Resources.EmployeeID);
@@ -504,8 +504,8 @@ namespace Module.Utility.Shared
                     // the overtime entry for each day.
                     var columns = sheet.OrderBy(x => x.StartDate).ThenByDescending(x => x.IsWorkDetails);
                     List<string> items = new List<string>();
-                    rows.Add(columns.First().Name, items);
-                    items.Add(columns.First().Name);
+                    rows.Add(sheet.Key, items);
+                    items.Add(GetDataToString(columns.First().Name));
                     items.Add(columns.First().EmployeeCode);
                     foreach(var column in columns)
                     {
