@@ -169,9 +169,11 @@ namespace Module.Utility.UI
 
 			if (e.PropertyName.Equals("Template"))
 			{
-				// Throws if the sender is no longer tracked, e.g. when it was removed before this
+				// Skipped if the sender is no longer tracked, e.g. when it was removed before this
 				// queued call ran.
-				segments.First(c => c.Attributes == (NFAttributes)sender).Record = ((NFAttributes)sender).Template;
+				var item = segments.FirstOrDefault(c => c.Attributes == (NFAttributes)sender);
+				if (item == null) return;
+				item.Record = ((NFAttributes)sender).Template;
 				Segments.DataContext = segments.ToArray();
 			}
 		}
