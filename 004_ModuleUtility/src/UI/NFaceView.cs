@@ -85,6 +85,7 @@ namespace Module.Utility.UI
             set
             {
                 ClearFaceView();
+                DetachFaceEvents();
                 _face = value;
                 NLogger.GetLogger(Util.ModuleName.ControlPanel).LogInfoMessage("OnFaceChanged");
                 AttachFaceEvents();
@@ -154,8 +155,8 @@ namespace Module.Utility.UI
         }
 
         /// <summary>
-        /// Copies the frame pixels into _bitmap. The bitmap is created from the first frame's size
-        /// and format and is never rebuilt, so later frames are assumed to match.
+        /// Copies the frame pixels into _bitmap. The bitmap is created from a frame's size and
+        /// format and is rebuilt when the size changes, so later frames are assumed to match its format.
         /// </summary>
         private void UpdateWriteableBitmap(NImage nImage)
         {
@@ -166,7 +167,7 @@ namespace Module.Utility.UI
 
                 using (Bitmap bitmap = nImage.ToBitmap())
                 {
-                    if (_bitmap == null)
+                    if (_bitmap == null || _bitmap.PixelWidth != bitmap.Width || _bitmap.PixelHeight != bitmap.Height)
                     {
                         var pixelFormat = PixelFormats.Default;
                         try
