@@ -187,6 +187,7 @@ namespace Module.Utility.Util
                     }
                 }
             }
+            if (externalExecutable.RawExecutablePath.EndsWith(".cmd")) arg = arg.Replace("%", string.Empty);
             if (!string.IsNullOrEmpty(arg)) p.StartInfo.Arguments = arg;
             if (serverSide)
             {
@@ -204,8 +205,10 @@ namespace Module.Utility.Util
             p.Start();
             if (serverSide)
             {
+                p.StandardInput.Close();
+                var errorReader = p.StandardError.ReadToEndAsync();
                 p.StandardOutput.ReadToEnd();
-                var errorString = p.StandardError.ReadToEnd();
+                var errorString = errorReader.Result;
                 if (!string.IsNullOrEmpty(errorString))
                 {
                     throw new Exception(errorString);
@@ -222,7 +225,9 @@ namespace Module.Utility.Util
             {
                 return text;
             }
-            return "\"" + text.Replace("\"", string.Empty) + "\"";
+            var quoted = text.Replace("\"", string.Empty);
+            var trailing = quoted.Length - quoted.TrimEnd('\\').Length;
+            return "\"" + quoted + new string('\\', trailing) + "\"";
         }
 
         #endregion
