@@ -130,11 +130,11 @@ namespace Module.Utility.Util
                 {
                     if (j > 0)
                     {
-                        exportDataBuilder.AppendFormat(",{0}", this.wsData.GetCell(i, j));
+                        exportDataBuilder.AppendFormat(",{0}", EscapeCsvValue(this.wsData.GetCell(i, j)));
                     }
                     else
                     {
-                        exportDataBuilder.AppendFormat("{0}", this.wsData.GetCell(i, j));
+                        exportDataBuilder.AppendFormat("{0}", EscapeCsvValue(this.wsData.GetCell(i, j)));
                     }
                 }
 
@@ -148,6 +148,21 @@ namespace Module.Utility.Util
                 file.Write(exportDataBuilder.ToString());
                 file.Close();
             }
+        }
+
+        /// <summary>
+        /// Quotes a CSV field when it contains a separator, quote or line break.
+        /// </summary>
+        /// <param name="value">Field value</param>
+        /// <returns>The field as written to CSV</returns>
+        private static string EscapeCsvValue(string value)
+        {
+            if (value == null || value.IndexOfAny(new[] { ',', '"', '\n', '\r' }) < 0)
+            {
+                return value;
+            }
+
+            return "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
         /// <summary>
