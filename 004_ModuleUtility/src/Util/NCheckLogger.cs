@@ -108,7 +108,7 @@ namespace Module.Utility.Util
                 try
                 {
                     DirectorySecurity parentDirSecurity = parentDirectoryInfo.GetAccessControl();
-                    parentDirSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
+                    parentDirSecurity.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.ReadAndExecute | FileSystemRights.CreateFiles | FileSystemRights.CreateDirectories, InheritanceFlags.ContainerInherit, PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
                     parentDirectoryInfo.SetAccessControl(parentDirSecurity);
                 }
                 catch (PlatformNotSupportedException)
@@ -123,7 +123,7 @@ namespace Module.Utility.Util
                 try
                 {
                     DirectorySecurity security = directoryInfo.GetAccessControl();
-                    security.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl, InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
+                    security.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.ReadAndExecute | FileSystemRights.CreateFiles | FileSystemRights.CreateDirectories, InheritanceFlags.ContainerInherit, PropagationFlags.InheritOnly, AccessControlType.Allow));
                     directoryInfo.SetAccessControl(security);
                 }
                 catch (PlatformNotSupportedException)
