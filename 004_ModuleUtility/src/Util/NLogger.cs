@@ -41,19 +41,16 @@ namespace Module.Utility.Util
         {
             try
             {
-                if (!moduleLoggers.ContainsKey(module))
+                lock (lockObj)
                 {
-                    lock (lockObj)
+                    if (!moduleLoggers.ContainsKey(module))
                     {
-                        if (!moduleLoggers.ContainsKey(module))
-                        {
-                            NCheckLogger newLogger = new NCheckLogger(module);
-                            moduleLoggers.Add(module, newLogger);
-                        }
+                        NCheckLogger newLogger = new NCheckLogger(module);
+                        moduleLoggers.Add(module, newLogger);
                     }
-                }
 
-                return moduleLoggers[module];
+                    return moduleLoggers[module];
+                }
             }
             catch (Exception)
             {
