@@ -521,8 +521,8 @@ namespace NCheck.Infastructure.Proxies
 		}
 
 		/// <summary>
-		/// Here exceptions are caught without calling HandleException, so on failure the caller
-		/// receives the freshly constructed result unchanged.
+		/// Here exceptions are recorded on the result through HandleException, so on failure the
+		/// caller receives the result with the error set.
 		/// </summary>
 		public NCheckServiceReturnValueBool AttachUserGroupToShiftByName(string customerId, string taskName, string userGroup, string sheduleString)
 		{
@@ -545,10 +545,11 @@ namespace NCheck.Infastructure.Proxies
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				HandleException(ex, result);
 			}
-			// This is the service result on success, or the default instance if anything threw.
+			// This is the service result on success, or the instance HandleException filled in if anything threw.
 			return result;
 		}
 
@@ -561,8 +562,8 @@ namespace NCheck.Infastructure.Proxies
             DateTime start, DateTime end, int startIndex, int count, long earlyArrivalMax, long lateDepartureMax, bool isFlexibleHour, 
             int averageBy)
         {
-            // If the call throws, this default instance is returned as is, because the catch below
-            // does not record the error.
+            // If the call throws, this default instance is returned with the error recorded by
+            // HandleException.
             NCheckServiceReturnValue<IList<UserProductivityDetailsView>> result = new NCheckServiceReturnValue<IList<UserProductivityDetailsView>>();
             try
             {
@@ -582,16 +583,17 @@ namespace NCheck.Infastructure.Proxies
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                HandleException(ex, result);
             }
 
             return result;
         }
 
         /// <summary>
-        /// Same behaviour on failure as GetProductivityReport: the exception is dropped and the
-        /// default result is returned.
+        /// As in GetProductivityReport, on failure the exception is recorded on the result
+        /// through HandleException.
         /// </summary>
         public NCheckServiceReturnValue<List<GeoLocation>> LoadAllRestrictedLocationsForUser(string customerId, string userId, string deviceCode)
         {
@@ -614,8 +616,9 @@ namespace NCheck.Infastructure.Proxies
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                HandleException(ex, result);
             }
 
             return result;
