@@ -69,11 +69,11 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
-            // Every exception above is discarded, including lock timeouts, channel faults and
-            // serialization errors. A failed call and a call that returned the default look the
-            // same, apart from what the default object's own fields hold.
+            // Every exception above, including lock timeouts, channel faults and serialization
+            // errors, is recorded on retVal through HandleException.
             return retVal;
         }
 
@@ -84,8 +84,8 @@ namespace NCheck.Infastructure.Proxies
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheck.Core.Model.NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData> WebAdminLogin(string customerId, string deviceCode, UserGroupRole role, DateTime timeStamp, User knownUserData, IList<IdentificationTypeValuePair> idData)
         {
-            // Returned empty when the login call fails, so an empty result can mean a transport
-            // failure as well as a rejected login.
+            // Replaced by the login call's result. A transport failure is recorded on it through
+            // HandleException.
             NCheck.Core.Model.NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<UserGroupRoleBasedLoginEventData>();
 
             try
@@ -112,6 +112,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
             return retVal;
@@ -123,7 +124,7 @@ namespace NCheck.Infastructure.Proxies
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheck.Core.Model.NCheckServiceReturnValue<ActiveUserView> GetUserWithInfo(string userName, string deviceCode, bool loadRestrictedLocations)
         {
-            // The default stays in place on any failure, including a lock timeout.
+            // Any failure, including a lock timeout, is recorded on it through HandleException.
             NCheck.Core.Model.NCheckServiceReturnValue<ActiveUserView> retVal
                 = new NCheck.Core.Model.NCheckServiceReturnValue<ActiveUserView>();
             try
@@ -148,6 +149,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
             return retVal;
         }
@@ -183,6 +185,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
             return retVal;
         }
@@ -195,7 +198,7 @@ namespace NCheck.Infastructure.Proxies
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheck.Core.Model.NCheckServiceReturnValue<ReportSheduleView> PutReportSchedule(string scheduleId, ReportSheduleView entity)
         {
-            // On failure the caller receives this empty wrapper, not the entity it sent.
+            // On failure the caller receives this empty wrapper with the error set by HandleException.
             NCheck.Core.Model.NCheckServiceReturnValue<ReportSheduleView> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<ReportSheduleView>();
 
             try
@@ -219,6 +222,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
             return retVal;
         }
@@ -226,8 +230,8 @@ namespace NCheck.Infastructure.Proxies
 
 
         /// <summary>
-        /// Deletes a report schedule. A failed delete returns the same default object as any other
-        /// failure.
+        /// Deletes a report schedule. A failed delete records the error on the result through
+        /// HandleException, as any other failure does.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheck.Core.Model.NCheckServiceReturnValue DeleteReportSchedule(string scheduleId)
@@ -255,6 +259,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
             return retVal;
         }
@@ -266,8 +271,8 @@ namespace NCheck.Infastructure.Proxies
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheck.Core.Model.NCheckServiceReturnValue<IList<NCheck.Core.Model.ReportSheduleView>> GetReportSchedules(string customerId, int startIndex, int count)
         {
-            // On failure the result is this new wrapper, whose list may be unset. Callers should
-            // not enumerate it without checking.
+            // On failure the result is this new wrapper, whose list may be unset, with the error
+            // set by HandleException. Callers should check Code before enumerating it.
             NCheck.Core.Model.NCheckServiceReturnValue<IList<NCheck.Core.Model.ReportSheduleView>> retVal = new NCheck.Core.Model.NCheckServiceReturnValue<IList<NCheck.Core.Model.ReportSheduleView>>();
 
             try
@@ -292,6 +297,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
             return retVal;
         }
@@ -327,13 +333,14 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
             return retVal;
         }
 
         /// <summary>
-        /// Reads the profile image size index back. A failed read returns the default int wrapper,
-        /// which callers cannot tell apart from a stored default.
+        /// Reads the profile image size index back. A failed read records the error on the
+        /// result through HandleException.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheck.Core.Model.NCheckServiceReturnValueInt GetProfileImageSize(string customerId)
@@ -361,6 +368,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
             return retVal;
         }
@@ -400,6 +408,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
             return retVal;
@@ -436,6 +445,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
             return retVal;
@@ -470,6 +480,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
             return retVal;
@@ -477,8 +488,8 @@ namespace NCheck.Infastructure.Proxies
 
 
         /// <summary>
-        /// Row count for the late checkout report. On failure it returns the default int wrapper,
-        /// not an error.
+        /// Row count for the late checkout report. On failure the error is recorded on the
+        /// result through HandleException.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheck.Core.Model.NCheckServiceReturnValueInt GetLateCheckoutReportRowCount(string customerId, string userId, string userGroupId, string taskId, DateTime start, DateTime end)
@@ -506,6 +517,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
             return retVal;
@@ -541,13 +553,14 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
             return retVal;
         }
 
         /// <summary>
-        /// Row count for the late check-in report. On failure it returns the default int wrapper.
+        /// Row count for the late check-in report. On failure the error is recorded through HandleException.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public NCheck.Core.Model.NCheckServiceReturnValueInt GetLateCheckinReportRowCount(string customerId, string userId, string userGroupId, string taskId, DateTime start, DateTime end)
@@ -575,6 +588,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
             return retVal;
@@ -614,6 +628,7 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
 
             return retVal;
@@ -654,9 +669,10 @@ namespace NCheck.Infastructure.Proxies
             }
             catch (Exception ex)
             {
+                HandleException(ex, retVal);
             }
-            // A lookup that throws and a lookup that finds nothing both return this default
-            // wrapper.
+            // A lookup that throws returns this wrapper with the error set by HandleException; a
+            // lookup that finds nothing returns the service's result.
             return retVal;
         }
     }
