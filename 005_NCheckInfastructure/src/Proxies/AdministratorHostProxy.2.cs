@@ -601,18 +601,18 @@ namespace NCheck.Infastructure.Proxies
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
                     {
-                        // Any exception from the headers or the service call stops here, so the
-                        // caller gets the default-constructed result rather than one filled by
-                        // HandleException. Only lock timeouts and scope errors reach the outer
-                        // handler in this method.
+                        // Any exception from the headers or the service call is handled here, so
+                        // the caller gets a result filled by HandleException. Only lock timeouts
+                        // and scope errors reach the outer handler in this method.
                         try
                         {
                             ValidateChannel();
                             WebOperationContext.Current.OutgoingRequest.Headers[Values.HTTP_AUTHORIZATION] = string.Format("Basic {0}", Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0}:{1}", _uname, _pwd))));
                             retVal = _channel.PutPeripheral(peripheralId, deviceId, peripheral);
                         }
-                        catch (Exception)
+                        catch (Exception x)
                         {
+                            HandleException(x, retVal);
                         }
                     }
                     finally
