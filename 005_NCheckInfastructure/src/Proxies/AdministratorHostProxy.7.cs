@@ -170,10 +170,9 @@ namespace NCheck.Infastructure.Proxies
         /// <returns></returns>
         public NCheckServiceReturnValueBool ReEvaluateDay(string customerId, DateTime day)
         {
-            // Unlike most methods here, this one starts with null. An exception thrown before the
-            // service returns passes null to HandleException, and this method then returns null,
-            // so callers must handle a null result.
-            NCheckServiceReturnValueBool retVal = null;
+            // Preallocated so that HandleException always receives a result object, even when the
+            // failure happens before the service answers.
+            NCheckServiceReturnValueBool retVal = new NCheckServiceReturnValueBool();
 
             try
             {
@@ -216,9 +215,9 @@ namespace NCheck.Infastructure.Proxies
         /// <returns></returns>
         public NCheckServiceReturnValue<TaskEnrollEventData> UpdateEventLog(EventLog log, bool validate, bool filterDuplicates = false)
         {
-            // This also starts as null. A failure before the service answers hands null to
-            // HandleException, and the caller gets null back instead of a result object.
-            NCheckServiceReturnValue<TaskEnrollEventData> retVal = null;
+            // Preallocated so that a failure before the service answers still hands a result
+            // object to HandleException, and the caller gets that object back.
+            NCheckServiceReturnValue<TaskEnrollEventData> retVal = new NCheckServiceReturnValue<TaskEnrollEventData>();
 
             try
             {
