@@ -30,6 +30,10 @@ namespace NCheck.Infastructure.Proxies
         /// </summary>
         private WebChannelFactory<IAdministratorService> _webchannelFactory;
         /// <summary>
+        /// Only set in pipe mode. It is kept so the next rebuild can abort it.
+        /// </summary>
+        private ChannelFactory<IAdministratorService> _pipeChannelFactory;
+        /// <summary>
         /// These credentials go into the Basic Authorization header of each call. The password is
         /// replaced by the hardware id in the constructor when one is available.
         /// </summary>
@@ -101,12 +105,17 @@ namespace NCheck.Infastructure.Proxies
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void CreateChannelFactory()
         {
+            bool upgraded = false;
+            System.Threading.LockCookie lockCookie = default(System.Threading.LockCookie);
             try
             {
                 // A thread that holds a reader lock cannot take the writer lock directly, so it
                 // has to upgrade. Both paths throw if _channelLockTimeout passes.
                 if (_channelLock.IsReaderLockHeld)
-                    _channelLock.UpgradeToWriterLock(_channelLockTimeout);
+                {
+                    lockCookie = _channelLock.UpgradeToWriterLock(_channelLockTimeout);
+                    upgraded = true;
+                }
                 else _channelLock.AcquireWriterLock(_channelLockTimeout);
 
                 // The old web factory is aborted rather than closed, so a faulted factory does not
@@ -117,6 +126,12 @@ namespace NCheck.Infastructure.Proxies
 
                     _webchannelFactory = null;
                     _channel = null;
+                }
+
+                if (_pipeChannelFactory != null)
+                {
+                    _pipeChannelFactory.Abort();
+                    _pipeChannelFactory = null;
                 }
 
                 Binding binding;
@@ -147,10 +162,10 @@ namespace NCheck.Infastructure.Proxies
                 }
                 else
                 {
-                    // The pipe ChannelFactory is held only by this local variable, so nothing can
-                    // subscribe to its Faulted event.
-                    var factory = new ChannelFactory<IAdministratorService>(binding, baseAddress);
-                    _channel = factory.CreateChannel();
+                    // The pipe ChannelFactory is kept in a field so the next rebuild can abort
+                    // it. Nothing subscribes to its Faulted event.
+                    _pipeChannelFactory = new ChannelFactory<IAdministratorService>(binding, baseAddress);
+                    _channel = _pipeChannelFactory.CreateChannel();
                 }
 
                 // Only the web factory rebuilds itself when it faults. The pipe channel relies on
@@ -166,10 +181,12 @@ namespace NCheck.Infastructure.Proxies
             }
             finally
             {
-                // The writer lock is released here whether it came from an upgrade or a direct
-                // acquire. A failed acquire leaves nothing to release, so this check avoids an
-                // exception.
-                if (_channelLock.IsWriterLockHeld)
+                // An upgraded lock is downgraded back to the reader lock, and a directly acquired
+                // writer lock is released. A failed acquire leaves nothing to release, so this
+                // check avoids an exception.
+                if (upgraded)
+                    _channelLock.DowngradeFromWriterLock(ref lockCookie);
+                else if (_channelLock.IsWriterLockHeld)
                     _channelLock.ReleaseWriterLock();
             }
         }
