@@ -215,7 +215,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // Passing -1 for either startIndex or count skips paging and returns all matching
                 // entries.
                 if(startIndex != -1 && count != -1)
-                    query = query.Skip(startIndex).Take(count);
+                    query = query.OrderBy(log => log.DeletedDate).Skip(startIndex).Take(count);
 
                 foreach(var item in query)
                    DeletedLogs.Add(AutoMapper.Mapper.Map<Core.Model.DeleteLog>(item));
