@@ -114,10 +114,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                                                              (workAndShift.Value.TotalSeconds +
                                                                               workingHoursOverTimeByShift[
                                                                                   workAndShift.Key].TotalSeconds));
-                            // This reads the running monthly total across every shift handled so
-                            // far, not just this shift. The order in which shifts are visited can
-                            // therefore change how much time is moved to overtime.
-                            var currentWorkingHoursInSeconds = currentDetailsModel.WorkingHours.TotalSeconds;
+                            // This reads the pooled time of this shift only, so the order in which
+                            // shifts are visited does not change how much time is moved to overtime.
+                            var currentWorkingHoursInSeconds = workAndShift.Value.TotalSeconds +
+                                                               workingHoursOverTimeByShift[workAndShift.Key].TotalSeconds;
                             var currentMinWorkingHoursInSeconds = workTask.LongField2*60*60;
                             var currentOverTimeInSeconds = currentWorkingHoursInSeconds - currentMinWorkingHoursInSeconds;
                             if (currentOverTimeInSeconds > 0)
@@ -279,8 +279,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         var workTask = workTasks.First(t => t.TaskId == workAndShift.Key);
 
                         // The same pooled minimum-hours rule as the single-user report applies
-                        // here. Because the running total covers every shift already added for
-                        // this user and month, the shift order affects the overtime split.
+                        // here. Each shift's pooled time is compared with its own minimum, so
+                        // the shift order does not affect the overtime split.
                         if (workTask.LongField2 != null && workTask.LongField2 > 0)
                         {
                             currentDetailsModel.WorkingHours += new TimeSpan(0, 0, 0,
@@ -288,7 +288,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                                                              (workAndShift.Value.TotalSeconds +
                                                                               workingHoursOverTimeByShift[
                                                                                   workAndShift.Key].TotalSeconds));
-                            var currentWorkingHoursInSeconds = currentDetailsModel.WorkingHours.TotalSeconds;
+                            var currentWorkingHoursInSeconds = workAndShift.Value.TotalSeconds +
+                                                               workingHoursOverTimeByShift[workAndShift.Key].TotalSeconds;
                             var currentMinWorkingHoursInSeconds = workTask.LongField2*60*60;
                             var currentOverTimeInSeconds = currentWorkingHoursInSeconds - currentMinWorkingHoursInSeconds;
                             if (currentOverTimeInSeconds > 0)
