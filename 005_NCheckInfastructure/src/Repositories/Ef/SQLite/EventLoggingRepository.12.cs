@@ -116,11 +116,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 			string connectionString = _connectionString;
 			// assume all customer has checkout workflow
 
-			if (start != end)
+			if (start != end || start == start.Date)
 			{
-				// When the range spans several days, end is pushed to 23:59:59 of its last day so
-				// that day's check-ins are included; a single-instant range (start == end) is left
-				// as is.
+				// When the range spans several days, or is a single day given as the same midnight
+				// date, end is pushed to 23:59:59 of its last day so that day's check-ins are
+				// included; any other single-instant range (start == end) is left as is.
 				end = end.AddDays(1);
 				end = end.AddSeconds(-1);
 			}
