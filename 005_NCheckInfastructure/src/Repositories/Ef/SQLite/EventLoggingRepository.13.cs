@@ -25,11 +25,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             DateTime nextDayStart;
 
-            // When start equals end the range is a single instant, so no check-in is matched
-            // unless it lands on exactly that moment; otherwise end is moved to one second before
-            // the day after end, so the whole last day is included. Example: end 2015-03-10 00:00
-            // becomes 2015-03-10 23:59:59.
-            if( start != end )
+            // Unless start equals end at a time other than midnight, end is moved to one second
+            // before the day after end, so the whole last day is included, also for a single day
+            // given as the same midnight date. Example: end 2015-03-10 00:00 becomes
+            // 2015-03-10 23:59:59.
+            if( start != end || start == start.Date )
             {
                 nextDayStart = end.AddDays( 1 );
                 end = nextDayStart.AddSeconds( -1 );
@@ -110,7 +110,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
         /// <summary>
         /// A group id of -1 means every group with role 4, and a user id of -1 means every user.
-        /// The same user can appear once per matching group.
+        /// With a group id of -1, each user appears once even when in several matching groups.
         /// </summary>
         [MethodImpl( MethodImplOptions.NoInlining )]
         private List<User> GetUsers( long groupId, long userId )
@@ -141,7 +141,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     if( userId != -1 )
                         userGroups = userGroups.Where( g => g.UserId == userId );
 
-                    res = new List<User>( userGroups.Select( s => s.User ) );
+                    res = new List<User>( userGroups.Select( s => s.User ).AsEnumerable().GroupBy( u => u.UserId ).Select( u => u.First() ) );
                 }
                 
             }
@@ -189,9 +189,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         [MethodImpl( MethodImplOptions.NoInlining )]
         public void AddLocationInToHistory( GeoLocationHistoryImpl loc )
         {
-            // Coordinates that are zero or negative are ignored, so locations in the southern or
-            // western hemispheres are never recorded.
-            if (loc == null || loc.Lat <= 0 || loc.Lon <= 0)
+            if (loc == null)
                 return;
 
             using (var db = GetDbContext())
