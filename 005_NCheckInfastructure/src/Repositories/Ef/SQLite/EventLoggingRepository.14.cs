@@ -72,8 +72,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     catch (Exception e)
                     {
                         // Any exception turns into a rollback of every location and link added in
-                        // this call, and nothing is rethrown, so the caller sees a silent no-op.
+                        // this call, and the exception is rethrown to the caller.
                         toComplete = false;
+                        throw;
                     }
                     finally
                     {
@@ -121,8 +122,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     catch (Exception e)
                     {
                         // The whole batch is rolled back on any failure and the exception is
-                        // swallowed.
+                        // rethrown.
                         toComplete = false;
+                        throw;
                     }
                     finally
                     {
@@ -212,6 +214,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     {
                         to = to.AddDays(1).AddSeconds(-1);
                     }
+                    // -1 for startIndex or count asks for every row, unpaged.
+                    if (startIndex == -1 || count == -1)
+                    {
+                        startIndex = 0;
+                        count = int.MaxValue;
+                    }
                     List<EventLogData> logs = null;
                     // A value of -1 for userId or shiftId means no filter on that field; any other
                     // value, including zero, is matched exactly.
@@ -219,11 +227,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     {
                         if (shiftId != -1)
                         {
-                            logs = dbContext.EventLogDatas.Include("EventLog").Where(x => x.EventLog.UserId == userId && x.EventLog.TaskId == shiftId && x.TimeStamp >= from && x.TimeStamp <= to).ToList();
+                            logs = dbContext.EventLogDatas.Include("EventLog").Where(x => x.EventLog.UserId == userId && x.EventLog.TaskId == shiftId && x.TimeStamp >= from && x.TimeStamp <= to).OrderBy(x => x.TimeStamp).Skip(startIndex).Take(count).ToList();
                         }
                         else
                         {
-                            logs = dbContext.EventLogDatas.Include("EventLog").Where(x => x.EventLog.UserId == userId && x.TimeStamp >= from && x.TimeStamp <= to).ToList();
+                            logs = dbContext.EventLogDatas.Include("EventLog").Where(x => x.EventLog.UserId == userId && x.TimeStamp >= from && x.TimeStamp <= to).OrderBy(x => x.TimeStamp).Skip(startIndex).Take(count).ToList();
                         }
                     }
                     else
@@ -232,17 +240,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         {
                             // Only the all-users branches include EventLog.User explicitly, yet
                             // the mapping loop below reads User on every log.
-                            logs = dbContext.EventLogDatas.Include("EventLog").Include("EventLog.User").Where(x => x.TimeStamp >= from && x.EventLog.TaskId == shiftId && x.TimeStamp <= to).ToList();
+                            logs = dbContext.EventLogDatas.Include("EventLog").Include("EventLog.User").Where(x => x.TimeStamp >= from && x.EventLog.TaskId == shiftId && x.TimeStamp <= to).OrderBy(x => x.TimeStamp).Skip(startIndex).Take(count).ToList();
                         }
                         else
                         {
-                            logs = dbContext.EventLogDatas.Include("EventLog").Include("EventLog.User").Where(x => x.TimeStamp >= from && x.TimeStamp <= to).ToList();
+                            logs = dbContext.EventLogDatas.Include("EventLog").Include("EventLog.User").Where(x => x.TimeStamp >= from && x.TimeStamp <= to).OrderBy(x => x.TimeStamp).Skip(startIndex).Take(count).ToList();
                         }
                     }
                     if (logs != null)
                     {
-                        // startIndex and count are not applied; every matching row is returned,
-                        // ordered as the database yields them.
                         foreach (var log in logs)
                         {
                             EventLogImage image = new EventLogImage();
