@@ -131,13 +131,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                     var overTimeInSeconds = (long)0;
                                     minusFourHour = cci.MinWorkTimeSeconds > 0 ? cci.MinWorkTimeSeconds : cci.TaskSpanSeconds;
                                     // With no overtime window (OTStartSeconds is 0), overtime is
-                                    // the running total of the shift so far minus the cap.
+                                    // the running total of the shift so far minus the cap and
+                                    // minus the overtime already counted for the shift.
                                     // Otherwise it is the part of this interval that falls inside
                                     // the window. The window runs from OTStartSeconds past
                                     // midnight of the current day for OTEndSeconds seconds.
                                     if (cci.OTStartSeconds == 0)
                                     {
-                                        overTimeInSeconds = (long)(day.WorkingHours.TotalSeconds - minusFourHour);
+                                        overTimeInSeconds = (long)(day.WorkingHours.TotalSeconds - minusFourHour - day.WorkingHoursOverTime.TotalSeconds);
                                     }
                                     else
                                     {
