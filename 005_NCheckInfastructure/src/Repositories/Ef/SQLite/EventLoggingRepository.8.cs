@@ -52,9 +52,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 while (currentStart <= end)
                 {
                     DateTime nextDayStart = currentStart.AddDays(1);
-                    // Events are assigned to a day by check-in date only, then grouped per shift
-                    // (TaskId). A row whose CheckInTS is null would throw on .Value here.
-                    IEnumerable<IGrouping<long, CheckInCheckOutHelperView>> shifts = shiftGroups.Where(x => x.CheckInTS.Value.Date.Equals(currentStart.Date)).GroupBy(x => x.TaskId);
+                    // Events are assigned to a day by check-in date, or by check-out date when the
+                    // check-in is missing, then grouped per shift (TaskId).
+                    IEnumerable<IGrouping<long, CheckInCheckOutHelperView>> shifts = shiftGroups.Where(x => (x.CheckInTS ?? x.CheckOutTS)?.Date == currentStart.Date).GroupBy(x => x.TaskId);
                     UserWorkSheetDetailsView userWorkSheetDetailsView = new UserWorkSheetDetailsView();
                     var shiftList = CheckInCheckOutQry.ExecuteSelectInShift(_connectionString, user1.UserId, currentStart);
                     // Scheduled shifts for the day are copied without nulls. Shifts that have
