@@ -92,12 +92,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // Moves start onto the configured first weekday, which defaults to 1 when no
             // "StartWeek" setting exists. DayOfWeek counts Sunday as 0, so with startWeek 1 a
             // Wednesday start (3) moves back two days to Monday. When startWeek is not below the
-            // start's weekday, the shift is by the start's weekday minus startWeek, which can be
-            // zero.
+            // start's weekday, start moves back to the previous such weekday, or stays if it
+            // already falls on it.
             if (startWeek < Convert.ToInt32(start.DayOfWeek))
                 start = start.AddDays(startWeek - Convert.ToInt32(start.DayOfWeek));
             else
-                start = start.AddDays(Convert.ToInt32(start.DayOfWeek) - startWeek);
+                start = start.AddDays(-((Convert.ToInt32(start.DayOfWeek) - startWeek + 7) % 7));
 
             var currentStart = start;
 
@@ -236,7 +236,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             if (startWeek < Convert.ToInt32(start.DayOfWeek))
                 start = start.AddDays(startWeek - Convert.ToInt32(start.DayOfWeek));
             else
-                start = start.AddDays(Convert.ToInt32(start.DayOfWeek) - startWeek);
+                start = start.AddDays(-((Convert.ToInt32(start.DayOfWeek) - startWeek + 7) % 7));
 
             for (var stTime = start; stTime < end; stTime = stTime.AddDays(7))
             {
@@ -254,7 +254,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             if (startWeek < Convert.ToInt32(start.DayOfWeek))
                 start = start.AddDays(startWeek - Convert.ToInt32(start.DayOfWeek));
             else
-                start = start.AddDays(Convert.ToInt32(start.DayOfWeek) - startWeek);
+                start = start.AddDays(-((Convert.ToInt32(start.DayOfWeek) - startWeek + 7) % 7));
 
             var currentStart = start;
 
@@ -378,7 +378,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             if (startWeek < Convert.ToInt32(start.DayOfWeek))
                 start = start.AddDays(startWeek - Convert.ToInt32(start.DayOfWeek));
             else
-                start = start.AddDays(Convert.ToInt32(start.DayOfWeek) - startWeek);
+                start = start.AddDays(-((Convert.ToInt32(start.DayOfWeek) - startWeek + 7) % 7));
 
             for (var stTime = start; stTime < end; stTime = stTime.AddDays(7))
             {
