@@ -12,11 +12,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
     public class IdRepository : IIdRepository
     {
         /// <summary>
-        /// Static, so it is shared by every instance; each constructor call replaces the connection
-        /// string for all repositories.
+        /// Per instance, so each repository keeps the connection string it was constructed with.
         /// </summary>
-        static string _conn = string.Empty;
-        static NCheckDbContext GetDbContext()
+        string _conn = string.Empty;
+        NCheckDbContext GetDbContext()
         {
             // An empty connection string falls back to the context's parameterless constructor.
             if (String.IsNullOrEmpty(_conn))
@@ -90,8 +89,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             using (NCheckDbContext context = GetDbContext())
             {
-                // Stays null when no rows match. Only Name and IdTypes are filled in; SystemId is
-                // left unset.
+                // Stays null when no rows match. Name, IdTypes and SystemId are filled in; SystemId
+                // is taken from the first row.
                 NCheck.Core.Model.IdPolicy policy = null;
                 var query = (from t in context.IdPolicies
                              where t.Name == name
@@ -103,6 +102,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     policy = new NCheck.Core.Model.IdPolicy();
                     List<IdentificationType> idTypes = new List<IdentificationType>();
                     policy.Name = name;
+                    policy.SystemId = list[0].SystemId;
                     foreach (Infastructure.Repositories.Ef.SQLite.IdPolicy item in list)
                     {
                         idTypes.Add((IdentificationType)item.IdentificationType);
@@ -136,6 +136,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
 
 							policy.Name = name;
+							policy.SystemId = list[0].SystemId;
 							foreach (Infastructure.Repositories.Ef.SQLite.IdPolicy item in list)
 							{
 								idTypes.Add((IdentificationType)item.IdentificationType);
