@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 // stays -1, so each item carries exactly one real owner id.
                                 if (!string.IsNullOrEmpty(item.UserName))
                                 {
-                                    User dbUser=context.Users.FirstOrDefault(u => u.LoginName.Equals(item.UserName, StringComparison.InvariantCultureIgnoreCase));
+                                    User dbUser=context.Users.FirstOrDefault(u => u.LoginName.ToLower() == item.UserName.ToLower());
                                     if (dbUser == null)
                                     {
                                         result = ScheduleImportResult.UserNotFound;
@@ -62,7 +62,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 }
                                 else if (!string.IsNullOrEmpty(item.UserGroupName))
                                 {
-                                    UserGroup dbUserGroup=context.UserGroups.FirstOrDefault(ug => ug.Name.Equals(item.UserGroupName,StringComparison.InvariantCultureIgnoreCase));
+                                    UserGroup dbUserGroup=context.UserGroups.FirstOrDefault(ug => ug.Name.ToLower() == item.UserGroupName.ToLower());
 
                                     if (dbUserGroup == null) 
                                     {
@@ -91,7 +91,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                         // stripped, and the trimmed text is matched to a task
                                         // description ignoring case.
                                         string t = tmp.Trim(new char[] { '\\', '"' });
-                                        Task task = context.Tasks.FirstOrDefault(ta => ta.Description.Equals(t,StringComparison.InvariantCultureIgnoreCase));
+                                        Task task = context.Tasks.FirstOrDefault(ta => ta.Description.ToLower() == t.ToLower());
                                         if (task == null)
                                         {
                                             result = ScheduleImportResult.TaskNotFound;
