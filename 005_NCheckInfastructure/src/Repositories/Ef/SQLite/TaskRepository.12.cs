@@ -49,13 +49,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             using (var context = new SqlLiteContext())
             {
-                // Selects the AttendantId, which is then compared against
-                // TaskToAttendantGroup.TaskId below, so the answer depends on those two values
-                // coinciding.
+                // Selects the TaskId, which is then matched against TaskToAttendantGroup.TaskId
+                // below.
                 var task = (from a in context.TaskActivity
                             from c in context.CustomerToTask
                             where a.TaskId == c.TaskId && c.CustomerId == customerId
-                            select a.AttendantId).FirstOrDefault();
+                            select a.TaskId).FirstOrDefault();
                 if (task != null)
                 {
                     var att = context.Attendant.FirstOrDefault(x => x.UserId == userId);
@@ -270,8 +269,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     var data = new ExtendedData { ExtendedDataNameId = name.ExtendedDataNameId };
                     context.ExtendedData.Add(data);
-                    // The new row's key is read before SaveChanges, so it is still the unsaved
-                    // default here.
+                    // The new row is saved first so its generated key is available here.
+                    context.SaveChanges();
                     em.ExtendedDataId = data.ExtendedDataId;
                     context.SaveChanges();
                 }
@@ -466,9 +465,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                 }
 
-                // HasFlag(None) is true for any value when None is 0, in which case this filter
-                // never runs.
-                if (!viewFilter.HasFlag(ViewFilter.None))
+                // The filter runs for any value other than None.
+                if (viewFilter != ViewFilter.None)
                 {
                     if (viewFilter.HasFlag(ViewFilter.ShowAllTask))
                         lstCDeviceInfo = lstCDeviceInfo.Where(x => x.IsActive == true || x.IsActive == false).ToList();
@@ -572,9 +570,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         }
 
         /// <summary>
-        /// Creates a schedule when scheduleId is not found, but the new row is not given that id,
-        /// so the items added next may refer to a different key than the one just created. The
-        /// cycle is always 1.
+        /// Creates a schedule when scheduleId is not found and stores the item under the key
+        /// generated for the new schedule. The cycle is always 1.
         /// </summary>
         public void IsExistCreate(long scheduleId, int cycleNumber, int dayNumber, string description, long userId, long userGrpId, long shiftId)
         {
@@ -586,9 +583,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     // The Turkish text stays as written; the week label is dayNumber + 1, so day 0
                     // yields 1.
-                    context.Schedule.Add(new Core.Model.Schedule { Description = (dayNumber + 1) + " nolu hafta", ScheduleName = scheduleId + "Vardiya" });
+                    var created = new Core.Model.Schedule { Description = (dayNumber + 1) + " nolu hafta", ScheduleName = scheduleId + "Vardiya" };
+                    context.Schedule.Add(created);
                     context.SaveChanges();
-                    context.ScheduleItem.Add(new ScheduleItem { UserId = userId, UserGroupId = userGrpId, ShiftId = shiftId, ScheduleId = scheduleId, CycleNumber = 1, DayNumber = dayNumber, Description = description });
+                    context.ScheduleItem.Add(new ScheduleItem { UserId = userId, UserGroupId = userGrpId, ShiftId = shiftId, ScheduleId = created.ScheduleId, CycleNumber = 1, DayNumber = dayNumber, Description = description });
                     context.SaveChanges();
                 }
                 else
