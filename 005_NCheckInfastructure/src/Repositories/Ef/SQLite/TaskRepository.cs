@@ -136,6 +136,7 @@
                       try
                       {
                           var taskEntity = Mapper.Map<NCheck.Infastructure.Repositories.Ef.SQLite.Task>(task);
+                          var oldTask = context.Tasks.AsNoTracking().FirstOrDefault(t => t.TaskId == task.TaskId);
                           
                           context.Tasks.Attach(taskEntity);
                           // Marking the whole entity as Modified writes every mapped column, so
@@ -148,20 +149,21 @@
   
                           foreach (var rs in reportSheduleList)
                           {
-                              // The stored date is kept. The new anchor is added to it, and then
-                              // the row's old time of day is added on top. Example: with
-                              // StartSeconds 28800 and an old 09:00 time, the new time is 17:00 on
-                              // the same date.
+                              // The stored date is kept, and the row's offset from the old
+                              // anchor is added to the new anchor. Example: a 08:30 send time for
+                              // an old start of 28800 (08:00) becomes 09:30 for a new start of
+                              // 32400.
                               DateTime date = rs.SendTime.Date;
+                              var offset = rs.SendTime.TimeOfDay.TotalSeconds - oldTask.StartSeconds;
                               if (rs.SendType == 2L)
                               {
                                   // SpanSeconds is nullable. A null value throws here, the
                                   // transaction is rolled back, and the method returns false.
-                                  rs.SendTime = date.AddSeconds(taskEntity.StartSeconds + taskEntity.SpanSeconds.Value).AddSeconds(rs.SendTime.TimeOfDay.TotalSeconds);
+                                  rs.SendTime = date.AddSeconds(taskEntity.StartSeconds + taskEntity.SpanSeconds.Value).AddSeconds(offset - oldTask.SpanSeconds.Value);
                               }
                               if (rs.SendType == 1L)
                               {
-                                  rs.SendTime = date.AddSeconds(taskEntity.StartSeconds).AddSeconds(rs.SendTime.TimeOfDay.TotalSeconds);
+                                  rs.SendTime = date.AddSeconds(taskEntity.StartSeconds).AddSeconds(offset);
                               }
                           }
   
@@ -441,9 +443,9 @@
                           inertedId = ++this.queueId;
                           context.EventLogs.Add(dbeventlog);
   
-                          // Clearing here means only the start event of a chain can get a
-                          // nextIndex; later events never update the row before them.
-                          previousDbEventLog = null;
+                          // Keeping this row lets the next event in the chain set its
+                          // nextIndex.
+                          previousDbEventLog = dbeventlog;
                       }
                       else
                       {
