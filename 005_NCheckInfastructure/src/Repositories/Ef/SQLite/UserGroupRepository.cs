@@ -182,10 +182,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             // GeoLocation
                             context.GeoLocationToUserGroups.RemoveRange(context.GeoLocationToUserGroups.Where(u => u.UserGroupId == id));
 
-                            // Only the first device link found for the group is removed here.
-                            var deviceToUserGroup = context.DeviceToUserGroups.FirstOrDefault(u => u.UserGroupId == id);
-                            if (deviceToUserGroup != null)
-                                context.DeviceToUserGroups.Remove(deviceToUserGroup);
+                            // All device links of the group are removed here.
+                            context.DeviceToUserGroups.RemoveRange(context.DeviceToUserGroups.Where(u => u.UserGroupId == id));
 
                             // This tombstone records the deleted group for readers of DeleteLogs,
                             // since the row itself is gone.
@@ -802,7 +800,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     NCheck.Core.Model.User resultUser = null;
 
                     // try to find by loginname
-                    User user = context.Users.Where(x => x.LoginName.Equals(userName, StringComparison.InvariantCultureIgnoreCase)).FirstOrDefault();
+                    User user = context.Users.Where(x => x.LoginName.ToUpper() == userName.ToUpper()).FirstOrDefault();
                     if (user != null)
                     {
                         if (user.LoginName.Equals(userName, StringComparison.InvariantCultureIgnoreCase) == true)
@@ -819,7 +817,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 else
                 {
                     // This method is used from commandcenter. All field but image will be retrived.
-                    var users = context.Users.Where(x => x.LoginName.Equals(userName, StringComparison.InvariantCultureIgnoreCase));
+                    var users = context.Users.Where(x => x.LoginName.ToUpper() == userName.ToUpper());
 
                     // The projection leaves out the image columns, so the returned user never
                     // carries an image in this branch.
@@ -860,7 +858,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 // The login name comparison ignores case and is limited to this customer. The same
                 // name may still exist under another customer.
-                return context.Users.FirstOrDefault(x => x.CustomerId == customerId && x.LoginName.ToUpper().Equals(userName.ToUpper(), StringComparison.InvariantCultureIgnoreCase)) == null;
+                return context.Users.FirstOrDefault(x => x.CustomerId == customerId && x.LoginName.ToUpper() == userName.ToUpper()) == null;
             }
         }
 
@@ -875,8 +873,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 foreach (var id in userIds)
                 {
                     var user = context.Users.Find(id);
-                    // A member with a null StringField1 throws here. The comparison ignores case.
-                    if (user != null && user.StringField1.Equals(stringValue, StringComparison.InvariantCultureIgnoreCase))
+                    // A member with a null StringField1 does not match. The comparison ignores case.
+                    if (user != null && user.StringField1 != null && user.StringField1.Equals(stringValue, StringComparison.InvariantCultureIgnoreCase))
                     {
                         return false;
                     }
@@ -1038,20 +1036,20 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         case TrxDbTable.Email:
                             // The e-mail, login name, system id and string field matches are
                             // case-sensitive substring tests, while the name filters ignore case.
-                            // A null field on any user throws.
-                            users = users.Where(e => e.EmailAddress.Contains(value)).ToList();
+                            // A null e-mail, name, system id or string field does not match.
+                            users = users.Where(e => e.EmailAddress != null && e.EmailAddress.Contains(value)).ToList();
                             break;
                         case TrxDbTable.Name:
                             // Matches when the value appears in either the first or the last name,
                             // ignoring case.
-                            users = users.Where(e => e.FirstName.ToUpper().Contains(value.ToUpper())
-                            || e.LastName.ToUpper().Contains(value.ToUpper())).ToList();
+                            users = users.Where(e => (e.FirstName != null && e.FirstName.ToUpper().Contains(value.ToUpper()))
+                            || (e.LastName != null && e.LastName.ToUpper().Contains(value.ToUpper()))).ToList();
                             break;
                         case TrxDbTable.FirstName:
-                            users = users.Where(e => e.FirstName.ToUpper().Contains(value.ToUpper())).ToList();
+                            users = users.Where(e => e.FirstName != null && e.FirstName.ToUpper().Contains(value.ToUpper())).ToList();
                             break;
                         case TrxDbTable.LastName:
-                            users = users.Where(e => e.LastName.ToUpper().Contains(value.ToUpper())).ToList();
+                            users = users.Where(e => e.LastName != null && e.LastName.ToUpper().Contains(value.ToUpper())).ToList();
                             break;
                         case TrxDbTable.UserId:
                             long userid = 0;
@@ -1092,22 +1090,22 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             users = users.Where(e => e.Status == status).ToList();
                             break;
                         case TrxDbTable.SystemId:
-                            users = users.Where(e => e.SystemId.Contains(value)).ToList();
+                            users = users.Where(e => e.SystemId != null && e.SystemId.Contains(value)).ToList();
                             break;
                         case TrxDbTable.StringField1:
-                            users = users.Where(e => e.StringField1.Contains(value)).ToList();
+                            users = users.Where(e => e.StringField1 != null && e.StringField1.Contains(value)).ToList();
                             break;
                         case TrxDbTable.StringField2:
-                            users = users.Where(e => e.StringField2.Contains(value)).ToList();
+                            users = users.Where(e => e.StringField2 != null && e.StringField2.Contains(value)).ToList();
                             break;
                         case TrxDbTable.StringField3:
-                            users = users.Where(e => e.StringField3.Contains(value)).ToList();
+                            users = users.Where(e => e.StringField3 != null && e.StringField3.Contains(value)).ToList();
                             break;
                         case TrxDbTable.StringField4:
-                            users = users.Where(e => e.StringField4.Contains(value)).ToList();
+                            users = users.Where(e => e.StringField4 != null && e.StringField4.Contains(value)).ToList();
                             break;
                         case TrxDbTable.StringField5:
-                            users = users.Where(e => e.StringField5.Contains(value)).ToList();
+                            users = users.Where(e => e.StringField5 != null && e.StringField5.Contains(value)).ToList();
                             break;
                         case TrxDbTable.DisablePassword:
                             // An unparsable value filters on false.
