@@ -75,10 +75,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         WITH ndates
                         AS (SELECT DATEADD(day,num,DATEADD(day,DATEDIFF(day, 0,DATEADD(hour,-72,'{1}')),0)) AS NDate FROM #DateCount),
 CTE
-        .
                           AS (SELECT sd.[ScheduleId] AS ScheduleId, sd.[StartTime] AS StartTime, sd.[CycleCount] AS CurrentCycleNumber ,
 	                                          DATEDIFF(day, sd.[StartTime], nd.[NDate]) % sh.[CycleLength] AS DayNumber  , nd.[NDate] as selectedDate
-                          FROM (select * from [ScheduleDescription] as sd where sd.[IsDeleted] = 0 and ((sd.[StartTime] <=nd.[NDate] 
+                          FROM ndates AS nd CROSS APPLY (select * from [ScheduleDescription] as sd where sd.[IsDeleted] = 0 and ((sd.[StartTime] <=nd.[NDate] 
 		                        and (sd.[EndTime] is NULL or sd.[EndTime]>nd.[NDate]))
 		                          OR (sd.[StartTime] is NULL and (sd.[EndTime] is NULL or sd.[EndTime]>nd.[NDate]) )
 		                          or (sd.[EndTime] IS null and sd.[StartTime]<= nd.[NDate])))  sd
@@ -669,7 +668,7 @@ CTE
             {
                 using (var context = GetContextObject(conString))
                 {
-                    string query = @"select et.EventId, et.WorkGroupId, et.Description from EventGroupWorkmapping as et join EventType as ets on ets.EventId = et.EventId where et.DELETED = 0 and ets.IsDeleted = 0";
+                    string query = @"select et.EventId, et.WorkGroupId, et.Description from EventGroupWorkmapping as et join EventType as ets on ets.EventId = et.EventId where et.DELETED = 0 and ets.IsDeleted = 0 order by et.EventId";
 
 
                     DbConnection conn = ((System.Data.Entity.Core.EntityClient.EntityConnection)((System.Data.Entity.Infrastructure.IObjectContextAdapter)context).ObjectContext.Connection).StoreConnection;
@@ -684,12 +683,12 @@ CTE
                             cmd.CommandText = query;
                             using (DbDataReader reader = cmd.ExecuteReader())
                             {
-                                // The ordinals are looked up through the keys UserId, UserGroupId
-                                // and Name. The names those keys hold must match the columns of
-                                // this query, or GetOrdinal throws and the map stays empty.
-                                int eventIdPos = reader.GetOrdinal(UtilHelperQueries.Keys.UserId);
-                                int workIdPos = reader.GetOrdinal(UtilHelperQueries.Keys.UserGroupId);
-                                int workPos = reader.GetOrdinal(UtilHelperQueries.Keys.Name);
+                                // The ordinals are looked up by the EventId, WorkGroupId and
+                                // Description column names of this query. If a name is missing,
+                                // GetOrdinal throws and the map stays empty.
+                                int eventIdPos = reader.GetOrdinal("EventId");
+                                int workIdPos = reader.GetOrdinal("WorkGroupId");
+                                int workPos = reader.GetOrdinal("Description");
                                 // sEventId is the EventId of the group being collected, and -1
                                 // means none has started yet. eventId is declared outside the
                                 // loop, so a row whose EventId is NULL keeps the previous row's
@@ -699,11 +698,9 @@ CTE
                                 string works = string.Empty;
                                 string workIds = string.Empty;
 
-                                // Rows are merged only while the same EventId continues on
-                                // consecutive rows. If an EventId shows up again after another
-                                // one, dic.Add receives a key that already exists and throws
-                                // ArgumentException. That exception is logged, and the map keeps
-                                // what it had built up to then.
+                                // Rows are merged while the same EventId continues on
+                                // consecutive rows; the query orders by EventId, so each EventId
+                                // forms one run and is added once.
                                 while (reader.Read())
                                 {
                                     long? workGId = null;
@@ -829,9 +826,9 @@ CTE
                             cmd.CommandText = query;
                             using (DbDataReader reader = cmd.ExecuteReader())
                             {
-                                // The id column is located through the UserId key, so that key's
-                                // name has to match the id column of this query.
-                                int workGIdPos = reader.GetOrdinal(UtilHelperQueries.Keys.UserId);
+                                // The id column is located by its WorkGroupId name in this
+                                // query.
+                                int workGIdPos = reader.GetOrdinal("WorkGroupId");
                                 int descPos = reader.GetOrdinal(UtilHelperQueries.Keys.Description);
 
                                 while (reader.Read())
@@ -1301,8 +1298,8 @@ CTE
                                             join complete_events as ce on original.EventId = ce.EventId
                                             left outer join Task as ata on original.TaskId = ata.TaskId
                                             left outer join Task  as cata on ata.Parent = cata.TaskId
-                                            where original.EventType_EventId = 1 
-                                            left outer join events as e on e.EventId = pair.LastEventLogId),
+                                            left outer join events as e on e.EventId = ce.LastEventLogId
+                                            where original.EventType_EventId = 1),
 
                                          complete_events_with_user_info as (
                                         select
@@ -1652,7 +1649,7 @@ CTE
       ,[OTEndSeconds]
   FROM [ErrorEvent] as e left outer join  EventType  as eT on e.Description = ET.Code
    WHERE [FirstEventId] >= {0} and (([CheckInTS] > '{3}' and [CheckInTS] <= '{4}') and [LastEventCreatedDate] <= '{4}') and e.[CustomerId] = {5}
-   {9} {10} {6} {7} {8} {11}";
+   {10} {6} {7} {8} {11} {9}";
 
                     string userFilter = string.Empty;
                     string taskFilter = string.Empty;
@@ -1787,7 +1784,7 @@ CTE
                                     {
                                         er.EmployeeId = (string)reader["EmployeeId"];
                                     }
-                                    catch (SqlNullValueException ex)
+                                    catch (InvalidCastException ex)
                                     {
                                         er.EmployeeId = string.Empty;
                                     }
@@ -2004,7 +2001,7 @@ CTE
                     long count = 0;
                     string query = string.Format(@"with users as(SELECT distinct swra.*, ta.TaskId from swr_Attendants as swra left outer join swr_Users as u on (swra.LoginName = u.LoginName and u.PermanentState = 0 and u.TransientState >= 0) 
                                             join Association as ta on swra.UserId = ta.UserId
-                                                                                where ta.UserType = 0 {0} order by Name asc OFFSET 0 ROWS FETCH NEXT 300 ROWS ONLY)
+                                                                                where ta.UserType = 0 and swra.UserGroupId = {0} order by Name asc OFFSET 0 ROWS FETCH NEXT 300 ROWS ONLY)
 		                                                                                
                                                         select count(u.UserId) AS EventLogCount from users as u join Task as t on u.TaskId = t.TaskId and (u.UserId = t.UserId AND t.ParentType = 900)
 		                                                                                left outer join Association as ta on t.TaskId = ta.TaskId and ta.UserType = 0
@@ -2029,7 +2026,7 @@ CTE
                                 {
                                     // The query yields one row, so the loop keeps the value of the
                                     // last (and only) row. If there are no rows, count stays 0.
-                                    count = (long)reader[0];
+                                    count = Convert.ToInt64(reader[0]);
 
                                 }
                             }
@@ -2101,7 +2098,7 @@ CTE
                                 {
                                     // Takes the count from the single result row. If there is no
                                     // row, it stays 0.
-                                    count = (long)reader[0];
+                                    count = Convert.ToInt64(reader[0]);
 
                                 }
                             }
@@ -2412,19 +2409,19 @@ CTE
                 {
                     List<ActiveUserView> result = new List<ActiveUserView>();
                     // {0} is the comma-joined id list and is used in every IN clause. {1} receives
-                    // the paging text. {2} receives the modifiedAfter text, and {3} receives the
+                    // the paging text after the ordering. {2} receives the modifiedAfter text, and {3} receives the
                     // checked orderBy. The three enrolment subqueries are left-joined, so a user
                     // without enrolments still appears, with NULL counts.
                     string query = @"With users as (SELECT DISTINCT swra.*, ta.TaskId from swr_Attendants as swra left outer join swr_Users as u on (swra.LoginName = u.LoginName and u.PermanentState = 0 and u.TransientState >= 0) 
                                             join Association as ta on swra.UserId = ta.UserId
-                                                                                where ta.UserType = 0 and swra.UserGroupId in ({0})  order by {3})
+                                                                                where ta.UserType = 0 and swra.UserGroupId in ({0})  order by {3} OFFSET 0 ROWS)
 		                                                                                select u.*, v.LastLogTime, t.MinimumWorkTimeSeconds, FingerCount, FaceCount, IrisCount from users as u join Task as t on u.TaskId = t.TaskId and (u.UserId = t.UserId AND t.ParentType = 900)
 		                                                                                left outer join (select eventid as EventId, MAX(TimeStamp) as LastLogTime from EventLog where UserId in({0}) group by EventId)
 		                                                                                as v on u.LastEventId = v.EventId
 		                                                                                left outer join (select UserId, COUNT(UserId) as FingerCount from FingerPrintMap where UserId in ( {0}) group by UserId ) as tf on u.UserId = tf.UserId
 		                                                                                left outer join (select UserId, COUNT(UserId) as FaceCount from FaceMap where UserId in ( {0}) group by UserId) as tff on u.UserId = tff.UserId
 		                                                                                left outer join (select UserId, COUNT(UserId) as IrisCount from IrisMap where UserId in ( {0}) group by UserId) as tfff on u.UserId = tfff.UserId
-		                                                                                where t.ParentType = 900  and (t.ModifiedDate = '{1}' or t.ParentDeleted = 1) {2} order by {3}";
+		                                                                                where t.ParentType = 900  and (t.ModifiedDate > CONVERT(DATETIME2, '{2}') or t.ParentDeleted = 1) order by {3} {1}";
 
                     string offSetLimitFilter = string.Empty;
                     string loadBlockedUsersFilter = string.Empty;
@@ -2441,7 +2438,7 @@ CTE
 
                     if (limit != -1 && offset != -1)
                     {
-                        offSetLimitFilter = string.Format("ORDER BY AttendantId desc OFFSET {0} ROWS FETCH NEXT {1} ROWS ONLY;", offset, limit);
+                        offSetLimitFilter = string.Format(", AttendantId desc OFFSET {0} ROWS FETCH NEXT {1} ROWS ONLY;", offset, limit);
                     }
 
                     // The ids are joined with commas, so [3, 7, 9] becomes "3,7,9". An empty list
@@ -2805,7 +2802,7 @@ CTE
 
                                     With users as (select Distinct swra.*, ta.TaskId from swr_Attendants as swra 
                                     left outer join swr_Users as u on (swra.LoginName = u.LoginName and u.PermanentState = 0 and u.TransientState >= 0) 
-                                            join Association as ta on (swra.LoginName = u.LoginName)                                            
+                                            join Association as ta on (swra.UserId = ta.UserId)                                            
                                             where ta.UserType = 0 and swra.UserGroupId in ({0})                                            
                                                 )
                                                 select u.*, v.LastLogTime, t.MinimumWorkTimeSeconds, FingerCount, FaceCount, IrisCount 
@@ -2815,7 +2812,7 @@ CTE
                                             left outer join (select UserId, COUNT(UserId) as FingerCount from FingerPrintMap where UserId in ( {0}) group by UserId ) as tf on u.UserId = tf.UserId
                                                     left outer join (select UserId, COUNT(UserId) as FaceCount from FaceMap where UserId in ( {0}) group by UserId) as tff on u.UserId = tff.UserId
                                                     left outer join (select UserId, COUNT(UserId) as IrisCount from IrisMap where UserId in ( {0}) group by UserId) as tfff on u.UserId = tfff.UserId
-                                                    where t.ParentType = 900 {2} 										
+                                                    where t.ParentType = 900 and v.LastLogTime > CONVERT(DATETIME2, '{2}') 										
 										order by {3} {4}";
 
                     string offSetLimitFilter = string.Empty;
