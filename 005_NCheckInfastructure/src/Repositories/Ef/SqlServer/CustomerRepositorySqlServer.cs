@@ -137,13 +137,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
             using (var context = GetContext())
             {
-                // Find confirms the row exists before the stub is attached. Attaching a key-only
-                // stub and removing it deletes by key without mapping the loaded entity again.
+                // Find confirms the row exists before the entity is removed. The entity it loaded
+                // is the one removed, so no mapping of the loaded entity is needed.
                 if (context.CustomerSqlServers.Find(customerId) != null)
                 {
-                    // Find has already loaded an entity with this key into the context. Attaching
-                    // a second instance with the same key is rejected by Entity Framework.
-                    var val = new CustomerSqlServer { CustomerId = customerId };
+                    // Find has already loaded an entity with this key into the context, so that
+                    // same tracked instance is reused rather than attaching a second one.
+                    var val = context.CustomerSqlServers.Find(customerId);
                     context.CustomerSqlServers.Attach(val);
                     context.CustomerSqlServers.Remove(val);
                     context.SaveChanges();
@@ -339,11 +339,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     .Where(q => q.CustomerId == customerId && q.DeletedDate > lastupdatedTime);
                 if (startIndex != -1 && count != -1)
                 {
-                    // Paging is applied only when both startIndex and count differ from -1, and no
-                    // OrderBy precedes Skip. LINQ to Entities requires a sorted input for Skip, so
-                    // this path throws at run time when paging is requested; passing -1 for either
-                    // value returns every matching row unpaged.
-                    val = val.Skip(startIndex).Take(count);
+                    // Paging is applied only when both startIndex and count differ from -1, and the
+                    // rows are sorted by DeletedDate before Skip, as LINQ to Entities requires;
+                    // passing -1 for either value returns every matching row unpaged.
+                    val = val.OrderBy(q => q.DeletedDate).Skip(startIndex).Take(count);
                 }
 
                 foreach (var sqlServer in val)
