@@ -1284,6 +1284,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 if (policy != null)
                 {
                     context.DeviceToIdPolicySqlServers.Remove(policy);
+                    context.SaveChanges();
                     return true;
                 }
             }
