@@ -72,10 +72,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             // split out again. Example: 7h work + 2h OT against an 8h limit gives
                             // 8h working and 1h overtime.
                             data.WorkingHours += new TimeSpan(0, 0, (int)(workAndShift.Value.TotalSeconds + otHoursDictionayByShiftId[workAndShift.Key].TotalSeconds));
-                            // This reads the running total for the whole period, not just this
-                            // shift, so the limit is compared against hours already accumulated
-                            // from earlier shifts in the loop.
-                            double totalSeconds = data.WorkingHours.TotalSeconds;
+                            // This reads only this shift's own total, so the limit is compared
+                            // against the hours of this shift alone.
+                            double totalSeconds = (int)(workAndShift.Value.TotalSeconds + otHoursDictionayByShiftId[workAndShift.Key].TotalSeconds);
                             // LongField2 is in hours; multiplying by 3600 turns it into seconds.
                             // The result is a nullable double, which is why .Value is taken below.
                             var overTimeSeconds = totalSeconds - taskSqlServer.LongField2 * 60 * 60;
@@ -195,7 +194,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         if (LongField2.GetValueOrDefault() > num3 && LongField2.HasValue)
                         {
                             data.WorkingHours += new TimeSpan(0, 0, (int)(workAndShift.Value.TotalSeconds + otHoursDictionayByShiftId[workAndShift.Key].TotalSeconds));
-                            double totalSeconds = data.WorkingHours.TotalSeconds;
+                            double totalSeconds = (int)(workAndShift.Value.TotalSeconds + otHoursDictionayByShiftId[workAndShift.Key].TotalSeconds);
                             var overTimeSeconds = totalSeconds - taskSqlServer.LongField2 * 60 * 60;
                             if (overTimeSeconds > 0)
                             {
