@@ -31,11 +31,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var tasks = getAllTasks();
 
             // End date only holds the day, so move it to the last second of that day
-            if (start != end)
+            if (start != end || start == start.Date)
             {
                 // Turns a date-only end into the last second of that day, e.g. 2024-03-05 00:00
-                // becomes 2024-03-05 23:59:59. When start equals end this is skipped, so the range
-                // covers only the instant at midnight and the day loop runs once.
+                // becomes 2024-03-05 23:59:59. When start equals end at a time other than midnight
+                // this is skipped, so the range covers only that instant and the day loop runs once.
                 var copyEndTime = end.AddDays(1).AddSeconds(-1);
                 end = copyEndTime;
             }
@@ -143,12 +143,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             using (NCheckDbContextSqlServer dbContext = CreateNcheckDbContext())
             {
                 // With a group filter, only members of that group are returned. Otherwise all
-                // members of groups whose UserGroupRole is 4 are returned. In both cases userId -1
-                // means every user.
+                // members of groups whose UserGroupRole is 4 are returned, each user once even when
+                // in several of them. In both cases userId -1 means every user.
                 if (groupId != -1)
                 {
-                    // A user in several matching groups appears once per membership, so the report
-                    // can repeat that user's rows.
                     userList = new List<UserSqlServer>(
                         dbContext.UserToUserGroupSqlServers
                             .Include(t => t.UserSqlServer)
@@ -165,7 +163,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         .Include(t => t.UserSqlServer)
                         .Where(t => t.UserGroupSqlServer.UserGroupRole == 4)
                         .Where(u => userId == -1 || u.UserId == userId)
-                        .Select(x => x.UserSqlServer));
+                        .Select(x => x.UserSqlServer).AsEnumerable().GroupBy(u => u.UserId).Select(u => u.First()));
                 }
 
                 return userList;
@@ -203,9 +201,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public void AddLocationInToHistory(GeoLocationHistoryImpl loc)
         {
-            // Locations with a non-positive or NaN latitude or longitude are ignored, so points
-            // south of the equator or west of the meridian are never stored.
-            if (loc == null || !(loc.Lat > 0) || !(loc.Lon > 0))
+            // Locations with a NaN latitude or longitude are ignored (NaN never equals itself).
+            if (loc == null || !(loc.Lat == loc.Lat) || !(loc.Lon == loc.Lon))
             {
                 return;
             }
