@@ -89,9 +89,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     }
                     catch (Exception)
                     {
-                        // Any failure is swallowed here, so the caller gets no exception and
-                        // cannot tell that nothing was stored.
+                        // Any failure marks the attempt as failed so the finally block rolls back,
+                        // and the exception is passed on to the caller.
                         success = false;
+                        throw;
                     }
                     finally
                     {
@@ -136,6 +137,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     catch (Exception)
                     {
                         success = false;
+                        throw;
                     }
                     finally
                     {
