@@ -32,6 +32,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         to = to.AddDays(1).AddSeconds(-1);
                     }
 
+                    // -1 for startIndex or count asks for every row, unpaged.
+                    if (startIndex == -1 || count == -1)
+                    {
+                        startIndex = 0;
+                        count = int.MaxValue;
+                    }
+
                     List<EventLogDataSqlServer> eventLogDatas = null;
                     // A value of -1 for userId or shiftId means no filter on that field. The four
                     // branches cover each combination.
@@ -42,26 +49,28 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             eventLogDatas = db.EventLogDataSqlServers.Include(el => el.EventLogSqlServer)
                                 .Where(l => (l.EventLogSqlServer.UserId == userId) && (l.EventLogSqlServer.TaskId == shiftId)
                                     && (l.TimeStamp >= from) && (l.TimeStamp <= to))
-                                    .ToList();
+                                    .OrderBy(l => l.TimeStamp).Skip(startIndex).Take(count).ToList();
                         }
                         else 
                         {
                             eventLogDatas = db.EventLogDataSqlServers.Include(el => el.EventLogSqlServer)
                             .Where(l => (l.EventLogSqlServer.UserId == userId)
                                 && (l.TimeStamp >= from) && (l.TimeStamp <= to))
-                                .ToList();
+                                .OrderBy(l => l.TimeStamp).Skip(startIndex).Take(count).ToList();
                         }
 
                     }
                     else if (shiftId != -1)
                     {
                         eventLogDatas = db.EventLogDataSqlServers.Include(el => el.EventLogSqlServer).Include(el => el.EventLogSqlServer.UserSqlServer)
-                        .Where(l => ((l.TimeStamp >= from) && (l.EventLogSqlServer.TaskId == shiftId) && (l.TimeStamp <= to))).ToList();
+                        .Where(l => ((l.TimeStamp >= from) && (l.EventLogSqlServer.TaskId == shiftId) && (l.TimeStamp <= to)))
+                        .OrderBy(l => l.TimeStamp).Skip(startIndex).Take(count).ToList();
                     }
                     else
                     {
                         eventLogDatas = db.EventLogDataSqlServers.Include(el => el.EventLogSqlServer).Include(el => el.EventLogSqlServer.UserSqlServer)
-                        .Where(l => ((l.TimeStamp >= from) && (l.TimeStamp <= to))).ToList();
+                        .Where(l => ((l.TimeStamp >= from) && (l.TimeStamp <= to)))
+                        .OrderBy(l => l.TimeStamp).Skip(startIndex).Take(count).ToList();
                     }
                     if (eventLogDatas != null)
                     {
