@@ -239,9 +239,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         .FirstOrDefault();
                     if (setting != null)
                     {
-                        // If the stored value cannot be parsed, TryParse sets days to 0, so every
-                        // image older than now is cleared.
-                        int.TryParse(setting.SettingsValue, out days);
+                        // If the stored value cannot be parsed, the default retention is kept.
+                        int parsedDays;
+                        if (int.TryParse(setting.SettingsValue, out parsedDays))
+                        {
+                            days = parsedDays;
+                        }
                     }
                     // With days 30, the cutoff is now minus 30 days, and rows stamped before that
                     // cutoff lose their image.
