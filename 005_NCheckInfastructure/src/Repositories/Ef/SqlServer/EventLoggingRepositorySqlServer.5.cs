@@ -85,7 +85,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             {
                 // get all events witthin  same task start 
                 List<IGrouping<long, EventLogSqlServer>> events = dbcontext.EventLogSqlServers.Where(x => x.TaskStart == startTime 
-                    && x.IsDeleted == false).ToList().GroupBy(x => x.UserId).ToList();
+                    && x.TaskId == task.TaskId && x.IsDeleted == false).ToList().GroupBy(x => x.UserId).ToList();
 
                 foreach (IGrouping<long, EventLogSqlServer> logList in events)
                 {
@@ -202,7 +202,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                 // Reloads by TaskStart without the start/end window, so events of the same shift
                 // stamped outside the range are also rearranged.
-                upateEvents = dbContext.EventLogSqlServers.Where(x => x.TaskStart == startTime && x.IsDeleted == false);
+                upateEvents = dbContext.EventLogSqlServers.Where(x => x.TaskStart == startTime && x.TaskId == shiftId && x.IsDeleted == false);
                 if (userId != -1)
                 {
                     upateEvents = upateEvents.Where(x => x.UserId == userId);
@@ -255,8 +255,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             {
                                 shiftLog.previousIndex = prev.EventLogId;
                             }
-                            prev = shiftLog;
                         }
+                        prev = shiftLog;
                     }
 
                     // Second pass walks logList in ascending TimeStamp order (ordered before
