@@ -42,11 +42,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             List<TaskToUserGroupSqlServer> collection = new List<TaskToUserGroupSqlServer>();
             using (var dbContext = CreateNcheckDbContext())
             {
-                // Takes only the first group row for the task, so the result never holds more than
-                // one entry.
-                TaskToUserGroupSqlServer data = dbContext.TaskToUserGroupSqlServers.Include("TaskSqlServer").FirstOrDefault(x => x.TaskId == taskId);
-                if (data != null)
-                    collection.Add(data);
+                // Takes every group row for the task, so each group assignment and its schedule
+                // is returned.
+                collection.AddRange(dbContext.TaskToUserGroupSqlServers.Include("TaskSqlServer").Where(x => x.TaskId == taskId).ToList());
             }
 
             //Add 24/7 task when the task has no group assigned.
