@@ -367,7 +367,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 var userGroups = db.EventToUserGroupSqlServers.Where(a => a.EventId == eventId);
                 foreach (var devUserGroup in userGroups)
                 {
-                    var userGroup = Mapper.Map<UserGroup>(db.EventSqlServers.Find(devUserGroup.EventId));
+                    var userGroup = Mapper.Map<UserGroup>(db.UserGroupSqlServers.Find(devUserGroup.UserGroupId));
                     retUserGroups.Add(userGroup);
                 }
 
@@ -422,7 +422,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 var userGroups = db.EventToAttendantGroupSqlServers.Where(a => a.EventId == eventId);
                 foreach (var devUserGroup in userGroups)
                 {
-                    var userGroup = Mapper.Map<UserGroup>(db.EventSqlServers.Find(devUserGroup.EventId));
+                    var userGroup = Mapper.Map<UserGroup>(db.UserGroupSqlServers.Find(devUserGroup.UserGroupId));
                     retUserGroups.Add(userGroup);
                 }
             }
