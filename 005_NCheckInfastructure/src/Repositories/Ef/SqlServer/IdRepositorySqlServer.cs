@@ -15,16 +15,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
     public class IdRepositorySqlServer : IIdRepository
     {
         /// <summary>
-        /// Static, so the latest constructed instance sets the connection for every instance in the
-        /// appdomain.
+        /// Per instance, so each instance keeps the connection it was constructed with.
         /// </summary>
-        private static string connectionString = string.Empty;
+        private string connectionString = string.Empty;
 
         /// <summary>
         /// An empty or null connection string falls back to the context's parameterless
         /// constructor.
         /// </summary>
-        private static NCheckDbContextSqlServer CreateContext()
+        private NCheckDbContextSqlServer CreateContext()
         {
             if (string.IsNullOrEmpty(connectionString))
             {
@@ -41,7 +40,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // always need non-default configuration,
             // since we may have to use different connection strings
             // in the same appdomain
-            IdRepositorySqlServer.connectionString = connectionString;
+            this.connectionString = connectionString;
             NCheck.Infastructure.Util.MapperHelper.MapInit();
         }
 
@@ -106,8 +105,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     policy = new IdPolicy();
                     List<IdentificationType> types = new List<IdentificationType>();
-                    // SystemId is not read back, so the returned policy leaves it unset.
                     policy.Name = name;
+                    policy.SystemId = policyList[0].SystemId;
                     foreach (IdPolicySqlServer value in policyList)
                     {
                         types.Add((IdentificationType)value.IdentificationType);
@@ -133,6 +132,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         policy = new IdPolicy();
                         List<IdentificationType> types = new List<IdentificationType>();
                         policy.Name = name;
+                        policy.SystemId = policyList[0].SystemId;
                         foreach (IdPolicySqlServer value in policyList)
                         {
                             types.Add((IdentificationType)value.IdentificationType);
