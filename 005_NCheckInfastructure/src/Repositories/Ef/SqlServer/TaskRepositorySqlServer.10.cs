@@ -95,13 +95,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         // used as a year, e.g. 2023 gives 2023-12-25. Every value is passed as a
                         // SqlParameter rather than built into the string.
                         string query = "SELECT tmp.ScheduleId ,tmp.Title ,tmp.TaskId ,tmp.CycleLegth ,tmp.CustomerId ,tmp.Timestamp FROM (SELECT schedules.ScheduleId ,schedules.Title ,schedules.TaskId ,schedules.CycleLegth ,schedules.CustomerId ,schedules.Timestamp ,DATEADD(DAY, tmp2.tmpFrm % tmp2.CycleLength, cast(CONVERT(varchar(10), @weekStart) + '-12-25' as datetime))"+
-                            "as ccD,item.CycleNumber ,item.DayNumber,MAX(CONVERT(bigint, item.DayNumber) + ((item.CycleNumber) * schedules.CycleLegth)) AS totaldaynum ,task.TaskId ,task.EndTime ,task.ShiftStartTime ,task.ShiftHours ,task.Timestamp FROM Schedule AS schedules INNER JOIN ScheduleItem AS item ON schedules.ScheduleId = item.ScheduleId INNER JOIN Task AS task ON schedules.TaskId = task.TaskId INNER JOIN (SELECT DATEDIFF(DAY, CONVERT(datetime, CONVERT(varchar(10), @weekStart) + '-12-25'), GETDATE()) as tmpFrm,max(cycleLegth) AS cycleLength FROM Schedule AS schedules) as tmp2 GROUP BY schedules.ScheduleId, schedules.Title, schedules.TaskId, schedules.CycleLegth, schedules.CustomerId,schedules.Timestamp, item.CycleNumber, item.DayNumber, task.TaskId,task.EndTime,task.ShiftStartTime,task.ShiftHours,task.Timestamp,tmp2.tmpFrm%tmp2.CycleLength"+
+                            "as ccD,item.CycleNumber ,item.DayNumber,MAX(CONVERT(bigint, item.DayNumber) + ((item.CycleNumber) * schedules.CycleLegth)) AS totaldaynum ,task.TaskId AS TaskTaskId ,task.EndTime ,task.ShiftStartTime ,task.ShiftHours ,task.Timestamp AS TaskTimestamp FROM Schedule AS schedules INNER JOIN ScheduleItem AS item ON schedules.ScheduleId = item.ScheduleId INNER JOIN Task AS task ON schedules.TaskId = task.TaskId INNER JOIN (SELECT DATEDIFF(DAY, CONVERT(datetime, CONVERT(varchar(10), @weekStart) + '-12-25'), GETDATE()) as tmpFrm,max(cycleLegth) AS cycleLength FROM Schedule AS schedules) as tmp2 GROUP BY schedules.ScheduleId, schedules.Title, schedules.TaskId, schedules.CycleLegth, schedules.CustomerId,schedules.Timestamp, item.CycleNumber, item.DayNumber, task.TaskId,task.EndTime,task.ShiftStartTime,task.ShiftHours,task.Timestamp,tmp2.tmpFrm%tmp2.CycleLength"+
                             " HAVING DATEADD(DAY, tmp2.tmpFrm%tmp2.CycleLength, cast(CONVERT(varchar(10), @weekStart) + '-12-25' as datetime)) < ALL (SELECT DISTINCT TOP (SELECT MAX(cycleLegth) AS cycleLength FROM Schedule) DATEADD(DAY,day(item.cycleNumber - item.cycleNumber) + day(tmp2.tmpFrm%tmp2.CycleLength+DATEDIFF(dd,0,GETDATE()))-1,0) FROM Schedule AS schedules INNER JOIN ScheduleItem AS item ON schedules.ScheduleId = item.ScheduleId ORDER BY DATEADD(DAY,day(item.cycleNumber-item.cycleNumber)+day(tmp2.tmpFrm%tmp2.CycleLength+DATEDIFF(dd,0,GETDATE()))-1,0))) AS tmp WHERE(tmp.EndTime > @dayBegin) ORDER BY ScheduleId OFFSET @startIndex ROWS FETCH NEXT @count ROWS ONLY";
                         list = Mapper.Map<List<ScheduleSqlServer>, List<Schedule>>(context.ScheduleSqlServers.SqlQuery(query,
                             new SqlParameter("@weekStart", weekStart),
                             new SqlParameter("@dayBegin", dayBegin),
                             new SqlParameter("@startIndex", startIndex),
-                            new SqlParameter("@count", count)).Skip(startIndex).Take(count).ToList());
+                            new SqlParameter("@count", count)).ToList());
 
                     }
                     else
@@ -190,6 +190,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     x =>
                     (x.CustomerId ==entity.CustomerId) && (x.ScheduleItemId == entity.ScheduleItemId)
                     );
+                if (scheduleItem == null)
+                {
+                    return false;
+                }
                 // entity.Schedule must be set. A null Shift, UserGroup or User clears the matching
                 // foreign key instead of leaving it unchanged.
                 scheduleItem.ScheduleId = entity.Schedule.ScheduleId;
