@@ -25,9 +25,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // First throws if the schedule id does not exist, so a missing id surfaces as an
                 // exception, not an empty list.
                 var schedule = db.ScheduleSqlServers.First(e => e.ScheduleId == scheduleId);
-                // Only weekly schedules spread cycles across weeks; any other type leaves cycles
-                // at a multiplier of 1, so the cycle number is added as plain days.
-                var CycleMult = 1;
+                // Cycles are spread across weeks with a multiplier of 7 for every schedule type,
+                // so the import can split the flat day index back by 7.
+                var CycleMult = 7;
                 switch (schedule.ScheduleType)
                 {
                     case (int)ScheduleTypesEnum.Weekly:
@@ -146,7 +146,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 {
                                     // Logins and group names are matched without regard to case,
                                     // and the first match is used when several compare equal.
-                                    var user = db.UserSqlServers.FirstOrDefault(e => e.LoginName.Equals(item.UserName, StringComparison.InvariantCultureIgnoreCase));
+                                    var user = db.UserSqlServers.FirstOrDefault(e => e.LoginName.ToLower() == item.UserName.ToLower());
                                     if (user == null)
                                     {
                                         returnValue = ScheduleImportResult.UserNotFound;
@@ -159,7 +159,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 }
                                 else if (!string.IsNullOrEmpty(item.UserGroupName))
                                 {
-                                    var group = db.UserGroupSqlServers.FirstOrDefault(e => e.Name.Equals(item.UserGroupName, StringComparison.InvariantCultureIgnoreCase));
+                                    var group = db.UserGroupSqlServers.FirstOrDefault(e => e.Name.ToLower() == item.UserGroupName.ToLower());
                                     if (group == null)
                                     {
                                         returnValue = ScheduleImportResult.UserGroupNotFound;
@@ -186,7 +186,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                             // cell before the task lookup, so a value like
                                             // \"Cleaning\" matches Cleaning.
                                             var rec = itemshift.Trim(new char[] { '\\', '\"' });
-                                            var task = db.TaskSqlServers.FirstOrDefault(e => e.Description.Equals(rec, StringComparison.InvariantCultureIgnoreCase));
+                                            var task = db.TaskSqlServers.FirstOrDefault(e => e.Description.ToLower() == rec.ToLower());
                                             if (task == null)
                                             {
                                                 returnValue = ScheduleImportResult.TaskNotFound;
