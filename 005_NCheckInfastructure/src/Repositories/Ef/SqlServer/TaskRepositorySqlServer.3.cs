@@ -28,7 +28,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 ctx.Configuration.AutoDetectChangesEnabled = false;
                 
                 IQueryable<EventLogSqlServer> query = ctx.EventLogSqlServers.AsNoTracking().Include(s=>s.UserSqlServer)
-                    .Where(x => x.TimeStamp >= from && x.TimeStamp <= to);
+                    .Where(x => x.CustomerId == customerId && x.TimeStamp >= from && x.TimeStamp <= to);
 
                 // With showDeleted, deleted events are kept except those with Status 2.
                 if (showDeleted) query = query.Where(x => !(x.IsDeleted && x.Status == 2));
