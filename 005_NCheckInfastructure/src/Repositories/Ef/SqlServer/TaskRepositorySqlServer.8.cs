@@ -231,7 +231,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             {
                 return
                     context.EventLogSqlServers.Where(x => x.CustomerId == customerId && x.UserId == userId)
-                        .GroupBy(x => x.UserId)
+                        .GroupBy(x => x.EventLogId)
                         .Select(x => x)
                         .Count();
             }
