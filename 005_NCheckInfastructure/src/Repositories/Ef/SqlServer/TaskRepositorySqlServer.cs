@@ -67,6 +67,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     try
                     {
                         var runTask = Mapper.Map<TaskSqlServer>(task);
+                        var oldTask = db.TaskSqlServers.AsNoTracking().FirstOrDefault(t => t.TaskId == task.TaskId);
                         // The mapped entity is attached as fully modified, so every column is
                         // written from the passed shift.
                         db.TaskSqlServers.Attach(runTask);
@@ -75,14 +76,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         var shedules = db.ReportSheduleSqlServers.Where(rs => (rs.ShiftId == task.TaskId) && ((rs.SendType == 1) || (rs.SendType == 2)));
                         foreach (var reportShedule in shedules)
                         {
-                            // The time of day already stored is kept as an offset and re-applied
+                            // The offset of the stored time of day from the old shift is kept and re-applied
                             // on top of the shift's new start, so only the shift part of the send
                             // time moves.
                             var base_ = reportShedule.SendTime.Date;
+                            var offset = reportShedule.SendTime.TimeOfDay.TotalSeconds - oldTask.StartSeconds;
                             if (reportShedule.SendType == 2)
-                                reportShedule.SendTime = base_.AddSeconds(runTask.StartSeconds + runTask.SpanSeconds.Value).AddSeconds(reportShedule.SendTime.TimeOfDay.TotalSeconds);
+                                reportShedule.SendTime = base_.AddSeconds(runTask.StartSeconds + runTask.SpanSeconds.Value).AddSeconds(offset - oldTask.SpanSeconds.Value);
                             if (reportShedule.SendType == 1)
-                                reportShedule.SendTime = base_.AddSeconds(runTask.StartSeconds).AddSeconds(reportShedule.SendTime.TimeOfDay.TotalSeconds);
+                                reportShedule.SendTime = base_.AddSeconds(runTask.StartSeconds).AddSeconds(offset);
                         }
 
                         // Shift and moved send times are saved together in one transaction.
