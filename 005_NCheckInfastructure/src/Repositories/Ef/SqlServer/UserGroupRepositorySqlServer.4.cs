@@ -118,13 +118,13 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         case "email":
                             // string.Contains is an ordinal, case-sensitive substring match. For
                             // example, "Smith" does not match "smith".
-                            filterList = users.Where(x => x.EmailAddress.Contains(value)).ToList();
+                            filterList = users.Where(x => x.EmailAddress != null && x.EmailAddress.Contains(value)).ToList();
                             break;
                         case "firstname":
-                            filterList = users.Where(x => x.FirstName.Contains(value)).ToList();
+                            filterList = users.Where(x => x.FirstName != null && x.FirstName.Contains(value)).ToList();
                             break;
                         case "lastname":
-                            filterList = users.Where(x => x.LastName.Contains(value)).ToList();
+                            filterList = users.Where(x => x.LastName != null && x.LastName.Contains(value)).ToList();
                             break;
                         case "userid":
                             {
@@ -135,7 +135,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 break;
                             }
                         case "loginname":
-                            filterList = users.Where(x => x.LoginName.Contains(value)).ToList();
+                            filterList = users.Where(x => x.LoginName != null && x.LoginName.Contains(value)).ToList();
                             break;
                         case "modifieddate":
                             {
@@ -158,19 +158,19 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 break;
                             }
                         case "stringfiled1":
-                            filterList = users.Where(x => x.StringField1.Contains(value)).ToList();
+                            filterList = users.Where(x => x.StringField1 != null && x.StringField1.Contains(value ?? string.Empty)).ToList();
                             break;
                         case "stringfiled2":
-                            filterList = users.Where(x => x.StringField2.Contains(value)).ToList();
+                            filterList = users.Where(x => x.StringField2 != null && x.StringField2.Contains(value ?? string.Empty)).ToList();
                             break;
                         case "stringfiled3":
-                            filterList = users.Where(x => x.StringField3.Contains(value)).ToList();
+                            filterList = users.Where(x => x.StringField3 != null && x.StringField3.Contains(value ?? string.Empty)).ToList();
                             break;
                         case "stringfiled4":
-                            filterList = users.Where(x => x.StringField4.Contains(value)).ToList();
+                            filterList = users.Where(x => x.StringField4 != null && x.StringField4.Contains(value ?? string.Empty)).ToList();
                             break;
                         case "stringfiled5":
-                            filterList = users.Where(x => x.StringField5.Contains(value)).ToList();
+                            filterList = users.Where(x => x.StringField5 != null && x.StringField5.Contains(value ?? string.Empty)).ToList();
                             break;
                         case "longfiled1":
                             {
