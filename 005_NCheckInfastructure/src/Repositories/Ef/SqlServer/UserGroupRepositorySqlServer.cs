@@ -12,12 +12,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 {
     public partial class UserGroupRepositorySqlServer : IUserGroupRepository
     {
-        private static string ConnectionString;
+        private string ConnectionString;
 
         /// <summary>
         /// Has entity framework set connection string?
         /// </summary>
-        private static NCheckDbContextSqlServer Context()
+        private NCheckDbContextSqlServer Context()
         {
             // A null or empty connection string falls back to the context's parameterless
             // constructor.
@@ -26,8 +26,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public UserGroupRepositorySqlServer(string connectionString)
         {
-            // The connection string is static, so the most recently constructed repository decides
-            // which database every instance of this class uses.
+            // Each repository instance keeps its own connection string.
             ConnectionString = connectionString;
             MapperHelper.MapInit();
         }
@@ -179,9 +178,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                             }
                             context.ScheduleItemSqlServers.RemoveRange(context.ScheduleItemSqlServers.Where(x => x.UserGroupId == id));
                             context.GeoLocationToUserGroupSqlServers.RemoveRange(context.GeoLocationToUserGroupSqlServers.Where(x => x.UserGroupId == id));
-                            // Only the first device link found for the group is removed here.
-                            var deviceToUserGroup = context.DeviceToUserGroupSqlServers.FirstOrDefault(x => x.UserGroupId == id);
-                            if (deviceToUserGroup != null) context.DeviceToUserGroupSqlServers.Remove(deviceToUserGroup);
+                            // All device links of the group are removed here.
+                            context.DeviceToUserGroupSqlServers.RemoveRange(context.DeviceToUserGroupSqlServers.Where(x => x.UserGroupId == id));
                             // The removed group is still readable here because nothing is deleted
                             // until SaveChanges runs.
                             var deleteLog = new DeleteLogSqlServer()
