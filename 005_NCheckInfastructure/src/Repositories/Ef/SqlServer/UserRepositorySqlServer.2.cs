@@ -17,9 +17,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             {
                 if (loadImage)
                 {
-                    // With the photo, First throws InvalidOperationException when no row has this
-                    // id, whereas the other branch returns null.
-                    return Mapper.Map<User>(context.UserSqlServers.First(u => u.UserId == id));
+                    // With the photo, FirstOrDefault yields null when no row has this
+                    // id, and null is returned as in the other branch.
+                    return Mapper.Map<User>(context.UserSqlServers.FirstOrDefault(u => u.UserId == id));
                 }
                 else
                 {
