@@ -37,9 +37,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     // Ordering by FirstName comes before Skip/Take so pages are cut from a sorted
                     // sequence; Entity Framework requires an ordered query before Skip. Users
-                    // sharing a first name have no tie-break, so their order across pages is not
-                    // fixed.
-                    var userSqlServerResult = (from item in ctx.UserSqlServers.OrderBy(x => x.FirstName)
+                    // sharing a first name are then ordered by UserId, so their order across pages
+                    // is fixed.
+                    var userSqlServerResult = (from item in ctx.UserSqlServers.OrderBy(x => x.FirstName).ThenBy(x => x.UserId)
                                          where item.CustomerId == customerId
                                          && item.UserId != 1 //super user
                                          select item);
@@ -107,7 +107,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                                     LongField3 = (item.LongField3 ?? -1), //numeric
                                                     LongField4 = (item.LongField4 ?? -1), //numeric
                                                     LongField5 = (item.LongField5 ?? -1), //numeric
-                                                    DisablePassword = (bool)item.DisablePassword
+                                                    DisablePassword = item.DisablePassword ?? false
                                                 }).ToList<User>();
                         }
                         else
@@ -137,7 +137,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                  LongField3 = (item.LongField3 ?? -1), //numeric
                                  LongField4 = (item.LongField4 ?? -1), //numeric
                                  LongField5 = (item.LongField5 ?? -1), //numeric
-                                 DisablePassword = (bool)item.DisablePassword
+                                 DisablePassword = item.DisablePassword ?? false
                              }).ToList<User>();
                         }
                     }
