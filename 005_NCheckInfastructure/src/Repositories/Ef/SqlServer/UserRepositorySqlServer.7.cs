@@ -10,7 +10,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
     public partial class UserRepositorySqlServer : IUserRepository
     {
         /// <summary>
-        /// Each TRUNCATE runs as its own command with no enclosing transaction, so a failure part
+        /// Each statement runs as its own command with no enclosing transaction, so a failure part
         /// way leaves earlier tables already emptied. Returns true whenever no exception is thrown.
         /// </summary>
         public bool RemoveAll()
@@ -18,13 +18,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
             using (var db = NewContext())
             {
-                // Link tables are emptied before UserSqlServers because SQL Server refuses
-                // TRUNCATE on a table referenced by a foreign key; moving the users line first
-                // would throw.
+                // Link tables are emptied before UserSqlServers because their rows reference
+                // users by foreign key; SQL Server refuses TRUNCATE on a referenced table, so
+                // users are removed with DELETE, which keeps the built-in user 1 as the SQLite
+                // repository does; moving that line first would throw.
                 db.Database.ExecuteSqlCommand(@"TRUNCATE TABLE UserToDeviceSqlServers");
                 db.Database.ExecuteSqlCommand(@"TRUNCATE TABLE UserToUserGroupSqlServers");
                 db.Database.ExecuteSqlCommand(@"TRUNCATE TABLE GeoLocationToUserSqlServers");
-                db.Database.ExecuteSqlCommand(@"TRUNCATE TABLE UserSqlServers");
+                db.Database.ExecuteSqlCommand(@"DELETE FROM UserSqlServers WHERE UserId != 1");
             }
             return true;
         }
