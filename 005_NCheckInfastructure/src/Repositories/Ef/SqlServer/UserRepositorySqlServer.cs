@@ -209,6 +209,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 var usr =
                      context.UserSqlServers.FirstOrDefault(t => t.CustomerId == user.CustomerId && t.UserId == user.UserId);
 
+                if (usr == null)
+                {
+                    return false;
+                }
+
                 ModifyPhoto(ref user,context);
 
                 usr.FirstName = user.FirstName;
