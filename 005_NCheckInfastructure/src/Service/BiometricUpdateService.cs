@@ -40,7 +40,7 @@ namespace NCheck.Infastructure.Service
         /// <returns>Biometric update result</returns>
         public BiometricUpdateResult UpdateBiometric(long userId, long biometricId)
         {
-            administratorHostProxy.ResetCredentials("Administrator", "Administrator");
+            administratorHostProxy.ResetCredentials(ConfigurationManager.AppSettings["AdministratorUserName"] ?? "Administrator", ConfigurationManager.AppSettings["AdministratorPassword"] ?? "Administrator");
             return administratorHostProxy.UpdateBiometric(userId, biometricId);
         }
 
@@ -52,7 +52,7 @@ namespace NCheck.Infastructure.Service
         /// <returns>true if password updated; otherwise false</returns>
         public bool UpdateUserPassword(long userId, string password)
         {
-            administratorHostProxy.ResetCredentials("Administrator", "Administrator");
+            administratorHostProxy.ResetCredentials(ConfigurationManager.AppSettings["AdministratorUserName"] ?? "Administrator", ConfigurationManager.AppSettings["AdministratorPassword"] ?? "Administrator");
             return administratorHostProxy.UpdateUserPassword(userId, password);
         }
 
