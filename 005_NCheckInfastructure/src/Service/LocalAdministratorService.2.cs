@@ -631,6 +631,12 @@ namespace NCheck.Infastructure.Service
                             retVal.Code = ReturnCode.Ok;
                             //Persist is success
                         }
+                        else
+                        {
+                            NLogger.GetLogger(ModuleName.Service).LogError("Could not persist the new device");
+                            retVal.Code = ReturnCode.Error;
+                            return retVal;
+                        }
                     }
                     else
                     {
