@@ -90,8 +90,14 @@ namespace NCheck.Infastructure.Service
                     var preDevice = this.PutAuthenticatedDevice(deviceId, entity);
 
 
-                    // preDevice.Code is never checked, so ret.Code stays Success even if the store
-                    // failed. SetDevice receives whatever ReturnValue came back.
+                    if (preDevice.Code != ReturnCode.Ok)
+                    {
+                        ret.Code = preDevice.Code;
+                        return ret;
+                    }
+
+                    // A failed store returns its code straight away. SetDevice receives whatever
+                    // ReturnValue came back.
                     ret.ReturnValue.SetDevice(preDevice.ReturnValue);
                     ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.Success;
 
