@@ -140,9 +140,9 @@ namespace NCheck.Infastructure.Service
 
                             var modalitiesToReturn = new List<ErrorModality>();
 
-                            // The sort is ascending, so the lowest scores come first. List.Sort is
+                            // The sort is descending, so the highest scores come first. List.Sort is
                             // not stable, so records with equal scores may come back in any order.
-                            scoreAndModalities.Sort((x, y) => x.Score.CompareTo(y.Score));
+                            scoreAndModalities.Sort((x, y) => y.Score.CompareTo(x.Score));
 
                             var sortedMods = scoreAndModalities.ToList();
 
