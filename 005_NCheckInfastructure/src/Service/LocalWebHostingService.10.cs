@@ -142,7 +142,7 @@ namespace NCheck.Infastructure.Service
                 string email = valueCollection["EMAILADDRESS"];
                 string empCode = valueCollection["EMPCODE"];
                 string id = valueCollection["ID"];
-                string template = valueCollection["TEMPLATE"];
+                string template = valueCollection["TEMPLATE"] ?? string.Empty;
                 string images = valueCollection["IMAGES"];
                 string passwordEnabled = valueCollection["PASSWORDENABLED"];
                 string mycookie = valueCollection["mycookie"];
@@ -155,7 +155,10 @@ namespace NCheck.Infastructure.Service
                         bool duplicateLogin = false;
                         bool duplicateEmpCode = false;
                         bool res = true;
-                        bool.TryParse(passwordEnabled, out res);
+                        if (!bool.TryParse(passwordEnabled, out res))
+                        {
+                            res = true;
+                        }
                         User u = new User();
 
                         u.CustomerId = 1;
