@@ -75,7 +75,7 @@ namespace NCheck.Infastructure.Service
                         {
                             XmlElement node = doc.CreateElement("result_code");
                             XmlAttribute atr1 = doc.CreateAttribute("type");
-                            atr1.InnerText = "success";
+                            atr1.InnerText = "error";
                             node.Attributes.Append(atr1);
                             res.AppendChild(node);
                             node.InnerText = Resources.ErrorOccurred;
@@ -101,7 +101,7 @@ namespace NCheck.Infastructure.Service
             {
                 XmlElement node = doc.CreateElement("result_code");
                 XmlAttribute atr1 = doc.CreateAttribute("type");
-                atr1.InnerText = "success";
+                atr1.InnerText = "error";
                 node.Attributes.Append(atr1);
                 res.AppendChild(node);
                 node.InnerText = Resources.ErrorOccurred;
@@ -180,7 +180,7 @@ namespace NCheck.Infastructure.Service
                 {
                     XmlElement node = doc.CreateElement("result_code");
                     XmlAttribute atr1 = doc.CreateAttribute("type");
-                    atr1.InnerText = "success";
+                    atr1.InnerText = "error";
                     node.Attributes.Append(atr1);
                     res.AppendChild(node);
                     node.InnerText = Resources.ErrorOccurred;
