@@ -44,7 +44,7 @@ namespace NCheck.Infastructure.Service
         string taskIdString = queryCol["tb_ajaxControls_tb_tasks_hfSelectesTask_ClientState"];
         string USMKategorija = queryCol["cat"];
         SetCategory(USMKategorija);
-        var cult = new System.Globalization.CultureInfo(taskIdString);
+        System.Globalization.CultureInfo cult = GetUserPreferredCulture();
         if (cult == null)
         {
           cult = GetUserPreferredCulture();
