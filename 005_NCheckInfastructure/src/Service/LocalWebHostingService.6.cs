@@ -455,9 +455,9 @@ namespace NCheck.Infastructure.Service
 
                     int day = 1;
                     // TotalDays is exactly the month length in whole days because both ends are at
-                    // midnight. The condition "day <" stops one short, so a 30-day month produces
-                    // columns 1 through 29.
-                    while (day < (toDate - fromDate).TotalDays)
+                    // midnight. The condition "day <=" includes the last day, so a 30-day month
+                    // produces columns 1 through 30.
+                    while (day <= (toDate - fromDate).TotalDays)
                     {
                         XmlElement column21 = xmlDoc.CreateElement("column");
                         XmlAttribute columnName21 = xmlDoc.CreateAttribute("name");
