@@ -298,7 +298,7 @@ namespace NCheck.Infastructure.Service
                 var isDone = true;
                 var taskColourStatusDictioney = new Dictionary<DateTime, TaskStatus>();
                 // Pages are requested by day offset from the first of the month. The loop stops at
-                // the first page that comes back null or empty.
+                // the first page that comes back null, or once the offset passes the end of the month.
                 while (isDone)
                 {
                     var taskInstanceDayViewList = GetTaskInstanceDayViews(customerId, userRoleId, departmentId, userId, firstDayMonth, lastDayMonth, offset, MetaData.RecordsPerPage, true);
@@ -321,9 +321,13 @@ namespace NCheck.Infastructure.Service
                             }
 
                         }
+                    }
+                    if (taskInstanceDayViewList != null)
+                    {
                         // The offset is counted in days, not records. With a page size of 10, the
                         // first page starts on day 1 and the next page starts 11 days later.
                         offset = offset + (MetaData.RecordsPerPage + 1);
+                        isDone = firstDayMonth.AddDays(offset) <= lastDayMonth;
                     }
                     else
                     {
