@@ -51,6 +51,7 @@ namespace NCheck.Infastructure.Service
 				string currentPassword = nvc["currentPassword"];
 				string newPassword = nvc["newPassword"];
 				string confirmedPassword = nvc["confirmedPassword"];
+				string token = nvc["token"];
 
 				try
 				{
@@ -62,10 +63,10 @@ namespace NCheck.Infastructure.Service
 						byte[] encryptedPassword = System.Text.Encoding.UTF8.GetBytes(GetMd5Sum(currentPassword.Trim()));
 						List<IdentificationRecord> passwords = userRepository.GetIdentificationRecords(resultUser.UserId, false, IdentificationType.Password).ToList();
 
-						// If user dont have password
+						// If user dont have password, only a logged-in session may set one
 						if (passwords == null || passwords.Count == 0)
 						{
-							validCurrentPassword = true;
+							validCurrentPassword = IsSessionAuthenticated(token, token);
 						}
 						else
 						{
@@ -465,7 +466,10 @@ namespace NCheck.Infastructure.Service
 			if (odEYGIW5qB == -1)
 			{
 				var tasks = taskRepository.GetRangeById(0, 1).ToList();
-				odEYGIW5qB = tasks[0].TaskId;
+				if (tasks.Count > 0)
+				{
+					odEYGIW5qB = tasks[0].TaskId;
+				}
 
 			}
 
