@@ -313,12 +313,14 @@ namespace NCheck.Infastructure.Service
                             msg.To = reportSheduleView.EmailList;
                             msg.Subject = reportName;
 
-                            // This constructor parses its recipient argument while the message is
-                            // created, so a malformed EmailList can throw here, before any
-                            // attachment is built.
-                            MailMessage message = new MailMessage(msg.From,
-                               msg.To.Replace(";", Environment.NewLine),
-                               msg.Subject, msg.Message);
+                            // Recipients are added below from the split EmailList, so a malformed
+                            // entry throws there, before any attachment is built.
+                            MailMessage message = new MailMessage
+                            {
+                                From = new MailAddress(msg.From),
+                                Subject = msg.Subject,
+                                Body = msg.Message
+                            };
 
                             // Blank entries from extra ";" separators are skipped.
                             string[] emailIds = msg.To.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries);
