@@ -327,6 +327,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                                 Priority = MailPriority.High,
                                 Body = mail.Message,
                             };
+                            mm.To.Clear();
                             foreach (var mailId in mail.To.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 mm.To.Add(mailId);
@@ -654,6 +655,7 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                                 Priority = MailPriority.High,
                                 Body = mail.Message,
                             };
+                            mm.To.Clear();
                             foreach (var mailId in mail.To.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 mm.To.Add(mailId);
