@@ -239,6 +239,7 @@ namespace NCheck.Infastructure.Service
                             emailMessage.Message);
 
                     message.Priority = MailPriority.High;
+                    message.IsBodyHtml = true;
 
                     if (emailMessage.Cc != string.Empty)
                     {
