@@ -28,7 +28,7 @@ namespace NCheck.Infastructure.Service
             try
             {
                 var oldtapinuser = DataBaseManager.GetTemplates(oldUser.ID);
-                if (oldtapinuser != null && oldtapinuser.Length > 0)
+                if ((oldtapinuser != null && oldtapinuser.Length > 0) || !String.IsNullOrEmpty(oldUser.Password))
                 {
                     List<IdentificationRecord> idsAdded = new List<IdentificationRecord>();
                     if (!String.IsNullOrEmpty(oldUser.Password))
@@ -42,6 +42,7 @@ namespace NCheck.Infastructure.Service
                         };
                         idsAdded.Add(password);
                     }
+                    if (oldtapinuser != null)
                     foreach (var bioTemplate in oldtapinuser)
                     {
                         if (bioTemplate != null && bioTemplate.Template != null)
