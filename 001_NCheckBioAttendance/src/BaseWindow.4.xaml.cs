@@ -191,7 +191,7 @@ namespace NCheckBioAttendance
                 var openFileDialog = new OpenFileDialog();
                 openFileDialog.Filter = "CSV Files (.csv)|*.csv";
 
-                if (openFileDialog.ShowDialog() == true)
+                if (Dispatcher.Invoke(() => openFileDialog.ShowDialog(this)) == true)
                 {
                     // The "new" counters (skippedUsers, neweEnrollFail, neweEnrollPerfect) count
                     // users created by this import. The "old" counters count users whose login
