@@ -190,7 +190,10 @@ namespace NCheckBioAttendance.GUI.Controls
                     case NotifyCollectionChangedAction.Add:
                         foreach (NDevice device in e.NewItems)
                         {
-                            DeviceComboBox.Items.Add(device);
+                            if ((NDeviceType.Camera & device.DeviceType) != 0)
+                            {
+                                DeviceComboBox.Items.Add(device);
+                            }
                         }
 
                         // A newly plugged camera is selected only when nothing is previewing, so
