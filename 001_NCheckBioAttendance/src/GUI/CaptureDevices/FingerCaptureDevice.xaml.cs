@@ -333,10 +333,14 @@ namespace NCheckBioAttendance.GUI.CaptureDevices
             {
                 _captureTask = null;
                 NBiometricStatus status = _biometricClient.EndCreateTemplate(r);
-                // A cancelled extraction ends quietly, with no error and no restart. CancelCapture
-                // has already set the idle state.
+                // A cancelled extraction ends quietly, with no error. CancelCapture has already
+                // set the idle state; a capture started again since then gets its scan here.
                 if (status == NBiometricStatus.Canceled)
                 {
+                    if (_isCapturing)
+                    {
+                        StartExtracting();
+                    }
                     return;
                 }
                 else if (status == NBiometricStatus.Ok)
