@@ -431,7 +431,7 @@ namespace NCheckBioAttendance.GUI.Controls
             // The margin applies only to the section just added, so each employee page group gets
             // its own top margin. The additions made later for the footer lines come after this
             // point and do not change it.
-            doc.LastSection.PageSetup.TopMargin = String.Format("{0}cm", topMargin);
+            doc.LastSection.PageSetup.TopMargin = String.Format(System.Globalization.CultureInfo.InvariantCulture, "{0}cm", topMargin);
             string setup = doc.LastSection.PageSetup.RightMargin.ToString();
             setup = doc.LastSection.PageSetup.LeftMargin.ToString();
 
