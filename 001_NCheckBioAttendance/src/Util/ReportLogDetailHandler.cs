@@ -47,7 +47,8 @@ namespace NCheckBioAttendance.Util
         public override object GetReportData()
         {
             //Load the report data
-            this.LoadDataFromServer(deleteCurrentData: true);
+            if (!this.LoadDataFromServer(deleteCurrentData: true) && !this.isAllDataLoaded)
+                throw new InvalidOperationException("Log detail report could not be loaded.");
             return this.ReportData;
         }
 
