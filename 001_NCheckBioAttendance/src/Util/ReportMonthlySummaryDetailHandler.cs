@@ -71,7 +71,8 @@ namespace NCheckBioAttendance.Util
         public override object GetReportData()
         {
             // Always reloads from scratch, so calling this twice never duplicates rows.
-            LoadDataFromServer(true);
+            if (!LoadDataFromServer(true) && !isAllDataLoaded)
+                throw new InvalidOperationException("Monthly summary report could not be loaded.");
             return ReportData;
         }
         /// <summary>
@@ -182,8 +183,8 @@ namespace NCheckBioAttendance.Util
             catch (Exception)
             {
 
-                // Any failure, including from the server call, yields whatever rows were added
-                // before it, with no error shown.
+                // Any failure, including from the server call, keeps whatever rows were added
+                // before it and leaves isAllDataLoaded false, so GetReportData reports the error.
                 return false;
             }
         }
