@@ -76,7 +76,8 @@ namespace NCheckBioAttendance.Util
             // Every call reloads from the server with deleteCurrentData set to true. This resets
             // the page index and the loaded flag and discards rows from any earlier call, so
             // repeated calls never duplicate rows.
-            this.LoadDataFromServer(true);
+            if (!this.LoadDataFromServer(true) && !this.isAllDataLoaded)
+                throw new InvalidOperationException("Summary over range report could not be loaded.");
             return this.ReportData;
         }
 
