@@ -54,7 +54,8 @@ namespace NCheckBioAttendance.Util
         /// </summary>
         public override object GetReportData()
         {
-            LoadDataFromServer(true);
+            if (!LoadDataFromServer(true) && !isAllDataLoaded)
+                throw new InvalidOperationException("Working detail report could not be loaded.");
             return ReportData;
         }
 
@@ -66,8 +67,8 @@ namespace NCheckBioAttendance.Util
         /// <summary>
         /// Fetches the whole range in one call. The two -1 arguments are passed in every branch
         /// instead of a page index and size, and isAllDataLoaded ends up true on every path except
-        /// an exception. The method returns false on every path, so callers cannot use the result
-        /// to tell success from an empty result or a failure. Any exception is swallowed, and
+        /// an exception. The method returns false on every path, so only isAllDataLoaded staying
+        /// false tells a failure, which GetReportData checks. Any exception is swallowed here, and
         /// ReportData keeps whatever was added before the failure.
         /// </summary>
         public override bool LoadDataFromServer(bool deleteCurrentData = false)
