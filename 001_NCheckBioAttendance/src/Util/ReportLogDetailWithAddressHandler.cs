@@ -59,7 +59,8 @@ namespace NCheckBioAttendance.Util
         {
             // A full reload is forced on every call, so repeated calls never return duplicated
             // rows.
-            this.LoadDataFromServer(deleteCurrentData: true);
+            if (!this.LoadDataFromServer(deleteCurrentData: true) && !this.isAllDataLoaded)
+                throw new InvalidOperationException("Log report with location could not be loaded.");
             return this.ReportData;
         }
 
