@@ -75,7 +75,8 @@ namespace NCheckBioAttendance.Util
         /// </summary>
         public override object GetReportData()
         {
-             LoadDataFromServer(true);
+            if (!LoadDataFromServer(true) && !isAllDataLoaded)
+                throw new InvalidOperationException("User worksheet report could not be loaded.");
             return ReportData;
         }
 
