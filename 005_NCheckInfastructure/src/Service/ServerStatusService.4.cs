@@ -250,9 +250,10 @@ namespace NCheck.Infastructure.Service
                     reportItem.Name = logItem.UserName;
                     double latitude = 0, longitude = 0;
                     // TryParse sets the out value to 0 when parsing fails, so a null or malformed
-                    // coordinate is written as 0. Parsing uses the server's current culture.
-                    Double.TryParse(logItem.Lat, out latitude);
-                    Double.TryParse(logItem.Lon, out longitude);
+                    // coordinate is written as 0. Parsing uses the invariant culture, as the
+                    // terminals write the coordinates with a point.
+                    Double.TryParse(logItem.Lat, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out latitude);
+                    Double.TryParse(logItem.Lon, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out longitude);
                     reportItem.Lat = latitude;
                     reportItem.Lon = longitude;
                     reportItem.Address = logItem.Address;
