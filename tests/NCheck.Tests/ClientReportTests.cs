@@ -87,6 +87,32 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void TheLocationLogReadsTheTerminalsPointDecimalCoordinatesUnderACommaDecimalCulture()
+        {
+            long anna = NewStaff("anna");
+            var at = March.AddDays(1).AddHours(8);
+            // As a terminal stores a punch: the coordinates written with the invariant culture (BaseWindow's location).
+            Assert.Equal(TaskEnrollmentStatusCode.Success, svc.UpdateEventLog(new EventLog { EventLogId = -1, CustomerId = 1, UserId = anna, TaskId = shift, EventId = 1,
+                DeviceId = -1, AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1,
+                NextEventLogId = -1, Lat = "52.52", Lon = "13.405" }, false, false).ReturnValue.Status);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                // The log view as ShowReport (ReportPanel.2, case 3) builds it.
+                var handler = new ReportLogDetailWithAddressHandler(ReportType.LogDetailsWithLocation, anna, staff, new TaskWithGroups(new Task { TaskId = -1 }),
+                    March, March.AddMonths(1).AddDays(-1), 46, true);
+                var row = ((List<ReportLogDetailWithLocation>)handler.GetReportData()).Single();
+                Assert.Equal(52.52, row.Lat);
+                Assert.Equal(13.405, row.Lon);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void TheServerReadsTheMissingCheckOutChoiceTheReportsTabSaves()
         {
             // As the Reports tab (SettingsPanel.4, BtnSaveNotificationSettings) saves it.
