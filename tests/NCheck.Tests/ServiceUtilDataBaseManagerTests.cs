@@ -91,6 +91,23 @@ namespace NCheck.Tests
             Assert.Equal(Scalar(path, "SELECT COUNT(*) FROM Task"), Scalar(backup, "SELECT COUNT(*) FROM Task"));
             Assert.Equal(Module.Utility.Resources.Resources.CheckIn, Scalar(backup, "SELECT Description FROM Task WHERE TaskId = 2"));
         }
+
+        [Fact]
+        public void ARebuildWhoseCopyFailsKeepsTheDeviceToEventLogRows()
+        {
+            var path = Path.Combine(dir, "upgrade.db");
+            using (var cnn = new SQLiteConnection("Data Source=" + path))
+            {
+                cnn.Open();
+                // An older table without AreaName, so copying its rows into the rebuilt table fails.
+                new SQLiteCommand("CREATE TABLE DeviceToEventLog (EventLogRowId INTEGER, DeviceId TEXT, UserName TEXT, CreatedOnDateTime TEXT, Type2 TEXT); " +
+                    "INSERT INTO DeviceToEventLog VALUES (1, 'gate', 'anna', '2026-03-05 08:00:00', 'In')", cnn).ExecuteNonQuery();
+
+                Assert.False(DataBaseManager.ImproveDeviceToEventLog(cnn));
+            }
+
+            Assert.Equal(1L, Scalar(path, "SELECT COUNT(*) FROM DeviceToEventLog"));
+        }
     }
 
     // 003 ServerConfig: the backup and network settings in the service's config file
