@@ -108,6 +108,22 @@ namespace NCheck.Tests
 
             Assert.Equal(1L, Scalar(path, "SELECT COUNT(*) FROM DeviceToEventLog"));
         }
+
+        [Fact]
+        public void UserAssociationsKeepTheirGroupWhenTheTableIsRebuilt()
+        {
+            var path = Path.Combine(dir, "groups.db");
+            using (var cnn = new SQLiteConnection("Data Source=" + path))
+            {
+                cnn.Open();
+                new SQLiteCommand("CREATE TABLE UserAssociation (Identifier TEXT NOT NULL, UserId INTEGER, UserGroupId INTEGER); " +
+                    "INSERT INTO UserAssociation VALUES ('a', 7, 5)", cnn).ExecuteNonQuery();
+
+                Assert.True(DataBaseManager.ImproveUserToUserGroup(cnn));
+            }
+
+            Assert.Equal(5L, Scalar(path, "SELECT UserGroupId FROM UserAssociation WHERE UserId = 7"));
+        }
     }
 
     // 003 ServerConfig: the backup and network settings in the service's config file
