@@ -126,6 +126,23 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void DailySummaryKeepsNamesakesApartAndQuotesTheirName()
+        {
+            var day = new DateTime(2026, 3, 5);
+            var rows = new List<ReportDailySummary>
+            {
+                new ReportDailySummary { Name = "Doe, John", EmployeeCode = "E1", StartDate = day, Hours = TimeSpan.FromHours(8), IsWorkDetails = true },
+                new ReportDailySummary { Name = "Doe, John", EmployeeCode = "E2", StartDate = day, Hours = TimeSpan.FromHours(6), IsWorkDetails = true }
+            };
+
+            string[] lines = Lines(new CsvExport<ReportDailySummary>(rows).ExportToBytes());
+
+            Assert.Equal(3, lines.Length);
+            Assert.Equal("\"Doe, John\",E1,08h 00m 00s,", lines[1]);
+            Assert.Equal("\"Doe, John\",E2,06h 00m 00s,", lines[2]);
+        }
+
+        [Fact]
         public void LateCheckOutRowsSkipTheSameColumnsAsTheirHeader()
         {
             var rows = new List<ReportLateCheckoutView>
