@@ -115,9 +115,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var userLookup = GetAllUsersNoRports(userGroupId, userId);
             var lookupTask = getAllTasks();
 
-            // When start equals end, end is not stretched to the end of the day, so the range is
-            // that single instant and only one day is walked.
-            if (start != end)
+            // When start equals end at a time other than midnight, end is not stretched to the end
+            // of the day, so the range is that single instant and only one day is walked.
+            if (start != end || start == start.Date)
             {
                 // Stretches end to the last second of its day, e.g. end 2.0 becomes 2.23:59:59, so
                 // check-ins from the whole last day fall inside the query range.
