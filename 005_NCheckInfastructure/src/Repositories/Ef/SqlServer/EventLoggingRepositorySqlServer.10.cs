@@ -224,8 +224,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                                     if (checkInCheckOutView.OTStartSeconds == 0)
                                     {
-                                        //currnew OT = current Worked ours - assigned task time
-                                        overtimeWorkingHours = (long)(userWorkingDetailsByDayAndShift.WorkingHours.TotalSeconds - minWorkedTimeSeconds);
+                                        //currnew OT = current Worked ours - assigned task time - OT already counted
+                                        overtimeWorkingHours = (long)(userWorkingDetailsByDayAndShift.WorkingHours.TotalSeconds - minWorkedTimeSeconds - userWorkingDetailsByDayAndShift.WorkingHoursOverTime.TotalSeconds);
 
                                     }
                                     else
