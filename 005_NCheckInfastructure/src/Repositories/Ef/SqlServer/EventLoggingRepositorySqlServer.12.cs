@@ -123,7 +123,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             else
             {
-                start = start.AddDays((int)start.DayOfWeek - firstDayOfWeek);
+                start = start.AddDays(-(((int)start.DayOfWeek - firstDayOfWeek + 7) % 7));
             }
 
             var currentStart = start;
@@ -268,7 +268,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             else
             {
-                start = start.AddDays((int)start.DayOfWeek - firstDayOfWeek);
+                start = start.AddDays(-(((int)start.DayOfWeek - firstDayOfWeek + 7) % 7));
             }
 
 
@@ -298,7 +298,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             else
             {
-                start = start.AddDays((int)start.DayOfWeek - firstDayOfWeek);
+                start = start.AddDays(-(((int)start.DayOfWeek - firstDayOfWeek + 7) % 7));
             }
 
             DateTime currentStart = start;
@@ -416,7 +416,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             else
             {
-                start = start.AddDays((int)start.DayOfWeek - firstDayOfWeek);
+                start = start.AddDays(-(((int)start.DayOfWeek - firstDayOfWeek + 7) % 7));
             }
 
             DateTime currentStart = start;
