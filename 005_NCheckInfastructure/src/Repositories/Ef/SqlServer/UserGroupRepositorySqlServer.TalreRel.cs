@@ -42,7 +42,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // else path projects a fixed column list so that unlisted columns, such as
                     // image data, are not read.
                     UserSqlServer userSqlServer = db.UserSqlServers
-                                        .Where(f => f.LoginName.Equals(userName, StringComparison.InvariantCultureIgnoreCase))
+                                        .Where(f => f.LoginName.ToUpper() == userName.ToUpper())
                                         .FirstOrDefault();
 
                     // The login name is compared again in memory with invariant-culture
@@ -62,7 +62,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // The projection must stay in step with the UserSqlServer initializer below; a
                     // column added to one and not the other reaches the mapped User as its default
                     // value.
-                    var usersNw = db.UserSqlServers.Where(f => f.LoginName.Equals(userName, StringComparison.InvariantCultureIgnoreCase))
+                    var usersNw = db.UserSqlServers.Where(f => f.LoginName.ToUpper() == userName.ToUpper())
                                                  .Select(f => new
                                                  {
                                                      f.CreatedDate,
@@ -144,7 +144,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // Both names are upper-cased and then compared ignoring case, and only login names
                 // within customerId are checked.
                 UserSqlServer user = (from f in db.UserSqlServers
-                                      where f.CustomerId == customerId && f.LoginName.ToUpper().Equals(userName.ToUpper(), StringComparison.InvariantCultureIgnoreCase)
+                                      where f.CustomerId == customerId && f.LoginName.ToUpper() == userName.ToUpper()
                                       select f).FirstOrDefault();
                 // True when no login name in this customer matches.
                 return (user == null);
