@@ -33,5 +33,20 @@ namespace NCheck.Tests
             Assert.Equal(2, groups.GetUserGroupUserIds(new List<long> { everyone }).Count);
             Assert.False(groups.AttachUsers(night, new List<long> { anna, ben }, false));
         }
+
+        [Fact]
+        public void AUserIsFoundByLoginNameInAnyCaseAndTheNameIsThenTaken()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+            var groups = new Sqlite.UserGroupRepository(connectionString);
+            var users = new Sqlite.UserRepository(connectionString);
+            long anna;
+            bool duplicateLogin, duplicateCode;
+            users.AddUser(new User { CustomerId = 1, LoginName = "anna", StringField1 = "E1" }, out anna, out duplicateLogin, out duplicateCode);
+
+            Assert.Equal(anna, groups.GetUsersByUserName("Anna", new List<long>()).Single().UserId);
+            Assert.False(groups.IsUniqueUserName(1, "ANNA"));
+            Assert.True(groups.IsUniqueUserName(1, "ben"));
+        }
     }
 }
