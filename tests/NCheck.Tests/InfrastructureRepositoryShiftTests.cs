@@ -36,5 +36,24 @@ namespace NCheck.Tests
             Assert.False(tasks.AddSchedule(new Schedule { CustomerId = 1, ScheduleName = "March", StartDate = monday }, out copy, out duplicateName));
             Assert.True(duplicateName);
         }
+
+        [Fact]
+        public void ARosterImportFindsItsUserAndShiftByNameInAnyCase()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+            var tasks = new Sqlite.TaskRepository(connectionString);
+            var users = new Sqlite.UserRepository(connectionString);
+            var monday = new DateTime(2026, 3, 2);
+            long anna, day;
+            bool duplicateLogin, duplicateCode;
+            users.AddUser(new User { CustomerId = 1, LoginName = "anna", StringField1 = "E1" }, out anna, out duplicateLogin, out duplicateCode);
+            tasks.AddTask(new Task { Description = "Day", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 8 * 3600, CreatedDate = monday }, out day);
+            var row = new ExportableScheduleItem { CustomerId = 1, UserName = "Anna", DayItems = new Dictionary<int, List<string>> { { 1, new List<string> { "day" } } } };
+
+            Assert.Equal(ScheduleImportResult.Ok, tasks.ImportRosterItems(new Schedule { CustomerId = 1, ScheduleName = "April", StartDate = monday, ScheduleType = ScheduleTypesEnum.Weekly, Repeatition = 1 },
+                                                                        new List<ExportableScheduleItem> { row }));
+            var april = tasks.GetScheduleByName("April", monday, 1);
+            Assert.Equal(new List<long> { day }, tasks.GetScheduleItemsRangeById(0, -1, april.ScheduleId, 0, 1, anna, -1, -1).Select(i => i.ShiftId).ToList());
+        }
     }
 }
