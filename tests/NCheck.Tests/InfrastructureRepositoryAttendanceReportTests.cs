@@ -69,6 +69,22 @@ namespace NCheck.Tests
             Assert.Equal(new List<double> { 4, 6 }, report.Select(r => r.WorkingHoursDecimal).ToList());
         }
 
+        [Fact]
+        public void AWeeklyReportAskedFromASundayCoversTheWeekFromTheMondayBefore()
+        {
+            long anna = NewUser("anna", "Anna");
+            Log(anna, 1, Monday.AddHours(8));
+            Log(anna, 2, Monday.AddHours(12));
+            Log(anna, 1, Monday.AddDays(1).AddHours(8));
+            Log(anna, 2, Monday.AddDays(1).AddHours(14));
+            var sunday = Monday.AddDays(6);
+
+            var week = events.GetWeeklyAttendanceReportForUser(1, -1, anna, staff, sunday, sunday, -1, -1).Single();
+
+            Assert.Equal(Monday, week.StartDate);
+            Assert.Equal(10, week.WorkingHoursDecimal);
+        }
+
         private long NewUser(string login, string firstName)
         {
             long id;
