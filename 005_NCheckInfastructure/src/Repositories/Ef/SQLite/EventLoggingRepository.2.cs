@@ -216,9 +216,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     Setting sdays = context.Settings.Where(p => p.SettingsKey == "CONTRA_DELETION_DAYS").FirstOrDefault();
                     if (sdays != null)
                     {
-                        // If the stored value does not parse, TryParse sets days to 0, not 30, so
-                        // every record older than now is cleared.
-                        int.TryParse(sdays.SettingsValue, out days);
+                        // If the stored value does not parse, the default of 30 days is kept.
+                        int parsedDays;
+                        if (int.TryParse(sdays.SettingsValue, out parsedDays))
+                        {
+                            days = parsedDays;
+                        }
                        
                     }
 
