@@ -84,9 +84,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             foreach (var startTime in tmpStartTimes)
             {
-                // This matches on TaskStart alone, not on task or range. Events of any task that
-                // share this start are relinked here too.
-                var tmpLogs2 = dbContext.EventLogs.Where(i => i.TaskStart == startTime && i.IsDeleted == false);
+                // This matches on TaskStart and task, not on range.
+                var tmpLogs2 = dbContext.EventLogs.Where(i => i.TaskStart == startTime && i.TaskId == task.TaskId && i.IsDeleted == false);
 
                 var usersLogs = tmpLogs2.GroupBy(i => i.UserId).ToList();
                 foreach (var userLog in usersLogs)
@@ -208,7 +207,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             foreach (var startTime in tmpStartTimes)
             {
-                var tmpLogs2 = dbContext.EventLogs.Where(i => i.TaskStart == startTime && i.IsDeleted == false);
+                var tmpLogs2 = dbContext.EventLogs.Where(i => i.TaskStart == startTime && i.TaskId == shiftId && i.IsDeleted == false);
                 if (userId != -1)
                 {
                     tmpLogs2 = tmpLogs2.Where(i => i.UserId == userId);
