@@ -52,14 +52,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
             using (var dbContext = GetDbContext())
             {
-                // Only the first matching row is taken, so the list holds zero or one entry before
-                // the fallback below.
-                var taskToUserGroups = dbContext.TaskToUserGroups.Include(tk => tk.UserGroup).FirstOrDefault(tk => tk.TaskId == taskId);
-
-                if (taskToUserGroups != null)
-                {
-                    taskToUserGroupsList.Add(taskToUserGroups);
-                }
+                // Every group row of the task is taken, so each group assignment and its schedule
+                // is returned.
+                taskToUserGroupsList.AddRange(dbContext.TaskToUserGroups.Include(tk => tk.UserGroup).Where(tk => tk.TaskId == taskId).ToList());
             }
 
             if (taskToUserGroupsList.Count == 0)
