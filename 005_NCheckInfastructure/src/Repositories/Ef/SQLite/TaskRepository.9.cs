@@ -226,6 +226,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 var item = context.ScheduleItems.FirstOrDefault(x => x.CustomerId == entity.CustomerId
                                                                      && x.ScheduleItemId == entity.ScheduleItemId);
+                if (item == null)
+                {
+                    return false;
+                }
 
                 // Entity.Schedule must not be null; Shift, UserGroup and User may be, which clears
                 // the matching key.
