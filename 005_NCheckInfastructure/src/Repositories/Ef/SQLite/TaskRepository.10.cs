@@ -107,9 +107,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 var schedule = context.Schedules
                      .First(item => item.ScheduleId == scheduleId);
                 //For weekly schedule each cycle is 7 days
-                var multiplier = 1;
-                // Only weekly schedules widen a cycle to 7 days. Every other type keeps multiplier
-                // 1, so the cycle number is added as a day offset.
+                var multiplier = 7;
+                // Cycles are spread across weeks with a multiplier of 7 for every schedule type,
+                // so the import can split the flat day index back by 7.
                 switch (schedule.ScheduleType)
                 {
                     case (int)ScheduleTypesEnum.Weekly:
