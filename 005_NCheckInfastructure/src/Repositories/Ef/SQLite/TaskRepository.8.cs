@@ -91,9 +91,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             using (var dbContext = CreateContext())
             {
-                // The filter already fixes UserId, so grouping by it leaves at most one group and
-                // the count is 0 or 1.
-                return dbContext.EventLogs.Where(c => c.CustomerId == customerId && c.UserId == userId).GroupBy(c => c.UserId).Select(g => g).Count();
+                // Grouping by EventLogId gives one group per event log row of the user.
+                return dbContext.EventLogs.Where(c => c.CustomerId == customerId && c.UserId == userId).GroupBy(c => c.EventLogId).Select(g => g).Count();
             }
         }
 
