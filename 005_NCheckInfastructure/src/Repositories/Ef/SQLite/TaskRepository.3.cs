@@ -21,7 +21,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             {
                 ctx.Configuration.AutoDetectChangesEnabled = false;
                 IQueryable<EventLog> qryData = ctx.EventLogs.AsNoTracking().Include("User");
-                qryData = qryData.Where(x => x.TimeStamp >= from && x.TimeStamp <= to);
+                qryData = qryData.Where(x => x.CustomerId == customerId && x.TimeStamp >= from && x.TimeStamp <= to);
                 // With showDeleted, deleted rows are kept except those whose status is Updated.
                 if (showDeleted)
                     qryData = qryData.Where(x => !(x.IsDeleted == true && x.Status == (int)EventLogStatus.ReplacedByNewLog));
