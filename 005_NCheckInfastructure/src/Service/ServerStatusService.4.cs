@@ -115,6 +115,7 @@ namespace NCheck.Infastructure.Service
                                     Body = message.Message
                                 };
 
+                                emailMessage.To.Clear();
                                 // The list is split on semicolons, and empty entries from trailing
                                 // or doubled separators are dropped.
                                 foreach (var address in message.To.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
@@ -287,6 +288,7 @@ namespace NCheck.Infastructure.Service
                                     Body = message.Message
                                 };
 
+                                emailMessage.To.Clear();
                                 foreach (var address in message.To.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                                 {
                                     emailMessage.To.Add(address);
@@ -492,6 +494,7 @@ namespace NCheck.Infastructure.Service
                                         Body = message.Message
                                     };
 
+                                    emailMessage.To.Clear();
                                     foreach (var address in message.To.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                                     {
                                         emailMessage.To.Add(address);
