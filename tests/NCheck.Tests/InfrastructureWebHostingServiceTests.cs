@@ -105,6 +105,16 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void AUserEditedFromTheWebWithoutThePasswordFieldKeepsTheirPassword()
+        {
+            var anna = host.NewUser("anna", "a");
+            var form = "FIRSTNAME=Anna&LASTNAME=T&LOGINNAME=anna&EMAILADDRESS=&EMPCODE=E-anna&ID=" + anna + "&mycookie=";
+
+            Assert.Equal("NCHECKOKAY", (string)Call("EditUser", form + Login("anna", "a")).Element("Result"));
+            Assert.False(host.PasswordDisabled(anna));
+        }
+
+        [Fact]
         public void AChangedPasswordReplacesTheOldOneAndAWrongCurrentPasswordChangesNothing()
         {
             host.NewUser("anna", "old");
@@ -246,6 +256,14 @@ namespace NCheck.Tests
         {
             return new Sqlite.UserGroupRepository(connectionString).GetAttachedUsers(new List<long> { 5 }, DateTime.MinValue, -1, -1, "UserId", false, false)
                 .Select(u => u.LoginName + ": " + u.UserGroupIds.Count(id => id == 5)).ToArray();
+        }
+
+        /// <summary>
+        /// Whether the user's password login is switched off (the user's DisablePassword).
+        /// </summary>
+        public bool PasswordDisabled(long userId)
+        {
+            return new Sqlite.UserRepository(connectionString).GetUser(userId, false).DisablePassword;
         }
 
         public long NewShift()
