@@ -195,6 +195,17 @@ namespace NCheck.Tests
             Assert.Null(expired.Element("totalCount"));
             Assert.Equal("true", (string)expired.Element("status").Attribute("error"));
         }
+
+        [Fact]
+        public void TheMonthlySummaryHasAColumnForEachDayOfTheMonth()
+        {
+            host.NewShift();
+            host.NewUser("anna", "a");
+            var form = "userId=all&actionType=1&isCurrentMonth=false&fromDate=2026:3:1&showMinutes=0&userGroup=" + host.CommonGroup() + "&sessionId=";
+
+            var days = Call("GetMonthlySummaryReport", form + Login("anna", "a")).Element("columns").Elements("column").Skip(1);
+            Assert.Equal(Enumerable.Range(1, 31).Select(d => d.ToString()), days.Select(c => (string)c.Attribute("name")));
+        }
     }
 
     /// <summary>
