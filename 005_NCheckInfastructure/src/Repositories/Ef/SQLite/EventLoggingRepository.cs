@@ -344,10 +344,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             .FirstOrDefault();
                     if (setting != null)
                     {
-                        // When the setting is missing or its value does not parse, days stays 1 or
-                        // becomes 0 (TryParse writes 0 on failure), so an unparsable value purges
-                        // everything older than now.
-                        int.TryParse(setting.SettingsValue, out days);
+                        // When the setting is missing or its value does not parse, days stays 1.
+                        int parsedDays;
+                        if (int.TryParse(setting.SettingsValue, out parsedDays))
+                        {
+                            days = parsedDays;
+                        }
                     }
                     // With days = 7, every row stamped more than 7 days before the local clock's
                     // current time is removed, e.g. a run at noon on the 10th deletes rows before
