@@ -216,5 +216,23 @@ namespace NCheck.Tests
                 Assert.Equal(new[] { true, false }, db.EventLogDatas.OrderBy(d => d.EventLogDataId).ToList().Select(d => d.Image == null).ToArray());
             }
         }
+
+        [Fact]
+        public void AnUnparsableDaysSettingKeepsTheThirtyDaysForOldLogImages()
+        {
+            using (var db = Db())
+            {
+                db.EventLogDatas.Add(new Sqlite.EventLogData { Image = new byte[] { 1 }, TimeStamp = DateTime.Now.AddDays(-1) });
+                db.SaveChanges();
+            }
+            Assert.Equal(ReturnCode.Ok, svc.SetSettings(new List<DbSetting> { new DbSetting { CustomerId = 1, SettingsKey = "CONTRA_DELETION_DAYS", SettingsValue = "thirty", LastUpdatedDate = DateTime.Now } }).Code);
+
+            new Sqlite.EventLoggingRepository(connection).ClearLogImages();
+
+            using (var db = Db())
+            {
+                Assert.NotNull(db.EventLogDatas.Single().Image);
+            }
+        }
     }
 }
