@@ -55,5 +55,25 @@ namespace NCheck.Tests
             var april = tasks.GetScheduleByName("April", monday, 1);
             Assert.Equal(new List<long> { day }, tasks.GetScheduleItemsRangeById(0, -1, april.ScheduleId, 0, 1, anna, -1, -1).Select(i => i.ShiftId).ToList());
         }
+
+        [Fact]
+        public void ADailyRosterImportedFromItsExportKeepsEachShiftOnItsCycleAndDay()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+            var tasks = new Sqlite.TaskRepository(connectionString);
+            var groups = new Sqlite.UserGroupRepository(connectionString);
+            var monday = new DateTime(2026, 3, 2);
+            long staff, day, roster, item;
+            bool duplicateName;
+            groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Staff" }, out staff);
+            tasks.AddTask(new Task { Description = "Day", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 8 * 3600, CreatedDate = monday }, out day);
+            tasks.AddSchedule(new Schedule { CustomerId = 1, ScheduleName = "March", StartDate = monday, ScheduleType = ScheduleTypesEnum.Daily, Repeatition = 2 }, out roster, out duplicateName);
+            tasks.AddScheduleItem(new ScheduleItem { CustomerId = 1, Schedule = tasks.GetScheduleByName("March", monday, 1), UserGroup = groups.GetUserGroup(staff), Shift = tasks.GetTask(day), CycleNumber = 1, DayNumber = 2 }, out item);
+
+            Assert.Equal(ScheduleImportResult.Ok, tasks.ImportRosterItems(new Schedule { CustomerId = 1, ScheduleName = "April", StartDate = monday, ScheduleType = ScheduleTypesEnum.Daily, Repeatition = 2 },
+                                                                        tasks.GetExportRosterItems(roster).ToList()));
+            var april = tasks.GetScheduleByName("April", monday, 1);
+            Assert.Equal(new List<long> { day }, tasks.GetScheduleItemsRangeById(0, -1, april.ScheduleId, 1, 2, -1, staff, -1).Select(i => i.ShiftId).ToList());
+        }
     }
 }
