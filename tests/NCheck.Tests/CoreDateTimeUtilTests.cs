@@ -33,6 +33,15 @@ namespace NCheck.Tests
             Assert.Equal(8 * 3600, DateTimeUtil.GetSpanBreakByDay(20 * 3600, 4 * 3600));
         }
 
+        [Fact]
+        public void AnEndedRosterShowsTheWeekItsLastDayFallsIn()
+        {
+            // A one-week roster from Monday 2025-03-03 that ended on Sunday 2025-03-09.
+            var roster = new Schedule { StartDate = new DateTime(2025, 3, 3), Repeatition = 1, RepeatedRoster = false, EndDate = new DateTime(2025, 3, 9) };
+            Assert.Equal(new DateTime(2025, 3, 3), roster.InstanceStart);
+            Assert.Equal(new DateTime(2025, 3, 9), roster.InstanceEnd);
+        }
+
         private static TaskWithGroups Shift(int startHour, int hours)
         {
             return new TaskWithGroups(new Task { StartTimeSeconds = startHour * 3600, SpanTimeSeconds = hours * 3600 });
