@@ -573,10 +573,10 @@ namespace NCheckBioAttendance
                                         var userName = lineSplit[0];
                                         probeLocation.Address = address;
                                         float lat = 0;
-                                        float.TryParse(lineSplit[2], out lat);
+                                        float.TryParse(lineSplit[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lat);
                                         probeLocation.Lat = lat;
                                         float lon = 0;
-                                        float.TryParse(lineSplit[3], out lon);
+                                        float.TryParse(lineSplit[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lon);
                                         probeLocation.Lon = lon;
                                         probeLocation.Description = lineSplit[4];
                                         if (lineSplit.Length > 5)
