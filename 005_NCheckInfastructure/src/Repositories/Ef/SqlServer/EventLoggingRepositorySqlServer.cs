@@ -308,10 +308,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         SettingsSqlServer setting = context.SettingsSqlServers.Where(x => x.SettingsKey == "ITEM_OLD_DEFINITION_DAYS").FirstOrDefault();
                         if (setting != null)
                         {
-                            // If the stored value does not parse, TryParse sets numDays to 0, not
-                            // back to the default of 1, so the cutoff becomes the current time and
-                            // every record stamped earlier is removed.
-                            int.TryParse(setting.SettingsValue, out numDays);
+                            // If the stored value does not parse, numDays keeps the default of 1.
+                            int parsedDays;
+                            if (int.TryParse(setting.SettingsValue, out parsedDays))
+                            {
+                                numDays = parsedDays;
+                            }
                         }
                     }
                     // Delete if they are older than the configured number of days
