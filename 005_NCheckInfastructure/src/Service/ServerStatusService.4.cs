@@ -106,16 +106,16 @@ namespace NCheck.Infastructure.Service
                                 message.From = settingsRepository.GetEmailNotificationFromAddress(1);
                                 message.To = item.EmailList;
                                 message.Subject = workSheetName;
-                                // The MailMessage constructor expects comma-separated recipients,
-                                // so the stored semicolon-separated list is converted first.
-                                var emailMessage = new MailMessage(message.From, message.To.Replace(";", ","))
+                                // No recipient is given here: each one is added once, from the stored
+                                // semicolon-separated list below.
+                                var emailMessage = new MailMessage
                                 {
+                                    From = new MailAddress(message.From),
                                     Subject = message.Subject,
                                     Priority = MailPriority.High,
                                     Body = message.Message
                                 };
 
-                                emailMessage.To.Clear();
                                 // The list is split on semicolons, and empty entries from trailing
                                 // or doubled separators are dropped.
                                 foreach (var address in message.To.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
@@ -281,14 +281,14 @@ namespace NCheck.Infastructure.Service
                                 message.From = settingsRepository.GetEmailNotificationFromAddress(1);
                                 message.To = item.EmailList;
                                 message.Subject = workSheetName;
-                                var emailMessage = new MailMessage(message.From, message.To.Replace(";", ","))
+                                var emailMessage = new MailMessage
                                 {
+                                    From = new MailAddress(message.From),
                                     Subject = message.Subject,
                                     Priority = MailPriority.High,
                                     Body = message.Message
                                 };
 
-                                emailMessage.To.Clear();
                                 foreach (var address in message.To.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                                 {
                                     emailMessage.To.Add(address);
@@ -487,14 +487,14 @@ namespace NCheck.Infastructure.Service
                                     message.From = settingsRepository.GetEmailNotificationFromAddress(1);
                                     message.To = item.EmailList;
                                     message.Subject = workSheetName;
-                                    var emailMessage = new MailMessage(message.From, message.To.Replace(";", ","))
+                                    var emailMessage = new MailMessage
                                     {
+                                        From = new MailAddress(message.From),
                                         Subject = message.Subject,
                                         Priority = MailPriority.High,
                                         Body = message.Message
                                     };
 
-                                    emailMessage.To.Clear();
                                     foreach (var address in message.To.Split(new[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                                     {
                                         emailMessage.To.Add(address);

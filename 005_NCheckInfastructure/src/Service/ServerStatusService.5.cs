@@ -319,15 +319,15 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                                 To = reportSchedule.EmailList,
                                 Subject = fileDesc
                             };
-                            // The MailMessage constructor takes a comma-separated recipient list,
-                            // so the stored semicolon separators are converted first.
-                            var mm = new MailMessage(mail.From, mail.To.Replace(";",","))
+                            // No recipient is given here: each one is added once, from the stored
+                            // semicolon-separated list below.
+                            var mm = new MailMessage
                             {
+                                From = new MailAddress(mail.From),
                                 Subject = mail.Subject,
                                 Priority = MailPriority.High,
                                 Body = mail.Message,
                             };
-                            mm.To.Clear();
                             foreach (var mailId in mail.To.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 mm.To.Add(mailId);
@@ -649,13 +649,13 @@ ReplaceMatch с(.*\.LogError\()(.*)(\);) с"""" без ((EmailMessage)mail)")]
                                 To = reportSchedule.EmailList,
                                 Subject = fileDesc
                             };
-                            var mm = new MailMessage(mail.From, mail.To.Replace(";", ","))
+                            var mm = new MailMessage
                             {
+                                From = new MailAddress(mail.From),
                                 Subject = mail.Subject,
                                 Priority = MailPriority.High,
                                 Body = mail.Message,
                             };
-                            mm.To.Clear();
                             foreach (var mailId in mail.To.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
                             {
                                 mm.To.Add(mailId);
