@@ -28,10 +28,10 @@ namespace NCheck.Infastructure.Service
 
         #region Public Variables
         /// <summary>
-        /// The value is built in seconds, not milliseconds: 15000 seconds is about 4 hours 10
-        /// minutes, and it serves as both the timer period and the expiry age.
+        /// The value is built in milliseconds: 15000 milliseconds is 15 seconds, and it serves as
+        /// both the timer period and the expiry age.
         /// </summary>
-        public static readonly TimeSpan HeartBeatIntervalInMilliseconds = new TimeSpan(0, 0, 0, 15000);
+        public static readonly TimeSpan HeartBeatIntervalInMilliseconds = new TimeSpan(0, 0, 0, 0, 15000);
         #endregion
 
         private static IDeviceRepository deviceRepository;
