@@ -781,6 +781,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
                     // All session and device changes from one pass are written with a single
                     // SaveChanges.
+                    context.ChangeTracker.DetectChanges();
                     context.SaveChanges();
                     logger.LogInfoMessage(string.Format("Ending validation loop starting at , finished in {0} ms.", (DateTime.Now - startTime).TotalMilliseconds));
                 }
@@ -844,6 +845,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void TimerCallback(object state)
         {
+            var acquired = false;
             try
             {
                 var timerData = (TimerCacheData)state;
@@ -859,12 +861,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 // Timer ticks run on pool threads and can overlap when a tick takes longer than
                 // the 3500 ms period. A tick that finds this flag set does nothing and waits for
                 // the next period.
-                if (this.isWorking)
+                lock (this.timerData)
                 {
-                    return;
-                }
+                    if (this.isWorking)
+                    {
+                        return;
+                    }
 
-                this.isWorking = true;
+                    this.isWorking = true;
+                    acquired = true;
+                }
 
                 // Sets up database cache key. 
                 if (string.IsNullOrEmpty(this.cacheDatabaseGuid))
@@ -901,7 +907,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     resutList.Add(new { UserGroupId = 5L, DeviceId = -1L });
                     foreach (var singleEntry in resutList)
                     {
-                        string queryString = "select COUNT([User].UserId) from TalreRelUTTDev.dbo.[User] where TalreRelUTTDev.dbo.[User].UserGroupId = '{0}'";
+                        string queryString = "select COUNT([User].UserId) from dbo.[User] where [User].UserGroupId = '{0}'";
                         queryString = string.Format(queryString, singleEntry.UserGroupId);
                         // FirstOrDefault gives 0 when the query returns no row.
                         int countResultUser = context.Database.SqlQuery<int>(queryString).FirstOrDefault();
@@ -933,15 +939,15 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         // two days earlier, 58.5 hours ago.
                         string queryStringUser = string.Format(@"
 SELECT  
-(
-SELECT COUNT(usergroupID) FROM TalreRelUTTDev.dbo.[User] where [User].UserGroupId  = '{0}' 
-and (TalreRelUTTDev.dbo.[User].Pin is not NULL and TalreRelUTTDev.dbo.[User].Pin!='') and 
+ISNULL((
+SELECT COUNT(usergroupID) FROM dbo.[User] where [User].UserGroupId  = '{0}' 
+and ([User].Pin is not NULL and [User].Pin!='') and 
 
 ([User].[created_date] >= '{1}' or [User].[modified_date] >= '{1}') AND ([User].[created_date]<= '{2}' or [User].[modified_date] <= '{2}') 
-group by usergroupID) -
-(
-SELECT COUNT(usergroupID) FROM TalreRelUTTDev.dbo.[User] where [User].UserGroupId  = '{0}' 
-and (TalreRelUTTDev.dbo.[User].Pin is not NULL and TalreRelUTTDev.dbo.[User].Pin!='') and 
+group by usergroupID), 0) -
+ISNULL((
+SELECT COUNT(usergroupID) FROM dbo.[User] where [User].UserGroupId  = '{0}' 
+and ([User].Pin is not NULL and [User].Pin!='') and 
 (([User].[created_date] >= '{1}' or [User].[modified_date] >= '{1}') AND  ([User].[created_date]<= '{2}' or [User].[modified_date] <= '{2}')) 
 and 
 (([User].Finger1 is NULL or [User].Finger1 ='' or  ([User].Finger1Quality > 0 and [User].Finger1Quality < 40)) 
@@ -955,7 +961,7 @@ and ([User].Finger8 is NULL or [User].Finger8 ='' or  ([User].Finger8Quality > 0
 and ([User].Face1 is NULL or [User].Face1='' or (Face1TemplateSize < 100 or (Face1TemplateSize > 369 or Face1EyesDist < 32))) 
 and (FingerprintLastModifiedDateTime >= '{1}0000' and FingerprintLastModifiedDateTime <= '{2}0000') 
 and (FacialLastModifiedDateTime >= '{1}0000' and FacialLastModifiedDateTime <= '{2}0000') 
-group by usergroupID) 
+group by usergroupID), 0) 
 ", singleEntry.UserGroupId, DateTime.Now.Date.AddHours(-48).ToString("yyyy-MM-dd HH:mm:ss"), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                         int resultCount = context.Database.SqlQuery<int>(queryStringUser).FirstOrDefault();
                         if (this.cacheDeviceQueryCache.ContainsKey(singleEntry.DeviceId))
@@ -1150,11 +1156,10 @@ group by usergroupID)
                         var localEntry = context.PeripheralMappingSqlServers.Where(x => x.DeviceId == entry.Key).OrderByDescending(x => x.ModifiedDate).FirstOrDefault();
                         if (localEntry != null)
                         {
-                            if (localEntry.ModifiedDate.HasValue)
+                            if (localEntry.ModifiedDate.HasValue && localEntry.DeviceId.HasValue)
                             {
-                                // DeviceId is nullable on mappings. A null-keyed group makes
-                                // .Value throw, and the outer catch then ends the tick, skipping
-                                // the user timestamp below.
+                                // DeviceId is nullable on mappings. A null-keyed group is
+                                // skipped.
                                 if (this.peripheralMappingModifiedTimeStamp.Keys.Contains(localEntry.DeviceId.Value))
                                 {
                                     DateTime existingTime;
@@ -1192,9 +1197,12 @@ group by usergroupID)
             }
             finally
             {
-                // This runs on every exit from the try block, including the early returns above,
-                // so the flag is cleared whether the tick finished, failed or was skipped.
-                this.isWorking = false; 
+                // This runs on every exit from the try block. The flag is cleared only by the
+                // tick that set it, whether it finished or failed.
+                if (acquired)
+                {
+                    this.isWorking = false; 
+                }
             }
         }
 
