@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Util
                             info.SetValue(result, record.GetValue(i), null);
                     }
                 }
-                else if (info.PropertyType == record.GetFieldType(i)) 
+                else if (info.PropertyType == record.GetFieldType(i) || Nullable.GetUnderlyingType(info.PropertyType) == record.GetFieldType(i)) 
                     if (record.GetValue(i) == DBNull.Value)
                         info.SetValue(result, default(T), null);
                     else
