@@ -6,13 +6,14 @@ using NCheck.Core.Model;
 using NCheck.Core.Util;
 using NCheck.Infastructure.Repositories.Ef.SQLite;
 using EventType = NCheck.Core.Model.EventType;
+using MediaFormat = NCheck.Core.Model.MediaFormat;
 using System.Security.Cryptography;
 using System.Text;
 using Neurotec.Images;
 
 namespace NCheck.Infastructure.Util
 {
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
         public static IConfigurationProvider CrateCoreMapper()
         {
