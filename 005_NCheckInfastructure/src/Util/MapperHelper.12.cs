@@ -10,7 +10,7 @@ namespace NCheck.Infastructure.Util
    /// Holds the AutoMapper setup that copies device records between the core model and the SQLite
    /// entity, in both directions.
    /// </summary>
-   public static class MapperHelper
+   public static partial class MapperHelper
     {
        /// <summary>
        /// Call this with the configuration expression before the mapper configuration is built.
