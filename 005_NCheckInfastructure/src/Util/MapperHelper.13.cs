@@ -4,7 +4,7 @@ using NCheck.Core.Model;
 
 namespace NCheck.Infastructure.Util
 {
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
         /// <summary>
         /// Runs once, before the first access to this class.
