@@ -53,15 +53,14 @@ namespace NCheck.Infastructure.Util
                 // Declared after the reverse of the first map, so this explicit row-to-domain map
                 // is the one used for that direction: it maps StartSeconds and SpanSeconds onto
                 // the InSeconds names and casts Occurrence to OccurenceType. A null SpanSeconds
-                // becomes -1, so a missing span reads as -1, never as 0. ReverseMap here sets up
-                // domain-to-row again, after the first map.
+                // becomes -1, so a missing span reads as -1, never as 0. The domain-to-row
+                // direction stays with the first, explicit map.
                 cfg.CreateMap<NCheck.Infastructure.Repositories.Ef.SQLite.Task, NCheck.Core.Model.Task>()    
                     .ForMember(opt => opt.TaskId, opt2 => opt2.MapFrom(x => x.TaskId))
                     .ForMember(opt => opt.Description, opt2 => opt2.MapFrom(x => x.Description))
                     .ForMember(opt => opt.StartInSeconds, opt2 => opt2.MapFrom(x => x.StartSeconds))
                     .ForMember(opt => opt.SpanInSeconds, opt2 => opt2.MapFrom(x => x.SpanSeconds ?? -1))
-                    .ForMember(opt => opt.Occurrence, opt2 => opt2.MapFrom(x => (OccurenceType)x.Occurrence))
-                    .ReverseMap();                                
+                    .ForMember(opt => opt.Occurrence, opt2 => opt2.MapFrom(x => (OccurenceType)x.Occurrence));
             });
         }
     }
