@@ -24,8 +24,8 @@ namespace NCheck.Infastructure.Util
         /// </summary>
         public static void CreateMappers()
         {
-            // Mapper.Initialize replaces the whole static configuration, so calling CreateMappers
-            // again discards any maps registered elsewhere; run it once at startup, before the
+            // Mapper.CreateMap adds to the static configuration, so maps registered elsewhere are
+            // kept; run it once at startup, before the
             // first Mapper.Map call. Nullable store columns become sentinel values here: a missing
             // ModifiedDate becomes DateTime.MinValue, and missing second counts for work time,
             // overtime, the restricted in/out windows and LongField1 become -1. Code that reads a
@@ -35,9 +35,7 @@ namespace NCheck.Infastructure.Util
             // enum member still maps without error and yields an unnamed enum value.
             // AttendantRequired is the only member computed by TaskEditableLongResolverReverse, so
             // the rules for it live in that resolver rather than here.
-            AutoMapper.Mapper.Initialize(
-                cfg =>
-                cfg.CreateMap<Repositories.Ef.SQLite.Task, NCheck.Core.Model.Task>()
+            AutoMapper.Mapper.CreateMap<Repositories.Ef.SQLite.Task, NCheck.Core.Model.Task>()
                     .ForMember(
                         dest => dest.EventExecutionPolicy, 
                         opt => opt.MapFrom(src => (NCheck.Core.Model.EventExecutionPolicy)src.EventExecutionPolicy))
@@ -74,7 +72,7 @@ namespace NCheck.Infastructure.Util
                     .ForMember(dest => dest.StringField3, opt => opt.MapFrom(src => src.StringField3))
                     .ForMember(dest => dest.StringField4, opt => opt.MapFrom(src => src.StringField4))
                     .ForMember(dest => dest.StringField5, opt => opt.MapFrom(src => src.StringField5))
-                    .ForMember(dest => dest.LongField1, opt => opt.MapFrom(src => src.LongField1 ?? -1)));
+                    .ForMember(dest => dest.LongField1, opt => opt.MapFrom(src => src.LongField1 ?? -1));
         }
         #endregion
     }
