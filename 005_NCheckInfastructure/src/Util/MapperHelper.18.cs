@@ -6,7 +6,7 @@ namespace NCheck.Infastructure.Util
     /// Pairs domain models with SQLite entity records in both directions for tasks and
     /// identification records; geolocations map only from model to record.
     /// </summary>
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
         /// <summary>
         /// Runs once, before the first use of MapperHelper, and registers every map on the static
