@@ -17,7 +17,7 @@ namespace NCheck.Infastructure.Util
 		/// </summary>
 		public static void DefaultGeoLocationMap( AutoMapper.IMapperConfiguration config )
         {
-			config.CreateMap<NCheck.Core.Model.GeoLocation, NCheck.Infastructure.Repositories.Ef.SQLite.GeoLocation>().ForMember( opt => opt.AllowBypass, opt => opt.MapFrom( m => m.AllowBypass ) );
+			config.CreateMap<NCheck.Core.Model.GeoLocation, NCheck.Infastructure.Repositories.Ef.SQLite.GeoLocation>().ForMember( opt => opt.AllowByPass, opt => opt.MapFrom( m => m.AllowBypass ) );
 			// The entity spells the flag AllowByPass while the model uses AllowBypass, so name
 			// matching alone would not pair them; the explicit MapFrom does. The float casts keep
 			// about 7 significant digits, so a latitude of 151.20934567 comes back as roughly
