@@ -8,7 +8,7 @@ namespace NCheck.Infastructure.Util
     /// Static holder for the one global AutoMapper configuration that converts between core model
     /// types and the SQLite entity types, in both directions.
     /// </summary>
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
         public static void CreateCoreMaps()
         {
