@@ -4,7 +4,7 @@ using NCheck.Infastructure.Repositories.Ef.SqlServer;
 
 namespace NCheck.Infastructure.Util
 {
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
         private static void ConfigureSetting()
         {
