@@ -10,7 +10,7 @@ using System;
 
 namespace NCheck.Infastructure.Util
 {
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
         /// <summary>
         /// Registers every map on AutoMapper's static Mapper. It must run before any Mapper.Map
