@@ -41,7 +41,7 @@ namespace NCheck.Infastructure.Util
                   ForMember(c => c.FieldName, c => c.MapFrom(c2 => c2.FieldName)).
                   ForMember(c => c.ValueType, c => c.MapFrom(c2 => c2.ValueType)).
                   ForMember(c => c.DisplayText, c => c.MapFrom(c2 => c2.DisplayText)).
-                  ForMember(c => c.Value, c => c.MapFrom(c2 => c2.DisplayText)).ForSourceMember(c=>c.Data,c=>c.Ignore()).ForSourceMember(c=>c.Customer,c=>c.Ignore()).ForSourceMember(c=>c.Type,c=>c.Ignore());
+                  ForMember(c => c.Value, c => c.MapFrom(c2 => c2.Value)).ForSourceMember(c=>c.Data,c=>c.Ignore()).ForSourceMember(c=>c.Customer,c=>c.Ignore()).ForSourceMember(c=>c.Type,c=>c.Ignore());
 
               // Everything except Customer is matched by AutoMapper's same-name convention.
               Mapper.CreateMap<CustomerToDeviceCustomSqlServer, CustomerToDeviceCustom>().ForMember(c => c.Customer, c => c.Ignore());
