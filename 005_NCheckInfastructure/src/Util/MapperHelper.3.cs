@@ -27,7 +27,7 @@ namespace NCheck.Infastructure.Util
             };
             MapperConfig.CreateMap<NCheck.Core.Model.ExternalExecutable, NCheck.Infastructure.Repositories.Ef.SQLite.ExternalExecutable>()
                        .ForMember(dbo => dbo.ExternalExecutableId, opt => opt.Ignore())
-                       .ForMember(dbo => dbo.Description, opt => opt.MapFrom(dbop => dbop.ExecutablePath))
+                       .ForMember(dbo => dbo.Description, opt => opt.MapFrom(dbop => dbop.Description))
                        .ForMember(dbo => dbo.ExecutablePath, opt => opt.MapFrom(dbop => dbop.ExecutablePath))
                        .ForMember(dbo => dbo.Args, opt => opt.MapFrom(dbop => dbop.Args))
                        .ForMember(dbo => dbo.CustomerId, opt => opt.MapFrom(dbop => dbop.CustomerId))
@@ -140,7 +140,7 @@ namespace NCheck.Infastructure.Util
                         .ForMember(dbo => dbo.ClientCode, opt => opt.MapFrom(dbop => dbop.ClientCode))
                         .ForMember(dbo => dbo.TaskId, opt => opt.MapFrom(dbop => dbop.TaskId))
                         .ForMember(dbo => dbo.EventId, opt => opt.MapFrom(dbop => dbop.EventId))
-                        .ForMember(dbo => dbo.EventDescription, opt => opt.MapFrom(dbop => dbop.Description))
+                        .ForMember(dbo => dbo.EventDescription, opt => opt.MapFrom(dbop => dbop.EventDescription))
                         .ForMember(dbo => dbo.PeripheralId, opt => opt.MapFrom(dbop => dbop.PeripheralId))
                         .ForMember(dbo => dbo.PeripheralDescription, opt => opt.MapFrom(dbop => dbop.PeripheralDesc))
                     .ForMember(dbo => dbo.LastUpdatedTime, opt => opt.MapFrom(dbop => dbop.LastUpdated))
