@@ -79,6 +79,7 @@ namespace NCheck.Infastructure.Util
                         .ForMember(dest => dest.StringField2, opt => opt.MapFrom(src => src.StringField3))
                         .ForMember(dest => dest.StringField3, opt => opt.MapFrom(src => src.StringField4))
                         .ForMember(dest => dest.StringField4, opt => opt.MapFrom(src => src.StringField5))
+                        .ForMember(dest => dest.StringField5, opt => opt.MapFrom(src => src.StringField6))
                         .ForMember(dest => dest.LongField1, opt => opt.MapFrom(src => src.LongField2))
                         .ForMember(dest => dest.LongField2, opt => opt.MapFrom(src => src.LongField3))
                         .ForMember(dest => dest.LongField3, opt => opt.MapFrom(src => src.LongField4))
