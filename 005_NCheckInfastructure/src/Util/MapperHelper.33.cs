@@ -48,8 +48,9 @@ namespace NCheck.Infastructure.Util
 
                 // Enum columns are cast back without range checks, so a stored number with no
                 // matching member still becomes that enum value. CurrentMediaFormatId is read
-                // through .Value, so the row side is nullable while the model side takes the plain
-                // value. MediaFormats is named by string and ignored, so the model's list is not
+                // through GetValueOrDefault, so the row side is nullable while the model side takes
+                // the plain value, and a null becomes the default. MediaFormats is named by string
+                // and ignored, so the model's list is not
                 // filled by this map.
                 cfg.CreateMap<PeripheralSqlServer, Peripheral>()
                     .ForMember("MediaFormats", opt => opt.Ignore())
@@ -60,7 +61,7 @@ namespace NCheck.Infastructure.Util
                     .ForMember(r => r.Capability, opt => opt.MapFrom(r => (PeripheralType) r.Capability))
                     .ForMember(r => r.Disabled, opt => opt.MapFrom(r => r.Disabled))
                     .ForMember(r => r.Status, opt => opt.MapFrom(r => (PeripheralStatus) r.Status))
-                    .ForMember(r => r.CurrentMediaFormatId, opt => opt.MapFrom(r => r.CurrentMediaFormatId.Value))
+                    .ForMember(r => r.CurrentMediaFormatId, opt => opt.MapFrom(r => r.CurrentMediaFormatId.GetValueOrDefault()))
                     .ForMember(r => r.SystemId, opt => opt.MapFrom(r => r.SystemId))
                     .ForMember(r => r.ConnectedDate, opt => opt.MapFrom(r => r.ConnectedDate))
                     .ForMember(r => r.RegisteredDate, opt => opt.MapFrom(r => r.RegisteredDate))
