@@ -50,7 +50,9 @@ namespace NCheck.Infastructure.Util
                         .ForMember(dest => dest.StringField4, opt => opt.MapFrom(src => src.StringField4))
                         .ForMember(dest => dest.StringField5, opt => opt.MapFrom(src => src.StringField5))
                         .ForMember(dest => dest.LongField1, opt => opt.MapFrom(src => src.LongField1))
-                        .ReverseMap();
+                        .ReverseMap()
+                        .ForMember(dest => dest.SystemId, opt => opt.MapFrom(src => src.SystemType))
+                        .ForMember(dest => dest.WorkTmeInSeconds, opt => opt.MapFrom(src => src.WorkTimeInSeconds));
 
            // Kiosk and Branch rely only on AutoMapper's name matching; a member renamed on one
            // side stops being copied.
