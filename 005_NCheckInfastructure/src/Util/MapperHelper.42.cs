@@ -67,12 +67,12 @@ namespace NCheck.Infastructure.Util
             // The model's LongField1 to LongField4 are filled from the generic columns.
             // ReceivingTaskConfigIntervalSeconds is read from LongField5.
             profile.CreateMap<TaskSqlServer, Task>()
-                .ForMember(t => t.RestrictedInEndSeconds, opt => opt.MapFrom(i => i.RestrictedInEndSeconds ?? -1))
-                .ForMember(t => t.RestrictOut, opt => opt.MapFrom(i => i.RestrictOut))
+                .ForMember(t => t.RestrictedInEndSeconds, opt => opt.MapFrom(i => i.LongField1 ?? -1))
+                .ForMember(t => t.RestrictOut, opt => opt.MapFrom(i => i.LongField2 == 1))
                 .ForMember(t => t.RestrictedOutStartSeconds,
-                    opt => opt.MapFrom(i => i.RestrictedOutStartSeconds ?? -1))
+                    opt => opt.MapFrom(i => i.LongField3 ?? -1))
                 .ForMember(t => t.RestrictedOutEndSeconds,
-                    opt => opt.MapFrom(i => i.RestrictedOutEndSeconds ?? -1))
+                    opt => opt.MapFrom(i => i.LongField4 ?? -1))
                 .ForMember(t => t.DateRestrictIn, opt => opt.MapFrom(i => i.StringField1))
                 .ForMember(t => t.YearRestrictOut, opt => opt.MapFrom(i => i.StringField2))
                 .ForMember(t => t.MonthRestrictOut, opt => opt.MapFrom(i => i.StringField3))
