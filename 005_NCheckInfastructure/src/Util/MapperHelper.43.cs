@@ -9,7 +9,7 @@ using AutoMapper.Configuration;
 
 namespace NCheck.Infastructure.Util
 {
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
        
 
