@@ -36,7 +36,7 @@ namespace NCheck.Infastructure.Util
                     .ForMember(opt => opt.Repetition, opt => opt.MapFrom(s => s.Repetition))
                     .ForMember(opt => opt.ScheduleName, opt => opt.MapFrom(s => s.ScheduleName))
                     .ForMember(opt => opt.ScheduleType, opt => opt.MapFrom(s => s.ScheduleType))
-                    .ForMember(s => s.HasEndDate, opt => opt.MapFrom(s => s.EndDate == default(System.DateTime?)));
+                    .ForMember(s => s.HasEndDate, opt => opt.MapFrom(s => s.EndDate != default(System.DateTime?)));
                 // The Schedule navigation is ignored in both directions, so mapping an item never
                 // pulls in its parent schedule. The parent is linked by ScheduleId only.
                 cfg.CreateMap<ScheduleItem, ScheduleItemSqlServer>()
