@@ -7,7 +7,7 @@ namespace NCheck.Infastructure.Util
     /// <summary>
     /// Holds no members; it only groups mapping helpers under this namespace.
     /// </summary>
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
 
     
