@@ -8,7 +8,7 @@ using System;
 
 namespace NCheck.Infastructure.Util
 {
-    public static class MapperHelper
+    public static partial class MapperHelper
     {
         /// <summary>
         /// Call once at startup, before any Mapper.Map call, or mapping these custom field types
