@@ -76,9 +76,13 @@ namespace NCheck.Infastructure.Util
                     .ForMember(o => o.DisplayText, b => b.MapFrom(u => u.DisplayText))
                     .ForAllOtherMembers(opt => opt.Ignore());
 
-                // Every member is ignored, so this map yields a CustomerToDeviceCustom with
-                // default values only.
+                // Only these four members are read back; every other member stays at its
+                // default.
                 cfg.CreateMap<Repositories.Ef.SQLite.CustomerToDeviceCustom, NCheck.Core.Model.CustomerToDeviceCustom>()
+                    .ForMember(o => o.CustomerId, b => b.MapFrom(u => u.CustomerId))
+                    .ForMember(o => o.FieldName, b => b.MapFrom(u => u.FieldName))
+                    .ForMember(o => o.ValueType, b => b.MapFrom(u => u.ValueType))
+                    .ForMember(o => o.DisplayText, b => b.MapFrom(u => u.DisplayText))
                     .ForAllOtherMembers(opt => opt.Ignore());
 
                 // A device field row can also be read as a group field. Only these four members
