@@ -75,12 +75,12 @@ namespace NCheck.Infastructure.Util
                 .ForMember(opt => opt.StringField5, opt => opt.MapFrom(r => r.StringField5))
                 .ForAllOtherMembers(opt => opt.Ignore());
 
-            // Loading a user group. UserGroupId is produced by CustomerwiseIdResolver, not copied
+            // Loading a user group. UserGroupId is copied
             // from the row. This map has no ForAllOtherMembers(Ignore), so unlisted members fall
             // back to AutoMapper's name matching and would be reported by configuration
             // validation.
             AutoMapper.Mapper.CreateMap<NCheck.Infastructure.Repositories.Ef.SQLite.UserGroup, NCheck.Core.Model.UserGroup>()
-                .ForMember(opt => opt.UserGroupId, opt => opt.ResolveUsing<CustomerwiseIdResolver>())
+                .ForMember(opt => opt.UserGroupId, opt => opt.MapFrom(r => r.UserGroupId))
                 .ForMember(opt => opt.Description, opt => opt.MapFrom(r => r.Description))
                 .ForMember(opt => opt.CreatedDate, opt => opt.MapFrom(r => r.CreatedDate))
                 .ForMember(opt => opt.ModifiedDate, opt => opt.MapFrom(r => r.ModifiedDate))
