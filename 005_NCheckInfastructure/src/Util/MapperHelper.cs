@@ -54,10 +54,10 @@ namespace NCheck.Infastructure.Util
                 m.CreateMap<SqlDataReader, decimal?>()
                     .ConvertUsing((x, d) =>
                     {
-                        // Unlike the DateTime? map, a null column gives 0 rather than null, so
-                        // callers cannot tell "no value" from zero.
+                        // Like the DateTime? map, a null column gives null, so callers can tell
+                        // "no value" from zero.
                         if (x[0] == null || x[0] is DBNull)
-                            return 0;
+                            return null;
                         return (decimal?)x.GetDecimal(0);
                     });
 
