@@ -42,6 +42,7 @@ namespace NetshSetup
                 httpCfgArgs.Add($" http add urlacl url=http://+:{port}/ user=EVERYONE");
                 // A new appid is generated on every run; the binding itself is keyed by host and
                 // port.
+                httpCfgArgs.Add($" http delete sslcert hostnameport={serverName}:{port}");
                 httpCfgArgs.Add($" http add sslcert hostnameport={serverName}:{port} certhash={cert.Thumbprint} appid={{{Guid.NewGuid()}}}");
                 // The rule is deleted first so that repeated runs do not pile up duplicate rules
                 // with the same name.
