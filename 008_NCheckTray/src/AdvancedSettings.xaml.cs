@@ -79,6 +79,7 @@ namespace NCheckTray
                     StackPanelFtpBackup.Visibility = Visibility.Collapsed;
                     StackPanelLocalBackup.Visibility = Visibility.Visible;
                     RadioButtonNetworkLocation.IsChecked = false;
+                    RadioButtonLocalFolder.IsChecked = true;
                     TextBoxLocalBackupPath.Text = _newDbBackupSettings.BackupPath;
                 }
                 CheckBoxBackUpDatabase.IsChecked = true;
