@@ -869,7 +869,7 @@ namespace NCheckTray
             try
             {
                 OldNCheckBioTemplate[] templates = ServiceUtil.DataBaseManager.GetTemplates(oldUser.ID);
-                if (templates != null && templates.Length > 0)
+                if ((templates != null && templates.Length > 0) || !string.IsNullOrEmpty(oldUser.Password))
                 {
                     // Attach all templates to the new user
                     List<IdentificationRecord> idRecords = new List<IdentificationRecord>();
@@ -888,7 +888,7 @@ namespace NCheckTray
                         idRecords.Add(pwdTemplateRecord);
                     }
 
-                    foreach (OldNCheckBioTemplate bioTemplate in templates)
+                    foreach (OldNCheckBioTemplate bioTemplate in templates ?? new OldNCheckBioTemplate[0])
                     {
                         if (bioTemplate == null || bioTemplate.Template == null)
                         {
