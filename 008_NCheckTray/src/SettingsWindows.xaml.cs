@@ -249,10 +249,11 @@ namespace NCheckTray
                 host = Dns.GetHostName();
             else
                 host = cboBinding.SelectedValue.ToString();
-            // int.Parse succeeds here only because TestPort has validated the text in networked
-            // mode. In standalone mode the text is not validated and a non-numeric value would
-            // throw.
-            port = int.Parse(txtPort.Text);
+            // TestPort has validated the text in networked mode. In standalone mode the text is
+            // not validated, so a non-numeric value keeps the current port.
+            int parsedPort;
+            if (int.TryParse(txtPort.Text, out parsedPort))
+                port = parsedPort;
 
             // The credentials are copied into fields on the UI thread before the worker starts, so
             // the worker does not need to read them from the control.
@@ -351,7 +352,7 @@ namespace NCheckTray
 
                 ExecutionMode newRemoteStatus = chkNetworked.IsChecked == true ? ExecutionMode.Networked : ExecutionMode.Standalone;
 
-                string newBindingHost = cboBinding.SelectedItem.ToString();
+                string newBindingHost = cboBinding.SelectedIndex == 0 ? Dns.GetHostName() : cboBinding.SelectedItem.ToString();
                 int newPort = 0;
                 int.TryParse(txtPort.Text, out newPort);
                 bool newAccepFMR = acceptFMR;
@@ -374,8 +375,8 @@ namespace NCheckTray
                     // are ignored.
                     if (curPort != newPort)
                         return true;
-                    // Choosing the "any IP" entry never counts as a host change, because it is
-                    // stored as the host name and would not match its display text.
+                    // The "any IP" entry is compared as the host name, since that is how it is
+                    // stored.
                     if (!curBindingHost.Equals(newBindingHost, StringComparison.InvariantCultureIgnoreCase) && !newBindingHost.Equals(Module.Utility.Resources.Resources.AnyIP))
                         return true;
                 }
