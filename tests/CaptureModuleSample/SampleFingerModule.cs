@@ -5,8 +5,9 @@ using Neurotec.NCheck.SDK;
 
 namespace CaptureModuleSample
 {
-    // The module, as a module author writes it: reports ready on Start, and on Capture sends the
-    // device reference it was given and a template. Calls records what reached it.
+    // The module, as a module author writes it: reports ready on Start and disconnected on Stop,
+    // and on Capture sends the device reference it was given and a template. Calls records what
+    // reached it.
     public class SampleFingerModule : CaptureDeviceService
     {
         public static readonly List<string> Calls = new List<string>();
@@ -21,7 +22,11 @@ namespace CaptureModuleSample
             statusChanged(CaptureDeviceStatus.READY);
         }
 
-        public override void Stop() { Calls.Add("Stop"); }
+        public override void Stop()
+        {
+            Calls.Add("Stop");
+            statusChanged(CaptureDeviceStatus.DISCONECTED);
+        }
 
         public override void Capture(CaptureDataType dataType, Point resolution)
         {

@@ -58,6 +58,19 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void AModuleThatReportsItsDeviceDisconnectedIsHeardAsDisconnected()
+        {
+            var listener = new RecordingListener();
+            var device = new ExternalCaptureDevice(typeof(SampleFingerModule).Assembly.Location);
+            device.SetCaptureDeviceListener(listener);
+
+            device.Connect();
+            device.Disconnect();
+
+            Assert.Equal(new[] { CaptureDeviceStatus.READY, CaptureDeviceStatus.DISCONECTED }, listener.Statuses.ToArray());
+        }
+
+        [Fact]
         public void SecondCaptureWaitsForCancelAndDisconnectCancelsBeforeStop()
         {
             var device = new ExternalCaptureDevice(typeof(SampleFingerModule).Assembly.Location);

@@ -71,6 +71,11 @@ namespace Neurotec.NCheck.SDK
             {
                 setStatus(status);
             }
+            else if (mCaptureDeviceListener != null)
+            {
+                mCaptureDeviceListener.onDeviceStatusReceived(status);
+                return;
+            }
 
             sendStatus();
         }
