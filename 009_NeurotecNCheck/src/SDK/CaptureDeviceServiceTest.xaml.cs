@@ -52,7 +52,7 @@ namespace Neurotec.NCheck.SDK
         private void ConnectButton_Click(object sender, RoutedEventArgs e)
         {
             // A second Connect is ignored while a device object exists; if connecting fails the
-            // object is kept, so the next click does not retry.
+            // object is dropped, so the next click retries.
             if (mExternalDevice == null)
             {
                 try
@@ -63,6 +63,7 @@ namespace Neurotec.NCheck.SDK
                 }
                 catch (Exception exc)
                 {
+                    mExternalDevice = null;
                     MessageBox.Show("Error:" + exc.Message);
                 }
             }
