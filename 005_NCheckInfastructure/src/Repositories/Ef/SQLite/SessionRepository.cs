@@ -500,6 +500,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         }
                     }
 
+                    context.ChangeTracker.DetectChanges();
                     context.SaveChanges();
                     NLogger.GetLogger(ModuleName.Service).LogInfoMessage(string.Format("Time {0} miliseconds.", (DateTime.Now - currentCheckTime).TotalMilliseconds));
                 }
@@ -537,6 +538,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// </summary>
         private void OnStatsTimer(object stateObj)
         {
+            var acquired = false;
             try
             {
                 var stateMachine = (TimerState)stateObj;
@@ -551,12 +553,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // This guard skips a tick while the previous one is still running. The timer fires
                 // every 3500 ms whether or not the last pass has finished, so without it the
                 // passes could overlap and interleave writes to the cached fields.
-                if (_isProcessing)
+                lock (_timerStateMachine)
                 {
-                    return;
-                }
+                    if (_isProcessing)
+                    {
+                        return;
+                    }
 
-                _isProcessing = true;
+                    _isProcessing = true;
+                    acquired = true;
+                }
 
                 // The key is read or created once and then cached for the life of the instance. It
                 // is retried each tick only while it is still empty.
@@ -831,11 +837,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 
                         if (temp != null)
                         {
-                            if (temp.ModifiedDate != null)
+                            if (temp.ModifiedDate != null && temp.DeviceId.HasValue)
                             {
                                 // DeviceId is nullable here. A mapping row with a null DeviceId
-                                // but a modified date throws on .Value, and the outer catch then
-                                // skips the remaining steps of this tick.
+                                // is skipped.
                                 if (_deviceMappedToPeripheralLastModified.Keys.Contains(temp.DeviceId.Value))
                                 {
                                     DateTime tempValue;
@@ -872,9 +877,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             finally
             {
-                // The guard is reset in finally, so an exception in one pass never blocks later
-                // ticks.
-                _isProcessing = false;
+                // The guard is reset in finally by the pass that set it, so an exception in one
+                // pass never blocks later ticks.
+                if (acquired)
+                {
+                    _isProcessing = false;
+                }
             }
         }
 
