@@ -424,7 +424,7 @@ namespace NCheckBioAttendance
         /// In kiosk mode the close is allowed only once the user confirms the dialog. Otherwise
         /// closing is blocked while the busy indicator is visible.
         /// </summary>
-        // Repeat of Window_Closing in BaseWindow.6 (the kiosk-mode login copy, which consumes _canClose and holds this copy's busy guard): kept out of the build.
+        // Repeat of Window_Closing in BaseWindow.AdminView (the kiosk-mode login copy, which consumes _canClose and holds this copy's busy guard): kept out of the build.
 #if false
         async void Window_Closing(object sender, CancelEventArgs e)
         {

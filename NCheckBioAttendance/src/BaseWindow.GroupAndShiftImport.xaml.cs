@@ -798,7 +798,7 @@ namespace NCheckBioAttendance
         /// <summary>
         /// The flags are not used. Every import path ends with the same information message box.
         /// </summary>
-        // Repeat of OnImportCsvEnded in BaseWindow.7 (dispatcher-safe, refreshes the tabs): kept out of the build.
+        // Repeat of OnImportCsvEnded in BaseWindow.AboutAndAdminLogin (dispatcher-safe, refreshes the tabs): kept out of the build.
 #if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void OnImportCsvEnded(string str, bool isUser, bool isGroup, bool isShift)

@@ -15,7 +15,7 @@ namespace NCheckBioAttendance
     {
         #region Debug
 
-        // Debug login (LoginButton_Click, CloseDialog) against members no file declares; the admin login is AdminLogin in BaseWindow.7: kept out of the build.
+        // Debug login (LoginButton_Click, CloseDialog) against members no file declares; the admin login is AdminLogin in BaseWindow.AboutAndAdminLogin: kept out of the build.
 #if false
         private async void LoginButton_Click(object sender, RoutedEventArgs e)
         {
@@ -58,7 +58,7 @@ namespace NCheckBioAttendance
 #endif
         #endregion
 
-        // Repeat of LogOutButton_OnClick in BaseWindow.6 (SetLogoutView), written against the debug login: kept out of the build.
+        // Repeat of LogOutButton_OnClick in BaseWindow.AdminView (SetLogoutView), written against the debug login: kept out of the build.
 #if false
         private async void LogOutButton_Click(object sender, RoutedEventArgs e)
         {

@@ -108,7 +108,7 @@ namespace NCheckBioAttendance
         }
 
 
-        // Repeat of AdminLogin in BaseWindow.7 (the fuller copy): kept out of the build.
+        // Repeat of AdminLogin in BaseWindow.AboutAndAdminLogin (the fuller copy): kept out of the build.
 #if false
         private async void AdminLogin()
         {
@@ -120,7 +120,7 @@ namespace NCheckBioAttendance
 #endif
       
 
-        // Repeat of loginDisplay_OnCloseDialog in BaseWindow.7, the close handler of the admin login: kept out of the build.
+        // Repeat of loginDisplay_OnCloseDialog in BaseWindow.AboutAndAdminLogin, the close handler of the admin login: kept out of the build.
 #if false
         private async void loginDisplay_OnCloseDialog(object sender, RoutedEventArgs e)
         {
@@ -246,7 +246,7 @@ namespace NCheckBioAttendance
 
 
 
-        // Repeat of BtnSettings_Click in BaseWindow.8, which matches the SettingsForm it opens: kept out of the build.
+        // Repeat of BtnSettings_Click in BaseWindow.SettingsDialog, which matches the SettingsForm it opens: kept out of the build.
 #if false
         private async void ButtonSettings_OnClick(object sender, RoutedEventArgs e)
         {
@@ -257,7 +257,7 @@ namespace NCheckBioAttendance
         }
 #endif
 
-        // Repeat of CloseSettingsDialog in BaseWindow.8: kept out of the build.
+        // Repeat of CloseSettingsDialog in BaseWindow.SettingsDialog: kept out of the build.
 #if false
         private async void CloseSettingsDialog(object sender, RoutedEventArgs e)
         {
