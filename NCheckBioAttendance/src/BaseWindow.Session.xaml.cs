@@ -386,7 +386,7 @@ namespace NCheckBioAttendance
                 SessionId = StaticData.SessionId,
                 TimeStamp = DateTime.Now
             };
-            // The heartbeat runs in PingCallback (MainWindow.2), which keeps _pingInprogress set while it runs.
+            // The heartbeat runs in PingCallback (MainWindow.Heartbeat), which keeps _pingInprogress set while it runs.
             System.Threading.Tasks.Task.Factory.StartNew(() => PingCallback(pingRequest));
             // The first draft of the ping below reads a reply it never requests (a null result): kept out of the build.
 #if false
