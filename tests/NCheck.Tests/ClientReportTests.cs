@@ -115,7 +115,7 @@ namespace NCheck.Tests
         [Fact]
         public void TheServerReadsTheMissingCheckOutChoiceTheReportsTabSaves()
         {
-            // As the Reports tab (SettingsPanel.4, BtnSaveNotificationSettings) saves it.
+            // As the Reports tab (SettingsPanel.ReportSettingsSave, BtnSaveNotificationSettings) saves it.
             Assert.Equal(ReturnCode.Ok, svc.SetSettings(new List<DbSetting> { new DbSetting { CustomerId = 1, SettingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString(),
                 SettingsValue = MissingWorkedEndTimeCalculationMehtod.Ignore.ToString(), LastUpdatedDate = DateTime.Now } }).Code);
             Assert.Equal((int)MissingWorkedEndTimeCalculationMehtod.Ignore, svc.GetMissingWorkEndCalculationMethod("1").ReturnValue);

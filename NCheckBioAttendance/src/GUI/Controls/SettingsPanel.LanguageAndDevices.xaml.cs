@@ -406,7 +406,7 @@ namespace NCheckBioAttendance.GUI.Controls
         {
         }
 
-        // Repeats AutoConnectClientCheckBox_Click of SettingsPanel.3 (the copy that marks the change): kept out of the build.
+        // Repeats AutoConnectClientCheckBox_Click of SettingsPanel.ControlHandlers (the copy that marks the change): kept out of the build.
 #if false
         private void AutoConnectClientCheckBox_Click(object sender, RoutedEventArgs e)
         {

@@ -91,7 +91,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// notification data as changed. IsChecked.Value throws if the checkbox is ever in its
         /// indeterminate state.
         /// </summary>
-        // Repeats EmailNotifEnableCheckBox_Click of SettingsPanel.5 (the fuller copy): kept out of the build.
+        // Repeats EmailNotifEnableCheckBox_Click of SettingsPanel.EmailAndMiscSave (the fuller copy): kept out of the build.
 #if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void EmailNotifEnableCheckBox_Click(object sender, RoutedEventArgs e)

@@ -98,7 +98,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// <summary>
         /// The panel's host window is cast to MetroWindow so the dialog can be shown on it.
         /// </summary>
-        // Repeats ShowMessageBox of SettingsPanel.10 (the fuller copy): kept out of the build.
+        // Repeats ShowMessageBox of SettingsPanel.LanguageAndDevices (the fuller copy): kept out of the build.
 #if false
         private async Task ShowMessageBox(string title, string message)
         {
@@ -289,7 +289,7 @@ namespace NCheckBioAttendance.GUI.Controls
         }
 #endif
 
-        // Repeats CloseUsbDetectorDialog of SettingsPanel.11 (the copy that closes the detector dialog): kept out of the build.
+        // Repeats CloseUsbDetectorDialog of SettingsPanel.DeviceDialogs (the copy that closes the detector dialog): kept out of the build.
 #if false
         private async void CloseUsbDetectorDialog(object sender, RoutedEventArgs e)
         {

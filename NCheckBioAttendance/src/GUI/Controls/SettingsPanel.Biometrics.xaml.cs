@@ -31,8 +31,8 @@ namespace NCheckBioAttendance.GUI.Controls
 				LoadFaceTemplateSizeSetting();
 				SaveSecurityLevels();
 				LoadConfidenceSetting();
-				// The threshold loaders are foreign (SettingsPanel.2) and out of the build; the
-				// quality thresholds OnApply saves load through those of SettingsPanel.6.
+				// The threshold loaders are foreign (SettingsPanel.LoadAndValidate) and out of the build; the
+				// quality thresholds OnApply saves load through those of SettingsPanel.MiscAndLevels.
 #if false
 				LoadFaceThresholds();
 				LoadFingerThresholds();
