@@ -51,7 +51,7 @@ namespace NCheck.Tests
             return id;
         }
 
-        // The monthly summary as ShowReport (ReportPanel.2, case 5) builds it: no shift chosen, the month's first to last day.
+        // The monthly summary as ShowReport (ReportPanel.ShowReport, case 5) builds it: no shift chosen, the month's first to last day.
         private List<ReportMonthlySummary> MonthlySummary(long userId, ReportRange range, bool isWorkOnly)
         {
             var handler = new ReportMonthlySummaryDetailHandler(ReportType.MonthlySummary, userId, staff, new TaskWithGroups(new Task { TaskId = -1 }),
@@ -99,7 +99,7 @@ namespace NCheck.Tests
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             try
             {
-                // The log view as ShowReport (ReportPanel.2, case 3) builds it.
+                // The log view as ShowReport (ReportPanel.ShowReport, case 3) builds it.
                 var handler = new ReportLogDetailWithAddressHandler(ReportType.LogDetailsWithLocation, anna, staff, new TaskWithGroups(new Task { TaskId = -1 }),
                     March, March.AddMonths(1).AddDays(-1), 46, true);
                 var row = ((List<ReportLogDetailWithLocation>)handler.GetReportData()).Single();

@@ -39,7 +39,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// <summary>
         /// Registered with no default metadata, so PageNumber reads 0 until it is set.
         /// </summary>
-        // Repeat of PageNumberProperty in ReportPanel.7 (registered by name; no PageNumber property exists): kept out of the build.
+        // Repeat of PageNumberProperty in ReportPanel.ConstantsAndLists (registered by name; no PageNumber property exists): kept out of the build.
 #if false
         public static readonly DependencyProperty PageNumberProperty = DependencyProperty.Register(
             nameof(PageNumber), typeof(int), typeof(ReportPanel));
@@ -63,7 +63,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// <summary>
         ///     The is loading report
         /// </summary>
-        // Repeat of _isLoadingReport in ReportPanel.3: kept out of the build.
+        // Repeat of _isLoadingReport in ReportPanel.LoadAndColumns: kept out of the build.
 #if false
         private bool _isLoadingReport;
 #endif
@@ -71,7 +71,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// <summary>
         ///     The _report handeler
         /// </summary>
-        // Repeat of _reportHandeler in ReportPanel.3: kept out of the build.
+        // Repeat of _reportHandeler in ReportPanel.LoadAndColumns: kept out of the build.
 #if false
         private ReportHandler _reportHandeler;
 #endif
@@ -163,7 +163,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
         private EfficiencyToStringConverter efficiencyConverter;
 
-        // Repeats of TableBorder/TableBlue/TableGray in ReportPanel.7 (the initialised copies): kept out of the build.
+        // Repeats of TableBorder/TableBlue/TableGray in ReportPanel.ConstantsAndLists (the initialised copies): kept out of the build.
 #if false
         private static readonly MigraDocCore.DocumentObjectModel.Color TableBorder;
 
