@@ -304,7 +304,7 @@ namespace NCheckBioAttendance
                         }
                     }
                 }
-                else if ((int)response.Code == 256)
+                else if (response.Code == ReturnCode.InvalidSession)
                 {
                     ViewModel.ResetPending = true;
                 }

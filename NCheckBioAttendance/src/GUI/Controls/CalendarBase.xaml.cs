@@ -255,7 +255,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 // year.
                 for (var i = -100; i < 100; i++)
                 {
-                    yearList.Add(new KeyValuePair<int, int>((int)(i), DateTime.Today.AddYears(i).Year));
+                    yearList.Add(new KeyValuePair<int, int>(i, DateTime.Today.AddYears(i).Year));
                 }
 
                 CboYear.DisplayMemberPath = "Value";

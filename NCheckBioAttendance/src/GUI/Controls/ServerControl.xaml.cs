@@ -1626,7 +1626,7 @@ namespace NCheckBioAttendance.GUI.Controls
                             if (dbStatus == DatabaseConnectionStatus.IncompatibleDb)
                             {
                                 DatabaseErrorString = String.Format(Translation.SelectedVerionCantImport,
-                                    (object) CoreVersion.GetVersion());
+                                    CoreVersion.GetVersion());
                             }
 
                             else if (dbStatus == DatabaseConnectionStatus.InvalidDatabasePassword)
