@@ -388,7 +388,7 @@ namespace NCheckBioAttendance
             };
             // The heartbeat runs in PingCallback (MainWindow.Heartbeat), which keeps _pingInprogress set while it runs.
             System.Threading.Tasks.Task.Factory.StartNew(() => PingCallback(pingRequest));
-            // The first draft of the ping below reads a reply it never requests (a null result): kept out of the build.
+            // An older form of the ping below reads a reply it never requests (a null result): kept out of the build.
 #if false
             System.Threading.Tasks.Task.Factory.StartNew(() =>
             {

@@ -15,7 +15,7 @@ namespace NCheckBioAttendance
     {
         #region Debug
 
-        // Debug login (LoginButton_Click, CloseDialog) against members no file declares; the admin login is AdminLogin in BaseWindow.AboutAndAdminLogin: kept out of the build.
+        // Debug login (LoginButton_Click, CloseDialog) against members the window does not have (GetAuthenticationResult, LogInResult); the admin login is AdminLogin in BaseWindow.AboutAndAdminLogin: kept out of the build.
 #if false
         private async void LoginButton_Click(object sender, RoutedEventArgs e)
         {

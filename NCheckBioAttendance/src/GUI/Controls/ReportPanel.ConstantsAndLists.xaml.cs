@@ -77,7 +77,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// Clears and refills the three combo box sources so a reload never leaves duplicate
         /// entries. Any failure is swallowed, which can leave the lists partly filled.
         /// </summary>
-        // An uncalled draft (nothing calls CreateComboBoxItems) that fills the lists through data-access adaptors found in no part; LoadData (ReportPanel.xaml.cs) fills them through the service: kept out of the build.
+        // Nothing calls CreateComboBoxItems, which fills the lists through data-access adaptors the solution does not have; LoadData (ReportPanel.xaml.cs) fills them through the service: kept out of the build.
 #if false
         void CreateComboBoxItems()
         {

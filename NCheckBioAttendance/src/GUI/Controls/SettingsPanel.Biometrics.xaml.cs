@@ -31,7 +31,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				LoadFaceTemplateSizeSetting();
 				SaveSecurityLevels();
 				LoadConfidenceSetting();
-				// The threshold loaders are foreign (SettingsPanel.LoadAndValidate) and out of the build; the
+				// The threshold loaders (SettingsPanel.LoadAndValidate) are out of the build; the
 				// quality thresholds OnApply saves load through those of SettingsPanel.MiscAndLevels.
 #if false
 				LoadFaceThresholds();
@@ -339,7 +339,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				if (modeResult.Code == ReturnCode.Ok && modeResult.ReturnValue != null && modeResult.ReturnValue.Count > 0)
 				{
 					// The stored value is parsed by enum name or number, and the combo box index
-					// is taken as the same number at line 320, so the combo items must stay in
+					// is taken as the same number below, so the combo items must stay in
 					// LivenessMode order. OnApply saves the index, which round-trips through this
 					// parse.
 					livenessMode = (LivenessMode)Enum.Parse(typeof(LivenessMode), modeResult.ReturnValue[0].SettingsValue);

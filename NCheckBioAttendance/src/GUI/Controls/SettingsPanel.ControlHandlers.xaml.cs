@@ -252,7 +252,7 @@ namespace NCheckBioAttendance.GUI.Controls
             MiscValueChanged = true;
         }
 
-        // Foreign to this product (it names SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, found in no part): kept out of the build.
+        // Uses SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, which the solution does not have: kept out of the build.
 #if false
         private async void AddUsbScannerButton_Click(object sender, RoutedEventArgs e)
         {
@@ -308,7 +308,7 @@ namespace NCheckBioAttendance.GUI.Controls
             await ((MetroWindow)Window.GetWindow(this)).HideMetroDialogAsync(Ctrl.Dialog);
         }
 #endif
-        // Foreign to this product (it names SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, found in no part): kept out of the build.
+        // Uses SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, which the solution does not have: kept out of the build.
 #if false
         private async void AddSerialScannerButton_Click(object sender, RoutedEventArgs e)
         {
@@ -348,7 +348,7 @@ namespace NCheckBioAttendance.GUI.Controls
         }
 #endif
 
-        // Foreign to this product (it names SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, found in no part): kept out of the build.
+        // Uses SDK.*, NAlertDialog, ViewModelBase, NCheckInfo, NAudioScanner or Ctrl, which the solution does not have: kept out of the build.
 #if false
         private async void AddThirdpartyButton_Click(object sender, RoutedEventArgs e)
         {

@@ -310,7 +310,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// value, including null, collapses it. This is async void, so callers cannot await it, and
         /// its exceptions are handled only by the catch here.
         /// </summary>
-        // Foreign to this product (it names the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, found in no part): kept out of the build.
+        // Calls the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, which the solution does not have: kept out of the build.
 #if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void LoadFaceThresholds()
@@ -343,7 +343,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// Finger thresholds are also gated by the license. Without a fingerprint license, the
         /// visibility is left exactly as the XAML declares it.
         /// </summary>
-        // Foreign to this product (it names the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, found in no part): kept out of the build.
+        // Calls the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, which the solution does not have: kept out of the build.
 #if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void LoadFingerThresholds()
@@ -373,7 +373,7 @@ namespace NCheckBioAttendance.GUI.Controls
         }
 #endif
 
-        // Foreign to this product (it names the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, found in no part): kept out of the build.
+        // Calls the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, which the solution does not have: kept out of the build.
 #if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void LoadIrisThresholds()
@@ -501,7 +501,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// selected. Task.Delay(50) yields control so the Wait cursor can render before the service
         /// calls start. If an exception occurs, the cursor is not restored.
         /// </summary>
-        // Foreign to this product (it names the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, found in no part): kept out of the build.
+        // Calls the async GetSettingValue, ServiceManager.DeviceService, NCheck.Device.Privilege.Licensing and Constants members, which the solution does not have: kept out of the build.
 #if false
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void LoadDevicesDetails()
@@ -617,7 +617,7 @@ namespace NCheckBioAttendance.GUI.Controls
                 }
                 else if (MainTab.SelectedItem.Equals(DeviceTab))
                 {
-                    // LoadDevicesDetails is foreign (above) and out of the build.
+                    // LoadDevicesDetails (above) is out of the build.
 #if false
                     LoadDevicesDetails();
 #endif
