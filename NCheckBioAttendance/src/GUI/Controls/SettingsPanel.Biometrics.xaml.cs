@@ -29,7 +29,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			{
 				LoadFarSetting();
 				LoadFaceTemplateSizeSetting();
-				SaveSecurityLevels();
+				LoadEnrollFarSetting();
 				LoadConfidenceSetting();
 				// The threshold loaders (SettingsPanel.LoadAndValidate) are out of the build; the
 				// quality thresholds OnApply saves load through those of SettingsPanel.MiscAndLevels.

@@ -19,9 +19,9 @@ namespace NCheckBioAttendance.GUI.Controls
         #region Private Methods
         /// <summary>
         /// This loads the stored enrollment strictness into the radio buttons and the up-down
-        /// control, despite the "Save" in its name.
+        /// control.
         /// </summary>
-        private async void SaveSecurityLevels()
+        private async void LoadEnrollFarSetting()
         {
             try
             {
