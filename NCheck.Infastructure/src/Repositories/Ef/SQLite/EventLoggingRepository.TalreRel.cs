@@ -10,9 +10,8 @@ using NCheck.Infastructure.Interfaces.Repositories;
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
     /// <summary>
-    /// The members of IEventLoggingRepository that stood only in the TalreRel copies
-    /// (TalreRel/Infastructure/Repositories/Ef/SQLite/EventLoggingRepository.cs and .cs.cs), joined into
-    /// the NCheck class under its names: its context factory, entities and return type.
+    /// The members of IEventLoggingRepository that come from the TalreRel edition, written against
+    /// this class's context factory, entities and return type.
     /// </summary>
     public partial class EventLoggingRepository : IEventLoggingRepository
     {

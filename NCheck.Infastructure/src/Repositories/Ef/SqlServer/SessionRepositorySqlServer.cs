@@ -18,8 +18,6 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
     /// <summary>
     /// Class represent Session Repository implementation for Sql Server using Entity Framework.
-    /// (Joined from the TalreRel copy, TalreRel/Infastructure/Repositories/Ef/SqlServer/SessionRepositorySqlServer.cs,
-    /// under the NCheck names: its context, interface and model namespaces.)
     /// </summary>
     public class SessionRepositorySqlServer : ISessionRepository
     {

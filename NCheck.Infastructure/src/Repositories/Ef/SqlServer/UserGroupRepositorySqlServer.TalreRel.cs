@@ -10,9 +10,8 @@ using NCheck.Infastructure.Interfaces.Repositories;
 namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 {
     /// <summary>
-    /// The members of IUserGroupRepository that stood only in the TalreRel copy
-    /// (TalreRel/Infastructure/Repositories/Ef/SqlServer/UserGroupRepositorySqlServer.cs), joined into
-    /// the NCheck class under its names: its context factory and identification types.
+    /// The members of IUserGroupRepository that come from the TalreRel edition, written against
+    /// this class's context factory and identification types.
     /// </summary>
     public partial class UserGroupRepositorySqlServer : IUserGroupRepository
     {
