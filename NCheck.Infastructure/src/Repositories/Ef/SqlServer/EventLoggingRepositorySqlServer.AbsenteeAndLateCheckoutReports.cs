@@ -112,7 +112,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
             var list = new List<ReportLateCheckoutView>();
-            var userLookup = GetAllUsersNoRports(userGroupId, userId);
+            var userLookup = GetUsers(userGroupId, userId);
             var lookupTask = getAllTasks();
 
             // When start equals end at a time other than midnight, end is not stretched to the end

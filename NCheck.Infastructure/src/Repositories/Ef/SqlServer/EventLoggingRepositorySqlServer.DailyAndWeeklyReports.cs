@@ -96,14 +96,14 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public int GetDailyAttendanceReportRowCountForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
             //Get all the users for the given user group
-            return GetAllUsersNoand1(userGroupId, -1).Count * (int)((end - start).TotalDays + 1);
+            return GetUserIds(userGroupId, -1).Count * (int)((end - start).TotalDays + 1);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetDailyWorkSheetReportRowCountForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
             //Get all the users for the given user group
-            return GetAllUsersNoand1(userGroupId, -1).Count * (int)((end - start).TotalDays + 1);
+            return GetUserIds(userGroupId, -1).Count * (int)((end - start).TotalDays + 1);
         }
 
         #endregion DailySummaryReportAllUsers
@@ -310,7 +310,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
             // The group is read with -1 as the second argument both here and in the row count, so
             // the users and their count match.
-            var taskUsers = GetAllUsersNoand1(userGroupId, -1);
+            var taskUsers = GetUserIds(userGroupId, -1);
             var report2 = new List<UserWorkingDetailsView>();
             foreach (var user in taskUsers)
             {
@@ -427,7 +427,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
 
             //Get all the users for the given user group
-            var taskusers = GetAllUsersNoand1(userGroupId, -1);
+            var taskusers = GetUserIds(userGroupId, -1);
            // Weeks times users, one row for each pair.
            return numberOfWeek * taskusers.Count;
         }

@@ -22,7 +22,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             List<UserSqlServer> users = new List<UserSqlServer>();
             using (var context = CreateNcheckDbContext())
             {
-                users = GetAllUsersNoRports(userGroupId, userId);
+                users = GetUsers(userGroupId, userId);
                 var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 var fromDb = context.SettingsSqlServers.FirstOrDefault(sa => sa.CustomerId == customerId && sa.SettingsKey.Equals(settingsKey));
                 if (fromDb != null)

@@ -27,7 +27,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<ReportLateCheckinView> GetLateCheckinReport(long customerId, long userId, long userGroupId, long taskId, DateTime start, DateTime end, int startIndex, int count)
         {
             var lateList = new List<ReportLateCheckinView>();
-            var users = GetAllUsersNoRports(userGroupId, userId);
+            var users = GetUsers(userGroupId, userId);
             var tasks = getAllTasks();
 
             // End date only holds the day, so move it to the last second of that day
@@ -135,7 +135,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             return lateList;
         }
 
-        private List<UserSqlServer> GetAllUsersNoRports(long groupId, long userId)
+        private List<UserSqlServer> GetUsers(long groupId, long userId)
         {
             List<UserSqlServer> userList = new List<UserSqlServer>();
 
@@ -170,7 +170,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             }
         }
 
-        private List<long> GetAllUsersNoand1(long groupId, long userId)
+        private List<long> GetUserIds(long groupId, long userId)
         {
             List<long> userList = new List<long>();
 

@@ -147,9 +147,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var taskSqlServerList = getAllTasks();
 
             var taskManagerList = new List<UserWorkingDetailsView>();
-            // The -1 argument is passed unchanged to GetAllUsersNoand1; the user ids it returns drive
+            // The -1 argument is passed unchanged to GetUserIds; the user ids it returns drive
             // both the fetch and the rows, one per user per month.
-            var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
+            var taskUsers = GetUserIds(userGroupId, -1L);
             foreach (var taskUser in taskUsers)
             {
                 taskManagerList.AddRange(BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), taskUser, userGroupId, start, end));
@@ -233,7 +233,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 monthCount = monthCount + 1;
                 start = start.AddMonths(1);
             }
-            var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
+            var taskUsers = GetUserIds(userGroupId, -1L);
             // One row per user per month, matching the nesting in
             // GetMonthlyAttendanceReportForAllUsers.
             return monthCount * taskUsers.Count;
@@ -280,7 +280,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             var result = new List<UserWorkingDetailsView>();
             var taskManagerList = new List<UserWorkingDetailsView>();
-            var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
+            var taskUsers = GetUserIds(userGroupId, -1L);
             foreach (var taskUser in taskUsers)
             {
                 taskManagerList.AddRange(BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), taskUser, userGroupId, start, end));
@@ -313,7 +313,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public int GetCustomAttendanceReportRowCountForAllUsers(long customerId, long userGroupId, long taskId, DateTime start, DateTime end)
         {
-            var taskUsers = GetAllUsersNoand1(userGroupId, -1L);
+            var taskUsers = GetUserIds(userGroupId, -1L);
             // One row per user, matching GetCustomAttendanceReportForAllUsers.
             return taskUsers.Count;
         }

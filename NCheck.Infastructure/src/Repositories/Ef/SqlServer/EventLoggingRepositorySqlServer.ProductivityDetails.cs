@@ -36,7 +36,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             // The default is enum value 0 when the customer has no setting or the stored text does
             // not parse, because TryParse leaves value 0 on failure.
             var missingWorkedEndTimeCalculationMehtod = (MissingWorkedEndTimeCalculationMehtod)0;
-            var userList = GetAllUsersNoRports(organizationEntityId, organizationGroupId);
+            var userList = GetUsers(organizationEntityId, organizationGroupId);
             using (var ctx = CreateNcheckDbContext())
             {
                 var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();

@@ -25,7 +25,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             var users = new List<UserSqlServer>();
             using (var ctx = CreateNcheckDbContext())
             {
-                users = GetAllUsersNoRports(locationId, userId);
+                users = GetUsers(locationId, userId);
                 var settingsKey = SettingsEnum.MISSINGWORKENDCALCULATIONMETHOD.ToString();
                 // Only the first matching setting for this customer is read. If there is none, or
                 // its value does not parse, the method stays at the TaskTimeSpan default set
