@@ -432,7 +432,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             // The start is taken on lastTime's calendar day, shifted by daysFutureOffset whole
             // days. The returned value counts seconds from lastTime to that instance's end, not
             // its start.
-            startTime = lastTime.Date.AddSeconds((long)preSelectedTask.Task.StartSeconds).AddDays(daysFutureOffset);
+            startTime = lastTime.Date.AddSeconds(preSelectedTask.Task.StartSeconds).AddDays(daysFutureOffset);
 
             // always get the remainder regardless of status
             returnValue = (long)(((startTime.AddSeconds((double)preSelectedTask.Task.SpanSeconds)) - lastTime).TotalSeconds);

@@ -363,9 +363,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // The out window is anchored on the calendar day of tstampvalue plus SpanSeconds.
                 // For example, a task starting at 22:00 with SpanSeconds 28800 ends the next day,
                 // so the window is measured from that next day's midnight.
-                if (eventData.TimeStamp < tstampvalue.AddSeconds((long)(task.SpanSeconds.HasValue ? task.SpanSeconds.Value : 0)).Date
+                if (eventData.TimeStamp < tstampvalue.AddSeconds(task.SpanSeconds.HasValue ? task.SpanSeconds.Value : 0).Date
                     .AddSeconds((long) task.RestrictedOutStartSeconds) ||
-                    eventData.TimeStamp > tstampvalue.AddSeconds((long)(task.SpanSeconds ?? 0)).Date
+                    eventData.TimeStamp > tstampvalue.AddSeconds(task.SpanSeconds ?? 0).Date
                         .AddSeconds((long) task.RestrictedOutStartSeconds)
                         .AddSeconds((long) task.RestrictedOutEndSeconds))
                 {

@@ -42,7 +42,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             using (var context = CreateContext())
             {
                 // AsNoTracking suits this read, as the rows are only mapped and never saved.
-                var logs = ((System.Data.Entity.Infrastructure.DbQuery<EventLogData>)context.EventLogDatas).AsNoTracking().Where(e => e.EventLogId == eventLogId).ToList();
+                var logs = context.EventLogDatas.AsNoTracking().Where(e => e.EventLogId == eventLogId).ToList();
                 models = Mapper.Map<List<EventLogData>, List<EventLogDataModel>>(logs);
             }
             return models;

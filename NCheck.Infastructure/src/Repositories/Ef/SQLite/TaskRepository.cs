@@ -275,8 +275,8 @@
   
                   if (entity != null)
                   {
-                      NCheck.Core.Model.Task customer = Mapper.Map<NCheck.Core.Model.Task>(entity);
-                      return customer;
+                      NCheck.Core.Model.Task task = Mapper.Map<NCheck.Core.Model.Task>(entity);
+                      return task;
                   }
               }
               return null;

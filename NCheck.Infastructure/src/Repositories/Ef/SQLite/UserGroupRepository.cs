@@ -693,9 +693,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     foreach (var activeUserView in resultView)
                     {
                         var shifts = string.Empty;
-                        // The view is cast to the core User to read UserId, so every item must
-                        // derive from it.
-                        if (modifiedUserShiftMap.TryGetValue((activeUserView as NCheck.Core.Model.User).UserId, out shifts))
+                        if (modifiedUserShiftMap.TryGetValue(activeUserView.UserId, out shifts))
                         {
                             if (!string.IsNullOrEmpty(shifts))
                             {
@@ -716,7 +714,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     foreach (var activeUserView in resultView)
                     {
                         List<string> list = null;
-                        if (resultViewUserGroup.TryGetValue((activeUserView as NCheck.Core.Model.User).UserId, out list))
+                        if (resultViewUserGroup.TryGetValue(activeUserView.UserId, out list))
                         {
                             if (list != null && list.Count > 1)
                             {

@@ -197,8 +197,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 item.LongField3 = user.LongField3;
                 item.LongField4 = user.LongField4;
                 item.LongField5 = user.LongField5;
-                // Throws when DisablePassword is null, since the cast unboxes it.
-                item.DisablePassword = (bool)user.DisablePassword;
+                item.DisablePassword = user.DisablePassword;
 
                 dbContext.Entry(item).State = System.Data.Entity.EntityState.Modified;
                 dbContext.SaveChanges();
@@ -253,7 +252,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             user.StringField1 = String.Empty;
                             // Status 3 marks the row as deleted; the row itself stays in Users, so
                             // the id queries above still see it.
-                            user.Status = (long)3;
+                            user.Status = (long)UserStatus.Deleted;
 
                             DeleteLog dl = new DeleteLog();
                             dl.CustomerId = user.CustomerId;

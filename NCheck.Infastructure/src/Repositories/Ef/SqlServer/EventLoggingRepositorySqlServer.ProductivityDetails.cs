@@ -185,7 +185,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 {
                                     var checkInTime = (DateTime)checkInCheckOutView.CheckInTS;
                                     planStartTime = checkInCheckOutView.TaskStartSeconds;
-                                    planEndTime = planStartTime.AddSeconds((long)checkInCheckOutView.TaskSpanSeconds);
+                                    planEndTime = planStartTime.AddSeconds(checkInCheckOutView.TaskSpanSeconds);
                                     var checkOutTime = (DateTime)checkInCheckOutView.CheckOutTS;
                                     if (!productiveFlag)
                                     {
@@ -200,7 +200,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                     if ((endTime == DateTime.MinValue || endTime < (DateTime)checkInCheckOutView.CheckOutTS))
                                         endTime = (DateTime)checkInCheckOutView.CheckOutTS;
 
-                                    var timeSpan = (TimeSpan)(checkOutTime - checkInTime);
+                                    var timeSpan = checkOutTime - checkInTime;
                                     var timeDiff = new TimeSpan(0, 0, 0);
                                     if (lastView != null && lastView.CheckOutTS != null)
                                     {

@@ -77,7 +77,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         private string GetSettings(long customerId, string action)
         {
             string defaultSetting = InOutActionEnum.AllowMultiple.ToString();
-            using (var dbContext = CreateNcheckDbContext() as NCheckDbContextSqlServer)
+            using (var dbContext = CreateNcheckDbContext())
             {
                 var deviceSetting = (from setting in dbContext.SettingsSqlServers
                                      where setting.CustomerId == customerId && setting.SettingsKey == action
