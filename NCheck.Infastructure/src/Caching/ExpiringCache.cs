@@ -79,14 +79,12 @@ namespace NCheck.Infastructure.Caching {
                         // argument.
                         result = Object.Equals(entry.GetValue(), value);
                         if (result) {
-                            var map = entries;
-                            var entryKey = key;
                             var refreshed = default(CacheEntry);
                             refreshed.SetValue(entry.GetValue());
                             refreshed.SetLastAccess(DateTime.Now);
                             // Writing the copy back is what renews the fifteen-minute window; only
                             // a successful match renews it.
-                            map[entryKey] = refreshed;
+                            entries[key] = refreshed;
                         }
                     }
                 }
@@ -117,9 +115,9 @@ namespace NCheck.Infastructure.Caching {
                     }
                 }
             }
-            catch (Exception i) {
+            catch (Exception e) {
                 Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogError("CHwt188\u0002OBSaH\u007bJW\u0004b]x&?FK+4\r;P52");
-                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(i);
+                Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(e);
                 result = false;
             }
             return result;
