@@ -93,7 +93,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     foreach (var dateGroup in byDate)
                     {
                         var orderByDateLogs = dateGroup.OrderBy(i => i.TimeStamp);
-                        EventLog fistLog = null;
+                        EventLog previousLog = null;
                         foreach (var shiftLog in orderByDateLogs)
                         {
                             // A start event is unlinked on both sides, and any event that still
@@ -121,21 +121,21 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 // An end event links only to the event immediately before it, and
                                 // only if that event is a start. For start, end, end, the second
                                 // end is left with previousIndex -1.
-                                if (fistLog == null || fistLog.EventId == 2)
+                                if (previousLog == null || previousLog.EventId == 2)
                                 {
                                     shiftLog.previousIndex = -1;
 
                                 }
                                 else
                                 {
-                                    shiftLog.previousIndex = fistLog.EventLogId;
-                                    fistLog.nextIndex = shiftLog.EventLogId;
+                                    shiftLog.previousIndex = previousLog.EventLogId;
+                                    previousLog.nextIndex = shiftLog.EventLogId;
                                 }
                             }
 
                             // This tracks the immediately preceding event of either kind, not the
                             // last start.
-                            fistLog = shiftLog;
+                            previousLog = shiftLog;
                         }
                     }
                 }
