@@ -214,11 +214,11 @@ namespace NCheck.Infastructure.Interfaces.Repositories
         /// <returns></returns>
         bool UpdateDeviceLog(DeviceLog log);
         /// <summary>
-        /// Removeds the device log.
+        /// Removes the device log.
         /// </summary>
         /// <param name="id">The identifier.</param>
         /// <returns></returns>
-        bool RemovedDeviceLog(long id);
+        bool RemoveDeviceLog(long id);
         /// <summary>
         /// Gets the device log.
         /// </summary>

@@ -124,7 +124,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
         }
 
-        public bool RemovedDeviceLog(long id)
+        public bool RemoveDeviceLog(long id)
         {
             using (var context = GetDbContext())
             {                

@@ -143,7 +143,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
 
-        public bool RemovedDeviceLog(long id) {
+        public bool RemoveDeviceLog(long id) {
             using (var ctx = CreateNcheckDbContext())
             {
                 // Find returns null for an unknown id, and then nothing is deleted and false is
