@@ -10,9 +10,8 @@ using NCheck.Infastructure.Interfaces.Repositories;
 namespace NCheck.Infastructure.Repositories.Ef.SQLite
 {
     /// <summary>
-    /// The members of IEventLoggingRepository that stood only in the TalreRel copies
-    /// (TalreRel/Infastructure/Repositories/Ef/SQLite/EventLoggingRepository.cs and .cs.cs), joined into
-    /// the NCheck class under its names: its context factory, entities and return type.
+    /// The members of IEventLoggingRepository that come from the TalreRel edition, written against
+    /// this class's context factory, entities and return type.
     /// </summary>
     public partial class EventLoggingRepository : IEventLoggingRepository
     {
@@ -94,7 +93,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     foreach (var dateGroup in byDate)
                     {
                         var orderByDateLogs = dateGroup.OrderBy(i => i.TimeStamp);
-                        EventLog fistLog = null;
+                        EventLog previousLog = null;
                         foreach (var shiftLog in orderByDateLogs)
                         {
                             // A start event is unlinked on both sides, and any event that still
@@ -122,21 +121,21 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 // An end event links only to the event immediately before it, and
                                 // only if that event is a start. For start, end, end, the second
                                 // end is left with previousIndex -1.
-                                if (fistLog == null || fistLog.EventId == 2)
+                                if (previousLog == null || previousLog.EventId == 2)
                                 {
                                     shiftLog.previousIndex = -1;
 
                                 }
                                 else
                                 {
-                                    shiftLog.previousIndex = fistLog.EventLogId;
-                                    fistLog.nextIndex = shiftLog.EventLogId;
+                                    shiftLog.previousIndex = previousLog.EventLogId;
+                                    previousLog.nextIndex = shiftLog.EventLogId;
                                 }
                             }
 
                             // This tracks the immediately preceding event of either kind, not the
                             // last start.
-                            fistLog = shiftLog;
+                            previousLog = shiftLog;
                         }
                     }
                 }
@@ -364,9 +363,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 // The out window is anchored on the calendar day of tstampvalue plus SpanSeconds.
                 // For example, a task starting at 22:00 with SpanSeconds 28800 ends the next day,
                 // so the window is measured from that next day's midnight.
-                if (eventData.TimeStamp < tstampvalue.AddSeconds((long)(task.SpanSeconds.HasValue ? task.SpanSeconds.Value : 0)).Date
+                if (eventData.TimeStamp < tstampvalue.AddSeconds(task.SpanSeconds.HasValue ? task.SpanSeconds.Value : 0).Date
                     .AddSeconds((long) task.RestrictedOutStartSeconds) ||
-                    eventData.TimeStamp > tstampvalue.AddSeconds((long)(task.SpanSeconds ?? 0)).Date
+                    eventData.TimeStamp > tstampvalue.AddSeconds(task.SpanSeconds ?? 0).Date
                         .AddSeconds((long) task.RestrictedOutStartSeconds)
                         .AddSeconds((long) task.RestrictedOutEndSeconds))
                 {
