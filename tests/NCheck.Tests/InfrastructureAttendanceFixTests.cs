@@ -96,9 +96,9 @@ namespace NCheck.Tests
         private static void RunTimerTick(ServerStatusService status)
         {
             var flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            typeof(ServerStatusService).GetField("SyLurcL5oM", flags).SetValue(status, true);
+            typeof(ServerStatusService).GetField("forceAutoCheckout", flags).SetValue(status, true);
             // A tick runs once a clock minute.
-            typeof(ServerStatusService).GetField("PDSuvRowMG", flags).SetValue(status, -1);
+            typeof(ServerStatusService).GetField("lastCheckMinute", flags).SetValue(status, -1);
             typeof(ServerStatusService).GetMethod("CheckServerStatus", flags).Invoke(status, new object[] { null });
         }
 

@@ -44,10 +44,10 @@ namespace NCheck.Infastructure.Service
             {
                 System.Threading.Tasks.Task.Factory.StartNew(() => CheckEventLogs(1));
 
-                if (GSlu4CbyMp == DateTime.Now.Hour)
+                if (lastLogCleanupHour == DateTime.Now.Hour)
                     return;
 
-                GSlu4CbyMp = DateTime.Now.Hour;
+                lastLogCleanupHour = DateTime.Now.Hour;
 
                 NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Start clearing error modality logs");
                 eventLoggingRepository.RemoveAllErrorModalitiesLogs();
@@ -396,7 +396,7 @@ namespace NCheck.Infastructure.Service
         {
             try
             {
-                u6ouDAVYvk = 0;
+                importedLogCount = 0;
 
                 if (string.IsNullOrEmpty(Path.GetExtension(newDbLocation)))
                     newDbLocation = newDbLocation + Resources.dbExtention_db;
@@ -438,9 +438,9 @@ namespace NCheck.Infastructure.Service
                         {
                             settingsRepositoryLocal.SetPasswordConfigured(customerId, true);
 
-                            i3yug0W2yu = DataBaseManager.GetDayBeginTime();
+                            importDayBeginTime = DataBaseManager.GetDayBeginTime();
                             NCheck.Core.Model.Task prevTask = taskRepository.GetTask(taskId);
-                            prevTask.StartTimeSeconds = (long)Math.Round(new TimeSpan(i3yug0W2yu.Hour, i3yug0W2yu.Minute, i3yug0W2yu.Second).TotalSeconds);
+                            prevTask.StartTimeSeconds = (long)Math.Round(new TimeSpan(importDayBeginTime.Hour, importDayBeginTime.Minute, importDayBeginTime.Second).TotalSeconds);
                             prevTask.SpanTimeSeconds = (long)Math.Round(new TimeSpan(23, 59, 59).TotalSeconds);
                             taskRepository.UpdateTask(prevTask);
 
@@ -451,7 +451,7 @@ namespace NCheck.Infastructure.Service
                             int userData_idx = 1;
                             foreach (OldNCheckUser eachUser in usersData)
                             {
-                                string statusText = string.Format(Resources.UserImportText, userData_idx++, usersData.Count(), u6ouDAVYvk);
+                                string statusText = string.Format(Resources.UserImportText, userData_idx++, usersData.Count(), importedLogCount);
                                 NLogger.GetLogger(ModuleName.Service).LogInfoMessage(statusText);
 
                                 //insert into database table

@@ -145,7 +145,7 @@ namespace NCheck.Infastructure.Service
                         // day's shift, so the window moves back one day. Example: shift starts
                         // 22:00, oldest record 03:00 on the 5th, so the window starts 22:00 on the
                         // 4th.
-                        DateTime dayTemp = oldUserOldestLog.Time.Date + i3yug0W2yu.TimeOfDay;
+                        DateTime dayTemp = oldUserOldestLog.Time.Date + importDayBeginTime.TimeOfDay;
                         if(oldUserOldestLog.Time < dayTemp)
                         {
                             dayTemp = dayTemp.AddDays(-1);
@@ -208,7 +208,7 @@ namespace NCheck.Infastructure.Service
 
                                 if (SaveLogToDatabase(taskRepository, logsToadd, eventList[0].EventId, oldUserOldestLog.ID))
                                 {
-                                    u6ouDAVYvk += logsToadd.Count;
+                                    importedLogCount += logsToadd.Count;
                                 }
                                 
                             }

@@ -10,23 +10,23 @@ namespace NCheck.Infastructure.Service
     using StructureMap;
 
     /// <summary>
-    /// The state and helpers the other parts of ServerStatusService use and no part declares, written from
-    /// their callers.
+    /// The timer state of ServerStatusService and the helpers its other parts share: repository registration,
+    /// the timer work and folder creation.
     /// </summary>
     public partial class ServerStatusService
     {
         // CheckServerStatus: a run in progress, the hour and minute of the last run, the forced auto-complete
         // flag and the customers whose notification mail went out this minute.
-        private bool yLpuE7qov7;
-        private int JVluPB1uis = -1;
-        private int PDSuvRowMG = -1;
-        private bool SyLurcL5oM;
-        private readonly List<long> BxLuYsVn33 = new List<long>();
+        private bool checkRunning;
+        private int lastCheckHour = -1;
+        private int lastCheckMinute = -1;
+        private bool forceAutoCheckout;
+        private readonly List<long> notifiedCustomerIds = new List<long>();
         // CustomerTimerTickHandler: the hour of the last clean-up.
-        private int GSlu4CbyMp = -1;
+        private int lastLogCleanupHour = -1;
         // ConnectAccessdDb: the day begin time and the number of imported logs.
-        private DateTime i3yug0W2yu;
-        private int u6ouDAVYvk;
+        private DateTime importDayBeginTime;
+        private int importedLogCount;
 
         /// <summary>
         /// The repositories, each built with the connection string of the service's database: its own

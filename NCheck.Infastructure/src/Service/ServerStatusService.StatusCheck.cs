@@ -35,11 +35,11 @@ namespace NCheck.Infastructure.Service
                 DateTime now = DateTime.Now;
                 // Skips the tick while a run is still in progress, and skips a second tick in the
                 // same hour and minute, so each stage runs at most once per clock minute.
-                if (yLpuE7qov7 || JVluPB1uis == now.Hour && PDSuvRowMG == now.Minute)
+                if (checkRunning || lastCheckHour == now.Hour && lastCheckMinute == now.Minute)
                     return;
-                yLpuE7qov7 = true;
-                JVluPB1uis = now.Hour;
-                PDSuvRowMG = now.Minute;
+                checkRunning = true;
+                lastCheckHour = now.Hour;
+                lastCheckMinute = now.Minute;
 
                 // Each integration keeps its own last sync time, and an exception in one
                 // integration is logged without blocking the others.
@@ -89,17 +89,17 @@ namespace NCheck.Infastructure.Service
                             {
                                 if (job.CustomTime.Hour == now.Hour && job.CustomTime.Minute == now.Minute)
                                 {
-                                    // BxLuYsVn33 holds the customers already handled for the
+                                    // notifiedCustomerIds holds the customers already handled for the
                                     // current matching minute; an entry is removed once the minute
                                     // no longer matches, so the job can fire again the next day.
-                                    if (BxLuYsVn33.Contains(customer.CustomerId))
+                                    if (notifiedCustomerIds.Contains(customer.CustomerId))
                                         continue;
-                                    BxLuYsVn33.Add(customer.CustomerId);
+                                    notifiedCustomerIds.Add(customer.CustomerId);
                                     CheckEventLogs(customer.CustomerId);
                                 }
                                 else
                                 {
-                                    BxLuYsVn33.Remove(customer.CustomerId);
+                                    notifiedCustomerIds.Remove(customer.CustomerId);
                                 }
                             }
                         }
@@ -134,18 +134,18 @@ namespace NCheck.Infastructure.Service
                         // belong to different days.
                         DateTime scheduledTime = new DateTime(current.Year, now.Month, now.Day,
                             dayEnd.Hour, dayEnd.Minute, dayEnd.Second);
-                        // Runs only in the scheduled minute, unless the SyLurcL5oM flag forces a
+                        // Runs only in the scheduled minute, unless the forceAutoCheckout flag forces a
                         // run.
-                        if (!(SyLurcL5oM || scheduledTime.Hour == now.Hour && scheduledTime.Minute == now.Minute))
+                        if (!(forceAutoCheckout || scheduledTime.Hour == now.Hour && scheduledTime.Minute == now.Minute))
                             continue;
 
                         // In a forced run the target day becomes yesterday's end time, and now is
                         // overwritten for every later customer and for the report stage.
-                        if (SyLurcL5oM)
+                        if (forceAutoCheckout)
                             now = scheduledTime.AddDays(-1);
                         NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Schedule conversion time Event. : " + settings[0].SettingsValue);
                         NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Run Auto Shedule Work BeginWork.");
-                        CreateAuromaticCheckOut(customer.CustomerId, SyLurcL5oM ? now : scheduledTime);
+                        CreateAuromaticCheckOut(customer.CustomerId, forceAutoCheckout ? now : scheduledTime);
                         NLogger.GetLogger(ModuleName.Service).LogInfoMessage("Run Auto Shedule Work EndWork.");
                     }
                 }
@@ -242,8 +242,8 @@ namespace NCheck.Infastructure.Service
             {
                 // Clearing these flags in finally lets the next tick run even after a failure; the
                 // forced-run flag is single-use.
-                yLpuE7qov7 = false;
-                SyLurcL5oM = false;
+                checkRunning = false;
+                forceAutoCheckout = false;
             }
         }
     }
