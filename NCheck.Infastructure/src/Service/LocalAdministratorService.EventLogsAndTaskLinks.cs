@@ -98,7 +98,7 @@ namespace NCheck.Infastructure.Service {
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void RemoveActiveUser(long userId) {
             try {
-                zq5Sc94ffY.Remove(userId);
+                _lastCardChecks.Remove(userId);
             } catch (Exception ex) {
                 NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }

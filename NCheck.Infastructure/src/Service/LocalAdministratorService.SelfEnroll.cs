@@ -124,13 +124,13 @@ namespace NCheck.Infastructure.Service
                         }
                     }
 
-                    // Repeat guard for card scans only: zq5Sc94ffY holds the last
+                    // Repeat guard for card scans only: _lastCardChecks holds the last
                     // duplicate-rejected scan per user. It is only consulted when the same device
                     // is used again within the customer's minimum in/out interval.
-                    if (idData.Any(x => x.IdType == IdentificationType.RfidTag) && zq5Sc94ffY.ContainsKey(user.UserId))
+                    if (idData.Any(x => x.IdType == IdentificationType.RfidTag) && _lastCardChecks.ContainsKey(user.UserId))
                     {
-                        DateTime lastCheckTime = zq5Sc94ffY[user.UserId].CheckTime;
-                        long lastDeviceId = zq5Sc94ffY[user.UserId].DeviceId;
+                        DateTime lastCheckTime = _lastCardChecks[user.UserId].CheckTime;
+                        long lastDeviceId = _lastCardChecks[user.UserId].DeviceId;
                         if (deviceIdLong == lastDeviceId)
                         {
                             if ((DateTime.Now - lastCheckTime).TotalSeconds < _settingsRepository.GetPermittedMinTimeDistanceForInOut(Convert.ToInt64(customerId)))
@@ -266,9 +266,9 @@ namespace NCheck.Infastructure.Service
                         {
                             // The service is a single instance with ConcurrencyMode.Multiple, so
                             // this dictionary is shared by all concurrent calls.
-                            if (zq5Sc94ffY.ContainsKey(user.UserId))
-                                zq5Sc94ffY[user.UserId] = new UserInOutCheckData { CheckTime = DateTime.Now, DeviceId = deviceIdLong };
-                            else zq5Sc94ffY.Add(user.UserId, new UserInOutCheckData { CheckTime = DateTime.Now, DeviceId = deviceIdLong });
+                            if (_lastCardChecks.ContainsKey(user.UserId))
+                                _lastCardChecks[user.UserId] = new UserInOutCheckData { CheckTime = DateTime.Now, DeviceId = deviceIdLong };
+                            else _lastCardChecks.Add(user.UserId, new UserInOutCheckData { CheckTime = DateTime.Now, DeviceId = deviceIdLong });
                         }
                     }
                 }

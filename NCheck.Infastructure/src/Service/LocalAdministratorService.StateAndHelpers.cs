@@ -10,13 +10,14 @@ using NCheck.Core.Util;
 namespace NCheck.Infastructure.Service
 {
     /// <summary>
-    /// The members the other parts call and no part defines, written from their callers.
+    /// The identification state of LocalAdministratorService (last verified users, card checks and
+    /// registrations) and small helpers its other parts share: licences, device login, report row counts.
     /// </summary>
     public partial class LocalAdministratorService : IAdministratorService
     {
         private readonly object _identificationLock = new object();
         private Dictionary<long, LastVerifiedEvent> _lastVerifiedUsers = new Dictionary<long, LastVerifiedEvent>();
-        private Dictionary<long, UserInOutCheckData> zq5Sc94ffY = new Dictionary<long, UserInOutCheckData>();
+        private Dictionary<long, UserInOutCheckData> _lastCardChecks = new Dictionary<long, UserInOutCheckData>();
         private Dictionary<long, LastRegistration> _lastFingerPrintRegistration = new Dictionary<long, LastRegistration>();
         private bool _saveDbg;
         private string _logImagesPath = string.Empty;
