@@ -72,10 +72,10 @@ namespace NCheck.Infastructure.Service
           }
           else
           {
-            if (odEYGIW5qB == -1)
+            if (firstTaskId == -1)
             {
               List<Core.Model.Task> taskList = taskRepository.GetRangeById(0, 1).ToList();
-              this.odEYGIW5qB = taskList[0].TaskId;
+              this.firstTaskId = taskList[0].TaskId;
             }
             DateTime date = new DateTime(Convert.ToInt32(year), Convert.ToInt32(month), Convert.ToInt32(day));
             DateTime startTime = date;
@@ -98,12 +98,12 @@ namespace NCheck.Infastructure.Service
             root.AppendChild(numEventsXML);
 
             XmlElement dayStartTimeXML = xmlDoc.CreateElement("day_start_time");
-            if (odEYGIW5qB == -1)
+            if (firstTaskId == -1)
             {
               List<Core.Model.Task> taskList = taskRepository.GetRangeById(0, 1).ToList();
-              this.odEYGIW5qB = taskList[0].TaskId;
+              this.firstTaskId = taskList[0].TaskId;
             }
-            TimeSpan ts = GetDayStartTime(odEYGIW5qB.ToString()).TimeOfDay;
+            TimeSpan ts = GetDayStartTime(firstTaskId.ToString()).TimeOfDay;
             dayStartTimeXML.InnerText = String.Format("({0}-{1}-{2})", ts.Hours, ts.Minutes, Math.Floor((decimal)(ts.Seconds)));
             root.AppendChild(dayStartTimeXML);
             XmlElement events = xmlDoc.CreateElement("events");

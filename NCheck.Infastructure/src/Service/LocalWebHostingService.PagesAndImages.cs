@@ -39,127 +39,127 @@ namespace NCheck.Infastructure.Service
 					// must-revalidate, the client must check again with the server once that age
 					// has passed.
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["index.html"];
+					var page = webPages["index.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("live.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["live.html"];
+					var page = webPages["live.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("quality.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["quality.html"];
+					var page = webPages["quality.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("list-users.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["list-users.html"];
+					var page = webPages["list-users.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("new-user.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["new-user.html"];
+					var page = webPages["new-user.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("edit-user.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["edit-user.html"];
+					var page = webPages["edit-user.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("event-logs.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["event-logs.html"];
+					var page = webPages["event-logs.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("identify-log.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["identify-log.html"];
+					var page = webPages["identify-log.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("add-person-log.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["add-person-log.html"];
+					var page = webPages["add-person-log.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("settings.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["settings.html"];
+					var page = webPages["settings.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("user-group.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["user-group.html"];
+					var page = webPages["user-group.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("access-types.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["access-types.html"];
+					var page = webPages["access-types.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("time-sets.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["time-sets.html"];
+					var page = webPages["time-sets.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("recorders.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["recorders.html"];
+					var page = webPages["recorders.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("new-recorder.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["new-recorder.html"];
+					var page = webPages["new-recorder.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("edit-recorder.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["edit-recorder.html"];
+					var page = webPages["edit-recorder.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("new-time-sets.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["new-time-sets.html"];
+					var page = webPages["new-time-sets.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("edit-time-sets.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["edit-time-sets.html"];
+					var page = webPages["edit-time-sets.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("general-report.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["general-report.html"];
+					var page = webPages["general-report.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("screening-person-log.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["screening-person-log.html"];
+					var page = webPages["screening-person-log.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("cabin-summary.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["cabin-summary.html"];
+					var page = webPages["cabin-summary.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("cabin-cell.html", StringComparison.InvariantCultureIgnoreCase))
@@ -167,55 +167,55 @@ namespace NCheck.Infastructure.Service
 					// This page alone gets a 30-second max-age instead of a year, so clients fetch
 					// it again far more often. Keep it short if you copy the pattern.
 					SetupCache("text/html", 30);
-					var page = KN4JJHXD9X["cabin-cell.html"];
+					var page = webPages["cabin-cell.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("overview.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["overview.html"];
+					var page = webPages["overview.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("event-summary.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["event-summary.html"];
+					var page = webPages["event-summary.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("far-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["far-detail.html"];
+					var page = webPages["far-detail.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("fte-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["fte-detail.html"];
+					var page = webPages["fte-detail.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("ftm-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["ftm-detail.html"];
+					var page = webPages["ftm-detail.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("ftv-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["ftv-detail.html"];
+					var page = webPages["ftv-detail.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("ftw-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["ftw-detail.html"];
+					var page = webPages["ftw-detail.html"];
 					return PrepareResponse(page);
 				}
 				if (filename.Equals("ftx-detail.html", StringComparison.InvariantCultureIgnoreCase))
 				{
 					SetupCache("text/html", 60 * 60 * 24 * 365);
-					var page = KN4JJHXD9X["ftx-detail.html"];
+					var page = webPages["ftx-detail.html"];
 					return PrepareResponse(page);
 				}
 				// An unmatched name ends up here. It sets only the content type and adds no

@@ -59,7 +59,7 @@ namespace NCheck.Infastructure.Service
                 // This branch is the only one that encodes as GIF and returns straight away, so it
                 // never gets the long-lived cache header that the PNG path below adds.
                 filename = EncryptedStrings.Get(83582);
-                Bitmap img = (Bitmap) NFMJulHK17 [filename];
+                Bitmap img = (Bitmap) webImages [filename];
 
                 // If the resource lookup yields null, the empty MemoryStream is still returned, so
                 // the caller gets a zero-length body and no content type is set.
@@ -187,7 +187,7 @@ namespace NCheck.Infastructure.Service
 
             // The cast assumes the resource stored under this key is a Bitmap; a resource of
             // another type would throw InvalidCastException here, since nothing catches it.
-            Bitmap image = (Bitmap) NFMJulHK17 [filename];
+            Bitmap image = (Bitmap) webImages [filename];
 
             if ( image != null ) 
             {

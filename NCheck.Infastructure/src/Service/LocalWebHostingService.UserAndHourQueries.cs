@@ -146,13 +146,13 @@ namespace NCheck.Infastructure.Service
 
                 var users = new List<ActiveUserView>();
 
-                if (odEYGIW5qB == -1)
+                if (firstTaskId == -1)
                 {
                     var task = taskRepository.GetRangeById(0, 1).ToList();
-                    odEYGIW5qB = task[0].TaskId;
+                    firstTaskId = task[0].TaskId;
                 }
 
-                var userGroups = taskRepository.GetAttachedUserGroups(odEYGIW5qB).ToList();
+                var userGroups = taskRepository.GetAttachedUserGroups(firstTaskId).ToList();
                 if (userGroups.Count > 0)
                 {
                     var groupFilter = userGroups.Where(usergroup => usergroup.Role == UserGroupRole.Common).ToList();

@@ -463,12 +463,12 @@ namespace NCheck.Infastructure.Service
 		{
 			StringBuilder result = new StringBuilder();
 
-			if (odEYGIW5qB == -1)
+			if (firstTaskId == -1)
 			{
 				var tasks = taskRepository.GetRangeById(0, 1).ToList();
 				if (tasks.Count > 0)
 				{
-					odEYGIW5qB = tasks[0].TaskId;
+					firstTaskId = tasks[0].TaskId;
 				}
 
 			}

@@ -14,9 +14,8 @@ using System.Xml;
 using NCheck.Core.Model;
 using NCheck.Core.Model.Custom;
 
-// The small helpers the web hosting service calls under names no file of the first commit declares, each
-// written from its callers with the one meaning its name and use give. The web pages themselves are absent
-// from the first commit (and their names and keys are hidden strings), so the page getters answer with the
+// The small helpers of the web hosting service: request address, page lookup and the like. The project
+// ships no web pages (and their names and keys are hidden strings), so the page getters answer with the
 // empty page store's nothing.
 namespace NCheck.Infastructure.Service
 {
@@ -53,7 +52,7 @@ namespace NCheck.Infastructure.Service
         private string GetStoredPage(string name)
         {
             string page;
-            return name != null && KN4JJHXD9X.TryGetValue(name, out page) ? page : string.Empty;
+            return name != null && webPages.TryGetValue(name, out page) ? page : string.Empty;
         }
 
         private string GetLoginPage(string portalURL)

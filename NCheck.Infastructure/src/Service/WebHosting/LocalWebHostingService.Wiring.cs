@@ -6,9 +6,8 @@ using NCheck.Infastructure.Interfaces.Repositories;
 using NCheck.Infastructure.Repositories.Ef.SQLite;
 using StructureMap;
 
-// The members of the web hosting service that its files call but no file of the first commit declares:
-// the repository registration, the cached task id and resource stores, and the small helpers with one
-// plain meaning. Written from their callers.
+// The wiring of the web hosting service: the repository registration, the cached task id, the page and
+// image stores, and the client endpoint list.
 namespace NCheck.Infastructure.Service
 {
     public partial class LocalWebHostingService
@@ -16,19 +15,19 @@ namespace NCheck.Infastructure.Service
         /// <summary>
         /// Id of the first task (shift), read once from the task repository; -1 until then.
         /// </summary>
-        private long odEYGIW5qB = -1;
+        private long firstTaskId = -1;
 
         /// <summary>
-        /// The web pages (HTML) MainPages serves, by file name. The pages are absent from the first commit,
-        /// so the store is empty and those requests answer with nothing.
+        /// The web pages (HTML) MainPages serves, by file name. The project ships no pages, so the store is
+        /// empty and those requests answer with nothing.
         /// </summary>
-        private static readonly Dictionary<string, string> KN4JJHXD9X = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> webPages = new Dictionary<string, string>();
 
         /// <summary>
-        /// The images GetFile serves, by resource key. The images are absent from the first commit (and their
-        /// keys are hidden strings), so the store is empty.
+        /// The images GetFile serves, by resource key. The project ships no images (and their keys are hidden
+        /// strings), so the store is empty.
         /// </summary>
-        private static readonly System.Collections.Hashtable NFMJulHK17 = new System.Collections.Hashtable();
+        private static readonly System.Collections.Hashtable webImages = new System.Collections.Hashtable();
 
         /// <summary>
         /// Device code the web administrator login is made with.
