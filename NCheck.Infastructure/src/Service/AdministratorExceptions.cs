@@ -2,7 +2,7 @@ using System;
 
 namespace NCheck.Infastructure.Service
 {
-    // The exception types LocalAdministratorService.RepositoryConfiguration throws and lists, written from its calls.
+    // The exception types LocalAdministratorService.RepositoryConfiguration throws and lists.
 
     public enum AdministratorExceptions
     {

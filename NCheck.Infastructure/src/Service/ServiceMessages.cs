@@ -1,7 +1,6 @@
 namespace NCheck.Infastructure.Service
 {
-    // The log texts and constant names the service files read and no file defines; written from the names
-    // that call them.
+    // The log texts and constant names the service files read.
 
     internal static class Local
     {

@@ -1,9 +1,8 @@
 using System.Collections.Concurrent;
 
-// The web session store the web hosting service calls (AccountSession<string, Guid>), written from its uses:
-// a session is made at login, checked on each request and removed at logout. Every page builds its account key
-// from the session id itself (a page prefix + the id), so a session is known by its id; the account it was made
-// for is kept with it.
+// The web session store the web hosting service calls (AccountSession<string, Guid>): a session is made at
+// login, checked on each request and removed at logout. Every page builds its account key from the session id
+// itself (a page prefix + the id), so a session is known by its id; the account it was made for is kept with it.
 namespace SessionManagement
 {
     public static class AccountSession<TAccount, TSession>

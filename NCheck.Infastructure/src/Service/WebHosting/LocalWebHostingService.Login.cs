@@ -12,10 +12,9 @@ using Module.Utility.Util;
 using NCheck.Core.Model;
 using NCheck.Core.Services;
 
-// The five IWebHostingService operations the first commit declares in the contract but implements nowhere
-// (AdminLogin, UserLogin, UserPage, SaveEmail, GetUsersActivites), built from the uncalled helpers that fit them
-// (ValidateAdminUser, CreateNewSession, ValidateEmailAddress, GetMd5Sum, GetLoginPage) and from the requests
-// their callers make: the session they hand out is the one IsSessionAuthenticated checks on the other pages.
+// The login and user-page operations of IWebHostingService (AdminLogin, UserLogin, UserPage, SaveEmail,
+// GetUsersActivites), built on ValidateAdminUser, CreateNewSession, ValidateEmailAddress, GetMd5Sum and
+// GetLoginPage: the session they hand out is the one IsSessionAuthenticated checks on the other pages.
 namespace NCheck.Infastructure.Service
 {
 	public partial class LocalWebHostingService

@@ -1,5 +1,5 @@
-// The local Resources class of the web user report (LocalWebHostingService.CustomReport.cs), written from its
-// uses: the element and attribute names of the report XML, the photo link format and the reply content type.
+// The local Resources class of the web user report (LocalWebHostingService.CustomReport.cs): the element and
+// attribute names of the report XML, the photo link format and the reply content type.
 // The report's display texts come from Module.Utility.Resources.Resources, which that file names in full.
 namespace NCheck.Infastructure.Service.WebHosting
 {

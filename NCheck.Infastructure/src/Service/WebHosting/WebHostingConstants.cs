@@ -1,6 +1,6 @@
-// Constant holders of the web hosting service (LocalWebHostingService), written from their uses: the request
-// field names, reply element names, page keys, log texts and error codes the service names but no file of the
-// first commit declared. The values are the names themselves where nothing else tells them.
+// Constant holders of the web hosting service (LocalWebHostingService): the request field names, reply
+// element names, page keys, log texts and error codes the service uses. The values are the names themselves
+// where nothing else tells them.
 namespace NCheck.Infastructure.Service
 {
     /// <summary>
