@@ -589,17 +589,17 @@ namespace NCheck.Infastructure.Service
         /// oldest entries before inserting, so the count after the add equals maxCount.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool AddErrorModalitiesLog(ErrorModality a, out long id)
+        private bool AddErrorModalitiesLog(ErrorModality errorModality, out long id)
         {
             #region keep at most the configured number of error modalities logs and delete the oldest
             // Below the cap, nothing is removed.
-            int count = _eventLoggingRepository.GetErrorModalityCountByCustomerId(a.CustomerId);
-            int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(a.CustomerId);
+            int count = _eventLoggingRepository.GetErrorModalityCountByCustomerId(errorModality.CustomerId);
+            int maxCount = _settingsRepository.GetErrorModaltiesMaxCount(errorModality.CustomerId);
             // At the cap, one oldest entry is dropped to make room. For example, with maxCount 100
             // and count 100, one entry is removed and the add brings the count back to 100.
             if (count == maxCount)
             {
-                long f_id = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(a.CustomerId);
+                long f_id = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(errorModality.CustomerId);
                 _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long>() { f_id });
             }
             else
@@ -614,14 +614,14 @@ namespace NCheck.Infastructure.Service
                         // The oldest entry is fetched again on each pass because the previous one
                         // was just removed. Each removal is a separate call, so the trim is not
                         // atomic.
-                        long f_id = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(a.CustomerId);
+                        long f_id = _eventLoggingRepository.GetFirstErrorModalitiesLogIdByCustomer(errorModality.CustomerId);
                         _eventLoggingRepository.RemoveErrorModalitiesLog(new List<long>() { f_id });
                     }
                 }
             #endregion
 
             // The insert runs after trimming. If it fails, the removed entries are not restored.
-            if (_eventLoggingRepository.AddErrorModalitiesLog(a, out id))
+            if (_eventLoggingRepository.AddErrorModalitiesLog(errorModality, out id))
             {
                 return true;
             }

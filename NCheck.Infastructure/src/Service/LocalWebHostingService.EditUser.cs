@@ -48,48 +48,48 @@ namespace NCheck.Infastructure.Service
         #region Web Private Functions
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private Stream fetchModalities(XmlDocument a, XmlElement b, string e)
+        private Stream fetchModalities(XmlDocument doc, XmlElement root, string userId)
         {
-            StringBuilder c = new StringBuilder();
+            StringBuilder response = new StringBuilder();
 
-            XmlElement error = a.CreateElement("Result");
-            b.AppendChild(error);
+            XmlElement error = doc.CreateElement("Result");
+            root.AppendChild(error);
 
             StringBuilder sw = new StringBuilder();
             try
             {
-                IList<IdentificationRecord> c1 = this.userRepository.GetIdentificationRecords(Convert.ToInt64(e), IdentificationType.NotDefined, true);
+                IList<IdentificationRecord> records = this.userRepository.GetIdentificationRecords(Convert.ToInt64(userId), IdentificationType.NotDefined, true);
 
-                XmlElement totalRecords = a.CreateElement("TotalRecords");
-                totalRecords.InnerText = c1.Count.ToString(CultureInfo.CurrentCulture);
-                b.AppendChild(totalRecords);
+                XmlElement totalRecords = doc.CreateElement("TotalRecords");
+                totalRecords.InnerText = records.Count.ToString(CultureInfo.CurrentCulture);
+                root.AppendChild(totalRecords);
 
-                XmlElement modalCollection = a.CreateElement("ModalityCollection");
-                b.AppendChild(modalCollection);
+                XmlElement modalCollection = doc.CreateElement("ModalityCollection");
+                root.AppendChild(modalCollection);
 
-                XmlElement modalMetaData = a.CreateElement("ModalityMetaData");
-                XmlAttribute returnCodeAttribute = a.CreateAttribute("name");
+                XmlElement modalMetaData = doc.CreateElement("ModalityMetaData");
+                XmlAttribute returnCodeAttribute = doc.CreateAttribute("name");
                 returnCodeAttribute.InnerText = Resources.Id;
                 modalMetaData.Attributes.Append(returnCodeAttribute);
                 modalCollection.AppendChild(modalMetaData);
 
-                XmlElement modalMetaData1 = a.CreateElement("ModalityMetaData");
-                XmlAttribute returnCodeAttribute1 = a.CreateAttribute("name");
+                XmlElement modalMetaData1 = doc.CreateElement("ModalityMetaData");
+                XmlAttribute returnCodeAttribute1 = doc.CreateAttribute("name");
                 returnCodeAttribute1.InnerText = Resources.Image;
                 modalMetaData1.Attributes.Append(returnCodeAttribute1);
                 modalCollection.AppendChild(modalMetaData1);
 
-                XmlElement modals = a.CreateElement("Modalities");
-                b.AppendChild(modals);
-                foreach (IdentificationRecord item in c1)
+                XmlElement modals = doc.CreateElement("Modalities");
+                root.AppendChild(modals);
+                foreach (IdentificationRecord item in records)
                 {
-                    XmlElement modal = a.CreateElement("Modality");
+                    XmlElement modal = doc.CreateElement("Modality");
                     modals.AppendChild(modal);
-                    XmlElement modalId = a.CreateElement("ModalityMetaData");
+                    XmlElement modalId = doc.CreateElement("ModalityMetaData");
                     modal.AppendChild(modalId);
                     modalId.InnerText = item.Id.ToString();
 
-                    XmlElement modalImage = a.CreateElement("ModalityMetaData");
+                    XmlElement modalImage = doc.CreateElement("ModalityMetaData");
                     modal.AppendChild(modalImage);
                     modalImage.InnerText = string.Format("GetImage.aspx?ID={0}", item.Id);
                 }
@@ -104,7 +104,7 @@ namespace NCheck.Infastructure.Service
             using (var stringWriter = new StringWriter())
             {
                 var settings = new XmlWriterSettings { Indent = true };
-                using (XmlWriter writer = XmlWriter.Create(stringWriter, settings)) { a.WriteTo(writer); }
+                using (XmlWriter writer = XmlWriter.Create(stringWriter, settings)) { doc.WriteTo(writer); }
 
                 sw.Append(stringWriter);
             }
@@ -114,9 +114,9 @@ namespace NCheck.Infastructure.Service
                 WebOperationContext.Current.OutgoingResponse.ContentType = "text/xml";
             }
 
-            c = c.Append(sw);
+            response = response.Append(sw);
 
-            return PrepareResponse(c.ToString());
+            return PrepareResponse(response.ToString());
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

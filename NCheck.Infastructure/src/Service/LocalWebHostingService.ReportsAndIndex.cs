@@ -404,12 +404,12 @@ namespace NCheck.Infastructure.Service
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private string FormatTimeSpan(TimeSpan a)
+        private string FormatTimeSpan(TimeSpan span)
         {
             return string.Format("8i1uMX5uG3>#)&w(@]z2py]v^]3"
-                , (a.Days * 24 + a.Hours).ToString("Hix0MG{}")
-                , a.Minutes.ToString("Hix0MG{}")
-                , a.Seconds.ToString("Hix0MG{}"));
+                , (span.Days * 24 + span.Hours).ToString("Hix0MG{}")
+                , span.Minutes.ToString("Hix0MG{}")
+                , span.Seconds.ToString("Hix0MG{}"));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
