@@ -499,7 +499,7 @@ namespace NCheck.Infastructure.Service
                         if (locationRestriction.AllowBypass)
                         {
                             flag_distance_limit = true;
-                            flag_distance_limit_value = (double)minDistance;
+                            flag_distance_limit_value = minDistance;
                         }
                         else
                         {

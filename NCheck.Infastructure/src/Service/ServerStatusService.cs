@@ -410,7 +410,7 @@ namespace NCheck.Infastructure.Service
                 // as -1.
                 if (sched.UserId != -1)
                 {
-                    var userWorkSheetDetailsViewDataWrapper = this.eventLoggingRepository.GetDailyWorkSheetReportForUser((long)1, sched.ShiftId ?? -1, sched.UserId ?? -1, (long)(sched.UserGroupId ?? -1), fromTime, toTime, -1, -1);
+                    var userWorkSheetDetailsViewDataWrapper = this.eventLoggingRepository.GetDailyWorkSheetReportForUser(1, sched.ShiftId ?? -1, sched.UserId ?? -1, sched.UserGroupId ?? -1, fromTime, toTime, -1, -1);
 
                     if (userWorkSheetDetailsViewDataWrapper != null)
                     {
@@ -426,7 +426,7 @@ namespace NCheck.Infastructure.Service
                 }
                 else
                 {
-                    var userWorkSheetDetailsViewDataWrapper = this.eventLoggingRepository.GetDailyWorkSheetReportForAllUsers((long)1, (long)(sched.UserGroupId ?? -1), sched.ShiftId ?? -1, fromTime, toTime, -1, -1);
+                    var userWorkSheetDetailsViewDataWrapper = this.eventLoggingRepository.GetDailyWorkSheetReportForAllUsers(1, sched.UserGroupId ?? -1, sched.ShiftId ?? -1, fromTime, toTime, -1, -1);
 
                     if (userWorkSheetDetailsViewDataWrapper != null)
                     {
