@@ -328,25 +328,25 @@ namespace NCheck.Infastructure.Service
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RunPrimarySetup()
+        private void InitializeCultures()
         {
             Module.Utility.Util.LocaleHelper.InitializeCultures();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RunSecondarySetup()
+        private void ReloadConfig()
         {
             this.LoadConfig();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RunTertiarySetup()
+        private void LoadPayrollIntegrations()
         {
             this.GetNAMProcessorAssemblyPath();
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void RerunPrimarySetup()
+        private void ReinitializeCultures()
         {
             Module.Utility.Util.LocaleHelper.InitializeCultures();
         }
