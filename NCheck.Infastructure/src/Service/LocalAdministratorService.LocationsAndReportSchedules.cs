@@ -519,9 +519,9 @@ namespace NCheck.Infastructure.Service
                                 ret.ReturnValue.AllRestrictedLocations = _userRepository.GetAllLocationRestrictions(ret.ReturnValue.UserId).ToList<GeoLocation>();
                                 var overrides = _taskRepository.GetUsersOnlineStatus(1, user.UserId);
                                 if (overrides != null && overrides.Count > 0 && overrides[0].Online)
-                                    ret.ReturnValue.LastEventId = 1;
+                                    ret.ReturnValue.LastEventId = Events.In;
                                 else
-                                    ret.ReturnValue.LastEventId = 2;
+                                    ret.ReturnValue.LastEventId = Events.Out;
                                 ret.Code = ReturnCode.Ok;
                             }
                         }

@@ -137,7 +137,7 @@ namespace NCheck.Infastructure.Service
 
 
               XmlElement eventTypeIdXML = xmlDoc.CreateElement("CheckType");
-              eventTypeIdXML.InnerText = (ev.EventId == 1) ? Module.Utility.Resources.Resources.CheckIn : Module.Utility.Resources.Resources.CheckOut;
+              eventTypeIdXML.InnerText = (ev.EventId == Events.In) ? Module.Utility.Resources.Resources.CheckIn : Module.Utility.Resources.Resources.CheckOut;
               evnt.AppendChild(eventTypeIdXML);
               XmlElement statusXML = xmlDoc.CreateElement("CheckStatus");
               statusXML.InnerText = GetTaskInstanceStatus(ev.TaskInstanceStatus);

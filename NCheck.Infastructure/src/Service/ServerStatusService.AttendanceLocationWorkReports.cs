@@ -243,7 +243,7 @@ namespace NCheck.Infastructure.Service
                     reportItem.TimeStamp = logItem.TimeStamp;
                     reportItem.TaskStartTime = logItem.TaskStart.TimeOfDay;
                     // EventId 1 is shown as IN, and any other value is shown as OUT.
-                    reportItem.InOutDirection = logItem.EventId == 1 ? "IN" : "OUT";
+                    reportItem.InOutDirection = logItem.EventId == Events.In ? "IN" : "OUT";
                     reportItem.EmployeeCode = logItem.EmployeeId;
                     // The "00" format pads to at least two digits, so 5 gives "05" and 123 stays
                     // "123".

@@ -82,7 +82,7 @@ namespace NCheck.Infastructure.Service
                         enddatetime);
 
                     // if current check-in is NOT checkout and doesn't exist, then add checkout, since after checkout-time, checked-in people should be checked-out
-                    if (previousEventLog != null && previousEventLog.EventId == 1)
+                    if (previousEventLog != null && previousEventLog.EventId == Events.In)
                     {
                         EventLog nextEventLog = eventLoggingRepository.GetEventLog(1, previousEventLog.NextEventLogId);
                         if (nextEventLog == null || nextEventLog.IsDeleted)
@@ -97,7 +97,7 @@ namespace NCheck.Infastructure.Service
                                     CustomerId = Convert.ToInt64(customerId),
                                     Description = Resources.AutoCheckout,
                                     TaskId = task.TaskId,
-                                    EventId = 2,
+                                    EventId = Events.Out,
                                     DeviceId = -1,
                                     UserId = admin.UserId,
                                     AttendantId = -1,
