@@ -60,11 +60,11 @@ namespace NCheck.Infastructure.Service
                             eventLog.TimeStamp = Convert.ToDateTime(date + " " + time);
                             if (action.Equals("SI"))
                             {
-                                eventLog.EventId = (long)Events.In;
+                                eventLog.EventId = Events.In;
                             }
                             else
                             {
-                                eventLog.EventId = (long)Events.Out;
+                                eventLog.EventId = Events.Out;
                             }
                             long number;
                             var facilityClosed = false;
@@ -110,11 +110,11 @@ namespace NCheck.Infastructure.Service
                             eventLog.TaskStart = eventLog.TimeStamp.Date.AddSeconds(task.StartTimeSeconds);
                             if (action.Equals("SI"))
                             {
-                                eventLog.EventId = (long)Events.In;
+                                eventLog.EventId = Events.In;
                             }
                             else
                             {
-                                eventLog.EventId = (long)Events.Out;
+                                eventLog.EventId = Events.Out;
                             }
                             var facilityClosed = false;
                             long number;
@@ -246,11 +246,11 @@ namespace NCheck.Infastructure.Service
 
                             if (eventId.Equals("SI"))
                             {
-                                eventLog.EventId = (long)Events.In;
+                                eventLog.EventId = Events.In;
                             }
                             else
                             {
-                                eventLog.EventId = (long)Events.Out;
+                                eventLog.EventId = Events.Out;
                             }
                             eventLog.TaskId = Int64.Parse(taskId);
                             long number;
