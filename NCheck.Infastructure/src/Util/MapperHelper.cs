@@ -91,7 +91,7 @@ namespace NCheck.Infastructure.Util
         /// Core model &lt;-&gt; SQLite entity maps, both ways, for every entity whose Core twin has the same
         /// name, plus the pairs named otherwise. Navigation properties are not mapped into an entity, so a
         /// Core object handed in never adds related rows; read the other way, a navigation fills the Core
-        /// member of its name (the repositories map while their context is open). Members named differently on the two sides come from the drafts (MapperHelper.N.cs).
+        /// member of its name (the repositories map while their context is open). Members named differently on the two sides come from the drafts (the other MapperHelper.*.cs files).
         /// </summary>
         private static void MapSQLiteEntities(IMapperConfigurationExpression m)
         {
@@ -133,7 +133,8 @@ namespace NCheck.Infastructure.Util
                 .ForMember(d => d.ReportExportType, o => o.MapFrom(s => (int)s.ExportType));
             m.CreateMap<Entity.EventLogData, Core.Model.EventLogDataModel>();
 
-            // MapperHelper.3/.43/.2/.11: the program's id, flag and peripheral text, the location's radius, the
+            // MapperHelper.SharedConfigExpression/.IdRecordsGeoLocationsSqlServer/.SettingsDeleteLogsExecutables/
+            // .PeripheralsSqlite: the program's id, flag and peripheral text, the location's radius, the
             // deletion's id and time and the pair's ids are named otherwise in the Core model.
             m.CreateMap<Core.Model.ExternalExecutable, Entity.ExternalExecutable>()
                 .ForMember(dest => dest.ExternalExecutableId, opt => opt.MapFrom(src => src.Id))
@@ -162,7 +163,7 @@ namespace NCheck.Infastructure.Util
                 .ForMember(dest => dest.FromDeviceId, opt => opt.MapFrom(src => src.FromId))
                 .ForMember(dest => dest.ToDeviceId, opt => opt.MapFrom(src => src.ToId));
 
-            // MapperHelper.18/.42: the record id and the id type are named otherwise in the Core model.
+            // MapperHelper.TasksIdRecordsGeoLocationsSqlite/.IdRecordsTasksProfile: the record id and the id type are named otherwise in the Core model.
             m.CreateMap<Core.Model.IdentificationRecord, Entity.IdentificationRecord>()
                 .ForMember(dest => dest.IdentificationRecordId, opt => opt.MapFrom(src => src.Id))
                 .ForMember(dest => dest.IdentificationType, opt => opt.MapFrom(src => (long)src.IdType));
@@ -170,7 +171,7 @@ namespace NCheck.Infastructure.Util
                 .ForMember(dest => dest.Id, opt => opt.MapFrom(src => src.IdentificationRecordId))
                 .ForMember(dest => dest.IdType, opt => opt.MapFrom(src => (Core.Model.IdentificationType)src.IdentificationType));
 
-            // MapperHelper.9/.10: the event's times are named otherwise, Editable is a flag stored as 0/1.
+            // MapperHelper.EventsUserGroupsSqlite/.EventsMediaFormatsSqlite: the event's times are named otherwise, Editable is a flag stored as 0/1.
             m.CreateMap<Core.Model.Event, Entity.Event>()
                 .ForMember(dest => dest.Start, opt => opt.MapFrom(src => src.StartTime))
                 .ForMember(dest => dest.End, opt => opt.MapFrom(src => src.EndTime))
@@ -182,7 +183,7 @@ namespace NCheck.Infastructure.Util
                 .ForMember(dest => dest.Occurrence, opt => opt.MapFrom(src => (int)(src.Occurrence ?? 0)))
                 .ForMember(dest => dest.Editable, opt => opt.MapFrom<Repositories.Ef.SQLite.Events.EventValueResolver2>());
 
-            // MapperHelper.15-18: the shift's times and flags are named otherwise, Editable is stored as 0/1.
+            // MapperHelper.SessionsTasksSqlite/.TasksSqlite/.TaskReadSqlite/.TasksIdRecordsGeoLocationsSqlite: the shift's times and flags are named otherwise, Editable is stored as 0/1.
             m.CreateMap<Core.Model.Task, Entity.Task>()
                 .ForMember(dest => dest.StartSeconds, opt => opt.MapFrom(src => src.StartTimeSeconds))
                 .ForMember(dest => dest.SpanSeconds, opt => opt.MapFrom(src => src.SpanTimeSeconds))
@@ -222,7 +223,7 @@ namespace NCheck.Infastructure.Util
                 .ForMember(dest => dest.LongField5, opt => opt.MapFrom(src => src.LongField5 ?? -1))
                 .ForMember(dest => dest.Editable, opt => opt.MapFrom<TaskEditableLongResolverReverse>());
 
-            // MapperHelper.7/.29: the mail address is named otherwise; unset numbers read back as -1.
+            // MapperHelper.UsersSqlite/.UsersSqlServer: the mail address is named otherwise; unset numbers read back as -1.
             m.CreateMap<Core.Model.User, Entity.User>()
                 .ForMember(dest => dest.Email, opt => opt.MapFrom(src => src.EmailAddress))
                 .ForMember(dest => dest.Status, opt => opt.MapFrom(src => (long)src.Status));
@@ -237,7 +238,7 @@ namespace NCheck.Infastructure.Util
                 .ForMember(dest => dest.LongField4, opt => opt.MapFrom(src => src.LongField4 ?? -1))
                 .ForMember(dest => dest.LongField5, opt => opt.MapFrom(src => src.LongField5 ?? -1));
 
-            // MapperHelper.8/.30: the group's role is named otherwise; unset numbers read back as -1.
+            // MapperHelper.UserGroupsSqlite/.UserGroupsSqlServer: the group's role is named otherwise; unset numbers read back as -1.
             m.CreateMap<Core.Model.UserGroup, Entity.UserGroup>()
                 .ForMember(dest => dest.UserGroupRole, opt => opt.MapFrom(src => (long)src.Role));
             m.CreateMap<Entity.UserGroup, Core.Model.UserGroup>()
@@ -248,7 +249,7 @@ namespace NCheck.Infastructure.Util
                 .ForMember(dest => dest.LongField4, opt => opt.MapFrom(src => src.LongField4 ?? -1))
                 .ForMember(dest => dest.LongField5, opt => opt.MapFrom(src => src.LongField5 ?? -1));
 
-            // MapperHelper.46/.47: the roster's repetition and the item's shift are named otherwise.
+            // MapperHelper.ProcessesPermissionsReportsSqlServer/.SchedulesSqlServer: the roster's repetition and the item's shift are named otherwise.
             m.CreateMap<Core.Model.Schedule, Entity.Schedule>()
                 .ForMember(dest => dest.Repetition, opt => opt.MapFrom(src => src.Repeatition));
             m.CreateMap<Entity.Schedule, Core.Model.Schedule>()
@@ -262,7 +263,7 @@ namespace NCheck.Infastructure.Util
             m.CreateMap<Entity.ScheduleItem, Core.Model.ScheduleItem>()
                 .ForMember(dest => dest.Shift, opt => opt.MapFrom(src => src.Task));
 
-            // MapperHelper.13/.38: the chain links and the shift's times are named otherwise.
+            // MapperHelper.DevicesEventLogsSqlite/.EventLogsSqlServer: the chain links and the shift's times are named otherwise.
             m.CreateMap<Core.Model.EventLog, Entity.EventLog>()
                 .ForMember(dest => dest.previousIndex, opt => opt.MapFrom(src => src.PreviousEventLogId))
                 .ForMember(dest => dest.nextIndex, opt => opt.MapFrom(src => src.NextEventLogId))
