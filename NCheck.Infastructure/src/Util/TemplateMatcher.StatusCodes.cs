@@ -1,8 +1,8 @@
 namespace NCheck.Infastructure.Util
 {
     /// <summary>
-    /// The status codes the native matcher returns instead of a user id (the part of TemplateMatcher its
-    /// log lines name and the first commit lacks).
+    /// The status codes the native matcher returns instead of a user id; the log lines of
+    /// GetMatchingTemplateIdsWithScore print them by name.
     /// </summary>
     public partial class TemplateMatcher
     {
