@@ -15,7 +15,7 @@ using Module.Utility.Util;
     {
         /// <summary>
         /// Each call follows the same shape: open an operation scope on the channel, take the
-        /// channel lock for reading, run the step at f6D5ZUHj61, attach credentials, then call the
+        /// channel lock for reading, run ValidateChannel, attach credentials, then call the
         /// service. Any exception is turned into a result code instead of escaping to the caller.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
