@@ -23,7 +23,7 @@ namespace NCheck.Infastructure.Proxies
 				// request, so the header set below reaches this call only. Headers added here are
 				// dropped when the scope is disposed, which is why every call sets them again. The
 				// same pattern repeats in every method of this class.
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					// Reader lock: many calls may share the channel at once, but none runs while a
 					// writer holds the same lock. If the timeout passes, AcquireReaderLock throws
@@ -72,7 +72,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					// The lock is taken inside the scope and released in the finally before the
 					// scope is disposed, so the scope always outlives the locked section.
@@ -108,7 +108,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -138,7 +138,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -172,7 +172,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<IList<ActiveUserView>> result = new NCheckServiceReturnValue<IList<ActiveUserView>>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -202,7 +202,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -236,7 +236,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -270,7 +270,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<User> result = new NCheckServiceReturnValue<User>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -300,7 +300,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<User> result = new NCheckServiceReturnValue<User>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -330,7 +330,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<IList<CustomerToUserGroupCustom>> result = new NCheckServiceReturnValue<IList<CustomerToUserGroupCustom>>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -360,7 +360,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -393,7 +393,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -427,7 +427,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -457,7 +457,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -487,7 +487,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue<IList<TaskToUserGroupShedule>> result = new NCheckServiceReturnValue<IList<TaskToUserGroupShedule>>();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -520,7 +520,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try
@@ -554,7 +554,7 @@ namespace NCheck.Infastructure.Proxies
 			NCheckServiceReturnValueLong result = new NCheckServiceReturnValueLong();
 			try
 			{
-				using (new OperationContextScope((IContextChannel)(object)_channel))
+				using (new OperationContextScope((IContextChannel)_channel))
 				{
 					_channelLock.AcquireReaderLock(_channelLockTimeout);
 					try

@@ -29,7 +29,7 @@ namespace NCheck.Infastructure.Proxies
                 // the block. WebOperationContext.Current refers to that context, so headers
                 // written inside apply only to calls made in this block. Disposing the scope
                 // restores the previous context, so no headers carry over to the next call.
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     // This is a reader lock, so several proxy calls can use the channel at the
                     // same time. Each call still waits for any writer on _channelLock. If the
@@ -83,7 +83,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<User> result = new NCheckServiceReturnValue<User>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     // Same reader-lock rule as DeleteUser: the lock is taken after the scope opens
                     // and released before the scope is disposed.
@@ -118,7 +118,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -151,7 +151,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -186,7 +186,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -217,7 +217,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<User>> result = new NCheckServiceReturnValue<IList<User>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -250,7 +250,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -283,7 +283,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -315,7 +315,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue result = new NCheckServiceReturnValue();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -348,7 +348,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue result = new NCheckServiceReturnValue();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -381,7 +381,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue result = new NCheckServiceReturnValue();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -414,7 +414,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<IdentificationRecord>> result = new NCheckServiceReturnValue<IList<IdentificationRecord>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -447,7 +447,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<UserGroup>> result = new NCheckServiceReturnValue<IList<UserGroup>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -479,7 +479,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<IList<CustomerToUserCustom>> result = new NCheckServiceReturnValue<IList<CustomerToUserCustom>>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -514,7 +514,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueInt result = new NCheckServiceReturnValueInt();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -547,7 +547,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValue<User> result = new NCheckServiceReturnValue<User>();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try
@@ -581,7 +581,7 @@ namespace NCheck.Infastructure.Proxies
             NCheckServiceReturnValueBool result = new NCheckServiceReturnValueBool();
             try
             {
-                using(new OperationContextScope((IClientChannel)(object)_channel))
+                using(new OperationContextScope((IClientChannel)_channel))
                 {
                     _channelLock.AcquireReaderLock(_channelLockTimeout);
                     try

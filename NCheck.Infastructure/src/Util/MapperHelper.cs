@@ -68,7 +68,7 @@ namespace NCheck.Infastructure.Util
                             return null;
                         // GetString throws if the column is not text; other types are not
                         // converted.
-                        return (string) x.GetString(0);
+                        return x.GetString(0);
                     });
 
                 m.CreateMap<SqlDataReader, int>()
@@ -76,7 +76,7 @@ namespace NCheck.Infastructure.Util
                     {
                         if (x[0] == null || x[0] is DBNull)
                             return 0;
-                        return (int)x.GetInt32(0);
+                        return x.GetInt32(0);
                     });
 
                 MapSQLiteEntities(m);
