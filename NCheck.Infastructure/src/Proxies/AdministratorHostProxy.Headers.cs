@@ -7,7 +7,7 @@ namespace NCheck.Infastructure.Proxies
     public partial class AdministratorHostProxy
     {
         private const string HEADER_AUTHORIZATION = "Authorization";
-        private const string BEARER = "Basic";
+        private const string AUTH_SCHEME = "Basic";
     }
 
     internal static class NCheckMessageHeaders

@@ -47,11 +47,11 @@ namespace NCheck.Infastructure.Proxies
                         this.ValidateChannel();
                         // The header is rebuilt on every call from the two credential fields, so a
                         // change to either field applies from the next request. The value is the
-                        // BEARER prefix, a space, and the Base64 of the UTF-8 text "first:second".
+                        // AUTH_SCHEME prefix, a space, and the Base64 of the UTF-8 text "first:second".
                         // For example, "ab" and "cd" give "ab:cd", which becomes "YWI6Y2Q=". A
                         // colon inside the first value would make the joined text ambiguous.
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The service's return value replaces the preallocated one, so whatever
                         // the service returns is passed through unchanged.
                         retVal = this._channel.GetTaskByName(name);
@@ -101,7 +101,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // startIndex and count go to the service as they are. Any range checking,
                         // or handling of a zero or negative count, is left to the service.
                         retVal = this._channel.GetTaskRange(startIndex, count);
@@ -142,7 +142,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         retVal = this._channel.TaskCount();
                     }
                     finally
@@ -183,7 +183,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The DateTime is sent with whatever Kind it has. Which day is
                         // re-evaluated therefore follows the caller's value and how the service
                         // reads it.
@@ -228,7 +228,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // filterDuplicates defaults to false, so callers that omit it get no
                         // duplicate filtering unless they pass true.
                         retVal = this._channel.UpdateEventLog(log, validate, filterDuplicates);
@@ -270,7 +270,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // No check is made on eventLogId here. A null or empty id is forwarded and
                         // judged by the service.
                         retVal = this._channel.DeleteEventLog(eventLogId);
@@ -311,7 +311,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         retVal = this._channel.GetEventLog(eventLogId);
                     }
                     finally
@@ -351,7 +351,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         retVal = this._channel.GetEventLogData(eventLogId);
                     }
                     finally
@@ -392,7 +392,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         retVal = this._channel.AutoFixEventLog(customerId, log);
                     }
                     finally
@@ -450,7 +450,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The filter values must match those given to
                         // GetRawEventLogViewRangeCount, otherwise the page and the total count
                         // describe different sets. The from/to bounds are passed through without
@@ -508,7 +508,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // Takes the same filter as GetRawEventLogViewRange but no paging
                         // arguments, so it is meant to give the total the pages are cut from.
                         retVal = this._channel.GetRawEventLogViewRangeCount(customerId, taskId, userId, userGroupId, showOnlyErrors, showDeleted, from, to);
@@ -564,7 +564,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // loadImage defaults to false, so images are requested only when asked
                         // for. userGroupIds and sortPorperty are plain strings forwarded
                         // unchanged, and their format is decided by the service.
@@ -622,7 +622,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The paged variant. GetTaskInstanceViewRangeAllForPeriod takes the same
                         // filters without startIndex and count, and adds getOnlyErrors.
                         retVal = this._channel.GetTaskInstanceViewRangeForPeriod(customerId, taskId, userId, userGroupId, start, end, startIndex, count);
@@ -676,7 +676,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // No paging arguments are sent, so the whole period comes back in one
                         // response. Its size grows with the span from start to end.
                         retVal = this._channel.GetTaskInstanceViewRangeAllForPeriod(customerId, taskId, userId, userGroupId, getOnlyErrors, start, end);
@@ -720,7 +720,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // The event id list is forwarded as given. Empty or duplicate ids are left
                         // to the service to accept or reject.
                         retVal = this._channel.AttachEventsToTask(taskId, eventIds);
@@ -764,7 +764,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         // This mirrors AttachEventsToTask and takes the same argument shapes, so
                         // the two should change together.
                         retVal = this._channel.DetachEventsFromTask(taskId, eventIds);
@@ -806,7 +806,7 @@ namespace NCheck.Infastructure.Proxies
                     {
                         this.ValidateChannel();
                         WebOperationContext.Current.OutgoingRequest.Headers[HEADER_AUTHORIZATION] =
-                            $"{BEARER} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
+                            $"{AUTH_SCHEME} {Convert.ToBase64String(Encoding.UTF8.GetBytes($"{this._uname}:{this._pwd}"))}";
                         retVal = this._channel.GetAttachedEventsToTask(taskId);
                     }
                     finally
