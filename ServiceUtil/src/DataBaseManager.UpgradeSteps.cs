@@ -6,10 +6,9 @@ using Module.Utility.Util;
 namespace ServiceUtil
 {
     /// <summary>
-    /// The three upgrade steps UpgradeToDBVersion calls that no file defined, written from the steps
-    /// around them: what ApplyViewScript reads and nothing creates, the Schedule and ScheduleMember
-    /// tables RebuildSchedules writes to, and the ScheduleMemberTemp rows ApplyScriptsInTransaction
-    /// prepares with cleared ids.
+    /// Three upgrade steps of UpgradeToDBVersion: they create what ApplyViewScript reads, the
+    /// Schedule and ScheduleMember tables RebuildSchedules writes to, and the ScheduleMemberTemp
+    /// rows ApplyScriptsInTransaction prepares with cleared ids.
     /// </summary>
     public static partial class DataBaseManager
     {
