@@ -1,8 +1,7 @@
 namespace Module.Utility.Resources {
-    // The properties between IP (end of Resources.5) and Mode (start of Resources.6) that callers
-    // in the other parts and XAML use but no file of the first commit declares, and after them the
-    // five others the tray application (008) names that no file declares, then the two the terminal's closing
-    // dialog (001 BaseWindow.ShowClosingDialog) names. Keys are the property
+    // The properties from IPAddress to MinDbPasswordCharLen (between Resources.ExportingToIP and
+    // Resources.ModeToOut), then five the tray application (NCheckTray) names, then the two the
+    // terminal's closing dialog (BaseWindow.ShowClosingDialog) names. Keys are the property
     // names, as in the files beside this one; the text is in Resources.resx.
     public partial class Resources {
         
