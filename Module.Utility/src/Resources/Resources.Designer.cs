@@ -17,9 +17,6 @@ namespace Module.Utility.Resources {
         
         private static global::System.Globalization.CultureInfo resourceCulture;
         
-        // The other partial files read the culture under this name: it is the same field.
-        private static global::System.Globalization.CultureInfo HcVJ1CyYGs => resourceCulture;
-        
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         internal Resources() {
         }

@@ -17,7 +17,7 @@ namespace Module.Utility.Resources {
         public static string EmailNotificationCopyTo {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmailNotificationCopyTo", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmailNotificationCopyTo", resourceCulture);
             }
         }
         
@@ -27,7 +27,7 @@ namespace Module.Utility.Resources {
         public static string Employee {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Employee", HcVJ1CyYGs);
+                return ResourceManager.GetString("Employee", resourceCulture);
             }
         }
         
@@ -37,7 +37,7 @@ namespace Module.Utility.Resources {
         public static string EmployeeCode {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmployeeCode", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmployeeCode", resourceCulture);
             }
         }
         
@@ -47,7 +47,7 @@ namespace Module.Utility.Resources {
         public static string EmployeeDetails {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmployeeDetails", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmployeeDetails", resourceCulture);
             }
         }
         
@@ -57,7 +57,7 @@ namespace Module.Utility.Resources {
         public static string EmployeeID {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmployeeID", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmployeeID", resourceCulture);
             }
         }
         
@@ -67,7 +67,7 @@ namespace Module.Utility.Resources {
         public static string EmployeeInfo {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmployeeInfo", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmployeeInfo", resourceCulture);
             }
         }
         
@@ -77,7 +77,7 @@ namespace Module.Utility.Resources {
         public static string EmployeeManagement {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmployeeManagement", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmployeeManagement", resourceCulture);
             }
         }
         
@@ -87,7 +87,7 @@ namespace Module.Utility.Resources {
         public static string Employees {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Employees", HcVJ1CyYGs);
+                return ResourceManager.GetString("Employees", resourceCulture);
             }
         }
         
@@ -97,7 +97,7 @@ namespace Module.Utility.Resources {
         public static string EmployeeWorkingDetails {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmployeeWorkingDetails", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmployeeWorkingDetails", resourceCulture);
             }
         }
         
@@ -107,7 +107,7 @@ namespace Module.Utility.Resources {
         public static string EmptyFirstName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmptyFirstName", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmptyFirstName", resourceCulture);
             }
         }
         
@@ -117,7 +117,7 @@ namespace Module.Utility.Resources {
         public static string EmptyLastName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmptyLastName", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmptyLastName", resourceCulture);
             }
         }
         
@@ -127,7 +127,7 @@ namespace Module.Utility.Resources {
         public static string EmptyLoginName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EmptyLoginName", HcVJ1CyYGs);
+                return ResourceManager.GetString("EmptyLoginName", resourceCulture);
             }
         }
         
@@ -137,7 +137,7 @@ namespace Module.Utility.Resources {
         public static string Enable {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Enable", HcVJ1CyYGs);
+                return ResourceManager.GetString("Enable", resourceCulture);
             }
         }
         
@@ -147,7 +147,7 @@ namespace Module.Utility.Resources {
         public static string Enabled {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Enabled", HcVJ1CyYGs);
+                return ResourceManager.GetString("Enabled", resourceCulture);
             }
         }
         
@@ -157,7 +157,7 @@ namespace Module.Utility.Resources {
         public static string Enableerroreventnotificationsviaemail {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Enableerroreventnotificationsviaemail", HcVJ1CyYGs);
+                return ResourceManager.GetString("Enableerroreventnotificationsviaemail", resourceCulture);
             }
         }
         
@@ -167,7 +167,7 @@ namespace Module.Utility.Resources {
         public static string EnableNetworkMode {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnableNetworkMode", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnableNetworkMode", resourceCulture);
             }
         }
         
@@ -177,7 +177,7 @@ namespace Module.Utility.Resources {
         public static string EnableOfflineOperation {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnableOfflineOperation", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnableOfflineOperation", resourceCulture);
             }
         }
         
@@ -187,7 +187,7 @@ namespace Module.Utility.Resources {
         public static string EnablePasswdLogin {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnablePasswdLogin", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnablePasswdLogin", resourceCulture);
             }
         }
         
@@ -197,7 +197,7 @@ namespace Module.Utility.Resources {
         public static string EnableSsl {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnableSsl", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnableSsl", resourceCulture);
             }
         }
         
@@ -207,7 +207,7 @@ namespace Module.Utility.Resources {
         public static string EnablingDevToUserGrpDesc {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnablingDevToUserGrpDesc", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnablingDevToUserGrpDesc", resourceCulture);
             }
         }
         
@@ -217,7 +217,7 @@ namespace Module.Utility.Resources {
         public static string End {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("End", HcVJ1CyYGs);
+                return ResourceManager.GetString("End", resourceCulture);
             }
         }
         
@@ -227,7 +227,7 @@ namespace Module.Utility.Resources {
         public static string EndBy {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EndBy", HcVJ1CyYGs);
+                return ResourceManager.GetString("EndBy", resourceCulture);
             }
         }
         
@@ -237,7 +237,7 @@ namespace Module.Utility.Resources {
         public static string EndDate {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EndDate", HcVJ1CyYGs);
+                return ResourceManager.GetString("EndDate", resourceCulture);
             }
         }
         
@@ -247,7 +247,7 @@ namespace Module.Utility.Resources {
         public static string EndPointNotFound {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EndPointNotFound", HcVJ1CyYGs);
+                return ResourceManager.GetString("EndPointNotFound", resourceCulture);
             }
         }
         
@@ -257,7 +257,7 @@ namespace Module.Utility.Resources {
         public static string EndsOn {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EndsOn", HcVJ1CyYGs);
+                return ResourceManager.GetString("EndsOn", resourceCulture);
             }
         }
         
@@ -267,7 +267,7 @@ namespace Module.Utility.Resources {
         public static string EnrollmentFalseAcceptanceRate {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnrollmentFalseAcceptanceRate", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnrollmentFalseAcceptanceRate", resourceCulture);
             }
         }
         
@@ -277,7 +277,7 @@ namespace Module.Utility.Resources {
         public static string EnrollmentFarHigh {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnrollmentFarHigh", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnrollmentFarHigh", resourceCulture);
             }
         }
         
@@ -287,7 +287,7 @@ namespace Module.Utility.Resources {
         public static string EnterAdminPassForNewAccount {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterAdminPassForNewAccount", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterAdminPassForNewAccount", resourceCulture);
             }
         }
         
@@ -297,7 +297,7 @@ namespace Module.Utility.Resources {
         public static string EnterDbPass {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterDbPass", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterDbPass", resourceCulture);
             }
         }
         
@@ -307,7 +307,7 @@ namespace Module.Utility.Resources {
         public static string EnterExecPath {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterExecPath", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterExecPath", resourceCulture);
             }
         }
         
@@ -317,7 +317,7 @@ namespace Module.Utility.Resources {
         public static string EnterExistingAdminPass {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterExistingAdminPass", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterExistingAdminPass", resourceCulture);
             }
         }
         
@@ -327,7 +327,7 @@ namespace Module.Utility.Resources {
         public static string EnterLoginName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterLoginName", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterLoginName", resourceCulture);
             }
         }
         
@@ -337,7 +337,7 @@ namespace Module.Utility.Resources {
         public static string EnterMonthlyOtHrs {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterMonthlyOtHrs", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterMonthlyOtHrs", resourceCulture);
             }
         }
         
@@ -347,7 +347,7 @@ namespace Module.Utility.Resources {
         public static string EnterNewDbPass {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterNewDbPass", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterNewDbPass", resourceCulture);
             }
         }
         
@@ -357,7 +357,7 @@ namespace Module.Utility.Resources {
         public static string EnterOtEnd {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterOtEnd", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterOtEnd", resourceCulture);
             }
         }
         
@@ -367,7 +367,7 @@ namespace Module.Utility.Resources {
         public static string EnterOtStart {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterOtStart", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterOtStart", resourceCulture);
             }
         }
         
@@ -377,7 +377,7 @@ namespace Module.Utility.Resources {
         public static string EnterPassword {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterPassword", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterPassword", resourceCulture);
             }
         }
         
@@ -387,7 +387,7 @@ namespace Module.Utility.Resources {
         public static string EnterRestrictedInEnd {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterRestrictedInEnd", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterRestrictedInEnd", resourceCulture);
             }
         }
         
@@ -397,7 +397,7 @@ namespace Module.Utility.Resources {
         public static string EnterRestrictedInStart {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterRestrictedInStart", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterRestrictedInStart", resourceCulture);
             }
         }
         
@@ -407,7 +407,7 @@ namespace Module.Utility.Resources {
         public static string EnterRestrictedOutEnd {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterRestrictedOutEnd", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterRestrictedOutEnd", resourceCulture);
             }
         }
         
@@ -417,7 +417,7 @@ namespace Module.Utility.Resources {
         public static string EnterRestrictedOutStart {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterRestrictedOutStart", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterRestrictedOutStart", resourceCulture);
             }
         }
         
@@ -427,7 +427,7 @@ namespace Module.Utility.Resources {
         public static string EnterScheduleEmailAdresses {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterScheduleEmailAdresses", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterScheduleEmailAdresses", resourceCulture);
             }
         }
         
@@ -437,7 +437,7 @@ namespace Module.Utility.Resources {
         public static string EnterSerailOrLic {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterSerailOrLic", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterSerailOrLic", resourceCulture);
             }
         }
         
@@ -447,7 +447,7 @@ namespace Module.Utility.Resources {
         public static string EnterTheMailServerConfigaration {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterTheMailServerConfigaration", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterTheMailServerConfigaration", resourceCulture);
             }
         }
         
@@ -457,7 +457,7 @@ namespace Module.Utility.Resources {
         public static string EnterValidAdminEmail {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterValidAdminEmail", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterValidAdminEmail", resourceCulture);
             }
         }
         
@@ -467,7 +467,7 @@ namespace Module.Utility.Resources {
         public static string EnterValidDetails {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterValidDetails", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterValidDetails", resourceCulture);
             }
         }
         
@@ -477,7 +477,7 @@ namespace Module.Utility.Resources {
         public static string EnterValidEmail {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterValidEmail", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterValidEmail", resourceCulture);
             }
         }
         
@@ -487,7 +487,7 @@ namespace Module.Utility.Resources {
         public static string EnterValidLoginName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterValidLoginName", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterValidLoginName", resourceCulture);
             }
         }
         
@@ -497,7 +497,7 @@ namespace Module.Utility.Resources {
         public static string EnterValidServerAddress {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterValidServerAddress", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterValidServerAddress", resourceCulture);
             }
         }
         
@@ -507,7 +507,7 @@ namespace Module.Utility.Resources {
         public static string EnterValidSmtpPort {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterValidSmtpPort", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterValidSmtpPort", resourceCulture);
             }
         }
         
@@ -517,7 +517,7 @@ namespace Module.Utility.Resources {
         public static string EnterWeeklyOtHrs {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterWeeklyOtHrs", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterWeeklyOtHrs", resourceCulture);
             }
         }
         
@@ -527,7 +527,7 @@ namespace Module.Utility.Resources {
         public static string EnterWorkingHrs {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EnterWorkingHrs", HcVJ1CyYGs);
+                return ResourceManager.GetString("EnterWorkingHrs", resourceCulture);
             }
         }
         
@@ -537,7 +537,7 @@ namespace Module.Utility.Resources {
         public static string ErrLoadingImages {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrLoadingImages", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrLoadingImages", resourceCulture);
             }
         }
         
@@ -547,7 +547,7 @@ namespace Module.Utility.Resources {
         public static string ErrLoadingLoc {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrLoadingLoc", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrLoadingLoc", resourceCulture);
             }
         }
         
@@ -557,7 +557,7 @@ namespace Module.Utility.Resources {
         public static string ErrLoadingLocFromHistory {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrLoadingLocFromHistory", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrLoadingLocFromHistory", resourceCulture);
             }
         }
         
@@ -567,7 +567,7 @@ namespace Module.Utility.Resources {
         public static string Error {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Error", HcVJ1CyYGs);
+                return ResourceManager.GetString("Error", resourceCulture);
             }
         }
         
@@ -577,7 +577,7 @@ namespace Module.Utility.Resources {
         public static string ErrorAssigningShift {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorAssigningShift", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrorAssigningShift", resourceCulture);
             }
         }
         
@@ -587,7 +587,7 @@ namespace Module.Utility.Resources {
         public static string ErrorConnectingDb {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorConnectingDb", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrorConnectingDb", resourceCulture);
             }
         }
         
@@ -597,7 +597,7 @@ namespace Module.Utility.Resources {
         public static string ErrorContactSupport {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorContactSupport", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrorContactSupport", resourceCulture);
             }
         }
         
@@ -607,7 +607,7 @@ namespace Module.Utility.Resources {
         public static string ErrorInsertingSerial {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorInsertingSerial", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrorInsertingSerial", resourceCulture);
             }
         }
         
@@ -617,7 +617,7 @@ namespace Module.Utility.Resources {
         public static string ErrorLoadingFormServer {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorLoadingFormServer", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrorLoadingFormServer", resourceCulture);
             }
         }
         
@@ -627,7 +627,7 @@ namespace Module.Utility.Resources {
         public static string ErrorModalityTimeOutPeriod {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorModalityTimeOutPeriod", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrorModalityTimeOutPeriod", resourceCulture);
             }
         }
         
@@ -637,7 +637,7 @@ namespace Module.Utility.Resources {
         public static string ErrorOccurred {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ErrorOccurred", HcVJ1CyYGs);
+                return ResourceManager.GetString("ErrorOccurred", resourceCulture);
             }
         }
         
@@ -647,7 +647,7 @@ namespace Module.Utility.Resources {
         public static string Errors {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Errors", HcVJ1CyYGs);
+                return ResourceManager.GetString("Errors", resourceCulture);
             }
         }
         
@@ -657,7 +657,7 @@ namespace Module.Utility.Resources {
         public static string Event {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Event", HcVJ1CyYGs);
+                return ResourceManager.GetString("Event", resourceCulture);
             }
         }
         
@@ -667,7 +667,7 @@ namespace Module.Utility.Resources {
         public static string EventId {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventId", HcVJ1CyYGs);
+                return ResourceManager.GetString("EventId", resourceCulture);
             }
         }
         
@@ -677,7 +677,7 @@ namespace Module.Utility.Resources {
         public static string EventImages {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventImages", HcVJ1CyYGs);
+                return ResourceManager.GetString("EventImages", resourceCulture);
             }
         }
         
@@ -687,7 +687,7 @@ namespace Module.Utility.Resources {
         public static string EventOrderMismatch {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventOrderMismatch", HcVJ1CyYGs);
+                return ResourceManager.GetString("EventOrderMismatch", resourceCulture);
             }
         }
         
@@ -697,7 +697,7 @@ namespace Module.Utility.Resources {
         public static string EventRecorded {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventRecorded", HcVJ1CyYGs);
+                return ResourceManager.GetString("EventRecorded", resourceCulture);
             }
         }
         
@@ -707,7 +707,7 @@ namespace Module.Utility.Resources {
         public static string Events {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Events", HcVJ1CyYGs);
+                return ResourceManager.GetString("Events", resourceCulture);
             }
         }
         
@@ -717,7 +717,7 @@ namespace Module.Utility.Resources {
         public static string EventsLog {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EventsLog", HcVJ1CyYGs);
+                return ResourceManager.GetString("EventsLog", resourceCulture);
             }
         }
         
@@ -727,7 +727,7 @@ namespace Module.Utility.Resources {
         public static string Everyday {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Everyday", HcVJ1CyYGs);
+                return ResourceManager.GetString("Everyday", resourceCulture);
             }
         }
         
@@ -737,7 +737,7 @@ namespace Module.Utility.Resources {
         public static string EvtLogImages {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("EvtLogImages", HcVJ1CyYGs);
+                return ResourceManager.GetString("EvtLogImages", resourceCulture);
             }
         }
         
@@ -747,7 +747,7 @@ namespace Module.Utility.Resources {
         public static string Excel {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Excel", HcVJ1CyYGs);
+                return ResourceManager.GetString("Excel", resourceCulture);
             }
         }
         
@@ -757,7 +757,7 @@ namespace Module.Utility.Resources {
         public static string Exception {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Exception", HcVJ1CyYGs);
+                return ResourceManager.GetString("Exception", resourceCulture);
             }
         }
         
@@ -767,7 +767,7 @@ namespace Module.Utility.Resources {
         public static string ExecFiles {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExecFiles", HcVJ1CyYGs);
+                return ResourceManager.GetString("ExecFiles", resourceCulture);
             }
         }
         
@@ -777,7 +777,7 @@ namespace Module.Utility.Resources {
         public static string ExecutablePath {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExecutablePath", HcVJ1CyYGs);
+                return ResourceManager.GetString("ExecutablePath", resourceCulture);
             }
         }
         
@@ -787,7 +787,7 @@ namespace Module.Utility.Resources {
         public static string Exit {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Exit", HcVJ1CyYGs);
+                return ResourceManager.GetString("Exit", resourceCulture);
             }
         }
         
@@ -797,7 +797,7 @@ namespace Module.Utility.Resources {
         public static string ExitTrayConfirmation {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExitTrayConfirmation", HcVJ1CyYGs);
+                return ResourceManager.GetString("ExitTrayConfirmation", resourceCulture);
             }
         }
         
@@ -807,7 +807,7 @@ namespace Module.Utility.Resources {
         public static string Expired {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Expired", HcVJ1CyYGs);
+                return ResourceManager.GetString("Expired", resourceCulture);
             }
         }
         
@@ -817,7 +817,7 @@ namespace Module.Utility.Resources {
         public static string ExpiredOn {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExpiredOn", HcVJ1CyYGs);
+                return ResourceManager.GetString("ExpiredOn", resourceCulture);
             }
         }
         
@@ -827,7 +827,7 @@ namespace Module.Utility.Resources {
         public static string Export {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Export", HcVJ1CyYGs);
+                return ResourceManager.GetString("Export", resourceCulture);
             }
         }
         
@@ -837,7 +837,7 @@ namespace Module.Utility.Resources {
         public static string ExportDone {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExportDone", HcVJ1CyYGs);
+                return ResourceManager.GetString("ExportDone", resourceCulture);
             }
         }
         
@@ -847,7 +847,7 @@ namespace Module.Utility.Resources {
         public static string ExportFailed {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExportFailed", HcVJ1CyYGs);
+                return ResourceManager.GetString("ExportFailed", resourceCulture);
             }
         }
     }

@@ -10,7 +10,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string IPAddress {
             get {
-                return ResourceManager.GetString("IPAddress", HcVJ1CyYGs);
+                return ResourceManager.GetString("IPAddress", resourceCulture);
             }
         }
         
@@ -19,7 +19,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string IsTrialPg {
             get {
-                return ResourceManager.GetString("IsTrialPg", HcVJ1CyYGs);
+                return ResourceManager.GetString("IsTrialPg", resourceCulture);
             }
         }
         
@@ -28,7 +28,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string KeepRotatingYaw {
             get {
-                return ResourceManager.GetString("KeepRotatingYaw", HcVJ1CyYGs);
+                return ResourceManager.GetString("KeepRotatingYaw", resourceCulture);
             }
         }
         
@@ -37,7 +37,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string KeepStill {
             get {
-                return ResourceManager.GetString("KeepStill", HcVJ1CyYGs);
+                return ResourceManager.GetString("KeepStill", resourceCulture);
             }
         }
         
@@ -46,7 +46,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Keyboard {
             get {
-                return ResourceManager.GetString("Keyboard", HcVJ1CyYGs);
+                return ResourceManager.GetString("Keyboard", resourceCulture);
             }
         }
         
@@ -55,7 +55,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Large {
             get {
-                return ResourceManager.GetString("Large", HcVJ1CyYGs);
+                return ResourceManager.GetString("Large", resourceCulture);
             }
         }
         
@@ -64,7 +64,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LastName {
             get {
-                return ResourceManager.GetString("LastName", HcVJ1CyYGs);
+                return ResourceManager.GetString("LastName", resourceCulture);
             }
         }
         
@@ -73,7 +73,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Lat {
             get {
-                return ResourceManager.GetString("Lat", HcVJ1CyYGs);
+                return ResourceManager.GetString("Lat", resourceCulture);
             }
         }
         
@@ -82,7 +82,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LateArrival {
             get {
-                return ResourceManager.GetString("LateArrival", HcVJ1CyYGs);
+                return ResourceManager.GetString("LateArrival", resourceCulture);
             }
         }
         
@@ -91,7 +91,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LateCheckInReport {
             get {
-                return ResourceManager.GetString("LateCheckInReport", HcVJ1CyYGs);
+                return ResourceManager.GetString("LateCheckInReport", resourceCulture);
             }
         }
         
@@ -100,7 +100,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LateCheckOutReport {
             get {
-                return ResourceManager.GetString("LateCheckOutReport", HcVJ1CyYGs);
+                return ResourceManager.GetString("LateCheckOutReport", resourceCulture);
             }
         }
         
@@ -109,7 +109,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LateDeptarture {
             get {
-                return ResourceManager.GetString("LateDeptarture", HcVJ1CyYGs);
+                return ResourceManager.GetString("LateDeptarture", resourceCulture);
             }
         }
         
@@ -118,7 +118,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LateHours {
             get {
-                return ResourceManager.GetString("LateHours", HcVJ1CyYGs);
+                return ResourceManager.GetString("LateHours", resourceCulture);
             }
         }
         
@@ -127,7 +127,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Length {
             get {
-                return ResourceManager.GetString("Length", HcVJ1CyYGs);
+                return ResourceManager.GetString("Length", resourceCulture);
             }
         }
         
@@ -136,7 +136,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LicenseFailedDongle {
             get {
-                return ResourceManager.GetString("LicenseFailedDongle", HcVJ1CyYGs);
+                return ResourceManager.GetString("LicenseFailedDongle", resourceCulture);
             }
         }
         
@@ -145,7 +145,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LicenseFailedSerialOrLic {
             get {
-                return ResourceManager.GetString("LicenseFailedSerialOrLic", HcVJ1CyYGs);
+                return ResourceManager.GetString("LicenseFailedSerialOrLic", resourceCulture);
             }
         }
         
@@ -154,7 +154,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LicensingStatus {
             get {
-                return ResourceManager.GetString("LicensingStatus", HcVJ1CyYGs);
+                return ResourceManager.GetString("LicensingStatus", resourceCulture);
             }
         }
         
@@ -163,7 +163,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LicServiceNotInstalled {
             get {
-                return ResourceManager.GetString("LicServiceNotInstalled", HcVJ1CyYGs);
+                return ResourceManager.GetString("LicServiceNotInstalled", resourceCulture);
             }
         }
         
@@ -172,7 +172,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Loading {
             get {
-                return ResourceManager.GetString("Loading", HcVJ1CyYGs);
+                return ResourceManager.GetString("Loading", resourceCulture);
             }
         }
         
@@ -181,7 +181,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LoadingDeviceFail {
             get {
-                return ResourceManager.GetString("LoadingDeviceFail", HcVJ1CyYGs);
+                return ResourceManager.GetString("LoadingDeviceFail", resourceCulture);
             }
         }
         
@@ -190,7 +190,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LoadingServerConfigFailed {
             get {
-                return ResourceManager.GetString("LoadingServerConfigFailed", HcVJ1CyYGs);
+                return ResourceManager.GetString("LoadingServerConfigFailed", resourceCulture);
             }
         }
         
@@ -199,7 +199,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LocalizationResourseFileNameExt {
             get {
-                return ResourceManager.GetString("LocalizationResourseFileNameExt", HcVJ1CyYGs);
+                return ResourceManager.GetString("LocalizationResourseFileNameExt", resourceCulture);
             }
         }
         
@@ -208,7 +208,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LocalServerFound {
             get {
-                return ResourceManager.GetString("LocalServerFound", HcVJ1CyYGs);
+                return ResourceManager.GetString("LocalServerFound", resourceCulture);
             }
         }
         
@@ -217,7 +217,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LocalServerNotFound {
             get {
-                return ResourceManager.GetString("LocalServerNotFound", HcVJ1CyYGs);
+                return ResourceManager.GetString("LocalServerNotFound", resourceCulture);
             }
         }
         
@@ -226,7 +226,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LocationAccess {
             get {
-                return ResourceManager.GetString("LocationAccess", HcVJ1CyYGs);
+                return ResourceManager.GetString("LocationAccess", resourceCulture);
             }
         }
         
@@ -235,7 +235,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LocationCode {
             get {
-                return ResourceManager.GetString("LocationCode", HcVJ1CyYGs);
+                return ResourceManager.GetString("LocationCode", resourceCulture);
             }
         }
         
@@ -244,7 +244,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LocationDescription {
             get {
-                return ResourceManager.GetString("LocationDescription", HcVJ1CyYGs);
+                return ResourceManager.GetString("LocationDescription", resourceCulture);
             }
         }
         
@@ -253,7 +253,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LocRestricted {
             get {
-                return ResourceManager.GetString("LocRestricted", HcVJ1CyYGs);
+                return ResourceManager.GetString("LocRestricted", resourceCulture);
             }
         }
         
@@ -262,7 +262,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LogDetails {
             get {
-                return ResourceManager.GetString("LogDetails", HcVJ1CyYGs);
+                return ResourceManager.GetString("LogDetails", resourceCulture);
             }
         }
         
@@ -271,7 +271,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LogDetailsWithLocation {
             get {
-                return ResourceManager.GetString("LogDetailsWithLocation", HcVJ1CyYGs);
+                return ResourceManager.GetString("LogDetailsWithLocation", resourceCulture);
             }
         }
         
@@ -280,7 +280,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LogFile {
             get {
-                return ResourceManager.GetString("LogFile", HcVJ1CyYGs);
+                return ResourceManager.GetString("LogFile", resourceCulture);
             }
         }
         
@@ -289,7 +289,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Login {
             get {
-                return ResourceManager.GetString("Login", HcVJ1CyYGs);
+                return ResourceManager.GetString("Login", resourceCulture);
             }
         }
         
@@ -298,7 +298,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LoginName {
             get {
-                return ResourceManager.GetString("LoginName", HcVJ1CyYGs);
+                return ResourceManager.GetString("LoginName", resourceCulture);
             }
         }
         
@@ -307,7 +307,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Lon {
             get {
-                return ResourceManager.GetString("Lon", HcVJ1CyYGs);
+                return ResourceManager.GetString("Lon", resourceCulture);
             }
         }
         
@@ -316,7 +316,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LookAtCamera {
             get {
-                return ResourceManager.GetString("LookAtCamera", HcVJ1CyYGs);
+                return ResourceManager.GetString("LookAtCamera", resourceCulture);
             }
         }
         
@@ -325,7 +325,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LowQualityScan {
             get {
-                return ResourceManager.GetString("LowQualityScan", HcVJ1CyYGs);
+                return ResourceManager.GetString("LowQualityScan", resourceCulture);
             }
         }
         
@@ -334,7 +334,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string MaxIn {
             get {
-                return ResourceManager.GetString("MaxIn", HcVJ1CyYGs);
+                return ResourceManager.GetString("MaxIn", resourceCulture);
             }
         }
         
@@ -343,7 +343,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string MaxOut {
             get {
-                return ResourceManager.GetString("MaxOut", HcVJ1CyYGs);
+                return ResourceManager.GetString("MaxOut", resourceCulture);
             }
         }
         
@@ -352,7 +352,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Medium {
             get {
-                return ResourceManager.GetString("Medium", HcVJ1CyYGs);
+                return ResourceManager.GetString("Medium", resourceCulture);
             }
         }
         
@@ -361,7 +361,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string Message {
             get {
-                return ResourceManager.GetString("Message", HcVJ1CyYGs);
+                return ResourceManager.GetString("Message", resourceCulture);
             }
         }
         
@@ -370,7 +370,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string MinDbPassCharCount {
             get {
-                return ResourceManager.GetString("MinDbPassCharCount", HcVJ1CyYGs);
+                return ResourceManager.GetString("MinDbPassCharCount", resourceCulture);
             }
         }
         
@@ -379,7 +379,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string MinDbPasswordCharLen {
             get {
-                return ResourceManager.GetString("MinDbPasswordCharLen", HcVJ1CyYGs);
+                return ResourceManager.GetString("MinDbPasswordCharLen", resourceCulture);
             }
         }
         
@@ -388,7 +388,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string BackupPath {
             get {
-                return ResourceManager.GetString("BackupPath", HcVJ1CyYGs);
+                return ResourceManager.GetString("BackupPath", resourceCulture);
             }
         }
         
@@ -397,7 +397,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string FtpBackupFullPath {
             get {
-                return ResourceManager.GetString("FtpBackupFullPath", HcVJ1CyYGs);
+                return ResourceManager.GetString("FtpBackupFullPath", resourceCulture);
             }
         }
         
@@ -406,7 +406,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string SelectBackupPeriod {
             get {
-                return ResourceManager.GetString("SelectBackupPeriod", HcVJ1CyYGs);
+                return ResourceManager.GetString("SelectBackupPeriod", resourceCulture);
             }
         }
         
@@ -415,7 +415,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string SetTime {
             get {
-                return ResourceManager.GetString("SetTime", HcVJ1CyYGs);
+                return ResourceManager.GetString("SetTime", resourceCulture);
             }
         }
         
@@ -424,7 +424,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string UpdateNCheckDatabase {
             get {
-                return ResourceManager.GetString("UpdateNCheckDatabase", HcVJ1CyYGs);
+                return ResourceManager.GetString("UpdateNCheckDatabase", resourceCulture);
             }
         }
         
@@ -433,7 +433,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string LabelAppName {
             get {
-                return ResourceManager.GetString("LabelAppName", HcVJ1CyYGs);
+                return ResourceManager.GetString("LabelAppName", resourceCulture);
             }
         }
         
@@ -442,7 +442,7 @@ namespace Module.Utility.Resources {
         /// </summary>
         public static string MsgCloseApplication {
             get {
-                return ResourceManager.GetString("MsgCloseApplication", HcVJ1CyYGs);
+                return ResourceManager.GetString("MsgCloseApplication", resourceCulture);
             }
         }
     }

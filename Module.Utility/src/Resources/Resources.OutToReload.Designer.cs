@@ -9,7 +9,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("OutCapsOn", HcVJ1CyYGs);
+                return ResourceManager.GetString("OutCapsOn", resourceCulture);
             }
         }
 
@@ -17,7 +17,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("OverlappingTimeInterval", HcVJ1CyYGs);
+                return ResourceManager.GetString("OverlappingTimeInterval", resourceCulture);
             }
         }
 
@@ -25,7 +25,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("OvertimeHours", HcVJ1CyYGs);
+                return ResourceManager.GetString("OvertimeHours", resourceCulture);
             }
         }
 
@@ -33,7 +33,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("OvertimeHoursDInShort", HcVJ1CyYGs);
+                return ResourceManager.GetString("OvertimeHoursDInShort", resourceCulture);
             }
         }
 
@@ -41,7 +41,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Page", HcVJ1CyYGs);
+                return ResourceManager.GetString("Page", resourceCulture);
             }
         }
 
@@ -49,7 +49,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PairDevices", HcVJ1CyYGs);
+                return ResourceManager.GetString("PairDevices", resourceCulture);
             }
         }
 
@@ -57,7 +57,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Parity", HcVJ1CyYGs);
+                return ResourceManager.GetString("Parity", resourceCulture);
             }
         }
 
@@ -65,7 +65,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PassFollowingParams", HcVJ1CyYGs);
+                return ResourceManager.GetString("PassFollowingParams", resourceCulture);
             }
         }
 
@@ -73,7 +73,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Passive", HcVJ1CyYGs);
+                return ResourceManager.GetString("Passive", resourceCulture);
             }
         }
 
@@ -81,7 +81,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PassiveAndActive", HcVJ1CyYGs);
+                return ResourceManager.GetString("PassiveAndActive", resourceCulture);
             }
         }
 
@@ -89,7 +89,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PasswdLoginDisabled", HcVJ1CyYGs);
+                return ResourceManager.GetString("PasswdLoginDisabled", resourceCulture);
             }
         }
 
@@ -97,7 +97,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PasswdUnknown", HcVJ1CyYGs);
+                return ResourceManager.GetString("PasswdUnknown", resourceCulture);
             }
         }
 
@@ -105,7 +105,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Password", HcVJ1CyYGs);
+                return ResourceManager.GetString("Password", resourceCulture);
             }
         }
 
@@ -113,7 +113,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PasswordMustHaveAtLeastThreeCharacters", HcVJ1CyYGs);
+                return ResourceManager.GetString("PasswordMustHaveAtLeastThreeCharacters", resourceCulture);
             }
         }
 
@@ -121,7 +121,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Path", HcVJ1CyYGs);
+                return ResourceManager.GetString("Path", resourceCulture);
             }
         }
 
@@ -129,7 +129,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PathOrUrl", HcVJ1CyYGs);
+                return ResourceManager.GetString("PathOrUrl", resourceCulture);
             }
         }
 
@@ -137,7 +137,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PDF", HcVJ1CyYGs);
+                return ResourceManager.GetString("PDF", resourceCulture);
             }
         }
 
@@ -145,7 +145,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Pending", HcVJ1CyYGs);
+                return ResourceManager.GetString("Pending", resourceCulture);
             }
         }
 
@@ -153,7 +153,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Photo", HcVJ1CyYGs);
+                return ResourceManager.GetString("Photo", resourceCulture);
             }
         }
 
@@ -161,7 +161,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PlaceFingerOnScanner", HcVJ1CyYGs);
+                return ResourceManager.GetString("PlaceFingerOnScanner", resourceCulture);
             }
         }
 
@@ -169,7 +169,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PlayBeepOnFaceDetect", HcVJ1CyYGs);
+                return ResourceManager.GetString("PlayBeepOnFaceDetect", resourceCulture);
             }
         }
 
@@ -177,7 +177,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PlayBeepOnResults", HcVJ1CyYGs);
+                return ResourceManager.GetString("PlayBeepOnResults", resourceCulture);
             }
         }
 
@@ -185,7 +185,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseConfirmPassword", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseConfirmPassword", resourceCulture);
             }
         }
 
@@ -193,7 +193,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseConfirmRfid", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseConfirmRfid", resourceCulture);
             }
         }
 
@@ -201,7 +201,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseEnterDesc", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseEnterDesc", resourceCulture);
             }
         }
 
@@ -209,7 +209,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseEnterDuration", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseEnterDuration", resourceCulture);
             }
         }
 
@@ -217,7 +217,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseEnterLoginName", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseEnterLoginName", resourceCulture);
             }
         }
 
@@ -225,7 +225,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseEnterName", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseEnterName", resourceCulture);
             }
         }
 
@@ -233,7 +233,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseEnterPassword", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseEnterPassword", resourceCulture);
             }
         }
 
@@ -241,7 +241,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseEnterStartTime", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseEnterStartTime", resourceCulture);
             }
         }
 
@@ -249,7 +249,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseSelect", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseSelect", resourceCulture);
             }
         }
 
@@ -257,7 +257,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PleaseSelectPastDate", HcVJ1CyYGs);
+                return ResourceManager.GetString("PleaseSelectPastDate", resourceCulture);
             }
         }
 
@@ -265,7 +265,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Plug", HcVJ1CyYGs);
+                return ResourceManager.GetString("Plug", resourceCulture);
             }
         }
 
@@ -273,7 +273,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PlugAll", HcVJ1CyYGs);
+                return ResourceManager.GetString("PlugAll", resourceCulture);
             }
         }
 
@@ -281,7 +281,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PluginCount", HcVJ1CyYGs);
+                return ResourceManager.GetString("PluginCount", resourceCulture);
             }
         }
 
@@ -289,7 +289,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PluginManager", HcVJ1CyYGs);
+                return ResourceManager.GetString("PluginManager", resourceCulture);
             }
         }
 
@@ -297,7 +297,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Policies", HcVJ1CyYGs);
+                return ResourceManager.GetString("Policies", resourceCulture);
             }
         }
 
@@ -305,7 +305,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Policy", HcVJ1CyYGs);
+                return ResourceManager.GetString("Policy", resourceCulture);
             }
         }
 
@@ -313,7 +313,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Port", HcVJ1CyYGs);
+                return ResourceManager.GetString("Port", resourceCulture);
             }
         }
 
@@ -321,7 +321,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PortAlreadyInUse", HcVJ1CyYGs);
+                return ResourceManager.GetString("PortAlreadyInUse", resourceCulture);
             }
         }
 
@@ -329,7 +329,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Portrait", HcVJ1CyYGs);
+                return ResourceManager.GetString("Portrait", resourceCulture);
             }
         }
 
@@ -337,7 +337,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PoweredBy", HcVJ1CyYGs);
+                return ResourceManager.GetString("PoweredBy", resourceCulture);
             }
         }
 
@@ -345,7 +345,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PowerUser", HcVJ1CyYGs);
+                return ResourceManager.GetString("PowerUser", resourceCulture);
             }
         }
 
@@ -353,7 +353,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PowerUserDesc", HcVJ1CyYGs);
+                return ResourceManager.GetString("PowerUserDesc", resourceCulture);
             }
         }
 
@@ -361,7 +361,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PowerUsrAccount", HcVJ1CyYGs);
+                return ResourceManager.GetString("PowerUsrAccount", resourceCulture);
             }
         }
 
@@ -369,7 +369,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PresentVerificationKey", HcVJ1CyYGs);
+                return ResourceManager.GetString("PresentVerificationKey", resourceCulture);
             }
         }
 
@@ -377,7 +377,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PressCaptureToBegin", HcVJ1CyYGs);
+                return ResourceManager.GetString("PressCaptureToBegin", resourceCulture);
             }
         }
 
@@ -385,7 +385,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PressCaptureToStart", HcVJ1CyYGs);
+                return ResourceManager.GetString("PressCaptureToStart", resourceCulture);
             }
         }
 
@@ -393,7 +393,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Previous", HcVJ1CyYGs);
+                return ResourceManager.GetString("Previous", resourceCulture);
             }
         }
 
@@ -401,7 +401,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PreviousMonth", HcVJ1CyYGs);
+                return ResourceManager.GetString("PreviousMonth", resourceCulture);
             }
         }
 
@@ -409,7 +409,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PreviousVersionDetcted", HcVJ1CyYGs);
+                return ResourceManager.GetString("PreviousVersionDetcted", resourceCulture);
             }
         }
 
@@ -417,7 +417,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Print", HcVJ1CyYGs);
+                return ResourceManager.GetString("Print", resourceCulture);
             }
         }
 
@@ -425,7 +425,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("PrintPreview", HcVJ1CyYGs);
+                return ResourceManager.GetString("PrintPreview", resourceCulture);
             }
         }
 
@@ -433,7 +433,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Processing", HcVJ1CyYGs);
+                return ResourceManager.GetString("Processing", resourceCulture);
             }
         }
 
@@ -441,7 +441,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Product", HcVJ1CyYGs);
+                return ResourceManager.GetString("Product", resourceCulture);
             }
         }
 
@@ -449,7 +449,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Productive", HcVJ1CyYGs);
+                return ResourceManager.GetString("Productive", resourceCulture);
             }
         }
 
@@ -457,7 +457,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ProductivityRpt", HcVJ1CyYGs);
+                return ResourceManager.GetString("ProductivityRpt", resourceCulture);
             }
         }
 
@@ -465,7 +465,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ProductOwnerWebsite", HcVJ1CyYGs);
+                return ResourceManager.GetString("ProductOwnerWebsite", resourceCulture);
             }
         }
 
@@ -473,7 +473,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ProfileImageSize", HcVJ1CyYGs);
+                return ResourceManager.GetString("ProfileImageSize", resourceCulture);
             }
         }
 
@@ -481,7 +481,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ProgramLocation", HcVJ1CyYGs);
+                return ResourceManager.GetString("ProgramLocation", resourceCulture);
             }
         }
 
@@ -489,7 +489,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ProvideBanner", HcVJ1CyYGs);
+                return ResourceManager.GetString("ProvideBanner", resourceCulture);
             }
         }
 
@@ -497,7 +497,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("QuickBooks", HcVJ1CyYGs);
+                return ResourceManager.GetString("QuickBooks", resourceCulture);
             }
         }
 
@@ -505,7 +505,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Radius", HcVJ1CyYGs);
+                return ResourceManager.GetString("Radius", resourceCulture);
             }
         }
 
@@ -513,7 +513,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RadiusMeters", HcVJ1CyYGs);
+                return ResourceManager.GetString("RadiusMeters", resourceCulture);
             }
         }
 
@@ -521,7 +521,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Range", HcVJ1CyYGs);
+                return ResourceManager.GetString("Range", resourceCulture);
             }
         }
 
@@ -529,7 +529,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RangeOfRecurrence", HcVJ1CyYGs);
+                return ResourceManager.GetString("RangeOfRecurrence", resourceCulture);
             }
         }
 
@@ -537,7 +537,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ReaderisNotStarted", HcVJ1CyYGs);
+                return ResourceManager.GetString("ReaderisNotStarted", resourceCulture);
             }
         }
 
@@ -545,7 +545,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Reading", HcVJ1CyYGs);
+                return ResourceManager.GetString("Reading", resourceCulture);
             }
         }
 
@@ -553,7 +553,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ReadingShiftFailed", HcVJ1CyYGs);
+                return ResourceManager.GetString("ReadingShiftFailed", resourceCulture);
             }
         }
 
@@ -561,7 +561,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ReadingUserGrpFailed", HcVJ1CyYGs);
+                return ResourceManager.GetString("ReadingUserGrpFailed", resourceCulture);
             }
         }
 
@@ -569,7 +569,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Recipients", HcVJ1CyYGs);
+                return ResourceManager.GetString("Recipients", resourceCulture);
             }
         }
 
@@ -577,7 +577,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RecognitionFalseAcceptanceRate", HcVJ1CyYGs);
+                return ResourceManager.GetString("RecognitionFalseAcceptanceRate", resourceCulture);
             }
         }
 
@@ -585,7 +585,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Reevaluate", HcVJ1CyYGs);
+                return ResourceManager.GetString("Reevaluate", resourceCulture);
             }
         }
 
@@ -593,7 +593,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("ReevaluateHelp", HcVJ1CyYGs);
+                return ResourceManager.GetString("ReevaluateHelp", resourceCulture);
             }
         }
 
@@ -601,7 +601,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Refresh", HcVJ1CyYGs);
+                return ResourceManager.GetString("Refresh", resourceCulture);
             }
         }
 
@@ -609,7 +609,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RefreshFilters", HcVJ1CyYGs);
+                return ResourceManager.GetString("RefreshFilters", resourceCulture);
             }
         }
 
@@ -617,7 +617,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Refreshing", HcVJ1CyYGs);
+                return ResourceManager.GetString("Refreshing", resourceCulture);
             }
         }
 
@@ -625,7 +625,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RefreshingIn", HcVJ1CyYGs);
+                return ResourceManager.GetString("RefreshingIn", resourceCulture);
             }
         }
 
@@ -633,7 +633,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RegAnotherDevice", HcVJ1CyYGs);
+                return ResourceManager.GetString("RegAnotherDevice", resourceCulture);
             }
         }
 
@@ -641,7 +641,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Register", HcVJ1CyYGs);
+                return ResourceManager.GetString("Register", resourceCulture);
             }
         }
 
@@ -649,7 +649,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RegisteredDate", HcVJ1CyYGs);
+                return ResourceManager.GetString("RegisteredDate", resourceCulture);
             }
         }
 
@@ -657,7 +657,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RegisteringDevice", HcVJ1CyYGs);
+                return ResourceManager.GetString("RegisteringDevice", resourceCulture);
             }
         }
 
@@ -665,7 +665,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RegisterScanningDevices", HcVJ1CyYGs);
+                return ResourceManager.GetString("RegisterScanningDevices", resourceCulture);
             }
         }
 
@@ -673,7 +673,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("RegScanner", HcVJ1CyYGs);
+                return ResourceManager.GetString("RegScanner", resourceCulture);
             }
         }
 
@@ -681,7 +681,7 @@ namespace Module.Utility.Resources
         {
             get
             {
-                return ResourceManager.GetString("Reload", HcVJ1CyYGs);
+                return ResourceManager.GetString("Reload", resourceCulture);
             }
         }
     }

@@ -10,511 +10,511 @@ namespace Module.Utility.Resources {
         
         public static string ServerLogin {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34594), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34594), resourceCulture);
             }
         }
         
         public static string ServerNeedsAttention {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34620), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34620), resourceCulture);
             }
         }
         
         public static string ServerNotCompatible {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34664), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34664), resourceCulture);
             }
         }
         
         public static string ServerNotConnected {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34706), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34706), resourceCulture);
             }
         }
         
         public static string ServerNotInstalled {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34746), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34746), resourceCulture);
             }
         }
         
         public static string ServerNotResponding {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34786), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34786), resourceCulture);
             }
         }
         
         public static string ServerNotRunning {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34828), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34828), resourceCulture);
             }
         }
         
         public static string ServerPassword {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34864), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34864), resourceCulture);
             }
         }
         
         public static string ServerStarted {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34896), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34896), resourceCulture);
             }
         }
         
         public static string ServerStopped {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34926), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34926), resourceCulture);
             }
         }
         
         public static string ServerTimeDiff {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34956), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34956), resourceCulture);
             }
         }
         
         public static string SessionExpired {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(34988), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(34988), resourceCulture);
             }
         }
         
         public static string Settings {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35020), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35020), resourceCulture);
             }
         }
         
         public static string SettingsText {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35040), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35040), resourceCulture);
             }
         }
         
         public static string SetupAdminPass {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35068), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35068), resourceCulture);
             }
         }
         
         public static string Shift {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35100), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35100), resourceCulture);
             }
         }
         
         public static string ShiftCannotBeDeteted {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35114), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35114), resourceCulture);
             }
         }
         
         public static string ShiftEnd {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35158), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35158), resourceCulture);
             }
         }
         
         public static string ShiftManagement {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35178), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35178), resourceCulture);
             }
         }
         
         public static string ShiftName {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35212), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35212), resourceCulture);
             }
         }
         
         public static string ShiftNotFound {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35234), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35234), resourceCulture);
             }
         }
         
         public static string ShiftOTEnd {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35264), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35264), resourceCulture);
             }
         }
         
         public static string Shifts {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35288), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35288), resourceCulture);
             }
         }
         
         public static string ShiftSelection {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35304), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35304), resourceCulture);
             }
         }
         
         public static string ShiftSmallerThanWorkHrs {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35336), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35336), resourceCulture);
             }
         }
         
         public static string ShiftStart {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35386), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35386), resourceCulture);
             }
         }
         
         public static string ShiftStartEndSame {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35410), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35410), resourceCulture);
             }
         }
         
         public static string Show {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35448), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35448), resourceCulture);
             }
         }
         
         public static string ShowDeletedLogs {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35460), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35460), resourceCulture);
             }
         }
         
         public static string ShowDetails {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35494), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35494), resourceCulture);
             }
         }
         
         public static string ShowExpiredRoster {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35520), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35520), resourceCulture);
             }
         }
         
         public static string ShowInMap {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35558), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35558), resourceCulture);
             }
         }
         
         public static string ShowNews {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35580), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35580), resourceCulture);
             }
         }
         
         public static string SimillarUserGrpsIgnored {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35600), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35600), resourceCulture);
             }
         }
         
         public static string Simple {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35650), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35650), resourceCulture);
             }
         }
         
         public static string Size {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35666), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35666), resourceCulture);
             }
         }
         
         public static string Small {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35678), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35678), resourceCulture);
             }
         }
         
         public static string SMTPServerAddress {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35692), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35692), resourceCulture);
             }
         }
         
         public static string SMTPServerPort {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35730), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35730), resourceCulture);
             }
         }
         
         public static string SortBaseOnFaces {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35762), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35762), resourceCulture);
             }
         }
         
         public static string SortBaseOnFp {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35796), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35796), resourceCulture);
             }
         }
         
         public static string SortBaseOnIris {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35824), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35824), resourceCulture);
             }
         }
         
         public static string SortUserList {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35856), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35856), resourceCulture);
             }
         }
         
         public static string Sounds {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35884), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35884), resourceCulture);
             }
         }
         
         public static string SpecifyDbImportLocation {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35900), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35900), resourceCulture);
             }
         }
         
         public static string SpecifyShiftStart {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35950), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35950), resourceCulture);
             }
         }
         
         public static string SpecifyWorkHrs {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(35988), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(35988), resourceCulture);
             }
         }
         
         public static string Split {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36020), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36020), resourceCulture);
             }
         }
         
         public static string SqLiteDatabase {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36034), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36034), resourceCulture);
             }
         }
         
         public static string Start {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36066), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36066), resourceCulture);
             }
         }
         
         public static string StartAddingUsers {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36080), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36080), resourceCulture);
             }
         }
         
         public static string StartCamAuto {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36116), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36116), resourceCulture);
             }
         }
         
         public static string StartCaptureFailed {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36144), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36144), resourceCulture);
             }
         }
         
         public static string StartDate {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36184), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36184), resourceCulture);
             }
         }
         
         public static string StartEndNotInSameShift {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36206), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36206), resourceCulture);
             }
         }
         
         public static string StartFpAuto {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36254), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36254), resourceCulture);
             }
         }
         
         public static string StartingSession {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36280), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36280), resourceCulture);
             }
         }
         
         public static string StartWeek {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36314), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36314), resourceCulture);
             }
         }
         
         public static string StartWithWindows {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36336), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36336), resourceCulture);
             }
         }
         
         public static string Status {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36372), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36372), resourceCulture);
             }
         }
         
         public static string StayFacingCamera {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36388), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36388), resourceCulture);
             }
         }
         
         public static string Stop {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36424), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36424), resourceCulture);
             }
         }
         
         public static string StopBits {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36436), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36436), resourceCulture);
             }
         }
         
         public static string StrictInOutOrder {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36456), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36456), resourceCulture);
             }
         }
         
         public static string strLocations {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36492), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36492), resourceCulture);
             }
         }
         
         public static string strSuccessImportCsv {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36520), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36520), resourceCulture);
             }
         }
         
         public static string strUserImportWarning {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36562), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36562), resourceCulture);
             }
         }
         
         public static string Subject {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36606), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36606), resourceCulture);
             }
         }
         
         public static string SubscribeHidEvents {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36624), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36624), resourceCulture);
             }
         }
         
         public static string SuccessfullySaved {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36664), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36664), resourceCulture);
             }
         }
         
         public static string SuccessfullyUpdated {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36702), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36702), resourceCulture);
             }
         }
         
         public static string SummaryReport {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36744), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36744), resourceCulture);
             }
         }
         
         public static string Sun {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36774), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36774), resourceCulture);
             }
         }
         
         public static string Sunday {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36784), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36784), resourceCulture);
             }
         }
         
         public static string Support {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36800), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36800), resourceCulture);
             }
         }
         
         public static string SupportUri {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36818), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36818), resourceCulture);
             }
         }
         
         public static string Synchronizing {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36842), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36842), resourceCulture);
             }
         }
         
         public static string SystemAdministratorEmailAddress {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36872), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36872), resourceCulture);
             }
         }
         
         public static string Tag {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36938), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36938), resourceCulture);
             }
         }
         
         public static string TaskNotFound {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36948), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36948), resourceCulture);
             }
         }
         
         public static string TestEmailSendingFailed {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(36976), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(36976), resourceCulture);
             }
         }
         
         public static string TestEmailSentSuccessfully {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(37024), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(37024), resourceCulture);
             }
         }
         
         public static string TextFiles {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(37078), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(37078), resourceCulture);
             }
         }
         
         public static string ThirdPartyScanners {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(37100), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(37100), resourceCulture);
             }
         }
         
         public static string ThisMonth {
             get {
-                return ResourceManager.GetString(StringDecoder.Decode(37140), HcVJ1CyYGs);
+                return ResourceManager.GetString(StringDecoder.Decode(37140), resourceCulture);
             }
         }
     }

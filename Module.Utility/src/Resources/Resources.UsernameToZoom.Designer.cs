@@ -17,7 +17,7 @@ namespace Module.Utility.Resources
         public static string UsernameorPasswordisIncorrect {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UsernameorPasswordisIncorrect", HcVJ1CyYGs);
+            return resourceMan.GetString("UsernameorPasswordisIncorrect", resourceCulture);
             }
         }
         
@@ -27,7 +27,7 @@ namespace Module.Utility.Resources
         public static string UserNotFound {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UserNotFound", HcVJ1CyYGs);
+            return resourceMan.GetString("UserNotFound", resourceCulture);
             }
         }
         
@@ -37,7 +37,7 @@ namespace Module.Utility.Resources
         public static string UserNotFoundEvt {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UserNotFoundEvt", HcVJ1CyYGs);
+            return resourceMan.GetString("UserNotFoundEvt", resourceCulture);
             }
         }
         
@@ -47,7 +47,7 @@ namespace Module.Utility.Resources
         public static string UserOrGroupRequired {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UserOrGroupRequired", HcVJ1CyYGs);
+            return resourceMan.GetString("UserOrGroupRequired", resourceCulture);
             }
         }
         
@@ -57,7 +57,7 @@ namespace Module.Utility.Resources
         public static string Users {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Users", HcVJ1CyYGs);
+            return resourceMan.GetString("Users", resourceCulture);
             }
         }
         
@@ -67,7 +67,7 @@ namespace Module.Utility.Resources
         public static string UsersUnderscore {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UsersUnderscore", HcVJ1CyYGs);
+            return resourceMan.GetString("UsersUnderscore", resourceCulture);
             }
         }
         
@@ -77,7 +77,7 @@ namespace Module.Utility.Resources
         public static string UserWorkHourCalcMethod {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UserWorkHourCalcMethod", HcVJ1CyYGs);
+            return resourceMan.GetString("UserWorkHourCalcMethod", resourceCulture);
             }
         }
         
@@ -87,7 +87,7 @@ namespace Module.Utility.Resources
         public static string UserWorksheet {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UserWorksheet", HcVJ1CyYGs);
+            return resourceMan.GetString("UserWorksheet", resourceCulture);
             }
         }
         
@@ -97,7 +97,7 @@ namespace Module.Utility.Resources
         public static string UseShiftEnd {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UseShiftEnd", HcVJ1CyYGs);
+            return resourceMan.GetString("UseShiftEnd", resourceCulture);
             }
         }
         
@@ -107,7 +107,7 @@ namespace Module.Utility.Resources
         public static string UseWeeklyOtRate {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UseWeeklyOtRate", HcVJ1CyYGs);
+            return resourceMan.GetString("UseWeeklyOtRate", resourceCulture);
             }
         }
         
@@ -117,7 +117,7 @@ namespace Module.Utility.Resources
         public static string UsrBlockedFromDevice {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("UsrBlockedFromDevice", HcVJ1CyYGs);
+            return resourceMan.GetString("UsrBlockedFromDevice", resourceCulture);
             }
         }
         
@@ -127,7 +127,7 @@ namespace Module.Utility.Resources
         public static string uTotal {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("uTotal", HcVJ1CyYGs);
+            return resourceMan.GetString("uTotal", resourceCulture);
             }
         }
         
@@ -137,7 +137,7 @@ namespace Module.Utility.Resources
         public static string uYes {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("uYes", HcVJ1CyYGs);
+            return resourceMan.GetString("uYes", resourceCulture);
             }
         }
         
@@ -147,7 +147,7 @@ namespace Module.Utility.Resources
         public static string Valid {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Valid", HcVJ1CyYGs);
+            return resourceMan.GetString("Valid", resourceCulture);
             }
         }
         
@@ -157,7 +157,7 @@ namespace Module.Utility.Resources
         public static string ValidateBarcodeFailed {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("ValidateBarcodeFailed", HcVJ1CyYGs);
+            return resourceMan.GetString("ValidateBarcodeFailed", resourceCulture);
             }
         }
         
@@ -167,7 +167,7 @@ namespace Module.Utility.Resources
         public static string ValidateRosterAvailability {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("ValidateRosterAvailability", HcVJ1CyYGs);
+            return resourceMan.GetString("ValidateRosterAvailability", resourceCulture);
             }
         }
         
@@ -177,7 +177,7 @@ namespace Module.Utility.Resources
         public static string ValidatingSettings {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("ValidatingSettings", HcVJ1CyYGs);
+            return resourceMan.GetString("ValidatingSettings", resourceCulture);
             }
         }
         
@@ -187,7 +187,7 @@ namespace Module.Utility.Resources
         public static string ValueIsNotCorrect {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("ValueIsNotCorrect", HcVJ1CyYGs);
+            return resourceMan.GetString("ValueIsNotCorrect", resourceCulture);
             }
         }
         
@@ -197,7 +197,7 @@ namespace Module.Utility.Resources
         public static string VerificationFailed {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("VerificationFailed", HcVJ1CyYGs);
+            return resourceMan.GetString("VerificationFailed", resourceCulture);
             }
         }
         
@@ -207,7 +207,7 @@ namespace Module.Utility.Resources
         public static string Version {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Version", HcVJ1CyYGs);
+            return resourceMan.GetString("Version", resourceCulture);
             }
         }
         
@@ -217,7 +217,7 @@ namespace Module.Utility.Resources
         public static string ViewLogImages {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("ViewLogImages", HcVJ1CyYGs);
+            return resourceMan.GetString("ViewLogImages", resourceCulture);
             }
         }
         
@@ -227,7 +227,7 @@ namespace Module.Utility.Resources
         public static string WaitingForScanner {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WaitingForScanner", HcVJ1CyYGs);
+            return resourceMan.GetString("WaitingForScanner", resourceCulture);
             }
         }
         
@@ -237,7 +237,7 @@ namespace Module.Utility.Resources
         public static string Wating {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Wating", HcVJ1CyYGs);
+            return resourceMan.GetString("Wating", resourceCulture);
             }
         }
         
@@ -247,7 +247,7 @@ namespace Module.Utility.Resources
         public static string WatingForPair {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WatingForPair", HcVJ1CyYGs);
+            return resourceMan.GetString("WatingForPair", resourceCulture);
             }
         }
         
@@ -257,7 +257,7 @@ namespace Module.Utility.Resources
         public static string Web {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Web", HcVJ1CyYGs);
+            return resourceMan.GetString("Web", resourceCulture);
             }
         }
         
@@ -267,7 +267,7 @@ namespace Module.Utility.Resources
         public static string WebPortAlreadyInUse {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WebPortAlreadyInUse", HcVJ1CyYGs);
+            return resourceMan.GetString("WebPortAlreadyInUse", resourceCulture);
             }
         }
         
@@ -277,7 +277,7 @@ namespace Module.Utility.Resources
         public static string WebSite {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WebSite", HcVJ1CyYGs);
+            return resourceMan.GetString("WebSite", resourceCulture);
             }
         }
         
@@ -287,7 +287,7 @@ namespace Module.Utility.Resources
         public static string Wed {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Wed", HcVJ1CyYGs);
+            return resourceMan.GetString("Wed", resourceCulture);
             }
         }
         
@@ -297,7 +297,7 @@ namespace Module.Utility.Resources
         public static string Wednesday {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Wednesday", HcVJ1CyYGs);
+            return resourceMan.GetString("Wednesday", resourceCulture);
             }
         }
         
@@ -307,7 +307,7 @@ namespace Module.Utility.Resources
         public static string Week {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Week", HcVJ1CyYGs);
+            return resourceMan.GetString("Week", resourceCulture);
             }
         }
         
@@ -317,7 +317,7 @@ namespace Module.Utility.Resources
         public static string Weekly {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Weekly", HcVJ1CyYGs);
+            return resourceMan.GetString("Weekly", resourceCulture);
             }
         }
         
@@ -327,7 +327,7 @@ namespace Module.Utility.Resources
         public static string WeeklyRptStartDay {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WeeklyRptStartDay", HcVJ1CyYGs);
+            return resourceMan.GetString("WeeklyRptStartDay", resourceCulture);
             }
         }
         
@@ -337,7 +337,7 @@ namespace Module.Utility.Resources
         public static string Weeks {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Weeks", HcVJ1CyYGs);
+            return resourceMan.GetString("Weeks", resourceCulture);
             }
         }
         
@@ -347,7 +347,7 @@ namespace Module.Utility.Resources
         public static string WeekSelect {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WeekSelect", HcVJ1CyYGs);
+            return resourceMan.GetString("WeekSelect", resourceCulture);
             }
         }
         
@@ -357,7 +357,7 @@ namespace Module.Utility.Resources
         public static string WeekStartSelection {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WeekStartSelection", HcVJ1CyYGs);
+            return resourceMan.GetString("WeekStartSelection", resourceCulture);
             }
         }
         
@@ -367,7 +367,7 @@ namespace Module.Utility.Resources
         public static string WillRepeatRoster {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WillRepeatRoster", HcVJ1CyYGs);
+            return resourceMan.GetString("WillRepeatRoster", resourceCulture);
             }
         }
         
@@ -377,7 +377,7 @@ namespace Module.Utility.Resources
         public static string WillStartOn {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WillStartOn", HcVJ1CyYGs);
+            return resourceMan.GetString("WillStartOn", resourceCulture);
             }
         }
         
@@ -387,7 +387,7 @@ namespace Module.Utility.Resources
         public static string Work {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Work", HcVJ1CyYGs);
+            return resourceMan.GetString("Work", resourceCulture);
             }
         }
         
@@ -397,7 +397,7 @@ namespace Module.Utility.Resources
         public static string WorkDetails {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WorkDetails", HcVJ1CyYGs);
+            return resourceMan.GetString("WorkDetails", resourceCulture);
             }
         }
         
@@ -407,7 +407,7 @@ namespace Module.Utility.Resources
         public static string WorkedHours {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WorkedHours", HcVJ1CyYGs);
+            return resourceMan.GetString("WorkedHours", resourceCulture);
             }
         }
         
@@ -417,7 +417,7 @@ namespace Module.Utility.Resources
         public static string WorkedHoursDInShort {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("WorkedHoursDInShort", HcVJ1CyYGs);
+            return resourceMan.GetString("WorkedHoursDInShort", resourceCulture);
             }
         }
         
@@ -427,7 +427,7 @@ namespace Module.Utility.Resources
         public static string Yes {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Yes", HcVJ1CyYGs);
+            return resourceMan.GetString("Yes", resourceCulture);
             }
         }
         
@@ -437,7 +437,7 @@ namespace Module.Utility.Resources
         public static string ZeroUsersSelected {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("ZeroUsersSelected", HcVJ1CyYGs);
+            return resourceMan.GetString("ZeroUsersSelected", resourceCulture);
             }
         }
         
@@ -447,7 +447,7 @@ namespace Module.Utility.Resources
         public static string Zoom {
             get {
             global::System.Resources.ResourceManager resourceMan = global::Module.Utility.Resources.Resources.ResourceManager;
-            return resourceMan.GetString("Zoom", HcVJ1CyYGs);
+            return resourceMan.GetString("Zoom", resourceCulture);
             }
         }
     }
