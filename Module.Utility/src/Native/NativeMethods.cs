@@ -46,6 +46,6 @@ namespace Native
         private static extern IntPtr LocalFree(IntPtr handle);
         [DllImport("shell32.dll", EntryPoint = "CommandLineToArgvW", CharSet = CharSet.Unicode)]
         private static extern IntPtr CommandLineToArgv([MarshalAs(UnmanagedType.LPWStr)] string commandLine, out int argumentCount);
-        public delegate IntPtr MessageHandler(VA4Fx9KovcLOnbGbGP.awoZnbbLjFmrXeJPRw uMsg, IntPtr wParam, IntPtr lParam, out bool handled);
+        public delegate IntPtr MessageHandler(RawInputProcessor.Win32.WindowMessage uMsg, IntPtr wParam, IntPtr lParam, out bool handled);
     }
 }

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Interop;
 using RawInputProcessor.Win32;
-using WindowMessage = VA4Fx9KovcLOnbGbGP.awoZnbbLjFmrXeJPRw;
 
 namespace RawInputProcessor
 {
@@ -110,7 +109,7 @@ namespace RawInputProcessor
         {
             RawInput input;
             uint size = (uint)Marshal.SizeOf(typeof(RawInput));
-            uint read = GetRawInputData(inputHandle, RID_INPUT, out input, ref size, (uint)Marshal.SizeOf(typeof(CY8ofVj5laJDIp64pg.PmJEmGQqEEAlLwDLOv)));
+            uint read = GetRawInputData(inputHandle, RID_INPUT, out input, ref size, (uint)Marshal.SizeOf(typeof(RawInputHeader)));
             if (read == uint.MaxValue || input.Header.Type != RIM_TYPEKEYBOARD)
             {
                 return;

@@ -9,7 +9,7 @@ namespace RawInputProcessor.Win32
     internal struct BroadcastDeviceInterface
     {
         public int Size;
-        public IR9L7hytydIFduPOAX.HRDhp3caRm8xykmLXh DeviceType;
+        public BroadcastDeviceType DeviceType;
         private readonly int Reserved;
         public Guid ClassGuid;
         /// <summary>

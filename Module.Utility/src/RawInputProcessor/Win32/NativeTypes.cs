@@ -1,15 +1,14 @@
 using System;
 
-// The native layouts and constants that the files beside this one name by their scrambled names
-// (RawInput.Header, RawData.Keyboard/.Hid, BroadcastDeviceInterface.DeviceType, and the message
-// type of Native.NativeMethods.MessageHandler). Written from the Win32 layouts they stand for.
+// The native layouts and constants of raw input and device broadcasts that RawInput, RawData,
+// BroadcastDeviceInterface and Native.NativeMethods.MessageHandler use.
 
-namespace CY8ofVj5laJDIp64pg
+namespace RawInputProcessor.Win32
 {
     /// <summary>
     /// Header of a raw input packet (RAWINPUTHEADER).
     /// </summary>
-    internal struct PmJEmGQqEEAlLwDLOv
+    internal struct RawInputHeader
     {
         /// <summary>
         /// 0 mouse, 1 keyboard, 2 other HID.
@@ -19,14 +18,11 @@ namespace CY8ofVj5laJDIp64pg
         public IntPtr Device;
         public IntPtr WParam;
     }
-}
 
-namespace Q302BUVqYOGTB0TScX
-{
     /// <summary>
     /// Keyboard part of a raw input packet (RAWKEYBOARD).
     /// </summary>
-    internal struct QJM3TPdMakPsCZYDaj
+    internal struct RawKeyboard
     {
         public ushort MakeCode;
         public ushort Flags;
@@ -38,27 +34,21 @@ namespace Q302BUVqYOGTB0TScX
         public uint Message;
         public uint ExtraInformation;
     }
-}
 
-namespace LnAnxCON22woysYNRP
-{
     /// <summary>
     /// HID part of a raw input packet (RAWHID); the data bytes follow Count.
     /// </summary>
-    internal struct Ym4kfbMDQmpqONcwvn
+    internal struct RawHid
     {
         public uint Size;
         public uint Count;
         public byte RawData;
     }
-}
 
-namespace IR9L7hytydIFduPOAX
-{
     /// <summary>
     /// Device types of a device broadcast (DBT_DEVTYP_*).
     /// </summary>
-    internal enum HRDhp3caRm8xykmLXh
+    internal enum BroadcastDeviceType
     {
         Oem = 0,
         Volume = 2,
@@ -66,14 +56,11 @@ namespace IR9L7hytydIFduPOAX
         DeviceInterface = 5,
         Handle = 6
     }
-}
 
-namespace VA4Fx9KovcLOnbGbGP
-{
     /// <summary>
     /// The window messages this library handles.
     /// </summary>
-    internal enum awoZnbbLjFmrXeJPRw
+    internal enum WindowMessage
     {
         Input = 0x00FF,
         KeyDown = 0x0100,

@@ -11,8 +11,8 @@ namespace RawInputProcessor.Win32
         [FieldOffset(0)]
         internal RawInputProcessor.Win32.RawMouse Mouse;
         [FieldOffset(0)]
-        internal Q302BUVqYOGTB0TScX.QJM3TPdMakPsCZYDaj Keyboard;
+        internal RawInputProcessor.Win32.RawKeyboard Keyboard;
         [FieldOffset(0)]
-        internal LnAnxCON22woysYNRP.Ym4kfbMDQmpqONcwvn Hid;
+        internal RawInputProcessor.Win32.RawHid Hid;
     }
 }

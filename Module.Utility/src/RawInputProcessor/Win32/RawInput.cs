@@ -6,7 +6,7 @@ namespace RawInputProcessor.Win32
     /// </summary>
     internal struct RawInput
     {
-        public CY8ofVj5laJDIp64pg.PmJEmGQqEEAlLwDLOv Header;
+        public RawInputHeader Header;
         public RawInputProcessor.Win32.RawData Data;
     }
 }
