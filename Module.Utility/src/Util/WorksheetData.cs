@@ -5,19 +5,19 @@ namespace Module.Utility.Util
 
     internal class WorksheetData
     {
-        private readonly List<g42caelsSunCVrXC2r.Paq1uyJ8vGA5yDkGK2> rowData;
+        private readonly List<WorksheetRow> rowData;
         private int columnCount;
         private int rowCount;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public WorksheetData(int rows, int cols)
         {
-            this.rowData = new List<g42caelsSunCVrXC2r.Paq1uyJ8vGA5yDkGK2>(rows);
+            this.rowData = new List<WorksheetRow>(rows);
             this.rowCount = rows;
             this.columnCount = cols;
             for (int row = 0; row < this.rowCount; row++)
             {
-                g42caelsSunCVrXC2r.Paq1uyJ8vGA5yDkGK2 rowCells = new g42caelsSunCVrXC2r.Paq1uyJ8vGA5yDkGK2(this.columnCount);
+                WorksheetRow rowCells = new WorksheetRow(this.columnCount);
                 this.rowData.Insert(row, rowCells);
             }
         }
@@ -31,7 +31,7 @@ namespace Module.Utility.Util
             this.rowData.Capacity = rows;
             for (int row = 0; row < this.rowCount; row++)
             {
-                g42caelsSunCVrXC2r.Paq1uyJ8vGA5yDkGK2 rowCells = new g42caelsSunCVrXC2r.Paq1uyJ8vGA5yDkGK2(this.columnCount);
+                WorksheetRow rowCells = new WorksheetRow(this.columnCount);
                 this.rowData.Insert(row, rowCells);
             }
         }
@@ -44,7 +44,7 @@ namespace Module.Utility.Util
                 return false;
             }
 
-            this.rowData[row].gIKl48xPPr(col, value);
+            this.rowData[row].SetCell(col, value);
             return true;
         }
 
@@ -56,7 +56,7 @@ namespace Module.Utility.Util
                 return null;
             }
 
-            return this.rowData[row].RCUlWb13lD(col);
+            return this.rowData[row].GetCell(col);
         }
     }
 }

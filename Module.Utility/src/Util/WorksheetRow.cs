@@ -1,14 +1,13 @@
-namespace g42caelsSunCVrXC2r
+namespace Module.Utility.Util
 {
     /// <summary>
     /// One row of <see cref="Module.Utility.Util.WorksheetData"/>: a fixed number of cell values.
-    /// Written from its uses in WorksheetData (the member names are those the file calls).
     /// </summary>
-    internal class Paq1uyJ8vGA5yDkGK2
+    internal class WorksheetRow
     {
         private readonly string[] cells;
 
-        public Paq1uyJ8vGA5yDkGK2(int columns)
+        public WorksheetRow(int columns)
         {
             this.cells = new string[columns];
         }
@@ -16,7 +15,7 @@ namespace g42caelsSunCVrXC2r
         /// <summary>
         /// Sets the value of a cell.
         /// </summary>
-        public void gIKl48xPPr(int column, string value)
+        public void SetCell(int column, string value)
         {
             this.cells[column] = value;
         }
@@ -24,7 +23,7 @@ namespace g42caelsSunCVrXC2r
         /// <summary>
         /// Gets the value of a cell.
         /// </summary>
-        public string RCUlWb13lD(int column)
+        public string GetCell(int column)
         {
             return this.cells[column];
         }
