@@ -12,7 +12,6 @@ namespace Module.Utility
     /// Fixed settings of the installation: the folders under the common application data, the
     /// default database file and configuration file names, the languages offered, the
     /// identification types this installation enables, and the customer logo kept beside them.
-    /// Written from its callers; no file of the first commit declared it.
     /// </summary>
     public static class ConfigurationMetaData
     {

@@ -1,7 +1,7 @@
 namespace Module.Utility
 {
     /// <summary>
-    /// Names shared by the parts that write the database connection string. Written from its callers.
+    /// Names shared by the parts that write the database connection string.
     /// </summary>
     public static class Constants
     {

@@ -6,7 +6,7 @@ using System.Windows.Interop;
 namespace Module.Utility.CommonControls
 {
     /// <summary>
-    /// Removes the icon from a window's title bar. Written from its use in MessageBoxHelper.
+    /// Removes the icon from a window's title bar; MessageBoxHelper uses it.
     /// </summary>
     public static class IconHelper
     {

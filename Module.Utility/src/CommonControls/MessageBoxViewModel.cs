@@ -11,7 +11,6 @@ namespace Module.Utility.CommonControls
     /// <summary>
     /// Data of the <see cref="MessageBoxHelper"/> window: its texts, the buttons the button option
     /// shows, the image, and one command per button that stores the result and closes the window.
-    /// Written from its use in MessageBoxHelper.
     /// </summary>
     public class MessageBoxViewModel
     {

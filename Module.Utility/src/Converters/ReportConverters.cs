@@ -6,7 +6,7 @@ namespace Module.Utility.Converters
     using System.Windows;
     using System.Windows.Data;
 
-    // The report converters that CsvExport and the report panel name; written from their uses.
+    // The report converters that CsvExport and the report panel use.
     // Each formats one value for a report cell and gives an empty string for a value it cannot show.
 
     /// <summary>

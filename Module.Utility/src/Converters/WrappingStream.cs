@@ -6,7 +6,6 @@ namespace Module.Utility.Converters
     /// <summary>
     /// A stream that passes every call to the stream it wraps and lets go of it when disposed, so a
     /// BitmapImage that keeps its StreamSource does not keep the underlying buffer alive.
-    /// Written from its caller.
     /// </summary>
     public class WrappingStream : Stream
     {

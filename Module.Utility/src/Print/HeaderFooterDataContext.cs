@@ -4,8 +4,8 @@ namespace Module.Utility.Print
 {
     /// <summary>
     /// Content of a printed page's header and footer: the list's data context, the page number
-    /// (from 1), the items on the page and the report title. Written from its use in
-    /// DocumentPaginatorExtention.
+    /// (from 1), the items on the page and the report title, as
+    /// DocumentPaginatorExtention fills it.
     /// </summary>
     public class HeaderFooterDataContext
     {

@@ -9,8 +9,8 @@ namespace Module.Utility.Print
 {
     /// <summary>
     /// Grouping of a <see cref="PrintableListView"/> when printed: the group descriptions, and the
-    /// group and page within it that the next printed page starts at. Written from its uses in
-    /// DocumentPaginatorExtention.
+    /// group and page within it that the next printed page starts at, as
+    /// DocumentPaginatorExtention uses them.
     /// </summary>
     public class PrintGroup
     {

@@ -7,7 +7,7 @@ namespace Module.Utility.Print
     /// A ListView that can be printed page by page through <see cref="DocumentPaginatorExtention"/>:
     /// it carries the page header and footer templates and their sizes, the template each printed
     /// row is drawn with, and the grouping to print by. On screen it is a plain ListView.
-    /// Written from its uses in DocumentPaginatorExtention and 001's DataGridBase.xaml.
+    /// NCheckBioAttendance's DataGridBase.xaml uses it.
     /// </summary>
     public class PrintableListView : ListView
     {

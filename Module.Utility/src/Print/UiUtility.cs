@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace Module.Utility.Print
 {
     /// <summary>
-    /// Builds the list drawn on one printed page. Written from its uses in DocumentPaginatorExtention.
+    /// Builds the list drawn on one printed page for DocumentPaginatorExtention.
     /// </summary>
     public static class UiUtility
     {

@@ -5,7 +5,7 @@ namespace RawInputProcessor
 {
     /// <summary>
     /// One key press or release of a device. Setting <see cref="Handled"/> keeps the key from the
-    /// window's own keyboard handling. Written from its callers.
+    /// window's own keyboard handling.
     /// </summary>
     public class RawInputEventArgs : EventArgs
     {

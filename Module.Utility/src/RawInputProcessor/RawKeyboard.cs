@@ -7,7 +7,7 @@ namespace RawInputProcessor
 {
     /// <summary>
     /// The keyboard-like devices (keyboards, RFID and barcode readers) Windows lists for raw input,
-    /// by device handle, each named by its device name. Written from its callers.
+    /// by device handle, each named by its device name.
     /// </summary>
     public class RawKeyboard
     {

@@ -4,7 +4,7 @@ namespace RawInputProcessor
 {
     /// <summary>
     /// A keyboard-like input device (keyboard, RFID or barcode reader, serial reader) known by its
-    /// name, which is the same for every key it sends. Written from its callers.
+    /// name, which is the same for every key it sends.
     /// </summary>
     public class RawKeyboardDevice
     {

@@ -12,7 +12,7 @@ namespace RawInputProcessor
     /// <summary>
     /// Raw keyboard input of a WPF window: registers the window for the input of every keyboard-like
     /// device and raises <see cref="KeyPressed"/> for each key, naming the device that sent it, so
-    /// that readers which type like a keyboard can be told apart. Written from its callers.
+    /// that readers which type like a keyboard can be told apart.
     /// </summary>
     public class RawPresentationInput : IDisposable
     {

@@ -4,7 +4,7 @@ using System.Windows.Input;
 namespace Module.Utility.Util
 {
     /// <summary>
-    /// An <see cref="ICommand"/> that runs the delegates it is given. Written from its callers.
+    /// An <see cref="ICommand"/> that runs the delegates it is given.
     /// </summary>
     public class SimpleCommand : ICommand
     {

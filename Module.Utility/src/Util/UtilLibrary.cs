@@ -1,7 +1,7 @@
 namespace Module.Utility.Util
 {
     /// <summary>
-    /// File names of the helper programs started by <see cref="ExecutionUtil"/>. Written from its caller.
+    /// File names of the helper programs started by <see cref="ExecutionUtil"/>.
     /// </summary>
     public static class UtilLibrary
     {
