@@ -291,7 +291,7 @@ namespace NCheck.Core.Model
                 {
 
                     //true schedule start date
-                    var startDate = StartDate.Date.AddDays((int) WeekStartDay - (int)StartDate.DayOfWeek);
+                    var startDate = StartDate.Date.AddDays(WeekStartDay - (int)StartDate.DayOfWeek);
                     
                     //start of the current week
                     var todaysTime = DateTime.Today.AddDays(-1*((((int) DateTime.Today.DayOfWeek - WeekStartDay) % 7 + 7) % 7));

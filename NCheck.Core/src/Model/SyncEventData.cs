@@ -23,7 +23,7 @@ namespace NCheck.Core.Model
             this.Status = TaskEnrollmentStatusCode.Error;
             // -1 marks "no offline record id assigned". Real ids are expected to be non-negative,
             // so -1 cannot collide with one.
-            this.offlineId = ((long)(-1));
+            this.offlineId = -1;
         }
         
         [System.Runtime.Serialization.DataMemberAttribute()]

@@ -59,7 +59,7 @@ namespace NCheck.Core.Model
             // "not provided" without null checks. Any code testing these fields must compare
             // against "-1", not against null or empty.
             this.Status = TaskEnrollmentStatusCode.Error;
-            this.InsertedId = ((long)(-1));
+            this.InsertedId = -1;
             this.EmployeeId = "-1";
             this.LatLon = "-1";
             this.Address = "-1";
