@@ -174,9 +174,9 @@ namespace ServiceUtil
 
                             schedule.SheduleString = StringConstants.ShedulesDb;
                             schedule.Task = new Task(); schedule.UserGroup = new UserGroup();
-                            // The default schedule links task 1 to user group 4; these ids are
-                            // fixed here and not taken from the constants used above.
-                            schedule.Task.TaskId = 1; schedule.UserGroup.UserGroupId = 4;
+                            // The default schedule links the default task to user group 4; the
+                            // group id is fixed here, not taken from a constant.
+                            schedule.Task.TaskId = StringConstants.DefaultTaskId; schedule.UserGroup.UserGroupId = 4;
 
                             alreadyExists = false;
 
@@ -292,7 +292,7 @@ namespace ServiceUtil
 
                             schedule.SheduleString = StringConstants.ShedulesDb;
                             schedule.Task = new Task(); schedule.UserGroup = new UserGroup();
-                            schedule.Task.TaskId = 1; schedule.UserGroup.UserGroupId = 4;
+                            schedule.Task.TaskId = StringConstants.DefaultTaskId; schedule.UserGroup.UserGroupId = 4;
 
                             alreadyExists = false;
 
