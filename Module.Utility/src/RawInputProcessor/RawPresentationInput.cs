@@ -6,14 +6,13 @@ using System.Text;
 using System.Windows;
 using System.Windows.Interop;
 using RawInputProcessor.Win32;
-using WindowMessage = VA4Fx9KovcLOnbGbGP.awoZnbbLjFmrXeJPRw;
 
 namespace RawInputProcessor
 {
     /// <summary>
     /// Raw keyboard input of a WPF window: registers the window for the input of every keyboard-like
     /// device and raises <see cref="KeyPressed"/> for each key, naming the device that sent it, so
-    /// that readers which type like a keyboard can be told apart. Written from its callers.
+    /// that readers which type like a keyboard can be told apart.
     /// </summary>
     public class RawPresentationInput : IDisposable
     {
@@ -110,7 +109,7 @@ namespace RawInputProcessor
         {
             RawInput input;
             uint size = (uint)Marshal.SizeOf(typeof(RawInput));
-            uint read = GetRawInputData(inputHandle, RID_INPUT, out input, ref size, (uint)Marshal.SizeOf(typeof(CY8ofVj5laJDIp64pg.PmJEmGQqEEAlLwDLOv)));
+            uint read = GetRawInputData(inputHandle, RID_INPUT, out input, ref size, (uint)Marshal.SizeOf(typeof(RawInputHeader)));
             if (read == uint.MaxValue || input.Header.Type != RIM_TYPEKEYBOARD)
             {
                 return;

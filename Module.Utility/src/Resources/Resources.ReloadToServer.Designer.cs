@@ -1,605 +1,513 @@
 namespace Module.Utility.Resources {
-    /// <summary>
-    ///   A strongly-typed resource class, for looking up localized strings, etc.
-    /// </summary>
-    // Този клас е генериран автоматично от "StronglyTypedResourceBuilder"
-    // клас чрез инструмент като ResGen или Visual Studio.
-    // За да добавите или премахнете член, редактирайте .ResX файла след което отново стартирайте ResGen
-    // с опция /str или презаредете своя VS проект.
     public partial class Resources {
-        
-        public static string Exporting {
+        public static string ReloadFilters {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Exporting", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(31928), resourceCulture);
             }
         }
-        
-        public static string ExternalExecutables {
+        public static string Remote {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ExternalExecutables", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(31958), resourceCulture);
             }
         }
-        
-        public static string Face {
+        public static string Remove {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Face", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(31974), resourceCulture);
             }
         }
-        
-        public static string FaceConfidenceThreshold {
+        public static string RemoveNoUnderscore {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceConfidenceThreshold", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(31990), resourceCulture);
             }
         }
-        
-        public static string FaceImages {
+        public static string RemoveText {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceImages", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32030), resourceCulture);
             }
         }
-        
-        public static string FaceLivenessCheck {
+        public static string RepeatedForever {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceLivenessCheck", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32054), resourceCulture);
             }
         }
-        
-        public static string FaceQualityThreshold {
+        public static string RepeatedRoster {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceQualityThreshold", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32088), resourceCulture);
             }
         }
-        
-        public static string FaceTemplateSize {
+        public static string RepeatedUntil {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FaceTemplateSize", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32120), resourceCulture);
             }
         }
-        
-        public static string FailedToChangeAttendancePlan {
+        public static string RepeatUntil {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToChangeAttendancePlan", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32150), resourceCulture);
             }
         }
-        
-        public static string FailedToDeleteUserGroup {
+        public static string Report {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToDeleteUserGroup", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32176), resourceCulture);
             }
         }
-        
-        public static string FailedToStartServer {
+        public static string Reports {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FailedToStartServer", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32192), resourceCulture);
             }
         }
-        
-        public static string FileSuccessfullySaved {
+        public static string Reset {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FileSuccessfullySaved", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32210), resourceCulture);
             }
         }
-        
-        public static string FillMissingIn {
+        public static string ResetToDefault {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FillMissingIn", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32224), resourceCulture);
             }
         }
-        
-        public static string FillMissingOut {
+        public static string Restart {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FillMissingOut", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32256), resourceCulture);
             }
         }
-        
-        public static string Filter {
+        public static string RestartApp {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Filter", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32274), resourceCulture);
             }
         }
-        
-        public static string FingerPrint {
+        public static string RestartApplication {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FingerPrint", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32298), resourceCulture);
             }
         }
-        
-        public static string FingerQualityThreshold {
+        public static string RestrictedIn {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FingerQualityThreshold", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32338), resourceCulture);
             }
         }
-        
-        public static string FirstName {
+        public static string RestrictedInDesc {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FirstName", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32366), resourceCulture);
             }
         }
-        
-        public static string FixedTime {
+        public static string RestrictedOt {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FixedTime", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32402), resourceCulture);
             }
         }
-        
-        public static string Folder {
+        public static string RestrictedOtDesc {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Folder", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32430), resourceCulture);
             }
         }
-        
-        public static string FoundLicInsideActivationFolder {
+        public static string RestrictedOut {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FoundLicInsideActivationFolder", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32466), resourceCulture);
             }
         }
-        
-        public static string FoundLicInsideFolder {
+        public static string RestrictedOutDesc {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FoundLicInsideFolder", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32496), resourceCulture);
             }
         }
-        
-        public static string Four {
+        public static string RestrictUsersFrmMultipleGrps {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Four", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32534), resourceCulture);
             }
         }
-        
-        public static string FpStartedTooltip {
+        public static string RestrictUsersFrmMultipleGrpsDesc {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FpStartedTooltip", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32594), resourceCulture);
             }
         }
-        
-        public static string Fri {
+        public static string RetrivingTaskList {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Fri", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32662), resourceCulture);
             }
         }
-        
-        public static string Friday {
+        public static string RetrivingUserGroups {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Friday", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32700), resourceCulture);
             }
         }
-        
-        public static string From {
+        public static string Retry {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("From", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32742), resourceCulture);
             }
         }
-        
-        public static string FromCamera {
+        public static string RFID {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FromCamera", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32756), resourceCulture);
             }
         }
-        
-        public static string FromMustSmallerThanTo {
+        public static string RfidScanner {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FromMustSmallerThanTo", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32768), resourceCulture);
             }
         }
-        
-        public static string FTP {
+        public static string RFIDTag {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("FTP", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32794), resourceCulture);
             }
         }
-        
-        public static string GeneralUnderscore {
+        public static string RfidValidateFailed {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GeneralUnderscore", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32812), resourceCulture);
             }
         }
-        
-        public static string GenerateDiagnostics {
+        public static string Roming {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GenerateDiagnostics", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32852), resourceCulture);
             }
         }
-        
-        public static string Group {
+        public static string RomingDesc {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Group", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32868), resourceCulture);
             }
         }
-        
-        public static string GroupBy {
+        public static string RosterLoadError {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("GroupBy", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32892), resourceCulture);
             }
         }
-        
-        public static string Groups {
+        public static string Rosters {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Groups", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32926), resourceCulture);
             }
         }
-        
-        public static string Help {
+        public static string RosterShouldStartFromMonday {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Help", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32944), resourceCulture);
             }
         }
-        
-        public static string HIDScanners {
+        public static string RotateBy {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("HIDScanners", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33002), resourceCulture);
             }
         }
-        
-        public static string HidSubscribeWarn {
+        public static string Sat {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("HidSubscribeWarn", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33022), resourceCulture);
             }
         }
-        
-        public static string High {
+        public static string Saturday {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("High", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33032), resourceCulture);
             }
         }
-        
-        public static string Home {
+        public static string Save {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Home", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33052), resourceCulture);
             }
         }
-        
-        public static string Host {
+        public static string SaveChanges {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Host", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33064), resourceCulture);
             }
         }
-        
-        public static string HoursPerMonth {
+        public static string SaveErrorModalities {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("HoursPerMonth", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33090), resourceCulture);
             }
         }
-        
-        public static string HoursPerWeek {
+        public static string SaveLicense {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("HoursPerWeek", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33132), resourceCulture);
             }
         }
-        
-        public static string Id {
+        public static string SaveLicFailed {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Id", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33158), resourceCulture);
             }
         }
-        
-        public static string Ignore {
+        public static string SavePath {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Ignore", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33188), resourceCulture);
             }
         }
-        
-        public static string IgnoreFromCalc {
+        public static string SaveSettingsFailed {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IgnoreFromCalc", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33208), resourceCulture);
             }
         }
-        
-        public static string Image {
+        public static string Scan {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Image", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33248), resourceCulture);
             }
         }
-        
-        public static string Import {
+        public static string ScanDevices {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Import", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33260), resourceCulture);
             }
         }
-        
-        public static string ImportDone {
+        public static string ScanFinger {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ImportDone", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33286), resourceCulture);
             }
         }
-        
-        public static string ImportFailure {
+        public static string Scanner {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ImportFailure", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33310), resourceCulture);
             }
         }
-        
-        public static string ImportingData {
+        public static string ScheduleReportExport {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("ImportingData", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33328), resourceCulture);
             }
         }
-        
-        public static string IN {
+        public static string Search {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IN", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33372), resourceCulture);
             }
         }
-        
-        public static string InCapsOn {
+        public static string Select {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InCapsOn", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33388), resourceCulture);
             }
         }
-        
-        public static string IncompatibleDb {
+        public static string SelectComPort {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IncompatibleDb", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33404), resourceCulture);
             }
         }
-        
-        public static string Information {
+        public static string SelectDeviceName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Information", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33434), resourceCulture);
             }
         }
-        
-        public static string InitOfflineOperation {
+        public static string SelectDeviceType {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InitOfflineOperation", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33470), resourceCulture);
             }
         }
-        
-        public static string InOutFromCurrentShift {
+        public static string Selected {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InOutFromCurrentShift", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33506), resourceCulture);
             }
         }
-        
-        public static string InOutInterval {
+        public static string SelectedAddressBlocked {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InOutInterval", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33526), resourceCulture);
             }
         }
-        
-        public static string InOutTimeOut {
+        public static string Selectedrange {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InOutTimeOut", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33574), resourceCulture);
             }
         }
-        
-        public static string InsertDongle {
+        public static string SelectedVerionCantImport {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InsertDongle", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33604), resourceCulture);
             }
         }
-        
-        public static string IntegrateThirdPartyScanner {
+        public static string SelectedWebAddressBlocked {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IntegrateThirdPartyScanner", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33656), resourceCulture);
             }
         }
-        
-        public static string Interval {
+        public static string SelectEvenLog {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("Interval", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33710), resourceCulture);
             }
         }
-        
-        public static string InTime {
+        public static string SelectFromHistory {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InTime", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33740), resourceCulture);
             }
         }
-        
-        public static string InvalidCredentials {
+        public static string SelectLocFromHistory {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidCredentials", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33778), resourceCulture);
             }
         }
-        
-        public static string InvalidDatabaseFilePassword {
+        public static string SelectMailSendingTime {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidDatabaseFilePassword", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33822), resourceCulture);
             }
         }
-        
-        public static string InvalidDate {
+        public static string SelectScheduleToDelete {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidDate", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33868), resourceCulture);
             }
         }
-        
-        public static string InvalidDevice {
+        public static string SelectShift {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidDevice", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33916), resourceCulture);
             }
         }
-        
-        public static string InvalidDeviceId {
+        public static string SelectTheExec {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidDeviceId", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33942), resourceCulture);
             }
         }
-        
-        public static string InvalidEvent {
+        public static string SelectUser {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidEvent", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33972), resourceCulture);
             }
         }
-        
-        public static string InvalidExec {
+        public static string sEmptyTable {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidExec", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33996), resourceCulture);
             }
         }
-        
-        public static string InvalidLoginName {
+        public static string SendAt {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidLoginName", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34022), resourceCulture);
             }
         }
-        
-        public static string InvalidOtInterval {
+        public static string SendTestEmail {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidOtInterval", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34038), resourceCulture);
             }
         }
-        
-        public static string InvalidPassword {
+        public static string SequenceNotFinished {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidPassword", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34068), resourceCulture);
             }
         }
-        
-        public static string InvalidPort {
+        public static string SerialAlreadyExist {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidPort", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34110), resourceCulture);
             }
         }
-        
-        public static string InvalidResolution {
+        public static string SerialNumberFiles {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidResolution", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34150), resourceCulture);
             }
         }
-        
-        public static string InvalidRestrictedInInterval {
+        public static string SerialNumbers {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidRestrictedInInterval", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34188), resourceCulture);
             }
         }
-        
-        public static string InvalidRestrictedInOutInterval {
+        public static string SerialOrLicenseActivation {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidRestrictedInOutInterval", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34218), resourceCulture);
             }
         }
-        
-        public static string InvalidRptParams {
+        public static string SerialScanners {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidRptParams", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34272), resourceCulture);
             }
         }
-        
-        public static string InvalidServerIP {
+        public static string Server {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidServerIP", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34304), resourceCulture);
             }
         }
-        
-        public static string InvalidTime {
+        public static string ServerAlreadyRunning {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidTime", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34320), resourceCulture);
             }
         }
-        
-        public static string InvalidTimeForShift {
+        public static string ServerConfiguerForStandalone {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidTimeForShift", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34364), resourceCulture);
             }
         }
-        
-        public static string InvalidUserGroupName {
+        public static string ServerConfigureForNetworked {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidUserGroupName", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34424), resourceCulture);
             }
         }
-        
-        public static string InvalidUserNamePass {
+        public static string ServerConnected {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvalidUserNamePass", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34482), resourceCulture);
             }
         }
-        
-        public static string InvallidHttpsPort {
+        public static string ServerIpOrPortInvalid {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("InvallidHttpsPort", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34516), resourceCulture);
             }
         }
-        
-        public static string IP {
+        public static string ServerLocation {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString("IP", HcVJ1CyYGs);
+                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34562), resourceCulture);
             }
         }
     }

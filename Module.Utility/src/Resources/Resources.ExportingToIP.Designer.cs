@@ -1,513 +1,605 @@
 namespace Module.Utility.Resources {
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings, etc.
+    /// </summary>
+    // Този клас е генериран автоматично от "StronglyTypedResourceBuilder"
+    // клас чрез инструмент като ResGen или Visual Studio.
+    // За да добавите или премахнете член, редактирайте .ResX файла след което отново стартирайте ResGen
+    // с опция /str или презаредете своя VS проект.
     public partial class Resources {
-        public static string ReloadFilters {
+        
+        public static string Exporting {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(31928), HcVJ1CyYGs);
+                return ResourceManager.GetString("Exporting", resourceCulture);
             }
         }
-        public static string Remote {
+        
+        public static string ExternalExecutables {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(31958), HcVJ1CyYGs);
+                return ResourceManager.GetString("ExternalExecutables", resourceCulture);
             }
         }
-        public static string Remove {
+        
+        public static string Face {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(31974), HcVJ1CyYGs);
+                return ResourceManager.GetString("Face", resourceCulture);
             }
         }
-        public static string RemoveNoUnderscore {
+        
+        public static string FaceConfidenceThreshold {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(31990), HcVJ1CyYGs);
+                return ResourceManager.GetString("FaceConfidenceThreshold", resourceCulture);
             }
         }
-        public static string RemoveText {
+        
+        public static string FaceImages {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32030), HcVJ1CyYGs);
+                return ResourceManager.GetString("FaceImages", resourceCulture);
             }
         }
-        public static string RepeatedForever {
+        
+        public static string FaceLivenessCheck {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32054), HcVJ1CyYGs);
+                return ResourceManager.GetString("FaceLivenessCheck", resourceCulture);
             }
         }
-        public static string RepeatedRoster {
+        
+        public static string FaceQualityThreshold {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32088), HcVJ1CyYGs);
+                return ResourceManager.GetString("FaceQualityThreshold", resourceCulture);
             }
         }
-        public static string RepeatedUntil {
+        
+        public static string FaceTemplateSize {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32120), HcVJ1CyYGs);
+                return ResourceManager.GetString("FaceTemplateSize", resourceCulture);
             }
         }
-        public static string RepeatUntil {
+        
+        public static string FailedToChangeAttendancePlan {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32150), HcVJ1CyYGs);
+                return ResourceManager.GetString("FailedToChangeAttendancePlan", resourceCulture);
             }
         }
-        public static string Report {
+        
+        public static string FailedToDeleteUserGroup {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32176), HcVJ1CyYGs);
+                return ResourceManager.GetString("FailedToDeleteUserGroup", resourceCulture);
             }
         }
-        public static string Reports {
+        
+        public static string FailedToStartServer {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32192), HcVJ1CyYGs);
+                return ResourceManager.GetString("FailedToStartServer", resourceCulture);
             }
         }
-        public static string Reset {
+        
+        public static string FileSuccessfullySaved {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32210), HcVJ1CyYGs);
+                return ResourceManager.GetString("FileSuccessfullySaved", resourceCulture);
             }
         }
-        public static string ResetToDefault {
+        
+        public static string FillMissingIn {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32224), HcVJ1CyYGs);
+                return ResourceManager.GetString("FillMissingIn", resourceCulture);
             }
         }
-        public static string Restart {
+        
+        public static string FillMissingOut {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32256), HcVJ1CyYGs);
+                return ResourceManager.GetString("FillMissingOut", resourceCulture);
             }
         }
-        public static string RestartApp {
+        
+        public static string Filter {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32274), HcVJ1CyYGs);
+                return ResourceManager.GetString("Filter", resourceCulture);
             }
         }
-        public static string RestartApplication {
+        
+        public static string FingerPrint {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32298), HcVJ1CyYGs);
+                return ResourceManager.GetString("FingerPrint", resourceCulture);
             }
         }
-        public static string RestrictedIn {
+        
+        public static string FingerQualityThreshold {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32338), HcVJ1CyYGs);
+                return ResourceManager.GetString("FingerQualityThreshold", resourceCulture);
             }
         }
-        public static string RestrictedInDesc {
+        
+        public static string FirstName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32366), HcVJ1CyYGs);
+                return ResourceManager.GetString("FirstName", resourceCulture);
             }
         }
-        public static string RestrictedOt {
+        
+        public static string FixedTime {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32402), HcVJ1CyYGs);
+                return ResourceManager.GetString("FixedTime", resourceCulture);
             }
         }
-        public static string RestrictedOtDesc {
+        
+        public static string Folder {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32430), HcVJ1CyYGs);
+                return ResourceManager.GetString("Folder", resourceCulture);
             }
         }
-        public static string RestrictedOut {
+        
+        public static string FoundLicInsideActivationFolder {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32466), HcVJ1CyYGs);
+                return ResourceManager.GetString("FoundLicInsideActivationFolder", resourceCulture);
             }
         }
-        public static string RestrictedOutDesc {
+        
+        public static string FoundLicInsideFolder {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32496), HcVJ1CyYGs);
+                return ResourceManager.GetString("FoundLicInsideFolder", resourceCulture);
             }
         }
-        public static string RestrictUsersFrmMultipleGrps {
+        
+        public static string Four {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32534), HcVJ1CyYGs);
+                return ResourceManager.GetString("Four", resourceCulture);
             }
         }
-        public static string RestrictUsersFrmMultipleGrpsDesc {
+        
+        public static string FpStartedTooltip {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32594), HcVJ1CyYGs);
+                return ResourceManager.GetString("FpStartedTooltip", resourceCulture);
             }
         }
-        public static string RetrivingTaskList {
+        
+        public static string Fri {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32662), HcVJ1CyYGs);
+                return ResourceManager.GetString("Fri", resourceCulture);
             }
         }
-        public static string RetrivingUserGroups {
+        
+        public static string Friday {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32700), HcVJ1CyYGs);
+                return ResourceManager.GetString("Friday", resourceCulture);
             }
         }
-        public static string Retry {
+        
+        public static string From {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32742), HcVJ1CyYGs);
+                return ResourceManager.GetString("From", resourceCulture);
             }
         }
-        public static string RFID {
+        
+        public static string FromCamera {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32756), HcVJ1CyYGs);
+                return ResourceManager.GetString("FromCamera", resourceCulture);
             }
         }
-        public static string RfidScanner {
+        
+        public static string FromMustSmallerThanTo {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32768), HcVJ1CyYGs);
+                return ResourceManager.GetString("FromMustSmallerThanTo", resourceCulture);
             }
         }
-        public static string RFIDTag {
+        
+        public static string FTP {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32794), HcVJ1CyYGs);
+                return ResourceManager.GetString("FTP", resourceCulture);
             }
         }
-        public static string RfidValidateFailed {
+        
+        public static string GeneralUnderscore {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32812), HcVJ1CyYGs);
+                return ResourceManager.GetString("GeneralUnderscore", resourceCulture);
             }
         }
-        public static string Roming {
+        
+        public static string GenerateDiagnostics {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32852), HcVJ1CyYGs);
+                return ResourceManager.GetString("GenerateDiagnostics", resourceCulture);
             }
         }
-        public static string RomingDesc {
+        
+        public static string Group {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32868), HcVJ1CyYGs);
+                return ResourceManager.GetString("Group", resourceCulture);
             }
         }
-        public static string RosterLoadError {
+        
+        public static string GroupBy {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32892), HcVJ1CyYGs);
+                return ResourceManager.GetString("GroupBy", resourceCulture);
             }
         }
-        public static string Rosters {
+        
+        public static string Groups {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32926), HcVJ1CyYGs);
+                return ResourceManager.GetString("Groups", resourceCulture);
             }
         }
-        public static string RosterShouldStartFromMonday {
+        
+        public static string Help {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(32944), HcVJ1CyYGs);
+                return ResourceManager.GetString("Help", resourceCulture);
             }
         }
-        public static string RotateBy {
+        
+        public static string HIDScanners {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33002), HcVJ1CyYGs);
+                return ResourceManager.GetString("HIDScanners", resourceCulture);
             }
         }
-        public static string Sat {
+        
+        public static string HidSubscribeWarn {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33022), HcVJ1CyYGs);
+                return ResourceManager.GetString("HidSubscribeWarn", resourceCulture);
             }
         }
-        public static string Saturday {
+        
+        public static string High {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33032), HcVJ1CyYGs);
+                return ResourceManager.GetString("High", resourceCulture);
             }
         }
-        public static string Save {
+        
+        public static string Home {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33052), HcVJ1CyYGs);
+                return ResourceManager.GetString("Home", resourceCulture);
             }
         }
-        public static string SaveChanges {
+        
+        public static string Host {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33064), HcVJ1CyYGs);
+                return ResourceManager.GetString("Host", resourceCulture);
             }
         }
-        public static string SaveErrorModalities {
+        
+        public static string HoursPerMonth {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33090), HcVJ1CyYGs);
+                return ResourceManager.GetString("HoursPerMonth", resourceCulture);
             }
         }
-        public static string SaveLicense {
+        
+        public static string HoursPerWeek {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33132), HcVJ1CyYGs);
+                return ResourceManager.GetString("HoursPerWeek", resourceCulture);
             }
         }
-        public static string SaveLicFailed {
+        
+        public static string Id {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33158), HcVJ1CyYGs);
+                return ResourceManager.GetString("Id", resourceCulture);
             }
         }
-        public static string SavePath {
+        
+        public static string Ignore {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33188), HcVJ1CyYGs);
+                return ResourceManager.GetString("Ignore", resourceCulture);
             }
         }
-        public static string SaveSettingsFailed {
+        
+        public static string IgnoreFromCalc {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33208), HcVJ1CyYGs);
+                return ResourceManager.GetString("IgnoreFromCalc", resourceCulture);
             }
         }
-        public static string Scan {
+        
+        public static string Image {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33248), HcVJ1CyYGs);
+                return ResourceManager.GetString("Image", resourceCulture);
             }
         }
-        public static string ScanDevices {
+        
+        public static string Import {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33260), HcVJ1CyYGs);
+                return ResourceManager.GetString("Import", resourceCulture);
             }
         }
-        public static string ScanFinger {
+        
+        public static string ImportDone {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33286), HcVJ1CyYGs);
+                return ResourceManager.GetString("ImportDone", resourceCulture);
             }
         }
-        public static string Scanner {
+        
+        public static string ImportFailure {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33310), HcVJ1CyYGs);
+                return ResourceManager.GetString("ImportFailure", resourceCulture);
             }
         }
-        public static string ScheduleReportExport {
+        
+        public static string ImportingData {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33328), HcVJ1CyYGs);
+                return ResourceManager.GetString("ImportingData", resourceCulture);
             }
         }
-        public static string Search {
+        
+        public static string IN {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33372), HcVJ1CyYGs);
+                return ResourceManager.GetString("IN", resourceCulture);
             }
         }
-        public static string Select {
+        
+        public static string InCapsOn {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33388), HcVJ1CyYGs);
+                return ResourceManager.GetString("InCapsOn", resourceCulture);
             }
         }
-        public static string SelectComPort {
+        
+        public static string IncompatibleDb {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33404), HcVJ1CyYGs);
+                return ResourceManager.GetString("IncompatibleDb", resourceCulture);
             }
         }
-        public static string SelectDeviceName {
+        
+        public static string Information {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33434), HcVJ1CyYGs);
+                return ResourceManager.GetString("Information", resourceCulture);
             }
         }
-        public static string SelectDeviceType {
+        
+        public static string InitOfflineOperation {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33470), HcVJ1CyYGs);
+                return ResourceManager.GetString("InitOfflineOperation", resourceCulture);
             }
         }
-        public static string Selected {
+        
+        public static string InOutFromCurrentShift {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33506), HcVJ1CyYGs);
+                return ResourceManager.GetString("InOutFromCurrentShift", resourceCulture);
             }
         }
-        public static string SelectedAddressBlocked {
+        
+        public static string InOutInterval {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33526), HcVJ1CyYGs);
+                return ResourceManager.GetString("InOutInterval", resourceCulture);
             }
         }
-        public static string Selectedrange {
+        
+        public static string InOutTimeOut {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33574), HcVJ1CyYGs);
+                return ResourceManager.GetString("InOutTimeOut", resourceCulture);
             }
         }
-        public static string SelectedVerionCantImport {
+        
+        public static string InsertDongle {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33604), HcVJ1CyYGs);
+                return ResourceManager.GetString("InsertDongle", resourceCulture);
             }
         }
-        public static string SelectedWebAddressBlocked {
+        
+        public static string IntegrateThirdPartyScanner {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33656), HcVJ1CyYGs);
+                return ResourceManager.GetString("IntegrateThirdPartyScanner", resourceCulture);
             }
         }
-        public static string SelectEvenLog {
+        
+        public static string Interval {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33710), HcVJ1CyYGs);
+                return ResourceManager.GetString("Interval", resourceCulture);
             }
         }
-        public static string SelectFromHistory {
+        
+        public static string InTime {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33740), HcVJ1CyYGs);
+                return ResourceManager.GetString("InTime", resourceCulture);
             }
         }
-        public static string SelectLocFromHistory {
+        
+        public static string InvalidCredentials {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33778), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidCredentials", resourceCulture);
             }
         }
-        public static string SelectMailSendingTime {
+        
+        public static string InvalidDatabaseFilePassword {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33822), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidDatabaseFilePassword", resourceCulture);
             }
         }
-        public static string SelectScheduleToDelete {
+        
+        public static string InvalidDate {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33868), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidDate", resourceCulture);
             }
         }
-        public static string SelectShift {
+        
+        public static string InvalidDevice {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33916), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidDevice", resourceCulture);
             }
         }
-        public static string SelectTheExec {
+        
+        public static string InvalidDeviceId {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33942), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidDeviceId", resourceCulture);
             }
         }
-        public static string SelectUser {
+        
+        public static string InvalidEvent {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33972), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidEvent", resourceCulture);
             }
         }
-        public static string sEmptyTable {
+        
+        public static string InvalidExec {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(33996), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidExec", resourceCulture);
             }
         }
-        public static string SendAt {
+        
+        public static string InvalidLoginName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34022), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidLoginName", resourceCulture);
             }
         }
-        public static string SendTestEmail {
+        
+        public static string InvalidOtInterval {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34038), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidOtInterval", resourceCulture);
             }
         }
-        public static string SequenceNotFinished {
+        
+        public static string InvalidPassword {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34068), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidPassword", resourceCulture);
             }
         }
-        public static string SerialAlreadyExist {
+        
+        public static string InvalidPort {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34110), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidPort", resourceCulture);
             }
         }
-        public static string SerialNumberFiles {
+        
+        public static string InvalidResolution {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34150), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidResolution", resourceCulture);
             }
         }
-        public static string SerialNumbers {
+        
+        public static string InvalidRestrictedInInterval {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34188), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidRestrictedInInterval", resourceCulture);
             }
         }
-        public static string SerialOrLicenseActivation {
+        
+        public static string InvalidRestrictedInOutInterval {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34218), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidRestrictedInOutInterval", resourceCulture);
             }
         }
-        public static string SerialScanners {
+        
+        public static string InvalidRptParams {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34272), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidRptParams", resourceCulture);
             }
         }
-        public static string Server {
+        
+        public static string InvalidServerIP {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34304), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidServerIP", resourceCulture);
             }
         }
-        public static string ServerAlreadyRunning {
+        
+        public static string InvalidTime {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34320), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidTime", resourceCulture);
             }
         }
-        public static string ServerConfiguerForStandalone {
+        
+        public static string InvalidTimeForShift {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34364), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidTimeForShift", resourceCulture);
             }
         }
-        public static string ServerConfigureForNetworked {
+        
+        public static string InvalidUserGroupName {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34424), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidUserGroupName", resourceCulture);
             }
         }
-        public static string ServerConnected {
+        
+        public static string InvalidUserNamePass {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34482), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvalidUserNamePass", resourceCulture);
             }
         }
-        public static string ServerIpOrPortInvalid {
+        
+        public static string InvallidHttpsPort {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34516), HcVJ1CyYGs);
+                return ResourceManager.GetString("InvallidHttpsPort", resourceCulture);
             }
         }
-        public static string ServerLocation {
+        
+        public static string IP {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
-                return ResourceManager.GetString(jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(34562), HcVJ1CyYGs);
+                return ResourceManager.GetString("IP", resourceCulture);
             }
         }
     }
