@@ -1,8 +1,7 @@
 namespace NCheckTray
 {
     /// <summary>
-    /// Names and values the tray shares with the server. Written from its callers; no file of the first commit
-    /// declared it.
+    /// Names and values the tray shares with the server.
     /// </summary>
     public static class Constants
     {

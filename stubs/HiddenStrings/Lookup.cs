@@ -1,6 +1,6 @@
-// Stand-in for the class that hides part 006's strings (Strings.Lookup: the WMI queries, registry paths,
-// file name and extension of the licence tool, and the trial message). It decodes nothing, by the owner's
-// rule: every getter returns an empty string, so the text it hides stays hidden.
+// Stand-in for the class that hides LicenseManager's strings (Strings.Lookup: the WMI queries, registry paths,
+// file name and extension of the licence tool, and the trial message). It decodes nothing:
+// every getter returns an empty string, so the text it hides stays hidden.
 namespace Strings
 {
     public static class Lookup

@@ -1,5 +1,5 @@
-// Stand-in for the scrambled module initialiser of the string hiding that part 005's resource classes call
-// (SJPOlvId0yKxJVXgoa.uFXC8DSPy1qZyWrf3g.N2YM3h0z5XbkQ()). It does nothing, by the owner's rule.
+// Stand-in for the scrambled module initialiser of the string hiding that NCheck.Infastructure's resource classes call
+// (SJPOlvId0yKxJVXgoa.uFXC8DSPy1qZyWrf3g.N2YM3h0z5XbkQ()). It does nothing.
 namespace SJPOlvId0yKxJVXgoa
 {
     public static class uFXC8DSPy1qZyWrf3g

@@ -1,5 +1,5 @@
-// Stand-in for the class that hides part 003's SQL text, version numbers and connection-string formats
-// (SqlResources.SqlText). It decodes nothing, by the owner's rule: every getter returns an empty string, so
+// Stand-in for the class that hides ServiceUtil's SQL text, version numbers and connection-string formats
+// (SqlResources.SqlText). It decodes nothing: every getter returns an empty string, so
 // the text it hides stays hidden.
 namespace SqlResources
 {

@@ -1,5 +1,5 @@
-// Stand-in for the class that hides part 005's header strings (StringDecoder.Decode, called by
-// NCheck.Infastructure.Proxies.AdministratorHostProxy). It decodes nothing, by the owner's rule: the getter
+// Stand-in for the class that hides NCheck.Infastructure's header strings (StringDecoder.Decode, called by
+// NCheck.Infastructure.Proxies.AdministratorHostProxy). It decodes nothing: the getter
 // returns an empty string, so the text it hides stays hidden.
 namespace NCheck.Infastructure
 {

@@ -1,5 +1,5 @@
-// Stand-in for the class that hides part 007's strings (StringDecoder.YJeXPu2Idf(int), namespace
-// ay7O9inG7IlcTm0CLJ, called by NCheckWindowsService.NCheckService). It decodes nothing, by the owner's rule:
+// Stand-in for the class that hides NCheckWindowsService's strings (StringDecoder.YJeXPu2Idf(int), namespace
+// ay7O9inG7IlcTm0CLJ, called by NCheckWindowsService.NCheckService). It decodes nothing:
 // every string is empty, so the log texts, names and command lines it hides stay hidden.
 namespace ay7O9inG7IlcTm0CLJ
 {

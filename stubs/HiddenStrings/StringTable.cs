@@ -1,5 +1,5 @@
 // Stand-in for the class that hides the resource keys of Module.Utility's Resources.3.Designer.cs
-// (StringTable.Get(int)). It decodes nothing, by the owner's rule: every key is an empty string, so
+// (StringTable.Get(int)). It decodes nothing: every key is an empty string, so
 // those getters find no text.
 namespace Module.Utility.Resources
 {

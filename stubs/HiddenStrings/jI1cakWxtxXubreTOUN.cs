@@ -1,6 +1,6 @@
 // Stand-in for the scrambled class that hides the resource keys of Module.Utility's
 // Resources.8.Designer.cs (jI1cakWxtxXubreTOUN.NsCaRkW2cUhRWWkeqsV.TOlC7fKkHF(int)). It decodes
-// nothing, by the owner's rule: every key is an empty string, so those getters find no text.
+// nothing: every key is an empty string, so those getters find no text.
 namespace jI1cakWxtxXubreTOUN
 {
     public static class NsCaRkW2cUhRWWkeqsV

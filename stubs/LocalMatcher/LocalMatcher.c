@@ -1,7 +1,8 @@
 /*
- * Stand-in for the native library LocalMatcher.dll (the vendor's licence and template matcher),
- * written from the P/Invoke declarations that call it (002 LicenseUtil, 005 TemplateMatcher,
- * 006 ActivationProgressControl). It is built from this source on the building machine.
+ * Stand-in for the native library LocalMatcher.dll (the vendor's licence and template matcher):
+ * the functions that the P/Invoke declarations of NCheck.Core's LicenseUtil, NCheck.Infastructure's
+ * TemplateMatcher and LicenseManager's ActivationProgressControl call. It is built from this source
+ * on the building machine.
  *
  * Licensing always refuses: no licence is ever obtained or found activated, whatever the input.
  * The matcher holds the templates added to it, but without a licence it matches nothing: the

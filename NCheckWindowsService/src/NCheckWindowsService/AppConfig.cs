@@ -10,8 +10,7 @@ namespace NCheckWindowsService
 {
     /// <summary>
     /// Points the service's application configuration at its config file in the server config folder, where
-    /// it can be written (the program folder cannot). Written from its caller (NCheckService); no file of the
-    /// first commit declared it.
+    /// it can be written (the program folder cannot). NCheckService calls it at start.
     /// </summary>
     public static class AppConfig
     {

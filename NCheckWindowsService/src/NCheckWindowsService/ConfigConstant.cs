@@ -1,8 +1,7 @@
 namespace NCheckWindowsService
 {
     /// <summary>
-    /// Names of the Windows services the installer registers and depends on. Written from its callers
-    /// (ProjectInstaller); no file of the first commit declared it.
+    /// Names of the Windows services the installer (ProjectInstaller) registers and depends on.
     /// </summary>
     public static class ConfigConstant
     {
