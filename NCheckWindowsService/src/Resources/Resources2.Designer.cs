@@ -58,14 +58,14 @@ namespace Resources {
         /// <summary>
         ///   Looks up a localized string.
         /// </summary>
-        internal static string GetText() {
+        internal static string GetEncDataSectionXml() {
             return ResourceManager.GetString("K7NX5I13fn", Culture);
         }
         
         /// <summary>
         ///   Looks up a localized resource of type System.Byte[].
         /// </summary>
-        internal static byte[] GetBytes() {
+        internal static byte[] GetRootCertificate() {
             object obj = ResourceManager.GetObject("gFEXlWfYgL", Culture);
             return ((byte[])(obj));
         }
@@ -73,7 +73,7 @@ namespace Resources {
         /// <summary>
         ///   Looks up a localized resource of type System.Byte[].
         /// </summary>
-        internal static byte[] GetOtherBytes() {
+        internal static byte[] GetServerCertificate() {
             object obj = ResourceManager.GetObject("f8KXQVkeLK", Culture);
             return ((byte[])(obj));
         }
