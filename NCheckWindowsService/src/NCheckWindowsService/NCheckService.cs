@@ -776,7 +776,7 @@ namespace NCheckWindowsService
 
         private bool PrepareConfigFile()
         {
-            bool flag = true;
+            bool success = true;
             try
             {
                 var filePath = Path.Combine(ServerUtil.GetServerConfigLocation(), ConfigName);
@@ -821,7 +821,7 @@ namespace NCheckWindowsService
                     else if (setting.Value == "False" || setting.Value == "True")
                     {
                         string ConfigContent =
-Resources2.GetText();
+Resources2.GetEncDataSectionXml();
 
                         ConfigurationSection conn = config.GetSectionGroup("enc").Sections["encDataSection"];
                         if (conn != null)
@@ -861,13 +861,13 @@ Resources2.GetText();
             }
             catch (Exception exception)
             {
-                flag = false;
+                success = false;
 
                 NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Unable to protect service connection strings.");
                 NLogger.GetLogger(ModuleName.Service).LogException(exception);
             }
 
-            return flag;
+            return success;
         }
 
         private void LoadImagePath()
@@ -1156,7 +1156,7 @@ Resources2.GetText();
                 {
                     NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Generating certificate for server.. Endpoints that will be accessible \"{def}\" \"127.0.0.1\" \"localhost\" \"{sync}\".");
 
-                    var rootCert = new X509Certificate2(Resources2.GetBytes());
+                    var rootCert = new X509Certificate2(Resources2.GetRootCertificate());
 
                     if (!IsCertificatePresent(rootCert, StoreName.Root, StoreLocation.LocalMachine))
                     {
@@ -1167,10 +1167,10 @@ Resources2.GetText();
                         isSuccessfullInWriting = false;
                     }
 
-                    var clientCert = new X509Certificate2(Resources2.GetOtherBytes(), "", X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
-                    if (!IsCertificatePresent(clientCert, StoreName.My, StoreLocation.LocalMachine))
+                    var serverCert = new X509Certificate2(Resources2.GetServerCertificate(), "", X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
+                    if (!IsCertificatePresent(serverCert, StoreName.My, StoreLocation.LocalMachine))
                     {
-                        CopyCertToStore(clientCert, StoreName.My, StoreLocation.LocalMachine);
+                        CopyCertToStore(serverCert, StoreName.My, StoreLocation.LocalMachine);
                     }
                     else
                     {
@@ -1179,7 +1179,7 @@ Resources2.GetText();
 
                     if (isSuccessfullInWriting || profileCertMake || certificateSetupPending)
                     {
-                        NetshConfigurator.ConfigureHttpSsl(clientCert, def, sync);
+                        NetshConfigurator.ConfigureHttpSsl(serverCert, def, sync);
                         certificateSetupPending = false;
                     }
                 }
@@ -1564,9 +1564,9 @@ Resources2.GetText();
             status = StatusEnum.Done;
         }
 
-        private static Process RunApp(string curlPath, bool flag)
+        private static Process RunApp(string curlPath, bool mustExist)
         {
-            if (flag && !File.Exists(curlPath))
+            if (mustExist && !File.Exists(curlPath))
             {
                 return null;
             }

@@ -25,7 +25,7 @@ namespace NetshSetup
             // Keeps only letters, digits and . - _ * + : [ ], so the name cannot inject quotes or
             // extra arguments into the netsh command lines.
             serverName = RemoveUnsafeCharacters(serverName);
-            const string guidString = "std0000";
+            const string replicationRuleName = "std0000";
             const string ruleSuffix = "https";
             const int replicationPort = 35891;
             string ruleName = $"std0000-{ruleSuffix}";
@@ -48,12 +48,12 @@ namespace NetshSetup
                 // with the same name.
                 httpCfgArgs.Add($"advfirewall firewall delete rule name=\"{ruleName}\" ");
                 httpCfgArgs.Add($"advfirewall firewall add rule name=\"{ruleName}\" dir=in action=allow protocol=TCP localport={port}");
-                httpCfgArgs.Add($"advfirewall firewall add rule name=\"{guidString}\" dir=in action=allow protocol=TCP localport={replicationPort}");
+                httpCfgArgs.Add($"advfirewall firewall add rule name=\"{replicationRuleName}\" dir=in action=allow protocol=TCP localport={replicationPort}");
             }
             else
             {
                 httpCfgArgs.Add($"http add urlacl url=http://+:{port}/ ");
-                httpCfgArgs.Add($"advfirewall firewall add rule name=\"{guidString}\" dir=in action=allow protocol=TCP localport={replicationPort}");
+                httpCfgArgs.Add($"advfirewall firewall add rule name=\"{replicationRuleName}\" dir=in action=allow protocol=TCP localport={replicationPort}");
                 netshArgs.Add(
                     $"ssl add ssl0 certhash={cert.Thumbprint} ipport={serverName}:{port}");
             }
