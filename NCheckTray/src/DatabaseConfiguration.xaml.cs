@@ -51,7 +51,7 @@ namespace NCheckTray
             {
                 ThreadStart action = () => element.Focus();
 
-                element.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Input, new ThreadStart(action));
+                element.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Input, action);
             }
         }
 
@@ -1055,7 +1055,7 @@ namespace NCheckTray
                                         TaskId = task.TaskId,
                                         LogType = (logData[i].LoginType == 5) ? EventLogType.Login : EventLogType.Logout,
 
-                                        AttendantId = (long)Constants.IdNotSet,
+                                        AttendantId = Constants.IdNotSet,
                                         EventId = eventId,
                                         DeviceId = Constants.IdNotSet,
                                         ModifiedDate = DateTime.Now,

@@ -69,7 +69,7 @@ namespace NCheckTray
 
             try
             {
-                Encrypttoolight();
+                EncryptConnectionStrings();
             }
             catch (Exception e)
             {
@@ -149,7 +149,7 @@ namespace NCheckTray
         /// Encrypts the stored connection strings on first run. All failures are swallowed here, so
         /// the tray still starts with an unencrypted or unreadable section.
         /// </summary>
-        private void Encrypttoolight()
+        private void EncryptConnectionStrings()
         {
             try
             {
@@ -324,25 +324,25 @@ namespace NCheckTray
                     UpdateServerStatus();
                     // The service counts as NotInstalled unless it is found; any state other than
                     // Stopped, including pending states, counts as Running.
-                    ServiceState oldServiceStatusFlag = ServiceState.NotInstalled;
+                    ServiceState newServiceStatusFlag = ServiceState.NotInstalled;
                     if (service != null)
                     {
                         if (service.Status != ServiceControllerStatus.Stopped)
                         {
-                            oldServiceStatusFlag = ServiceState.Running;
+                            newServiceStatusFlag = ServiceState.Running;
                         }
                         else
                         {
-                            oldServiceStatusFlag = ServiceState.Stopped;
+                            newServiceStatusFlag = ServiceState.Stopped;
                         }
                     }
 
                     // Balloons are shown only on a state change, not on every tick. The initial
                     // NotInstalled value means a missing service shows nothing at startup.
-                    if (currentServiceStatusFlag != oldServiceStatusFlag)
+                    if (currentServiceStatusFlag != newServiceStatusFlag)
                     {
-                        currentServiceStatusFlag = oldServiceStatusFlag;
-                        UpdateserviceStatus(oldServiceStatusFlag);
+                        currentServiceStatusFlag = newServiceStatusFlag;
+                        UpdateserviceStatus(newServiceStatusFlag);
                     }
 
                     // Changes are reported once. A change to a state without an error message
@@ -362,16 +362,16 @@ namespace NCheckTray
         }
 
 
-        private void UpdateserviceStatus(ServiceState oldServiceStatusFlag)
+        private void UpdateserviceStatus(ServiceState serviceStatusFlag)
         {
             // Tray updates must run on the window's dispatcher thread, so calls from other threads
             // are marshalled there.
             if (!this.Dispatcher.CheckAccess())
             {
-                this.Dispatcher.Invoke(new Action<ServiceState>(UpdateserviceStatus), oldServiceStatusFlag);
+                this.Dispatcher.Invoke(new Action<ServiceState>(UpdateserviceStatus), serviceStatusFlag);
                 return;
             }
-            switch (oldServiceStatusFlag)
+            switch (serviceStatusFlag)
             {
                 case ServiceState.NotInstalled:
                     notifyIcon.Text = Module.Utility.Resources.Resources.ServerNotInstalled;

@@ -83,19 +83,19 @@ namespace NCheckTray
         {
             try
             {
-                Dictionary<string, string> ss = LocaleHelper.GetSupportedLanguages();
-                string cv = LocaleHelper.GetCurrentUiCulture();
+                Dictionary<string, string> languages = LocaleHelper.GetSupportedLanguages();
+                string currentCulture = LocaleHelper.GetCurrentUiCulture();
 
                 ComboBoxLanguage.Items.Clear();
                 ComboBoxItem item = null;
 
-                foreach (KeyValuePair<string, string> pair in ss)
+                foreach (KeyValuePair<string, string> pair in languages)
                 {
                     ComboBoxItem ci = new ComboBoxItem();
                     ci.Content = pair.Key;
                     ci.Tag = pair.Value;
 
-                    if (cv.Equals(pair.Value))
+                    if (currentCulture.Equals(pair.Value))
                     {
                         item = ci;
                     }
