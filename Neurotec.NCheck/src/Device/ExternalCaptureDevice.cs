@@ -36,10 +36,10 @@ namespace Neurotec.NCheck.Device
         /// </summary>
         public static CaptureDeviceService GetDeviceInstance(String fileName)
         {
-            var types = from myAssembly in Assembly.LoadFrom(fileName).GetTypes()
-                where (myAssembly.IsClass && !myAssembly.IsAbstract &&
-                       myAssembly.IsSubclassOf(typeof (CaptureDeviceService)))
-                select myAssembly;
+            var types = from moduleType in Assembly.LoadFrom(fileName).GetTypes()
+                where (moduleType.IsClass && !moduleType.IsAbstract &&
+                       moduleType.IsSubclassOf(typeof (CaptureDeviceService)))
+                select moduleType;
 
             foreach (var type in types)
             {
