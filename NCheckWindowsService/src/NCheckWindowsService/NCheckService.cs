@@ -336,14 +336,14 @@ namespace NCheckWindowsService
             }
         }
 
-        private void UploadFtpFile(BackupSettings o, string filePath, string fileName)
+        private void UploadFtpFile(BackupSettings settings, string filePath, string fileName)
         {
             try
             {
                 using (WebClient client = new WebClient())
                 {
-                    client.Credentials = new NetworkCredential(o.Username.Normalize(), o.Password.Normalize());
-                    client.UploadFile(o.BackupPath + @"/" + fileName,
+                    client.Credentials = new NetworkCredential(settings.Username.Normalize(), settings.Password.Normalize());
+                    client.UploadFile(settings.BackupPath + @"/" + fileName,
                         WebRequestMethods.Ftp.UploadFile, filePath);
                 }
             }
@@ -511,7 +511,7 @@ namespace NCheckWindowsService
                             break;
                     }
                 }
-                catch (AddressAlreadyInUseException dd)
+                catch (AddressAlreadyInUseException ex)
                 {
                     checkStatus = false;
 
@@ -525,7 +525,7 @@ namespace NCheckWindowsService
                     }
 
                     NLogger.GetLogger(ModuleName.Service).LogWarningMessage("Failed to start local services, address in use. Please check. ");
-                    NLogger.GetLogger(ModuleName.Service).LogException(dd);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
                 catch (UriFormatException)
                 {
@@ -1143,18 +1143,18 @@ Resources2.GetEncDataSectionXml();
             return serviceHost;
         }
 
-        private static bool EnsureCertificate(string def, int sync)
+        private static bool EnsureCertificate(string serverName, int port)
         {
             var isSuccessfullInWriting = true;
             var profileCertMake = true;
             try
             {
-                def = "NCheck NCheck";
+                serverName = "NCheck NCheck";
 
 
                 if (certificateSetupPending)
                 {
-                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Generating certificate for server.. Endpoints that will be accessible \"{def}\" \"127.0.0.1\" \"localhost\" \"{sync}\".");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Generating certificate for server.. Endpoints that will be accessible \"{serverName}\" \"127.0.0.1\" \"localhost\" \"{port}\".");
 
                     var rootCert = new X509Certificate2(Resources2.GetRootCertificate());
 
@@ -1179,13 +1179,13 @@ Resources2.GetEncDataSectionXml();
 
                     if (isSuccessfullInWriting || profileCertMake || certificateSetupPending)
                     {
-                        NetshConfigurator.ConfigureHttpSsl(serverCert, def, sync);
+                        NetshConfigurator.ConfigureHttpSsl(serverCert, serverName, port);
                         certificateSetupPending = false;
                     }
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Certificate exists for server.. Endpoints that will be accessible \"{def}\" \"127.0.0.1\" \"localhost\" \"{sync}\".");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Certificate exists for server.. Endpoints that will be accessible \"{serverName}\" \"127.0.0.1\" \"localhost\" \"{port}\".");
                 }
             }
             catch (Exception exception)
