@@ -719,7 +719,7 @@ namespace NCheckWindowsService
                     context.Configuration.AutoDetectChangesEnabled = false;
 
                     List<CoreIdentificationRecord> records = context.IdentificationRecords
-                        .Where(r => r.IdentificationType == 2L && r.Image != null)
+                        .Where(r => r.IdentificationType == (long)IdentificationType.Face && r.Image != null)
                         .Select(r => new CoreIdentificationRecord { Id = r.IdentificationRecordId })
                         .ToList();
 
