@@ -1,5 +1,5 @@
-// Stand-in for the class that hides the resource keys of Module.Utility's Resources.10.Designer.cs
-// (StringDecryptor.Get(int)). It decodes nothing: every key is an empty string,
+// Stand-in for the class that hides the resource keys of the Module.Utility Resources getters that
+// call it (StringDecryptor.Get(int)). It decodes nothing: every key is an empty string,
 // so those getters find no text.
 namespace Module.Utility.Resources
 {

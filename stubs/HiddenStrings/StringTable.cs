@@ -1,5 +1,5 @@
-// Stand-in for the class that hides the resource keys of Module.Utility's Resources.3.Designer.cs
-// (StringTable.Get(int)). It decodes nothing: every key is an empty string, so
+// Stand-in for the class that hides the resource keys of the Module.Utility Resources getters that
+// call it (StringTable.Get(int)). It decodes nothing: every key is an empty string, so
 // those getters find no text.
 namespace Module.Utility.Resources
 {
