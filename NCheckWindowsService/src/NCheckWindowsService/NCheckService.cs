@@ -336,14 +336,14 @@ namespace NCheckWindowsService
             }
         }
 
-        private void UploadFtpFile(BackupSettings o, string filePath, string fileName)
+        private void UploadFtpFile(BackupSettings settings, string filePath, string fileName)
         {
             try
             {
                 using (WebClient client = new WebClient())
                 {
-                    client.Credentials = new NetworkCredential(o.Username.Normalize(), o.Password.Normalize());
-                    client.UploadFile(o.BackupPath + @"/" + fileName,
+                    client.Credentials = new NetworkCredential(settings.Username.Normalize(), settings.Password.Normalize());
+                    client.UploadFile(settings.BackupPath + @"/" + fileName,
                         WebRequestMethods.Ftp.UploadFile, filePath);
                 }
             }
@@ -511,7 +511,7 @@ namespace NCheckWindowsService
                             break;
                     }
                 }
-                catch (AddressAlreadyInUseException dd)
+                catch (AddressAlreadyInUseException ex)
                 {
                     checkStatus = false;
 
@@ -525,7 +525,7 @@ namespace NCheckWindowsService
                     }
 
                     NLogger.GetLogger(ModuleName.Service).LogWarningMessage("Failed to start local services, address in use. Please check. ");
-                    NLogger.GetLogger(ModuleName.Service).LogException(dd);
+                    NLogger.GetLogger(ModuleName.Service).LogException(ex);
                 }
                 catch (UriFormatException)
                 {
@@ -719,7 +719,7 @@ namespace NCheckWindowsService
                     context.Configuration.AutoDetectChangesEnabled = false;
 
                     List<CoreIdentificationRecord> records = context.IdentificationRecords
-                        .Where(r => r.IdentificationType == 2L && r.Image != null)
+                        .Where(r => r.IdentificationType == (long)IdentificationType.Face && r.Image != null)
                         .Select(r => new CoreIdentificationRecord { Id = r.IdentificationRecordId })
                         .ToList();
 
@@ -776,7 +776,7 @@ namespace NCheckWindowsService
 
         private bool PrepareConfigFile()
         {
-            bool flag = true;
+            bool success = true;
             try
             {
                 var filePath = Path.Combine(ServerUtil.GetServerConfigLocation(), ConfigName);
@@ -821,7 +821,7 @@ namespace NCheckWindowsService
                     else if (setting.Value == "False" || setting.Value == "True")
                     {
                         string ConfigContent =
-Resources2.GetText();
+Resources2.GetEncDataSectionXml();
 
                         ConfigurationSection conn = config.GetSectionGroup("enc").Sections["encDataSection"];
                         if (conn != null)
@@ -861,13 +861,13 @@ Resources2.GetText();
             }
             catch (Exception exception)
             {
-                flag = false;
+                success = false;
 
                 NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Unable to protect service connection strings.");
                 NLogger.GetLogger(ModuleName.Service).LogException(exception);
             }
 
-            return flag;
+            return success;
         }
 
         private void LoadImagePath()
@@ -1143,20 +1143,20 @@ Resources2.GetText();
             return serviceHost;
         }
 
-        private static bool EnsureCertificate(string def, int sync)
+        private static bool EnsureCertificate(string serverName, int port)
         {
             var isSuccessfullInWriting = true;
             var profileCertMake = true;
             try
             {
-                def = "NCheck NCheck";
+                serverName = "NCheck NCheck";
 
 
                 if (certificateSetupPending)
                 {
-                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Generating certificate for server.. Endpoints that will be accessible \"{def}\" \"127.0.0.1\" \"localhost\" \"{sync}\".");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Generating certificate for server.. Endpoints that will be accessible \"{serverName}\" \"127.0.0.1\" \"localhost\" \"{port}\".");
 
-                    var rootCert = new X509Certificate2(Resources2.GetBytes());
+                    var rootCert = new X509Certificate2(Resources2.GetRootCertificate());
 
                     if (!IsCertificatePresent(rootCert, StoreName.Root, StoreLocation.LocalMachine))
                     {
@@ -1167,10 +1167,10 @@ Resources2.GetText();
                         isSuccessfullInWriting = false;
                     }
 
-                    var clientCert = new X509Certificate2(Resources2.GetOtherBytes(), "", X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
-                    if (!IsCertificatePresent(clientCert, StoreName.My, StoreLocation.LocalMachine))
+                    var serverCert = new X509Certificate2(Resources2.GetServerCertificate(), "", X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet);
+                    if (!IsCertificatePresent(serverCert, StoreName.My, StoreLocation.LocalMachine))
                     {
-                        CopyCertToStore(clientCert, StoreName.My, StoreLocation.LocalMachine);
+                        CopyCertToStore(serverCert, StoreName.My, StoreLocation.LocalMachine);
                     }
                     else
                     {
@@ -1179,13 +1179,13 @@ Resources2.GetText();
 
                     if (isSuccessfullInWriting || profileCertMake || certificateSetupPending)
                     {
-                        NetshConfigurator.ConfigureHttpSsl(clientCert, def, sync);
+                        NetshConfigurator.ConfigureHttpSsl(serverCert, serverName, port);
                         certificateSetupPending = false;
                     }
                 }
                 else
                 {
-                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Certificate exists for server.. Endpoints that will be accessible \"{def}\" \"127.0.0.1\" \"localhost\" \"{sync}\".");
+                    NLogger.GetLogger(ModuleName.Service).LogInfoMessage($"Certificate exists for server.. Endpoints that will be accessible \"{serverName}\" \"127.0.0.1\" \"localhost\" \"{port}\".");
                 }
             }
             catch (Exception exception)
@@ -1564,9 +1564,9 @@ Resources2.GetText();
             status = StatusEnum.Done;
         }
 
-        private static Process RunApp(string curlPath, bool flag)
+        private static Process RunApp(string curlPath, bool mustExist)
         {
-            if (flag && !File.Exists(curlPath))
+            if (mustExist && !File.Exists(curlPath))
             {
                 return null;
             }
