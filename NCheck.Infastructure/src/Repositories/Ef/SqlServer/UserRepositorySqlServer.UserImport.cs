@@ -77,7 +77,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             int skipped = 0;
             try
             {
-                var group = GetAdminGroup(UserGroupRole.ClientAdmin);
+                var group = GetAdminGroup(UserGroupRole.Common);
                 var task = GetTask(customerId);
                 using (var sr = new StreamReader(input))
                 {
