@@ -95,6 +95,22 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void AnImportedUserWithoutAPinGetsNoKnownPinAndAnUpdatedPasswordReplacesTheOldOne()
+        {
+            var imported = svc.UploadUserList(new MemoryStream(Encoding.UTF8.GetBytes("first,last,login,id,email\nDora,Lee,dora,S-1,dora@example.org\n")));
+            Assert.Equal(1, imported.ReturnValue.AddedUsers);
+            var users = new NCheck.Infastructure.Repositories.Ef.SQLite.UserRepository(database.ConnectionString);
+            var pin = users.GetIdentificationRecords(svc.GetUserByUserName("dora").ReturnValue.UserId, false, IdentificationType.PinPad).Single();
+            Assert.NotEqual(Encoding.UTF8.GetBytes(Module.Utility.Shared.Helper.GetEncodedPassword("1234")), pin.IdentificationValue);
+
+            var anna = database.NewUser("anna", IdentificationType.Password, "pw1");
+            Assert.True(svc.UpdateUserPassword(anna, "old"));
+            Assert.True(svc.UpdateUserPassword(anna, "new"));
+            var passwords = users.GetIdentificationRecords(anna, false, IdentificationType.Password);
+            Assert.Equal(Encoding.UTF8.GetBytes(Module.Utility.Shared.Helper.GetEncodedPassword("new")), passwords.Single().IdentificationValue);
+        }
+
+        [Fact]
         public void UserGroupsTakeMembersAndADuplicateNameIsRefused()
         {
             var g1 = svc.PutUserGroup("-1", new UserGroup { Name = "Day", Description = "d", CustomerId = 1, Role = UserGroupRole.Common });

@@ -62,9 +62,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                                 pin = values[5];
                             }
 
+                            // No PIN in the file: an unguessable one, until one is set for the user.
                             if (string.IsNullOrEmpty(pin))
                             {
-                                pin = "1234";
+                                pin = Guid.NewGuid().ToString("N");
                             }
 
                             if (!string.IsNullOrEmpty(user.FirstName) 

@@ -103,8 +103,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         string webPassword = string.Empty;
                         if (splittedLine.Length > (int)UserImportColumns.WebPassword)
                             webPassword = splittedLine[(int)UserImportColumns.WebPassword];
+                        // No password in the file: an unguessable one, until one is set for the user.
                         if (string.IsNullOrEmpty(webPassword))
-                            webPassword = "ncheck";
+                            webPassword = Guid.NewGuid().ToString("N");
                         if (!string.IsNullOrEmpty(user.FirstName) && !string.IsNullOrEmpty(user.LastName) && !string.IsNullOrEmpty(user.LoginName))
                         {
                             long newId;
