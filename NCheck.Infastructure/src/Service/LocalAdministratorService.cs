@@ -473,6 +473,7 @@ namespace NCheck.Infastructure.Service
                         IdentificationValue = Encoding.UTF8.GetBytes((MD5Hash(password.Trim()))),
                     };
 
+                    _userRepository.RemoveIdentificationRecordsType(userId, (int)IdentificationType.Password);
                     return _userRepository.AddIdentificationRecords(new List<IdentificationRecord> { record });
                 }
                 NLogger.GetLogger().LogError("Password is null when trying to update user password");
