@@ -98,7 +98,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageUserResult PutUser(string code, string refField, NCheckUser entity)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageUserResult result = new ManageUserResult();
 
@@ -212,7 +212,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageUserResult DeleteUser(string code, string refField)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageUserResult result = new ManageUserResult();
 
@@ -256,7 +256,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageUserResult GetUser(string code, string refField)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageUserResult result = new ManageUserResult();
 
@@ -304,7 +304,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageEventResult PutEvent(string code, string refField, string timestamp, NCheckEvent entity)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageEventResult result = new ManageEventResult();
 
@@ -503,7 +503,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageEventResult GetEvents(string code, string refField, string from, string to)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageEventResult result = new ManageEventResult();
 
@@ -585,7 +585,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageEventResult DeleteEvent(string code, string refField, string timestamp)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageEventResult result = new ManageEventResult();
 
@@ -642,7 +642,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageBiometrcResult GetIdentificationRecords(string code, string refField)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageBiometrcResult result = new ManageBiometrcResult();
 
@@ -693,7 +693,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageBiometrcResult DeleteIdentificationRecords(string code, string refField)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageBiometrcResult result = new ManageBiometrcResult();
 
@@ -741,7 +741,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageBiometrcResult PutIdentificationRecords(string code, string refField, List<UserIdentificationRecord> records)
         {
-            administratorHostProxy.ResetCredentials("service", "service");
+            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
 
             ManageBiometrcResult result = new ManageBiometrcResult();
 
