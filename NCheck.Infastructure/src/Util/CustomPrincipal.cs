@@ -40,7 +40,8 @@ namespace NCheck.Infastructure.Util
 
         protected virtual void UpdateRoles()
         {
-            if(iid.Name=="JoeSnow") {
+            // The administrator's logins, which CustomUserNameValidator checks against the administrator's stored password and PIN.
+            if(iid.Name=="operator" || iid.Name=="superuser") {
                 roles = new string[] { "ActualAdmin" };
             } else {
                 roles = new string[] { "GuestUser" };
