@@ -83,6 +83,8 @@ namespace NCheck.Tests
             Assert.Equal(StatusEnum.DbConnected, Step("InitializeDatabase"));
             Assert.Equal(StatusEnum.NetworkConfigured, Step("SyncBioMetrics", mode, null, 0));
             Assert.Equal(StatusEnum.ServerUp, Step("StartLocalServices", mode));
+            // Outgoing TLS from the service keeps its certificate check.
+            Assert.False(System.Net.ServicePointManager.ServerCertificateValidationCallback(null, null, null, System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors));
             Assert.Equal(StatusEnum.Done, Step("MonitorClusterConnection", mode));
 
             // The admin service is hosted on the pipe address the client's proxy dials. No call is made over the

@@ -1118,7 +1118,7 @@ Resources2.GetEncDataSectionXml();
             var serviceHost = new ServiceHost(typeof(TImplementation), new Uri(baseAddressString));
 
             ServicePointManager.ServerCertificateValidationCallback =
-                (o, certificate, chain, errors) => true;
+                (o, certificate, chain, errors) => errors == System.Net.Security.SslPolicyErrors.None;
 
             if (executionMode == ExecutionMode.Networked)
             {
