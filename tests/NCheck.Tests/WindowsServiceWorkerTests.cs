@@ -83,8 +83,9 @@ namespace NCheck.Tests
             Assert.Equal(StatusEnum.DbConnected, Step("InitializeDatabase"));
             Assert.Equal(StatusEnum.NetworkConfigured, Step("SyncBioMetrics", mode, null, 0));
             Assert.Equal(StatusEnum.ServerUp, Step("StartLocalServices", mode));
-            // Outgoing TLS from the service keeps its certificate check.
+            // Outgoing TLS from the service keeps its certificate check and leaves out SSL3 and TLS 1.0.
             Assert.False(System.Net.ServicePointManager.ServerCertificateValidationCallback(null, null, null, System.Net.Security.SslPolicyErrors.RemoteCertificateChainErrors));
+            Assert.Equal((System.Net.SecurityProtocolType)0, System.Net.ServicePointManager.SecurityProtocol & (System.Net.SecurityProtocolType.Ssl3 | System.Net.SecurityProtocolType.Tls));
             Assert.Equal(StatusEnum.Done, Step("MonitorClusterConnection", mode));
 
             // The admin service is hosted on the pipe address the client's proxy dials. No call is made over the

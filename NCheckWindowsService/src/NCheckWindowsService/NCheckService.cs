@@ -1435,9 +1435,9 @@ Resources2.GetEncDataSectionXml();
             try
             {
                 ServicePointManager.Expect100Continue = true;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback =
-                (certificate, chain, sslPolicyErrors, arg4) => { return true; };
+                (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; };
 
                 localAdministratorHost = new ServiceHost(typeof(LocalAdministratorService));
                 localAdministratorHost.Credentials.UserNameAuthentication.CustomUserNamePasswordValidator =
