@@ -941,7 +941,7 @@ Resources2.GetEncDataSectionXml();
             DirectoryInfo di = new DirectoryInfo(ServerUtil.GetServerConfigLocation());
             DirectorySecurity ds = di.GetAccessControl();
 
-            ds.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl,
+            ds.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Modify,
                                   InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                                                PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
             di.SetAccessControl(ds);
