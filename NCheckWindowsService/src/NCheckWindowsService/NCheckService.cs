@@ -941,7 +941,7 @@ Resources2.GetEncDataSectionXml();
             DirectoryInfo di = new DirectoryInfo(ServerUtil.GetServerConfigLocation());
             DirectorySecurity ds = di.GetAccessControl();
 
-            ds.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.FullControl,
+            ds.AddAccessRule(new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.WorldSid, null), FileSystemRights.Modify,
                                   InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                                                                PropagationFlags.NoPropagateInherit, AccessControlType.Allow));
             di.SetAccessControl(ds);
@@ -1118,7 +1118,7 @@ Resources2.GetEncDataSectionXml();
             var serviceHost = new ServiceHost(typeof(TImplementation), new Uri(baseAddressString));
 
             ServicePointManager.ServerCertificateValidationCallback =
-                (o, certificate, chain, errors) => true;
+                (o, certificate, chain, errors) => errors == System.Net.Security.SslPolicyErrors.None;
 
             if (executionMode == ExecutionMode.Networked)
             {
@@ -1435,9 +1435,9 @@ Resources2.GetEncDataSectionXml();
             try
             {
                 ServicePointManager.Expect100Continue = true;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 ServicePointManager.ServerCertificateValidationCallback =
-                (certificate, chain, sslPolicyErrors, arg4) => { return true; };
+                (sender, certificate, chain, sslPolicyErrors) => { return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None; };
 
                 localAdministratorHost = new ServiceHost(typeof(LocalAdministratorService));
                 localAdministratorHost.Credentials.UserNameAuthentication.CustomUserNamePasswordValidator =
