@@ -120,6 +120,7 @@ namespace NCheckBioAttendance.GUI.Controls
 
         private async void EmailNotifEnableCheckBox_Click(object sender, RoutedEventArgs e)
         {
+            try {
             errorText.Text = string.Empty;
             // Runs the save path when the box was just checked, or when _emailCheckboxChange is
             // false even if the box is unchecked. Only an unchecked box with _emailCheckboxChange
@@ -182,6 +183,11 @@ namespace NCheckBioAttendance.GUI.Controls
 
                 }
 
+            }
+            }
+            catch (Exception ex) {
+                NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
+                await ShowMessageBox(Properties.Resources.Error, Properties.Resources.ErrorOccurred);
             }
         }
 
