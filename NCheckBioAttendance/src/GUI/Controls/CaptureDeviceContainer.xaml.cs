@@ -3258,7 +3258,7 @@ namespace NCheckBioAttendance.GUI.Controls
         /// Runs on a pool thread. It resets the idle clock used by _deviceStopTimer_Tick, submits
         /// the identities and routes the result back to the capturing device. Any failure, and any
         /// response without a ReturnValue, falls through to an InternalFailure result on
-        /// identifiedData[0] with peripheral id -1.
+        /// identifiedData.Last(), the capturing device's record, with peripheral id -1.
         /// </summary>
         private void OnTemplateCaptured(object device, IdentificationType idType,
             List<IdentificationTypeValuePair> identifiedData, List<IdentificationTypeValuePair> identifiedDataForHistory, User user = null, bool isOffline = false)
@@ -3400,7 +3400,7 @@ namespace NCheckBioAttendance.GUI.Controls
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
             }
-            SetResult(identifiedData[0], device, -1,
+            SetResult(identifiedData.Last(), device, -1,
                 new TaskEnrollEventData() { Status = TaskEnrollmentStatusCode.Error });
         }
 
