@@ -640,7 +640,7 @@ namespace NCheckBioAttendance.GUI.Controls
                         // second is reported as already registered.
                         _detectedDevice = new RawKeyboardDevice(this.NameTextBox.Text, RawDeviceType.Serial, IntPtr.Zero, string.Empty);
                         //If new device, check in duplicate in serial
-                        var result = ServiceManager.AdministratorService.GetDeviceBySerialPort(StaticData.Device.DeviceId.ToString(), (this.comPortCombobox.SelectedIndex + 1).ToString());
+                        var result = ServiceManager.AdministratorService.GetDeviceBySerialPort(StaticData.Device.DeviceId.ToString(), this.GetComPortIndex().ToString());
                         if (result == null || result.Code != ReturnCode.Ok)
                         {
                             this.ErrorMessage = AppResources.OperationFailed;
