@@ -776,7 +776,7 @@ namespace NCheckBioAttendance.Util
                         NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
                     }
                 }
-                return "admin";
+                return string.Empty;
             }
             set
             {
