@@ -33,6 +33,9 @@ namespace TalreRel.Infastructure.Service
     {
         static AdministratorHostProxy administratorHostProxy;
 
+        /// <summary>The password of the service account the REST calls sign in with (the ServicePassword setting).</summary>
+        private static string ServicePassword => ConfigurationManager.AppSettings["ServicePassword"] ?? "service";
+
         public TalreRelRestAPI()
         {
             ExecutionMode execMode;
@@ -98,7 +101,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageUserResult PutUser(string code, string refField, NCheckUser entity)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageUserResult result = new ManageUserResult();
 
@@ -212,7 +215,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageUserResult DeleteUser(string code, string refField)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageUserResult result = new ManageUserResult();
 
@@ -256,7 +259,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageUserResult GetUser(string code, string refField)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageUserResult result = new ManageUserResult();
 
@@ -304,7 +307,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageEventResult PutEvent(string code, string refField, string timestamp, NCheckEvent entity)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageEventResult result = new ManageEventResult();
 
@@ -503,7 +506,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageEventResult GetEvents(string code, string refField, string from, string to)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageEventResult result = new ManageEventResult();
 
@@ -585,7 +588,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageEventResult DeleteEvent(string code, string refField, string timestamp)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageEventResult result = new ManageEventResult();
 
@@ -642,7 +645,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageBiometrcResult GetIdentificationRecords(string code, string refField)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageBiometrcResult result = new ManageBiometrcResult();
 
@@ -693,7 +696,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageBiometrcResult DeleteIdentificationRecords(string code, string refField)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageBiometrcResult result = new ManageBiometrcResult();
 
@@ -741,7 +744,7 @@ namespace TalreRel.Infastructure.Service
 
         public ManageBiometrcResult PutIdentificationRecords(string code, string refField, List<UserIdentificationRecord> records)
         {
-            administratorHostProxy.ResetCredentials("service", ConfigurationManager.AppSettings["ServicePassword"] ?? "service");
+            administratorHostProxy.ResetCredentials("service", ServicePassword);
 
             ManageBiometrcResult result = new ManageBiometrcResult();
 
