@@ -265,11 +265,9 @@ namespace NCheckBioAttendance.GUI.Forms
                 peripheral.Code = PeripheralCodeTextBox.Text.Trim();
                 peripheral.Name = DescriptionTextBox.Text.Trim();
                 peripheral.Disabled = !(EnableCheckBox.IsChecked == true);
-                // For fingerprint peripherals the saved format id is the combo box position, not
-                // MediaFormatIndex; this matches the loaded selection only when each format's
-                // index equals its list position. With nothing selected SelectedIndex is -1 and -1
-                // is saved.
-                peripheral.CurrentMediaFormatId = peripheral.Capability == IdentificationType.Fp ? SettingComboBox.SelectedIndex : peripheral.CurrentMediaFormatId;
+                // For fingerprint peripherals the selected format's MediaFormatIndex is saved, the
+                // same id LoadEditMode selects by. With nothing selected the stored id is kept.
+                peripheral.CurrentMediaFormatId = peripheral.Capability == IdentificationType.Fp && SettingComboBox.SelectedItem is MediaFormat mediaFormat ? mediaFormat.MediaFormatIndex : peripheral.CurrentMediaFormatId;
                 peripheral.IsMirrored = MirroredCheckBox.IsChecked ?? false;
                 peripheral.Status = _status;
                 peripheral.Capability = _type;
