@@ -91,7 +91,7 @@ namespace NCheckBioAttendance.Shcedule
                         else
                         {
                             if (daysEventStatus[key] != TaskStatus.NoError && taskInstance.StatusList.Count > 0)
-                                daysEventStatus.Add(key, taskInstance.StatusList[0] == TaskInstanceStatus.SequenceNotFollowed ? TaskStatus.Error : TaskStatus.NoError);
+                                daysEventStatus[key] = taskInstance.StatusList[0] == TaskInstanceStatus.SequenceNotFollowed ? TaskStatus.Error : TaskStatus.NoError;
                         }
                     }
 
