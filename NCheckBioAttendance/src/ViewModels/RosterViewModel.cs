@@ -230,7 +230,7 @@ namespace NCheckBioAttendance.ViewModels
                                     dayInstance.ScheduleItems.FirstOrDefault(x => x.ScheduleItemId == item.ScheduleItemId);
                                 if (foundInstance != null)
                                 {
-                                    dayInstance.ScheduleItems.Remove(foundInstance);
+                                    dayInstance.ScheduleItems[dayInstance.ScheduleItems.IndexOf(foundInstance)] = item;
                                     // The search stops at the first item with this id across all
                                     // weeks.
                                     return;
