@@ -315,7 +315,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
             foreach (var user in taskUsers)
             {
                 // Logs for all users go into one list. Each user's weeks below filter this list by
-                // date only.
+                // user and date.
                 report2.AddRange(BuildUserWorkingDetails(Convert.ToInt64(customerId), Convert.ToInt64(taskId), user, userGroupId, start, end));
             }
 
@@ -336,7 +336,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     Dictionary<long, TimeSpan> totalWorkTimeInWeek = new Dictionary<long, TimeSpan>();
                     Dictionary<long, TimeSpan> totalOTTimeInWeek = new Dictionary<long, TimeSpan>();
 
-                    var logsForWeek = report2.Where(vs => (vs.StartDate >= currentDate && vs.StartDate < current));
+                    var logsForWeek = report2.Where(vs => (vs.UserId == taskUser && vs.StartDate >= currentDate && vs.StartDate < current));
 
 
                     //Collect all working hours & Overtime hours from all the records
