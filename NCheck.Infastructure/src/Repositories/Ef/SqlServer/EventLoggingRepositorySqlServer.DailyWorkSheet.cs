@@ -105,9 +105,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                     // record. A check-out is filled only when this record holds
                                     // the latest check-in and every other check-out lies before
                                     // it.
-                                    if (firstEvent != null && (firstEvent.CheckInTS != checkInCheckOutView.CheckInTS || firstEvent.FirstEventLogId != checkInCheckOutView.FirstEventLogId))
+                                    if (lastEvent != null && (lastEvent.CheckInTS != checkInCheckOutView.CheckInTS || lastEvent.FirstEventLogId != checkInCheckOutView.FirstEventLogId))
                                         continue;
-                                    if (lastEvent != null && !(lastEvent.CheckOutTS < checkInCheckOutView.CheckInTS))
+                                    if (firstEvent != null && !(firstEvent.CheckOutTS < checkInCheckOutView.CheckInTS))
                                         continue;
                                     long checkInSeconds = (long)checkInCheckOutView.TaskStartSeconds.TimeOfDay.TotalSeconds;
                                     // If the check-in belongs to the task instance still running
