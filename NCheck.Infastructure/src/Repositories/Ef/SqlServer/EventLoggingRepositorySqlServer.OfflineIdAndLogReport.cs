@@ -48,7 +48,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     // The first request from a device creates its row with the counter starting at
                     // 1.
-                    var toAdd = new OfflineDataTableSqlServer() { ClientId = deviceId, DbGuid = dbGuid, LastUpdatedTime = DateTime.Now, EntityType = 1, OfflineId = 1 };
+                    var toAdd = new OfflineDataTableSqlServer() { ClientId = deviceId, DbGuid = dbGuid, LastUpdatedTime = DateTime.Now, EntityType = (int)entityType, OfflineId = 1 };
                     context.OfflineDataTableSqlServers.Add(toAdd);
                     context.SaveChanges();
                     return toAdd.OfflineId;
@@ -61,7 +61,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             using (var context = CreateNcheckDbContext())
             {
-                var toAdd = new OfflineDataTableSqlServer() { ClientId = deviceId, DbGuid = dbGuid, LastUpdatedTime = DateTime.Now, EntityType = 1, OfflineId = 1 };
+                var toAdd = new OfflineDataTableSqlServer() { ClientId = deviceId, DbGuid = dbGuid, LastUpdatedTime = DateTime.Now, EntityType = (int)entityType, OfflineId = 1 };
                 context.OfflineDataTableSqlServers.Add(toAdd);
                 context.SaveChanges();
                 return toAdd.OfflineId;
