@@ -16,7 +16,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public bool SetMissingWorkEndCalculationMethod(long customerId, NCheck.Core.Model.MissingWorkedEndTimeCalculationMehtod value)
         {
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 var item = db.SettingsSqlServers.FirstOrDefault(i => i.CustomerId == customerId && i.SettingsKey == SettingsKeyName.MissingWorkEndCalculationMethodKey);
                 if (item != null)
@@ -42,7 +42,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             // Defaults to 3 when no setting row exists.
             var result = 3;
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 var item = db.SettingsSqlServers.FirstOrDefault(i => i.CustomerId == customerId && i.SettingsKey == SettingsKeyName.PermittedMinTimeDistanceForInOutKey);
                 if (item != null)
@@ -57,7 +57,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public string GetDatabaseVersion()
         {
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 // Not filtered by customer, so the first matching row of any customer is used.
                 var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == SettingsKeyName.DBVersionSettingKey);
@@ -72,7 +72,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public string GetDatabaseGuid()
         {
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == SettingsKeyName.DBGuidSettingKey);
                 if (item != null)
@@ -85,7 +85,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public void SetDatabaseGuid(string value)
         {
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 var item = db.SettingsSqlServers.FirstOrDefault(i => i.SettingsKey == SettingsKeyName.DBGuidSettingKey);
                 if (item != null)
@@ -109,7 +109,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public void ClearDeleteLogs()
         {
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 // Removes at most 10000 rows per call, so a large log needs repeated calls to
                 // empty.
@@ -119,7 +119,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public ReportSheduleView PutReportSchedule(string scheduleId, ReportSheduleView entity)
         {
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 // Change detection is off, so the update branch sets the entity state to Modified
                 // by hand before saving.
@@ -216,7 +216,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
 
         public bool DeleteReportSchedule(string scheduleId)
         {
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 var id = Convert.ToInt64(scheduleId);
                 db.Configuration.AutoDetectChangesEnabled = false;
@@ -234,7 +234,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         public IList<ReportSheduleView> GetReportSchedules(int startIndex, int count)
         {
             var list = new List<ReportSheduleView>();
-            using (var db = new NCheckDbContextSqlServer())
+            using (var db = GetDbContext())
             {
                 // Only the pair -1, -1 returns rows, all of them ordered by id; any other range
                 // returns an empty list.
