@@ -2357,7 +2357,7 @@ CTE
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static List<ActiveUserView> ExecuteSelectUsersWithStatusForGroup(string conString, List<long> userIdGroupIds
             , DateTime modifiedAfter, string orderBy, bool loadImage, bool loadBlockedUsers = true, int limit = -1, int offset = -1, bool calculateStatus = false
-            , bool isAutoCheckOutEnabled = false)
+            , bool isAutoCheckOutEnabled = false, bool isDescending = false)
         {
             // Returns users of the given groups together with their task, last log time and
             // fingerprint, face and iris counts. IsOnline is computed only when calculateStatus is
@@ -2403,6 +2403,13 @@ CTE
                         orderBy = UtilHelperQueries.Keys.ModifiedDate;
                         break;
 
+                }
+
+                // " desc" is added only after the key has been checked, so the direction never
+                // comes from the caller's string.
+                if (isDescending)
+                {
+                    orderBy = orderBy + " desc";
                 }
 
                 using (var context = GetContextObject(conString))

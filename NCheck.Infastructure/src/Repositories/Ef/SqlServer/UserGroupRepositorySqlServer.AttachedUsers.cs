@@ -148,7 +148,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         /// </summary>
         public IList<ActiveUserView> GetAttachedUsers(List<long> userGroupId, DateTime updatedAfter, int startIndex, int count, string sortPorperty, bool isDescending, bool loadImage, bool calculateStatus = false, bool loadBlockedUsers = true, bool isAutoCheckOutEnabled = false)
         {
-            var users = CheckInCheckOutQrySqlServer.ExecuteSelectUsersWithStatusForGroup(ConnectionString, userGroupId, updatedAfter, sortPorperty, loadImage, loadBlockedUsers, count, startIndex, calculateStatus, isAutoCheckOutEnabled);
+            var users = CheckInCheckOutQrySqlServer.ExecuteSelectUsersWithStatusForGroup(ConnectionString, userGroupId, updatedAfter, sortPorperty, loadImage, loadBlockedUsers, count, startIndex, calculateStatus, isAutoCheckOutEnabled, isDescending);
 
             if (users != null && users.Count > 0)
             {
