@@ -53,6 +53,7 @@ namespace NCheck.Tests
             Assert.Equal("ben@example.org", list[1].EmailAddress);
             Assert.Equal(new[] { "Staff", "All users" }, list[1].UserGroupNames.ToArray());
             Assert.Equal(new[] { anna, ben }, groups.GetAttachedUsers(new List<long> { staff }, DateTime.MinValue, -1, -1, "UserId", false, false, true, false, false).Select(u => u.UserId).ToArray());
+            Assert.Equal(new[] { carl, ben, anna }, groups.GetAttachedUsers(new List<long> { staff }, DateTime.MinValue, -1, -1, "UserId", true, false, true, true, false).Select(u => u.UserId).ToArray());
             // A page of one, from the second user on.
             Assert.Equal(new[] { ben }, groups.GetAttachedUsers(new List<long> { staff }, DateTime.MinValue, 1, 1, "UserId", false, false, false, true, false).Select(u => u.UserId).ToArray());
         }

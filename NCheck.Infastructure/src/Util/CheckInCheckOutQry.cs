@@ -2029,7 +2029,7 @@ namespace NCheck.Infastructure.Util
         /// cannot be created.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static List<ActiveUserView> ExecuteSelectUsersWithStatusForGroup(string conString, List<long> userIdGroupIds, DateTime modifiedAfter, string orderBy, bool loadImage, bool loadBlockedUsers = true, int limit = -1, int offset = -1, bool calculateStatus = false, bool isAutoCheckOutEnabled = false)
+        public static List<ActiveUserView> ExecuteSelectUsersWithStatusForGroup(string conString, List<long> userIdGroupIds, DateTime modifiedAfter, string orderBy, bool loadImage, bool loadBlockedUsers = true, int limit = -1, int offset = -1, bool calculateStatus = false, bool isAutoCheckOutEnabled = false, bool isDescending = false)
         {
             try
             {
@@ -2070,6 +2070,12 @@ namespace NCheck.Infastructure.Util
                     default:
                         orderBy = "ModifiedDate";
                         break;
+                }
+                // DESC is added after the whitelist mapping, so the value that was checked is
+                // always a plain column name.
+                if (isDescending)
+                {
+                    orderBy = string.Concat(orderBy, " DESC");
                 }
                 using (NCheckDbContext context = CreateContext(conString))
                 {

@@ -680,8 +680,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 int count, string sortPorperty,bool isDescending, bool loadImage, bool calculateStatus = false, bool loadBlockedUsers = true, bool isAutoCheckOutEnabled = false)
         {
             // Selection, sorting, paging and status calculation all run inside CheckInCheckOutQry
-            // against the shared connection string. isDescending is not passed to that query.
-            var resultView = CheckInCheckOutQry.ExecuteSelectUsersWithStatusForGroup(m_ConnectionString, userGroupId, updatedAfter, sortPorperty, loadImage,loadBlockedUsers, count, startIndex, calculateStatus, isAutoCheckOutEnabled);
+            // against the shared connection string.
+            var resultView = CheckInCheckOutQry.ExecuteSelectUsersWithStatusForGroup(m_ConnectionString, userGroupId, updatedAfter, sortPorperty, loadImage,loadBlockedUsers, count, startIndex, calculateStatus, isAutoCheckOutEnabled, isDescending);
             if (resultView != null && resultView.Any())
             {
 
