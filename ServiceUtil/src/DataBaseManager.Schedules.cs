@@ -478,19 +478,19 @@ namespace ServiceUtil
                         }
 
                         cmd.Transaction = tran;
-                        cmd.CommandText = "CREATE SEQUENCE SchedulesIdSeq";
+                        cmd.CommandText = "DELETE FROM sqlite_sequence WHERE name = 'Schedule'";
                         cmd.ExecuteNonQuery();
 
-                        cmd.CommandText = "CREATE SEQUENCE ScheduleMemberIdSeq";
+                        cmd.CommandText = "DELETE FROM sqlite_sequence WHERE name = 'ScheduleMember'";
                         cmd.ExecuteNonQuery();
 
-                        // Advances each sequence past the highest existing id. For example, with
-                        // MAX(ScheduleId) 41 the generator moves by 42. An empty table moves it by
-                        // 0.
-                        cmd.CommandText = "SELECT GEN_ID(SchedulesIdSeq, ifnull((SELECT MAX(ScheduleId) + 1 FROM Schedule), 0)) FROM RDB$DATABASE;";
+                        // Sets each table's AUTOINCREMENT counter past the highest existing id.
+                        // For example, with MAX(ScheduleId) 41 the counter is set to 42. An empty
+                        // table sets it to 0.
+                        cmd.CommandText = "INSERT INTO sqlite_sequence (name, seq) SELECT 'Schedule', ifnull((SELECT MAX(ScheduleId) + 1 FROM Schedule), 0);";
                         cmd.ExecuteNonQuery();
 
-                        cmd.CommandText = "SELECT GEN_ID(ScheduleMemberIdSeq, ifnull((SELECT MAX(Id) + 1 FROM ScheduleMember), 0)) FROM RDB$DATABASE;";
+                        cmd.CommandText = "INSERT INTO sqlite_sequence (name, seq) SELECT 'ScheduleMember', ifnull((SELECT MAX(Id) + 1 FROM ScheduleMember), 0);";
                         cmd.ExecuteNonQuery();
 
                         cmd.CommandText = "";

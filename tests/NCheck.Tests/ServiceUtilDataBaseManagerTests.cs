@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using System.Reflection;
 using Module.Utility;
 using Module.Utility.Util;
 using NCheck.Core.Model;
@@ -123,6 +124,41 @@ namespace NCheck.Tests
             }
 
             Assert.Equal(5L, Scalar(path, "SELECT UserGroupId FROM UserAssociation WHERE UserId = 7"));
+        }
+
+        [Fact]
+        public void SchedulesAreRebuiltOnASqliteDatabaseAndNewIdsFollowTheOldOnes()
+        {
+            var path = Path.Combine(dir, "schedules.db");
+            // RebuildSchedules attaches 'db.sqlite' from the working folder; SQLite makes an empty one if none is there.
+            var attached = Path.GetFullPath("db.sqlite");
+            var hadAttached = File.Exists(attached);
+            try
+            {
+                using (var cnn = new SQLiteConnection("Data Source=" + path))
+                {
+                    cnn.Open();
+                    Assert.True(UpgradeStep("UpdateScheduleTable", cnn));
+                    new SQLiteCommand("INSERT INTO Schedule VALUES (41, 'old', '2026-03-02', NULL)", cnn).ExecuteNonQuery();
+
+                    Assert.True(UpgradeStep("RebuildSchedules", cnn));
+                    new SQLiteCommand("INSERT INTO Schedule (Name, StartDate) VALUES ('new', '2026-03-09')", cnn).ExecuteNonQuery();
+                }
+
+                Assert.True((long)Scalar(path, "SELECT ScheduleId FROM Schedule WHERE Name = 'new'") > 41);
+            }
+            finally
+            {
+                if (!hadAttached)
+                {
+                    File.Delete(attached);
+                }
+            }
+        }
+
+        private static bool UpgradeStep(string step, SQLiteConnection cnn)
+        {
+            return (bool)typeof(DataBaseManager).GetMethod(step, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, new object[] { cnn });
         }
     }
 
