@@ -527,6 +527,12 @@ namespace NCheck.Infastructure.Service
                 result.ReturnValue = -1;
                 if (_userRepository.RemoveAllIdentificationRecords())
                 {
+                    if (!offline)
+                    {
+                        Matcher.RemoveAllMatcherTemplates();
+                        QueryAllIdentificationRecords();
+                    }
+
                     result.ReturnValue = 0;
                 }
                 result.Code = ReturnCode.Ok;
