@@ -95,6 +95,28 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void AMatchFindsACardHolderAndAFingerTheMatcherCannotMatchIsAnError()
+        {
+            var ben = database.NewUser("ben", IdentificationType.RfidTag, "CARD-0002");
+            svc.InitMatcher();
+            var service = (NCheck.Infastructure.Service.LocalAdministratorService)svc;
+            bool passwordDisabled, duplicate;
+            UserGroupRole role;
+            var scores = new List<int>();
+
+            var card = new IdentificationTypeValuePair { IdType = IdentificationType.RfidTag, IdentificationValue = Encoding.ASCII.GetBytes("CARD-0002") };
+            var byCard = service.MatchSync(1, string.Empty, null, card, out passwordDisabled, out role, out duplicate, ref scores);
+            Assert.Equal(ReturnCode.Ok, byCard.Code);
+            Assert.Equal(ben, byCard.ReturnValue.Single().UserId);
+
+            // The matcher here has no licence, so it answers that it could not match.
+            var finger = new IdentificationTypeValuePair { IdType = IdentificationType.Fp, IdentificationValue = new Neurotec.Biometrics.NTemplate { Fingers = new Neurotec.Biometrics.NFTemplate() }.Save().ToArray() };
+            var byFinger = service.MatchSync(1, string.Empty, null, finger, out passwordDisabled, out role, out duplicate, ref scores);
+            Assert.Equal(ReturnCode.Error, byFinger.Code);
+            Assert.Empty(byFinger.ReturnValue);
+        }
+
+        [Fact]
         public void AnImportedUserWithoutAPinGetsNoKnownPinAndAnUpdatedPasswordReplacesTheOldOne()
         {
             var imported = svc.UploadUserList(new MemoryStream(Encoding.UTF8.GetBytes("first,last,login,id,email\nDora,Lee,dora,S-1,dora@example.org\n")));

@@ -311,6 +311,7 @@ namespace NCheck.Infastructure.Service
                     default:
                         throw new NotImplementedException($"NCheck.Service.NCheckService.MatchSync: idData.IdType not implemented ({idData.IdType})");
                 }
+                retVal.Code = ReturnCode.Ok;
                 if (verifyNTemplate != null)
                 {
                     bool duplicateVerifyError = false;
@@ -320,7 +321,6 @@ namespace NCheck.Infastructure.Service
                         retVal.Code = ReturnCode.Error;
                     }
                 }
-                retVal.Code = ReturnCode.Ok;
                 retVal.ReturnValue = matches.Keys.ToList();
                 if (duplicateScores != null)
                 {
