@@ -142,6 +142,9 @@ namespace NCheck.Tests
             var u = database.NewUser("carl", IdentificationType.RfidTag, "CARD-0003");
 
             Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroup(g1.ReturnValue.ToString(), new List<long> { u }).Code);
+            // By names, as the client's group import sends a member line: a group that isn't there takes no one.
+            Assert.Equal(ReturnCode.Ok, svc.AttachUsersToUserGroupByName("Night", ",carl").Code);
+            Assert.NotEqual(ReturnCode.Ok, svc.AttachUsersToUserGroupByName("Evening", ",carl").Code);
             Assert.Equal("Night", svc.GetUserGroupByName("Night").ReturnValue.Name);
             Assert.NotEqual(ReturnCode.Ok, svc.PutUserGroup("-1", new UserGroup { Name = "Day", Description = "again", CustomerId = 1 }).Code);
         }

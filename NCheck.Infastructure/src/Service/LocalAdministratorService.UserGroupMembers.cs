@@ -145,9 +145,9 @@ namespace NCheck.Infastructure.Service
         {
             NCheckServiceReturnValue result = new NCheckServiceReturnValue();
 
-            // Code is set to Successfull before the repository call. Only an exception changes it,
-            // to GeneralError.
-            result.Code = ReturnCode.Ok;
+            // Code is set to OperationFailed before the repository call. Only a true result from
+            // the repository changes it to Ok; an exception changes it to Error.
+            result.Code = ReturnCode.OperationFailed;
 
             try
             {
