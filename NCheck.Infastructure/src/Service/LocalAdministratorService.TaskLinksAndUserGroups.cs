@@ -316,10 +316,9 @@ namespace NCheck.Infastructure.Service
                 // The arguments are task, group and schedule names, not ids, so matching is left
                 // entirely to the callee.
                 serviceRet.ReturnValue = _taskRepository.AttachUserGroupsByName( taskName, userGroup, sheduleString);
-                // ReturnValue is forced to true on every path that reaches here, so the result of
-                // AttachUserGroupsByName is overwritten and never reaches the caller; only the
-                // catch block reports false. customerId is accepted but not used by this method.
-                serviceRet.ReturnValue = true;
+                // ReturnValue is the result of AttachUserGroupsByName, so its false reaches the
+                // caller; the catch block reports false as well. customerId is accepted but not
+                // used by this method.
                 serviceRet.Code = ReturnCode.Ok;
             }
             catch (Exception ex)
