@@ -102,7 +102,7 @@ namespace NCheck.Infastructure.Service
                     ret.ReturnValue.TaskState = TaskEnrollmentStatusCode.Success;
 
                    //Associo al device la lista degli user
-                    if (userList.Count > 0 && deviceId.Equals("terminalDeviceId"))
+                    if (userList.Count > 0)
                     {
                         if (ret.Code == ReturnCode.Ok)
                         {
