@@ -31,6 +31,18 @@ namespace NCheck.Tests
 
             Assert.False(repository.AddUser(new User { CustomerId = 1, LoginName = "Anna", StringField1 = "E3" }, out copy, out duplicateLogin, out duplicateCode));
             Assert.True(duplicateLogin);
+
+            // Each customer's admin keeps a web password of its own: detaching customer 2's leaves customer 1's.
+            long carl;
+            Assert.True(repository.AddUser(new User { CustomerId = 2, LoginName = "carl", FirstName = "Carl", StringField1 = "E4" }, out carl, out duplicateLogin, out duplicateCode));
+            Assert.True(repository.AddIdentificationRecords(new List<IdentificationRecord> { new IdentificationRecord { Id = -1, UserId = anna, IdType = IdentificationType.WebUiAdminPassword, IdentificationValue = new byte[] { 4 }, UnidentifiedId = -1 } }));
+            Assert.False(repository.HasWebUiPasswrodForAdmin(2));
+            Assert.True(repository.AddIdentificationRecords(new List<IdentificationRecord> { new IdentificationRecord { Id = -1, UserId = carl, IdType = IdentificationType.WebUiAdminPassword, IdentificationValue = new byte[] { 5 }, UnidentifiedId = -1 } }));
+            Assert.True(repository.RemoveWebIdentificationRecords("2"));
+            Assert.Null(repository.GetIdentificationRecords(carl, false, IdentificationType.WebUiAdminPassword));
+            Assert.Equal(new byte[] { 4 }, repository.GetIdentificationRecords(anna, false, IdentificationType.WebUiAdminPassword).Single().IdentificationValue);
+            Assert.False(repository.HasWebUiPasswrodForAdmin(2));
+            Assert.True(repository.HasWebUiPasswrodForAdmin(1));
         }
     }
 }

@@ -84,10 +84,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {            
             using (NCheckDbContext dbContext = GetContext())
             {
-                // Only the identification type is filtered on, so customerId plays no part in
-                // choosing the record. At most one record is removed per call, and true is
-                // returned even if nothing matched.
-                var identificationRecord = dbContext.IdentificationRecords.FirstOrDefault(ir => ir.IdentificationType == 12L);
+                // The record is the first of the web identification type among the customer's
+                // users. At most one record is removed per call, and true is returned even if
+                // nothing matched.
+                long custId = Convert.ToInt64(customerId);
+                var identificationRecord = dbContext.IdentificationRecords.FirstOrDefault(ir => ir.IdentificationType == 12L && ir.User.CustomerId == custId);
                 if (identificationRecord != null)
                 {
                     dbContext.IdentificationRecords.Remove(identificationRecord);

@@ -235,7 +235,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         {
             using (var context = GetContext())
             {
-                var setting = context.IdentificationRecords.FirstOrDefault(x => x.IdentificationType==(long)IdentificationType.WebUiAdminPassword);
+                var setting = context.IdentificationRecords.FirstOrDefault(x => x.IdentificationType==(long)IdentificationType.WebUiAdminPassword && x.User.CustomerId == custId);
 
                 if (setting != null)
                 {
