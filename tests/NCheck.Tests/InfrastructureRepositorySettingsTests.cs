@@ -33,6 +33,12 @@ namespace NCheck.Tests
             Assert.Equal("45", all.Single(s => s.SettingsKey == "IDLETIMEOUT").SettingsValue);
             Assert.Equal(new List<string> { "IDLETIMEOUT" }, repository.GetSettings(1, -1, null, monday).Select(s => s.SettingsKey).ToList());
             Assert.Equal(60, repository.GetFar(1, "OFFICE"));
+
+            // The notification body is kept under its own key and read back from there.
+            Assert.True(repository.SetEmailNotificationBody(1, "Missed check-out"));
+            Assert.True(repository.SetEmailNotificationBody(1, "Missed check-in"));
+            Assert.Equal("Missed check-in", repository.GetEmailNotificationBody(1));
+            Assert.Empty(repository.GetSettingByKeys(1, -1, null, "IsEmailNotificationEnabled"));
         }
     }
 }

@@ -30,7 +30,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             using (var context = GetNCheckContext())
             {
                 // The row is matched per customer, and one row per customer is kept for this key.
-                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.Setting_isEmailNotificationEnabled);
+                var setting = context.Settings.FirstOrDefault(x => x.CustomerId == customerId && x.SettingsKey == SettingsKeyName.SettingsKeyEmailNotificationBody);
                 if (setting != null)
                 {
                     setting.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
@@ -39,7 +39,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 {
                     Setting newTask = new Setting();
                     newTask.CustomerId = customerId;
-                    newTask.SettingsKey = SettingsKeyName.Setting_isEmailNotificationEnabled;
+                    newTask.SettingsKey = SettingsKeyName.SettingsKeyEmailNotificationBody;
                     newTask.SettingsValue = value.ToString(CultureInfo.InvariantCulture);
                     context.Settings.Add(newTask);
                 }
