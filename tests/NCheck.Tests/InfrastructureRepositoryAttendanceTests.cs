@@ -20,7 +20,7 @@ namespace NCheck.Tests
             var monday = new DateTime(2026, 3, 2);
             long anna, day, checkIn, checkOut, repeat;
             bool duplicateLogin, duplicateCode, shiftNotFound, isDuplicate;
-            users.AddUser(new User { CustomerId = 1, LoginName = "anna", FirstName = "Anna", StringField1 = "E1" }, out anna, out duplicateLogin, out duplicateCode);
+            users.AddUser(new User { CustomerId = 1, LoginName = "anna", FirstName = "Anna", LastName = "Smith", StringField1 = "E1" }, out anna, out duplicateLogin, out duplicateCode);
             tasks.AddTask(new Task { Description = "Day", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, WorkTmeInSeconds = 8 * 3600, CreatedDate = monday }, out day);
 
             Assert.True(events.PutEventLog(NewLog(anna, day, 1, monday.AddHours(8).AddMinutes(2)), null, out shiftNotFound, out checkIn, out isDuplicate, false));
@@ -31,6 +31,8 @@ namespace NCheck.Tests
             Assert.Equal(monday.AddHours(8), report.Single(r => r.EventLogId == checkIn).TaskStart);
             Assert.Equal(2, events.GetLogReportWithLocationCount(1, day, anna, -1, monday, monday));
             Assert.Empty(events.GetLogReportWithLocation(1, -1, anna, -1, monday.AddDays(1), monday.AddDays(2), -1, -1));
+            // In the day's event log view a check-in with its check-out is one complete visit.
+            Assert.Equal(TaskInstanceStatus.Valid, tasks.GetEventLogViewRange(1, -1, anna, -1, false, monday, monday.AddDays(1), monday, -1, -1).Single().TaskInstanceStatus);
 
             Assert.False(events.PutEventLog(NewLog(anna, day, 2, monday.AddHours(17)), null, out shiftNotFound, out repeat, out isDuplicate, false, true));
             Assert.True(isDuplicate);

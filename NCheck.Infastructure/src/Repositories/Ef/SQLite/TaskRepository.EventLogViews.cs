@@ -83,11 +83,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             DateTime now = DateTime.Now;
             foreach (var item in result)
             {
-                var status = TaskInstanceStatus.NotValidated;
+                var status = TaskInstanceStatus.Valid;
                 // Null and DateTime.MinValue both count as a missing check-in.
                 if (item.CheckInTS == null || item.CheckInTS == DateTime.MinValue)
                 {
-                    status = TaskInstanceStatus.Valid;
+                    status = TaskInstanceStatus.DoesNotStartFromFirst;
                     // Fixed id 1 stands in for the missing check-in event.
                     item.FirstEventId = 1;
                 }
