@@ -38,6 +38,22 @@ namespace NCheck.Tests
             Assert.True(isDuplicate);
         }
 
+        [Fact]
+        public void ADeviceKeepsOneOfflineCounterRowPerEntityType()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+            var events = new Sqlite.EventLoggingRepository(connectionString);
+
+            Assert.Equal(1, events.GetOfflineId(1, 7, "store-1", EntityEnum.User));
+            Assert.Equal(1, events.GetOfflineId(1, 7, "store-1", EntityEnum.User));
+            Assert.Equal(1, events.SetOfflineId(1, 7, "store-1", EntityEnum.UserGroup));
+
+            using (var context = new Sqlite.NCheckDbContext(connectionString))
+            {
+                Assert.Equal(new[] { (int)EntityEnum.User, (int)EntityEnum.UserGroup }, context.OfflineDataTables.Where(o => o.ClientId == 7).OrderBy(o => o.OfflineDataTableId).Select(o => o.EntityType).ToArray());
+            }
+        }
+
         private static EventLog NewLog(long userId, long taskId, long eventId, DateTime at)
         {
             return new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = taskId, EventId = eventId, DeviceId = -1, AttendantId = -1,

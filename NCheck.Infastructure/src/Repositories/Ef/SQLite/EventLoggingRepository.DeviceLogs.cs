@@ -281,7 +281,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     ClientId = deviceId,
                     DbGuid = dbGuid,
                     LastUpdatedTime = DateTime.Now,
-                    EntityType = (int) EntityEnum.EventLog,
+                    EntityType = (int) entityType,
                     OfflineId = 1
                 };
 
@@ -303,7 +303,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     ClientId = deviceId,
                     DbGuid = dbGuid,
                     LastUpdatedTime = DateTime.Now,
-                    EntityType = (int)EntityEnum.EventLog,
+                    EntityType = (int)entityType,
                     OfflineId = 1
                 };
 
