@@ -98,15 +98,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         }
 
         /// <summary>
-        /// customerId is not used in the query: only the first record with type 12 in the whole
-        /// table is removed, and the call returns true whether or not one was found.
+        /// Only the first record with type 12 among the customer's users is removed, and the call
+        /// returns true whether or not one was found.
         /// </summary>
         public bool RemoveWebIdentificationRecords(string customerId)
         {
             using (var ctx = new NCheckDbContextSqlServer())
             {
+                long custId = System.Convert.ToInt64(customerId);
                 var webRecord = ctx.IdentificationRecordSqlServers.FirstOrDefault(
-                    x => x.IdentificationType == 12);
+                    x => x.IdentificationType == 12 && x.UserSqlServer.CustomerId == custId);
                 if (webRecord != null)
                 {
                     ctx.IdentificationRecordSqlServers.Remove(webRecord);

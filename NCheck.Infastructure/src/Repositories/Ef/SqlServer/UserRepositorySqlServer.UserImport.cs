@@ -251,7 +251,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
         {
             using (var cx = NewContext())
             {
-                if (cx.IdentificationRecordSqlServers.FirstOrDefault(x => x.IdentificationType == (long)IdentificationType.WebUiAdminPassword) != null)
+                if (cx.IdentificationRecordSqlServers.FirstOrDefault(x => x.IdentificationType == (long)IdentificationType.WebUiAdminPassword && x.UserSqlServer.CustomerId == custId) != null)
                     return true;
             }
             return false;
