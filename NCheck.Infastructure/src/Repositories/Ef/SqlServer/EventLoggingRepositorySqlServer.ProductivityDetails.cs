@@ -57,16 +57,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     // In week mode startDateTime is moved onto the corporate first day of week.
                     // startDateTime is a parameter that is reassigned here, so the shift is
-                    // applied again for every user in the list.
+                    // applied again for every user in the list; once it is on that day the
+                    // shift is zero.
                     long corpLang = getFirstDayOfWeek(customerId, languageId);
-                    // Whichever branch runs, the offset is the absolute difference between the two
-                    // days. The start moves earlier only when corpLang is below today's DayOfWeek.
-                    // For example, with corpLang 1 and a Wednesday (3) the start moves back 2
-                    // days, while with corpLang 5 it moves forward 2 days.
+                    // The start only ever moves back, to the latest corporate first day on or
+                    // before it. For example, with corpLang 1 and a Wednesday (3) the start moves
+                    // back 2 days, and with corpLang 5 it moves back 5 days to the Friday before.
                     if (corpLang < (long)startDateTime.DayOfWeek)
                         startDateTime = startDateTime.AddDays(corpLang - (long)startDateTime.DayOfWeek);
                     else
-                        startDateTime = startDateTime.AddDays((long)startDateTime.DayOfWeek - corpLang);
+                        startDateTime = startDateTime.AddDays(-(((long)startDateTime.DayOfWeek - corpLang + 7) % 7));
                 }
                 else if (timeTrackingType == 2)
                 {
