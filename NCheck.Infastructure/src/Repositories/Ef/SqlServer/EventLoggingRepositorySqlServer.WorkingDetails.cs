@@ -54,13 +54,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                 {
                     var nextDayStart = surrentStart.AddDays(1);
 
-                    // Both bounds are inclusive, so a task starting exactly at nextDayStart is
-                    // counted in this day and again in the next one. Rows with zero task span are
-                    // dropped.
+                    // The day is half-open, so a task starting exactly at nextDayStart is
+                    // counted in the next day only. Rows with zero task span are dropped.
                     var groupedCheckInCheckOutViewsByShiftDay =
                         checkInandOuts.Where(
                                 x =>
-                                    x.TaskStartSeconds >= surrentStart && x.TaskStartSeconds <= nextDayStart &&
+                                    x.TaskStartSeconds >= surrentStart && x.TaskStartSeconds < nextDayStart &&
                                     ((x.CheckInTS.HasValue || x.CheckOutTS.HasValue) && x.TaskSpanSeconds != 0))
                             .GroupBy(x => x.TaskId);
 
