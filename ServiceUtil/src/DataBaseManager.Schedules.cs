@@ -352,7 +352,7 @@ namespace ServiceUtil
             {
                 using (var cmd = db.CreateCommand())
                 {
-                    cmd.CommandText = $"SELECT ST.ScheduleTaskId, STUG.ScheduleTaskUserGroupId, " +
+                    cmd.CommandText = $"SELECT ST.ScheduleTaskId, STUG.ScheduleTaskUserGroupId, UserId, SheduleString, " +
                                       $"ST.TimeRestricted, ST.START, ST.END " +
                                       $"FROM source.ScheduleTask as ST " +
                                       $"INNER JOIN source.ScheduleTaskUserGroup as STUG ON ST.ScheduleTaskId = STUG.ScheduleTaskId; /* {nameof(LoadTaskSchedules)} import 6 */";

@@ -135,6 +135,16 @@ namespace NCheck.Tests
             var hadAttached = File.Exists(attached);
             try
             {
+                using (var old = new SQLiteConnection("Data Source=" + attached))
+                {
+                    old.Open();
+                    // An old task on Monday and Tuesday (1,2), assigned to one group.
+                    new SQLiteCommand("CREATE TABLE IF NOT EXISTS ScheduleTask (ScheduleTaskId INTEGER PRIMARY KEY, SheduleString TEXT, TimeRestricted INTEGER, Start DATETIME, End DATETIME); " +
+                        "CREATE TABLE IF NOT EXISTS ScheduleTaskUserGroup (ScheduleTaskUserGroupId INTEGER PRIMARY KEY, ScheduleTaskId INTEGER, UserId INTEGER); " +
+                        "INSERT OR REPLACE INTO ScheduleTask VALUES (3, '1,2', 0, '2026-03-02', '2026-03-31'); " +
+                        "INSERT OR REPLACE INTO ScheduleTaskUserGroup VALUES (5, 3, 7)", old).ExecuteNonQuery();
+                }
+
                 using (var cnn = new SQLiteConnection("Data Source=" + path))
                 {
                     cnn.Open();
@@ -146,6 +156,7 @@ namespace NCheck.Tests
                 }
 
                 Assert.True((long)Scalar(path, "SELECT ScheduleId FROM Schedule WHERE Name = 'new'") > 41);
+                Assert.Equal(2L, Scalar(path, "SELECT COUNT(*) FROM ScheduleMember WHERE TaskId = 3"));
             }
             finally
             {
