@@ -207,7 +207,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
 
             var tmp = ServiceManager.AdministratorService.PutPeripheral("-1", StaticData.Device.DeviceId.ToString(), newPeripheral);
-            if (tmp.Code == ReturnCode.Ok)
+            if (tmp != null && tmp.Code == ReturnCode.Ok)
             {
                 // Attaching runs only after registration succeeded. It uses the identifier
                 // returned by PutPeripheral, not the hardware id typed by the user.
