@@ -737,11 +737,10 @@ namespace NCheckBioAttendance.GUI.Controls
                     device.CurrentMediaFormatId = SerialMode ? this.GetComPortIndex() : -1;
 
                     var putPeriResult = ServiceManager.AdministratorService.PutPeripheral("-1", StaticData.Device.DeviceId.ToString(), device);
-                    if (putPeriResult.Code == ReturnCode.Ok)
+                    if (putPeriResult != null && putPeriResult.Code == ReturnCode.Ok)
                     {
                         // The value returned by PutPeripheral is used as the new peripheral's id
-                        // when attaching it to this terminal. A null put result is not checked
-                        // here and would end in the catch block.
+                        // when attaching it to this terminal.
                         var attachResult = ServiceManager.AdministratorService.AttachPeripheralToDevice(StaticData.Device.DeviceId.ToString(), putPeriResult.ReturnValue.ToString());
                         if(attachResult != null && attachResult.Code == ReturnCode.Ok)
                         {
