@@ -227,6 +227,11 @@ namespace NCheckBioAttendance.GUI.Controls
 
                     KeyboardNavigationEx.Focus(RetryButton);
                 }
+                else
+                {
+                    ErrorMessage = Module.Utility.Resources.Resources.OperationFailed;
+                    HasError = true;
+                }
             }
             else
             {
