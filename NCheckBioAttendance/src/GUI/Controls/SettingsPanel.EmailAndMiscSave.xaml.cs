@@ -140,22 +140,20 @@ namespace NCheckBioAttendance.GUI.Controls
                         SmtpServerPassword = ServerPassword.Password,
                         TaskAdminEmailAddress = AdminEmailText.Text.Trim()
                     };
-                    // isSuccess is set by either call succeeding, so one failure is hidden when
-                    // the other call works.
+                    // isSuccess is set only when the mail configuration is stored, and cleared
+                    // again if the job below fails, so a failure of either call is shown.
                     if ((ServiceManager.AdministratorService.SetEmailConfigurations(
                          Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture),
                          notification).Code == ReturnCode.Ok))
                         isSuccess = true;
-                    // The daily job is only sent when the box is checked. Saving the mail
-                    // configuration alone still counts as success, so the message box can report
-                    // success even when PutRoutineJob failed.
+                    // The daily job is only sent when the box is checked.
                     if (this.EmailNotifEnableCheckBox.IsChecked != null && this.EmailNotifEnableCheckBox.IsChecked.Value) {
                         // _routineJobId comes from the first job that GetServerEmailSettings
                         // found. If the time picker is empty, the job time falls back to the
                         // current moment, so the mail goes out daily at the time of saving.
                         RoutineJob routineJob = new RoutineJob { Work = RoutineWork.NotificationEmail, Occurrence = RoutineOccurrence.CustomeDaily, CustomTime = this.EmailNoficationTimeControl.Value ?? DateTime.Now, CustomerId = Settings.Default.CustomerId, RoutineJobId = _routineJobId };
-                        if (ServiceManager.AdministratorService.PutRoutineJob(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), routineJob).Code == ReturnCode.Ok)
-                            isSuccess = true;
+                        if (ServiceManager.AdministratorService.PutRoutineJob(Settings.Default.CustomerId.ToString(CultureInfo.InvariantCulture), routineJob).Code != ReturnCode.Ok)
+                            isSuccess = false;
                     }
                     if (isSuccess) {
                         NotificationValueChanged = false;
