@@ -113,6 +113,32 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void TheUserDetailReportCountsOnlyTheChosenGroupOrUser()
+        {
+            long anna = NewStaff("anna");
+            NewStaff("ben");
+            long other = svc.PutUserGroup("-1", new UserGroup { Name = "Other", Description = "o", CustomerId = 1, Role = UserGroupRole.Common }).ReturnValue;
+            long cara = svc.PutUser("-1", new User { LoginName = "cara", FirstName = "cara", LastName = "T", CustomerId = 1, Status = UserStatus.Active }).ReturnValue;
+            svc.AttachUsersToUserGroup(other.ToString(), new List<long> { cara });
+            var groups = StaticData.UserGroups;
+            StaticData.UserGroups = new List<UserGroupWithTasks> { new UserGroupWithTasks { UserGroupId = staff, Role = UserGroupRole.Common },
+                new UserGroupWithTasks { UserGroupId = other, Role = UserGroupRole.Common } };
+            try
+            {
+                // As ShowReport (ReportPanel.ShowReport, case 1) builds it for one group, a user a page.
+                var handler = new ReportUserDetailHandler(ReportType.EmployeeDetail, -1, staff, 1);
+                Assert.Equal(2, ((List<ReportUserDetail>)handler.GetReportData()).Count);
+                Assert.Equal(2, handler.GetRecodeCount());
+                Assert.Equal(2, handler.GetTotalPages());
+                Assert.Equal(1, new ReportUserDetailHandler(ReportType.EmployeeDetail, anna, -1, 1).GetTotalPages());
+            }
+            finally
+            {
+                StaticData.UserGroups = groups;
+            }
+        }
+
+        [Fact]
         public void TheServerReadsTheMissingCheckOutChoiceTheReportsTabSaves()
         {
             // As the Reports tab (SettingsPanel.ReportSettingsSave, BtnSaveNotificationSettings) saves it.

@@ -172,10 +172,16 @@ namespace NCheckBioAttendance.Util
         {
             try
             {
-                // The count always covers every UserGroup-role group and ignores UserGroupId and
-                // UserId. An error or an empty group list gives 0 pages.
+                // The count covers the groups LoadDataFromServer lists: every UserGroup-role group,
+                // or the one UserGroupId given; a single user counts as 1. An error or an empty
+                // group list gives 0 pages.
                 var deepusergroups = StaticData.UserGroups.Where(x => x.Role == NCheck.Core.Model.UserGroupRole.Common).Select(x => x.UserGroupId.ToString()).ToList();
-                this.recordCount = ServiceManager.AdministratorService.GetAttachedUsersCountToUserGroups(Settings.Default.CustomerId.ToString(), deepusergroups.Aggregate((i, j) => i + "," + j), "False").ReturnValue;
+                if (this.UserGroupId != -1)
+                {
+                    deepusergroups.Clear();
+                    deepusergroups.Add(UserGroupId.ToString());
+                }
+                this.recordCount = this.UserId != -1 ? 1 : ServiceManager.AdministratorService.GetAttachedUsersCountToUserGroups(Settings.Default.CustomerId.ToString(), deepusergroups.Aggregate((i, j) => i + "," + j), "False").ReturnValue;
                 // The page count rounds up, e.g. 45 users with a PageSize of 20 give 3 pages.
                 return (int)Math.Ceiling((double)recordCount / (double)PageSize);
             }
