@@ -156,7 +156,7 @@ namespace NCheckBioAttendance.GUI.Controls
 				else if (CustomRecognitionFarRadioButton.IsChecked == true)
 				{
 					// Value is a nullable int; an empty up-down throws here and the outer catch
-					// only logs, so nothing is saved and no dialog is shown.
+					// logs it and shows the error dialog, so nothing is saved.
 					recognitionFar = CustomRecognitionFarUpDown.Value.Value;
 				}
 				settings.Add(new DbSetting
@@ -280,6 +280,7 @@ namespace NCheckBioAttendance.GUI.Controls
 			catch (Exception ex)
 			{
 				NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
+				await ShowMessageBox(UtilityResources.Error, UtilityResources.ErrorOccurred);
 			}
 		}
 		private async void LoadFarSetting()
