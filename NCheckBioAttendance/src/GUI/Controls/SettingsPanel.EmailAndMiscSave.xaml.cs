@@ -279,8 +279,8 @@ namespace NCheckBioAttendance.GUI.Controls
                 MiscValueChanged = false;
             }
             catch (Exception exception) {
-                // Exceptions here are only logged, with no message box, unlike the other handlers.
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
+                await ShowMessageBox(Properties.Resources.Error, Properties.Resources.ErrorOccurred);
             }
         }
     }
