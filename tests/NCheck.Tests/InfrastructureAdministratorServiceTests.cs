@@ -258,6 +258,15 @@ namespace NCheck.Tests
             database.PutLog(userId, shiftId, 2, DateTime.Today.AddDays(-1).AddHours(10));
 
             AssertAnHourInTheReports(userId);
+
+            // A login-name check from no terminal (device -1, no device code) records his check-in today.
+            var login = Encoding.ASCII.GetBytes("fred-pw");
+            Assert.Equal(ReturnCode.Ok, svc.AttachIdentificationRecordsToUser(userId.ToString(), new List<IdentificationRecord> { new IdentificationRecord { UserId = userId, IdType = IdentificationType.UserName, IdentificationValue = login } }).Code);
+            var verified = svc.VerifyUser("1", "-1", string.Empty, userId.ToString(), DateTime.Now, new User { LoginName = "fred" },
+                new List<IdentificationTypeValuePair> { new IdentificationTypeValuePair { IdType = IdentificationType.UserName, IdentificationValue = login, PeripheralId = -1 } }, null, null, null, "-1");
+            Assert.Equal(ReturnCode.Ok, verified.Code);
+            Assert.Equal(TaskEnrollmentStatusCode.Success, verified.ReturnValue.Status);
+            Assert.Equal(1, svc.GetLogReportWithLocation("1", "-1", userId.ToString(), "-1", DateTime.Today, DateTime.Today.AddDays(1).AddSeconds(-1), 0, 100).ReturnValue.Single().EventId);
         }
 
         [Fact]

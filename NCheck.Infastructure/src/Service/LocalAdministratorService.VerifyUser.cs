@@ -323,11 +323,11 @@ namespace NCheck.Infastructure.Service
                                 result.ReturnValue.Address = address;
                             }
 
-                            // This dereferences device.DeviceId, so it expects a device to have
-                            // been resolved.
+                            // Without a resolved device (deviceId -1 and no device code) every
+                            // event is allowed, as in self-enrolment.
                             var userEventData = new UserEventData
                             {
-                                DeviceEvents = _eventsRepository.GetAttachedEventsForDevices(device.DeviceId),
+                                DeviceEvents = device == null ? _eventsRepository.GetAllEvents() : _eventsRepository.GetAttachedEventsForDevices(device.DeviceId),
                                 AllEvents = _eventsRepository.GetAllEvents(),
                                 CustomerId = Convert.ToInt64(customerId),
                                 DbGuid = null,
