@@ -96,6 +96,8 @@ namespace NCheck.Tests
             var proxy = new AdministratorHostProxy("localhost", 0, ExecutionMode.Standalone);
             var channel = (IClientChannel)typeof(AdministratorHostProxy).GetField("_channel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(proxy);
             Assert.Equal(adminHost.Description.Endpoints.Single().Address.Uri, channel.RemoteAddress.Uri);
+            // A biometric update the proxy cannot deliver (no server on the port) comes back as a system error.
+            Assert.Equal(BiometricUpdateResultStatus.SystemError, new AdministratorHostProxy("127.0.0.1", 1, ExecutionMode.Networked).UpdateBiometric(1, 1).Status);
         }
 
         [Fact]

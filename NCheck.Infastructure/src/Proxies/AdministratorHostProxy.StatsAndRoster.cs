@@ -366,9 +366,8 @@ using Module.Utility.Util;
         }
 
         /// <summary>
-        /// Unlike the other calls, failures here are swallowed. The caller gets a
-        /// BiometricUpdateResult with default values and no error code, so it cannot tell a failure
-        /// from an empty reply.
+        /// A failed call, including a lock timeout, returns a BiometricUpdateResult with status
+        /// SystemError, as the service reports its own failures.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public BiometricUpdateResult UpdateBiometric(long userId, long biometricId)
@@ -396,6 +395,7 @@ using Module.Utility.Util;
             }
             catch (Exception)
             {
+                retVal.Status = BiometricUpdateResultStatus.SystemError;
             }
 
             return retVal;
