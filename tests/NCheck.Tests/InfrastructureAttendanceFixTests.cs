@@ -128,6 +128,13 @@ namespace NCheck.Tests
             Assert.Single(Punches(ida, yesterday));
 
             SetAutoCheckOut(true);
+            // While an earlier run is still going, ticks skip: neither this one nor the next closes her day.
+            var running = typeof(ServerStatusService).GetField("checkRunning", BindingFlags.Instance | BindingFlags.NonPublic);
+            running.SetValue(status, true);
+            RunTimerTick(status);
+            RunTimerTick(status);
+            Assert.Single(Punches(ida, yesterday));
+            running.SetValue(status, false);
             RunTimerTick(status);
             Assert.Equal(new[] { Tuple.Create(1L, yesterday.AddHours(9)), Tuple.Create(2L, yesterday.AddHours(16)) }, Punches(ida, yesterday));
             Assert.Equal(new[] { Tuple.Create(1L, yesterday.AddHours(10)), Tuple.Create(2L, yesterday.AddHours(16)) }, Punches(jon, yesterday));

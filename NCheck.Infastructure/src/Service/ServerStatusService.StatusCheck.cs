@@ -30,13 +30,14 @@ namespace NCheck.Infastructure.Service
         /// </summary>
         private async void CheckServerStatus(object state)
         {
+            DateTime now = DateTime.Now;
+            // Skips the tick while a run is still in progress, and skips a second tick in the
+            // same hour and minute, so each stage runs at most once per clock minute. The skip
+            // returns before the try, so its finally does not clear the running run's flags.
+            if (checkRunning || lastCheckHour == now.Hour && lastCheckMinute == now.Minute)
+                return;
             try
             {
-                DateTime now = DateTime.Now;
-                // Skips the tick while a run is still in progress, and skips a second tick in the
-                // same hour and minute, so each stage runs at most once per clock minute.
-                if (checkRunning || lastCheckHour == now.Hour && lastCheckMinute == now.Minute)
-                    return;
                 checkRunning = true;
                 lastCheckHour = now.Hour;
                 lastCheckMinute = now.Minute;
