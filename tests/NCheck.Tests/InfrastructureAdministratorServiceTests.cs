@@ -258,6 +258,10 @@ namespace NCheck.Tests
             database.PutLog(userId, shiftId, 2, DateTime.Today.AddDays(-1).AddHours(10));
 
             AssertAnHourInTheReports(userId);
+            // The check-in entered again with duplicates filtered is not stored and is reported as a duplicate.
+            var at = DateTime.Today.AddDays(-1).AddHours(9);
+            Assert.Equal(TaskEnrollmentStatusCode.DuplicateRecord, svc.UpdateEventLog(new EventLog { EventLogId = -1, CustomerId = 1, UserId = userId, TaskId = shiftId, EventId = 1, DeviceId = -1,
+                AttendantId = -1, TimeStamp = at, CreatedDate = at, ModifiedDate = at, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 }, false, true).ReturnValue.Status);
 
             // A login-name check from no terminal (device -1, no device code) records his check-in today.
             var login = Encoding.ASCII.GetBytes("fred-pw");

@@ -594,9 +594,8 @@ namespace NCheck.Infastructure.Service
                                                 , out isDuplicated
                                                 , validate
                                                 , filterDuplicates);
-                // The DuplicatedEvent status set here is overwritten below: by NoProblem if
-                // inserted, otherwise by UnknownUser. So it survives only if a later branch leaves
-                // Status alone, which neither does.
+                // A duplicate is not inserted, so the DuplicatedEvent status set here is left
+                // alone by the branches below.
                 if (isDuplicated)
                 {
                     retVal.ReturnValue.Status = TaskEnrollmentStatusCode.DuplicateRecord;
@@ -612,9 +611,9 @@ namespace NCheck.Infastructure.Service
                     retVal.ReturnValue.Status = TaskEnrollmentStatusCode.Success;
                     retVal.Code = ReturnCode.Ok;
                 }
-                else
+                else if (!isDuplicated)
                 {
-                    // Every failed insert, whatever the reason, is reported as UnknownUser with
+                    // Every other failed insert, whatever the reason, is reported as UnknownUser with
                     // ids -1 and Code NoError. The service call itself is treated as successful.
                     retVal.ReturnValue.InsertedId = -1;
                     retVal.ReturnValue.UserId = -1;
