@@ -480,11 +480,11 @@ namespace NCheck.Infastructure.Service
                             }
 
                             // The stream holds CSV bytes from the export; the content type and the
-                            // ".pdf" file name below label the same bytes.
+                            // ".csv" file name below label the same bytes.
                             var data = new System.Net.Mail.Attachment(fileMem,
-                                            new System.Net.Mime.ContentType("application/pdf"));
+                                            new System.Net.Mime.ContentType("text/csv"));
                             data.Name = fileName;
-                            data.ContentDisposition.FileName = string.Format("{0}.pdf", fileName);
+                            data.ContentDisposition.FileName = string.Format("{0}.csv", fileName);
                             mail.Attachments.Add(data);
 
                             smptClient.Send(mail);
