@@ -234,5 +234,22 @@ namespace NCheck.Tests
                 Assert.NotNull(db.EventLogDatas.Single().Image);
             }
         }
+
+        [Fact]
+        public void ARowReadByRawSqlFillsTheModelsPropertiesAndSkipsAColumnItLacks()
+        {
+            using (var cnn = new SQLiteConnection("Data Source=" + Path.Combine(dir, "ncheck.db")))
+            using (var cmd = new SQLiteCommand("SELECT CustomerId, Name, (SELECT COUNT(*) FROM Device) AS DeviceCount FROM Customer", cnn))
+            {
+                cnn.Open();
+                using (var reader = cmd.ExecuteReader())
+                {
+                    // The model has no DeviceCount property.
+                    var customer = reader.Cast<System.Data.Common.DbDataRecord>().ToList().ConvertTo<Customer>().Single();
+                    Assert.Equal(1, customer.CustomerId);
+                    Assert.Equal("Default", customer.Name);
+                }
+            }
+        }
     }
 }

@@ -12,7 +12,7 @@ namespace NCheck.Infastructure.Util
     {
         /// <summary>
         /// T needs a public parameterless constructor. A column with no property of the same name
-        /// leaves info null.
+        /// is skipped.
         /// </summary>
         public static T ConvertTo<T>(this DbDataRecord record) 
         {  
@@ -23,6 +23,8 @@ namespace NCheck.Infastructure.Util
                 // The lookup is by exact name and case, so the column name must match the property
                 // name exactly.
                 PropertyInfo info = result.GetType().GetProperty(record.GetName(i)); 
+                if (info == null)
+                    continue;
                 if (record.GetFieldType(i) == typeof(DateTime))
                 {
                     // For nullable DateTime properties, both DBNull and DateTime.MinValue are
