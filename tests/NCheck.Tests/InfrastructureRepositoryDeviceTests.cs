@@ -27,6 +27,8 @@ namespace NCheck.Tests
             Assert.True(repository.AttachPeripheral(gate, camera));
 
             Assert.Equal(office, repository.GetDeviceByCode(1, "OFFICE").DeviceId);
+            Assert.Null(repository.GetDeviceByCode(1, "OFF"));
+            Assert.Equal("OFFICE", repository.GetDevice(office).DeviceCode);
             Assert.Equal(new List<string> { "Card reader", "Camera" }, repository.GetAttachedPeripherals(gate).Select(p => p.Name).ToList());
             Assert.Empty(repository.GetAttachedPeripherals(office));
             Assert.Equal("HW-2", repository.GetPeripheralByHardwareId("HW-2").HardwareId);

@@ -347,7 +347,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 				if (mac == null) {
 					mac = string.Empty;
 				}
-				string tmpCode = deviceCode;
+				string tmpCode = mac;
 				string newTmpCode = tmpCode + "_";
 				string newTmpCodeCP = deviceCode + "_";
 				device = context.Devices.Where (d => (d.CustomerId == customerId)
