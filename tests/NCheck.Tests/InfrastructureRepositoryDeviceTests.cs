@@ -34,5 +34,17 @@ namespace NCheck.Tests
             Assert.Equal("HW-2", repository.GetPeripheralByHardwareId("HW-2").HardwareId);
             Assert.False(repository.HasPeripheral(camera + 100));
         }
+
+        [Fact]
+        public void ASessionKeepsTheActivatedStatusSetOnIt()
+        {
+            var sessions = new Sqlite.SessionRepository(InfrastructureRepositoryTestDb.NewConnectionString());
+            var now = new DateTime(2026, 3, 2, 8, 0, 0);
+            long session;
+
+            Assert.True(sessions.AddSession(new Session { CustomerId = 1, DeviceId = 1, StartTime = now, TimeStamp = now, IsActive = true }, out session));
+            Assert.True(sessions.SetActivatedStatus(session, false));
+            Assert.False(sessions.GetSession(session).IsActive);
+        }
     }
 }

@@ -521,6 +521,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                 if (session != null)
                 {
                     session.IsActive = activate;
+                    context.SaveChanges();
                     return true;
                 }
 
