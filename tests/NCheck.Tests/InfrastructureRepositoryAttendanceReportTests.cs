@@ -83,6 +83,8 @@ namespace NCheck.Tests
 
             Assert.Equal(Monday, week.StartDate);
             Assert.Equal(10, week.WorkingHoursDecimal);
+            // The productivity report's weeks start on the same Monday.
+            Assert.Equal(Monday, events.GetProductivityReportForUser(1, -1, anna, -1, 0, 0, sunday, sunday.AddDays(1), false, -1, -1, 1).Single().StartDate);
         }
 
         private long NewUser(string login, string firstName)

@@ -78,8 +78,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                     }
                     else
                     {
-                        // go forward
-                        from = from.AddDays((int)from.DayOfWeek - dayOfWeekStart);
+                        // go back to the first weekday before it, or stay on it
+                        from = from.AddDays(-(((int)from.DayOfWeek - dayOfWeekStart + 7) % 7));
                     }
                 }
                 else if (groupBy == 2)
