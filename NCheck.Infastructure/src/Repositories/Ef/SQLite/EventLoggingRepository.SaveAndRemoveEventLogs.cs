@@ -349,9 +349,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
         /// <param name="peripheralId">Peripheral identifier.</param>
         private void SaveEventPeriphneralRef(NCheckDbContext dbContext, long eventLogId, long peripheralId)
         {
+            var eventLogToPeriph = new EventLogToPeripheral();
             try
             {
-                var eventLogToPeriph = new EventLogToPeripheral();
                 eventLogToPeriph.EventLogId = eventLogId;
                 eventLogToPeriph.PeripheralId = peripheralId;
 
@@ -362,6 +362,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
             }
             catch (Exception ex)
             {
+                dbContext.Entry(eventLogToPeriph).State = EntityState.Detached;
                 NLogger.GetLogger(ModuleName.Service).LogException(ex);
             }
         }
