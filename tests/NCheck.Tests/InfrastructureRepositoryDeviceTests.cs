@@ -27,10 +27,24 @@ namespace NCheck.Tests
             Assert.True(repository.AttachPeripheral(gate, camera));
 
             Assert.Equal(office, repository.GetDeviceByCode(1, "OFFICE").DeviceId);
+            Assert.Null(repository.GetDeviceByCode(1, "OFF"));
+            Assert.Equal("OFFICE", repository.GetDevice(office).DeviceCode);
             Assert.Equal(new List<string> { "Card reader", "Camera" }, repository.GetAttachedPeripherals(gate).Select(p => p.Name).ToList());
             Assert.Empty(repository.GetAttachedPeripherals(office));
             Assert.Equal("HW-2", repository.GetPeripheralByHardwareId("HW-2").HardwareId);
             Assert.False(repository.HasPeripheral(camera + 100));
+        }
+
+        [Fact]
+        public void ASessionKeepsTheActivatedStatusSetOnIt()
+        {
+            var sessions = new Sqlite.SessionRepository(InfrastructureRepositoryTestDb.NewConnectionString());
+            var now = new DateTime(2026, 3, 2, 8, 0, 0);
+            long session;
+
+            Assert.True(sessions.AddSession(new Session { CustomerId = 1, DeviceId = 1, StartTime = now, TimeStamp = now, IsActive = true }, out session));
+            Assert.True(sessions.SetActivatedStatus(session, false));
+            Assert.False(sessions.GetSession(session).IsActive);
         }
     }
 }
