@@ -949,8 +949,8 @@ namespace NCheckBioAttendance.GUI.Controls
         {
             try
             {
-                // LoadingDevices blocks StartAllDevicesIfEnabled while registration runs. An early
-                // return or exception leaves it set.
+                // LoadingDevices blocks StartAllDevicesIfEnabled while registration runs. The
+                // finally block clears it on every exit, including an early return or exception.
                 _ctx.LoadingDevices = true;
 
                 if (StaticData.Device == null)
@@ -1007,12 +1007,16 @@ namespace NCheckBioAttendance.GUI.Controls
                     }
                 }
 
-                _ctx.LoadingDevices = false;
-
             }
             catch (Exception e)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(e);
+            }
+            finally
+            {
+                // A null _ctx has already thrown above and is only logged; it is skipped here.
+                if (_ctx != null)
+                    _ctx.LoadingDevices = false;
             }
         }
 
