@@ -185,6 +185,7 @@ namespace NCheckBioAttendance.GUI.Forms
                 catch (Exception exception)
                 {
                     NLogger.GetLogger(ModuleName.ControlPanel).LogException(exception);
+                    NotifyMessage(Module.Utility.Resources.Resources.CannotConnectToServer, MessageType.Error);
                 }
             }
         }
