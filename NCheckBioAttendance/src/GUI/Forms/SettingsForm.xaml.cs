@@ -760,6 +760,7 @@ namespace NCheckBioAttendance.GUI.Forms
             catch (Exception ex)
             {
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
+                NotifyMessage(Module.Utility.Resources.Resources.CannotConnectToServer, MessageType.Error);
             }
         }
 
