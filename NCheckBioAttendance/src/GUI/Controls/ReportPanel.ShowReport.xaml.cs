@@ -142,9 +142,9 @@ namespace NCheckBioAttendance.GUI.Controls
 						_firstDate = FirstDayOfMonth(currentMonthMidDate);
 						_endDate = LastDayOfMonth(currentMonthMidDate);
 
-						// The handler takes a "hide" flag, so the "show only working details"
-						// checkbox is inverted. Value throws if IsChecked is null.
-						var hideWorkingDateWithZeroHourse = !(cbShowonlyWorkingDetails.IsChecked.Value);
+						// The handler takes a work-only flag, so the "show only working details"
+						// checkbox is passed as it is. Value throws if IsChecked is null.
+						var hideWorkingDateWithZeroHourse = cbShowonlyWorkingDetails.IsChecked.Value;
 
 						_reportHandeler = new ReportMonthlySummaryDetailHandler(NCheck.Core.Model.ReportType.MonthlySummary, _user == null ? -1 : _user.UserId, _userGroup.UserGroupId,
 																_task, _rptRange, _firstDate, _endDate, _pageSize, hideWorkingDateWithZeroHourse);
