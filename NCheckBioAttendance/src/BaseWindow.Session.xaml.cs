@@ -410,8 +410,7 @@ namespace NCheckBioAttendance
                         if (s == false)
                         {
                             ShowStatusDisconnected();
-                            // This return skips the reset below, so _pingInprogress stays true on
-                            // this path.
+                            _pingInprogress = false;
                             return;
                         }
                         OnSyncSettingsCallback(result.ReturnValue.Settings);
