@@ -66,11 +66,13 @@ namespace NCheck.Infastructure.Service
                             p.Status = peripheral.Status;
                             p.ModifiedDate = DateTime.Now;
 
-                            _deviceRepository.UpdatePeripheral(device, p);
+                            if (_deviceRepository.UpdatePeripheral(device, p))
+                            {
+                                retval.Code = ReturnCode.Ok; 
+                            }
                             // The caller receives the stored id, so it can use that id next time
                             // and take the direct update path.
                             id = p.PeripheralId;
-                            retval.Code = ReturnCode.Ok; 
                         } 
                     }
 
