@@ -730,9 +730,9 @@ namespace TalreRel.Infastructure.Service
             }
 
             // At the moment we only detach the face identities.
-            administratorHostProxy.DetachIdentificationTypeFromUser(userResult.ReturnValue.UserId.ToString(), (int)IdentificationType.Face);
+            NCheckServiceReturnValue detachResult = administratorHostProxy.DetachIdentificationTypeFromUser(userResult.ReturnValue.UserId.ToString(), (int)IdentificationType.Face);
 
-            if (userResult == null || userResult.Code != ReturnCode.Ok)
+            if (detachResult == null || detachResult.Code != ReturnCode.Ok)
             {
                 result.Status = ManageBiometricStatus.SystemError;
                 return result;
@@ -778,7 +778,12 @@ namespace TalreRel.Infastructure.Service
 
             // At the moment only Face Identities are supported.
             // So detach all the records before reattach.
-            administratorHostProxy.DetachIdentificationTypeFromUser(userResult.ReturnValue.UserId.ToString(), (int)IdentificationType.Face);
+            NCheckServiceReturnValue detachResult = administratorHostProxy.DetachIdentificationTypeFromUser(userResult.ReturnValue.UserId.ToString(), (int)IdentificationType.Face);
+            if (detachResult == null || detachResult.Code != ReturnCode.Ok)
+            {
+                result.Status = ManageBiometricStatus.SystemError;
+                return result;
+            }
             int i = 0;
             foreach (var record in records)
             {
