@@ -46,8 +46,8 @@ namespace NCheck.Infastructure.Util
             // Any view member without its own mapping is ignored rather than mapped by name, so
             // adding a view property has no effect until it gets a ForMember line.
             reverseMap.ForAllOtherMembers(opt => opt.Ignore());
-            // These read-side fields are set only when loading a record; the view-to-record map
-            // above never writes them back.
+            // These read-side fields are set when loading a record, so a schedule loaded into the
+            // view and saved back keeps its stored values.
             reverseMap
                 .ForMember(opt => opt.ClientId, f => f.MapFrom(p => p.Id))
                 .ForMember(opt => opt.ReportType, f => f.MapFrom(p => p.ReportType))
@@ -57,7 +57,13 @@ namespace NCheck.Infastructure.Util
                 .ForMember(opt => opt.CalcBy, f => f.MapFrom(p => p.CalcBy))
                 .ForMember(opt => opt.FromDate, f => f.MapFrom(p => p.FromDate))
                 .ForMember(opt => opt.ToDate, f => f.MapFrom(p => p.ToDate))
-                .ForMember(opt => opt.GroupBy, f => f.MapFrom(p => p.GroupBy));
+                .ForMember(opt => opt.GroupBy, f => f.MapFrom(p => p.GroupBy))
+                .ForMember(opt => opt.Schedule, f => f.MapFrom(p => p.Schedule))
+                .ForMember(opt => opt.SendTime, f => f.MapFrom(p => p.SendTime))
+                .ForMember(opt => opt.ReportFormat, f => f.MapFrom(p => p.ReportFormat))
+                .ForMember(opt => opt.UserId, f => f.MapFrom(p => p.UserId))
+                .ForMember(opt => opt.SendType, f => f.MapFrom(p => p.SendType))
+                .ForMember(opt => opt.ExportType, f => f.MapFrom(p => p.ExportType));
         }
     }
 }
