@@ -89,13 +89,16 @@ namespace NCheck.Tests
 
             var loaded = new ManualResetEventSlim();
             var vm = new RosterViewModel(schedule);
-            vm.PropertyChanged += (sender, e) => { if (e.PropertyName == "ScheduleInstances") loaded.Set(); };
+            // The weeks a view sees when it is told of them, as a binding reads them then.
+            var published = -1;
+            vm.PropertyChanged += (sender, e) => { if (e.PropertyName == "ScheduleInstances") { published = vm.ScheduleInstances.Count; loaded.Set(); } };
             Assert.True(loaded.Wait(TimeSpan.FromSeconds(30)));
 
             Assert.False(vm.HasError);
             var names = vm.UsersAndGroups.Select(x => x.Name).ToList();
             Assert.Contains("Staff olga", names);
             Assert.Contains("olga T [olga]", names);
+            Assert.Equal(1, published);
         }
 
         [Fact]

@@ -1172,13 +1172,15 @@ namespace NCheckBioAttendance.ViewModels
 				}
 
                 //Set schedule instance collection
-                ScheduleInstances = new ObservableCollection<ScheduleInstance>();
-                // If instances is null, this loop throws and the exception is only logged. That
-                // leaves ScheduleInstances as the new empty collection.
+                // The collection is filled before it is published, so a view bound to it never
+                // sees it change off the dispatcher thread. If instances is null, this loop throws
+                // and the exception is only logged. That leaves ScheduleInstances as it was.
+                var tmpInstances = new ObservableCollection<ScheduleInstance>();
                 foreach (var instance in instances)
                 {
-                    ScheduleInstances.Add(instance);
+                    tmpInstances.Add(instance);
                 }
+                ScheduleInstances = tmpInstances;
                 // OnTabFocusRequest must be assigned before any fetch completes. If it is not
                 // assigned, this call throws and the exception is only logged.
                 OnTabFocusRequest.Invoke(SelectedTabIndex);
