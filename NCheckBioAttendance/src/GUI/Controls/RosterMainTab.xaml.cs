@@ -595,6 +595,7 @@ namespace NCheckBioAttendance.GUI.Controls
             }
             catch (Exception ex)
             {
+                returnResult = ScheduleImportResult.Failed;
                 NLogger.GetLogger(ModuleName.ControlPanel).LogException(ex);
             }
             return returnResult;
