@@ -472,7 +472,7 @@ namespace NCheckBioAttendance.GUI.Controls
                                 foreach (var dayData in item.DayItems)
                                 {
                                     // Task ids for one day are joined with "|" and quoted. The
-                                    // importer splits the row on commas only and does not strip
+                                    // importer splits the row on commas only and then strips
                                     // these quotes.
                                     outPut += $",\"{string.Join("|", dayData.Value.ToArray())}\"";
                                 }
@@ -696,11 +696,12 @@ namespace NCheckBioAttendance.GUI.Controls
                             DayItems = new Dictionary<Int32, List<String>>()
                         };
 
-                        // Columns from the third onward are day indexes 0, 1, 2 and so on. An
-                        // empty cell gives an empty task list rather than a missing day.
+                        // Columns from the third onward are day indexes 0, 1, 2 and so on. The
+                        // quotes the export puts around each cell are dropped, and an empty cell
+                        // gives an empty task list rather than a missing day.
                         for (int i = 2; i < rowItems.Length; i++)
                         {
-                            var currentItem = rowItems[i];
+                            var currentItem = rowItems[i].Trim('"');
 
                             var taskList = new List<string>();
                             if (!string.IsNullOrEmpty(currentItem))
