@@ -26,8 +26,10 @@ namespace NCheckBioAttendance.GUI.Forms
         public AdvancedSettings()
         {
             // This instance is filled in place by GetDbBackupSettings through a ref argument, so
-            // it has to exist before LoadSettings runs.
+            // it has to exist before LoadSettings runs. The snapshot starts as a copy of it, so the
+            // change handlers have a baseline even when reading the settings fails.
             _backupSettings = new Module.Utility.Util.BackupSettings();
+            _originalBackupSettings = new Module.Utility.Util.BackupSettings(_backupSettings);
             InitializeComponent();
             this.DataContext = this;
             ServerNotConnected = true;
