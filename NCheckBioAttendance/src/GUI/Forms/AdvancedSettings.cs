@@ -401,13 +401,18 @@ namespace NCheckBioAttendance.GUI.Forms
                 // FileWebRequest, so that case is handled apart from FTP.
                 if (serverUri.ToString().StartsWith("file"))
                 {
+                    // An upload request never opens its target before data is written, so the
+                    // folder itself is checked.
+                    if (!Directory.Exists(serverUri.LocalPath))
+                    {
+                        return false;
+                    }
                     FileWebRequest reqFtp = (FileWebRequest)WebRequest.Create(serverUri);                    
                     reqFtp.Method = WebRequestMethods.File.UploadFile;
                     reqFtp.Credentials = new NetworkCredential(TextBoxFtpBackupUserName.Text.Normalize(), TextBoxFtpBackupPassword.Password.Normalize());
                     FileWebResponse response = (FileWebResponse)reqFtp.GetResponse();
                     StreamReader ftpstream = new StreamReader(response.GetResponseStream());
-                    // The response is read to the end so that reaching the target is really
-                    // exercised, not only the request being created.
+                    // The response is read to the end before its status is logged.
                     ftpstream.ReadToEnd();
                     Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.ControlPanel).LogInfoMessage(string.Format("CanLoginToFtp, status {0}", response.ToString()));
                     ftpstream.Close();  
