@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -12,6 +13,7 @@ using NCheck.Infastructure.Proxies;
 using NCheckWindowsService;
 using ServiceUtil;
 using Xunit;
+using Sqlite = NCheck.Infastructure.Repositories.Ef.SQLite;
 
 namespace NCheck.Tests
 {
@@ -119,6 +121,42 @@ namespace NCheck.Tests
                     Assert.True((long)cmd.ExecuteScalar() >= 3);
                 }
             }
+        }
+
+        [Fact]
+        public void TheWeeklyReportTheServiceMailsHoldsEachShiftToItsOwnWeeklyHourLimit()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.EntityConnectionString(dbPath);
+            var groups = new Sqlite.UserGroupRepository(connectionString);
+            var tasks = new Sqlite.TaskRepository(connectionString);
+            var events = new Sqlite.EventLoggingRepository(connectionString);
+            var monday = new DateTime(2026, 3, 2);
+            long staff, open, limited, anna;
+            groups.AddUserGroup(new UserGroup { CustomerId = 1, Name = "Staff" }, out staff);
+            // Two day shifts, 08:00 for 9 hours with 8 of work time; only the second has a weekly limit, of 4 hours.
+            tasks.AddTask(new Task { Description = "Open", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, WorkTmeInSeconds = 8 * 3600, DefaultUserGroupId = staff, CreatedDate = monday }, out open);
+            tasks.AddTask(new Task { Description = "Limited", StartTimeSeconds = 8 * 3600, SpanTimeSeconds = 9 * 3600, WorkTmeInSeconds = 8 * 3600, DefaultUserGroupId = staff, CreatedDate = monday, LongField1 = 4 }, out limited);
+            tasks.AttachUserGroups(open, new List<long> { staff });
+            tasks.AttachUserGroups(limited, new List<long> { staff });
+            bool duplicateLogin, duplicateCode;
+            new Sqlite.UserRepository(connectionString).AddUser(new User { CustomerId = 1, LoginName = "anna", FirstName = "Anna", LastName = "Smith", StringField1 = "ANNA" }, out anna, out duplicateLogin, out duplicateCode);
+            groups.AttachUsers(staff, new List<long> { anna }, false);
+            // Monday 8 hours on the open shift, Tuesday 4 hours on the limited one: nothing is over a limit.
+            foreach (var log in new[] { Tuple.Create(open, 1L, monday.AddHours(8)), Tuple.Create(open, 2L, monday.AddHours(16)),
+                                        Tuple.Create(limited, 1L, monday.AddDays(1).AddHours(8)), Tuple.Create(limited, 2L, monday.AddDays(1).AddHours(12)) })
+            {
+                long id;
+                bool shiftNotFound, isDuplicate;
+                Assert.True(events.PutEventLog(new EventLog { EventLogId = -1, CustomerId = 1, UserId = anna, TaskId = log.Item1, EventId = log.Item2, DeviceId = -1, AttendantId = -1,
+                                                              TimeStamp = log.Item3, CreatedDate = log.Item3, ModifiedDate = log.Item3, LogType = EventLogType.Self, PreviousEventLogId = -1, NextEventLogId = -1 },
+                                                null, out shiftNotFound, out id, out isDuplicate, false));
+            }
+
+            var week = events.GetWeeklyAttendanceReportForUser(1, -1, anna, staff, monday, monday, -1, -1).Single();
+
+            Assert.Equal(12, week.WorkingHoursDecimal);
+            Assert.Equal(0, week.WorkingHoursOverTimeDecimal);
+            Assert.Equal(12, events.GetWeeklyAttendanceReportForAllUsers(1, staff, -1, monday, monday, -1, -1).Single().WorkingHoursDecimal);
         }
     }
 }

@@ -162,11 +162,10 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                         workingDetailsView.WorkingHours += new TimeSpan(0, 0,
                             (int)(workAndShift.Value.TotalSeconds + otByShift[workAndShift.Key].TotalSeconds));
 
-                        // The comparison uses the running WorkingHours for the row, which already
-                        // holds earlier shifts, not just this shift's own total. For example, with
-                        // a 40-hour limit and 45 hours accumulated, 5 hours (18000 s) move from
-                        // WorkingHours to WorkingHoursOverTime.
-                        double totalTime = workingDetailsView.WorkingHours.TotalSeconds;
+                        // The comparison uses this shift's own pooled total, not the running
+                        // WorkingHours of the row. For example, with a 40-hour limit and 45 hours
+                        // pooled, 5 hours (18000 s) move from WorkingHours to WorkingHoursOverTime.
+                        double totalTime = workAndShift.Value.TotalSeconds + otByShift[workAndShift.Key].TotalSeconds;
                         // Converts hours to seconds: 40 * 60 * 60 = 144000.
                         long? totalTimeInMinutes = ((shift.LongField1*60))*60;
                         double? diffrence = totalTime - totalTimeInMinutes;
@@ -327,7 +326,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
                             workingDetailsView.WorkingHours += new TimeSpan(0, 0,
                                 (int) (workAndShift.Value.TotalSeconds + otByShift[workAndShift.Key].TotalSeconds));
 
-                            double totalTime = workingDetailsView.WorkingHours.TotalSeconds;
+                            double totalTime = workAndShift.Value.TotalSeconds + otByShift[workAndShift.Key].TotalSeconds;
                             long? totalTimeInMinutes = ((shift.LongField1*60))*60;
                             double? diffrence = totalTime - totalTimeInMinutes;
                             if (diffrence > 0)

@@ -195,13 +195,12 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         // time and 3 h go to overtime.
                         data.WorkingHours += new TimeSpan(0, 0, (int)(item.Value.TotalSeconds + totalOTTimeInWeek[item.Key].TotalSeconds));
 
-                        // This is the running total for the week across every shift added so far,
-                        // not only this shift, so the order of the dictionary affects the split
-                        // when a week has several limited shifts.
-                        var totalsec = data.WorkingHours.TotalSeconds;
+                        // This is this shift's own total for the week, so the other shifts' hours
+                        // and the order of the dictionary do not affect the split.
+                        var totalsec = item.Value.TotalSeconds + totalOTTimeInWeek[item.Key].TotalSeconds;
                         // Hours are converted to seconds so they can be compared with
                         // TotalSeconds. A null result would give 0 through GetValueOrDefault
-                        // below, and the whole running total would then count as over the limit.
+                        // below, and nothing would then move to overtime.
                         double? total_seconds_for_shift = ((task.LongField1) * 60 * 60);
                         double value = (totalsec - total_seconds_for_shift).GetValueOrDefault();
                         if (value > 0)
@@ -370,7 +369,7 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                         {
                             data.WorkingHours += new TimeSpan(0, 0, (int)(item.Value.TotalSeconds + totalOTTimeInWeek[item.Key].TotalSeconds));
 
-                            var totalsec = data.WorkingHours.TotalSeconds;
+                            var totalsec = item.Value.TotalSeconds + totalOTTimeInWeek[item.Key].TotalSeconds;
                             double? total_seconds_for_shift = ((task.LongField1) * 60 * 60);
                             double value = (totalsec - total_seconds_for_shift).GetValueOrDefault();
                             if (value > 0)
