@@ -54,10 +54,9 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                     // next day), so an overnight shift stays on the day it began.
                     var shiftGroup = timeStampGrouped.Where(data => data.CheckInTS >= currentStart && data.CheckInTS < nextDayStart).GroupBy(data => data.TaskId);
                     var shiftData = CheckInCheckOutQrySqlServer.ExecuteSelectInShift(_connectionString, userInfo.UserId, currentStart);
-                    List<ShiftSelectionQryResult> shifts = shiftData != null ? shiftData.Where(data => data.ShiftId.Equals(taskId))?.ToList() : null;
+                    List<ShiftSelectionQryResult> shifts = shiftData != null ? shiftData.Where(data => data != null)?.ToList() : null;
 
-                    // With taskId -1 this second filter is skipped; the filter above still
-                    // compares against taskId.
+                    // With taskId -1 every scheduled shift is kept; otherwise only that shift.
                     if (taskId != -1)
                     {
                         shifts = shifts != null ? shifts.Where(shift => shift.ShiftId == taskId).ToList() : null;
