@@ -360,7 +360,7 @@ namespace ServiceUtil
                     using (var reader = cmd.ExecuteReader())
                     {
                         var taskIdOrdinal = reader.GetOrdinal("ScheduleTaskId");
-                        var userGroupIdOrdinal = reader.GetOrdinal("ScheduleTaskUserGroupId");
+                        var userGroupIdOrdinal = reader.GetOrdinal("UserId");
 
                         reader.GetOrdinal("UserId");
 

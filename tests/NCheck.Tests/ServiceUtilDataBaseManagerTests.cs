@@ -157,6 +157,8 @@ namespace NCheck.Tests
 
                 Assert.True((long)Scalar(path, "SELECT ScheduleId FROM Schedule WHERE Name = 'new'") > 41);
                 Assert.Equal(2L, Scalar(path, "SELECT COUNT(*) FROM ScheduleMember WHERE TaskId = 3"));
+                // Both weekdays go to the task's group (7), not to the id (5) of its assignment row.
+                Assert.Equal(2L, Scalar(path, "SELECT COUNT(*) FROM ScheduleMember WHERE TaskId = 3 AND UserGroupId = 7"));
             }
             finally
             {
