@@ -36,6 +36,35 @@ namespace NCheck.Tests
         }
 
         [Fact]
+        public void RemovingADeviceRemovesEveryPairingAndExecutableOfItsPeripherals()
+        {
+            var connectionString = InfrastructureRepositoryTestDb.NewConnectionString();
+            var repository = new Sqlite.DeviceRepository(connectionString);
+            var settings = new Sqlite.SettingsRepository(connectionString);
+            var now = new DateTime(2026, 3, 2, 8, 0, 0);
+            long gate, reader, camera, pair, exe;
+
+            Assert.True(repository.AddDevice(new Device { CustomerId = 1, DeviceCode = "GATE", Description = "Gate", CreatedDate = now, ModifiedDate = now }, out gate));
+            Assert.True(repository.AddPeripheral(new Peripheral { HardwareId = "HW-1", Name = "Card reader", Capability = IdentificationType.RfidTag, ConnectedDate = now }, out reader));
+            Assert.True(repository.AddPeripheral(new Peripheral { HardwareId = "HW-2", Name = "Camera", Capability = IdentificationType.Face, ConnectedDate = now }, out camera));
+            Assert.True(repository.AttachPeripheral(gate, reader));
+            Assert.True(repository.AttachPeripheral(gate, camera));
+            // The reader is paired both ways with the camera, and starts two programs.
+            Assert.True(repository.PutPeripheralPair(new PeripheralPair { DeviceId = gate, FromDeviceId = reader, ToDeviceId = camera, CreatedDate = now }, out pair));
+            Assert.True(repository.PutPeripheralPair(new PeripheralPair { DeviceId = gate, FromDeviceId = camera, ToDeviceId = reader, CreatedDate = now }, out pair));
+            foreach (var path in new[] { "/opt/door/open", "/opt/door/log" })
+            {
+                Assert.True(settings.AddExternalExecutable(new ExternalExecutable { Description = path, ExecutablePath = path, CustomerId = 1, ClientCode = "GATE", TaskId = 1, EventId = 1, PeripheralId = reader, LastUpdatedTime = now }, out exe));
+            }
+
+            Assert.True(repository.RemoveDevice(gate));
+
+            Assert.False(repository.IsPairedPeripheral(reader));
+            Assert.False(repository.IsPairedPeripheral(camera));
+            Assert.Empty(settings.GetExecutableRangeById("GATE", 0, -1));
+        }
+
+        [Fact]
         public void ASessionKeepsTheActivatedStatusSetOnIt()
         {
             var sessions = new Sqlite.SessionRepository(InfrastructureRepositoryTestDb.NewConnectionString());

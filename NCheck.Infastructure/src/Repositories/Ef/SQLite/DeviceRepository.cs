@@ -187,6 +187,8 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
 							context.EventToPeripherals.RemoveRange (context.EventToPeripherals.Where (p => allPIds.Contains (p.PeripheralId)));
 							context.MediaFormats.RemoveRange (context.MediaFormats.Where (p => allPIds.Contains (p.PeripheralId)));
 							context.EventLogToPeripherals.RemoveRange (context.EventLogToPeripherals.Where (p => allPIds.Contains (p.PeripheralId)));
+							context.PeripheralMappings.RemoveRange (context.PeripheralMappings.Where (p => allPIds.Contains (p.FromId) || allPIds.Contains (p.ToId)));
+							context.ExternalExecutables.RemoveRange (context.ExternalExecutables.Where (p => allPIds.Contains (p.PeripheralId.Value)));
 							context.OfflineDataTables.RemoveRange (context.OfflineDataTables.Where (p => p.ClientId == id));
 							context.DeviceToPeripherals.RemoveRange (context.DeviceToPeripherals.Where (p => p.DeviceId == id));
 

@@ -226,6 +226,16 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
                                 context.EventLogToPeripheralSqlServers.Where(
                                     d => deviceToPeripheralList.Contains(d.PeripheralId)));
 
+                            //remove PeripheralMappingSqlServer
+                            context.PeripheralMappingSqlServers.RemoveRange(
+                                context.PeripheralMappingSqlServers.Where(
+                                    d => deviceToPeripheralList.Contains(d.FromId) || deviceToPeripheralList.Contains(d.ToId)));
+
+                            //remove ExternalExecutableSqlServer
+                            context.ExternalExecutableSqlServers.RemoveRange(
+                                context.ExternalExecutableSqlServers.Where(
+                                    d => deviceToPeripheralList.Contains(d.PeripheralId.Value)));
+
                             //remove OfflineDataTableSqlServer
                             context.OfflineDataTableSqlServers.RemoveRange(
                                 context.OfflineDataTableSqlServers.Where(
