@@ -26,6 +26,11 @@ namespace NCheck.Tests
             // The template's default events, then the two added.
             Assert.Equal(new[] { "Check in", "Check out", "Check in", "Check out" }, repository.GetAllEvents().Select(e => e.Description));
             Assert.False(repository.RemoveEvent(checkOut + 100));
+
+            // A repository built later on another database leaves this one on its own.
+            var other = new Sqlite.EventRepository(InfrastructureRepositoryTestDb.NewConnectionString());
+            Assert.Equal(4, repository.GetAllEvents().Count);
+            Assert.Equal(2, other.GetAllEvents().Count);
         }
     }
 }

@@ -12,12 +12,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SQLite
     public class EventRepository : IEventRepository
     {
         /// <summary>
-        /// Static, so every instance shares one connection string, and the most recently
-        /// constructed repository decides which database all instances use.
+        /// Set by the constructor, so each instance keeps to the database it was built with.
         /// </summary>
-        private static string ConnStr = string.Empty;
+        private string ConnStr = string.Empty;
         #region Private Methods
-        private static NCheckDbContext GetContext()
+        private NCheckDbContext GetContext()
         {
             // An empty string means no connection string was given, so the context falls back to
             // its parameterless constructor and default configuration.

@@ -11,12 +11,11 @@ namespace NCheck.Infastructure.Repositories.Ef.SqlServer
     public class EventRepositorySqlServer : IEventRepository
     {
         /// <summary>
-        /// Static, so every instance shares one connection string, and the most recently
-        /// constructed repository sets it for all of them.
+        /// Set by the constructor, so each instance keeps to the database it was built with.
         /// </summary>
-        private static string _connectionString = string.Empty;
+        private string _connectionString = string.Empty;
 
-        private static NCheckDbContextSqlServer GetDbContext()
+        private NCheckDbContextSqlServer GetDbContext()
         {
             // A null or empty connection string falls back to the context's parameterless
             // constructor. Each call returns a new context, and the caller disposes it.
