@@ -1544,9 +1544,11 @@ namespace ServiceUtil
             catch (Exception ex)
             {
                 // The first statement that throws ends the sequence, and the statements after it
-                // do not run. The message is logged first and then the exception.
+                // do not run. The message is logged first and then the exception. The step then
+                // reports false, so the chain stops and the version is not saved.
                 Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogInfoMessage(SqlResources.SqlText.QpWA1VkYjW(9414));
                 Module.Utility.Util.NLogger.GetLogger(Module.Utility.Util.ModuleName.Service).LogException(ex);
+                return false;
             }
 
             return true;
